@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Holds offer ids.
+/// </summary>
+public class CVAMailData
+{
+    public CVAMailData()
+    {
+
+    }
+
+    public List<string> offerIds;
+}

@@ -1,0 +1,9 @@
+namespace Zenmetor.ContractKiller3
+{
+	/// <summary>
+	/// Adds no members; only its type distinguishes it from a plain EnemyNode.
+	/// </summary>
+	public class BossNode : EnemyNode
+	{
+	}
+}

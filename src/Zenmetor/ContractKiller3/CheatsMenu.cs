@@ -1,0 +1,7 @@
+namespace Zenmetor.ContractKiller3
+{
+    // Базовый класс чит-меню
+    public class CheatsMenu : ModalDialogContent
+    {
+    }
+}

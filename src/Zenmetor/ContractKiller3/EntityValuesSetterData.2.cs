@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+using Zenmetor.ContractKiller3.Model;
+using Zenmetor.ContractKiller3.Utils;
+
+namespace Zenmetor.ContractKiller3
+{
+	public static partial class EntityValuesSetterData
+	{
+		static EntityValuesSetterData() {}
+
+		public static Dictionary<Type, Dictionary<string, EntityValuesSetter.ValueSetter>> setters
+		{
+			get
+			{
+				// Built on first read and again on the next read after Release, so callers never
+				// see null.
+				if (_setters == null)
+				{
+					Init();
+				}
+				return _setters;
+			}
+		}
+
+		/// <summary>
+		/// Later reads of setters rebuild the table through Init.
+		/// </summary>
+		public static void Release()
+		{
+			_setters = null;
+		}
+	}
+}

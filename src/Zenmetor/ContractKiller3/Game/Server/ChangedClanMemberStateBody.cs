@@ -1,0 +1,14 @@
+using System;
+using UnityEngine;
+
+namespace Zenmetor.ContractKiller3.Game.Server
+{
+	/// <summary>
+	/// The full updated state of a single clan member.
+	/// </summary>
+	[Serializable]
+	public class ChangedClanMemberStateBody
+	{
+		public ClanMemberState member;
+	}
+}

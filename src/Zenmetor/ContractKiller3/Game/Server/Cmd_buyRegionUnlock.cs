@@ -1,0 +1,67 @@
+using System;
+
+namespace Zenmetor.ContractKiller3.Game.Server
+{
+	/// <summary>
+	/// A Directive purchase for a region unlock. The listener gets the server's reply or a local
+	/// "OK" from HandleDefaultResponse.
+	/// </summary>
+	public class Cmd_buyRegionUnlock : Cmd
+	{
+		public Action<Response> OnResponse;
+
+		public Cmd_buyRegionUnlock(Request.Parameters args)
+		{
+			var request = new Request();
+			request.parameters = args;
+			BuildRequest(request);
+		}
+		
+		protected override CmdFlow GetFlow()
+		{
+			return CmdFlow.Directive;
+		}
+
+		protected override object BuildResponse(string response)
+		{
+			var result = Zenmetor.JSON.JSONCodec.Decode<Response>(response, "Zenmetor.ContractKiller3.Game.Server.");
+			return result;
+		}
+
+		protected override void HandleResponse()
+		{
+			if (OnResponse != null) OnResponse((Response)response); 
+		}
+
+		protected override void HandleDefaultResponse()
+		{
+			// This builds a local "OK", so the callback fires even when the server reply is not
+			// used.
+			if (OnResponse != null) OnResponse(new Response{result = "OK"}); 
+		}
+
+
+
+		public class Request : CmdRequest
+		{
+			public Parameters parameters;			
+
+			public override string command { get { return "buyRegionUnlock"; } }
+
+			public class Parameters : Cmd.Parameters
+			{
+				public string itemId;
+				public string currencyType;
+				/// <summary>
+				/// A long amount, so large prices do not overflow.
+				/// </summary>
+				public long currencyAmount;
+				public bool withConversion;
+			}
+		}
+		public class Response : BaseResponse
+		{
+			public string result;
+		}
+	}
+}

@@ -1,0 +1,101 @@
+using System;
+using Zenmetor.JSON;
+
+
+namespace Zenmetor.ContractKiller3.Game.Server
+{
+    /// <summary>
+    /// Directive command for pressing push button
+    /// </summary>
+    public class Cmd_pushNotificationsButtonPressed : Cmd
+    {
+        /// <summary>
+        /// Request description
+        /// </summary>
+        public class Request : CmdRequest
+        {
+            /// <summary>
+            /// Request parameters - are the same as for all queries --> Parameters class definition in <see cref="Cmd"/>
+            /// </summary>
+            public Parameters parameters;
+            
+            
+            /// <summary>
+            /// Command name getter
+            /// </summary>
+            public override string command { get { return "pushNotificationsButtonPressed"; } }
+
+            /// <summary>
+            /// Parameters class
+            /// </summary>
+            public class Parameters : Cmd.Parameters
+            {
+
+            }
+        }
+
+        /// <summary>
+        /// Response "OK",
+        /// </summary>
+        public class Response : BaseResponse
+        {
+            /// <summary>
+            /// Result getter for checking Response result 
+            /// </summary>
+            public string result;
+        }
+
+        // events ---------------------------------------------------------------------------------
+        /// <summary>
+        /// Handler for success response 
+        /// </summary>
+        public Action<Response> OnResponse;
+
+
+        // operations -----------------------------------------------------------------------------
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        /// <param name='args'>
+        /// Arguments for creating command
+        /// </param>
+        public Cmd_pushNotificationsButtonPressed(
+            Request.Parameters args)
+        {
+            // The request stores args by reference.
+            Request request = new Request();
+            request.parameters = args;
+            
+            // Build after parameters is set.
+            this.BuildRequest(request);
+        }
+        
+        
+        // implementation -------------------------------------------------------------------------
+        protected override CmdFlow GetFlow() {return CmdFlow.Directive; }
+        
+        /// <summary>
+        /// Decodes the server's one-word result.
+        /// </summary>
+        protected override object BuildResponse(string response)
+        {
+            return JSONCodec.Decode<Response>(response, "Zenmetor.ContractKiller3.Game.Server.");
+        }
+        
+        protected override void HandleResponse()
+        {
+            // Real server reply path.
+            if (this.OnResponse != null)
+                this.OnResponse(
+                    (Response)this.response);
+        }
+        /// <summary>
+        /// Default path gives subscribers an "OK" result so they run the same success code.
+        /// </summary>
+        protected override void HandleDefaultResponse()
+        {
+            if (this.OnResponse != null)
+                this.OnResponse(new Response{result = "OK"});
+        }
+    }
+}

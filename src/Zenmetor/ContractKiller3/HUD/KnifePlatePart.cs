@@ -1,0 +1,12 @@
+using Zenmetor.ContractKiller3.Colorization;
+using UnityEngine;
+
+namespace Zenmetor.ContractKiller3.HUD
+{
+	/// <summary>
+	/// Action button for the knife; all behaviour comes from the base class.
+	/// </summary>
+	public class KnifePlatePart : ActionButtonPlatePart
+	{
+	}
+}

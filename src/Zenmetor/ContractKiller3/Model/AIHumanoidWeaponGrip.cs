@@ -1,0 +1,12 @@
+namespace Zenmetor.ContractKiller3.Model
+{
+	/// <summary>
+	/// Weapon grips for AI humanoid animation.
+	/// </summary>
+	public enum AIHumanoidWeaponGrip
+	{
+		AssaultRifle,
+		Pistol,
+		Minigun
+	}
+}

@@ -1,0 +1,12 @@
+namespace Zenmetor.ContractKiller3.Model
+{
+	/// <summary>
+	/// Energy event modes.
+	/// </summary>
+	public enum CVAEnergyEventType
+	{
+		None,
+		FullLost,
+		EveryTime
+	}
+}

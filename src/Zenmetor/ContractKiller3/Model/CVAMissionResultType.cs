@@ -1,0 +1,12 @@
+namespace Zenmetor.ContractKiller3.Model
+{
+	/// <summary>
+	/// None is 0, the default before a result is set.
+	/// </summary>
+	public enum CVAMissionResultType
+	{
+		None,
+		Fail,
+		Success
+	}
+}

@@ -1,0 +1,12 @@
+namespace Zenmetor.ContractKiller3.Model
+{
+	/// <summary>
+	/// Kinds of timed events.
+	/// </summary>
+	public enum EventType
+	{
+		PVPEvent,
+		PVPBracketEvent,
+		ClanWarsSeasonEvent
+	}
+}

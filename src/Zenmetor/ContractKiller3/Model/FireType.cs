@@ -1,0 +1,12 @@
+namespace Zenmetor.ContractKiller3.Model
+{
+	/// <summary>
+	/// Weapon firing modes.
+	/// </summary>
+	public enum FireType
+	{
+		auto,
+		burst,
+		charge
+	}
+}

@@ -1,0 +1,10 @@
+namespace Zenmetor.ContractKiller3.Model
+{
+	/// <summary>
+	/// Star rating as float.
+	/// </summary>
+	public interface IStarsRef
+	{
+		float stars { get; set; }
+	}
+}

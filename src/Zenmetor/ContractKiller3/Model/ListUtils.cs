@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+
+namespace Zenmetor.ContractKiller3.Model
+{
+    public static class ListUtils
+    {
+        /// <summary>
+        /// Only grows: a list already at or above size is left untouched. New slots hold
+        /// default(T), e.g. null or 0.
+        /// </summary>
+        public static void Resize<T>(this List<T> list, int size)
+        {
+            if (list.Count >= size)
+            {
+                return;
+            }
+
+            // Setting the capacity first avoids repeated reallocation while adding.
+            list.Capacity = size;
+
+            int countToAdd = size - list.Count;
+            for (int i = 0; i < countToAdd; ++i)
+            {
+                list.Add(default(T));
+            }
+        }
+    }
+}

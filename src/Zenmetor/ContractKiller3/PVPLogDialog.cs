@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Zenmetor.ContractKiller3
+{
+    /// <summary>
+    /// Empty dialog content type, used as a prefab component.
+    /// </summary>
+    public class PVPLogDialog : ModalDialogContent
+    {
+    }
+}

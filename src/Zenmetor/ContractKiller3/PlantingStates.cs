@@ -1,0 +1,13 @@
+namespace Zenmetor.ContractKiller3
+{
+	/// <summary>
+	/// States of a planting action, internal to this assembly.
+	/// </summary>
+	internal enum PlantingStates
+	{
+		Forward,
+		Pause,
+		Finish,
+		Stop
+	}
+}

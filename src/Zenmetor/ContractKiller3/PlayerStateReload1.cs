@@ -1,0 +1,71 @@
+using System;
+namespace Zenmetor.ContractKiller3
+{
+	public class PlayerStateReload1 : PlayerState, Message.ISubscriber, MessageInput.ISubscriber
+	{
+		private bool _reloadFinished;
+
+		private AOps.WaitForSecondsOperation _operation;
+
+		public PlayerStateReload1()
+		{
+		}
+
+		protected override void OnEnter(PlayerState prevState)
+		{
+			base.OnEnter(prevState);
+			_reloadFinished = false;
+			GameMessenger.Get<MessageInput>().Subscribe(this);
+			// Coming from the first-person transition, 1.7 s of the reload is treated as already
+			// done. Example: a 3.0 s reload then waits 1.3 s.
+			float num = 1.7f;
+			float num2 = ((!((object)prevState is PlayerStateTransitionTo1)) ? 0f : num);
+			float reloadTime = GetPlayerController().WeaponController.CurrentWeapon.reloadTime - num2;
+			// The weapon is marked finished before the wait starts, so only the timer gates
+			// leaving this state.
+			GetPlayerController().WeaponController.CurrentWeapon.FinishReloading();
+			// The wait is tied to the protagonist object.
+			_operation = new Zenmetor.ContractKiller3.AOps.WaitForSecondsOperation(reloadTime, ((UnityEngine.Component)GetPlayerController().Protagonist).gameObject);
+			_operation.finished += OnReloadFinished;
+			GetPlayerController().WeaponController.CurrentWeapon.StartReloading();
+		}
+
+		protected override void OnExit()
+		{
+			// Cancels the timer so that OnReloadFinished cannot fire after the state has been
+			// left.
+			_operation.Cancel();
+			GameMessenger.Get<MessageInput>().Unsubscribe(this);
+			base.OnExit();
+		}
+
+		protected override void OnDestroy()
+		{
+			_operation.Cancel();
+			GameMessenger.Get<MessageInput>().Unsubscribe(this);
+			base.OnDestroy();
+		}
+
+		public override bool IsStateReadyToSwitch()
+		{
+			return _reloadFinished;
+		}
+
+		private void OnReloadFinished()
+		{
+			_reloadFinished = true;
+		}
+
+		public void OnInput(MessageInput.Type inputType, bool pressed)
+		{
+			if (pressed)
+			{
+				ProcessPressed(inputType);
+			}
+		}
+
+		public void ProcessPressed(MessageInput.Type inputType)
+		{
+		}
+	}
+}

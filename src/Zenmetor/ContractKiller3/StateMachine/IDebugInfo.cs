@@ -1,0 +1,6 @@
+namespace Zenmetor.ContractKiller3.StateMachine;
+
+public interface IDebugInfo
+{
+	string DebugInfo { get; }
+}

@@ -1,0 +1,6 @@
+namespace Zenmetor.ContractKiller3.StateMachine;
+
+public interface IStateMachineEventTriggerer
+{
+	void TriggerEvent(object triggeredEvent);
+}

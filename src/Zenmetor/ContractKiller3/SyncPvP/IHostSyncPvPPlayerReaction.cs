@@ -1,0 +1,6 @@
+namespace Zenmetor.ContractKiller3.SyncPvP;
+
+public interface IHostSyncPvPPlayerReaction
+{
+	ISyncPvpPlayerWeaponReactions weapon { get; }
+}

@@ -1,0 +1,8 @@
+namespace Zenmetor.ContractKiller3.SyncPvP;
+
+public interface ISyncPvpPlayerWeaponReactions
+{
+	int clipSize { get; }
+
+	float damage { get; }
+}

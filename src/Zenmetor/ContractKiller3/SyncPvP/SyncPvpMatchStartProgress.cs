@@ -1,0 +1,8 @@
+namespace Zenmetor.ContractKiller3.SyncPvP;
+
+public struct SyncPvpMatchStartProgress
+{
+	public string message;
+
+	public bool canCancel;
+}

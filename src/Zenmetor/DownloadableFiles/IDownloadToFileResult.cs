@@ -1,0 +1,6 @@
+namespace Zenmetor.DownloadableFiles;
+
+public interface IDownloadToFileResult : IDownloadResult
+{
+	string filePath { get; }
+}

@@ -1,0 +1,13 @@
+namespace Zenmetor.Facebook;
+
+/// <summary>
+/// Undefined is 0; LoggedInViaSdk and LoggedIn are distinct steps.
+/// </summary>
+public enum LoginState
+{
+	Undefined,
+	InProgress,
+	LoggedInViaSdk,
+	LoggedIn,
+	Expired
+}

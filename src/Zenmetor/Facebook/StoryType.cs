@@ -1,0 +1,8 @@
+namespace Zenmetor.Facebook;
+
+public enum StoryType
+{
+	Default,
+	Photo,
+	FeedPost
+}

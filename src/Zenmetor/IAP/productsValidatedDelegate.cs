@@ -1,0 +1,6 @@
+namespace Zenmetor.IAP;
+
+/// <summary>
+/// listChanged tells whether the validated set differs from before.
+/// </summary>
+public delegate void productsValidatedDelegate(bool listChanged);

@@ -1,0 +1,3 @@
+namespace Zenmetor.IAP;
+
+public delegate void productsValidationFailedDelegate(string errorMessage, int errorCode);

@@ -1,0 +1,3 @@
+namespace Zenmetor.IAP;
+
+public delegate void startedProductsValidationDelegate(string[] productsToValidate);

@@ -1,0 +1,3 @@
+namespace Zenmetor.IAP;
+
+public delegate void transactionStartedDelegate(string productID);

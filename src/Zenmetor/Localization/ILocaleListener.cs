@@ -1,0 +1,6 @@
+namespace Zenmetor.Localization;
+
+public interface ILocaleListener
+{
+	void HandleLocaleChanged(string locale);
+}

@@ -1,0 +1,3 @@
+namespace Zenmetor.ObjectFsm;
+
+public delegate void EvtReaction<TE>(ITransitionControl transitionControl, TE evt);

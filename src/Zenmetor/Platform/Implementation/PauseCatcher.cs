@@ -1,0 +1,17 @@
+using UnityEngine;
+using System;
+
+namespace Zenmetor.Platform.Implementation
+{
+	public class PauseCatcher : MonoBehaviour
+	{
+        public Action<bool> externalEvent { get; set; }
+
+		void OnApplicationPause(bool pauseStatus)
+		{
+            // Throws if externalEvent was never assigned; Events assigns it only on the catcher it
+            // creates.
+            externalEvent.Invoke(pauseStatus);
+		}
+	}
+}

@@ -1,0 +1,78 @@
+using System;
+
+using LitJSON;
+
+namespace zenmetor.Telbeto {
+/// <summary>
+/// Response to a social login. It has the same fields as the e-mail sign-in response.
+/// </summary>
+public class AuthenticateFacebookPlayerResponse : AbstractTelbetoResponseMessage {
+    // Default Constructor
+    public AuthenticateFacebookPlayerResponse (){}
+
+
+    //-------------------------------------------------------//
+    // Instance Properties
+
+    /** 
+    * Typed: string 
+    */
+    public string zenmetorId {
+        get;
+        set;
+    }
+	
+    /** 
+    * Typed: string 
+    */
+    public string session {
+        get;
+        set;
+    }
+	
+    /** 
+    * Typed: PlayerInfo 
+    */
+    public PlayerInfo playerInfo {
+        get;
+        set;
+    }
+    /** 
+    * Typed: string 
+    */
+    public string loginId {
+        get;
+        set;
+    }
+	
+    /** 
+    * Typed: DateTime 
+    */
+    public DateTime expireTime {
+        get;
+        set;
+    }
+    
+    
+    //-------------------------------------------------------//
+    // Serialization
+
+    //--------------------------------------
+    // Object Serialization
+
+    public override string ToString() {
+        // playerInfo is printed on its own line, and the base status comes last.
+        string str = 
+                "AuthenticateFacebookPlayerResponse: \n" + 
+                "  zenmetorId: " + zenmetorId + "\n" + 
+                "  session: " + session + "\n" + 
+                "  playerInfo: \n" + playerInfo + "\n" + 
+                                 "  loginId: " + loginId + "\n" + 
+                                 "  expireTime: " + expireTime + "\n" + 
+                                 "  " + StatusToString();
+
+        return str;
+    }
+    
+}
+}

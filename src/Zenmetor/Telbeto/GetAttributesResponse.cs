@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+
+using LitJSON;
+
+namespace zenmetor.Telbeto {
+/// <summary>
+/// Reply with the player and the requested attributes.
+/// </summary>
+public class GetAttributesResponse : AbstractTelbetoResponseMessage {
+    // Default Constructor
+    public GetAttributesResponse (){}
+
+
+    //-------------------------------------------------------//
+    // Instance Properties
+
+    /** 
+    * Typed: PlayerInfo 
+    */
+    public PlayerInfo playerInfo {
+        get;
+        set;
+    }
+	
+    /** 
+    * Typed: List< PlayerAttribute > 
+    */
+    public List<PlayerAttribute> attributes {
+        get;
+        set;
+    }
+    
+    
+    //-------------------------------------------------------//
+    // Serialization
+
+    //--------------------------------------
+    // Object Serialization
+
+    public override string ToString() {
+        // Each attribute is written on its own line. A null list prints nothing.
+        string attributesString = String.Empty;
+        if( attributes != null ) {
+            foreach( var obj in attributes ) {
+                attributesString += obj + "\n";
+            }
+        }
+
+        string str = 
+                "GetAttributesResponse: \n" + 
+                "  playerInfo: \n" + playerInfo + "\n" + 
+                "  attributes: \n" + attributesString + 
+                                 "  " + StatusToString();
+
+        return str;
+    }
+    
+}
+}

@@ -1,0 +1,8 @@
+namespace Zenmetor.ZenmetorAnalytic.Facebook;
+
+public enum BragType
+{
+	Pvp,
+	Gun,
+	LevelUp
+}
