@@ -3,6 +3,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("UnityPlayer")]
 
 namespace UnityEngine
 {
@@ -31,7 +34,7 @@ namespace UnityEngine
             if (methods.TryGetValue(key, out MethodInfo found)) return found;
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             MethodInfo bare = null;
-            for (Type t = type; t != null && found == null && bare == null && t != typeof(MonoBehaviour); t = t.BaseType)
+            for (Type t = type; t != null && found == null && bare == null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
                 foreach (MethodInfo m in t.GetMethods(flags))
                 {
                     if (m.Name != name || m.IsGenericMethodDefinition) continue;
@@ -45,7 +48,7 @@ namespace UnityEngine
         }
 
         // Calls the message on the script if it has it; an exception is logged, and the loop goes on.
-        internal static object Call(MonoBehaviour target, string name, object argument = null)
+        internal static object Call(object target, string name, object argument = null)
         {
             MethodInfo m = Method(target.GetType(), name, argument?.GetType());
             return m == null ? null : Invoke(target, m, argument);
@@ -59,7 +62,7 @@ namespace UnityEngine
             return true;
         }
 
-        static object Invoke(MonoBehaviour target, MethodInfo m, object argument)
+        static object Invoke(object target, MethodInfo m, object argument)
         {
             try
             {
