@@ -1,0 +1,11 @@
+// Stands in for the Unity engine (UnityEngine): see README.md.
+namespace UnityEngine
+{
+    public struct GradientAlphaKey
+    {
+        public float alpha;
+        public float time;
+
+        public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; }
+    }
+}
