@@ -1,0 +1,7 @@
+// Stands in for the Unity engine (UnityEngine): see README.md.
+namespace UnityEngine
+{
+    public class FixedJoint : Joint
+    {
+    }
+}

@@ -1,0 +1,8 @@
+// Stands in for the Unity engine (UnityEngine): see README.md.
+namespace UnityEngine
+{
+    public class HingeJoint : Joint
+    {
+        public JointLimits limits { get; set; }
+    }
+}

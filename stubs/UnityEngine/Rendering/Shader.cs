@@ -1,0 +1,32 @@
+// Stands in for the Unity engine (UnityEngine): see README.md.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    // Holds its name and the global values set on it; compiles and draws nothing.
+    public sealed class Shader : Object
+    {
+        static readonly Dictionary<string, int> s_PropertyIds = new Dictionary<string, int>();
+        static readonly HashSet<string> s_GlobalKeywords = new HashSet<string>();
+        static readonly Dictionary<string, float> s_GlobalFloats = new Dictionary<string, float>();
+
+        public static int globalMaximumLOD = int.MaxValue;
+
+        public static Shader Find(string name) { return new Shader { name = name }; }
+
+        public static int PropertyToID(string name)
+        {
+            int id;
+            if (!s_PropertyIds.TryGetValue(name, out id))
+            {
+                id = s_PropertyIds.Count + 1;
+                s_PropertyIds[name] = id;
+            }
+            return id;
+        }
+
+        public static void EnableKeyword(string keyword) { s_GlobalKeywords.Add(keyword); }
+        public static void DisableKeyword(string keyword) { s_GlobalKeywords.Remove(keyword); }
+        public static void SetGlobalFloat(string propertyName, float value) { s_GlobalFloats[propertyName] = value; }
+    }
+}
