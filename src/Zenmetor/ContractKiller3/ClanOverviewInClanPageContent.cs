@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;
-using Holoville.HOTween;
-using Holoville.HOTween.Core;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.StringInterning;
 using Com.Valdavio;

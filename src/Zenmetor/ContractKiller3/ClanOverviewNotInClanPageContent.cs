@@ -1,6 +1,4 @@
 using UnityEngine;
-using Holoville.HOTween;
-using Holoville.HOTween.Core;
 using System.Collections.Generic;
 using System.Linq;
 using Zenmetor.SocialAPI;

@@ -1,5 +1,4 @@
 using System;
-using Holoville.HOTween.Plugins;
 
 namespace Zenmetor.ContractKiller3.Model 
 {
