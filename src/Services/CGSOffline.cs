@@ -7,7 +7,6 @@ using Zenmetor.ContractKiller3.Model;
 using Zenmetor.JSON;
 using Zenmetor.Localization;
 using Zenmetor.StringInterning;
-using SoundManagerLibrary;
 using System;
 using System.Text;
 using System.Linq;

@@ -8,7 +8,6 @@ using Zenmetor.Crittercism;
 using Zenmetor.ContractKiller3;
 using Zenmetor.DynamicContentPipeline;
 using Zenmetor.DynamicContentPipeline.CustomConfigs;
-using Zenmetor.Flurry.Analytics;
 
 namespace Services
 {

@@ -7,7 +7,6 @@ using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.MobileDevice;
-using Google2u;
 using Zenmetor;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.Platform;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Valdavio;
 using Zenmetor.ContractKiller3.Model;
 
 namespace Zenmetor.ContractKiller3

@@ -4,12 +4,9 @@ using Holoville.HOTween;
 using Holoville.HOTween.Core;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.StringInterning;
-using Com.Valdavio;
-using Valdavio;
 using System.Collections.Generic;
 using System.Linq;
 using Zenmetor.UIAnimation;
-using Valdavio.NGUI;
 using EventType = Zenmetor.ContractKiller3.Model.EventType;
 
 namespace Zenmetor.ContractKiller3

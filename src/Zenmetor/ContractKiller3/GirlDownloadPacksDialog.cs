@@ -3,7 +3,6 @@ using Assets.Packages.LoaderSystem;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.StringInterning;
-using RSG;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

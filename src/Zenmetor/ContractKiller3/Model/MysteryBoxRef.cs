@@ -1,7 +1,6 @@
 using System.Linq;
 using Zenmetor.Localization;
 using Zenmetor.StringInterning;
-using RSG;
 
 namespace Zenmetor.ContractKiller3.Model
 {

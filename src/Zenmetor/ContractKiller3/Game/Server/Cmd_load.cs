@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Zenmetor.JSON;
 using Zenmetor.Localization;
 using Zenmetor.AOps;
-using Cleansoft;
 using zenmetor.Telbeto;
 
 

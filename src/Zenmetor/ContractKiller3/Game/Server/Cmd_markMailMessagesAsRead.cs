@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Zenmetor.JSON;
-using Cleansoft;
 
 
 namespace Zenmetor.ContractKiller3.Game.Server

@@ -46,7 +46,6 @@ using upgradeLev = System.Byte;
 using WavesType = System.UInt16;
 using UpdatedStates = System.Collections.Generic.Dictionary<zenmetor.Telbeto.DocumentType , zenmetor.Telbeto.TelbetoDocument>;
 using Generic = System.Collections.Generic;
-using SharpZip;
 using zenmetor.Telbeto.MatchMaking;
 
 using AttackResultType = System.Int32;
