@@ -1,0 +1,11 @@
+/// <summary>
+/// Levels of LoggerSingleton's messages, lowest first.
+/// </summary>
+public enum LoggingLevel
+{
+	verbose,
+	info,
+	warning,
+	error,
+	fatal
+}
