@@ -5,7 +5,6 @@ using System.IO;
 using System.Reflection;
 using Zenmetor.AOps;
 using Zenmetor.AOps.Coroutines;
-using Zenmetor.AOps.FiberSystem;
 using Zenmetor.ContractKiller3.Model;
 using UnityEngine;
 

@@ -3,7 +3,6 @@ using System.IO;
 using System.Xml.Serialization;
 using Zenmetor.AOps;
 using Zenmetor.AOps.Coroutines;
-using Zenmetor.AOps.FiberSystem;
 using Zenmetor.StringInterning;
 using Zenmetor.ContractKiller3.Model;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using Zenmetor.AOps.Coroutines;
-using Zenmetor.AOps.Pool.Impl;
 using System;
 
 namespace Zenmetor.AOps.Pool
