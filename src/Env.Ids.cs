@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using System.Linq;
+
+public static partial class Env
+{
+	/// <summary>
+	/// The identifiers the build and the environment give the game: its codes on the servers, the
+	/// A/B test it was resolved into and the ad zones of its environment.
+	/// </summary>
+	public class Ids
+	{
+		public string envName = string.Empty;
+		public string gameCode = string.Empty;
+		public string cgsCode = string.Empty;
+		public string telbetoStore = string.Empty;
+		public string telbetoIDHash = string.Empty;
+		public string leaderboardReferenceName = string.Empty;
+		public string adColonyMoreGamesZoneID = string.Empty;
+		public string SecretInfoText = string.Empty;
+		public bool isMoPubEnabled;
+
+		public string abTestingVariantID = string.Empty;
+		public string abTestingReferenceID = string.Empty;
+		public string abTestingReferenceURL = string.Empty;
+		public string abTestingReferenceOverrideURL = string.Empty;
+
+		/// <summary>
+		/// The zone of this environment among an offer's zones: the first whose id names it.
+		/// </summary>
+		public string FindEndPointZoneId(IEnumerable<string> zoneIds)
+		{
+			return zoneIds.FirstOrDefault(id => id.Contains(envName.ToLower()));
+		}
+	}
+}
