@@ -2,13 +2,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Acme.AOps;
-using Acme.AOps.Commands;
-using Acme.ContractKiller3;
-using Acme.ContractKiller3.Game.Server;
-using Acme.ContractKiller3.GameplayController;
-using Acme.ContractKiller3.Model;
-using Acme.ContractKiller3.PackagesExtensions.AOps;
+using Zenmetor.AOps;
+using Zenmetor.AOps.Commands;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.GameplayController;
+using Zenmetor.ContractKiller3.Model;
+using Zenmetor.ContractKiller3.PackagesExtensions.AOps;
 using UnityEngine;
 
 namespace Services

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Zenmetor.CommonInterfaces;
 
 namespace Zenmetor.ContractKiller3.Model
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Zenmetor.CommonInterfaces;
 
 namespace Zenmetor.ContractKiller3.Model
 {

@@ -1,0 +1,6 @@
+namespace Zenmetor.ContractKiller3.Game.Server
+{
+    public struct Coord
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using Zenmetor.StringInterning;
+
+namespace Zenmetor.ContractKiller3.Model
+{
+    /// <summary>
+    /// A free spin of the mystery boxes listed in mystery_box_id.
+    /// </summary>
+    public class MysteryBoxFreeSpinRef : EntityRef, ICountableRef
+    {
+        public List<InternedString> mystery_box_id = new List<InternedString>(0);
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+
+namespace Zenmetor.ContractKiller3.Model
+{
+    /// <summary>
+    /// Patches of content T, each in force during its timings. GetOngoingPatches lists, in file
+    /// order, the patches with a timing that holds the given time.
+    /// </summary>
+    public class PatchingSchedule<T>
+    {
+        public List<Patch<T>> patches = new List<Patch<T>>();
+
+        public class Patch<TContent>
+        {
+            public List<Timing> timings;
+            public TContent patchContent;
+        }
+
+        public class OngoingPatch
+        {
+            public T patchContent;
+            public DateTime end;
+        }
+
+        public List<OngoingPatch> GetOngoingPatches(DateTime utcNow)
+        {
+            var result = new List<OngoingPatch>();
+            foreach (var patch in patches)
+            {
+                foreach (var timing in patch.timings)
+                {
+                    DateTime end;
+                    if (timing.IsOngoing(utcNow, out end))
+                    {
+                        result.Add(new OngoingPatch { patchContent = patch.patchContent, end = end });
+                        break;
+                    }
+                }
+            }
+            return result;
+        }
+    }
+}

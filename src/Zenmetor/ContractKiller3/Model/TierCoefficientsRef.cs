@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+
+namespace Zenmetor.ContractKiller3.Model
+{
+    /// <summary>
+    /// Coefficients of the price formula of one tier, and the inflation ratio of each currency.
+    /// </summary>
+    public class TierCoefficientsRef : EntityRef
+    {
+        public float tier;
+        public float coeffA;
+        public float coeffB;
+        [ConvertedList(typeof(CurrencyConversionRatio))] public string convertedList;
+
+        public List<CurrencyConversionRatio> inflationCoefficients;
+
+        public override void CacheReference(IReference iReference)
+        {
+            base.CacheReference(iReference);
+            inflationCoefficients = RefUtils.ReadAll<CurrencyConversionRatio>(convertedList);
+        }
+
+        public float Get_coeffA() { return GetOverrideOrDefault("coeffA", coeffA); }
+        public float Get_coeffB() { return GetOverrideOrDefault("coeffB", coeffB); }
+    }
+}
