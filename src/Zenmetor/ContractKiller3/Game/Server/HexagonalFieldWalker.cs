@@ -1,6 +1,0 @@
-namespace Zenmetor.ContractKiller3.Game.Server
-{
-    public class HexagonalFieldWalker<T>
-    {
-    }
-}

@@ -1,6 +1,0 @@
-namespace Zenmetor.ContractKiller3.Model
-{
-    public class EscrowAccount
-    {
-    }
-}
