@@ -1,7 +1,6 @@
 using UnityEngine;
 using Zenmetor;
 using Zenmetor.ContractKiller3.Game.Server;
-using LitJSON;
 using Zenmetor.Localization;
 using Zenmetor.DynamicContentPipeline;
 using Zenmetor.DynamicContentPipeline.CustomConfigs;

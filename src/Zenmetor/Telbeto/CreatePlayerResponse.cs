@@ -1,6 +1,5 @@
 using System;
 
-using LitJSON;
 
 namespace zenmetor.Telbeto {
 /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using LitJSON;
 
 namespace zenmetor.Telbeto {
 /// <summary>

@@ -747,7 +747,7 @@ namespace zenmetor.Telbeto
 					if (message is AuthenticatePlayerResponse)
 					{
 						apr = (AuthenticatePlayerResponse) message;
-						if (apr.status == AccountValidationSuccessFailure.SUCCESS)
+						if (apr.status == TelbetoResponseStatus.SUCCESS)
 						{
                             wasAuthenticated = true;
 							wasAuthorized = true;
@@ -762,7 +762,7 @@ namespace zenmetor.Telbeto
 					else if (message is CreatePlayerResponse)
 					{
 						cpr = (CreatePlayerResponse) message;
-						if (cpr.status == AccountValidationSuccessFailure.SUCCESS)
+						if (cpr.status == TelbetoResponseStatus.SUCCESS)
 						{
                             wasAuthenticated = true;
 							wasAuthorized = true;
@@ -777,7 +777,7 @@ namespace zenmetor.Telbeto
 					else if (message is AuthenticateFacebookPlayerResponse)
 					{
 						afpr = (AuthenticateFacebookPlayerResponse) message;
-						if (afpr.status == AccountValidationSuccessFailure.SUCCESS)
+						if (afpr.status == TelbetoResponseStatus.SUCCESS)
 						{
                             wasAuthenticated = true;
 							wasAuthorized = true;
@@ -792,7 +792,7 @@ namespace zenmetor.Telbeto
 					else if (message is AuthenticateEmailPlayerResponse)
 					{
 						aepr = (AuthenticateEmailPlayerResponse) message;
-						if (aepr.status == AccountValidationSuccessFailure.SUCCESS)
+						if (aepr.status == TelbetoResponseStatus.SUCCESS)
 						{
                             wasAuthenticated = true;
 							wasAuthorized = true;
@@ -807,7 +807,7 @@ namespace zenmetor.Telbeto
 					else if (message is RegisterEmailPlayerResponse)
 					{
 						repr = (RegisterEmailPlayerResponse) message;
-						if (repr.status == AccountValidationSuccessFailure.SUCCESS)
+						if (repr.status == TelbetoResponseStatus.SUCCESS)
 						{
                             wasAuthenticated = true;
 							wasAuthorized = true;
@@ -822,7 +822,7 @@ namespace zenmetor.Telbeto
 					else if (message is RegisterFacebookPlayerResponse)
 					{
 						rfpr = (RegisterFacebookPlayerResponse) message;
-						if (rfpr.status == AccountValidationSuccessFailure.SUCCESS)
+						if (rfpr.status == TelbetoResponseStatus.SUCCESS)
 						{
                             wasAuthenticated = true;
 							wasAuthorized = true;
@@ -837,7 +837,7 @@ namespace zenmetor.Telbeto
                     else if (message is AuthenticateSessionResponse)
                     {
                         asr = (AuthenticateSessionResponse)message;
-                        if (asr.status == AccountValidationSuccessFailure.SUCCESS)
+                        if (asr.status == TelbetoResponseStatus.SUCCESS)
                         {
                             wasAuthenticated = true;
                             wasAuthorized = true;

@@ -349,4 +349,14 @@ namespace zenmetor.Telbeto {
         TESTUSER_3,
         TESTUSER_4
     }
+
+    public enum PublicKeyStatus {
+        SUCCESS,
+        FAILURE
+    }
+
+    public enum SessionStatus {
+        SUCCESS,
+        FAILURE
+    }
 }
