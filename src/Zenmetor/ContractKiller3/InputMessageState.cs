@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Message;
+using static Zenmetor.ContractKiller3.Message;
 
 namespace Zenmetor.ContractKiller3
 {

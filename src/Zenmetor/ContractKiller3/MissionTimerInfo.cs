@@ -1,6 +1,6 @@
 using System;
 
-using Message;
+using static Zenmetor.ContractKiller3.Message;
 
 using UnityEngine;
 

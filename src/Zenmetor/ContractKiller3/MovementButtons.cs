@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Message;
+using static Zenmetor.ContractKiller3.Message;
 
 namespace Zenmetor.ContractKiller3
 {

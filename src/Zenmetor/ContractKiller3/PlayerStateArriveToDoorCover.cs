@@ -1,5 +1,5 @@
 using System;
-using Message;
+using static Zenmetor.ContractKiller3.Message;
 namespace Zenmetor.ContractKiller3
 {
     /// <summary>

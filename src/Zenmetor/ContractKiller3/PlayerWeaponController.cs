@@ -1,6 +1,6 @@
 using Zenmetor.ContractKiller3.Model;
 using UnityEngine;
-using Message;
+using static Zenmetor.ContractKiller3.Message;
 using Zenmetor.Destructible;
 using System;
 using System.Collections.Generic;
