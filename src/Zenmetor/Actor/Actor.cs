@@ -47,7 +47,9 @@ namespace Zenmetor.Actor
 				base.Cleanup();
 			}
 
-			public abstract void Update();
+			public virtual void Update()
+			{
+			}
 		}
 
 		public Team team;

@@ -57,7 +57,7 @@ namespace Zenmetor.Destructible
 			damage = dmg;
 		}
 		
-		public DamageDescription(float dmg, float hum_mlt, float tur_mlt, float expl_mlt, bool need_stun, bool critical_, RobotShieldDesc rsDecs)
+		public DamageDescription(float dmg, float hum_mlt, float tur_mlt, float expl_mlt, bool need_stun, bool critical_, RobotShieldDesc rsDecs = null)
 		{
 			damage = dmg;
 			human_multiplier = hum_mlt;
@@ -69,7 +69,7 @@ namespace Zenmetor.Destructible
 			robot_shield_desc = rsDecs;
 		}
 
-		public DamageDescription(float dmg, float hum_mlt, float tur_mlt, float expl_mlt, float coverDamage,bool need_stun, bool critical_, RobotShieldDesc rsDecs)
+		public DamageDescription(float dmg, float hum_mlt, float tur_mlt, float expl_mlt, float coverDamage,bool need_stun = false, bool critical_ = false, RobotShieldDesc rsDecs = null)
 		{
 			damage = dmg;
 			human_multiplier = hum_mlt;
@@ -159,7 +159,7 @@ namespace Zenmetor.Destructible
 			private set;
 		}
 
-		public ProjectileDamageDescription(float dmg, float hum_mlt, float tur_mlt, float expl_mlt, float coverDamage, bool needStun, bool critical, Vector3 direction, Vector3 position, float strength, RobotShieldDesc rsDecs) :
+		public ProjectileDamageDescription(float dmg, float hum_mlt, float tur_mlt, float expl_mlt, float coverDamage, bool needStun, bool critical, Vector3 direction, Vector3 position, float strength = 1f, RobotShieldDesc rsDecs = null) :
 			base(dmg, hum_mlt, tur_mlt, expl_mlt, coverDamage, needStun, critical, rsDecs) {
 
 			ImpactDirection = direction;

@@ -6,12 +6,12 @@ using Zenmetor.ContractKiller3.Model;
 namespace Zenmetor.Destructible
 {
 	/// <summary>
-	/// The hit points of a body. A hit goes through, in order: the robot shield (it takes the hit,
+	/// The hit points of a body, itself a part that can be hit. A hit goes through, in order: the robot shield (it takes the hit,
 	/// letting only the bleed-through share reach the hit points), the shield points, then the hit
 	/// points. When they run out, the owner (IDestructible up the hierarchy) is told it is ready to
 	/// be destructed, at once or, with deferred death, on DieApply.
 	/// </summary>
-	public class Destructible : MonoBehaviour
+	public class Destructible : Hitable
 	{
 		public delegate void ReceiveDamageEventDelegate(Destructible destructible, IWeapon weapon, DamageDescription damage, Hitable hitable);
 
@@ -119,7 +119,7 @@ namespace Zenmetor.Destructible
 			return _invulnerable;
 		}
 
-		public void SetupInvulnerability(bool enabled, Unit unit)
+		public void SetupInvulnerability(bool enabled, Actor.DestructibleActor unit)
 		{
 			_invulnerable = enabled;
 		}
@@ -135,12 +135,6 @@ namespace Zenmetor.Destructible
 			_robotShieldRecoveryDelay = recoveryDelaySec;
 			_robotShieldRecoveryBaseN = recoveryBaseN;
 			_robotShieldDistortion = 0f;
-		}
-
-		public Hitable.SurfaceType GetSurfaceType()
-		{
-			var hitable = GetComponentInChildren<Hitable>();
-			return hitable != null ? hitable.GetSurfaceType() : Hitable.SurfaceType.Stone;
 		}
 
 		/// <summary>
@@ -189,7 +183,7 @@ namespace Zenmetor.Destructible
 			return passed;
 		}
 
-		public virtual DamageResult ReceiveDamage(IWeapon weapon, DamageDescription damage, Hitable hitable)
+		public virtual DamageResult ReceiveDamage(IWeapon weapon, DamageDescription damage, Hitable hitable = null)
 		{
 			if (ignoreDamage || isDestructed || IsInvulnerable())
 				return DamageResult.Ignored;
