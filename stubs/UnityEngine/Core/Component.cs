@@ -12,6 +12,16 @@ namespace UnityEngine
 
         public Transform transform { get { return owner.transform; } }
 
+        public Animation animation { get { return GetComponent<Animation>(); } }
+
+        public Camera camera { get { return GetComponent<Camera>(); } }
+
+        public Collider collider { get { return GetComponent<Collider>(); } }
+
+        public Renderer renderer { get { return GetComponent<Renderer>(); } }
+
+        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
+
         public string tag { get { return owner.tag; } set { owner.tag = value; } }
 
         public bool CompareTag(string tag) { return owner.CompareTag(tag); }

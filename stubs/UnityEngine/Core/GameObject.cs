@@ -24,6 +24,16 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return this; } }
 
+        public Animation animation { get { return GetComponent<Animation>(); } }
+
+        public Camera camera { get { return GetComponent<Camera>(); } }
+
+        public Collider collider { get { return GetComponent<Collider>(); } }
+
+        public Renderer renderer { get { return GetComponent<Renderer>(); } }
+
+        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
+
         public int layer { get; set; }
 
         public string tag { get; set; } = "Untagged";

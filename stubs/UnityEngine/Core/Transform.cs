@@ -13,9 +13,9 @@ namespace UnityEngine
 
         public Vector3 localPosition { get; set; }
 
-        public Quaternion localRotation { get; set; } = Q(0f, 0f, 0f, 1f);
+        public Quaternion localRotation { get; set; } = Quaternion.identity;
 
-        public Vector3 localScale { get; set; } = V(1f, 1f, 1f);
+        public Vector3 localScale { get; set; } = Vector3.one;
 
         public bool hasChanged { get; set; }
 
@@ -34,8 +34,8 @@ namespace UnityEngine
             {
                 this.position = position;
                 this.rotation = rotation;
-                Vector3 parentScale = parent == null ? V(1f, 1f, 1f) : parent.lossyScale;
-                localScale = V(Divide(scale.x, parentScale.x), Divide(scale.y, parentScale.y), Divide(scale.z, parentScale.z));
+                Vector3 parentScale = parent == null ? Vector3.one : parent.lossyScale;
+                localScale = new Vector3(Divide(scale.x, parentScale.x), Divide(scale.y, parentScale.y), Divide(scale.z, parentScale.z));
             }
             Scene.Refresh(gameObject);
         }
@@ -50,47 +50,71 @@ namespace UnityEngine
 
         public Quaternion rotation
         {
-            get { return _parent == null ? localRotation : Mul(_parent.rotation, localRotation); }
-            set { localRotation = _parent == null ? value : Mul(Inverse(_parent.rotation), value); }
+            get { return _parent == null ? localRotation : _parent.rotation * localRotation; }
+            set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
         }
+
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+
+        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
         public Vector3 lossyScale
         {
-            get { return _parent == null ? localScale : V(_parent.lossyScale.x * localScale.x, _parent.lossyScale.y * localScale.y, _parent.lossyScale.z * localScale.z); }
+            get { return _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); }
         }
+
+        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+
+        public Vector3 right { get { return rotation * Vector3.right; } }
+
+        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
 
         public Vector3 TransformPoint(Vector3 position)
         {
-            Vector3 p = Add(localPosition, Rotate(localRotation, V(localScale.x * position.x, localScale.y * position.y, localScale.z * position.z)), 1f);
+            Vector3 p = localPosition + localRotation * Vector3.Scale(localScale, position);
             return _parent == null ? p : _parent.TransformPoint(p);
         }
 
         public Vector3 InverseTransformPoint(Vector3 position)
         {
-            Vector3 p = Add(_parent == null ? position : _parent.InverseTransformPoint(position), localPosition, -1f);
-            p = Rotate(Inverse(localRotation), p);
-            return V(Divide(p.x, localScale.x), Divide(p.y, localScale.y), Divide(p.z, localScale.z));
+            Vector3 p = (_parent == null ? position : _parent.InverseTransformPoint(position)) - localPosition;
+            p = Quaternion.Inverse(localRotation) * p;
+            return new Vector3(Divide(p.x, localScale.x), Divide(p.y, localScale.y), Divide(p.z, localScale.z));
         }
 
-        // Until the engine's math types carry their operators.
-        static Vector3 V(float x, float y, float z) { return new Vector3 { x = x, y = y, z = z }; }
+        public Matrix4x4 localToWorldMatrix { get { return Affine(TransformPoint); } }
 
-        static Quaternion Q(float x, float y, float z, float w) { return new Quaternion { x = x, y = y, z = z, w = w }; }
+        public Matrix4x4 worldToLocalMatrix { get { return Affine(InverseTransformPoint); } }
 
-        static Vector3 Add(Vector3 a, Vector3 b, float k) { return V(a.x + k * b.x, a.y + k * b.y, a.z + k * b.z); }
-
-        static Quaternion Inverse(Quaternion q) { return Q(-q.x, -q.y, -q.z, q.w); }
-
-        static Quaternion Mul(Quaternion a, Quaternion b)
+        // The matrix of an affine map, read from where it takes the origin and the three axes.
+        static Matrix4x4 Affine(System.Func<Vector3, Vector3> map)
         {
-            return Q(a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y, a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
-                a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x, a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
+            Vector3 o = map(Vector3.zero), x = map(Vector3.right) - o, y = map(Vector3.up) - o, z = map(Vector3.forward) - o;
+            Matrix4x4 m = Matrix4x4.identity;
+            m.m00 = x.x; m.m10 = x.y; m.m20 = x.z;
+            m.m01 = y.x; m.m11 = y.y; m.m21 = y.z;
+            m.m02 = z.x; m.m12 = z.y; m.m22 = z.z;
+            m.m03 = o.x; m.m13 = o.y; m.m23 = o.z;
+            return m;
         }
 
-        static Vector3 Rotate(Quaternion q, Vector3 v)
+        public void Rotate(Vector3 eulerAngles) { localRotation = localRotation * Quaternion.Euler(eulerAngles); }
+
+        public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
+
+        public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
-            Quaternion r = Mul(Mul(q, Q(v.x, v.y, v.z, 0f)), Inverse(q));
-            return V(r.x, r.y, r.z);
+            Quaternion q = Quaternion.AngleAxis(angle, axis);
+            position = point + q * (position - point);
+            rotation = q * rotation;
+        }
+
+        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
+
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        {
+            Vector3 direction = worldPosition - position;
+            if (direction != Vector3.zero) rotation = Quaternion.LookRotation(direction, worldUp);
         }
 
         public Transform root { get { return _parent == null ? this : _parent.root; } }
