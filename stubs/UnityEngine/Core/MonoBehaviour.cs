@@ -8,11 +8,7 @@ namespace UnityEngine
         // Where the player loop has got with this script: Awake called, OnEnable last sent, Start called.
         internal bool awoken, live, started;
 
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine, null); }
-
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 
         public Coroutine StartCoroutine(string methodName, object value)
         {
@@ -28,18 +24,6 @@ namespace UnityEngine
 
         public void StopAllCoroutines() { Coroutines.Stop(this, c => true); }
 
-        public void Invoke(string methodName, float time) { Scene.Invoke(this, methodName, time, -1f); }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Scene.Invoke(this, methodName, time, repeatRate); }
-
-        public void CancelInvoke() { Scene.invokes.RemoveAll(i => i.target == this); }
-
-        public void CancelInvoke(string methodName) { Scene.invokes.RemoveAll(i => i.target == this && i.method == methodName); }
-
-        public bool IsInvoking() { return Scene.invokes.Exists(i => i.target == this); }
-
-        public bool IsInvoking(string methodName) { return Scene.invokes.Exists(i => i.target == this && i.method == methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
+        public void Invoke(string methodName, float time) { Scene.Invoke(this, methodName, time); }
     }
 }

@@ -26,8 +26,6 @@ namespace UnityEngine
 
         public HideFlags hideFlags { get; set; }
 
-        public int GetInstanceID() { return _id; }
-
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         public override bool Equals(object other) { return (other == null || other is Object) && this == (Object)other; }
@@ -48,26 +46,14 @@ namespace UnityEngine
 
         public static implicit operator bool(Object o) { return !IsNull(o); }
 
-        public static Object Instantiate(Object original) { return Scene.Clone(original, null, null, null); }
+        public static Object Instantiate(Object original) { return Scene.Clone(original, null, null); }
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            return Scene.Clone(original, null, position, rotation);
+            return Scene.Clone(original, position, rotation);
         }
 
-        public static Object Instantiate(Object original, Transform parent) { return Scene.Clone(original, parent, null, null); }
-
-        public static T Instantiate<T>(T original) where T : Object { return (T)Scene.Clone(original, null, null, null); }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Scene.Clone(original, parent, null, null);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Scene.Clone(original, null, position, rotation);
-        }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Scene.Clone(original, null, null); }
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
 

@@ -17,7 +17,7 @@ namespace UnityEngine
         {
             internal MonoBehaviour target;
             internal string method;
-            internal float time, repeatRate;
+            internal float time;
         }
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
@@ -109,9 +109,9 @@ namespace UnityEngine
             Call(b, live ? "OnEnable" : "OnDisable");
         }
 
-        internal static void Invoke(MonoBehaviour target, string method, float time, float repeatRate)
+        internal static void Invoke(MonoBehaviour target, string method, float time)
         {
-            invokes.Add(new Invocation { target = target, method = method, time = Time.time + time, repeatRate = repeatRate });
+            invokes.Add(new Invocation { target = target, method = method, time = Time.time + time });
         }
 
         internal static List<Object> FindAll(Type type, bool includeInactive)
@@ -126,7 +126,7 @@ namespace UnityEngine
             return found;
         }
 
-        internal static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation)
+        internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
         {
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<object, object>();
@@ -144,7 +144,6 @@ namespace UnityEngine
             foreach (var pair in pairs)
                 if (pair.Value is MonoBehaviour b) behaviours.Add(b);
             clone.name = source.name + "(Clone)";
-            if (parent != null) clone.transform.SetParent(parent, false);
             if (position.HasValue) clone.transform.position = position.Value;
             if (rotation.HasValue) clone.transform.rotation = rotation.Value;
             clone.SetActive(source.activeSelf);
@@ -158,7 +157,6 @@ namespace UnityEngine
             var clone = new GameObject(source.name);
             clone.SetActive(false);
             clone.layer = source.layer;
-            clone.tag = source.tag;
             map[source] = clone;
             Transform st = source.transform, ct = clone.transform;
             map[st] = ct;
@@ -316,9 +314,7 @@ namespace UnityEngine
             Send("Update");
             foreach (Invocation i in invokes.ToArray())
             {
-                if (i.time > Time.time || !invokes.Contains(i)) continue;
-                if (i.repeatRate < 0f) invokes.Remove(i);
-                else i.time += i.repeatRate;
+                if (i.time > Time.time || !invokes.Remove(i)) continue;
                 Call(i.target, i.method);
             }
             Coroutines.Resume(Coroutines.DueAfterUpdate);

@@ -10,8 +10,6 @@ namespace UnityEngine
 
         public static float deltaTime { get; private set; }
 
-        public static float unscaledDeltaTime { get; private set; }
-
         public static float smoothDeltaTime { get { return deltaTime; } }
 
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -33,7 +31,6 @@ namespace UnityEngine
         internal static void Advance(float step)
         {
             frameCount++;
-            unscaledDeltaTime = step;
             deltaTime = step * _timeScale;
             time += deltaTime;
             realtimeSinceStartup += step;

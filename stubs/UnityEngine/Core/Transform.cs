@@ -19,9 +19,7 @@ namespace UnityEngine
 
         public bool hasChanged { get; set; }
 
-        public Transform parent { get { return _parent; } set { SetParent(value); } }
-
-        public void SetParent(Transform parent) { SetParent(parent, true); }
+        public Transform parent { get { return _parent; } set { SetParent(value, true); } }
 
         public void SetParent(Transform parent, bool worldPositionStays)
         {

@@ -1,0 +1,8 @@
+// Stands in for the Unity engine (UnityEngine): see README.md.
+namespace UnityEngine
+{
+    public enum PrimitiveType
+    {
+        Sphere = 0
+    }
+}
