@@ -181,14 +181,19 @@ namespace UnityEngine
             return clone;
         }
 
-        // The fields the engine serializes: public or marked SerializeField, neither readonly nor NonSerialized,
-        // of a type it can store.
+        static readonly Type[] engineBases = { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(ScriptableObject) };
+
+        // The engine's own components keep all their state; of the game's classes, the fields the engine
+        // serializes: public or marked SerializeField, neither readonly nor NonSerialized, of a type it can store.
         static void CopyFields(object source, object copy, Dictionary<object, object> map)
         {
             map[source] = copy;
-            for (Type t = source.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+            for (Type t = source.GetType(); t != null && Array.IndexOf(engineBases, t) < 0; t = t.BaseType)
+            {
+                bool engine = t.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (Serialized(f) && Storable(f.FieldType)) f.SetValue(copy, CopyValue(f.GetValue(source), map));
+                    if (engine || Serialized(f) && Storable(f.FieldType)) f.SetValue(copy, CopyValue(f.GetValue(source), map));
+            }
         }
 
         internal static bool Serialized(FieldInfo f)
@@ -208,7 +213,8 @@ namespace UnityEngine
             return t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || (t.Attributes & TypeAttributes.Serializable) != 0;
         }
 
-        // Objects of the copied tree map to their copies, other engine objects are shared, the rest is copied.
+        // Objects of the copied tree map to their copies; arrays, lists and the game's serializable classes are
+        // copied; other values are shared.
         static object CopyValue(object value, Dictionary<object, object> map)
         {
             if (value == null || value is string || value.GetType().IsValueType) return value;
@@ -226,7 +232,9 @@ namespace UnityEngine
                 foreach (object item in list) copy.Add(CopyValue(item, map));
                 return copy;
             }
-            object instance = Activator.CreateInstance(value.GetType(), true);
+            Type type = value.GetType();
+            if (type.Assembly == typeof(object).Assembly || (type.Attributes & TypeAttributes.Serializable) == 0) return value;
+            object instance = Activator.CreateInstance(type, true);
             CopyFields(value, instance, map);
             return instance;
         }
