@@ -17,6 +17,12 @@ namespace UnityEngine
             get { return m_States.Find(s => s.name == name); }
         }
 
+        public AnimationClip GetClip(string name)
+        {
+            AnimationState state = this[name];
+            return state != null ? state.clip : null;
+        }
+
         public void AddClip(AnimationClip clip, string newName)
         {
             m_States.RemoveAll(s => s.name == newName);

@@ -38,8 +38,6 @@ namespace UnityEngine
         public static Vector2 zero { get { return new Vector2(0F, 0F); } }
         public static Vector2 one { get { return new Vector2(1F, 1F); } }
         public static Vector2 up { get { return new Vector2(0F, 1F); } }
-        public static Vector2 down { get { return new Vector2(0F, -1F); } }
-        public static Vector2 left { get { return new Vector2(-1F, 0F); } }
         public static Vector2 right { get { return new Vector2(1F, 0F); } }
 
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
@@ -71,12 +69,6 @@ namespace UnityEngine
             float dot = Mathf.Clamp(Dot(from, to) / denominator, -1F, 1F);
             return (float)Math.Acos(dot) * Mathf.Rad2Deg;
         }
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
-        }
-        public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }

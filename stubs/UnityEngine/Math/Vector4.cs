@@ -18,7 +18,6 @@ namespace UnityEngine
         public Vector4(float x, float y) { this.x = x; this.y = y; z = 0F; w = 0F; }
 
         public static Vector4 zero { get { return new Vector4(0F, 0F, 0F, 0F); } }
-        public static Vector4 one { get { return new Vector4(1F, 1F, 1F, 1F); } }
 
         public float sqrMagnitude { get { return x * x + y * y + z * z + w * w; } }
 

@@ -4,7 +4,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
         public PhysicMaterial sharedMaterial { get; set; }
 
         public Rigidbody attachedRigidbody { get; set; }

@@ -5,5 +5,6 @@ namespace UnityEngine
     {
         public Rigidbody connectedBody { get; set; }
         public float breakForce { get; set; } = float.PositiveInfinity;
+        public float breakTorque { get; set; } = float.PositiveInfinity;
     }
 }

@@ -14,6 +14,7 @@ namespace UnityEngine
         public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
         public void AddForce(Vector3 force, ForceMode mode) { }
         public void AddRelativeForce(Vector3 force, ForceMode mode) { }
+        public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
         public void AddTorque(Vector3 torque, ForceMode mode) { }
         public void AddRelativeTorque(Vector3 torque, ForceMode mode) { }
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) { }

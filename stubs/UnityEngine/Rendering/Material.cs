@@ -9,6 +9,13 @@ namespace UnityEngine
         readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
 
         public Material(Shader shader) { this.shader = shader; shaderKeywords = new string[0]; }
+        // From a shader's source text: the shader takes the name the text gives it; nothing is compiled.
+        public Material(string contents)
+        {
+            int start = contents.IndexOf('"') + 1, end = start > 0 ? contents.IndexOf('"', start) : -1;
+            shader = new Shader { name = end > start ? contents.Substring(start, end - start) : "" };
+            shaderKeywords = new string[0];
+        }
         public Material(Material source)
         {
             shader = source.shader;
@@ -21,6 +28,7 @@ namespace UnityEngine
         public string[] shaderKeywords { get; set; }
         public int passCount { get { return 1; } }
         public int renderQueue { get; set; } = -1;
+        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
         public void SetFloat(string name, float value) { m_Values[name] = value; }
@@ -28,11 +36,31 @@ namespace UnityEngine
         public void SetVector(string name, Vector4 value) { m_Values[name] = value; }
         public void SetMatrix(string name, Matrix4x4 value) { m_Values[name] = value; }
         public void SetTexture(string name, Texture value) { m_Values[name] = value; }
+        public Color GetColor(string name)
+        {
+            object value;
+            return m_Values.TryGetValue(name, out value) && value is Color ? (Color)value : new Color(0F, 0F, 0F, 0F);
+        }
         public Texture GetTexture(string name)
         {
             object value;
             return m_Values.TryGetValue(name, out value) ? value as Texture : null;
         }
+
+        public void EnableKeyword(string keyword)
+        {
+            if (System.Array.IndexOf(shaderKeywords, keyword) < 0)
+            {
+                string[] keywords = shaderKeywords;
+                System.Array.Resize(ref keywords, keywords.Length + 1);
+                keywords[keywords.Length - 1] = keyword;
+                shaderKeywords = keywords;
+            }
+        }
+        public void DisableKeyword(string keyword) { shaderKeywords = System.Array.FindAll(shaderKeywords, k => k != keyword); }
+
+        // The shader's tags are not known (no shader is compiled): every tag is empty.
+        public string GetTag(string tag, bool searchFallbacks) { return ""; }
 
         public bool SetPass(int pass) { return true; }
     }

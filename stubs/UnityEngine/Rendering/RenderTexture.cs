@@ -16,11 +16,8 @@ namespace UnityEngine
 
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
-        public RenderBuffer colorBuffer { get { return new RenderBuffer(); } }
-        public RenderBuffer depthBuffer { get { return new RenderBuffer(); } }
 
         public bool Create() { return true; }
         public void Release() { }
-        public bool IsCreated() { return true; }
     }
 }

@@ -7,7 +7,6 @@ namespace UnityEngine
         Material[] m_Materials = new Material[0];
 
         public bool enabled { get; set; } = true;
-        public bool isVisible { get { return false; } }
 
         public Material sharedMaterial
         {

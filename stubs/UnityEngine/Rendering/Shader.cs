@@ -12,6 +12,8 @@ namespace UnityEngine
 
         public static int globalMaximumLOD = int.MaxValue;
 
+        public int maximumLOD { get; set; } = -1;
+
         public static Shader Find(string name) { return new Shader { name = name }; }
 
         public static int PropertyToID(string name)

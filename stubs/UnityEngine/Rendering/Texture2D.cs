@@ -21,11 +21,6 @@ namespace UnityEngine
         {
             if (x >= 0 && y >= 0 && x < width && y < height) m_Pixels[y * width + x] = color;
         }
-        public Color GetPixel(int x, int y)
-        {
-            if (x < 0 || y < 0 || x >= width || y >= height) return Color.clear;
-            return m_Pixels[y * width + x];
-        }
 
         public void Apply() { }
 
@@ -39,7 +34,5 @@ namespace UnityEngine
 
         // Holds no decoder: the image keeps its size and pixels.
         public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
-
-        public byte[] EncodeToPNG() { return new byte[0]; }
     }
 }
