@@ -43,7 +43,7 @@ namespace UnityEngine
 
         static float MakePositive(float degrees)
         {
-            degrees %= 360F;
+            degrees = degrees % 360F + 0F;
             if (degrees < 0F) degrees += 360F;
             if (degrees >= 360F) degrees -= 360F;
             return degrees;
