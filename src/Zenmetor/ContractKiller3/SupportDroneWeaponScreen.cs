@@ -377,7 +377,7 @@ namespace Zenmetor.ContractKiller3
                 // Picks between two fuse sounds by comparing the currency id with the literal
                 // "fuse".
                 AudioSystem.PostEvent((currency == "fuse" ? AudioEvents.DoFuseAudio : AudioEvents.DrFuseAudio), this.gameObject);
-                Tweener xTween = TweenPosition.Begin(Blocker, 1.0f, endPosition).GetComponent<Tweener>();
+                UITweener xTween = TweenPosition.Begin(Blocker, 1.0f, endPosition).GetComponent<UITweener>();
                 while (xTween != null)
                     yield return null;
             }

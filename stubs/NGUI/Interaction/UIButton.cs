@@ -4,14 +4,11 @@ using UnityEngine;
 
 /// <summary>
 /// A button: when clicked (the OnClick message, as UICamera sends it) and enabled, it calls its
-/// onClick handlers with UIButton.current set to itself. Disabling it turns off its collider and
+/// onClick handlers. Disabling it turns off its collider and
 /// shows the disabled state; in the normal state its target sprite shows normalSprite.
 /// </summary>
 public class UIButton : UIButtonColor
 {
-    /// <summary>The button whose handlers are being called.</summary>
-    public static UIButton current;
-
     public List<EventDelegate> onClick = new List<EventDelegate>();
 
     [SerializeField] string mNormalSprite;
@@ -54,17 +51,7 @@ public class UIButton : UIButtonColor
 
     protected virtual void OnClick()
     {
-        if (!isEnabled) return;
-        UIButton previous = current;
-        current = this;
-        try
-        {
-            EventDelegate.Execute(onClick);
-        }
-        finally
-        {
-            current = previous;
-        }
+        if (isEnabled) EventDelegate.Execute(onClick);
     }
 
     protected override void UpdateColor(bool instant)

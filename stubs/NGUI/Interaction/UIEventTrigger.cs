@@ -7,22 +7,10 @@ using UnityEngine;
 /// </summary>
 public class UIEventTrigger : MonoBehaviour
 {
-    /// <summary>The trigger whose handlers are being called.</summary>
-    public static UIEventTrigger current;
-
     public List<EventDelegate> onClick = new List<EventDelegate>();
 
     void OnClick()
     {
-        UIEventTrigger previous = current;
-        current = this;
-        try
-        {
-            EventDelegate.Execute(onClick);
-        }
-        finally
-        {
-            current = previous;
-        }
+        EventDelegate.Execute(onClick);
     }
 }

@@ -37,7 +37,7 @@ public class UIGrid : UIWidgetContainer
     }
 
     /// <summary>The children to place: all of them, or the active ones when hideInactive is set.</summary>
-    public List<Transform> GetChildList()
+    protected List<Transform> GetChildList()
     {
         List<Transform> children = new List<Transform>();
         Transform t = transform;

@@ -4,13 +4,10 @@ using UnityEngine;
 
 /// <summary>
 /// A drop-down list of strings: each change of the chosen one calls its onChange handlers with
-/// UIPopupList.current set to it. The list is never shown here, as nothing is drawn.
+/// the new value in place. The list is never shown here, as nothing is drawn.
 /// </summary>
 public class UIPopupList : UIWidgetContainer
 {
-    /// <summary>The list whose handlers are being called.</summary>
-    public static UIPopupList current;
-
     public List<string> items = new List<string>();
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
@@ -23,16 +20,7 @@ public class UIPopupList : UIWidgetContainer
         {
             if (mSelectedItem == value) return;
             mSelectedItem = value;
-            UIPopupList previous = current;
-            current = this;
-            try
-            {
-                EventDelegate.Execute(onChange);
-            }
-            finally
-            {
-                current = previous;
-            }
+            EventDelegate.Execute(onChange);
         }
     }
 

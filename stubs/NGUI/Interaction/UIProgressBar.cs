@@ -35,12 +35,6 @@ public class UIProgressBar : UIWidgetContainer
         set { mBG = value; }
     }
 
-    public FillDirection fillDirection
-    {
-        get { return mFill; }
-        set { mFill = value; }
-    }
-
     public float value
     {
         get

@@ -3,13 +3,10 @@ using System.Collections.Generic;
 
 /// <summary>
 /// A check box: a click flips its value, and each change of the value calls its onChange handlers
-/// with UIToggle.current set to it.
+/// in turn.
 /// </summary>
 public class UIToggle : UIWidgetContainer
 {
-    /// <summary>The toggle whose handlers are being called.</summary>
-    public static UIToggle current;
-
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
     [UnityEngine.SerializeField] bool mIsActive;
@@ -21,16 +18,7 @@ public class UIToggle : UIWidgetContainer
         {
             if (mIsActive == value) return;
             mIsActive = value;
-            UIToggle previous = current;
-            current = this;
-            try
-            {
-                EventDelegate.Execute(onChange);
-            }
-            finally
-            {
-                current = previous;
-            }
+            EventDelegate.Execute(onChange);
         }
     }
 

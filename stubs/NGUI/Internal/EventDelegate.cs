@@ -16,8 +16,6 @@ public class EventDelegate
     string mMethodName;
     Callback mCallback;
 
-    public bool oneShot;
-
     public EventDelegate(Callback call)
     {
         mCallback = call;
@@ -27,11 +25,6 @@ public class EventDelegate
     {
         mTarget = target;
         mMethodName = methodName;
-    }
-
-    public bool isValid
-    {
-        get { return mCallback != null || (mTarget != null && !string.IsNullOrEmpty(mMethodName)); }
     }
 
     /// <summary>Calls the handler; false when there is none to call.</summary>
@@ -54,47 +47,30 @@ public class EventDelegate
         return true;
     }
 
-    /// <summary>Calls each handler of the list in turn; one-shot handlers are taken off after their call.</summary>
+    /// <summary>Calls each handler of the list in turn.</summary>
     public static void Execute(List<EventDelegate> list)
     {
         if (list == null) return;
-        for (int i = 0; i < list.Count; )
+        for (int i = 0; i < list.Count; ++i)
         {
-            EventDelegate del = list[i];
-            if (del != null)
-            {
-                del.Execute();
-                if (del.oneShot && i < list.Count && list[i] == del)
-                {
-                    list.RemoveAt(i);
-                    continue;
-                }
-            }
-            ++i;
+            if (list[i] != null) list[i].Execute();
         }
     }
 
     /// <summary>Adds a handler for the callback unless the list has one already; returns the one in the list.</summary>
     public static EventDelegate Add(List<EventDelegate> list, Callback callback)
     {
-        return Add(list, callback, false);
-    }
-
-    public static EventDelegate Add(List<EventDelegate> list, Callback callback, bool oneShot)
-    {
         foreach (EventDelegate del in list)
         {
             if (del != null && del.Equals(callback)) return del;
         }
         EventDelegate added = new EventDelegate(callback);
-        added.oneShot = oneShot;
         list.Add(added);
         return added;
     }
 
     public override bool Equals(object obj)
     {
-        if (obj == null) return !isValid;
         if (obj is Callback callback) return mCallback != null && mCallback.Equals(callback);
         EventDelegate other = obj as EventDelegate;
         if (other == null) return false;

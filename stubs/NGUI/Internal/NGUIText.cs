@@ -19,7 +19,7 @@ public static class NGUIText
     }
 
     /// <summary>The value of one hex digit; 15 for a character that is not one.</summary>
-    public static int HexToDecimal(char ch)
+    static int HexToDecimal(char ch)
     {
         if (ch >= '0' && ch <= '9') return ch - '0';
         if (ch >= 'a' && ch <= 'f') return ch - 'a' + 10;

@@ -25,9 +25,6 @@ public abstract class UITweener : MonoBehaviour
         PingPong,
     }
 
-    /// <summary>The tween whose onFinished handlers are being called.</summary>
-    public static UITweener current;
-
     public Method method = Method.Linear;
     public Style style = Style.Once;
     public AnimationCurve animationCurve = new AnimationCurve(new Keyframe(0f, 0f, 0f, 1f), new Keyframe(1f, 1f, 1f, 0f));
@@ -40,13 +37,6 @@ public abstract class UITweener : MonoBehaviour
     float mDirection = 1f;
     bool mStarted;
     float mDelayLeft;
-
-    /// <summary>How far through the tween it is, from 0 to 1.</summary>
-    public float tweenFactor
-    {
-        get { return mFactor; }
-        set { mFactor = Mathf.Clamp01(value); }
-    }
 
     protected virtual void Update()
     {
@@ -78,16 +68,7 @@ public abstract class UITweener : MonoBehaviour
             mFactor = Mathf.Clamp01(mFactor);
             Sample(mFactor, true);
             enabled = false;
-            UITweener previous = current;
-            current = this;
-            try
-            {
-                EventDelegate.Execute(onFinished);
-            }
-            finally
-            {
-                current = previous;
-            }
+            EventDelegate.Execute(onFinished);
             return;
         }
         Sample(mFactor, false);
