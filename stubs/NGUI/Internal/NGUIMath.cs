@@ -23,7 +23,7 @@ public static class NGUIMath
     /// </summary>
     public static float SpringLerp(float strength, float deltaTime)
     {
-        return 1f - Mathf.Exp(-strength * deltaTime);
+        return 1f - (float)System.Math.Exp(-strength * deltaTime);
     }
 
     public static Vector3 SpringLerp(Vector3 from, Vector3 to, float strength, float deltaTime)

@@ -99,12 +99,6 @@ public class UILabel : UIWidget
         set { mOverflow = value; }
     }
 
-    public override Material material
-    {
-        get { return mTrueTypeFont != null ? mTrueTypeFont.material : base.material; }
-        set { base.material = value; }
-    }
-
     /// <summary>Lays the text out: only the font is handed on, as nothing is drawn.</summary>
     void ProcessText()
     {
