@@ -53,7 +53,7 @@ public abstract class UITweener : MonoBehaviour
         }
 
         mFactor += duration > 0f ? mDirection * delta / duration : mDirection;
-        if (style == Style.Loop && mFactor > 1f)
+        if (style == Style.Loop && (mFactor > 1f || mFactor < 0f))
         {
             mFactor -= Mathf.Floor(mFactor);
         }
@@ -63,7 +63,7 @@ public abstract class UITweener : MonoBehaviour
             mDirection = -mDirection;
         }
 
-        if (style == Style.Once && (mFactor >= 1f || mFactor <= 0f))
+        if (style == Style.Once && (mDirection > 0f ? mFactor >= 1f : mFactor <= 0f))
         {
             mFactor = Mathf.Clamp01(mFactor);
             Sample(mFactor, true);
