@@ -4,8 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// A button: when clicked (the OnClick message, as UICamera sends it) and enabled, it calls its
-/// onClick handlers. Disabling it turns off its collider and
-/// shows the disabled state; in the normal state its target sprite shows normalSprite.
+/// onClick handlers. Disabling it turns off its collider and shows the disabled state; in the
+/// normal state its target sprite shows normalSprite.
 /// </summary>
 public class UIButton : UIButtonColor
 {
