@@ -182,31 +182,31 @@ public class AndroidGameServicesManager
 	
 	public void PostToFacebook(Story story)
 	{
-		Dictionary<Facebook.FeedType, string> parameters = new Dictionary<Facebook.FeedType, string>();
-		parameters[Facebook.FeedType.Description] = story.obj.description;
-		parameters[Facebook.FeedType.Title] = story.obj.title;
-		parameters[Facebook.FeedType.UrlObj] = story.obj.url;
-		parameters[Facebook.FeedType.UrlAct] = story.caption;
+		Dictionary<Zenmetor.Plugins.ASocial.Facebook.FeedType, string> parameters = new Dictionary<Zenmetor.Plugins.ASocial.Facebook.FeedType, string>();
+		parameters[Zenmetor.Plugins.ASocial.Facebook.FeedType.Description] = story.obj.description;
+		parameters[Zenmetor.Plugins.ASocial.Facebook.FeedType.Title] = story.obj.title;
+		parameters[Zenmetor.Plugins.ASocial.Facebook.FeedType.UrlObj] = story.obj.url;
+		parameters[Zenmetor.Plugins.ASocial.Facebook.FeedType.UrlAct] = story.caption;
 		// The image url is included only when the story has an image.
 		if (story.obj.image != null)
 		{
-			parameters[Facebook.FeedType.ImgUrl] = story.obj.image.url;
+			parameters[Zenmetor.Plugins.ASocial.Facebook.FeedType.ImgUrl] = story.obj.image.url;
 		}
 		
-		Facebook.Post(parameters, true);
+		Zenmetor.Plugins.ASocial.Facebook.Post(parameters, true);
 	}
 	
 	public void Invite(Action<Cmd_fbMessage.Response> onComplete)
 	{
-		Debug.Log("DDD: GetInvitedFriendIds count "+Facebook.GetInvitedFriendIds().Count);
+		Debug.Log("DDD: GetInvitedFriendIds count "+Zenmetor.Plugins.ASocial.Facebook.GetInvitedFriendIds().Count);
 		Debug.Log("DDD: PlayRulesFacebook.CanInviteFriends(Env.play.rules) "+PlayRulesFacebook.CanInviteFriends(Env.play.rules));
-		Debug.Log("DDD: ASocial.Facebook.GetID() "+Facebook.GetID());
-		Debug.Log("DDD: ASocial.Facebook.GetName() "+Facebook.GetName());
+		Debug.Log("DDD: ASocial.Facebook.GetID() "+Zenmetor.Plugins.ASocial.Facebook.GetID());
+		Debug.Log("DDD: ASocial.Facebook.GetName() "+Zenmetor.Plugins.ASocial.Facebook.GetName());
 		// A server message is sent only when there is at least one invited friend and the Facebook
 		// id and name are known. Otherwise onComplete still runs, with an empty Response, so
 		// callers always get an answer.
-		if (Facebook.GetInvitedFriendIds().Count > 0 && Facebook.GetID() != null &&
-		    Facebook.GetName() != null)
+		if (Zenmetor.Plugins.ASocial.Facebook.GetInvitedFriendIds().Count > 0 && Zenmetor.Plugins.ASocial.Facebook.GetID() != null &&
+		    Zenmetor.Plugins.ASocial.Facebook.GetName() != null)
 		{
 			Debug.Log("DDD: Correct Invite");
 			Cmd_fbMessage.Request.Parameters parameters = new Cmd_fbMessage.Request.Parameters();
@@ -215,15 +215,15 @@ public class AndroidGameServicesManager
 			
 			parameters.msg = eds;
 			
-			Debug.Log("DDD: Invite "+Facebook.GetID()+" "+Facebook.GetName());
+			Debug.Log("DDD: Invite "+Zenmetor.Plugins.ASocial.Facebook.GetID()+" "+Zenmetor.Plugins.ASocial.Facebook.GetName());
 			eds.from = new FacebookPlayer
 			{
-				fbId = Facebook.GetID(),
-				fbName = Facebook.GetName()
+				fbId = Zenmetor.Plugins.ASocial.Facebook.GetID(),
+				fbName = Zenmetor.Plugins.ASocial.Facebook.GetName()
 			};
 			// The invited ids are copied into a new list, so the message keeps this set of ids
 			// even if the Facebook list changes later.
-			eds.to = new List<string>(Facebook.GetInvitedFriendIds());
+			eds.to = new List<string>(Zenmetor.Plugins.ASocial.Facebook.GetInvitedFriendIds());
 			eds.messageType = FBMessageType.Invite;
 			StoreItemRef itemRef = PlayRulesFacebook.GetInviteReward(Env.play.rules);
 			// giftId is set only when the rules define an invite reward. Otherwise it keeps its
@@ -231,7 +231,7 @@ public class AndroidGameServicesManager
 			if (itemRef != null)
 				eds.giftId = itemRef.id;
 			
-			Env.gameAnalytics.SOC_FB_INVITE_SEND(Facebook.GetID(), eds.to);
+			Env.gameAnalytics.SOC_FB_INVITE_SEND(Zenmetor.Plugins.ASocial.Facebook.GetID(), eds.to);
 
 			Env.cgs.SendCmd_fbMessage(parameters, onComplete);
 		}
@@ -669,7 +669,7 @@ public class AndroidGameServicesManager
 		float startTime = Time.time;
 		// This waits up to 10 seconds for a Facebook id, checking once per frame, and ends quietly
 		// if the id never arrives.
-		while (string.IsNullOrEmpty(Facebook.GetID()))
+		while (string.IsNullOrEmpty(Zenmetor.Plugins.ASocial.Facebook.GetID()))
 		{
 			if ((Time.time - startTime) > 10f)
 			{
@@ -683,8 +683,8 @@ public class AndroidGameServicesManager
 	private void OnFacebookUserInfoSuccess(object sender, EventArgs args)
 	{
 
-		Debug.Log("YC -- SetUserData  FacebookID" + Facebook.GetID());
-		ACS_Wrapper.Instance.SetUserData("FacebookID", Facebook.GetID());
+		Debug.Log("YC -- SetUserData  FacebookID" + Zenmetor.Plugins.ASocial.Facebook.GetID());
+		ACS_Wrapper.Instance.SetUserData("FacebookID", Zenmetor.Plugins.ASocial.Facebook.GetID());
 
 		// The reward check reads Env.play.rules, so the follow-up waits until the rules have
 		// loaded. A user-info event that arrives before the rules exist is deferred rather than
@@ -695,7 +695,7 @@ public class AndroidGameServicesManager
 
 
 	private void OnFinishFBUsetInfoSuccess(){
-		Credentials current = new Credentials(Facebook.GetID(), Facebook.GetAccessToken());
+		Credentials current = new Credentials(Zenmetor.Plugins.ASocial.Facebook.GetID(), Zenmetor.Plugins.ASocial.Facebook.GetAccessToken());
 		Debug.Log("DDD: OnFacebookUserInfoSuccess "+current.id+" "+current.name);
 		// A reward request goes to the server only when the rules allow a reward for this Facebook
 		// id and the credentials carry both id and name. The analytics and feature-use calls below
@@ -733,7 +733,7 @@ public class AndroidGameServicesManager
 			});
 		}
 		
-		Env.gameAnalytics.SOC_FB_LOGIN(Facebook.GetID());
+		Env.gameAnalytics.SOC_FB_LOGIN(Zenmetor.Plugins.ASocial.Facebook.GetID());
 		Env.fb.UpdateLoginFeatureUse();
 	}
 	
@@ -758,9 +758,9 @@ public class AndroidGameServicesManager
 
 		if (args.GetStatus() == FacebookRequestEventArgs.FacebookRequestStatus.COMPLETE)
 		{
-			Debug.Log("DDD: onFacebookRequestCompleteHandler "+Facebook.GetInvitedFriendIds().Count());
+			Debug.Log("DDD: onFacebookRequestCompleteHandler "+Zenmetor.Plugins.ASocial.Facebook.GetInvitedFriendIds().Count());
 			
-			foreach (string asd in Facebook.GetInvitedFriendIds()) {
+			foreach (string asd in Zenmetor.Plugins.ASocial.Facebook.GetInvitedFriendIds()) {
 				Debug.Log("DDD: GetInvitedFriends "+asd);
 			}
 			Invite(delegate(Cmd_fbMessage.Response resp)
@@ -816,10 +816,10 @@ public class AndroidGameServicesManager
 			PlayGameServices.onLeaderboardScoresRetrievalCompleteNoDataHandler += onLeaderboardScoresNoData;
 			PlayGameServices.onLeaderboardScoresRetrievalFailedHandler += onLeaderboardScoresFailed;
 		}
-		Facebook.FacebookLoginHandler += onFacebookLoginHandler;
-		Facebook.FacebookFeedPostCompleteHandler += onFacebookFeedPostCompleteHandler;
-		Facebook.FacebookRequestCompleteHandler += onFacebookRequestCompleteHandler;
-		Facebook.FacebookUserInfoRetrievalSuccessHandler += OnFacebookUserInfoSuccess;
+		Zenmetor.Plugins.ASocial.Facebook.FacebookLoginHandler += onFacebookLoginHandler;
+		Zenmetor.Plugins.ASocial.Facebook.FacebookFeedPostCompleteHandler += onFacebookFeedPostCompleteHandler;
+		Zenmetor.Plugins.ASocial.Facebook.FacebookRequestCompleteHandler += onFacebookRequestCompleteHandler;
+		Zenmetor.Plugins.ASocial.Facebook.FacebookUserInfoRetrievalSuccessHandler += OnFacebookUserInfoSuccess;
 		PlayGameServices.onDisconnectedFromPGSHandler -= onDisconnectedFromPGSHandler;
 	}
 
@@ -838,9 +838,9 @@ public class AndroidGameServicesManager
 			PlayGameServices.onLeaderboardScoresRetrievalCompleteNoDataHandler -= onLeaderboardScoresNoData;
 			PlayGameServices.onLeaderboardScoresRetrievalFailedHandler -= onLeaderboardScoresFailed;
 		}
-		Facebook.FacebookLoginHandler -= onFacebookLoginHandler;
-		Facebook.FacebookFeedPostCompleteHandler -= onFacebookFeedPostCompleteHandler;
-		Facebook.FacebookRequestCompleteHandler -= onFacebookRequestCompleteHandler;
-		Facebook.FacebookUserInfoRetrievalSuccessHandler -= OnFacebookUserInfoSuccess;
+		Zenmetor.Plugins.ASocial.Facebook.FacebookLoginHandler -= onFacebookLoginHandler;
+		Zenmetor.Plugins.ASocial.Facebook.FacebookFeedPostCompleteHandler -= onFacebookFeedPostCompleteHandler;
+		Zenmetor.Plugins.ASocial.Facebook.FacebookRequestCompleteHandler -= onFacebookRequestCompleteHandler;
+		Zenmetor.Plugins.ASocial.Facebook.FacebookUserInfoRetrievalSuccessHandler -= OnFacebookUserInfoSuccess;
 	}
 }

@@ -1,4 +1,3 @@
-using Facebook.MiniJSON;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using AJavaTools;
+using static AJavaTools;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Analytics;
 using Zenmetor.ContractKiller3.Boosting;

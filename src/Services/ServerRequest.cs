@@ -4,7 +4,6 @@ namespace Services
 	using System.Collections.Generic;
 	using UnityEngine;
 
-	using Zenmetor.Plugins.AStateMachine;
 	using zenmetor.Telbeto;
 	using NetworkAnalytics;
 	using CGS = Zenmetor.ContractKiller3.Game.Server;

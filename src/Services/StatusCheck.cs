@@ -3,7 +3,6 @@ namespace Services
 	using System;
 	using UnityEngine;
 
-	using Zenmetor.Plugins.AStateMachine;
 	using NetworkAnalytics;
 
 

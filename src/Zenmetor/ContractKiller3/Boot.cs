@@ -3,9 +3,7 @@ using Zenmetor.FPSMemSpy;
 using Zenmetor.ContractKiller3.Analytics;
 using System;
 using System.Diagnostics;
-using Zenmetor.Plugins.AConnection;
 using Zenmetor.Analytics;
-using Zenmetor.Plugins.AMiscUtils;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -1,17 +1,12 @@
 using UnityEngine;
 using System.Collections;
 using Zenmetor.Localization;
-using Zenmetor.Plugins.AMiscUtils;
 using Zenmetor.Plugins.AMiscUtils.Json;
-using Zenmetor.Plugins.AJavaTools.AJavaToolsUtils;
 using System;
-using Zenmetor.Plugins.AStore;
 using Zenmetor.Plugins.AAds;
 using System.Collections.Generic;
 using System.Linq;
 using Zenmetor.Plugins.ASocial;
-using Zenmetor.Plugins.AStringUtils;
-using Zenmetor.Plugins.AStore.GWallet;
 
 namespace Zenmetor.ContractKiller3
 {

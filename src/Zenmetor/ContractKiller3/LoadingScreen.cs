@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Zenmetor.ContractKiller3.Model;
 using UnityEngine;
-using AJavaTools;
+using static AJavaTools;
 using System.Collections.Generic;
 
 namespace Zenmetor.ContractKiller3

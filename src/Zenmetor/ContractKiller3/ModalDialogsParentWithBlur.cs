@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zenmetor.Plugins.AGUQualitySettings;
 
 namespace Zenmetor.ContractKiller3
 {
@@ -32,7 +31,7 @@ namespace Zenmetor.ContractKiller3
 			if (AreAny)
 			{
 				// With post effects disabled blur stays off and only the shadow is shown.
-				bool canUseBlur = Env.qualitySettings.Quality.currentQuality.postFX != FilterQuality.Disabled;
+				bool canUseBlur = Env.qualitySettings.Quality.currentQuality.postFX != GraphicsQuality.PostProcessQuality.None;
 				
 				if (canUseBlur)
 				{

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Zenmetor.Plugins.ARM.Model;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Zenmetor.Plugins.ARM.Model;
-using Zenmetor.Plugins.ExecutionFlow;
 
 namespace Zenmetor.ContractKiller3
 {

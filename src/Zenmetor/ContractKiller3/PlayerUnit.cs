@@ -5,7 +5,6 @@ using Zenmetor.Destructible;
 using UnityEngine;
 
 using Zenmetor.Actor;
-using Zenmetor.ContractKiller3.Photon;
 
 namespace Zenmetor.ContractKiller3 {
 

@@ -2,9 +2,7 @@ using System.Text;
 using Zenmetor.Localization;
 using UnityEngine;
 using Tooltip = Zenmetor.ContractKiller3.Model.Tooltip;
-using Zenmetor.Plugins.ACS;
 using Zenmetor.Plugins.ASocial;
-using Zenmetor.Plugins.ASocial.Facebook;
 
 namespace Zenmetor.ContractKiller3
 {

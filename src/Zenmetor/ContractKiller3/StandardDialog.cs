@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using Zenmetor.Localization;
-using AJavaTools;
+using static AJavaTools;
 
 namespace Zenmetor.ContractKiller3
 {

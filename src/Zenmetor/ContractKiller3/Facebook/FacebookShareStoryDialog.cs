@@ -1,5 +1,5 @@
 using System;
-using AJavaTools;
+using static AJavaTools;
 using Zenmetor.Facebook;
 using Zenmetor.Localization;
 using Zenmetor.Plugins.ASocial;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Zenject;
 
 namespace Zenmetor.ContractKiller3.Model
 {

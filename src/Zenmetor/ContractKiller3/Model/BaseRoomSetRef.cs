@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Zenmetor.StringInterning;
-using Zenject;
 
 namespace Zenmetor.ContractKiller3.Model
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Zenject;
 
 namespace Zenmetor.ContractKiller3.Model
 {

@@ -2,7 +2,6 @@ using System;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model.ClanWars;
 using Zenmetor.StringInterning;
-using Zenject;
 
 namespace Zenmetor.ContractKiller3.Model 
 {

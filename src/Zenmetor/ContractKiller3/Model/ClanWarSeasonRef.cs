@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Zenmetor.StringInterning;
 using UnityEngine;
-using Zenject;
 
 namespace Zenmetor.ContractKiller3.Model
 {

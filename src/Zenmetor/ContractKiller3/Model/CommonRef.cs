@@ -1,6 +1,5 @@
 using System;
 using Zenmetor.StringInterning;
-using Zenject;
 
 namespace Zenmetor.ContractKiller3.Model
 {

@@ -25,7 +25,7 @@ namespace Zenmetor.ContractKiller3.Model
             return _navMeshes;
         }
 
-        public override void CacheReference(Zenject.IReference ireference)
+        public override void CacheReference(IReference ireference)
         {
             base.CacheReference(ireference);
             CacheNavMeshes();
