@@ -128,6 +128,7 @@ public static partial class Env
 			flags.Set(EnvFlags.SkipDLC);
 		}
 		canAvoidMaintenance = props.AvoidMaintenance;
+		GameStateFactory.GameStateVersion = props.SKU.Runtime.GameStateVersion;
 		store = new StoreRules();
 
 		realTime = StartupService<RealTime>();

@@ -140,6 +140,7 @@ namespace Zenmetor.ContractKiller3
 
         public float ServerTimeHourOffset;
 
+        [SerializeField]
         private TextAsset _defaultOfflineConfig;
         /// <summary>
         /// The editor loads the exported file from disk so exports show without reassigning. Builds
