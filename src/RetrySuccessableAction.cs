@@ -26,17 +26,12 @@ public class RetrySuccessableAction<T> : SuccessableAction where T : Successable
     private void Attempt()
     {
         _attemptsLeft--;
-        if (retryAction.actionState == ActionState.Created)
-        {
-            retryAction.Complete += OnAttemptComplete;
-            retryAction.Start();
-        }
-        else
+        if (retryAction.actionState != ActionState.Created)
         {
             retryAction.Reset();
-            retryAction.Complete += OnAttemptComplete;
-            retryAction.Start();
         }
+        retryAction.Complete += OnAttemptComplete;
+        retryAction.Start();
     }
 
     private void OnAttemptComplete(GameAction action)
