@@ -7,7 +7,6 @@ using Zenmetor.Localization;
 using Zenmetor.Crittercism;
 using Zenmetor.ContractKiller3;
 using Zenmetor.DynamicContentPipeline;
-using Zenmetor.DynamicContentPipeline.CustomConfigs;
 
 namespace Services
 {

@@ -7,7 +7,7 @@ namespace Services
 	using Zenmetor.Plugins.AStateMachine;
 	using zenmetor.Telbeto;
 	using NetworkAnalytics;
-	using CGS = Zenmetor.ContractKiller3.Game.Server;
+	using GameServer = Zenmetor.ContractKiller3.Game.Server;
 
 
 	/// <summary>
@@ -31,18 +31,18 @@ namespace Services
 		GameAction _timeoutSequence;
 		GameAction _operationSequence;
 		
-		CGS.Cmd _cgsCmd;
+		GameServer.Cmd _cgsCmd;
 		OperationError _error;
 		int _totalSendAttempts = 0;
 		int _timeoutSendAttempt = 0;
 		int _dupWaitingSendAttempts = 0;
 		List<ErrorType> _issuesChain = new List<ErrorType>();
-		public ServerRequest(CGS.Cmd cgsCmd)
+		public ServerRequest(GameServer.Cmd cgsCmd)
 		{
 			_cgsCmd = cgsCmd;
 		}
 		
-		public CGS.Cmd GetCGSRequest ()
+		public GameServer.Cmd GetCGSRequest ()
 		{
 			return _cgsCmd;
 		}
@@ -148,8 +148,8 @@ namespace Services
 		this._authenticated = false;
 		
 		this._operationSequence = new ActionSequence (new ActionTrigger(Env.telbeto.IsConnectionEstablished), new ActionCall(() => SendOperation(forceUsingSend)),
-						new ActionTrigger(() => this._cgsCmd.state == CGS.CmdState.Failed || this._cgsCmd.state == CGS.CmdState.ReceivedResponse), 
-						new ActionConditional (() => this._cgsCmd.state == CGS.CmdState.ReceivedResponse, 
+						new ActionTrigger(() => this._cgsCmd.state == GameServer.CmdState.Failed || this._cgsCmd.state == GameServer.CmdState.ReceivedResponse), 
+						new ActionConditional (() => this._cgsCmd.state == GameServer.CmdState.ReceivedResponse, 
 							new ActionCall (this.OnSuccessSendOperation),
 							new ActionCall (this.OnFailSendOperation)));
 		
@@ -181,7 +181,7 @@ namespace Services
 				//finish first, send analytics and dispatch events second
 				this.FinishWithSuccess(false); 
 
-				Env.netflow.ReceivedResponse(_cgsCmd.GetResponse() as CGS.BaseResponse);
+				Env.netflow.ReceivedResponse(_cgsCmd.GetResponse() as GameServer.BaseResponse);
 			}
 		}
 
@@ -244,7 +244,7 @@ namespace Services
 				
 				FinishWithError();
 			}
-			else if (_cgsCmd is CGS.Cmd_validateIAP  || _cgsCmd is CGS.Cmd_IAPValidateGVS || _cgsCmd is CGS.Cmd_IAPValidateGSS)
+			else if (_cgsCmd is GameServer.Cmd_validateIAP  || _cgsCmd is GameServer.Cmd_IAPValidateGVS || _cgsCmd is GameServer.Cmd_IAPValidateGSS)
 			{
 				// This outage is reported as success with resend-later, so the caller can show
 				// success and validate again later.
@@ -298,24 +298,24 @@ namespace Services
 				// on whether repeating the command is harmless.
 				switch (_cgsCmd.flow)
 				{
-					case CGS.CmdFlow.Directive:
+					case GameServer.CmdFlow.Directive:
 						this._cgsCmd.ForceSuccess ();
 						this.FinishWithSuccess(false);
 						break;
-					case CGS.CmdFlow.Question:
+					case GameServer.CmdFlow.Question:
 						this.AttemptSend(true);
 						break;
-					case CGS.CmdFlow.Exchange:
+					case GameServer.CmdFlow.Exchange:
 						this._error.canBeRetried = false;
 						this._error.failCode = OperationFailCode.ServerExchangeLost;
 						// Only these two commands get a localized message that the player can
 						// read.
-						this._error.localizedMessage = this._cgsCmd is CGS.Cmd_finishDuel || this._cgsCmd is CGS.Cmd_finishMission;
+						this._error.localizedMessage = this._cgsCmd is GameServer.Cmd_finishDuel || this._cgsCmd is GameServer.Cmd_finishMission;
 						
 						this._error.message = "Actual CGS answer is unknown";
-						if (this._cgsCmd is CGS.Cmd_finishDuel)
+						if (this._cgsCmd is GameServer.Cmd_finishDuel)
 							this._error.message = Zenmetor.Localization.Strings.GetParticularString("Dialog message for network error", "DUEL COMPLETED. NEED TO SYNCHRONIZE WITH SERVER");
-						else if (this._cgsCmd is CGS.Cmd_finishMission)
+						else if (this._cgsCmd is GameServer.Cmd_finishMission)
 							this._error.message = Zenmetor.Localization.Strings.GetParticularString("Dialog message for network error", "MISSION COMPLETED. NEED TO SYNCHRONIZE WITH SERVER");
 
 						FinishWithError ();
@@ -360,16 +360,16 @@ namespace Services
 					// A Directive keeps _useResendOnStart as it is, so a retry still resends.
 					switch (_cgsCmd.flow)
 					{
-						case CGS.CmdFlow.Directive:
+						case GameServer.CmdFlow.Directive:
 							_error.canBeRetried = true;
 							_error.failCode = OperationFailCode.ServerResponseTimeout;
 							break;
-						case CGS.CmdFlow.Question:
+						case GameServer.CmdFlow.Question:
 							_useResendOnStart = false;
 							_error.canBeRetried = true;
 							_error.failCode = OperationFailCode.ServerResponseTimeout;
 							break;
-						case CGS.CmdFlow.Exchange:
+						case GameServer.CmdFlow.Exchange:
 							_useResendOnStart = false;
 							_error.canBeRetried = true;
 							_error.failCode = OperationFailCode.ServerExchangeLost;
@@ -488,7 +488,7 @@ namespace Services
 			
 			// Any Cmd_validateIAP failure other than a rejection is reported as a validation
 			// failure.
-			if( _cgsCmd is CGS.Cmd_validateIAP && _error.failCode != OperationFailCode.IAPPurchaseValidationReject) 
+			if( _cgsCmd is GameServer.Cmd_validateIAP && _error.failCode != OperationFailCode.IAPPurchaseValidationReject) 
 			{
 				_error.failCode = OperationFailCode.IAPPurchaseValidationFail;
 			}

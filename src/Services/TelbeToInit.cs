@@ -3,7 +3,6 @@ using Zenmetor;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.Localization;
 using Zenmetor.DynamicContentPipeline;
-using Zenmetor.DynamicContentPipeline.CustomConfigs;
 
 namespace Services
 {
