@@ -650,7 +650,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 				return _endlessModeRules.CanPlayNow(now);
 			}
 
-			if (mission.mission_type != MissionType.trial && mission.weapon_required != WeaponType.NONE)
+			if (mission.mission_type != MissionType.trial && mission.weapon_required != WeaponType.None)
 			{
 				var equippedWeapon = GetEquippedWeaponByType(mission.weapon_required);
 				if (equippedWeapon != null)
