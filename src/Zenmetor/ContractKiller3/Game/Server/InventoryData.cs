@@ -3,7 +3,6 @@ namespace Zenmetor.ContractKiller3.Game.Server
 	using System;
 	using System.Collections.Generic;
 	using Zenmetor.ContractKiller3.Model;
-	using Zenmetor.DataMining.Unity;
 	using Zenmetor.StringInterning;
 	using UnityEngine;
 	using System.Linq;

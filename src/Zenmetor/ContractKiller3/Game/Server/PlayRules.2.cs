@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Small;
 using LitJson;
 using Object = UnityEngine.Object;
 
@@ -10,11 +9,6 @@ namespace Zenmetor.ContractKiller3.Game.Server
 {
 	public partial class PlayRules : IItemVendor
 	{
-		private IPlayRulesCallbackReceiver _callbackReceiver;
-		private StoreRules _storeRules;
-		private EndlessModeRules _endlessModeRules;
-		private CurrencyRules _currencyRules;
-
 		/// <summary>
 		/// Items that are not SegmentatedEntityRef have no segmentation rules and are always
 		/// available. Each weapon ownership test below must pass before the crafting, spending and

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Game;
 using Analytics;
 using Zenmetor.ContractKiller3.Model;
 using UnityEngine;
-using LogicEvents;
 
 namespace Zenmetor.ContractKiller3.Game.Server
 {
@@ -69,7 +67,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
             gameState.PushNotificationsPrized = true;
 
             AddCurrency(currencyAmount, GetCurrencyRules().GetPushNotificationCurrency(),
-                Analytics.EventSource.PushNot, true);
+                EventSource.PushNot, true);
         }
 
         #endregion //Push Notifications  
@@ -122,7 +120,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 			return amountToAdd;
 		}
 
-		public void AddCurrencyFromReward(RewardData reward, Analytics.EventSource source, bool withAnalytic)
+		public void AddCurrencyFromReward(RewardData reward, EventSource source, bool withAnalytic)
 		{
 			if (null == reward.currencies)
 			{
@@ -136,12 +134,12 @@ namespace Zenmetor.ContractKiller3.Game.Server
 			}
 		}
 
-		public void AddCurrency(long amount, string currency, Analytics.EventSource source, bool withAnalytic)
+		public void AddCurrency(long amount, string currency, EventSource source, bool withAnalytic)
 		{
 			AddCurrency(amount, currency, source, withAnalytic, null);
 		}
 
-		public void AddCurrency(long amount, string currency, Analytics.EventSource source, bool withAnalytic, string sourceOverride)
+		public void AddCurrency(long amount, string currency, EventSource source, bool withAnalytic, string sourceOverride)
 		{
 			// Only the vault currency is capped. All other currencies are added in full.
 			if (currency == GetCurrencyRules().GetVaultCurrency())
@@ -221,7 +219,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 
 
         public virtual void ConsumeCurrency(StoreItemRef sItem, string currency, long amount, 
-            EntityRef purchaisedItem = null, EntityRef mainItem = null, Analytics.EventSource eventSource = Analytics.EventSource.None)
+            EntityRef purchaisedItem = null, EntityRef mainItem = null, EventSource eventSource = EventSource.None)
         {
             // Zero or negative amounts are ignored, so a negative amount can never add currency
             // through this path.
@@ -640,7 +638,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
             {
                 // An event with an invasion bot is reported as an invasion event, and any other as
                 // a PvP event.
-                GiveReward(reward, now, event_ref.invasionBotRef==null ? Analytics.EventSource.PvpEvent : Analytics.EventSource.InvasionEvent);
+                GiveReward(reward, now, event_ref.invasionBotRef==null ? EventSource.PvpEvent : EventSource.InvasionEvent);
             }
 
             return reward;

@@ -5,8 +5,6 @@ namespace Zenmetor.ContractKiller3.Game.Server
 	using System.Linq;
 	using Zenmetor.StringInterning;
 	using Zenmetor.ContractKiller3.Model;
-	using Zenmetor.Network.Extensions;
-	using Zenmetor.Network.ExtensionLogger;
 
 	public partial class PlayRules : IItemVendor
 	{

@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 
-namespace Zenmetor.ContractKiller3.Model
+namespace Zenmetor.ContractKiller3
 {
     /// <summary>
     /// When a reference override is in force: from start to end (UTC), once or again every

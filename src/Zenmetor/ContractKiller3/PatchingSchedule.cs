@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Zenmetor.ContractKiller3.Model
+namespace Zenmetor.ContractKiller3
 {
     /// <summary>
     /// Patches of content T, each in force during its timings. GetOngoingPatches lists, in file
