@@ -542,7 +542,7 @@ namespace zenmetor.Telbeto
 		//
 		// LogMessage
 		//
-		public void LogMessage(string messageText, LogLevel logLevel, int systemId)
+		public void LogMessage(string messageText, LogLevel logLevel, int systemId = 0)
 		{
 			if (OnLogMessage != null)
 			{

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using gge.CurrencyManager;
 namespace zenmetor.Telbeto
 {
 	public sealed partial class TelbetoImpl : Telbeto

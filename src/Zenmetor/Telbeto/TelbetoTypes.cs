@@ -7,7 +7,8 @@ namespace zenmetor.Telbeto {
     public enum AuthenticationState {
         AUTHENTICATING,
         ALREADY_AUTHENTICATED,
-        ERROR
+        ERROR,
+        EDGE_SERVER_LOGIN_IN_PROGRESS
     }
 
     public enum CalendarEventState {
@@ -270,7 +271,8 @@ namespace zenmetor.Telbeto {
     public enum LoginState {
         LOGIN_IN_PROGRESS,
         ALREADY_LOGGED_IN,
-        ERROR
+        ERROR,
+        STARTED
     }
 
     public enum LoginType {
