@@ -233,10 +233,6 @@ namespace zenmetor.Telbeto {
         FacebookStatus status { get; }
     }
 
-    public interface TelbetoFactory {
-        Telbeto Telbeto { get; }
-    }
-
     /// <summary>
     /// SUCCESS is 0, so a default status reads as success.
     /// </summary>

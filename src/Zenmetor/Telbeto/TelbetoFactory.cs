@@ -1,0 +1,7 @@
+using System;
+
+namespace zenmetor.Telbeto {
+    public interface TelbetoFactory {
+        Telbeto Telbeto { get; }
+    }
+}
