@@ -9,6 +9,7 @@ using Zenmetor.ContractKiller3.AI;
 using Zenmetor.ContractKiller3.AI.Humanoid;
 using Zenmetor.ContractKiller3.AI.Crowd;
 using Zenmetor.ContractKiller3.StateMachine;
+using Events = Zenmetor.ContractKiller3.StateMachine.Events;
 using Zenmetor.ContractKiller3.SyncPvP;
 using Zenmetor.ContractKiller3.SupportDrone;
 using Zenmetor.ContractKiller3.Model;

@@ -4,12 +4,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Zenmetor.ContractKiller3.AI;
-using Zenmetor.ContractKiller3.Event;
 using Zenmetor.Actor;
 using Zenmetor.ContractKiller3.StateMachine;
-using Zenmetor.ContractKiller3.Environment;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.State;
 using Zenmetor.Destructible;
 
 public class SentryGunEvents
