@@ -1,5 +1,4 @@
 using Zenmetor.ContractKiller3;
-using Zenmetor.ContractKiller3.Destructible;
 using UnityEngine;
 
 namespace SS

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Zenmetor.ContractKiller3;
-using Zenmetor.ContractKiller3.Destructible;
 using UnityEngine;
 
 namespace SS

@@ -4,10 +4,10 @@ namespace Zenmetor.ContractKiller3
 	{
 		public interface ISubscriber : Message.ISubscriber
 		{
-			void OnInfoPlateRemove(InfoPlate plate);
+			void OnInfoPlateRemove(HUD.InfoPlate plate);
 		}
 
-		public void Send(InfoPlate plate)
+		public void Send(HUD.InfoPlate plate)
 		{
 			SendAll(m =>
 			{

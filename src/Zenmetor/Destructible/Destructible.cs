@@ -77,7 +77,6 @@ namespace Zenmetor.Destructible
 		bool _invulnerable;
 		float _robotShieldRecoveryDelay;
 		float _robotShieldRecoveryBaseN;
-		float _robotShieldDistortion;
 		float _robotShieldLastHitTime;
 
 		IWeapon _deathWeapon;
@@ -98,7 +97,6 @@ namespace Zenmetor.Destructible
 			isDestructed = false;
 			Shield = 0f;
 			RobotShieldCur = RobotShieldMax;
-			_robotShieldDistortion = 0f;
 			_deathWeapon = null;
 			_deathDamage = null;
 			_deathHitable = null;
@@ -119,14 +117,14 @@ namespace Zenmetor.Destructible
 			return _invulnerable;
 		}
 
-		public void SetupInvulnerability(bool enabled, Actor.DestructibleActor unit)
+		public void SetupInvulnerability(bool enabled, Component unit)
 		{
 			_invulnerable = enabled;
 		}
 
 		/// <summary>
 		/// The robot shield recovers baseN points a second once recoveryDelaySec have passed since
-		/// its last hit; distortion from hits slows it and lengthens the delay.
+		/// its last hit.
 		/// </summary>
 		public void InitRobotShield(float capacity, float recoveryDelaySec, float recoveryBaseN)
 		{
@@ -134,7 +132,6 @@ namespace Zenmetor.Destructible
 			RobotShieldCur = capacity;
 			_robotShieldRecoveryDelay = recoveryDelaySec;
 			_robotShieldRecoveryBaseN = recoveryBaseN;
-			_robotShieldDistortion = 0f;
 		}
 
 		/// <summary>
@@ -169,12 +166,6 @@ namespace Zenmetor.Destructible
 			var desc = damage.robot_shield_desc;
 			float shieldDamage = desc != null ? desc.damage : actualDamage;
 			float passed = desc != null ? actualDamage * Mathf.Clamp01(desc.bleedThrough) : 0f;
-			if (desc != null)
-			{
-				float maxDistortion = Env.play.playConsts.robotShieldMaxDistortion;
-				_robotShieldDistortion = Mathf.Min(maxDistortion, _robotShieldDistortion + desc.distortion);
-			}
-
 			float before = RobotShieldCur;
 			RobotShieldCur = Mathf.Max(0f, RobotShieldCur - shieldDamage);
 			_robotShieldLastHitTime = Time.time;
@@ -283,16 +274,11 @@ namespace Zenmetor.Destructible
 			if (!HasRobotShield || isDestructed || RobotShieldCur >= RobotShieldMax)
 				return;
 
-			var consts = Env.play.playConsts;
-			float delay = _robotShieldRecoveryDelay * (1f + _robotShieldDistortion * consts.robotShieldDistortionCoefT);
-			if (Time.time - _robotShieldLastHitTime < delay)
+			if (Time.time - _robotShieldLastHitTime < _robotShieldRecoveryDelay)
 				return;
 
-			float speed = _robotShieldRecoveryBaseN * (1f - _robotShieldDistortion * consts.robotShieldDistortionCoefN);
 			float before = RobotShieldCur;
-			RobotShieldCur = Mathf.Min(RobotShieldMax, RobotShieldCur + speed * Time.deltaTime);
-			if (RobotShieldCur >= RobotShieldMax)
-				_robotShieldDistortion = 0f;
+			RobotShieldCur = Mathf.Min(RobotShieldMax, RobotShieldCur + _robotShieldRecoveryBaseN * Time.deltaTime);
 			if (receiveShieldDamageEvent != null && before != RobotShieldCur)
 				receiveShieldDamageEvent(RobotShieldCur - before);
 		}
