@@ -1,8 +1,0 @@
-// Stands in for the Unity engine (UnityEngine): see README.md.
-namespace UnityEngine
-{
-    public enum PrimitiveType
-    {
-        Sphere = 0
-    }
-}
