@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("UnityPlayer")]
+[assembly: InternalsVisibleTo("Tests")]
 
 namespace UnityEngine
 {
