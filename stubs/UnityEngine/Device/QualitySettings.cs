@@ -13,6 +13,6 @@ namespace UnityEngine
         public static BlendWeights blendWeights { get; set; } = BlendWeights.TwoBones;
 
         public static int GetQualityLevel() { return s_Level; }
-        public static void SetQualityLevel(int index) { s_Level = Mathf.Clamp(index, 0, names.Length - 1); }
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_Level = Mathf.Clamp(index, 0, names.Length - 1); }
     }
 }
