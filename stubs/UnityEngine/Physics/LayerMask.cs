@@ -8,7 +8,7 @@ namespace UnityEngine
         static readonly System.Collections.Generic.List<string> s_Layers =
             new System.Collections.Generic.List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
 
-        int m_Mask;
+        [SerializeField] int m_Mask;
 
         public int value { get { return m_Mask; } set { m_Mask = value; } }
 
