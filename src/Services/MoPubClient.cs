@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.UI;
 
 namespace Services
 {
