@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using Services;
 using UnityEngine;
+using Zenmetor.Plugins.AInAppPurchase;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 
@@ -12,6 +14,9 @@ using Zenmetor.ContractKiller3.Game.Server;
 public static partial class Env
 {
 	public static StoreRules store;
+	public static Dictionary<string, ReceiptReceivedEventArgs> androidreceipt = new Dictionary<string, ReceiptReceivedEventArgs>();
+	public static FacebookService fb;
+	public static zenmetor.Telbeto.FacebookWrapper fbWrapper;
 
 	public static RealTime realTime;
 	public static PlayTime playTime;

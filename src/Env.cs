@@ -49,6 +49,7 @@ public static partial class Env
 	public static bool isBankOpen;
 	public static bool isVIPText;
 	public static bool isTongue;
+	public static bool facebookInit;
 
 	/// <summary>
 	/// Creates and starts the services and runs the startup operations; Env.Services.cs holds
