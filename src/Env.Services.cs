@@ -15,6 +15,7 @@ public static partial class Env
 {
 	public static StoreRules store;
 	public static Dictionary<string, ReceiptReceivedEventArgs> androidreceipt = new Dictionary<string, ReceiptReceivedEventArgs>();
+	public static Player player;
 	public static FacebookService fb;
 	public static zenmetor.Telbeto.FacebookWrapper fbWrapper;
 
@@ -207,6 +208,8 @@ public static partial class Env
 	{
 		serverTime.UpdateServerTime(response.serverTime);
 		play.AssignGameState(response.data);
+		player = new Player();
+		player.Init(play.reference, play.rules.gameState);
 		flags.Set(EnvFlags.PlayStateLoaded);
 		flags.Set(EnvFlags.SessionStarted);
 		Debug.Log("Env: game state loaded, tutorial step " + TutorialProps.CurrentStep);
