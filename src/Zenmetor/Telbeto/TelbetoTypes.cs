@@ -7,7 +7,8 @@ namespace zenmetor.Telbeto {
     public enum AuthenticationState {
         AUTHENTICATING,
         ALREADY_AUTHENTICATED,
-        ERROR
+        ERROR,
+        EDGE_SERVER_LOGIN_IN_PROGRESS
     }
 
     public enum CalendarEventState {
@@ -232,10 +233,6 @@ namespace zenmetor.Telbeto {
         FacebookStatus status { get; }
     }
 
-    public interface TelbetoFactory {
-        Telbeto Telbeto { get; }
-    }
-
     /// <summary>
     /// SUCCESS is 0, so a default status reads as success.
     /// </summary>
@@ -270,7 +267,8 @@ namespace zenmetor.Telbeto {
     public enum LoginState {
         LOGIN_IN_PROGRESS,
         ALREADY_LOGGED_IN,
-        ERROR
+        ERROR,
+        STARTED
     }
 
     public enum LoginType {
