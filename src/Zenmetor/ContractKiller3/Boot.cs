@@ -1,9 +1,8 @@
 using UnityEngine;
 using Zenmetor.FPSMemSpy;
-using Zenmetor.ContractKiller3.Analytics;
+using Analytics;
 using System;
 using System.Diagnostics;
-using Zenmetor.Analytics;
 
 namespace Zenmetor.ContractKiller3
 {
