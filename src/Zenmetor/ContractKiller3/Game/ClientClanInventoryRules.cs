@@ -4,7 +4,6 @@ using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.JSON;
 using Zenmetor.Localization;
-using Messenger;
 using zenmetor.Telbeto;
 
 namespace Zenmetor.ContractKiller3.Game

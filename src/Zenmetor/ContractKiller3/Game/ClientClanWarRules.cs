@@ -8,7 +8,6 @@ using Zenmetor.Localization;
 using zenmetor.Telbeto;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.Model.ClanWars;
-using Zenmetor.ContractKiller3.Analytics;
 
 namespace Zenmetor.ContractKiller3.Game
 {

@@ -7,8 +7,6 @@ using Zenmetor.ContractKiller3.ClanWars.Visual;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.Model.ClanWars;
-using Zenmetor.ContractKiller3.Services;
-using Zenmetor.CriticalData;
 using Zenmetor.Localization;
 
 namespace Zenmetor.ContractKiller3.Game

@@ -1,7 +1,6 @@
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.Model.ClanWars;
 using Zenmetor.ContractKiller3.Game.Server.ClanWars.Utils;
-using Zenmetor.ContractKiller3.Model.ClanWars.Utils;
 using Zenmetor.StringInterning;
 using System;
 using System.Collections.Generic;

@@ -28,11 +28,11 @@ namespace Zenmetor.ContractKiller3.Game.Server
 		public class Response : BaseResponse
 		{
 			public string result;
-			public Model.ClanWarState warState;
+			public ClanWarState warState;
 
-			public Model.CellDataMatrixModel warCellData;
-			public Dictionary<string, Model.ClanWarsFightsLog> warFightsLog;
-			public Model.ClanWarEnemyStats warStats;
+			public CellDataMatrixModel warCellData;
+			public Dictionary<string, ClanWarsFightsLog> warFightsLog;
+			public ClanWarEnemyStats warStats;
 			/// <summary>
 			/// Decoded from the reply along with the war data above, so the client can relate the
 			/// war state to server time.

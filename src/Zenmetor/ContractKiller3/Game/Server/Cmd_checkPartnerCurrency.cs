@@ -1,5 +1,5 @@
 using System;
-using Zenmetor.ContractKiller3.Services;
+using Services;
 
 namespace Zenmetor.ContractKiller3.Game.Server
 {

@@ -55,7 +55,7 @@ namespace Zenmetor.ContractKiller3.Game.Server {
 			}
 		}
 
-		public class Response : Cmd.BaseResponse
+		public class Response : BaseResponse
 		{
 			public ContributionResult contributionResult;
 			public DateTime serverTime;

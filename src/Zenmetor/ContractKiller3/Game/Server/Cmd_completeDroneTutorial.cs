@@ -55,7 +55,7 @@ namespace Zenmetor.ContractKiller3.Game.Server {
 			}
 		}
 
-		public class Response : Cmd.BaseResponse
+		public class Response : BaseResponse
 		{
 			/// <summary>
 			/// The default path sets this to "OK"; a decoded reply may carry any other string.

@@ -56,7 +56,7 @@ namespace Zenmetor.ContractKiller3.Game.Server {
 			}
 		}
 
-		public class Response : Cmd.BaseResponse
+		public class Response : BaseResponse
 		{
 			/// <summary>
 			/// Only the default path is known to set this, and it sets it to "OK"; test for other

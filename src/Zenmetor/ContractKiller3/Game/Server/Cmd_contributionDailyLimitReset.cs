@@ -45,7 +45,7 @@ namespace Zenmetor.ContractKiller3.Game.Server {
 			}
 		}
 
-		public class Response : Cmd.BaseResponse
+		public class Response : BaseResponse
 		{
 			/// <summary>
 			/// A false value still arrives as a normal reply, so callers must check this field

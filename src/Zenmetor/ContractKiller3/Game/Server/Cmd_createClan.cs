@@ -55,7 +55,7 @@ namespace Zenmetor.ContractKiller3.Game.Server {
 			}
 		}
 
-		public class Response : Cmd.BaseResponse
+		public class Response : BaseResponse
 		{
 			/// <summary>
 			/// Check this before reading state; on any value other than Success the state field

@@ -58,7 +58,7 @@ namespace Zenmetor.ContractKiller3.Game.Server {
 			}
 		}
 
-		public class Response : Cmd.BaseResponse
+		public class Response : BaseResponse
 		{
 			/// <summary>
 			/// A string returned by the server and passed through without change.

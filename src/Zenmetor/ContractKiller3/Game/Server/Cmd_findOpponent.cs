@@ -55,7 +55,7 @@ namespace Zenmetor.ContractKiller3.Game.Server {
 			}
 		}
 
-		public class Response : Cmd.BaseResponse
+		public class Response : BaseResponse
 		{
 			/// <summary>
 			/// A reply may carry opponent stats, bot data, or lock or ban flags, so check the flags

@@ -45,7 +45,7 @@ namespace Zenmetor.ContractKiller3.Game.Server {
 			public Cmd.Parameters parameters = new Cmd.Parameters();
 		}
 
-		public class Response : Cmd.BaseResponse
+		public class Response : BaseResponse
 		{
 		}
 	}

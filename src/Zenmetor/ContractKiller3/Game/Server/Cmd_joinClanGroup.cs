@@ -1,6 +1,5 @@
 using Services;
 
-using Zenmetor.ContractKiller3.App;
 using Zenmetor.ContractKiller3.Model;
 
 

@@ -1,7 +1,6 @@
 using System;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.JSON;
-using Zenmetor.ContractKiller3.Mail;
 
 
 namespace Zenmetor.ContractKiller3.Game.Server

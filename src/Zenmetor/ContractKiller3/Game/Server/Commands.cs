@@ -1,6 +1,5 @@
 using System;
 using Zenmetor.JSON;
-using Model;
 using System.Collections.Generic;
 using Zenmetor.ContractKiller3.Model;
 namespace Zenmetor.ContractKiller3.Game.Server
@@ -367,10 +366,10 @@ namespace Zenmetor.ContractKiller3.Game.Server
 
     public class ForceClanWarCmdResponse : BaseResponse
     {
-        public Model.ClanWarState warState;
-        public Model.CellDataMatrixModel warCellData;
-        public Dictionary<string, Model.ClanWarsFightsLog> warFightsLog;
-        public Model.ClanWarEnemyStats warStats;
+        public ClanWarState warState;
+        public CellDataMatrixModel warCellData;
+        public Dictionary<string, ClanWarsFightsLog> warFightsLog;
+        public ClanWarEnemyStats warStats;
         public DateTime serverTime;
     }
 
@@ -397,10 +396,10 @@ namespace Zenmetor.ContractKiller3.Game.Server
 
     public class ForceStopClanWarCmdResponse : BaseResponse
     {
-        public Model.ClanWarState warState;
-        public Model.CellDataMatrixModel warCellData;
-        public Dictionary<string, Model.ClanWarsFightsLog> warFightsLog;
-        public Model.ClanWarEnemyStats warStats;
+        public ClanWarState warState;
+        public CellDataMatrixModel warCellData;
+        public Dictionary<string, ClanWarsFightsLog> warFightsLog;
+        public ClanWarEnemyStats warStats;
         public DateTime serverTime;
     }
 
@@ -605,10 +604,10 @@ namespace Zenmetor.ContractKiller3.Game.Server
     public class UpdateClanWarCmdResponse : BaseResponse
     {
         public UpdateClanWarStatus status;
-        public Model.ClanWarState warState;
-        public Model.CellDataMatrixModel warCellData;
-        public Dictionary<string, Model.ClanWarsFightsLog> warFightsLog;
-        public Model.ClanWarEnemyStats warStats;
+        public ClanWarState warState;
+        public CellDataMatrixModel warCellData;
+        public Dictionary<string, ClanWarsFightsLog> warFightsLog;
+        public ClanWarEnemyStats warStats;
         public DateTime serverTime;
     }
 

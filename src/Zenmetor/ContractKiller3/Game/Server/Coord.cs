@@ -3,11 +3,12 @@ using System;
 namespace Zenmetor.ContractKiller3.Game.Server
 {
     /// <summary>
-    /// Row and column of a cell of a clan war field. Its text "row_col" is the key under which
-    /// the clan state keeps a cell's defender and traps; Coord(key) reads it back.
+    /// Row and column of a cell of a clan war field, equal by value. Its text "row_col" is the
+    /// key under which the clan state keeps a cell's defender and traps; Coord(key) reads it back.
+    /// A walker gives null for a neighbour outside the field.
     /// </summary>
     [Serializable]
-    public struct Coord : IEquatable<Coord>
+    public class Coord : IEquatable<Coord>
     {
         private const char SEPARATOR = '_';
 
@@ -29,12 +30,12 @@ namespace Zenmetor.ContractKiller3.Game.Server
 
         public bool Equals(Coord other)
         {
-            return row == other.row && col == other.col;
+            return !ReferenceEquals(other, null) && row == other.row && col == other.col;
         }
 
         public override bool Equals(object obj)
         {
-            return obj is Coord && Equals((Coord) obj);
+            return Equals(obj as Coord);
         }
 
         public override int GetHashCode()
@@ -42,8 +43,8 @@ namespace Zenmetor.ContractKiller3.Game.Server
             return row * 397 ^ col;
         }
 
-        public static bool operator ==(Coord a, Coord b) { return a.Equals(b); }
-        public static bool operator !=(Coord a, Coord b) { return !a.Equals(b); }
+        public static bool operator ==(Coord a, Coord b) { return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b); }
+        public static bool operator !=(Coord a, Coord b) { return !(a == b); }
 
         public override string ToString()
         {

@@ -1,5 +1,5 @@
 using System;
-using Cmd_IAPValidateGSSData = Cmd_IAPValidateGSS.Request.Parameters;
+using Cmd_IAPValidateGSSData = Zenmetor.ContractKiller3.Game.Server.Cmd_IAPValidateGSS.Request.Parameters;
 
 namespace Zenmetor.ContractKiller3.Game.Server
 {
