@@ -1,4 +1,4 @@
-using zenmetor;
+using Telbeto = zenmetor.Telbeto;
 
 namespace Zenmetor.ContractKiller3.AOps
 {
