@@ -81,13 +81,41 @@ namespace Services
                     size = Messages.Count,
                     totalSize = Messages.Count,
                     totalPages = 3,
-                    messages = Messages
+                    messages = new List<MailMessage>(Messages)
                 };
 
                 LangUtils.InvokeEvent(onSucceed, getMailResponse);
             });
         }
 
+
+        protected override void MarkTelbeToMailAsRead(string id, Action<MarkMailAsReadResponse> onSucceed, Action onFail)
+        {
+            SimulateDelay(0.5f, delegate()
+            {
+                MailMessage message = Messages.Find(m => m.id == id);
+                if (message == null)
+                {
+                    LangUtils.InvokeEvent(onFail);
+                    return;
+                }
+                message.isRead = true;
+                LangUtils.InvokeEvent(onSucceed, new MarkMailAsReadResponse() { status = TelbetoResponseStatus.SUCCESS });
+            });
+        }
+
+        protected override void DeleteTelbeToMail(string id, Action<DeleteMailResponse> onSucceed, Action onFail)
+        {
+            SimulateDelay(0.5f, delegate()
+            {
+                if (Messages.RemoveAll(m => m.id == id) == 0)
+                {
+                    LangUtils.InvokeEvent(onFail);
+                    return;
+                }
+                LangUtils.InvokeEvent(onSucceed, new DeleteMailResponse() { status = TelbetoResponseStatus.SUCCESS });
+            });
+        }
 
         /// <summary>
         /// Adds one defense and one attack mail for the same opponent. Only the attack triggers a
