@@ -26,6 +26,10 @@ namespace zenmetor.Telbeto
 		{
 			get
 			{
+				if (_instance == null)
+				{
+					new TelbetoImpl();
+				}
 				return _instance;
 			}
 		}
@@ -164,6 +168,8 @@ namespace zenmetor.Telbeto
 		public abstract SetCurrenciesMessage SetCurrencies(List<Currency> currencies, SetCurrenciesMessage.OnResponse deleg, float? timeoutInSeconds = null);
 		public abstract ValidateInAppPurchaseMessage ValidateInAppPurchase(string receipt, ValidateInAppPurchaseMessage.OnResponse deleg, float? timeoutInSeconds = null);
 
+		public abstract LoginState RegisterEmail(string email, string password, LoginEmailFlow.OnEmailLoginCompleteDelegate onEmailLoginComplete);
+		public abstract LoginState AssociateEmailToAdditionalPlayer(string email, string password, LoginEmailFlow.OnEmailLoginCompleteDelegate onEmailLoginComplete);
 		public abstract GetMyGroupsMessage GetMyGroups(string groupType, GetMyGroupsMessage.OnResponse deleg, float? timeoutInSeconds = null);
 		public abstract GetRandomGroupsMessage GetRandomGroups(string groupType, int groupSizeMin, int groupSizeMax, int maxGroupsReturned, GetRandomGroupsMessage.OnResponse deleg, float? timeoutInSeconds = null);
 		public abstract SearchForGroupsMessage SearchForGroups(SearchForGroupsRequest.SearchType searchType, string searchString, string groupType, int pageSize, int pageIndex, SearchForGroupsMessage.OnResponse deleg, float? timeoutInSeconds = null);
