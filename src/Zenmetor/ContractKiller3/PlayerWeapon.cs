@@ -6,7 +6,7 @@ using UnityEngine;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.SoundManager;
-using PrototypeGame;
+using static Zenmetor.ContractKiller3.PrototypeGame;
 
 namespace Zenmetor.ContractKiller3
 {

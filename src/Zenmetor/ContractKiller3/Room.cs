@@ -62,6 +62,7 @@ namespace Zenmetor.ContractKiller3
 			RoomToNav = Matrix4x4.identity;
 			NavToRoom = Matrix4x4.identity;
 			Level.Instance.Rooms.Add(this);
+			transform.parent = Level.Instance.transform;
 			GameMessenger.Get<MessageDoorOpened>().Subscribe(this);
 		}
 
@@ -73,6 +74,7 @@ namespace Zenmetor.ContractKiller3
 		public void Setup(RoomWaveSetRef waveSet)
 		{
 			_waveSet = waveSet;
+			Level.Instance.SetWaveSet(this, waveSet);
 			_roomRef = Env.play.reference.Get<RoomRef>(waveSet.Room);
 			Nodes = new RoomNodes(gameObject, waveSet.NodeSet);
 		}
