@@ -17,7 +17,7 @@ namespace UnityEngine
         {
             internal MonoBehaviour target;
             internal string method;
-            internal float time, repeatRate;
+            internal float time;
         }
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
@@ -109,9 +109,9 @@ namespace UnityEngine
             Call(b, live ? "OnEnable" : "OnDisable");
         }
 
-        internal static void Invoke(MonoBehaviour target, string method, float time, float repeatRate)
+        internal static void Invoke(MonoBehaviour target, string method, float time)
         {
-            invokes.Add(new Invocation { target = target, method = method, time = Time.time + time, repeatRate = repeatRate });
+            invokes.Add(new Invocation { target = target, method = method, time = Time.time + time });
         }
 
         internal static List<Object> FindAll(Type type, bool includeInactive)
@@ -126,7 +126,7 @@ namespace UnityEngine
             return found;
         }
 
-        internal static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation)
+        internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
         {
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<object, object>();
@@ -144,7 +144,6 @@ namespace UnityEngine
             foreach (var pair in pairs)
                 if (pair.Value is MonoBehaviour b) behaviours.Add(b);
             clone.name = source.name + "(Clone)";
-            if (parent != null) clone.transform.SetParent(parent, false);
             if (position.HasValue) clone.transform.position = position.Value;
             if (rotation.HasValue) clone.transform.rotation = rotation.Value;
             clone.SetActive(source.activeSelf);
@@ -158,7 +157,6 @@ namespace UnityEngine
             var clone = new GameObject(source.name);
             clone.SetActive(false);
             clone.layer = source.layer;
-            clone.tag = source.tag;
             map[source] = clone;
             Transform st = source.transform, ct = clone.transform;
             map[st] = ct;
@@ -183,14 +181,19 @@ namespace UnityEngine
             return clone;
         }
 
-        // The fields the engine serializes: public or marked SerializeField, neither readonly nor NonSerialized,
-        // of a type it can store.
+        static readonly Type[] engineBases = { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(ScriptableObject) };
+
+        // The engine's own components keep all their state; of the game's classes, the fields the engine
+        // serializes: public or marked SerializeField, neither readonly nor NonSerialized, of a type it can store.
         static void CopyFields(object source, object copy, Dictionary<object, object> map)
         {
             map[source] = copy;
-            for (Type t = source.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+            for (Type t = source.GetType(); t != null && Array.IndexOf(engineBases, t) < 0; t = t.BaseType)
+            {
+                bool engine = t.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (Serialized(f) && Storable(f.FieldType)) f.SetValue(copy, CopyValue(f.GetValue(source), map));
+                    if (engine || Serialized(f) && Storable(f.FieldType)) f.SetValue(copy, CopyValue(f.GetValue(source), map));
+            }
         }
 
         internal static bool Serialized(FieldInfo f)
@@ -210,7 +213,8 @@ namespace UnityEngine
             return t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || (t.Attributes & TypeAttributes.Serializable) != 0;
         }
 
-        // Objects of the copied tree map to their copies, other engine objects are shared, the rest is copied.
+        // Objects of the copied tree map to their copies; arrays, lists and the game's serializable classes are
+        // copied; other values are shared.
         static object CopyValue(object value, Dictionary<object, object> map)
         {
             if (value == null || value is string || value.GetType().IsValueType) return value;
@@ -228,7 +232,9 @@ namespace UnityEngine
                 foreach (object item in list) copy.Add(CopyValue(item, map));
                 return copy;
             }
-            object instance = Activator.CreateInstance(value.GetType(), true);
+            Type type = value.GetType();
+            if (type.Assembly == typeof(object).Assembly || (type.Attributes & TypeAttributes.Serializable) == 0) return value;
+            object instance = Activator.CreateInstance(type, true);
             CopyFields(value, instance, map);
             return instance;
         }
@@ -316,9 +322,7 @@ namespace UnityEngine
             Send("Update");
             foreach (Invocation i in invokes.ToArray())
             {
-                if (i.time > Time.time || !invokes.Contains(i)) continue;
-                if (i.repeatRate < 0f) invokes.Remove(i);
-                else i.time += i.repeatRate;
+                if (i.time > Time.time || !invokes.Remove(i)) continue;
                 Call(i.target, i.method);
             }
             Coroutines.Resume(Coroutines.DueAfterUpdate);
