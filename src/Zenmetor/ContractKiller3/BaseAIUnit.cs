@@ -7,7 +7,6 @@ using Zenmetor.Actor;
 using Zenmetor.CharacterActor;
 using Zenmetor.ContractKiller3.AI;
 using Zenmetor.ContractKiller3.AI.Humanoid;
-using Zenmetor.ContractKiller3.AI.Crowd;
 using Zenmetor.ContractKiller3.StateMachine;
 using Events = Zenmetor.ContractKiller3.StateMachine.Events;
 using Zenmetor.ContractKiller3.SyncPvP;
@@ -78,7 +77,7 @@ public class BaseAIUnit : Unit, Message.ISubscriber, MessageAllertingShout.ISubs
 	private DestructionBehaviour _destructionBehaviour;
 	private ShadowingBehaviour _shadowingBehaviour;
 	private string _nameLid;
-	private SupportDrone _drone = null;
+	private SupportDrone.SupportDrone _drone = null;
 	private int _initialLevel;
 	
 	public override void InitByRef(DefensiveUnitRef unitRef, bool elite) {
@@ -787,7 +786,7 @@ public class BaseAIUnit : Unit, Message.ISubscriber, MessageAllertingShout.ISubs
 			if (id != null && id.Length > 0)
 			{
 				// drone for boss
-				_drone = SupportDrone.Create(SupportDrone.Type.ENEMY_DRONE, this, pvpData.drone_data, pvpData.drone_weapons_data);
+				_drone = SupportDrone.SupportDrone.Create(SupportDrone.SupportDrone.Type.ENEMY_DRONE, this, pvpData.drone_data, pvpData.drone_weapons_data);
 				GameMessenger.Get<UnitSpawnedMessage>().Send(UnitSpawnedMessage.Type.BossDrone, _drone);
 			}
 		}

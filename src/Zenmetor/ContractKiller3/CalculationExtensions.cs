@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Zenmetor.CoverLookup;
-using Zenmetor.CoverSearch;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3{

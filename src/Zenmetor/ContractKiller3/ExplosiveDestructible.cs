@@ -1,4 +1,5 @@
 using UnityEngine;
+using Zenmetor.Destructible;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -3,7 +3,6 @@ using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.Destructible;
-using Logic;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Zenmetor.ContractKiller3.Model;
-using ContractKiller3;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -1,6 +1,5 @@
 using System;
 using Zenmetor.ContractKiller3.Model;
-using ContractKiller3.UI;
 using Zenmetor.Actor;
 
 namespace Zenmetor.ContractKiller3
@@ -96,7 +95,7 @@ namespace Zenmetor.ContractKiller3
             }
         }
 
-        public void OnPlayerMoveToNode( Zenmetor.Actor.PlayerNode node)
+        public void OnPlayerMoveToNode( PlayerNode node)
         {
             GetPlayerController().WeaponController.Fire(false);
             GetState<PlayerStateTransitionToRun>().SetTargetNode( node);

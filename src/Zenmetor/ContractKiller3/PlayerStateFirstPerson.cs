@@ -1,8 +1,5 @@
 using Zenmetor.ContractKiller3.Model;
-using ContractKiller3.UI;
 using Zenmetor.Actor;
-using Zenmetor.ContractKiller3.Weapons;
-using ContractKiller3;
 
 namespace Zenmetor.ContractKiller3
 {
@@ -82,7 +79,7 @@ namespace Zenmetor.ContractKiller3
             }
         }
 
-        public void OnPlayerMoveToNode( Zenmetor.Actor.PlayerNode node)
+        public void OnPlayerMoveToNode( PlayerNode node)
         {
             OnMoveToNode( node);
         }
@@ -220,7 +217,7 @@ namespace Zenmetor.ContractKiller3
             }
         }
         
-        private void OnMoveToNode( Zenmetor.Actor.PlayerNode node)
+        private void OnMoveToNode( PlayerNode node)
         {
             GameMessenger.Get<MessagePlayerCanActivateBomb>().Send( false, false);
             GetState<PlayerStateTransitionToRun>().SetTargetNode( node);

@@ -1,7 +1,8 @@
 using System;
 using Zenmetor.ContractKiller3.Drone;
 using Zenmetor.ContractKiller3.Game.Server;
-using Zenmetor.ContractKiller3.Message;
+using static Zenmetor.ContractKiller3.Message;
+using Zenmetor.Destructible;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.StateMachine;
 using UnityEngine;

@@ -4,7 +4,6 @@ using Zenmetor.Actor;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Destructible;
-using Zenmetor.WeaponSystem;
 
 namespace Zenmetor.ContractKiller3.SupportDrone
 {

@@ -7,7 +7,6 @@ using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Destructible;
 using Zenmetor.SoundManager;
-using Zenmetor.WeaponSystem;
 
 namespace Zenmetor.ContractKiller3.SupportDrone
 {
