@@ -36,6 +36,10 @@ namespace UnityEngine
 
         public int layer { get; set; }
 
+        public string tag { get; set; } = "Untagged";
+
+        public bool CompareTag(string tag) { return this.tag == tag; }
+
         public bool activeSelf { get { return _active; } }
 
         public bool activeInHierarchy

@@ -158,6 +158,7 @@ namespace UnityEngine
             var clone = new GameObject(source.name);
             clone.SetActive(false);
             clone.layer = source.layer;
+            clone.tag = source.tag;
             map[source] = clone;
             Transform st = source.transform, ct = clone.transform;
             map[st] = ct;
