@@ -22,6 +22,10 @@ namespace UnityEngine
 
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 
+        public string tag { get { return owner.tag; } set { owner.tag = value; } }
+
+        public bool CompareTag(string tag) { return owner.tag == tag; }
+
         public Component GetComponent(Type type) { return owner.GetComponent(type); }
 
         public T GetComponent<T>() { return owner.GetComponent<T>(); }

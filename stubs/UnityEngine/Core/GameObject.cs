@@ -36,6 +36,8 @@ namespace UnityEngine
 
         public int layer { get; set; }
 
+        public string tag { get; set; } = "Untagged";
+
         public bool activeSelf { get { return _active; } }
 
         public bool activeInHierarchy
