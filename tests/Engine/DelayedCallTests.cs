@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The engine's loop is one thread, as on the device: tests that run its frames must not run side by side.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Tests.Engine
 {
     // DelayedCall runs the game's delayed actions as coroutines on the player loop.
