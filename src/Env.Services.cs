@@ -19,7 +19,7 @@ public static partial class Env
 	public static FacebookService fb;
 	public static zenmetor.Telbeto.FacebookWrapper fbWrapper;
 
-	public static RealTime realTime;
+	public static Services.RealTime realTime;
 	public static PlayTime playTime;
 	public static ServerTime serverTime;
 	public static StaticData staticData;
@@ -76,7 +76,7 @@ public static partial class Env
 		GameStateFactory.GameStateVersion = props.SKU.Runtime.GameStateVersion;
 		store = new StoreRules();
 
-		realTime = StartupService<RealTime>();
+		realTime = StartupService<Services.RealTime>();
 		playTime = StartupService<PlayTime>();
 		serverTime = StartupService<ServerTime>();
 		staticData = StartupService<StaticData>();
