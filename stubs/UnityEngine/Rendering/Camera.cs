@@ -11,15 +11,13 @@ namespace UnityEngine
 
         public Camera() { s_Cameras.Add(this); }
 
-        // The first enabled camera tagged MainCamera.
+        // The first enabled camera (the engine takes the first tagged MainCamera, a tag set in the scene).
         public static Camera main
         {
             get
             {
                 s_Cameras.RemoveAll(c => c == null);
-                foreach (Camera c in s_Cameras)
-                    if (c.isActiveAndEnabled && c.CompareTag("MainCamera")) return c;
-                return null;
+                return s_Cameras.Find(c => c.isActiveAndEnabled);
             }
         }
         // The camera being rendered now: none, as nothing is rendered.
