@@ -11,13 +11,13 @@ namespace UnityEngine
 
         public Camera() { s_Cameras.Add(this); }
 
-        // The first enabled camera (the engine takes the first tagged MainCamera, a tag set in the scene).
+        // The first enabled camera tagged MainCamera; as no scene sets that tag here, else the first enabled camera.
         public static Camera main
         {
             get
             {
                 s_Cameras.RemoveAll(c => c == null);
-                return s_Cameras.Find(c => c.isActiveAndEnabled);
+                return s_Cameras.Find(c => c.isActiveAndEnabled && c.CompareTag("MainCamera")) ?? s_Cameras.Find(c => c.isActiveAndEnabled);
             }
         }
         // The camera being rendered now: none, as nothing is rendered.
