@@ -6,7 +6,6 @@ using Zenmetor.ContractKiller3.Facebook;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.MobileDevice;
 using Zenmetor;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.Platform;

@@ -5,7 +5,6 @@ using Zenmetor;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.Native;
 
 namespace Zenmetor.ContractKiller3
 {

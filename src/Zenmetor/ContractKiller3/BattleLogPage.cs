@@ -8,7 +8,6 @@ using Zenmetor.Localization;
 using Zenmetor.ContractKiller3;
 using Zenmetor.JSON;using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.Native;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -1,7 +1,6 @@
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ZenmetorAnalytic;
 using Zenmetor.ZenmetorAnalytic.Facebook;
-using Zenmetor.ZenmetorPush.Unity;
 using Zenmetor.Localization;
 
 namespace Zenmetor.ContractKiller3

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Zenmetor.IAppAds;
 using Zenmetor.UIAnimation;
 using UnityEngine;
 using Zenmetor;
