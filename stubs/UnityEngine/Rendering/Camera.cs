@@ -11,14 +11,14 @@ namespace UnityEngine
 
         public Camera() { s_Cameras.Add(this); }
 
-        // The first enabled camera on an active object (the engine looks for the one tagged MainCamera).
+        // The first enabled camera tagged MainCamera.
         public static Camera main
         {
             get
             {
                 s_Cameras.RemoveAll(c => c == null);
                 foreach (Camera c in s_Cameras)
-                    if (c.enabled && c.gameObject != null) return c;
+                    if (c.isActiveAndEnabled && c.CompareTag("MainCamera")) return c;
                 return null;
             }
         }
