@@ -70,7 +70,7 @@ namespace Zenmetor.ContractKiller3 {
 					PushMessage();
 				}
 			} else {
-				Zenmetor.ContractKiller3.Env.play.ShowInsufficiencyOf(currencyName, false);
+				Env.play.ShowInsufficiencyOf(currencyName, false);
 			}
 		}
 		

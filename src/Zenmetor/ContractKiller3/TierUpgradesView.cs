@@ -10,7 +10,6 @@ namespace Zenmetor.ContractKiller3 {
 	using UIAnimation;
 	using Zenmetor.UIAnimation.Interpolators;
 	using Zenmetor.ContractKiller3.AOps;
-	using Env = Zenmetor.ContractKiller3.Env;
 	using UIUtil = Zenmetor.ContractKiller3.UIUtil;
 
 	/// <summary>

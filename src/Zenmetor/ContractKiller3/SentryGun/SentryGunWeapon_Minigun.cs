@@ -26,7 +26,7 @@ namespace Zenmetor.ContractKiller3.SentryGun
 			silenced = false;		// nevermind
 			// The hit-effect chance follows the environment quality setting, while the rocket
 			// weapon always uses 1.
-			playHitEffectProbability = Zenmetor.ContractKiller3.Env.qualitySettings.Quality.currentQuality.envHitEffectPlayProbability;
+			playHitEffectProbability = Env.qualitySettings.Quality.currentQuality.envHitEffectPlayProbability;
 			_damage = new DamageDescription(initialData.Damage, 1,0,1, initialData.DamageThroughCover, templateRef.is_stun, false, null);
 			// int.MaxValue ammo, so the turret never runs out during a fight.
 			_ammoProvider = new AmmoDurableProvider(int.MaxValue, false);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Zenmetor.ContractKiller3.Environment;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
 

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-using Zenmetor.ContractKiller3.Environment;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Zenmetor.ContractKiller3.Environment;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
 
