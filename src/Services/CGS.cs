@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Zenmetor.AOps;
 using Zenmetor.ContractKiller3.Game.Server;
-using Zenmetor.SREncoding;
-using Zenmetor.Shared.Game.Server;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using System.Linq;
