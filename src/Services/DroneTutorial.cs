@@ -1,6 +1,5 @@
 using System;
 using Zenmetor.ContractKiller3;
-using Services.Utils;
 using UnityEngine;
 
 namespace Services

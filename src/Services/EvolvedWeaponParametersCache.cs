@@ -1,5 +1,5 @@
 using Zenmetor.ContractKiller3;
-using Zenmetor.ContractKiller3.Message;
+using static Zenmetor.ContractKiller3.Message;
 using Zenmetor.ContractKiller3.Model;
 using System.Collections.Generic;
 
