@@ -4,6 +4,7 @@ using System.Xml.Serialization;
 using Zenmetor.AOps;
 using Zenmetor.AOps.Coroutines;
 using Zenmetor.StringInterning;
+using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
 using UnityEngine;
 using Debug = UnityEngine.Debug;

@@ -93,7 +93,7 @@ namespace Services
 			_wantedBoosts = 0;
 		}
 
-		public void OnClanItemAdded(string id, long amount, Game.Server.EventSource eventSource) { }
+		public void OnClanItemAdded(string id, long amount, EventSource eventSource) { }
 
         /// <summary>
         /// The modal wait dialog blocks input until the server replies; the subscription currency
@@ -321,7 +321,7 @@ namespace Services
 
 	public static class PlayTutorial
 	{
-		public static void SetStep(Game.Server.PlayRules rules, TutorialData.Step tutorialStep, bool invokeRules)
+		public static void SetStep(PlayRules rules, TutorialData.Step tutorialStep, bool invokeRules)
 		{
 		    if (invokeRules)
 		    {
@@ -337,7 +337,7 @@ namespace Services
 			});
 		}
 
-		public static void SetPreStepLocal(Game.Server.TutorialData.Step tutorialStep)
+		public static void SetPreStepLocal(TutorialData.Step tutorialStep)
 		{
 		    switch (tutorialStep)
 		    {
@@ -347,7 +347,7 @@ namespace Services
 		    }
 		}
 
-		public static void SetPostStepLocal(Game.Server.TutorialData.Step tutorialStep)
+		public static void SetPostStepLocal(TutorialData.Step tutorialStep)
 		{
 		    switch (tutorialStep)
 		    {

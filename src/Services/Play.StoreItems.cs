@@ -576,20 +576,5 @@ namespace Services
 		{
 			return GetSubscriptionsSubGroup(subRef.group_index).Any(s => IsSubscriptionActive(s));
 		}
-
-		private class ClanWarSeasonPrefsSave
-		{
-			public string rewardId;
-			public long rank;
-			public string eventId;
-		}
-
-		private class PVPEventRewardPrefsSave
-		{
-			public string rewardId;
-			public long rank;
-			public string eventId;
-			public bool isClanEvent;
-		}
 	}
 }

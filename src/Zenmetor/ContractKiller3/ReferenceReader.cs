@@ -63,7 +63,7 @@ namespace Zenmetor.ContractKiller3
                 .Do(op => binaryStream.Dispose())
                 .Chain(op => reference.postLoadProcess())
                 .Chain(op => reference.RefreshEntities())
-                .WithResult((op, op2) => reference);
+                .WithResult((op, op2) => (Reference) reference);
         }
 
         /// <summary>

@@ -7,6 +7,8 @@ namespace Zenmetor.ContractKiller3.Model
 	{
 		None,
 		FullLost,
-		EveryTime
+		EveryTime,
+		energy_full,
+		energy_empty
 	}
 }

@@ -7,6 +7,10 @@ namespace Zenmetor.ContractKiller3.Model
 	{
 		None,
 		Fail,
-		Success
+		Success,
+		mission_all_complete,
+		mission_fail_all,
+		pvp_win,
+		pvp_lose
 	}
 }

@@ -209,7 +209,7 @@ namespace Zenmetor.ContractKiller3.Model
             {
                 // exp is cast to int, so values above int.MaxValue overflow before the level
                 // lookup.
-                Game.Server.LevelData lData = Game.Server.InventoryUtils.SetLevelByExp((int)exp, reference);
+                Game.Server.LevelData lData = InventoryUtils.SetLevelByExp((int)exp, reference);
                 level = lData.level;
                 levelPercent = lData.levelPercent;
             }

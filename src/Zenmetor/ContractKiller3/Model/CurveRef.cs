@@ -24,5 +24,10 @@ namespace Zenmetor.ContractKiller3.Model
             List<Key> keys = RefUtils.ReadAll<Key>(convertedList);
             Curve = new AnimationCurve(keys.ConvertAll(k => new Keyframe(k.time, k.value)).ToArray());
         }
+
+        public float Evaluate(float time)
+        {
+            return Curve.Evaluate(time);
+        }
     }
 }

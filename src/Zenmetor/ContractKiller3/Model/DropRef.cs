@@ -22,6 +22,7 @@ namespace Zenmetor.ContractKiller3.Model
             storeItem = reference.Find<StoreItemRef>(GetOverrideOrDefault("store_item_id", store_item_id));
         }
 
+        public string Get_dropSubGroup() { return GetOverrideOrDefault("dropSubGroup", dropSubGroup); }
         public string Get_dropGroup() { return GetOverrideOrDefault("dropGroup", dropGroup); }
         public bool Get_enabled() { return GetOverrideOrDefault("enabled", enabled); }
         public float Get_weight() { return GetOverrideOrDefault("weight", weight); }

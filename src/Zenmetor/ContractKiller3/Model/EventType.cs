@@ -7,6 +7,7 @@ namespace Zenmetor.ContractKiller3.Model
 	{
 		PVPEvent,
 		PVPBracketEvent,
-		ClanWarsSeasonEvent
+		ClanWarsSeasonEvent,
+		PVPGlobalEvent
 	}
 }

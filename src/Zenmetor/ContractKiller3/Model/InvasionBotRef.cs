@@ -19,6 +19,7 @@ namespace Zenmetor.ContractKiller3.Model
         public float time_to_give_free_in_hours;
 
         public InternedString reward_id_win;
+        public string dropGroup_id;
         public int win_reward_points;
         public int lose_reward_points_per_rocketeer;
         public int lose_reward_points_per_sniper;

@@ -16,7 +16,7 @@ namespace Zenmetor.ContractKiller3.Model
         /// reference dictionary adds a null entry rather than being skipped. A null upgrades
         /// collection gives an empty list.
         /// </summary>
-        public static List<T> GetUpgradesRef<T>(IReference reference, UpgradesData allUpgrades) where T : UpgradeRef
+        public static List<T> GetUpgradesRef<T>(this IReference reference, UpgradesData allUpgrades) where T : UpgradeRef
         {
             if (allUpgrades != null)
             {
@@ -90,7 +90,7 @@ namespace Zenmetor.ContractKiller3.Model
             return baseRef.GetMissionRoomSetType();
         }
 
-        public static List<PlayerWeaponRef> GetListWeaponsOfType(IReference reference, InventoryData inventoryData, WeaponType wType)
+        public static List<PlayerWeaponRef> GetListWeaponsOfType(this IReference reference, InventoryData inventoryData, WeaponType wType)
         {
             List<PlayerWeaponRef> weaponsOfType = new List<PlayerWeaponRef>();
 
@@ -128,7 +128,7 @@ namespace Zenmetor.ContractKiller3.Model
             return bestPweWeaponPower;
         }
 
-        public static UpgradesData GetBaseUpgrades(InventoryData inventoryData)
+        public static UpgradesData GetBaseUpgrades(this InventoryData inventoryData)
         {
             return inventoryData.GetUpgrades(inventoryData.GetEquippedBaseUnitSet());
         }
@@ -409,7 +409,7 @@ namespace Zenmetor.ContractKiller3.Model
         /// <summary>
         /// An empty drone id means no drone and gives 0, as does XP below every visible level.
         /// </summary>
-        public static long GetSupportDronePower(IReference reference, SupportDroneData64 droneData)
+        public static long GetSupportDronePower(this IReference reference, SupportDroneData64 droneData)
         {
             if (string.IsNullOrEmpty(droneData.Id))
             {
@@ -506,7 +506,7 @@ namespace Zenmetor.ContractKiller3.Model
             return bestPwe;
         }
 
-        public static int GetBaseTier(IReference reference, InventoryData inventory)
+        public static int GetBaseTier(this IReference reference, InventoryData inventory)
         {
             return GetBaseTier(reference, inventory.GetUpgrades(inventory.GetEquippedBaseUnitSet()));
         }
@@ -515,7 +515,7 @@ namespace Zenmetor.ContractKiller3.Model
         /// Tier starts at 1 and goes up by the tier upgrade's parameter_value, so with no tier
         /// upgrade saved the tier is 1.
         /// </summary>
-        public static int GetBaseTier(IReference reference, UpgradesData baseUpgrades)
+        public static int GetBaseTier(this IReference reference, UpgradesData baseUpgrades)
         {
             int tier = 1;
             string upgradeId;
@@ -583,7 +583,7 @@ namespace Zenmetor.ContractKiller3.Model
         /// Economy values come from the sub-parameters of the single economy upgrade, not from an
         /// upgrade keyed by this parameter.
         /// </summary>
-        public static double GetEconomyBaseParameter(IReference reference, UpgradeType parameter_type, int tier, UpgradesData baseUpgrades)
+        public static double GetEconomyBaseParameter(this IReference reference, UpgradeType parameter_type, int tier, UpgradesData baseUpgrades)
         {
             double value = GetInitialValue(reference, tier, parameter_type);
 
@@ -607,6 +607,33 @@ namespace Zenmetor.ContractKiller3.Model
             }
 
             return value;
+        }
+
+        /// <summary>
+        /// The base room set group of the highest level whose required upgrades are all among the
+        /// base upgrades; null when no group qualifies.
+        /// </summary>
+        public static string GetCurrentBaseRoomSetGroupId(this IReference reference, UpgradesData baseUpgrades)
+        {
+            BaseRoomSetGroupRef current = null;
+            foreach (var group in reference.GetAll<BaseRoomSetGroupRef>())
+            {
+                if (group.GetRequiredUpgrades().All(u => baseUpgrades.ContainsValue((string) u)) && (current == null || group.level > current.level))
+                {
+                    current = group;
+                }
+            }
+            return current == null ? null : (string) current.id;
+        }
+
+        /// <summary>
+        /// A random base room set of the current group.
+        /// </summary>
+        public static string GetRandomBaseRoomSetId(this IReference reference, UpgradesData baseUpgrades)
+        {
+            string groupId = reference.GetCurrentBaseRoomSetGroupId(baseUpgrades);
+            var roomSet = reference.GetAll<BaseRoomSetRef>().FindAll(r => r.group_id == groupId).GetRandom();
+            return roomSet == null ? null : (string) roomSet.id;
         }
 
         private static double GetInitialValue(IReference reference, int tier, UpgradeType parameter_type)

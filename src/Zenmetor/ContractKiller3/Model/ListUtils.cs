@@ -24,5 +24,13 @@ namespace Zenmetor.ContractKiller3.Model
                 list.Add(default(T));
             }
         }
+
+        /// <summary>
+        /// A random element, or default(T) for an empty list.
+        /// </summary>
+        public static T GetRandom<T>(this List<T> list)
+        {
+            return list.Count == 0 ? default(T) : list[UnityEngine.Random.Range(0, list.Count)];
+        }
     }
 }

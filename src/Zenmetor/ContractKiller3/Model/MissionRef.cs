@@ -18,6 +18,7 @@ namespace Zenmetor.ContractKiller3.Model
         public List<InternedString> pack_id { get; set; }
 
         public MissionType mission_type;
+        public MissionRoomSetType mission_room_set_type;
         public MissionDifficulty difficulty;
         public ObjectiveType objective;
         public string objective_parameter;

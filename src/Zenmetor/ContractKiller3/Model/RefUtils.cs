@@ -15,21 +15,21 @@ namespace Zenmetor.ContractKiller3.Model
         private const char PAIR_SEPARATOR = '-';
         private static readonly char[] HumanListSeparators = { ',', ';' };
 
-        public static string GetString(IReference reference, string id) { return Get<string>(reference, id); }
-        public static int GetInt(IReference reference, string id) { return Get<int>(reference, id); }
-        public static long GetLong(IReference reference, string id) { return Get<long>(reference, id); }
-        public static float GetFloat(IReference reference, string id) { return Get<float>(reference, id); }
-        public static bool GetBool(IReference reference, string id) { return Get<bool>(reference, id); }
+        public static string GetString(this IReference reference, string id) { return Get<string>(reference, id); }
+        public static int GetInt(this IReference reference, string id) { return Get<int>(reference, id); }
+        public static long GetLong(this IReference reference, string id) { return Get<long>(reference, id); }
+        public static float GetFloat(this IReference reference, string id) { return Get<float>(reference, id); }
+        public static bool GetBool(this IReference reference, string id) { return Get<bool>(reference, id); }
 
-        public static string GetStringOrDefault(IReference reference, string id, string defaultValue) { return GetOrDefault(reference, id, defaultValue); }
-        public static int GetIntOrDefault(IReference reference, string id, int defaultValue) { return GetOrDefault(reference, id, defaultValue); }
-        public static long GetLongOrDefault(IReference reference, string id, long defaultValue) { return GetOrDefault(reference, id, defaultValue); }
-        public static float GetFloatOrDefault(IReference reference, string id, float defaultValue) { return GetOrDefault(reference, id, defaultValue); }
-        public static bool GetBoolOrDefault(IReference reference, string id, bool defaultValue) { return GetOrDefault(reference, id, defaultValue); }
+        public static string GetStringOrDefault(this IReference reference, string id, string defaultValue) { return GetOrDefault(reference, id, defaultValue); }
+        public static int GetIntOrDefault(this IReference reference, string id, int defaultValue) { return GetOrDefault(reference, id, defaultValue); }
+        public static long GetLongOrDefault(this IReference reference, string id, long defaultValue) { return GetOrDefault(reference, id, defaultValue); }
+        public static float GetFloatOrDefault(this IReference reference, string id, float defaultValue) { return GetOrDefault(reference, id, defaultValue); }
+        public static bool GetBoolOrDefault(this IReference reference, string id, bool defaultValue) { return GetOrDefault(reference, id, defaultValue); }
 
-        public static List<string> GetListOfString(IReference reference, string id) { return Get<List<string>>(reference, id); }
-        public static List<int> GetListOfInt(IReference reference, string id) { return Get<List<int>>(reference, id); }
-        public static List<float> GetListOfFloat(IReference reference, string id) { return Get<List<float>>(reference, id); }
+        public static List<string> GetListOfString(this IReference reference, string id) { return Get<List<string>>(reference, id); }
+        public static List<int> GetListOfInt(this IReference reference, string id) { return Get<List<int>>(reference, id); }
+        public static List<float> GetListOfFloat(this IReference reference, string id) { return Get<List<float>>(reference, id); }
 
         /// <summary>
         /// A common value that the reference lacks reads as default(T).
@@ -48,7 +48,7 @@ namespace Zenmetor.ContractKiller3.Model
         /// Parses "a-1,b-2,a-3,b-4" into two T with fields a and b. Each pair is split at its first
         /// '-'; a field that the current item already has starts the next item.
         /// </summary>
-        public static List<T> ReadAll<T>(string convertedList) where T : new()
+        public static List<T> ReadAll<T>(this string convertedList) where T : new()
         {
             var result = new List<T>();
             if (string.IsNullOrEmpty(convertedList))

@@ -30,6 +30,7 @@ namespace Zenmetor.ContractKiller3.Model
         public float sale_percent;
         public int order;
         public int priority;
+        public int sale_order;
         public bool hidden;
         public bool coming_soon;
         public bool disable_auto_sorting;
@@ -90,6 +91,7 @@ namespace Zenmetor.ContractKiller3.Model
         public string Get_locked_by_chapter() { return GetOverrideOrDefault("locked_by_chapter", locked_by_chapter); }
         public float Get_timer() { return GetOverrideOrDefault("timer", timer); }
         public int Get_order() { return GetOverrideOrDefault("order", order); }
+        public int Get_sale_order() { return GetOverrideOrDefault("sale_order", sale_order); }
         public int Get_priority() { return GetOverrideOrDefault("priority", priority); }
         public bool Get_hidden() { return GetOverrideOrDefault("hidden", hidden); }
         public bool Get_coming_soon() { return GetOverrideOrDefault("coming_soon", coming_soon); }

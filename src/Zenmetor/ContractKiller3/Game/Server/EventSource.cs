@@ -32,6 +32,10 @@ namespace Zenmetor.ContractKiller3.Game.Server
 		RateMe,
 		Subscription,
 		Invasion,
-		InvasionMilestone
+		InvasionMilestone,
+		PvpEvent,
+		InvasionEvent,
+		EventReward,
+		InvasionEventReward
 	}
 }

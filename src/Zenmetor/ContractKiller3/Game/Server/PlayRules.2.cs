@@ -270,15 +270,15 @@ namespace Zenmetor.ContractKiller3.Game.Server
 			}
 			if (entity is CurrencyRef)
 			{
-				// IAP purchases of currency are always recorded with EventSource.Iap, overriding
+				// IAP purchases of currency are always recorded with EventSource.IAP, overriding
 				// eventSource.
-				AddCurrency(storeItem.Get_amount(), entity.id, fromIap ? EventSource.Iap : eventSource, withAnalytic, sourceOverride);
+				AddCurrency(storeItem.Get_amount(), entity.id, fromIap ? EventSource.IAP : eventSource, withAnalytic, sourceOverride);
 				return true;
 			}
 
 			if (entity is VaultCurrencyPercentRef)
 			{
-				AddCurrency(GetVaultCurrencyPercentAmount(entity as VaultCurrencyPercentRef), _currencyRules.GetVaultCurrency(), fromIap ? EventSource.Iap : eventSource, withAnalytic, sourceOverride);
+				AddCurrency(GetVaultCurrencyPercentAmount(entity as VaultCurrencyPercentRef), _currencyRules.GetVaultCurrency(), fromIap ? EventSource.IAP : eventSource, withAnalytic, sourceOverride);
 				return true;
 			}
 

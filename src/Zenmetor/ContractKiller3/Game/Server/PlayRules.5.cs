@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Analytics;
 using Zenmetor.ContractKiller3.Model;
+using Zenmetor.StringInterning;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3.Game.Server
@@ -760,7 +761,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
                 // The date of the last VIP prize is updated on every VIP call, even when no reward
                 // was given.
                 if (reward != null && reward.amount > 0)
-                    AddCurrencyFromReward(reward, EventSource.Vip, true);
+                    AddCurrencyFromReward(reward, EventSource.VIP, true);
             }
             gameState.PlayerData.lastVipPrize = now;
         }

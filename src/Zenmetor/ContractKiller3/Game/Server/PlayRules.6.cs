@@ -253,7 +253,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 		{
 			long numberRobotokens = RefUtils.GetLongOrDefault(reference, "mdutFreeRobotokens", 1);
 			string currency = (string)_currencyRules.GetRobotokensCurrency().id;
-			ConsumeCurrency(currency, numberRobotokens, false, Zenmetor.ContractKiller3.Model.EventSource.Tutorial);
+			ConsumeCurrency(currency, numberRobotokens, false, EventSource.Tutorial);
 		}
 
 		public void GiveMDUTMysteryBoxReward()
@@ -278,7 +278,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 				case MDUTutorialState.GaveRoboToken:
 					long numberRobotokens = RefUtils.GetLongOrDefault(reference, "mdutFreeRobotokens", 1);
 					string currency = (string)_currencyRules.GetRobotokensCurrency().id;
-					AddCurrency(numberRobotokens, currency, Zenmetor.ContractKiller3.Model.EventSource.Tutorial, true);
+					AddCurrency(numberRobotokens, currency, EventSource.Tutorial, true);
 					break;
 				case MDUTutorialState.MysteryBoxSpun:
 					ConsumeRobotokenForMDUTMysteryBox();
@@ -604,7 +604,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 			if (entityRef is CurrencyRef)
 			{
 				long numberHC = GetHCBonusesForVideoReward(quantity);
-				AddCurrency(numberHC, (string)((CurrencyRef)entityRef).id, Zenmetor.ContractKiller3.Model.EventSource.CVA, true);
+				AddCurrency(numberHC, (string)((CurrencyRef)entityRef).id, EventSource.CVA, true);
 			}
 			else if (entityRef is CVAOfferRef)
 				GetCVAOfferReward(product, now);
@@ -625,7 +625,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 					RewardRef rewardRef = reference.Find<RewardRef>(entityRef.rewardItemId);
 					if (rewardRef != null)
 					{
-						GiveReward(rewardRef, now, Zenmetor.ContractKiller3.Model.EventSource.CVA);
+						GiveReward(rewardRef, now, EventSource.CVA);
 					}
 				}
 				else

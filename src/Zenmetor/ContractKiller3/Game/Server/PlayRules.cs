@@ -737,7 +737,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
         public long GetPowerForOpponentWeapon(PlayerWeaponRef iPowerRef, UpgradesData weaponUpgrades)
         {
             List<UpgradeRef> uRefs = InventoryUtils.GetUpgradesRef<UpgradeRef>(reference, weaponUpgrades);
-            return InventoryUtils.GetPlayerWeaponPower<PlayerWeaponRef>(iPowerRef, uRefs);
+            return InventoryUtils.GetPlayerWeaponPower(iPowerRef, uRefs);
         }
 
         public long GetPowerForMatchLongRange()
