@@ -2,7 +2,6 @@ using Facebook.MiniJSON;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.Language;
 using Zenmetor.Localization;
 using Zenmetor.StringInterning;
 using LitJson;
@@ -90,13 +89,13 @@ namespace Services
 			flag = (flag && RefUtils.GetBoolOrDefault(Env.play.reference, "hc_confirm_enabled", false));
 			return flag && this.GetHcConfirm();
 		}
-		public void TryToBuy(StoreItemRef sItem, string currency, long price, bool askForConversion, Action<StoreItemRef, string, long, bool> buy, Action onFail, bool findingOpponent)
+		public void TryToBuy(StoreItemRef sItem, string currency, long price, bool askForConversion, Action<StoreItemRef, string, long, bool> buy, Action onFail, bool findingOpponent = false)
 		{
 			// The store item's own entity serves as both the buying item and the main item. A null
 			// store item passes nulls through.
 			this.TryToBuy((sItem != null) ? sItem.item : null, (sItem != null) ? sItem.item : null, sItem, currency, price, askForConversion, buy, onFail, findingOpponent);
 		}
-		public void TryToBuy(EntityRef buyingItem, EntityRef mainItem, StoreItemRef sItem, string currency, long price, bool askForConversion, Action<StoreItemRef, string, long, bool> buy, Action onFail, bool findingOpponent)
+		public void TryToBuy(EntityRef buyingItem, EntityRef mainItem, StoreItemRef sItem, string currency, long price, bool askForConversion, Action<StoreItemRef, string, long, bool> buy, Action onFail, bool findingOpponent = false)
 		{
 			if (this.NeedHcConfirmDialog(currency))
 			{

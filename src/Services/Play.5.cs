@@ -169,7 +169,7 @@ namespace Services
 				nickname = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(nickname))
 			}, response =>
 			{
-				if (response.result == Zenmetor.ContractKiller3.Game.Server.Cmd_changeNickname.Result.SUCCESS)
+				if (response.result == Zenmetor.ContractKiller3.Game.Server.Cmd_changeNickname.Response.Code.OK)
 				{
 					rules.ChangeNickname(nickname);
 					zenmetor.Telbeto.Telbeto.Instance.playerInfo.nickName = nickname;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Zenmetor.ContractKiller3.Game.Server;
-using Zenmetor.Debugging;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
 

@@ -83,7 +83,7 @@ namespace Services
 			}
 		}
 
-		private void AddPVPEventRewardToList(string rewardId, long rank, string eventId, bool isClanEvent)
+		private void AddPVPEventRewardToList(string rewardId, long rank, string eventId, bool isClanEvent = false)
 		{
 			string val = PlayerPrefs.GetString(PVP_EVENT_REWARDS_FOR_SHOW);
 			// This is the same format as the clan-war queue, with an extra "isClanEvent-True" or

@@ -6,21 +6,16 @@ using Zenmetor.ContractKiller3.Facebook;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.MobileDevice;
 using Zenmetor;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.Platform;
 using Zenmetor.SoundManager;
-using Zenmetor.ClanWars.Server;
 using Zenmetor.JSON;
 using Zenmetor.ZenmetorAnalytic;
 using Zenmetor.ZenmetorAnalytic.Facebook;
 using Analytics;
 using Zenmetor.Localization;
-using Zenmetor.Services;
-using Zenmetor.ContractKiller3.SegregationTests;
 using Zenmetor.AOps;
-using Zenmetor.EvoSdk;
 using Zenmetor.StringInterning;
 
 namespace Services

@@ -3,7 +3,6 @@ namespace Services
 	using Zenmetor.ContractKiller3;
 	using Zenmetor.ContractKiller3.Model;
 	using Zenmetor.ContractKiller3.Game.Server;
-	using Zenmetor.ContractKiller3.UI.ViewModel;
 	using System.Linq;
 
 	public partial class Play

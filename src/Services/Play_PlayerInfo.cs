@@ -4,7 +4,6 @@ namespace Services
 	using Zenmetor.ContractKiller3;
 	using Zenmetor.ContractKiller3.Model;
 	using Zenmetor.ContractKiller3.Game.Server;
-	using Zenmetor.ContractKiller3.UI.ViewModel;
 	
 	
 	public partial class Play

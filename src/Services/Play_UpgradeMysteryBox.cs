@@ -6,6 +6,7 @@ namespace Services
 	using Zenmetor.ContractKiller3;
 	using Zenmetor.ContractKiller3.Model;
 	using Zenmetor.ContractKiller3.Game.Server;
+	using UnityEngine;
 
 	public partial class Play
 	{

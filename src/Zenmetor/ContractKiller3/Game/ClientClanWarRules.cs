@@ -804,7 +804,7 @@ namespace Zenmetor.ContractKiller3.Game
                         {
                             switch (response.status)
                             {
-                                case Cmd_getClanWarBatlleLog.Response.OK_NO_CLAN:
+                                case Cmd_getClanWarBatlleLog.Status.NOT_IN_CLAN:
                                     // The dialog's OK action forces a clan status refresh, and the
                                     // wait modal is hidden on both the success and the failure
                                     // callback.

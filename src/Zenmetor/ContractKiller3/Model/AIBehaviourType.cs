@@ -8,6 +8,7 @@ namespace Zenmetor.ContractKiller3.Model
 		normal,
 		sniper,
 		rocketeer,
-		juggernaut
+		juggernaut,
+		humanoid
 	}
 }

@@ -16,6 +16,8 @@ namespace Zenmetor.ContractKiller3.Model
 		full_energy_recharger,
 		law_rocket,
 		sticky_grenade,
-		boost
+		boost,
+		EnergyMaxHc,
+		EnergyFullHc
 	}
 }

@@ -10,6 +10,7 @@ namespace Zenmetor.ContractKiller3.Model
         [LocalizableField] public string notEnoughMsgTitle;
         [LocalizableField] public string notEnoughMsgBody;
         public string analyticsSourceKey;
+        public string analyticsBalanceKey;
         public bool trackInAnalytics;
         public double money_coeff;
 

@@ -7,6 +7,9 @@ namespace Zenmetor.ContractKiller3.Model
 	{
 		auto,
 		burst,
-		charge
+		charge,
+		SingleShot,
+		single,
+		semiAuto
 	}
 }

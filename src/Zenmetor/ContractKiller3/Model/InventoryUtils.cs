@@ -36,6 +36,11 @@ namespace Zenmetor.ContractKiller3.Model
             return new List<T>(0);
         }
 
+        public static List<T> GetUpgradesRef<T>(this UpgradesData allUpgrades, IReference reference) where T : UpgradeRef
+        {
+            return GetUpgradesRef<T>(reference, allUpgrades);
+        }
+
         /// <summary>
         /// Picks the parent with the same parameter and tier; returns null when none matches. Every
         /// parent is cast with "as", so a parent of another type would give null here.

@@ -8,6 +8,7 @@ namespace Zenmetor.ContractKiller3.Model
         public LoadingHintMissionType mission_type;
         public LoadingHintMissionDistanceType mission_distance_type;
         public string mission_objective;
+        public float weight = 1;
         [LocalizableField] public string lid_hint;
 
         public ObjectiveType? mission_objective_parsed;

@@ -34,6 +34,16 @@ namespace Zenmetor.ContractKiller3.Model
         public bool block_cva;
         public bool rate_me_trigger;
         public string intro_cut_scene;
+        public int time;
+        public int secondary_time;
+        public int unique_rooms_count;
+        public int enemies_level_min;
+        public int enemies_level_max;
+        public string boss_head;
+        public string boss_body;
+        public string boss_legs;
+        public List<InternedString> boss_mind_ids;
+        public string player_received_damage_curve_id;
 
         public WeaponType weapon_required;
         public long weapon_power_required;
@@ -60,6 +70,8 @@ namespace Zenmetor.ContractKiller3.Model
         public MissionsSetRef missions_set_ref;
         public StoreItemRef weapon_trial_item;
         public List<RoomWaveSetRef> room_wave_sets = new List<RoomWaveSetRef>(0);
+        public List<InternedString> boss_minds = new List<InternedString>(0);
+        public CurveRef player_received_damage_curve_ref;
 
         public bool IsElite
         {
@@ -81,6 +93,8 @@ namespace Zenmetor.ContractKiller3.Model
             location_ref = Find<LocationRef>(location_id);
             icon_ref = Find<MissionIconRef>(icon_id);
             missions_set_ref = Find<MissionsSetRef>(missions_set_id);
+            player_received_damage_curve_ref = Find<CurveRef>(player_received_damage_curve_id);
+            boss_minds = boss_mind_ids ?? new List<InternedString>(0);
 
             room_wave_sets = new List<RoomWaveSetRef>();
             if (room_wave_set_ids != null)

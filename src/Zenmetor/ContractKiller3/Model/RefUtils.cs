@@ -105,6 +105,26 @@ namespace Zenmetor.ContractKiller3.Model
             return reference.Find<UpgradeRef>((InternedString) upgradeId);
         }
 
+        /// <summary>
+        /// Prefab of a drone of the given appearance tag for a navmesh, picked at random among the
+        /// appearances of that tag made for the navmesh or for any; null when there is none.
+        /// </summary>
+        public static string GetDronePrefabForSetting(string appearanceTag, string navmeshId, IReference reference)
+        {
+            var appearance = reference.GetAll<DroneAppearanceRef>()
+                .FindAll(a => a.enemy_appearance_tag == appearanceTag && (string.IsNullOrEmpty(a.navmesh_id) || a.navmesh_id == navmeshId))
+                .GetRandom();
+            return appearance == null ? null : appearance.prefab_id;
+        }
+
+        /// <summary>
+        /// Sentry guns take their prefab from the same appearance rows as drones, by tag.
+        /// </summary>
+        public static string GetSentryGunPrefabForSetting(string appearanceTag, string navmeshId, IReference reference)
+        {
+            return GetDronePrefabForSetting(appearanceTag, navmeshId, reference);
+        }
+
         public static bool IsIAPAvailableForPlatform(IAPRef iap, PlatformType platform)
         {
             return iap.platforms == null || iap.platforms.Count == 0 || iap.platforms.Contains(platform);

@@ -91,6 +91,9 @@ namespace Zenmetor.ContractKiller3.Model
         public string Get_locked_by_chapter() { return GetOverrideOrDefault("locked_by_chapter", locked_by_chapter); }
         public float Get_timer() { return GetOverrideOrDefault("timer", timer); }
         public int Get_order() { return GetOverrideOrDefault("order", order); }
+        public float Get_sale_percent() { return GetOverrideOrDefault("sale_percent", sale_percent); }
+        public string Get_badge_color() { return GetOverrideOrDefault("badge_color", badge_color); }
+        public string Get_badge_text_color() { return GetOverrideOrDefault("badge_text_color", badge_text_color); }
         public int Get_sale_order() { return GetOverrideOrDefault("sale_order", sale_order); }
         public int Get_priority() { return GetOverrideOrDefault("priority", priority); }
         public bool Get_hidden() { return GetOverrideOrDefault("hidden", hidden); }

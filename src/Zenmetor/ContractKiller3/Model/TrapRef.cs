@@ -12,6 +12,7 @@ namespace Zenmetor.ContractKiller3.Model
     {
         public InternedString pack_id { get; set; }
         public string storeBannerPrefab;
+        public int trapSlotId;
         public List<string> evolves = new List<string>(0);
         public List<float> chanceByLevel = new List<float>(0);
         public List<InternedString> gameplay_effect_ids = new List<InternedString>(0);
@@ -19,6 +20,11 @@ namespace Zenmetor.ContractKiller3.Model
         [LocalizableField] public string lid_description_for_enemy;
 
         public List<GameplayEffectRef> gameplayEffects = new List<GameplayEffectRef>(0);
+
+        public List<GameplayEffectRef> effects
+        {
+            get { return gameplayEffects; }
+        }
 
         public override void CacheReference(IReference iReference)
         {

@@ -15,6 +15,8 @@ public enum VoiceoverPlacementType
 	Checkpoint,
 	NewHighScore,
 	Death,
-	TimeUp
+	TimeUp,
+	CheckpointNewRecord,
+	CheckpointNoNewRecord
 }
 }

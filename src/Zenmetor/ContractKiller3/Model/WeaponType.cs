@@ -10,6 +10,16 @@ public enum WeaponType
 	Sniper,
 	Energy,
 	Heavy,
-	LawRocketLauncher
+	LawRocketLauncher,
+	Unknown,
+	ShortRangeGun,
+	LongRangeGun,
+	ShortRangeLauncher,
+	LongRangeLauncher,
+	Infinity,
+	CustomSupportDrone,
+	Instrument,
+	Melee,
+	Grenade
 }
 }

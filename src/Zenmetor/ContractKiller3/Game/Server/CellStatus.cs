@@ -9,6 +9,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 		Available,
 		Fight,
 		Win,
-		Lose
+		Lose,
+		None
 	}
 }

@@ -43,20 +43,20 @@ namespace Zenmetor.ContractKiller3.Game.Server
             get
             {
                 var state = _clanRules.GetClanState();
-                var field = fieldRef;
-                if (state.warCellData == null || state.warCellData.matrix == null || state.warCellData.matrix.Count != field.width * field.height)
+                var map = fieldRef;
+                if (state.warCellData == null || state.warCellData.matrix == null || state.warCellData.matrix.Count != map.width * map.height)
                 {
-                    var cells = new List<ClanWarsCellData>(field.width * field.height);
-                    field.GetWalker().GoThroughAll(cellRef =>
+                    var cells = new List<ClanWarsCellData>(map.width * map.height);
+                    map.GetWalker().GoThroughAll(cellRef =>
                     {
                         var cell = new ClanWarsCellData();
                         cell.init(cellRef.row, cellRef.col);
                         cells.Add(cell);
                         return false;
                     });
-                    state.warCellData = new CellDataMatrixModel(field.height, field.width, cells);
+                    state.warCellData = new CellDataMatrixModel(map.height, map.width, cells);
                 }
-                return new HexagonalFieldWalker<ClanWarsCellData>(state.warCellData, field.orientation);
+                return new HexagonalFieldWalker<ClanWarsCellData>(state.warCellData, map.orientation);
             }
         }
 

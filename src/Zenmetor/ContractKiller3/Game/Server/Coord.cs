@@ -43,6 +43,16 @@ namespace Zenmetor.ContractKiller3.Game.Server
             return row * 397 ^ col;
         }
 
+        public static Coord operator -(Coord a, Coord b)
+        {
+            return new Coord(a.row - b.row, a.col - b.col);
+        }
+
+        public float SqrMagnitude()
+        {
+            return row * row + col * col;
+        }
+
         public static bool operator ==(Coord a, Coord b) { return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b); }
         public static bool operator !=(Coord a, Coord b) { return !(a == b); }
 

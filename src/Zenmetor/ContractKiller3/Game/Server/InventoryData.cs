@@ -610,7 +610,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 			return results;
 		}
 
-		public void ConsumeItem( string id , long count )
+		public void ConsumeItem( string id , long count = 1 )
 		{			
 			// Unlike RemoveCountableItem, this does no bounds check and no removal, so the count
 			// may go to zero or below and stay stored; a missing id throws KeyNotFoundException

@@ -494,7 +494,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 			return resInLowest;
 		}
 
-		public TierCoefficientsRef GetCoeffsByTier(float tier_for_formula)
+		public TierCoefficientsRef GetCoeffsByTier(float tier_for_formula = 1f)
 		{
 			// Picks the entry with the highest tier_for_formula not above the given tier, relying
 			// on GetAllSorted returning ascending order. With no entry at or below the tier, Last

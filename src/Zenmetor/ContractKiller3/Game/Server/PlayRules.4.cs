@@ -411,7 +411,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
                 Env.gameAnalytics.ECO__ITEM_SOURCE(storeItem, EventSource.Game);
         }
 
-        public void AddBoughtCountable(StoreItemRef storeItem, bool withAnalytic, EventSource eventSource, string sourceOverride)
+        public void AddBoughtCountable(StoreItemRef storeItem, bool withAnalytic, EventSource eventSource, string sourceOverride = null)
         {
             string countableItemId = storeItem.item.id;
             AddCountable(countableItemId, storeItem.Get_amount());

@@ -135,7 +135,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 			}
 		}
 
-		public void AddCurrency(long amount, string currency, EventSource source, bool withAnalytic)
+		public void AddCurrency(long amount, string currency, EventSource source, bool withAnalytic = true)
 		{
 			AddCurrency(amount, currency, source, withAnalytic, null);
 		}
@@ -663,7 +663,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 			GetInvasionRules().FinishInvasionEvent();
         }
 
-        public List<PVPEventRewardRef> GetRewardsForEvent(string eventId, string bracketId, bool clanEvent)
+        public List<PVPEventRewardRef> GetRewardsForEvent(string eventId, string bracketId = null, bool clanEvent = false)
         {
             if (!string.IsNullOrEmpty(eventId))
             {
@@ -689,7 +689,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
             return new List<PVPEventRewardRef>();
         }
 
-        public void SetBragData(string opponentId, string mailId, bool onChallenge)
+        public void SetBragData(string opponentId, string mailId, bool onChallenge = false)
         {
             gameState.BragData.opponentId = opponentId;
             gameState.BragData.mailId = mailId;

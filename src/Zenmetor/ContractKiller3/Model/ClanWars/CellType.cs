@@ -8,5 +8,7 @@ public enum CellType
 {
 	Default,
 	Entrance,
-	Empty
+	Empty,
+	CENTER,
+	BASIC
 }
