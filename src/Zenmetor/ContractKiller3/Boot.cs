@@ -1,11 +1,8 @@
 using UnityEngine;
 using Zenmetor.FPSMemSpy;
-using Zenmetor.ContractKiller3.Analytics;
+using Analytics;
 using System;
 using System.Diagnostics;
-using Zenmetor.Plugins.AConnection;
-using Zenmetor.Analytics;
-using Zenmetor.Plugins.AMiscUtils;
 
 namespace Zenmetor.ContractKiller3
 {

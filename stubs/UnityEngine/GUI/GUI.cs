@@ -10,7 +10,7 @@ namespace UnityEngine
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
         public static GUISkin skin
         {
-            get { return s_Skin ?? (s_Skin = new GUISkin()); }
+            get { return s_Skin ?? (s_Skin = ScriptableObject.CreateInstance<GUISkin>()); }
             set { s_Skin = value; }
         }
 

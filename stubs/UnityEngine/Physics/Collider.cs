@@ -4,10 +4,10 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
         public PhysicMaterial sharedMaterial { get; set; }
 
-        public Rigidbody attachedRigidbody { get; set; }
+        // The rigidbody on this object or the nearest parent that has one.
+        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 
         public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }

@@ -1,9 +1,7 @@
 // Stands in for the Unity engine (UnityEngine): see README.md.
 namespace UnityEngine
 {
-    public enum TextureWrapMode
+    public sealed class AudioClip : Object
     {
-        Repeat = 0,
-        Clamp = 1,
     }
 }
