@@ -217,7 +217,9 @@ namespace zenmetor.Telbeto {
         ERROR,
         NOT_STARTED,
         LOGGING_IN,
-        COMPLETE
+        COMPLETE,
+        LOGGED_IN,
+        LOGIN_REQUIRED
     }
 
     /// <summary>
