@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using zenmetor.IO;
 using zenmetor.Telbeto;
 
 namespace Zenmetor.Facebook.Tests
