@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using Services;
 using UnityEngine;
+using Zenmetor.Plugins.AInAppPurchase;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 
@@ -12,6 +14,10 @@ using Zenmetor.ContractKiller3.Game.Server;
 public static partial class Env
 {
 	public static StoreRules store;
+	public static Dictionary<string, ReceiptReceivedEventArgs> androidreceipt = new Dictionary<string, ReceiptReceivedEventArgs>();
+	public static Player player;
+	public static FacebookService fb;
+	public static zenmetor.Telbeto.FacebookWrapper fbWrapper;
 
 	public static RealTime realTime;
 	public static PlayTime playTime;
@@ -202,6 +208,8 @@ public static partial class Env
 	{
 		serverTime.UpdateServerTime(response.serverTime);
 		play.AssignGameState(response.data);
+		player = new Player();
+		player.Init(play.reference, play.rules.gameState);
 		flags.Set(EnvFlags.PlayStateLoaded);
 		flags.Set(EnvFlags.SessionStarted);
 		Debug.Log("Env: game state loaded, tutorial step " + TutorialProps.CurrentStep);

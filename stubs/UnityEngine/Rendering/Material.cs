@@ -6,7 +6,22 @@ namespace UnityEngine
     // Keeps the values set on it; draws nothing.
     public class Material : Object
     {
-        readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
+        Dictionary<string, object> m_Values = new Dictionary<string, object>();
+        Material m_ValuesOwner;
+
+        // A copy made by Instantiate shares the values until it first sets one.
+        Dictionary<string, object> values
+        {
+            get
+            {
+                if (!ReferenceEquals(m_ValuesOwner, this))
+                {
+                    m_Values = new Dictionary<string, object>(m_Values);
+                    m_ValuesOwner = this;
+                }
+                return m_Values;
+            }
+        }
 
         public Material(Shader shader) { this.shader = shader; shaderKeywords = new string[0]; }
         // From a shader's source text: the shader takes the name the text gives it; nothing is compiled.
@@ -21,7 +36,7 @@ namespace UnityEngine
             shader = source.shader;
             name = source.name;
             shaderKeywords = (string[])source.shaderKeywords.Clone();
-            m_Values = new Dictionary<string, object>(source.m_Values);
+            m_Values = source.m_Values;
         }
 
         public Shader shader { get; set; }
@@ -31,11 +46,11 @@ namespace UnityEngine
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
-        public void SetFloat(string name, float value) { m_Values[name] = value; }
-        public void SetColor(string name, Color value) { m_Values[name] = value; }
-        public void SetVector(string name, Vector4 value) { m_Values[name] = value; }
-        public void SetMatrix(string name, Matrix4x4 value) { m_Values[name] = value; }
-        public void SetTexture(string name, Texture value) { m_Values[name] = value; }
+        public void SetFloat(string name, float value) { values[name] = value; }
+        public void SetColor(string name, Color value) { values[name] = value; }
+        public void SetVector(string name, Vector4 value) { values[name] = value; }
+        public void SetMatrix(string name, Matrix4x4 value) { values[name] = value; }
+        public void SetTexture(string name, Texture value) { values[name] = value; }
         public Color GetColor(string name)
         {
             object value;
