@@ -40,3 +40,46 @@ namespace Zenmetor.ContractKiller3
 		}
 	}
 }
+
+namespace Zenmetor.ContractKiller3
+{
+	/// <summary>
+	/// The tutorial's layer of the HUD: the message box, the pointing arrow, the focus, the hands,
+	/// the HUD's tutorial elements and the touch area. It tells the tutorials when it comes and
+	/// goes, so they can use it while it is there.
+	/// </summary>
+	public class TutorialHUD : MonoBehaviour
+	{
+		public GUIMessage Message;
+		public TutorialElements Elements;
+		public TutorialArrow Arrow;
+		public TutorialFocus Focus;
+		public TutorialHands Hands;
+		public TutorialElement TouchInput;
+
+		private ITutorialEntity[] Entities
+		{
+			get { return new ITutorialEntity[] { Message, Elements, Arrow, Focus, Hands }; }
+		}
+
+		private void Start()
+		{
+			foreach (var entity in Entities)
+			{
+				if (entity as Object != null)
+					entity.Activate();
+			}
+			GameMessenger.Get<TutorialHUDStartedMessage>().Send(this);
+		}
+
+		private void OnDestroy()
+		{
+			foreach (var entity in Entities)
+			{
+				if (entity as Object != null)
+					entity.Deactivate();
+			}
+			GameMessenger.Get<TutorialHUDDestroyedMessage>().Send();
+		}
+	}
+}
