@@ -9,7 +9,7 @@ namespace Zenmetor.ContractKiller3
     /// Damage taken by an AI unit ignores the weapon's base damage and uses its human damage, with
     /// a headshot multiplier applied first.
     /// </summary>
-    public class AIDestructible : Destructible
+    public class AIDestructible : Zenmetor.Destructible.Destructible
     {
         public Hitable HeadHitable;
 

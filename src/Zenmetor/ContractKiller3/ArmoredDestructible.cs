@@ -3,7 +3,7 @@ using Zenmetor.Destructible;
 
 namespace Zenmetor.ContractKiller3
 {
-    public class ArmoredDestructible : Destructible 
+    public class ArmoredDestructible : Zenmetor.Destructible.Destructible
     {
         private IArmor _armor;
 

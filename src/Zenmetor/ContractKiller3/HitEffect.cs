@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 using Zenmetor.ObjectCache;
 
@@ -17,8 +18,18 @@ namespace Zenmetor.ContractKiller3
 			if (normal != Vector3.zero)
 				transform.rotation = Quaternion.LookRotation(normal);
 			gameObject.SetActive(true);
-			CancelInvoke();
-			Invoke("Release", lifeTime);
+			if (_releasing != null)
+				StopCoroutine(_releasing);
+			_releasing = StartCoroutine(ReleaseLater());
+		}
+
+		private Coroutine _releasing;
+
+		private IEnumerator ReleaseLater()
+		{
+			yield return new WaitForSeconds(lifeTime);
+			_releasing = null;
+			Release();
 		}
 	}
 }
