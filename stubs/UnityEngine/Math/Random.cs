@@ -28,6 +28,19 @@ namespace UnityEngine
             }
         }
 
+        public static Vector3 onUnitSphere
+        {
+            get
+            {
+                Vector3 p;
+                do
+                {
+                    p = insideUnitSphere;
+                } while (p.sqrMagnitude < 1e-6F);
+                return p.normalized;
+            }
+        }
+
         public static float Range(float min, float max) { return min + (max - min) * value; }
 
         // max is exclusive: [min, max); with min > max it is (max, min].
