@@ -22,7 +22,6 @@ namespace UnityEngine
         public static Color yellow { get { return new Color(1F, 235F / 255F, 4F / 255F, 1F); } }
         public static Color cyan { get { return new Color(0F, 1F, 1F, 1F); } }
         public static Color gray { get { return new Color(.5F, .5F, .5F, 1F); } }
-        public static Color grey { get { return new Color(.5F, .5F, .5F, 1F); } }
         public static Color clear { get { return new Color(0F, 0F, 0F, 0F); } }
 
         public static Color Lerp(Color a, Color b, float t)
