@@ -7,7 +7,6 @@ using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3;
 using zenmetor.Telbeto;
-using com.zenmetor.unityplayer;
 using Zenmetor.Crittercism;
 using Zenmetor.StringInterning;
 

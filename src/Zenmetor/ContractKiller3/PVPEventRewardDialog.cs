@@ -1,5 +1,4 @@
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.Galaxy.GUI;
 using Zenmetor.Localization;
 using System;
 using System.Collections;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameDataEditor;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.Game.Server;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zenmetor.Consoles;
 using Zenmetor.ContractKiller3.Infrastructure.Data;
 using Zenmetor.ContractKiller3.Mind;
 using Zenmetor.ContractKiller3.Model;

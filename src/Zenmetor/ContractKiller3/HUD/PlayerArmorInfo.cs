@@ -1,4 +1,3 @@
-using FlotsamApp;
 
 using UnityEngine;    
 
