@@ -1,15 +1,11 @@
 // Stands in for Photon PUN (PhotonMessageInfo): see README.md.
-/// <summary>Who sent an RPC or a serialized view, and when (PhotonNetwork.time at sending).</summary>
+/// <summary>When an RPC or a serialized view was sent (PhotonNetwork.time at sending).</summary>
 public struct PhotonMessageInfo
 {
-    public readonly PhotonPlayer sender;
     public readonly double timestamp;
-    public readonly PhotonView photonView;
 
-    public PhotonMessageInfo(PhotonPlayer sender, double timestamp, PhotonView view)
+    public PhotonMessageInfo(double timestamp)
     {
-        this.sender = sender;
         this.timestamp = timestamp;
-        photonView = view;
     }
 }

@@ -18,7 +18,7 @@ public static class PhotonNetwork
 
     public static readonly NetworkingPeer networkingPeer = new NetworkingPeer();
 
-    public static readonly PhotonPlayer player = new PhotonPlayer(true, 1);
+    public static readonly PhotonPlayer player = new PhotonPlayer(1);
 
     public static AuthenticationValues AuthValues { get; set; }
 
@@ -89,7 +89,7 @@ public static class PhotonNetwork
     {
         if (!connected || room != null)
             return false;
-        room = new Room(roomName, roomOptions);
+        room = new Room(roomOptions);
         Callback(b => b.OnJoinedRoom());
         return true;
     }

@@ -4,16 +4,13 @@ using ExitGames.Client.Photon;
 /// <summary>A player in the room; offline there is only the local one.</summary>
 public class PhotonPlayer
 {
-    public PhotonPlayer(bool isLocal, int id)
+    public PhotonPlayer(int id)
     {
-        this.isLocal = isLocal;
         ID = id;
         customProperties = new Hashtable();
     }
 
     public int ID { get; private set; }
-
-    public bool isLocal { get; private set; }
 
     public Hashtable customProperties { get; private set; }
 

@@ -19,11 +19,6 @@ public class PhotonStream
         get { return _write; }
     }
 
-    public bool isReading
-    {
-        get { return !_write; }
-    }
-
     public void SendNext(object value)
     {
         _data.Add(value);
@@ -32,10 +27,5 @@ public class PhotonStream
     public object ReceiveNext()
     {
         return _data[_readIndex++];
-    }
-
-    public object[] ToArray()
-    {
-        return _data.ToArray();
     }
 }

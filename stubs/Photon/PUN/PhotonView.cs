@@ -35,7 +35,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
         if (PhotonNetwork.room == null || targetPlayer != PhotonNetwork.player)
             return;
 
-        var info = new PhotonMessageInfo(PhotonNetwork.player, PhotonNetwork.time, this);
+        var info = new PhotonMessageInfo(PhotonNetwork.time);
         foreach (var behaviour in GetComponents<UnityEngine.MonoBehaviour>())
         {
             foreach (var method in behaviour.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))

@@ -5,14 +5,11 @@ using ExitGames.Client.Photon;
 /// <summary>The room the local player is in; offline nobody else ever joins it.</summary>
 public class Room
 {
-    public Room(string name, RoomOptions options)
+    public Room(RoomOptions options)
     {
-        this.name = name;
         maxPlayers = options == null ? 0 : options.MaxPlayers;
         customProperties = new Hashtable();
     }
-
-    public string name { get; private set; }
 
     public int playerCount
     {
