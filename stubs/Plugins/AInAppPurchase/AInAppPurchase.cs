@@ -42,17 +42,14 @@ namespace Zenmetor.Plugins.AInAppPurchase
 
     public enum ResponseStatus
     {
-        OK,
-        FAILED
+        OK
     }
 
     [Flags]
     public enum ItemType
     {
-        Unknown = 0,
         Consumable = 1,
-        NonConsumable = 2,
-        Subscription = 4
+        Subscription = 2
     }
 
     public class Receipt

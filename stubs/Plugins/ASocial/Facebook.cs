@@ -80,9 +80,7 @@ namespace Zenmetor.Plugins.ASocial
     {
         public enum FacebookFeedStatus
         {
-            COMPLETE,
-            CANCELLED,
-            FAILED
+            COMPLETE
         }
 
         private readonly FacebookFeedStatus _status;
@@ -102,9 +100,7 @@ namespace Zenmetor.Plugins.ASocial
     {
         public enum FacebookRequestStatus
         {
-            COMPLETE,
-            CANCELLED,
-            FAILED
+            COMPLETE
         }
 
         private readonly FacebookRequestStatus _status;
