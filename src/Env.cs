@@ -21,7 +21,7 @@ public static partial class Env
 	public static GameProperties props;
 	public static FlagsWrapper<EnvFlags> flags = new FlagsWrapper<EnvFlags>();
 	public static CoroutineStarter coroutineStarter = new CoroutineStarter();
-	public static Ids ids = new Ids();
+	public static IDs ids = new IDs();
 	public static Zenmetor.Crittercism.Crittercism crittercism = new Zenmetor.Crittercism.Crittercism();
 
 	public static string version;
