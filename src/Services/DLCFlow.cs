@@ -3,11 +3,9 @@ using System.Linq;
 using System.Collections.Generic;
 using DLC;
 using Zenmetor.AssetBundles;
-using ContractKiller;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.StringInterning;
-using Assets.Scripts.Gui17.Services.PublishingPlatform;
 using Zenmetor.Localization;
 using System.Collections;
 

@@ -5,7 +5,6 @@ using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.JSON;
 using zenmetor.Telbeto;
-using Zenmetor.ContractKiller3.Multiplayer;
 namespace Services
 {
 public class Events : Service, MessageMailReceived.ISubscriber

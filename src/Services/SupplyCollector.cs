@@ -1,8 +1,6 @@
-using Zenmetor.ContractKiller3.Game.Gameplay.Entity;
 using Zenmetor.ContractKiller3.Model;
 using UnityEngine;
 using Zenmetor.ContractKiller3;
-using Zenmetor.ContractKiller3.Utils;
 using Services;
 
 namespace Services

@@ -1,7 +1,6 @@
 using Zenmetor.AOps;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.SyncPvP;
-using Zenmetor.ContractKiller3.SyncPvP.Web;
 using UnityEngine;
 
 namespace Services
