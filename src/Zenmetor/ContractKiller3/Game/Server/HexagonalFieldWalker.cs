@@ -137,7 +137,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 				}
 				if (action(neighbour))
 				{
-					TraverseNeighboursRecursive(neighbour.ToCoord(), filter, action);
+					TraverseNeighboursRecursive(new Coord(neighbour.row, neighbour.col), filter, action);
 				}
 			}
 		}
