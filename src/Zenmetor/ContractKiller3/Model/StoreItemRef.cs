@@ -78,7 +78,7 @@ namespace Zenmetor.ContractKiller3.Model
         public override void Refresh()
         {
             base.Refresh();
-            item = reference.Find<EntityRef>(Get_item_id());
+            item = InternedString.IsNullOrEmpty(Get_item_id()) ? null : reference.Find<EntityRef>(Get_item_id());
             category = string.IsNullOrEmpty(Get_category_id()) ? null : reference.Find<CategoryRef>((InternedString) Get_category_id());
             craftRecipe = string.IsNullOrEmpty(Get_recipe_id()) ? null : reference.Find<CraftRecipeRef>((InternedString) Get_recipe_id());
         }
