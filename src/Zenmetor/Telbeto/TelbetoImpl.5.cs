@@ -112,7 +112,7 @@ namespace zenmetor.Telbeto
 					onLoginComplete(false);
 					return;
 				}
-				TelbetoInternal.AuthenticateFacebookPlayer(this.loginId, this.facebookWrapper.auth, this.facebookWrapper.id, null, this.gameId, GetPlatform(), this.store, message =>
+				TelbetoInternal.AuthenticateFacebookPlayer(this.loginId, this.facebookWrapper.auth, null, null, this.gameId, GetPlatform(), this.store, message =>
 				{
 					FinishLogin(message.succeeded, LoginType.FACEBOOK, message.response, message.response.playerInfo);
 					onLoginComplete(message.succeeded);
@@ -128,7 +128,7 @@ namespace zenmetor.Telbeto
 				this.loginError = ErrorType.NOT_LOGGED_IN;
 				return LoginState.ERROR;
 			}
-			TelbetoInternal.RegisterFacebookPlayer(this.loginId, this.facebookWrapper.auth, this.facebookWrapper.id, null, this.gameId, message =>
+			TelbetoInternal.RegisterFacebookPlayer(this.loginId, this.facebookWrapper.auth, null, null, this.gameId, message =>
 			{
 				FinishLogin(message.succeeded, LoginType.FACEBOOK, message.response, message.response.playerInfo);
 				onRegisterComplete(message.succeeded);
