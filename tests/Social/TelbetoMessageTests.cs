@@ -23,5 +23,20 @@ namespace Tests.Social
             Assert.Equal(ErrorType.SEND_ERROR, unsent.response.errorType);
             Assert.True(message.ready);
         }
+
+        // A device login with no edge server to reach fails on the client's next update, and says why.
+        [Fact]
+        public void DeviceLoginWithoutAServerFailsAsNotConnected()
+        {
+            Telbeto.Instance.InitTelbeto("game", null, null, null, null, null);
+            bool? loggedIn = null;
+            Assert.Equal(LoginState.LOGIN_IN_PROGRESS, Telbeto.Instance.LogInToTelbeto(ok => loggedIn = ok));
+            for (int i = 0; i < 10 && loggedIn == null; i++)
+                Telbeto.Instance.Think();
+
+            Assert.False(loggedIn);
+            Assert.Equal(ErrorType.NOT_CONNECTED, Telbeto.Instance.loginError);
+            Assert.Equal(LoginType.NONE, Telbeto.Instance.loginType);
+        }
     }
 }
