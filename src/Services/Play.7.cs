@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Zenmetor.ContractKiller3.Game.Server;
-using Zenmetor.Debugging;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
 
@@ -93,7 +92,7 @@ namespace Services
 			_wantedBoosts = 0;
 		}
 
-		public void OnClanItemAdded(string id, long amount, Game.Server.EventSource eventSource) { }
+		public void OnClanItemAdded(string id, long amount, EventSource eventSource) { }
 
         /// <summary>
         /// The modal wait dialog blocks input until the server replies; the subscription currency
@@ -321,7 +320,7 @@ namespace Services
 
 	public static class PlayTutorial
 	{
-		public static void SetStep(Game.Server.PlayRules rules, TutorialData.Step tutorialStep, bool invokeRules)
+		public static void SetStep(PlayRules rules, TutorialData.Step tutorialStep, bool invokeRules)
 		{
 		    if (invokeRules)
 		    {
@@ -337,7 +336,7 @@ namespace Services
 			});
 		}
 
-		public static void SetPreStepLocal(Game.Server.TutorialData.Step tutorialStep)
+		public static void SetPreStepLocal(TutorialData.Step tutorialStep)
 		{
 		    switch (tutorialStep)
 		    {
@@ -347,7 +346,7 @@ namespace Services
 		    }
 		}
 
-		public static void SetPostStepLocal(Game.Server.TutorialData.Step tutorialStep)
+		public static void SetPostStepLocal(TutorialData.Step tutorialStep)
 		{
 		    switch (tutorialStep)
 		    {
