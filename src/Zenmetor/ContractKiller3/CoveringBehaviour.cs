@@ -1,7 +1,8 @@
 namespace Zenmetor.ContractKiller3
 {
 	/// <summary>
-	/// Whether the character is hidden behind the cover of the node it stands on.
+	/// Whether the character is hidden behind the cover of the node it stands on (every node the
+	/// player stops at gives cover).
 	/// </summary>
 	public class CoveringBehaviour : Zenmetor.Actor.Actor.Behaviour
 	{
@@ -13,7 +14,7 @@ namespace Zenmetor.ContractKiller3
 				return false;
 			var traveler = actor as IActorTraveler;
 			var node = traveler != null && traveler.travelingBehaviour != null ? traveler.travelingBehaviour.CurrentNode : null;
-			return node != null && node.isCover;
+			return node != null;
 		}
 
 		public void HideInCover()
