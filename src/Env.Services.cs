@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using Services;
 using UnityEngine;
+using Zenmetor.Plugins.AInAppPurchase;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 
@@ -12,8 +14,12 @@ using Zenmetor.ContractKiller3.Game.Server;
 public static partial class Env
 {
 	public static StoreRules store;
+	public static Dictionary<string, ReceiptReceivedEventArgs> androidreceipt = new Dictionary<string, ReceiptReceivedEventArgs>();
+	public static Player player;
+	public static FacebookService fb;
+	public static zenmetor.Telbeto.FacebookWrapper fbWrapper;
 
-	public static RealTime realTime;
+	public static Services.RealTime realTime;
 	public static PlayTime playTime;
 	public static ServerTime serverTime;
 	public static StaticData staticData;
@@ -70,7 +76,7 @@ public static partial class Env
 		GameStateFactory.GameStateVersion = props.SKU.Runtime.GameStateVersion;
 		store = new StoreRules();
 
-		realTime = StartupService<RealTime>();
+		realTime = StartupService<Services.RealTime>();
 		playTime = StartupService<PlayTime>();
 		serverTime = StartupService<ServerTime>();
 		staticData = StartupService<StaticData>();
@@ -202,6 +208,8 @@ public static partial class Env
 	{
 		serverTime.UpdateServerTime(response.serverTime);
 		play.AssignGameState(response.data);
+		player = new Player();
+		player.Init(play.reference, play.rules.gameState);
 		flags.Set(EnvFlags.PlayStateLoaded);
 		flags.Set(EnvFlags.SessionStarted);
 		Debug.Log("Env: game state loaded, tutorial step " + TutorialProps.CurrentStep);

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("UnityPlayer")]
+[assembly: InternalsVisibleTo("Tests")]
 
 namespace UnityEngine
 {
@@ -157,6 +158,7 @@ namespace UnityEngine
             var clone = new GameObject(source.name);
             clone.SetActive(false);
             clone.layer = source.layer;
+            clone.tag = source.tag;
             map[source] = clone;
             Transform st = source.transform, ct = clone.transform;
             map[st] = ct;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Analytics;
 using Zenmetor.ContractKiller3.Model;
+using Zenmetor.StringInterning;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3.Game.Server
@@ -134,7 +135,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 			}
 		}
 
-		public void AddCurrency(long amount, string currency, EventSource source, bool withAnalytic)
+		public void AddCurrency(long amount, string currency, EventSource source, bool withAnalytic = true)
 		{
 			AddCurrency(amount, currency, source, withAnalytic, null);
 		}
@@ -662,7 +663,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 			GetInvasionRules().FinishInvasionEvent();
         }
 
-        public List<PVPEventRewardRef> GetRewardsForEvent(string eventId, string bracketId, bool clanEvent)
+        public List<PVPEventRewardRef> GetRewardsForEvent(string eventId, string bracketId = null, bool clanEvent = false)
         {
             if (!string.IsNullOrEmpty(eventId))
             {
@@ -688,7 +689,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
             return new List<PVPEventRewardRef>();
         }
 
-        public void SetBragData(string opponentId, string mailId, bool onChallenge)
+        public void SetBragData(string opponentId, string mailId, bool onChallenge = false)
         {
             gameState.BragData.opponentId = opponentId;
             gameState.BragData.mailId = mailId;
@@ -760,7 +761,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
                 // The date of the last VIP prize is updated on every VIP call, even when no reward
                 // was given.
                 if (reward != null && reward.amount > 0)
-                    AddCurrencyFromReward(reward, EventSource.Vip, true);
+                    AddCurrencyFromReward(reward, EventSource.VIP, true);
             }
             gameState.PlayerData.lastVipPrize = now;
         }
