@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.PrototypeGame;
+using static Zenmetor.ContractKiller3.PrototypeGame;
 using UnityEngine;
 using UnityEngine.Assertions;
 

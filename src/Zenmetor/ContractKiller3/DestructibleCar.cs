@@ -1,10 +1,8 @@
 using System;
 using UnityEngine;
-using Env;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Destructible;
 using Zenmetor.SoundManager;
-using LevelEditor;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using Zenmetor.SoundManager;
-using Zenmetor.ContractKiller3.Utils;
+using static Zenmetor.ContractKiller3.Utils;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -1,4 +1,4 @@
-using Zenmetor.ContractKiller3.Message;
+using static Zenmetor.ContractKiller3.Message;
 
 namespace Zenmetor.ContractKiller3.SupportDrone
 {

@@ -51,7 +51,7 @@ namespace Zenmetor.ContractKiller3.AI.Humanoid
                         return 3;
                     case AIHumanoidWeaponGrip.Minigun:
                         return 5;
-                    case AIHumanoidWeaponGrip.Rifle:
+                    case AIHumanoidWeaponGrip.AssaultRifle:
                         return 1;
                 }
 
