@@ -266,10 +266,10 @@ namespace Zenmetor.ContractKiller3
     {
         PatchingSchedule<ReferencePatch> patchingSchedule { get; }
         
-        AOps.IOperation postLoadProcess();
+        Zenmetor.AOps.IOperation postLoadProcess();
         void PostLoadProcessInRow();
 
-        AOps.IOperation RefreshEntities();
+        Zenmetor.AOps.IOperation RefreshEntities();
         void RefreshEntitiesInRow();
         
         void ParsePatchingSchedule(System.IO.Stream xmlReferenceOverride);
