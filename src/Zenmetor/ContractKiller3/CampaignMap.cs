@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Zenmetor.ContractKiller3.Model;
 using UnityEngine;
-using Env = Zenmetor.ContractKiller3.Environment;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -7,7 +7,7 @@ using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
 using Zenmetor.StringInterning;
 using Zenmetor.UIAnimation;
-using Zenmetor.UIAnimation.Interpolators;
+using static Zenmetor.UIAnimation.Interpolators;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3

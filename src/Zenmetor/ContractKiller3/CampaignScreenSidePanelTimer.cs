@@ -2,7 +2,7 @@ using System;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
 using Zenmetor.UIAnimation;
-using Zenmetor.UIAnimation.Interpolators;
+using static Zenmetor.UIAnimation.Interpolators;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3

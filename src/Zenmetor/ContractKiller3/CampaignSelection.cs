@@ -1,7 +1,6 @@
 using Zenmetor.UIAnimation;
-using Zenmetor.UIAnimation.Interpolators;
+using static Zenmetor.UIAnimation.Interpolators;
 using UnityEngine;
-using Env = Zenmetor.ContractKiller3.Environment;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -1,5 +1,4 @@
 using Zenmetor.Localization;
-using Env = Zenmetor.ContractKiller3.Environment;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.UIAnimation;
-using Zenmetor.UIAnimation.Interpolators;
+using static Zenmetor.UIAnimation.Interpolators;
 using Zenmetor.Localization;
 
 namespace Zenmetor.ContractKiller3

@@ -6,7 +6,6 @@ using Zenmetor.Localization;
 using Zenmetor.SoundManager;
 using Zenmetor.UIAnimation;
 using UnityEngine;
-using Env = Zenmetor.ContractKiller3.Env;
 using Object = UnityEngine.Object;
 
 namespace Zenmetor.ContractKiller3

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.UIAnimation;
-using Zenmetor.UIAnimation.Interpolators;
+using static Zenmetor.UIAnimation.Interpolators;
 using UnityEngine;
 using Zenmetor.Localization;
 

@@ -20,10 +20,10 @@ namespace Zenmetor.ContractKiller3
         public ClanWarLogPage ClanWarLog;
 
         public GameObject BattleLogBadge;
-        public Zenmetor.Localization.LabelLocalization BattleLogBadgeLabel;
+        public LabelLocalization BattleLogBadgeLabel;
 
         public GameObject ChallengeLogBadge;
-        public Zenmetor.Localization.LabelLocalization ChallengeLogBadgeLabel;
+        public LabelLocalization ChallengeLogBadgeLabel;
 
         public TabButton DefaultSelectedButton;
         private int _initialScrollViewTopOffset;

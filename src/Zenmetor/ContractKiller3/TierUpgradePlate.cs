@@ -9,11 +9,11 @@ namespace Zenmetor.ContractKiller3
         public GameObject AvailableGroup;
         public GameObject LockedGroup;
 
-        public Zenmetor.Localization.LabelLocalization AvailableTitle;
+        public LabelLocalization AvailableTitle;
         public Transform IconOffset;
 
-        public Zenmetor.Localization.LabelLocalization LockedTitle;
-        public Zenmetor.Localization.LabelLocalization LockedInfo;
+        public LabelLocalization LockedTitle;
+        public LabelLocalization LockedInfo;
 
         private PanelBuyButtons _buyButtons;
         private UpgradesScreen _screen;

@@ -8,9 +8,8 @@ namespace Zenmetor.ContractKiller3 {
 	using Zenmetor.AOps;
 	using Game.Server;
 	using UIAnimation;
-	using Zenmetor.UIAnimation.Interpolators;
+	using static Zenmetor.UIAnimation.Interpolators;
 	using Zenmetor.ContractKiller3.AOps;
-	using Env = Zenmetor.ContractKiller3.Env;
 	using UIUtil = Zenmetor.ContractKiller3.UIUtil;
 
 	/// <summary>

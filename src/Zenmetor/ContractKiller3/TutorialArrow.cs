@@ -1,6 +1,6 @@
 using System;
 using Zenmetor.UIAnimation;
-using Zenmetor.UIAnimation.Interpolators;
+using static Zenmetor.UIAnimation.Interpolators;
 using UnityEngine;
 using StringUtils = Zenmetor.ContractKiller3.TextUtils;
 

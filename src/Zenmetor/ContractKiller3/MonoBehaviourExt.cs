@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Zenmetor.ContractKiller3
+{
+	/// <summary>
+	/// Base of the map's behaviours.
+	/// </summary>
+	public class MonoBehaviourExt : MonoBehaviour
+	{
+	}
+}
