@@ -83,7 +83,7 @@ namespace Services
 			}
 		}
 
-		private void AddPVPEventRewardToList(string rewardId, long rank, string eventId, bool isClanEvent)
+		private void AddPVPEventRewardToList(string rewardId, long rank, string eventId, bool isClanEvent = false)
 		{
 			string val = PlayerPrefs.GetString(PVP_EVENT_REWARDS_FOR_SHOW);
 			// This is the same format as the clan-war queue, with an extra "isClanEvent-True" or
@@ -575,21 +575,6 @@ namespace Services
 		public bool IsSubscriptionSubGroupActive(SubscriptionRef subRef)
 		{
 			return GetSubscriptionsSubGroup(subRef.group_index).Any(s => IsSubscriptionActive(s));
-		}
-
-		private class ClanWarSeasonPrefsSave
-		{
-			public string rewardId;
-			public long rank;
-			public string eventId;
-		}
-
-		private class PVPEventRewardPrefsSave
-		{
-			public string rewardId;
-			public long rank;
-			public string eventId;
-			public bool isClanEvent;
 		}
 	}
 }

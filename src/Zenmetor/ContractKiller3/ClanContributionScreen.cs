@@ -1,7 +1,6 @@
 using System;
 using Zenmetor.Localization;
 using Zenmetor.ContractKiller3.Game.Server;
-using Zenmetor.ContractKiller3.clan;
 
 namespace Zenmetor.ContractKiller3
 {

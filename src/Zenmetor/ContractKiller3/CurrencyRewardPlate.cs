@@ -1,6 +1,5 @@
 using UnityEngine;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Network;
 using Zenmetor.Localization;
 
 namespace Zenmetor.ContractKiller3

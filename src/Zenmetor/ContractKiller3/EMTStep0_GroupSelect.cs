@@ -1,6 +1,5 @@
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
-using Zenmetor.Platform.Notifications.IOS;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3

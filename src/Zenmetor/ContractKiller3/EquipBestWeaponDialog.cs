@@ -1,6 +1,5 @@
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
-using NGUIControlsLibrary.Utils;
 using System;
 using System.Collections.Generic;
 

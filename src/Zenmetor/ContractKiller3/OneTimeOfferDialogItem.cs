@@ -1,6 +1,4 @@
-using Zenmetor.Analytics;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.GUI;
 using Zenmetor.Localization;
 using Zenmetor.UIAnimation;
 using System.Linq;

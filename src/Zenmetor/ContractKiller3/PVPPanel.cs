@@ -6,9 +6,7 @@ using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
 using Zenmetor.ContractKiller3.Game;
 using System.Collections.Generic;
-using Zenmetor.ContractKiller3.Game.XP;
 using System.Linq;
-using Zenmetor.ContractKiller3.Model.Invasion;
 using Zenmetor.ContractKiller3;
 
 namespace Zenmetor.ContractKiller3

@@ -2,11 +2,9 @@ using UnityEngine;
 using Zenmetor.ContractKiller3.Model;
 using System;
 using Zenmetor.Localization;
-using Zenmetor.ContractKiller3.Game.Tracking;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.SoundManager;
 using PrototypeGame;
-using Zenmetor.ContractKiller3.Game.Arc;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zenmetor.ContractKiller3.Camera;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.Game;

@@ -24,7 +24,7 @@ namespace UnityEngine
 
         public string tag { get { return owner.tag; } set { owner.tag = value; } }
 
-        public bool CompareTag(string tag) { return owner.tag == tag; }
+        public bool CompareTag(string tag) { return owner.CompareTag(tag); }
 
         public Component GetComponent(Type type) { return owner.GetComponent(type); }
 

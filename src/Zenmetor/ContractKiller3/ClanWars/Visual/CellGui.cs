@@ -129,7 +129,7 @@ namespace Zenmetor.ContractKiller3.ClanWars.Visual
             UpdateViewInstant();
         }
         
-        public UIAnimation AnimateNewSatus(float delaySec = 0.0f)
+        public UIAnimation.UIAnimation AnimateNewSatus(float delaySec = 0.0f)
         {
             if(shown) { return UpdateView(false); }
             
@@ -164,7 +164,7 @@ namespace Zenmetor.ContractKiller3.ClanWars.Visual
             turnHalfAnimation.onComplete += () => UpdateViewInstant(false);
         }
         
-        public UIAnimation ShowWithDelay(float delay)
+        public UIAnimation.UIAnimation ShowWithDelay(float delay)
         {   
             // Returns null when the cell is already shown, so callers must handle a missing
             // animation.
@@ -222,7 +222,7 @@ namespace Zenmetor.ContractKiller3.ClanWars.Visual
         /// Updates view.
         /// </summary>
         /// <param name="instant">If set to <c>true</c> cell will be updated immediately, othervice it will play animation.</param>
-        public UIAnimation UpdateView(bool instant)
+        public UIAnimation.UIAnimation UpdateView(bool instant)
         {
             UpdateVisibility();
             
