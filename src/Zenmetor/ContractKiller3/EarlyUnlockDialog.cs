@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Services;
+using Services;
 using static Zenmetor.ContractKiller3.Utils;
 
 namespace Zenmetor.ContractKiller3

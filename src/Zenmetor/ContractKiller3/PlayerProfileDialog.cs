@@ -4,7 +4,7 @@ using System.Linq;
 using Zenmetor.ContractKiller3.Game;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Services;
+using Services;
 using zenmetor.Telbeto;
 using Zenmetor.Localization;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System.Text;
 using Zenmetor.Localization;
 using UnityEngine;
-using Tooltip = Zenmetor.ContractKiller3.Model.Tooltip;
 using Zenmetor.Plugins.ASocial;
 
 namespace Zenmetor.ContractKiller3

@@ -2,7 +2,6 @@ using Zenmetor.ContractKiller3.Game;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
 using UnityEngine;
-using Component = Zenmetor.ContractKiller3.Model.Component;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -1,5 +1,4 @@
 using NGUIControlsLibrary;
-using Tooltip = Zenmetor.ContractKiller3.Model.Tooltip;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3

@@ -2,7 +2,6 @@ using System.Linq;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
 using UnityEngine;
-using Tooltip = Zenmetor.ContractKiller3.Model.Tooltip;
 using Zenmetor.UIAnimation;
 using System;
 

@@ -4,7 +4,6 @@ using Zenmetor.StringInterning;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
 using UnityEngine;
-using Component = Zenmetor.ContractKiller3.Model.Component;
 using System;
 
 using Object = UnityEngine.Object;

@@ -249,7 +249,7 @@ namespace Zenmetor.ContractKiller3
         /// </summary>
         /// <param name="widget">UIWidget to be evaluated</param>
         /// <returns>Screen rect belonging to the given widget</returns>
-        public static Rect GetWidgetRect(UIWidget widget)
+        public static Rect GetWidgetRect(this UIWidget widget)
         {
             // Takes the world position as scaled by half the UI height, applies the pivot offset
             // in widget units, then scales back.
