@@ -4,11 +4,9 @@ using System.Linq;
 
 using UnityEngine;
 
-using Zenmetor.CodeTimer;
-using Zenmetor.ContractKiller3.Messages;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Services;
-using Zenmetor.ContractKiller3.Utils;
+using Services;
+using static Zenmetor.ContractKiller3.Utils;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -1,4 +1,3 @@
-using Zenmetor.GUI;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Zenmetor.ContractKiller3.Common.Dialogs;
-using Zenmetor.ContractKiller3.Common.LID;
-using Zenmetor.ContractKiller3.Common.Network;
-using Zenmetor.ContractKiller3.Common.Prefs;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.DustGameModels;
 using Zenmetor.ZenmetorAnalytic;
 using Zenmetor.StringInterning;
 using Zenmetor.UIAnimation;

@@ -5,7 +5,7 @@ using System.Linq;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.Localization;
-using Message;
+using static Zenmetor.ContractKiller3.Message;
 
 
 namespace Zenmetor.ContractKiller3

@@ -1,12 +1,8 @@
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Model.Objects.Missions;
 
 using Zenmetor.StringInterning;
-using Zenmetor.Serialization;
-using Zenmetor.Defs;
-using Zenmetor.Localization.Internal;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Zenmetor.DLC;
 using Zenmetor.Facebook;
 using Zenmetor.Plugins.ASocial;
 using Zenmetor.UIAnimation;
