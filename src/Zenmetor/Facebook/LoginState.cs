@@ -7,6 +7,7 @@ public enum LoginState
 {
 	Undefined,
 	InProgress,
+	LoggedOut,
 	LoggedInViaSdk,
 	LoggedIn,
 	Expired
