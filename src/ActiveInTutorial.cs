@@ -1,5 +1,4 @@
 using Zenmetor.ContractKiller3;
-using Zenmetor.ContractKiller3.Property;
 
 /// <summary>
 /// Empty component with no behaviour of its own.

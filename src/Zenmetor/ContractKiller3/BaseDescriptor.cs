@@ -6,7 +6,7 @@ using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Map;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Utils;
+using static Zenmetor.ContractKiller3.Utils;
 using Zenmetor.Localization;
 using Zenmetor.StringInterning;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Zenmetor.ContractKiller3.IAP;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Destructible;
 using Zenmetor.Localization;

@@ -1,4 +1,3 @@
-using Zenmetor.Analytics;
 using Zenmetor.ContractKiller3.Model;
 using zenmetor.Telbeto;
 using System;

@@ -2,7 +2,6 @@ using System;
 using Zenmetor.ContractKiller3.Facebook;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Crittercism;
-using Zenmetor.DLC;
 using Zenmetor.Facebook;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.GUI;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3

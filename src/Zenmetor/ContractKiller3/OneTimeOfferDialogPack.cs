@@ -1,5 +1,4 @@
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.GUI;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Disposable;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;

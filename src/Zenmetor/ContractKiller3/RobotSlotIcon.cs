@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zenmetor.Shop;
 using Zenmetor.StringInterning;
 
 namespace Zenmetor.ContractKiller3

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Zenmetor.AOps;
-using Zenmetor.Shop;
 using Zenmetor.StringInterning;
 
 namespace Zenmetor.ContractKiller3

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Zenmetor.ContractKiller3.Game;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Subsystems;
 using Zenmetor.Localization;
 
 namespace Zenmetor.ContractKiller3

@@ -1,15 +1,11 @@
 namespace Zenmetor.ContractKiller3
 {
-    using ConfigDataModel;
     using DLC;
     using Zenmetor.IAP;
     using Zenmetor.Localization;
-    using Zenmetor.MetagameFramework.MetaContainer.Ref;
     using Zenmetor.UIAnimation;
-    using Helpers;
     using Model;
     using NGUIControlsLibrary;
-    using Profile;
     using System;
     using System.Collections;
     using System.Collections.Generic;

@@ -8,7 +8,7 @@ namespace Zenmetor.ContractKiller3 {
 	using Zenmetor.AOps;
 	using Game.Server;
 	using UIAnimation;
-	using Zenmetor.UIAnimation.Interpolators;
+	using static Zenmetor.UIAnimation.Interpolators;
 	using Zenmetor.ContractKiller3.AOps;
 	using UIUtil = Zenmetor.ContractKiller3.UIUtil;
 

@@ -9,7 +9,6 @@ using Zenmetor.UIAnimation;
 using UnityEngine;
 using Analytics;
 using Zenmetor.ContractKiller3.Analytics;
-using Zenmetor.ContractKiller3.TutorialDialog;
 
 
 namespace Zenmetor.ContractKiller3 {

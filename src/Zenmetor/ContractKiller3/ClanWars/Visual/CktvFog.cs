@@ -25,8 +25,8 @@ namespace Zenmetor.ContractKiller3.ClanWars.Visual
 		public LabelLocalization cellName;
 
 		private FogState _fogState;
-		private UIAnimation _turnOn;
-		private UIAnimation _turnOff;
+		private UIAnimation.UIAnimation _turnOn;
+		private UIAnimation.UIAnimation _turnOff;
 		
 		public void Init(Coord coord)
 		{
