@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using Zenmetor.SocialAPI;
 using zenmetor.Telbeto;
 using Zenmetor.ContractKiller3.Model;
 

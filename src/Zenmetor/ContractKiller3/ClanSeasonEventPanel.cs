@@ -1,5 +1,4 @@
 using System;
-using Common;
 using Zenmetor.ContractKiller3.Model;
 using zenmetor.Telbeto;
 using UnityEngine;

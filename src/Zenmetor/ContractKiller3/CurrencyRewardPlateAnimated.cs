@@ -1,6 +1,4 @@
-using Assets.Scripts.Model;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Network;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Zenmetor.Diagnostics;
 using Zenmetor.Localization;
-using Zenmetor.UI;
 using Zenmetor.UIAnimation;
 using UnityEngine;
-using Zenmetor.Coroutines;
 
 namespace Zenmetor.ContractKiller3
 {

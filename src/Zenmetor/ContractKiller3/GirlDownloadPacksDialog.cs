@@ -1,5 +1,4 @@
 using System;
-using Assets.Packages.LoaderSystem;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.StringInterning;

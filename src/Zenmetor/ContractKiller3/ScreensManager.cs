@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Zenmetor.Localization;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.SoundManager;
-using Zenmetor.ContractKiller3.Messages;
 using Zenmetor.ContractKiller3.Game;
 
 namespace Zenmetor.ContractKiller3

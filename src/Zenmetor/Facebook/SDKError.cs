@@ -1,34 +1,70 @@
 namespace Zenmetor.Facebook
 {
     /// <summary>
-    /// The error a Facebook operation ended with. A network or unknown error leaves the login as it
-    /// is; only an expired session asks for a new login.
+    /// An error of the social SDK or of the game's handling of it; null stands for success.
     /// </summary>
     public class SDKError
     {
-        private SDKError(string message, bool isReloginRequired)
+        public enum Kind
         {
-            this.message = message;
-            this.isReloginRequired = isReloginRequired;
+            Network,
+            Auth,
+            Unknown
         }
+
+        public Kind kind { get; private set; }
 
         public string message { get; private set; }
 
-        public bool isReloginRequired { get; private set; }
+        /// <summary>
+        /// Auth errors mean the session is gone and only a new login helps.
+        /// </summary>
+        public bool isReloginRequired { get { return kind == Kind.Auth; } }
 
-        public static SDKError CreateNetworkError(string message = "Network error")
+        private SDKError(Kind kind, string message)
         {
-            return new SDKError(message, false);
+            this.kind = kind;
+            this.message = message;
+        }
+
+        public static SDKError CreateNetworkError(string message = null)
+        {
+            return new SDKError(Kind.Network, message);
+        }
+
+        public static SDKError CreateAuthError(string message)
+        {
+            return new SDKError(Kind.Auth, message);
         }
 
         public static SDKError CreateUnknownError(string message)
         {
-            return new SDKError(message, false);
+            return new SDKError(Kind.Unknown, message);
+        }
+
+        /// <summary>
+        /// An SDK answer with an error text is an auth error when it says the session or its token
+        /// is gone, else a network error.
+        /// </summary>
+        public static SDKError FromResult(FBResult result)
+        {
+            if (result == null)
+            {
+                return CreateNetworkError();
+            }
+            if (string.IsNullOrEmpty(result.Error))
+            {
+                return null;
+            }
+            string text = result.Error.ToLowerInvariant();
+            return text.Contains("session") || text.Contains("token") || text.Contains("logged")
+                ? CreateAuthError(result.Error)
+                : CreateNetworkError(result.Error);
         }
 
         public override string ToString()
         {
-            return message;
+            return string.Format("{0} error: {1}", kind, message);
         }
     }
 }
