@@ -14,7 +14,7 @@ namespace Zenmetor.ContractKiller3
     /// subscription subgroups is Platinum and index 1 is Gold, matching the State enum values.
     /// </summary>
     public class BankSubscriptionTab : MonoBehaviour
-        , Message<SubscriptionsPurchased>.ISubscriber
+        , MessageSubscriptionsPurchased.ISubscriber
     {
         /// <summary>
         /// Generated benefit plates are named by letter from here, offset by the plates already
@@ -101,7 +101,7 @@ namespace Zenmetor.ContractKiller3
             tabControl.SelectItem(_tabState == State.Platinum ? tabControl.Items[0] : tabControl.Items[1], false);
             _started = true;
 
-            GameMessenger.Get<SubscriptionsPurchased>().Subscribe(this);
+            GameMessenger.Get<MessageSubscriptionsPurchased>().Subscribe(this);
         }
 
         void OnDestroy()

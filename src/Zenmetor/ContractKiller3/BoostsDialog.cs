@@ -9,7 +9,7 @@ namespace Zenmetor.ContractKiller3
     /// inventory count changes elsewhere.
     /// </summary>
     public class BoostsDialog : ModalDialogContent
-        , Message<CountableAmountChanged>.ISubscriber
+        , MessageCountableAmountChanged.ISubscriber
     {
         private const string RESOURCE_PATH = "GUI/Menu/Prefabs/BoostsDialog";
 

@@ -132,12 +132,12 @@ namespace Zenmetor.ContractKiller3
          return !_robotRules.IsSlotUnlocked(slotId);
       }
 
-      public AOps.IFunc<GameObject> GetIcon(InternedString slotId)
+      public Zenmetor.AOps.IFunc<GameObject> GetIcon(InternedString slotId)
       {
          return GetRobotIcon(_robotRules.GetEquippedRobot(slotId));
       }
 
-      public AOps.IFunc<GameObject> GetBanner(InternedString slotId)
+      public Zenmetor.AOps.IFunc<GameObject> GetBanner(InternedString slotId)
       {
          InternedString robotId = _robotRules.GetEquippedRobot(slotId);
          // An empty slot gives no banner and returns null, as GetRobotIcon does.
@@ -232,7 +232,7 @@ namespace Zenmetor.ContractKiller3
          return !InternedString.IsNullOrEmpty(robotId) ? _robotRules.GetCurEvolveRef(robotId).level + 1 : 0;
       }
 
-      public AOps.IFunc<GameObject> GetRobotIcon(InternedString robotId)
+      public Zenmetor.AOps.IFunc<GameObject> GetRobotIcon(InternedString robotId)
       {
          if (InternedString.IsNullOrEmpty(robotId))
          {

@@ -4,7 +4,7 @@ namespace Zenmetor.ContractKiller3.StateMachine
     /// A leaf state of a unit's machine: it drives the unit it was made for and ignores the
     /// events that no transition takes, unless it overrides OnEvent.
     /// </summary>
-    public abstract class BaseSubstate
+    public abstract class BaseSubstate : IDebugInfo
     {
         protected readonly IAIControllable me;
 
@@ -15,6 +15,11 @@ namespace Zenmetor.ContractKiller3.StateMachine
 
         public virtual void OnEvent(object triggeredEvent)
         {
+        }
+
+        public virtual string DebugInfo
+        {
+            get { return string.Empty; }
         }
     }
 }

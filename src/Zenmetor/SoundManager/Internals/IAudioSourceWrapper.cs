@@ -1,0 +1,4 @@
+namespace Zenmetor.SoundManager.Internals {
+    public interface IAudioSourceWrapper {
+    }
+}
