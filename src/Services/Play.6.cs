@@ -12,6 +12,7 @@ using UnityEngine;
 using Action = System.Action;
 using Zenmetor.ContractKiller3.Game;
 using Zenmetor.AOps;
+using Analytics;
 namespace Services
 {
 

@@ -22,7 +22,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.MCP;
 using zenmetor.Telbeto;
 using BackingStore = System.Byte;
 using Bid = System.UInt64;
@@ -49,7 +48,6 @@ using TrapIDType = System.Byte;
 using UpgradeId = System.Byte;
 using WavesType = System.UInt16;
 using UpdatedStates = System.Collections.Generic.Dictionary<zenmetor.Telbeto.DocumentType , zenmetor.Telbeto.TelbetoDocument>;
-using zenmetor.Telbeto.MatchMaking;
 using Zenmetor.StringInterning;
 
 namespace Zenmetor.ContractKiller3.Game.Server

@@ -14,11 +14,9 @@
 	#undef ENABLE_PROFILER
 #endif
 
-using MCP;
 using System;
 using System.Collections.Generic;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.MD5;
 
 using BackingStore = System.Byte;
 using Bid = System.UInt64;
@@ -46,17 +44,13 @@ using upgradeLev = System.Byte;
 using WavesType = System.UInt16;
 using UpdatedStates = System.Collections.Generic.Dictionary<zenmetor.Telbeto.DocumentType , zenmetor.Telbeto.TelbetoDocument>;
 using Generic = System.Collections.Generic;
-using zenmetor.Telbeto.MatchMaking;
 
 using AttackResultType = System.Int32;
 using RandomNoType = System.Int32;
 using SeedType = System.Int32;
 using HealthType = System.Single;
-using Reference = Zenmetor.ContractKiller3.Model.ReferenceManager;
-using Item;
 using LitJson;
 using zenmetor.Telbeto;
-using Zenmetor.GameLib.StateEvents;
 
 namespace Zenmetor.ContractKiller3.Game.Server
 {
