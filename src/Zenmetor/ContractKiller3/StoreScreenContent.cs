@@ -38,7 +38,7 @@ namespace Zenmetor.ContractKiller3
         protected int                   _clanLevel          = 0;
         private StoreBuyButton          _iapButton          = null;
         private bool                    _active             = false;
-        private DLC.AssetBundlePack.Status _bundleStatus;
+        private AssetBundlePack.Status _bundleStatus;
         /// <summary>
         /// The override actions are one-shot: each is cleared right after it fires, so the next
         /// press falls back to the normal handler unless it is set again.
@@ -70,7 +70,7 @@ namespace Zenmetor.ContractKiller3
         /// Clear runs before the fields are overwritten, so a subclass can still see the previous
         /// item in _storeItem while it gets the next one as its argument.
         /// </summary>
-        public override void Init(StoreItemRef item, DLC.AssetBundlePack.Status status, Action onRefreshInvoked, Action<StoreItemRef> onReopenInvoked)
+        public override void Init(StoreItemRef item, AssetBundlePack.Status status, Action onRefreshInvoked, Action<StoreItemRef> onReopenInvoked)
         {
             Clear(item);
             _storeItem          = item;
