@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using static AJavaTools;
+using Analytics;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Facebook;
 using Zenmetor.ContractKiller3.Game.Server;

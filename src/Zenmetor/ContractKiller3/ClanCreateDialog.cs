@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Zenmetor.Localization;
-using Zenmetor.ContractKiller3.Analytics;
 using Zenmetor.ContractKiller3.Game.Server;
 using zenmetor.Telbeto;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using Zenmetor.Localization;
 using Zenmetor.UIAnimation;
-using Zenmetor.ContractKiller3.Analytics;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 using Services;

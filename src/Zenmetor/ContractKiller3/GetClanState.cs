@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Zenmetor.ContractKiller3.Analytics;
 using Zenmetor.ContractKiller3.Model;
 using zenmetor.Telbeto;
 using Zenmetor.Localization;

@@ -1,4 +1,3 @@
-using Zenmetor.ContractKiller3.Analytics;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;

@@ -1,6 +1,5 @@
 using Zenmetor.UIAnimation;
 using UnityEngine;
-using ProgressionAnalytics;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 

@@ -8,7 +8,6 @@ using Zenmetor.Localization;
 using Zenmetor.UIAnimation;
 using UnityEngine;
 using Analytics;
-using Zenmetor.ContractKiller3.Analytics;
 
 
 namespace Zenmetor.ContractKiller3 {
