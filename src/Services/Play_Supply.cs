@@ -5,7 +5,6 @@ namespace Services
 	using Zenmetor.ContractKiller3;
 	using Zenmetor.ContractKiller3.Model;
 	using Zenmetor.ContractKiller3.Game.Server;
-	using ServerSideData;
 	using UnityEngine;
 
 	public partial class Play

@@ -3,7 +3,6 @@ namespace Services
 	using Zenmetor.StringInterning;
 	using Zenmetor.ContractKiller3;
 	using Zenmetor.ContractKiller3.Model;
-	using ServerSideData;
 	using UnityEngine;
 
 	public partial class Play

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using ConfigBind;
 using Zenmetor.ContractKiller3;
-using Zenmetor.ContractKiller3.Configs;
 using Zenmetor.ContractKiller3.Game.Server;
-using Zenmetor.ContractKiller3.LOC;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.LocalMail;
 using Services;
