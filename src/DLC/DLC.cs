@@ -8,7 +8,6 @@ using Zenmetor.AOps;
 using Zenmetor.Crittercism;
 using Zenmetor.StringInterning;
 using Zenmetor.ContractKiller3;
-using Zenmetor.ContractKiller3.Events;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.PackagesExtensions;
 using UnityEngine;

@@ -8,7 +8,6 @@ using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
 using Zenmetor.Platform;
 using Zenmetor.AssetBundles;
-using Zenmetor.ContractKiller3.CloudData;
 
 namespace Zenmetor.ContractKiller3
 {
