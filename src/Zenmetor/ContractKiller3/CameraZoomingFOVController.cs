@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zenmetor.ContractKiller;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zenmetor.Maze.DataBase;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -1,4 +1,3 @@
-using Zenmetor.ContractKiller;
 using UnityEngine;
 using System;
 

@@ -6,7 +6,6 @@ using Zenmetor.ContractKiller3.AOps;
 using Zenmetor.AOps;
 
 using Zenmetor.ContractKiller3.StateMachine;
-using Zenmetor.ContractKiller3.Nodes;
 
 using Zenmetor.ContractKiller3.HUD;
 using System.Linq;

@@ -1,5 +1,4 @@
 using Zenmetor.Actor;
-using Zenmetor.ContractKiller3.Weapons;
 using Zenmetor.ContractKiller3.Model;
 
 namespace Zenmetor.ContractKiller3

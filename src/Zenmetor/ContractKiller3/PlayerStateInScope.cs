@@ -1,5 +1,4 @@
 using Zenmetor.Actor;
-using Zenmetor.Utils;
 using System;
 using UnityEngine;
 

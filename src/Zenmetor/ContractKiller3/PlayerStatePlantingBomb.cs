@@ -1,6 +1,4 @@
 using UnityEngine;
-using Zenmetor.Mission;
-using Zenmetor.Targets;
 
 namespace Zenmetor.ContractKiller3
 {

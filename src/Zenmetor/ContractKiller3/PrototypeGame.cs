@@ -1,6 +1,4 @@
 using Analytics;
-using Zenmetor.CoreNetflow;
-using Zenmetor.ServiceDirectory;
 using Zenmetor.SoundManager;
 using System;
 using UnityEngine;

@@ -1,7 +1,4 @@
-using Zenmetor.ContractKiller3.Model.Enumerators;
 using UnityEngine;
-using Utility;
-using Resources = Zenmetor.ContractKiller3.Resources.Res;
 using Zenmetor.ContractKiller3.Model;
 
 namespace Zenmetor.ContractKiller3

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Zenmetor.ContractKiller3.Infrastructure.Data;
-using Zenmetor.ContractKiller3.Mind;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.StringInterning;
 

@@ -1,4 +1,3 @@
-using Zenmetor.ContractKiller3.Colorization;
 using Zenmetor.ContractKiller3.Model;
 using UnityEngine;
 

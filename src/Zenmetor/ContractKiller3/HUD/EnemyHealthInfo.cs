@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Zenmetor.Actor.Model;
 using Zenmetor.Actor;
 
 namespace Zenmetor.ContractKiller3.HUD

@@ -1,4 +1,3 @@
-using Zenmetor.ContractKiller3.Colorization;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3.HUD

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Zenmetor.ContractKiller3.Colorization;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3.HUD

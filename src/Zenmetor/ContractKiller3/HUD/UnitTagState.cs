@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Zenmetor.Localization;
-using Core.Utils.Unity;
 using Zenmetor.ContractKiller3.Model;
 
 namespace Zenmetor.ContractKiller3.HUD
