@@ -1,6 +1,5 @@
 namespace Zenmetor.ContractKiller3
 {
-    using UI;
     using System;
     using UnityEngine;
     using Localization;
