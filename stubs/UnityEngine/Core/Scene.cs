@@ -200,7 +200,7 @@ namespace UnityEngine
 
         internal static bool Serialized(FieldInfo f)
         {
-            if (f.IsInitOnly || f.IsNotSerialized) return false;
+            if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
             if (f.IsPublic) return true;
             foreach (CustomAttributeData a in f.CustomAttributes)
                 if (a.AttributeType.Name == "SerializeField") return true;
@@ -212,7 +212,7 @@ namespace UnityEngine
             if (t.IsArray) return Storable(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Storable(t.GetGenericArguments()[0]);
             if (typeof(Delegate).IsAssignableFrom(t) || t.IsInterface || t.IsAbstract && !typeof(Object).IsAssignableFrom(t)) return false;
-            return t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || (t.Attributes & TypeAttributes.Serializable) != 0;
+            return t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.IsDefined(typeof(SerializableAttribute), false);
         }
 
         // Objects of the copied tree map to their copies; arrays, lists and the game's serializable classes are
@@ -235,7 +235,7 @@ namespace UnityEngine
                 return copy;
             }
             Type type = value.GetType();
-            if (type.Assembly == typeof(object).Assembly || (type.Attributes & TypeAttributes.Serializable) == 0) return value;
+            if (type.Assembly == typeof(object).Assembly || !type.IsDefined(typeof(SerializableAttribute), false)) return value;
             object instance = Activator.CreateInstance(type, true);
             CopyFields(value, instance, map);
             return instance;
