@@ -1,6 +1,6 @@
 namespace Zenmetor.ContractKiller3
 {
-    using AOps;
+    using Zenmetor.AOps;
     using System;
     using System.Linq;
     using UnityEngine;
@@ -9,6 +9,7 @@ namespace Zenmetor.ContractKiller3
     using System.Collections.Generic;
     using Zenmetor.AssetBundles;
     using StringInterning;
+    using Model;
 
     public partial class ChapterInfoOverlayPlate : MonoBehaviour
     {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Utils;
+using static Zenmetor.ContractKiller3.Utils;
 
 namespace Zenmetor.ContractKiller3
 {

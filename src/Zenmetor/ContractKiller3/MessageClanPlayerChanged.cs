@@ -1,4 +1,4 @@
-using Zenmetor.ContractKiller3.Services;
+using Services;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -2,7 +2,6 @@ using System;
 using Zenmetor.UIAnimation;
 using static Zenmetor.UIAnimation.Interpolators;
 using UnityEngine;
-using StringUtils = Zenmetor.ContractKiller3.TextUtils;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -29,7 +29,7 @@ namespace Zenmetor.ContractKiller3.AOps
         /// Requires a full Facebook login, logs out of Telbeto if it is not NONE, logs in, then
         /// checks the result is non-null, error-free, successful and of Facebook type.
         /// </summary>
-        public static IFunc<ITelbetoAuthOperationResult> Create(Facebook.IFacebookService fb)
+        public static IFunc<ITelbetoAuthOperationResult> Create(Zenmetor.Facebook.IFacebookService fb)
         {
             return
                 Chaining

@@ -1,6 +1,6 @@
 using Zenmetor.AOps;
 using Zenmetor.ContractKiller3.Game.Server;
-using Zenmetor.ContractKiller3.Services;
+using Services;
 using System.Collections.Generic;
 
 namespace Zenmetor.ContractKiller3.SyncPvP

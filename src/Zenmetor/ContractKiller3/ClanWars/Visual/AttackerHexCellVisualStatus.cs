@@ -1,5 +1,5 @@
 using Zenmetor.ContractKiller3.Game.Server;
-using Zenmetor.ContractKiller3.Model.ClanMemberState;
+using static Zenmetor.ContractKiller3.Model.ClanMemberState;
 using UnityEngine;
 using System;
 
