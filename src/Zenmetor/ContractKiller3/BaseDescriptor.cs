@@ -4,7 +4,6 @@ using System.Linq;
 using Zenmetor;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
-using Zenmetor.ContractKiller3.Map;
 using Zenmetor.ContractKiller3.Model;
 using static Zenmetor.ContractKiller3.Utils;
 using Zenmetor.Localization;

@@ -2,7 +2,7 @@ using System;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
-using PrototypeGame;
+using static Zenmetor.ContractKiller3.PrototypeGame;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3

@@ -1,7 +1,7 @@
 using System;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
-using PrototypeGame;
+using static Zenmetor.ContractKiller3.PrototypeGame;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3

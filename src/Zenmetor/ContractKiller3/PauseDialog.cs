@@ -4,7 +4,7 @@ using System;
 using Zenmetor.Localization;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.SoundManager;
-using PrototypeGame;
+using static Zenmetor.ContractKiller3.PrototypeGame;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Zenmetor.ContractKiller3.Model;
 
 namespace Zenmetor.ContractKiller3.Game.Server
 {
