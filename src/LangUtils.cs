@@ -9,31 +9,31 @@ using System.Linq;
 
 public static class LangUtils {
 	//New overloads for InvokeEvent
-	public static void InvokeEvent(Action del) {
+	public static void InvokeEvent(this Action del) {
 		if (del != null) {
 			del();
 		}
 	}
 	
-	public static void InvokeEvent<T>(Action<T> del, T param) {
+	public static void InvokeEvent<T>(this Action<T> del, T param) {
 		if (del != null) {
 			del(param);
 		}
 	}
 	
-	public static void InvokeEvent<T1, T2>(Action<T1, T2> del, T1 param1, T2 param2) {
+	public static void InvokeEvent<T1, T2>(this Action<T1, T2> del, T1 param1, T2 param2) {
 		if (del != null) {
 			del(param1, param2);
 		}
 	}
 	
-	public static void InvokeEvent<T1, T2, T3>(Action<T1, T2, T3> del, T1 param1, T2 param2, T3 param3) {
+	public static void InvokeEvent<T1, T2, T3>(this Action<T1, T2, T3> del, T1 param1, T2 param2, T3 param3) {
 		if (del != null) {
 			del(param1, param2, param3);
 		} 
 	}
 	
-	public static void InvokeEvent<T1, T2, T3, T4>(Action<T1, T2, T3, T4> del, T1 param1, T2 param2, T3 param3, T4 param4) {
+	public static void InvokeEvent<T1, T2, T3, T4>(this Action<T1, T2, T3, T4> del, T1 param1, T2 param2, T3 param3, T4 param4) {
 		if (del != null) {
 			del(param1, param2, param3, param4);
 		} 
