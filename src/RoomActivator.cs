@@ -23,7 +23,7 @@ public class RoomActivator : MonoBehaviour {
 		// Sent on the first Update so subscribers' Start has already run; activation goes out
 		// before the player-change message.
 		if (!wasActivated) {
-			Room r = GetComponent<Room>();
+			Zenmetor.ContractKiller3.Room r = GetComponent<Zenmetor.ContractKiller3.Room>();
 			GameMessenger.Get <MessageRoomActivated>().Send(r);
 			GameMessenger.Get <MessagePlayerChangedRoom>().Send(r);
 			wasActivated = true;

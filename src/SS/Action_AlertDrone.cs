@@ -26,7 +26,7 @@ namespace SS
 		{
 			// Looks only in the room the protagonist is currently in, so a node in another room is
 			// never found.
-			Room currentRoom = GameplayController.PlayerController.Protagonist.roomBehaviour.CurrentRoom;
+			Zenmetor.ContractKiller3.Room currentRoom = GameplayController.PlayerController.Protagonist.roomBehaviour.CurrentRoom;
 			// Gives the first drone whose current node matches, or null.
 			List<Drone> list = currentRoom.UnitController.Units.FindAll((Unit unit) => unit is Drone).ConvertAll<Drone>((Unit unit) => unit as Drone);
 			foreach (Drone current in list)

@@ -17,7 +17,7 @@ namespace SS
 		}
 		private static SentryGun GetSentryGunOnNode(EnemySpawnNode node)
 		{
-			Room currentRoom = GameplayController.PlayerController.Protagonist.roomBehaviour.CurrentRoom;
+			Zenmetor.ContractKiller3.Room currentRoom = GameplayController.PlayerController.Protagonist.roomBehaviour.CurrentRoom;
 			List<SentryGun> list = currentRoom.UnitController.Units.FindAll((Unit unit) => unit is SentryGun).ConvertAll<SentryGun>((Unit unit) => unit as SentryGun);
 			foreach (SentryGun current in list)
 			{

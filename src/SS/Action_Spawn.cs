@@ -36,11 +36,11 @@ namespace SS
 		{
 			// The root room taken from the first node is not passed on; the spawn uses this
 			// element's Room.
-			Room root = null;
+			Zenmetor.ContractKiller3.Room root = null;
 			// An empty node list skips the room lookup rather than indexing into the list.
 			if (spawnNodes.Count > 0 && spawnNodes[0].ParentRoom != null)
 			{
-				root = spawnNodes[0].ParentRoom.GetComponent<Room>();
+				root = spawnNodes[0].ParentRoom.GetComponent<Zenmetor.ContractKiller3.Room>();
 			}
 			Spawner.Create(enemyTypes, spawnNodes, this.Room, this.SpawnInWarState);
 		}

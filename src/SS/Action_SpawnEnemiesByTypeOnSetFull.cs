@@ -16,7 +16,7 @@ namespace SS
 		protected override void Spawn(List<string> enemyTypes, List<EnemySpawnNode> spawnNodes)
 		{
             // This room value is not passed on; Create receives the action's Room.
-            Room room = spawnNodes.Count > 0 ? spawnNodes[0].ParentRoom.GetComponent<Room>() : null;
+            Zenmetor.ContractKiller3.Room room = spawnNodes.Count > 0 ? spawnNodes[0].ParentRoom.GetComponent<Zenmetor.ContractKiller3.Room>() : null;
 
 			Spawner.Create(enemyTypes,
 				spawnNodes,

@@ -14,7 +14,7 @@ public class Environment : MonoBehaviour, Message.ISubscriber, MessagePlayerChan
 	private bool _messageRoomActivatedSubscribed = false;
 	private bool _messagePlayerChangedRoomSubscribed = false;
 
-	private Room _room;
+	private Zenmetor.ContractKiller3.Room _room;
 
 	private List<Sequence> _sequences;
 	private List<Sequence> _defaultActiveSequences = new List<Sequence>();
@@ -84,7 +84,7 @@ public class Environment : MonoBehaviour, Message.ISubscriber, MessagePlayerChan
 		}		
 	}
 
-	public void OnRoomActivated(Room newRoom) {
+	public void OnRoomActivated(Zenmetor.ContractKiller3.Room newRoom) {
 		// One-shot: after the start action runs, further activations of this room are ignored
 		// until re-enabled.
 		if (newRoom == _room && gameObject.activeInHierarchy) 
@@ -95,7 +95,7 @@ public class Environment : MonoBehaviour, Message.ISubscriber, MessagePlayerChan
 		}
 	}
 
-	public void OnPlayerChangedRoom(Room newRoom) {
+	public void OnPlayerChangedRoom(Zenmetor.ContractKiller3.Room newRoom) {
 		if (newRoom == _room && gameObject.activeInHierarchy ) 
 		{
 			// Sequences are initialised only when the player enters this room, not at scene start.
@@ -106,7 +106,7 @@ public class Environment : MonoBehaviour, Message.ISubscriber, MessagePlayerChan
 	}
 
 	private void StoreCurrentRoom() {
-		_room = Element.FindInParent<Room>(transform);
+		_room = Element.FindInParent<Zenmetor.ContractKiller3.Room>(transform);
 	}
 
 	private void CollectSequences() {

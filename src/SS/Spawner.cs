@@ -58,18 +58,18 @@ namespace SS
         private bool _elite = false;
         private bool _spawnIsActive = true;
 
-        public static void Create(List<string> unitIds, List<EnemySpawnNode> spawnNodes, Room room, bool spawnInWarState)
+        public static void Create(List<string> unitIds, List<EnemySpawnNode> spawnNodes, Zenmetor.ContractKiller3.Room room, bool spawnInWarState)
         {
             Create(unitIds, spawnNodes, room, spawnInWarState, null);
         }
 
-        public static void Create(List<string> unitIds, List<EnemySpawnNode> spawnNodes, Room room, bool spawnInWarState, Action<Unit> onFinishSpawn)
+        public static void Create(List<string> unitIds, List<EnemySpawnNode> spawnNodes, Zenmetor.ContractKiller3.Room room, bool spawnInWarState, Action<Unit> onFinishSpawn)
         {
             Spawner spawner = new GameObject(SPAWNER_NAME).AddComponent<Spawner>();
             spawner.Spawn(unitIds, spawnNodes, room, spawnInWarState, onFinishSpawn);
         }
 
-		public static void Create(List<string> unitIds, List<EnemySpawnNode> spawnNodes, Room room, bool spawnInWarState, bool canUseAbility, bool elite) {
+		public static void Create(List<string> unitIds, List<EnemySpawnNode> spawnNodes, Zenmetor.ContractKiller3.Room room, bool spawnInWarState, bool canUseAbility, bool elite) {
 			Spawner spawner = new GameObject(SPAWNER_NAME).AddComponent<Spawner>();
 			// The override path passes elite and ability flags to the unit controller.
 			spawner._overriden = true;
@@ -138,7 +138,7 @@ namespace SS
             }
         }
 
-        private void Spawn(List<string> unitIds, List<EnemySpawnNode> spawnNodes, Room room, bool spawnInWarState, Action<Unit> onFinishSpawn)
+        private void Spawn(List<string> unitIds, List<EnemySpawnNode> spawnNodes, Zenmetor.ContractKiller3.Room room, bool spawnInWarState, Action<Unit> onFinishSpawn)
         {
             _spawnInWarState = spawnInWarState;
             _unitController = room.UnitController;

@@ -400,8 +400,8 @@ public class BaseAIUnit : Unit, Message.ISubscriber, MessageAllertingShout.ISubs
             return;
         }
 		
-		GameMessenger.Get<UnitSpawnedMessage>().Send(_templateRefs[0].type.Equals("BossPVP") ? UnitSpawnedMessage.Type.BossAI : 
-			UnitSpawnedMessage.Type.BasicAI, this);
+		GameMessenger.Get<UnitSpawnedMessage>().Send(_templateRefs[0].type.Equals("BossPVP") ? UnitSpawnedMessage.Type.Boss : 
+			UnitSpawnedMessage.Type.Enemy, this);
 		
 		base.Activate();
 		
@@ -706,7 +706,7 @@ public class BaseAIUnit : Unit, Message.ISubscriber, MessageAllertingShout.ISubs
             return;
         }
 
-        if (messageType == MessageFinalSequence.Type.Starting && _stateMachine != null)
+        if (messageType == MessageFinalSequence.Type.Started && _stateMachine != null)
         {
             _stateMachine.TriggerEvent(BaseEvent<Events.FinalSequenceStared>.Instance);
         }

@@ -71,7 +71,7 @@ namespace Zenmetor.ContractKiller3
 		{
 			switch(type)
 			{	
-				case MessageFinalSequence.Type.CutsceneStarted:	
+				case MessageFinalSequence.Type.Started:	
 					// Position is saved only on the first start so a repeated start cannot
 					// overwrite the pre-cutscene spot.
 					if(!_synchWithWorldCamera) {	

@@ -40,7 +40,7 @@ namespace Zenmetor.ContractKiller3
 
         /* methods_end */
 
-        public void Explode(Unit target, float damageMultiplier)
+        public void Explode(Unit target, float damageMultiplier = 1f)
         {
             float distance;
             distance = (target.transform.position - base.gameObject.transform.position).magnitude;

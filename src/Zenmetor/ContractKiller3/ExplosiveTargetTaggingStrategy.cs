@@ -94,7 +94,7 @@ namespace Zenmetor.ContractKiller3
 
 		public void OnScriptMessage(MessageScript.Type messageType)
 		{
-			if (messageType == MessageScript.Type.Done && GameplayController.CurrentRoom.IsSniper)
+			if (messageType == MessageScript.Type.WaveKilled && GameplayController.CurrentRoom.IsSniper)
 			{
 				foreach (var explosive in GameplayController.CurrentRoom.UnitController.Explosives)
 				{

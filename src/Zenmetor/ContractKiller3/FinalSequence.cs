@@ -58,7 +58,7 @@ namespace Zenmetor.ContractKiller3
         {
             // A skip counts only on touch release, after the first second, and only while the
             // cutscene is running.
-            if (inputType == MessageTouch.Type.Ended && _started && _finished == false && _timeFromStart > SKIP_TIME && _cutscene != null)
+            if (inputType == MessageTouch.Type.Released && _started && _finished == false && _timeFromStart > SKIP_TIME && _cutscene != null)
             {
 				_cutscene.Terminate(CompleteStatus.Skipped);
 				// Stops any curve-driven tint, then unfades over 0.5 s so the screen does not stay

@@ -71,7 +71,7 @@ namespace Zenmetor.ContractKiller3
 			Env.playTime.ResetTimeScale();
 			if (_globalSettings.pauseMusicOnCutscene)
 			{
-				SoundManager.Instance.PauseSoundSystem(0.5f, AudioType.All_Music);
+				SoundManager.SoundManager.Instance.PauseSoundSystem(0.5f, AudioType.All_Music);
 			}
 
 			// Handler is added on every start, so restarting the same instance stacks handlers;
@@ -178,7 +178,7 @@ namespace Zenmetor.ContractKiller3
 
 					if (!string.IsNullOrEmpty(_globalSettings.soundId))
 					{
-						_sound = SoundManager.Instance.GetEffectInstance(_globalSettings.soundId);
+						_sound = SoundManager.SoundManager.Instance.GetEffectInstance(_globalSettings.soundId);
 						_sound.Play();
 					}
 
@@ -244,7 +244,7 @@ namespace Zenmetor.ContractKiller3
 					}
 					if (_globalSettings.pauseMusicOnCutscene)
 					{
-						SoundManager.Instance.ResumeSoundSystem(0.5f, AudioType.All_Music);
+						SoundManager.SoundManager.Instance.ResumeSoundSystem(0.5f, AudioType.All_Music);
 					}
 					_cutscene.cameraController.SetStandardCamera(true);
 

@@ -12,7 +12,7 @@ namespace Zenmetor.ContractKiller3
 	{
 		public void OnFinalSequence (MessageFinalSequence.Type messageType)
 		{
-			if (messageType != MessageFinalSequence.Type.Initialized)
+			if (messageType != MessageFinalSequence.Type.Started)
 				return;
 			SetHandsActive (false);
 		}

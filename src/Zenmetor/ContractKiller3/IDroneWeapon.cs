@@ -10,7 +10,7 @@ namespace Zenmetor.ContractKiller3
 	{
 		public abstract void Init(DroneRef droneRef);
 
-		public virtual void MakeShotToTarget(Vector3 target, float damageMultiplier)
+		public virtual void MakeShotToTarget(Vector3 target, float damageMultiplier = 1f)
 		{
 			MakeShot((target - firingPosition).normalized, damageMultiplier);
 		}

@@ -29,8 +29,8 @@ namespace Zenmetor.ContractKiller3
         public abstract void SetInitialColdown();
 
         public abstract void Init(SupportDroneWeaponRef weapon, SupportDroneWeaponLevelRef lvl);
-        public abstract void MakeShotToTarget(Vector3 target, float damageMultiplier);
-        public abstract void MakeShotToUnit(Unit target, float damageMultiplier);
+        public abstract void MakeShotToTarget(Vector3 target, float damageMultiplier = 1f);
+        public abstract void MakeShotToUnit(Unit target, float damageMultiplier = 1f);
         /// <summary>
         /// This returns a cosine, so a larger value means a narrower allowed angle.
         /// </summary>

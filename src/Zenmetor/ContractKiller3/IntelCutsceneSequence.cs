@@ -150,7 +150,7 @@ namespace Zenmetor.ContractKiller3
 
 			if (_cutsceneSettings.pauseMusicOnCutscene)
 			{
-				SoundManager.Instance.PauseSoundSystem(0.5f, AudioType.All_Music);
+				SoundManager.SoundManager.Instance.PauseSoundSystem(0.5f, AudioType.All_Music);
 			}
 			onComplete += status =>
             {
@@ -240,7 +240,7 @@ namespace Zenmetor.ContractKiller3
 					
 					if (!string.IsNullOrEmpty(settings.soundId))
 					{
-						_sound = SoundManager.Instance.GetEffectInstance(settings.soundId);
+						_sound = SoundManager.SoundManager.Instance.GetEffectInstance(settings.soundId);
 						_sound.Play();
 					}
 

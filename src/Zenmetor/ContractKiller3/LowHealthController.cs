@@ -26,7 +26,7 @@ namespace Zenmetor.ContractKiller3
 		}
 		public void OnFinalSequence(MessageFinalSequence.Type type)
 		{
-			if (type == MessageFinalSequence.Type.FinalFrame)
+			if (type == MessageFinalSequence.Type.Started)
 			{
 				this._missionWin = ObjectiveController.IsVictory(GameplayController.ObjectiveController.Objective.Result);
 			}

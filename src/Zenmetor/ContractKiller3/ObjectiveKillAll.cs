@@ -89,7 +89,7 @@ namespace Zenmetor.ContractKiller3
         {
             switch( messageType )
             {
-                case MessageScript.Type.AllowClearLevelObjective:
+                case MessageScript.Type.AllowKillAllObjective:
                     _allowObjective = true;
                     UnityEngine.Debug.Log("Trololo");
                     break;

@@ -135,7 +135,7 @@ namespace Zenmetor.ContractKiller3
             }
 
             if (_cutsceneSettings.pauseMusicOnCutscene)
-                SoundManager.Instance.PauseSoundSystem(0.5f, AudioType.MUSIC);
+                SoundManager.SoundManager.Instance.PauseSoundSystem(0.5f, AudioType.MUSIC);
 
             // Stops and releases the cutscene sound whatever way the sequence ends.
             onComplete += status =>
@@ -284,7 +284,7 @@ namespace Zenmetor.ContractKiller3
                                                            if (!String.IsNullOrEmpty(_cutsceneSettings.soundId))
                                                            {
                                                                _sound =
-                                                                   SoundManager.Instance.GetEffectInstance(
+                                                                   SoundManager.SoundManager.Instance.GetEffectInstance(
                                                                        _cutsceneSettings.soundId);
                                                                _sound.Play();
                                                            }

@@ -78,7 +78,7 @@ namespace Zenmetor.ContractKiller3
             Env.playTime.PushTimeScale(1.0f);
 
             if (_cutsceneSettings.pauseMusicOnCutscene)
-                SoundManager.Instance.PauseSoundSystem(0.5f, AudioType.MUSIC);
+                SoundManager.SoundManager.Instance.PauseSoundSystem(0.5f, AudioType.MUSIC);
 
             onComplete += status =>
             {
@@ -89,7 +89,7 @@ namespace Zenmetor.ContractKiller3
                     _sound = null;
                 }
                 // Music is resumed whether or not it was paused.
-                SoundManager.Instance.ResumeSoundSystem(0.5f, AudioType.MUSIC);
+                SoundManager.SoundManager.Instance.ResumeSoundSystem(0.5f, AudioType.MUSIC);
             };
 
             _cutscene = new CutsceneSequence(GameplayController.PlayerController.gameObject);
@@ -113,7 +113,7 @@ namespace Zenmetor.ContractKiller3
                                                            _animState = _animation[ANIM_NAME];
                                                            if (!string.IsNullOrEmpty(_cutsceneSettings.soundId))
                                                            {
-                                                               _sound = SoundManager.Instance.GetEffectInstance(_cutsceneSettings.soundId);
+                                                               _sound = SoundManager.SoundManager.Instance.GetEffectInstance(_cutsceneSettings.soundId);
                                                                _sound.Play();
                                                            }
 

@@ -155,7 +155,7 @@ namespace Zenmetor.ContractKiller3
         public void OnFinalSequence(MessageFinalSequence.Type messageType)
         {
             MessageFinalSequence.Type type = messageType;
-            if (type == MessageFinalSequence.Type.Start && this._state != Zenmetor.ContractKiller3.PlantingBombProcessor.PlantingStates.Stop)
+            if (type == MessageFinalSequence.Type.Started && this._state != Zenmetor.ContractKiller3.PlantingBombProcessor.PlantingStates.Stop)
             {
                 base.StopCoroutine("DecreasePlantingBombProgress");
                 this._state = Zenmetor.ContractKiller3.PlantingBombProcessor.PlantingStates.Stop;

@@ -1,13 +1,16 @@
 namespace Zenmetor.ContractKiller3
 {
-	/// <summary>
-	/// States of a planting action, internal to this assembly.
-	/// </summary>
-	internal enum PlantingStates
+	public partial class PlantingBombProcessor
 	{
-		Forward,
-		Pause,
-		Finish,
-		Stop
+		/// <summary>
+		/// States of a planting action, internal to this assembly.
+		/// </summary>
+		internal enum PlantingStates
+		{
+			Forward,
+			Pause,
+			Finish,
+			Stop
+		}
 	}
 }

@@ -38,7 +38,7 @@ namespace Zenmetor.ContractKiller3
 
             Env.playTime.ResetTimeScale();
             if (_cutsceneSettings.pauseMusicOnCutscene)
-                SoundManager.Instance.PauseSoundSystem(0.5f, AudioType.MUSIC);
+                SoundManager.SoundManager.Instance.PauseSoundSystem(0.5f, AudioType.MUSIC);
 
             onComplete += status =>
                                                         {
@@ -140,7 +140,7 @@ namespace Zenmetor.ContractKiller3
                                                            if (!String.IsNullOrEmpty(_cutsceneSettings.soundId))
                                                            {
                                                                _sound =
-                                                                   SoundManager.Instance.GetEffectInstance(
+                                                                   SoundManager.SoundManager.Instance.GetEffectInstance(
                                                                        _cutsceneSettings.soundId);
                                                                _sound.Play();
                                                            }

@@ -114,7 +114,7 @@ namespace Zenmetor.ContractKiller3
         /// Copies the sequence, so the caller may pass a temporary array; a later call replaces any
         /// earlier queued request.
         /// </summary>
-        protected void StateNeedToBeChangedTo(IEnumerable<Type> queue)
+        protected void StateNeedToBeChangedTo(params IEnumerable<Type> queue)
         {
             _targetStatesQueue = new List<Type>(queue);
         }

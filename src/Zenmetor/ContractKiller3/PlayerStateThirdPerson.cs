@@ -19,7 +19,7 @@ namespace Zenmetor.ContractKiller3
 		{
 		}
 
-		public void SetNextFireQueue(Type[] states)
+		public void SetNextFireQueue(params Type[] states)
 		{
 			_nextFireQueue = states;
 		}

@@ -183,7 +183,7 @@ namespace Zenmetor.ContractKiller3
         /// </summary>
         public void OnFinalSequence(MessageFinalSequence.Type type)
         {
-            if (type == MessageFinalSequence.Type.FinalSequenceStarted)
+            if (type == MessageFinalSequence.Type.Started)
             {
                 ForEachStrategy(s => s.OnFinalSequence());
             }

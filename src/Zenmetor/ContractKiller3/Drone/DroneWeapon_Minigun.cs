@@ -57,7 +57,7 @@ namespace Zenmetor.ContractKiller3.Drone
                 DealDamage(false);
             }
         }
-        public override void MakeShotToTarget(Vector3 target, float damageMultiplier)
+        public override void MakeShotToTarget(Vector3 target, float damageMultiplier = 1f)
         {
             Vector3 dir = target - firingPosition;
             MakeShot(dir.normalized, damageMultiplier);

@@ -122,7 +122,7 @@ namespace Zenmetor.ContractKiller3.HUD
 
 		public void OnFinalSequence(MessageFinalSequence.Type messageType)
 		{
-			if (messageType == MessageFinalSequence.Type.Begin)
+			if (messageType == MessageFinalSequence.Type.Started)
 			{
 				ReleaseAllPlates();
 			}

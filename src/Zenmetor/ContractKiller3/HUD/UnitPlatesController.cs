@@ -112,7 +112,7 @@ namespace Zenmetor.ContractKiller3.HUD
 
         public void OnFinalSequence(MessageFinalSequence.Type state)
         {
-            if (state == MessageFinalSequence.Type.FinalSequenceStarted)
+            if (state == MessageFinalSequence.Type.Started)
             {
                 _isActive = false;
                 // Plates are deactivated, not released, so the same assignments come back after

@@ -77,7 +77,7 @@ namespace Zenmetor.ContractKiller3.SupportDrone
         /// <summary>
         /// Plays one shot; onFinished when it is over (at once: there is no shot animation here).
         /// </summary>
-        public void StartFiring(Action onFinished)
+        public void StartFiring(Action onFinished, bool isWeak = false)
         {
             _firing = true;
             if (onFinished != null) onFinished();

@@ -56,13 +56,13 @@ namespace Zenmetor.ContractKiller3.SupportDrone
 			}
 		}
 
-		public override void MakeShotToUnit(Unit player, float damageMultiplier)
+		public override void MakeShotToUnit(Unit player, float damageMultiplier = 1f)
 		{
 			_initialCooldown = false;
 			_lastShotTimePassed = 0;
 		}
 
-		public override void MakeShotToTarget(Vector3 target, float damageMultiplier)
+		public override void MakeShotToTarget(Vector3 target, float damageMultiplier = 1f)
 		{
 			_initialCooldown = false;
 			_lastShotTimePassed = 0;

@@ -34,7 +34,7 @@ namespace Zenmetor.ContractKiller3.SupportDrone
 		{
 		}
 
-		public override void MakeShotToUnit(Unit target, float damageMultiplier)
+		public override void MakeShotToUnit(Unit target, float damageMultiplier = 1f)
 		{
 			//spawn effect for target unit
 			//effect will be response for applying heal

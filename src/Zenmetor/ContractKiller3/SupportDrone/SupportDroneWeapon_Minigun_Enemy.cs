@@ -25,7 +25,7 @@ namespace Zenmetor.ContractKiller3.SupportDrone
 			_enemyDamage = lvl.damage;
 		}
 
-		public override void MakeShotToTarget(Vector3 target, float damageMultiplier)
+		public override void MakeShotToTarget(Vector3 target, float damageMultiplier = 1f)
 		{
 			base.MakeShotToTarget(target, damageMultiplier);
 			// The bullets fired here are only visual; the damage comes from the direct

@@ -31,7 +31,7 @@ namespace Zenmetor.ContractKiller3.SupportDrone
 			_ammoProvider = new AmmoDurableProvider(int.MaxValue, false); // no limit of ammo
 		}
 
-		public override void MakeShotToTarget(Vector3 target, float damageMultiplier)
+		public override void MakeShotToTarget(Vector3 target, float damageMultiplier = 1f)
 		{
 			// Spin the barrels for half a second after each shot.
 			_timeToRotate = 0.5f;

@@ -89,7 +89,7 @@ namespace Zenmetor.ContractKiller3.SupportDrone
 				                               false, throwable.transform.position, _damage.robot_shield_desc), null);
 		}
 
-		public override void MakeShotToTarget(Vector3 target, float damageMultiplier)
+		public override void MakeShotToTarget(Vector3 target, float damageMultiplier = 1f)
 		{
 			base.MakeShotToTarget(target, damageMultiplier);
 			MakeShotWithVelocity(target - firingPosition, _projectileVelocity);

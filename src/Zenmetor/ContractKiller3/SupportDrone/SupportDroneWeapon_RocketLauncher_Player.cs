@@ -106,7 +106,7 @@ namespace Zenmetor.ContractKiller3.SupportDrone
 				);
 		}
 
-		public override void MakeShotToTarget(Vector3 target, float damageMultiplier)
+		public override void MakeShotToTarget(Vector3 target, float damageMultiplier = 1f)
 		{
 			base.MakeShotToTarget(target, damageMultiplier);
 			MakeShotWithVelocity(target - firingPosition, _projectileVelocity);

@@ -31,7 +31,7 @@ namespace Zenmetor.ContractKiller3.SupportDrone
 			_shieldEffect = lvl.damage;
 		}
 
-		public override void MakeShotToUnit(Unit target, float damageMultiplier)
+		public override void MakeShotToUnit(Unit target, float damageMultiplier = 1f)
 		{
 			DronePlayerEffect effect = (UnityEngine.GameObject.Instantiate(ShieldEffect) as GameObject).GetComponent<DronePlayerEffect>();
 			effect.transform.position = transform.position;
