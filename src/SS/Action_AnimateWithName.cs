@@ -1,3 +1,4 @@
+using Zenmetor.ContractKiller3.Model;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

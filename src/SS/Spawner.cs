@@ -161,7 +161,7 @@ namespace SS
 
         private EnemySpawnNode FindSpawnNode(string unitId, List<EnemySpawnNode> spawnNodes)
         {
-            var enemyClass = Env.play.reference.Get<Model.DefensiveUnitRef> (unitId).template_ref.enemyClass;
+            var enemyClass = Env.play.reference.Get<Zenmetor.ContractKiller3.Model.DefensiveUnitRef> (unitId).template_ref.enemyClass;
 			// A node accepts a unit when its enemy class appears in the node's comma-separated
 			// list; the split does not trim spaces.
 			List<EnemySpawnNode> acceptableNodes = spawnNodes.FindAll(node => CommaSeparatedStringContains(node.EnemyClassesList, enemyClass));

@@ -442,9 +442,9 @@ namespace Services
 			}
 		}
 
-		public IEnumerable<OptionalAssetRef> GetAvailableOptionalAssetsByTag(string tag)
+		public List<OptionalAssetRef> GetAvailableOptionalAssetsByTag(string tag)
 		{
-			return reference.GetAll<OptionalAssetRef>().Where(a => a.tag == tag && IsOptionalAssetAvailable(a));
+			return reference.GetAll<OptionalAssetRef>().Where(a => a.tag == tag && IsOptionalAssetAvailable(a)).ToList();
 		}
 
 		public bool HasAvailableOptionalAssetsByTag(string tag)

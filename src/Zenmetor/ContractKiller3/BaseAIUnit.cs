@@ -415,7 +415,7 @@ public class BaseAIUnit : Unit, Message.ISubscriber, MessageAllertingShout.ISubs
 		GameMessenger.Get<MessageUnitSpottedObject>().Subscribe(this);
 		// Navigation and position come from the unit's current room and node, so both must be set
 		// before activation or these lines throw.
-		navigation = new Navigation(roomBehaviour.CurrentRoom.RoomToNav, roomBehaviour.CurrentRoom.NavToRoom);
+		navigation = new Zenmetor.Actor.Navigation(roomBehaviour.CurrentRoom.RoomToNav, roomBehaviour.CurrentRoom.NavToRoom);
 		transform.position = CurrentNode.transform.position;
 		transform.forward = CurrentNode.transform.forward;
 		

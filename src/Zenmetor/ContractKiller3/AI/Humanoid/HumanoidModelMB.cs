@@ -1,7 +1,6 @@
 using UnityEngine;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
-using LevelGeometry;
 
 namespace Zenmetor.ContractKiller3.AI.Humanoid
 {
