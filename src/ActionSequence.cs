@@ -10,7 +10,7 @@ public class ActionSequence : GameAction {
         _childActions = new List<GameAction>();
     }
 
-    public ActionSequence(GameAction[] actions) {
+    public ActionSequence(params GameAction[] actions) {
         _childActions = new List<GameAction>(actions);
     }
 

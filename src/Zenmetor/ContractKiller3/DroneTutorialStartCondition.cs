@@ -97,7 +97,7 @@ namespace Zenmetor.ContractKiller3
 
 		private bool HaveAnyDialogs()
 		{
-			return ModalDialogManager.Instance.AreAnyDialogs();
+			return Singleton.Instance.AreAnyDialogs();
 		}
 
 		private bool OnCampaignScreenAndItAnimates()

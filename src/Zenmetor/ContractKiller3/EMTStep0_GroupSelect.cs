@@ -35,7 +35,7 @@ namespace Zenmetor.ContractKiller3
 		{
 			// Old players must also have finished the support drone tutorial, and no modal dialog
 			// may be open.
-			return base.IsComplete() && (!_consts.isOldPlayer || TutorialProps.IsSupportDroneTutorialCompleted) && !ModalDialogManager.Instance.AreAnyDialogs();
+			return base.IsComplete() && (!_consts.isOldPlayer || TutorialProps.IsSupportDroneTutorialCompleted) && !Singleton.Instance.AreAnyDialogs();
 		}
 	}
 }

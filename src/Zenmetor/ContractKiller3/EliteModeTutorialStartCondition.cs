@@ -66,7 +66,7 @@ namespace Zenmetor.ContractKiller3
 
 		private bool HaveAnyDialogs()
 		{
-			return Singleton<DialogManager>.Instance.AreAnyDialogs();
+			return Singleton.Instance.AreAnyDialogs();
 		}
 
 		private bool OnCampaignScreenAndItAnimates()

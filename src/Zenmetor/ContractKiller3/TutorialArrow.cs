@@ -67,7 +67,7 @@ namespace Zenmetor.ContractKiller3
         /// Depth and camera are read at call time, so they follow the target's current panel and
         /// the current screen setup.
         /// </summary>
-        public void PointAt(UIWidget widget, UIWidget.Pivot pivot)
+        public void PointAt(UIWidget widget, UIWidget.Pivot pivot = UIWidget.Pivot.Center)
         {
             _target = widget;
             _pivot = pivot;

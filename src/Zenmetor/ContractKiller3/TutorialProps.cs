@@ -838,8 +838,9 @@ namespace Zenmetor.ContractKiller3
         {
             get
             {
-                // Needs both no main tutorial and a saved elite mode state of at least FirstStart.
-                return !InProgress && Env.play.rules.gameState.EliteModeTutorialState >= EliteModeTutorialsState.FirstStart;
+                // Needs both no main tutorial and a saved elite mode state of at least
+                // RequiredMissionsCompleted, where the switcher is first shown.
+                return !InProgress && Env.play.rules.gameState.EliteModeTutorialState >= EliteModeTutorialState.RequiredMissionsCompleted;
             }
         }
     }

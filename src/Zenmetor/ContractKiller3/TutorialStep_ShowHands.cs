@@ -1,4 +1,5 @@
 using UnityEngine;
+using Zenmetor.ContractKiller3.Model;
 
 
 namespace Zenmetor.ContractKiller3

@@ -42,7 +42,7 @@ namespace Zenmetor.ContractKiller3
         {
             switch (messageType)
             {
-                case MessageFinalSequence.Type.Start:
+                case MessageFinalSequence.Type.Started:
                     HideMessage();
                     break;
             }
