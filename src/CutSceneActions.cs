@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using UnityEngine;
+using static Zenmetor.ContractKiller3.Utils;
 
 
 /// <summary>

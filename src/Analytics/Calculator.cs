@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
+using EventType = Zenmetor.ContractKiller3.Model.EventType;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3;

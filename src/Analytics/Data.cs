@@ -11,6 +11,7 @@ namespace Analytics
     using Zenmetor.Platform;
     using Zenmetor.StringInterning;
     using UnityEngine;
+    using EventType = Zenmetor.ContractKiller3.Model.EventType;
     
     public static class Data
     {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using static Zenmetor.ContractKiller3.Model.ListUtils;
 namespace SS
 {
 	public class Action_AnimateWithName : Action

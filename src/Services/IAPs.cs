@@ -12,6 +12,7 @@ using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.AOps;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.Game.Server;
+using Debug = UnityEngine.Debug;
 
 
 

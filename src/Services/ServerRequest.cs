@@ -6,6 +6,7 @@ namespace Services
 
 	using zenmetor.Telbeto;
 	using NetworkAnalytics;
+	using Event = NetworkAnalytics.Event;
 	using GameServer = Zenmetor.ContractKiller3.Game.Server;
 
 

@@ -4,6 +4,7 @@ namespace Services
 	using UnityEngine;
 
 	using NetworkAnalytics;
+	using Event = NetworkAnalytics.Event;
 
 
 	/// <summary>

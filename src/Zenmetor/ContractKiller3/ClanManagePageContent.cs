@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Zenmetor.ContractKiller3.Model;
 using UnityEngine;
+using EventType = Zenmetor.ContractKiller3.Model.EventType;
 using Zenmetor.Localization;
 
 namespace Zenmetor.ContractKiller3

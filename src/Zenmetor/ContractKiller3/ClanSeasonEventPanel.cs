@@ -2,6 +2,7 @@ using System;
 using Zenmetor.ContractKiller3.Model;
 using zenmetor.Telbeto;
 using UnityEngine;
+using EventType = Zenmetor.ContractKiller3.Model.EventType;
 using Zenmetor.Localization;
 using Object = UnityEngine.Object;
 

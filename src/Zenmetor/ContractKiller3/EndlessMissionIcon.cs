@@ -1,4 +1,5 @@
 using Zenmetor.ContractKiller3.Game.Server;
+using Debug = UnityEngine.Debug;
 
 namespace Zenmetor.ContractKiller3
 {

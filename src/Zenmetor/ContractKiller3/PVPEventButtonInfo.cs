@@ -1,6 +1,7 @@
 using System;
 using Zenmetor.ContractKiller3.Model;
 using UnityEngine;
+using EventType = Zenmetor.ContractKiller3.Model.EventType;
 
 namespace Zenmetor.ContractKiller3
 {

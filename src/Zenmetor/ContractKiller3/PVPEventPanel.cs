@@ -5,6 +5,7 @@ using zenmetor.Telbeto;
 using Zenmetor.Localization;
 using NGUIControlsLibrary;
 using UnityEngine;
+using EventType = Zenmetor.ContractKiller3.Model.EventType;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -3,6 +3,7 @@ namespace Zenmetor.ContractKiller3
     using System;
     using System.Linq;
     using UnityEngine;
+    using static UnityEngine.Object;
     using StringInterning;
     using Model;
     using Game.Server;

@@ -2,6 +2,7 @@ namespace Zenmetor.ContractKiller3
 {
     using System;
     using UnityEngine;
+    using static UnityEngine.Object;
     using Zenmetor.UIAnimation;
 
     /// <summary>

@@ -46,6 +46,11 @@ namespace Zenmetor.ContractKiller3
 			return ToShortString((long)Math.Round(value));
 		}
 
+		public static string ToShortString(this double value)
+		{
+			return ToShortString((long)Math.Round(value));
+		}
+
 		private static string Shorten(double value, string suffix)
 		{
 			return (Math.Truncate(value * 10.0) / 10.0).ToString("0.#", System.Globalization.CultureInfo.InvariantCulture) + suffix;
@@ -80,7 +85,7 @@ namespace Zenmetor.ContractKiller3
 		/// <summary>
 		/// "1d 02h" for a day or more, "02:03:04" below; a negative span reads as zero.
 		/// </summary>
-		public static string ToStringStyle1(TimeSpan span)
+		public static string ToStringStyle1(this TimeSpan span)
 		{
 			if (span < TimeSpan.Zero)
 			{

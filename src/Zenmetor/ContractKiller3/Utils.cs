@@ -32,7 +32,7 @@ namespace Zenmetor.ContractKiller3
         /// Depth-first search: checks the direct children by name first, then descends into each
         /// child in order, returning the first match or null.
         /// </summary>
-        public static Transform FindChildTransform(Transform trans, string name)
+        public static Transform FindChildTransform(this Transform trans, string name)
         {
             Transform child = trans.FindChild(name);
             if (child != null)
@@ -142,7 +142,7 @@ namespace Zenmetor.ContractKiller3
             return prefab != null ? Object.Instantiate(prefab) as GameObject : null;        
         }
 
-        public static void PlaceUnder(GameObject go, Transform parent)
+        public static void PlaceUnder(this GameObject go, Transform parent)
         {
             if (go == null)
             {
@@ -171,7 +171,7 @@ namespace Zenmetor.ContractKiller3
             NGUITools.AdjustDepth(go, shift);
         }
 
-        public static void PlaceUnderAndApplyLayer(GameObject go, Transform parent)
+        public static void PlaceUnderAndApplyLayer(this GameObject go, Transform parent)
         {
             // The layer is set before reparenting so the whole subtree already matches the
             // parent's camera layer once attached.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Zenmetor.ContractKiller3.Game.Server;
+using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
 
 namespace Zenmetor.JSON

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public static class NGUITools
 {
-    public static T AddMissingComponent<T>(GameObject go) where T : Component
+    public static T AddMissingComponent<T>(this GameObject go) where T : Component
     {
         T comp = go.GetComponent<T>();
         return comp != null ? comp : go.AddComponent<T>();
@@ -87,7 +87,7 @@ public static class NGUITools
     }
 
     /// <summary>Tells every widget under go that its parents changed, so it finds its panel again.</summary>
-    public static void MarkParentAsChanged(GameObject go)
+    public static void MarkParentAsChanged(this GameObject go)
     {
         foreach (UIRect rect in go.GetComponentsInChildren<UIRect>())
             rect.ParentHasChanged();

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using ExitGames.PUN;
+using Photon;
 
 /// <summary>
 /// PUN without a server: connecting always succeeds at once, a room is made for the local player

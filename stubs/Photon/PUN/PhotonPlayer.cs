@@ -1,5 +1,6 @@
 // Stands in for Photon PUN (PhotonPlayer): see README.md.
 using ExitGames.Client.Photon;
+using Photon;
 
 /// <summary>A player in the room; offline there is only the local one.</summary>
 public class PhotonPlayer

@@ -59,6 +59,8 @@ namespace UnityEngine
 
         public static void Destroy(Object obj, float t) { if (obj) Scene.DestroyLater(obj, t); }
 
+        public static void DestroyObject(Object obj) { Destroy(obj); }
+
         public static void DestroyImmediate(Object obj) { if (obj) Scene.DestroyNow(obj); }
 
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }

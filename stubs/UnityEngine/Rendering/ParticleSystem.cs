@@ -15,6 +15,18 @@ namespace UnityEngine
         public void Stop() { isPlaying = false; time = 0F; }
         public void Clear() { }
 
+        public void Emit(Particle particle) { }
+
+        public struct Particle
+        {
+            public Vector3 position;
+            public Vector3 velocity;
+            public float size;
+            public Color32 color;
+            public float lifetime;
+            public float startLifetime;
+        }
+
         public void Simulate(float t, bool withChildren, bool restart)
         {
             time = restart ? t : time + t;

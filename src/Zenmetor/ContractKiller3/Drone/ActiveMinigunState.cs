@@ -1,4 +1,5 @@
 using UnityEngine;
+using static Zenmetor.ContractKiller3.Model.ListUtils;
 using System.Collections;
 
 namespace Zenmetor.ContractKiller3.Drone

@@ -1,4 +1,5 @@
 using UnityEngine;
+using EventType = Zenmetor.ContractKiller3.Model.EventType;
 using System;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Facebook;

@@ -32,5 +32,13 @@ namespace Zenmetor.ContractKiller3.Model
         {
             return list.Count == 0 ? default(T) : list[UnityEngine.Random.Range(0, list.Count)];
         }
+
+        /// <summary>
+        /// A random element of a sequence, or default(T) for an empty one.
+        /// </summary>
+        public static T GetRandom<T>(this IEnumerable<T> items)
+        {
+            return new List<T>(items).GetRandom();
+        }
     }
 }

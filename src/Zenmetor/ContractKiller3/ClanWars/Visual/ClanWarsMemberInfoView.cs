@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using EventType = Zenmetor.ContractKiller3.Model.EventType;
 using Zenmetor.Localization;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;

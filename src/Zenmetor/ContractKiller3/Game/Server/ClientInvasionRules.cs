@@ -3,6 +3,7 @@ using Zenmetor.StringInterning;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using EventType = Zenmetor.ContractKiller3.Model.EventType;
 
 namespace Zenmetor.ContractKiller3.Game.Server
 {

@@ -5,6 +5,7 @@ using Analytics;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.StringInterning;
 using UnityEngine;
+using EventType = Zenmetor.ContractKiller3.Model.EventType;
 
 namespace Zenmetor.ContractKiller3.Game.Server
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Zenmetor.ContractKiller3.Model;
 using UnityEngine;
+using EventType = Zenmetor.ContractKiller3.Model.EventType;
 
 namespace Zenmetor.ContractKiller3.Game.Server
 {
