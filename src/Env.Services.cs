@@ -52,6 +52,10 @@ public static partial class Env
 	public static ServerPushes serverPushes;
 	public static Voiceover voiceover;
 	public static VideoAds videoAds;
+	public static DoMobVideo doMobVideo;
+	public static Fyber fyber;
+	public static FreeItems freeItems;
+	public static HelpShift helpShift;
 	public static Playhaven playhaven;
 	public static IAPs iaps;
 	public static RateMe rateMe;
@@ -244,6 +248,10 @@ public static partial class Env
 		serverPushes = StartupService<ServerPushes>();
 		voiceover = StartupService<Voiceover>();
 		videoAds = StartupService<VideoAds>();
+		doMobVideo = StartupService<DoMobVideo>();
+		fyber = StartupService<Fyber>();
+		freeItems = StartupService<FreeItems>();
+		helpShift = StartupService<HelpShift>();
 		playhaven = StartupService<Playhaven>();
 		iaps = StartupService<IAPs>();
 		rateMe = StartupService<RateMe>();

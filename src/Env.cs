@@ -90,6 +90,11 @@ public static partial class Env
 			flags.Set(EnvFlags.SkipDLC);
 		}
 		canAvoidMaintenance = props.AvoidMaintenance;
+		if (Zenmetor.AOps.Env.callbackPump == null)
+		{
+			Zenmetor.AOps.Env.coroutineStarter = coroutineStarter;
+			Zenmetor.AOps.Env.callbackPump = new Zenmetor.AOps.MainThreadCallbackPump.CoroutineCallbackPump(coroutineStarter);
+		}
 
 		StartServices();
 	}

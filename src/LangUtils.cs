@@ -240,6 +240,15 @@ public static class LangUtils {
 	public static bool IsNullOrEmpty(this string s) {
 		return string.IsNullOrEmpty(s);
 	}
+
+	public static bool IsNull(this string s) {
+		return s == null;
+	}
+
+	// An empty id is no id, as BinaryConfigReader reads it.
+	public static bool IsNull(this Zenmetor.StringInterning.InternedString s) {
+		return Zenmetor.StringInterning.InternedString.IsNullOrEmpty(s);
+	}
 	
 	//Merges two instances of a given class, filling the empty fields in one of them with the values of another
 	//Values already set in the target instance take precedence

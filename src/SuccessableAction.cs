@@ -10,7 +10,7 @@ public abstract class SuccessableAction : GameAction
 
     public string error;
 
-    public bool success { get; private set; }
+    public bool success { get; protected set; }
 
     public override void Start()
     {

@@ -623,7 +623,7 @@ namespace Services
         private const string TC_CURRENCY_REF_ID = "tc";
 
         public void ECO__CURRENCY_ACQUIRED(long amount, string currencyId, EventSource source,
-            StoreItemRef storeItemRef, string sourceOverride)
+            StoreItemRef storeItemRef, string sourceOverride = null)
         {
             CurrencyRef currency = Env.play.reference.Get<CurrencyRef>(currencyId);
             EconomyContext economyContext;

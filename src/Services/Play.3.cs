@@ -379,7 +379,7 @@ namespace Services
 			return ret;
 		}
 
-		public IEnumerable<StoreItemRef> GetOrderedStoreItemsInStore(System.Func<StoreItemRef, bool> filter, bool notHiddenInStore = true)
+		public IEnumerable<StoreItemRef> GetOrderedStoreItemsInStore(System.Func<StoreItemRef, bool> filter = null, bool notHiddenInStore = true)
 		{
 			// The cached ordering is used when it is present. Otherwise this falls back to
 			// reference order.

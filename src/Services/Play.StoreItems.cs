@@ -263,7 +263,7 @@ namespace Services
 			PlayerWeaponRef assaultWeaponRef = Env.play.rules.GetEquippedWeaponByType(WeaponType.Assault, equippedWeapons);
 			long assaultPower = profileData.GetEquippedWeaponPower((string) assaultWeaponRef.id);
 
-			PersonalRulesRef prules = Env.play.rules.GetPersonalRules();
+			PersonalRules prules = Env.play.rules.GetPersonalRules();
 			PersonalContributionLevelRef personalContributionRef =
 				prules.FindContributionLevelByXp(profileData.GetPersonalContributionExp(), 0);
 

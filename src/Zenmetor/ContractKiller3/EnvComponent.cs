@@ -211,9 +211,8 @@ namespace Zenmetor.ContractKiller3
             data.Add("amount", amount.ToString());
 
             Env.gameAnalytics.LogEvent(
-                "GWALLET",
-                eventId: "SubscriptionCurrencyAdded",
-                data: data
+                "GWALLET", "SubscriptionCurrencyAdded", string.Empty, "SubscriptionCurrencyAdded", null, null,
+                data
             );
 
             Env.play.AddSubscribersHC(amount);

@@ -120,7 +120,7 @@ namespace Zenmetor.ContractKiller3
             if (actionState == ActionState.Terminated)
                 return;
 
-            if (response.status == Status.Success)
+            if (response.status == TelbetoResponseStatus.SUCCESS)
             {
                 _playersAndAttributes.AddRange(response.playersAndAttributes);
                 // totalPages counts from one and _page from zero; with totalPages 3 the pages 0, 1

@@ -86,5 +86,6 @@ namespace Zenmetor.ContractKiller3
         Close,
         PlayerBanned,
         NoButtons,
+        None,
     }
 }

@@ -463,6 +463,40 @@ namespace Zenmetor.ContractKiller3
 			return dict;
 		}
 
+		/// <summary>
+		/// Loads, for this level only, the packs that hold the mission, the scenes of its rooms and
+		/// the appearances that replace its enemies. Without asset bundles everything is at hand.
+		/// </summary>
+		private IEnumerator LoadNeededPacksCoroutine(List<RoomWaveSetRef> waveSets, Dictionary<InternedString, EnemyAppearanceRef> enemyOverrides)
+		{
+			if (!Env.props.UseAssetBundles)
+			{
+				yield break;
+			}
+
+			var packs = new List<InternedString>();
+			var mission = PrototypeGame.Mission.Ref;
+			if (mission.pack_id != null)
+			{
+				packs.AddRange(mission.pack_id);
+			}
+			foreach (RoomWaveSetRef ws in waveSets)
+			{
+				packs.Add(Env.dlc.dlc.GetPackIdWithScene(ws.Room));
+			}
+			foreach (EnemyAppearanceRef appearance in enemyOverrides.Values)
+			{
+				packs.AddRange(appearance.pack_id);
+			}
+
+			bool loaded = false;
+			Env.dlc.dlc.Load(packs.Where(p => !InternedString.IsNullOrEmpty(p)).Distinct().ToList(), () => loaded = true, false, true);
+			while (!loaded)
+			{
+				yield return null;
+			}
+		}
+
 		private void UpdateRoomsForSpecialUnits(List<RoomWaveSetRef> waveSets)
 		{
 			Dictionary<string, DefensiveUnitRef> specialUnits = PrototypeGame.Mission.GetEnemySpecialists();

@@ -26,7 +26,7 @@ namespace Zenmetor.ContractKiller3
 
         private static bool _isShown;
 
-        public static void CreatePopupsForReward(PVPEventRewardRef rewardRef, long? rank, System.Action onClaimTapped, EventType eventType, bool isClanEvent)
+        public static void CreatePopupsForReward(PVPEventRewardRef rewardRef, long? rank = null, System.Action onClaimTapped = null, EventType eventType = EventType.PVPEvent, bool isClanEvent = false)
         {
             List<StoreItemRef> list = rewardRef.store_items.ToList();
 

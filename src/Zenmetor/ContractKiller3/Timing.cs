@@ -37,6 +37,40 @@ namespace Zenmetor.ContractKiller3
             return utcNow >= start && utcNow < end;
         }
 
+        /// <summary>
+        /// The window that is on now, or else the next one, while a change is still ahead: null
+        /// once the timing is over, or when it is on with no end.
+        /// </summary>
+        public Range GetCloseRange(DateTime utcNow)
+        {
+            DateTime start = string.IsNullOrEmpty(strStart) ? DateTime.MinValue : Parse(strStart);
+            DateTime end = string.IsNullOrEmpty(strEnd) ? DateTime.MaxValue : Parse(strEnd);
+
+            if (period != Period.once && start != DateTime.MinValue && end != DateTime.MaxValue && utcNow >= start)
+            {
+                TimeSpan step = TimeSpan.FromDays((period == Period.day ? 1 : 7) * int.Parse(every, CultureInfo.InvariantCulture));
+                long cycles = (utcNow - start).Ticks / step.Ticks;
+                start += TimeSpan.FromTicks(step.Ticks * cycles);
+                end += TimeSpan.FromTicks(step.Ticks * cycles);
+                if (utcNow >= end)
+                {
+                    start += step;
+                    end += step;
+                }
+            }
+            if (utcNow >= end || (utcNow >= start && end == DateTime.MaxValue))
+            {
+                return null;
+            }
+            return new Range { start = start, end = end };
+        }
+
+        public class Range
+        {
+            public DateTime start;
+            public DateTime end;
+        }
+
         private static DateTime Parse(string value)
         {
             return DateTime.Parse(value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);

@@ -2,6 +2,7 @@ using System;
 using Zenmetor.AOps;
 using Zenmetor.ContractKiller3.AOps;
 using zenmetor.Telbeto;
+using StubOperation = Zenmetor.AOps.StubOperation;
 
 namespace Zenmetor.ContractKiller3.AOps
 {

@@ -217,7 +217,7 @@ namespace Zenmetor.ContractKiller3.Game
 			// A new war is detected when the end time changes while the incoming war is active;
 			// the played-wars counter then rises by one and war defaults are reset before the new
 			// state is stored.
-			if (state.war.endTime != response.warState.endTime && response.warState.status == ClanWarState.Status.active)
+			if (state.war.endTime != response.warState.endTime && response.warState.status == ClanWarStatus.Started)
 			{
 				state.playedCW += 1;
 				_warRules.SetDefaultValuesForNewWar();

@@ -8,6 +8,7 @@ using Zenmetor.Localization;
 using zenmetor.Telbeto;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.Model.ClanWars;
+using Analytics;
 
 namespace Zenmetor.ContractKiller3.Game
 {
@@ -368,7 +369,7 @@ namespace Zenmetor.ContractKiller3.Game
 			// 1) attacked empty cell
 			if (stats == null)
 			{
-				Env.gameAnalytics.AW__WAR_MOVE(win: true);
+				Env.gameAnalytics.AW__WAR_MOVE(true);
 
 				_playRules.AddCurrencyFromReward(reward, EventSource.ClanWarBattle, true);
 
@@ -411,7 +412,7 @@ namespace Zenmetor.ContractKiller3.Game
 			ScreensManager.StartFrom<ClansScreen>();
 			PrototypeGame.Start();
 
-			Env.gameAnalytics.AW__WAR_MOVE(win: false);
+			Env.gameAnalytics.AW__WAR_MOVE(false);
 
 			// These stats are kept so the result dialog shown by ProcessFinishFight can display
 			// this opponent.
@@ -568,7 +569,7 @@ namespace Zenmetor.ContractKiller3.Game
 				return;
 
 			if (_fieldRules[coord].status == CellStatus.Fight)
-				Env.clan.UpdateClanWar(() => { }, watchState: true);
+				Env.clan.UpdateClanWar(() => { }, true);
 		}
 
 		public void ClanWarsSeasonFinished(string eventId, long place, string mailID)

@@ -8,6 +8,7 @@ using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.Model.ClanWars;
 using Zenmetor.Localization;
+using Services;
 
 namespace Zenmetor.ContractKiller3.Game
 {

@@ -20,7 +20,7 @@ namespace Zenmetor.ContractKiller3.Model
 
         private string[] _navMeshes;
 
-        public IEnumerable<string> GetNavMeshes()
+        public string[] GetNavMeshes()
         {
             return _navMeshes;
         }

@@ -295,7 +295,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 				return false;
 			}
 
-			return (user.rank < ClanMemberState.Rank.Co_Leader);
+			return (user.rank < ClanMemberState.Rank.Officer);
 		}
 
 		public bool ICanDemoteUser(ClanMemberState user)

@@ -330,7 +330,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 				else
 				{
 					reward = CollectTrophies(coord, currentPlayerId, attackerPlayerId);
-					_playRules.AddCurrencyFromReward(reward, EventSource.ClanWarBattle, giveItemRewards: true);
+					_playRules.AddCurrencyFromReward(reward, EventSource.ClanWarBattle, true);
 				}
 			}
 			
@@ -398,7 +398,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 			if(attackerPlayerId == currentPlayerId)
 			{
 				_playRules.AddPVPWinPoints(reward.VictoryPoints);
-				_playRules.AddCurrencyFromReward(reward, EventSource.ClanWarBattle, giveItemRewards: true);
+				_playRules.AddCurrencyFromReward(reward, EventSource.ClanWarBattle, true);
 			}
 
 			return reward;

@@ -39,7 +39,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
                         ANM_Wrapper.Instance.Enable = _notification;
                         ADebug.Log("DDD: Notification set to " + ANM_Wrapper.Instance.Enable);
                         var param = new System.Collections.Generic.Dictionary<string, string>() { {"isEnable", ANM_Wrapper.Instance.Enable.ToString()} };
-                        Env.gameAnalytics.LogEvent("NOTIFICATIONS", resource_id: "Notifications_Set_To", parameters: param);
+                        Env.gameAnalytics.LogEvent("NOTIFICATIONS", "Notifications_Set_To", string.Empty, "Notifications_Set_To", null, null, param);
                     }                    
                 }
                 else

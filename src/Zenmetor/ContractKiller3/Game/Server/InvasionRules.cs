@@ -307,7 +307,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
             
             foreach (var storeItem in droppedStoreItems)
             {
-                _storeRules.AddStoreItemGeneric(storeItem, updateDailyDeal:false, updateUnseenStoreOffers:true, source:EventSource.Invasion);    
+                _storeRules.AddStoreItemGeneric(storeItem, false, true, EventSource.Invasion);    
             }
             
             // Clearing the ID marks that no invasion mission is in progress.

@@ -473,8 +473,8 @@ namespace Zenmetor.ContractKiller3.Game.Server
 			gameState.LastPlayedMissionID = missionID;
 			if (AAds_Wrapper.Instance != null)
 			{
-				AAds_Wrapper.Instance.PreloadCurrentMissionCVAs(GetCVAOffer(arenaMode: true));
-				AAds_Wrapper.Instance.PreloadCurrentMissionCVAs(GetCVAOffer(arenaMode: false));
+				AAds_Wrapper.Instance.PreloadCurrentMissionCVAs(GetCVAOffer(true));
+				AAds_Wrapper.Instance.PreloadCurrentMissionCVAs(GetCVAOffer(false));
 			}
 		}
 

@@ -743,7 +743,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
                                 gameState.PlayerData.CurrentEventName = eventRef.id;
                                 gameState.PlayerData.CurrentBracketEventBracketName = currentEventBracketLeaderboardNameForSend;
                                
-                                EventBracketRef eventBracket = GetLeaderboardBracketForEvent(eventRef.id);
+                                PVPEventBracketRef eventBracket = GetLeaderboardBracketForEvent(eventRef.id);
                                 gameState.PlayerData.CurrentBracketEventBracketRefId = eventBracket.id;
                                 break;
                             }

@@ -166,7 +166,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 				}
         }
 
-        public void ConsumeCurrency(string currency, long amount, bool withConversion)
+        public void ConsumeCurrency(string currency, long amount, bool withConversion = false)
         {
             ConsumeCurrency(currency, amount, withConversion, EventSource.None);
         }
@@ -199,7 +199,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
                 // The sink reason depends on whether the missing currency is the soft currency or
                 // some other currency, such as upgrade resources.
                 Env.gameAnalytics.ECO__CURRENCY_SINK(lackOfConversionSC, conversionCurrency,
-                    currency == GetCurrencyRules().GetSCCurrency().id ? Analytics.SINK_REASON.SC_Conversion : Analytics.SINK_REASON.Upgrades_Conversion, item);
+                    currency == GetCurrencyRules().GetSCCurrency().id ? Analytics.SINK_REASON.SC_CONVERSION : Analytics.SINK_REASON.TC_CONVERSION, item);
                 // The converted part is reported as acquired and then sunk together with the rest
                 // below, so analytics see the full price as spent.
                 Env.gameAnalytics.ECO__CURRENCY_ACQUIRED(lackOfSoft, currency, EventSource.Conversion, item);
@@ -747,6 +747,25 @@ namespace Zenmetor.ContractKiller3.Game.Server
         #endregion //boosts
 
         #region vip
+
+        /// <summary>
+        /// A player with a running subscription is a VIP.
+        /// </summary>
+        public bool IsVIP()
+        {
+            return gameState.subscriptions.Count > 0;
+        }
+
+        private static bool IsDayChanged(DateTime last, DateTime now)
+        {
+            return last.ToLocalTime().Date != now.ToLocalTime().Date;
+        }
+
+        private RewardData GetVipReward()
+        {
+            var rewardRef = reference.Find<RewardRef>("vip_daily_reward");
+            return rewardRef == null ? null : CreateRewardDataFromRewardRef(true, rewardRef);
+        }
 
         public void VipDaily(DateTime now)
         {

@@ -29,6 +29,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
         public List<string> PendingVIPEventRewards = new List<string>(0);
         public List<string> ActiveLeaderboards = new List<string>(0);
         public DateTime LastLeaderboardSync;
+        public DateTime? lastVipPrize;
 
         public string LastMissionCompleted;
         public int Experience;

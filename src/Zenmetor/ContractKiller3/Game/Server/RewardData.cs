@@ -1,4 +1,5 @@
 using System.Text;
+using System.Linq;
 using System.Collections.Generic;
 using Zenmetor.ContractKiller3.Model;
 
@@ -17,6 +18,14 @@ namespace Zenmetor.ContractKiller3.Game.Server
 		public List<CurrencyAmount> currencies;
         public long ThirdCurrencyVault;			
         public long ThirdCurrencySupply;
+
+		/// <summary>
+		/// The sum of the currencies that the reward gives.
+		/// </summary>
+		public long amount
+		{
+			get { return currencies == null ? 0 : currencies.Sum(c => c.amount); }
+		}
         
 
 		public override string ToString ()
