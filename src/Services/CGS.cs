@@ -189,7 +189,7 @@ namespace Services {
       AddCmdToQueue(cmd);
     }
 
-    public virtual void SendCmd_buyCountable(Cmd_buyCountable.Request.Parameters args, Action<Cmd_buyCountable.Response> onResponse) {
+    public virtual void SendCmd_buyCountable(Cmd_buyCountable.Request.Parameters args, Action<Cmd_buyCountable.Response> onResponse = null) {
       var cmd = new Cmd_buyCountable(args);
       cmd.OnResponse += onResponse;
 

@@ -977,7 +977,7 @@ namespace Services
         {
             switch (response.status)
             {
-                case Cmd_createClan.Status.success:
+                case Cmd_createClan.Status.Success:
                     Env.clan.rules.PayCreatedClan();
                     // creation_time is milliseconds since the Unix epoch in UTC. For example,
                     // 86400000 gives midnight on 1970-01-02. That value becomes the stamp for all

@@ -54,7 +54,7 @@ namespace Services
 
 			DialogWait.ShowModal();
 
-			ObjectiveResult objectiveResult = ObjectiveController.Objective.Result;
+			ObjectiveResult objectiveResult = GameplayController.ObjectiveController.Objective.Result;
 			PlayerPrefs.SetInt("LastMissionObjectiveResult", (int)objectiveResult);
 			bool playerForfeitGame;
 
@@ -300,7 +300,7 @@ namespace Services
 		{
             DialogWait.ShowModal();
 
-            bool playerForfeitGame = ObjectiveController.Objective.Result == ObjectiveResult.Forfeit;
+            bool playerForfeitGame = GameplayController.ObjectiveController.Objective.Result == ObjectiveResult.Forfeit;
 			bool shouldntShowVideoReward = TutorialProps.InProgress || (TutorialProps.EliteModeTutorialInProgress && !Env.eliteModeTutorial.CanShowDialogs);
 			var cvaOffer = rules.GetCVAPVPOffer(missionResult.win);
 			bool isOfferVideoAvailable = !playerForfeitGame && cvaOffer != null && AAds_Wrapper.Instance.IsVideoAdPreloaded(cvaOffer.adColonyZoneIds.Where(x => x.Contains(Env.ids.envName.ToString().ToLower())).FirstOrDefault());
@@ -332,7 +332,7 @@ namespace Services
 
 			// Assumes the current objective is a sync-opponent kill objective; any other objective
 			// type makes the cast throw.
-			bool headShot = ((ObjectiveKillSyncOpponent)ObjectiveController.Objective).isHeadshot;
+			bool headShot = ((ObjectiveKillSyncOpponent)GameplayController.ObjectiveController.Objective).isHeadshot;
 
 			Env.cgs.SendCmd_finishSyncPVPMission(new Cmd_finishSyncPVPMisssion.Request.Parameters { result = missionResult, isHeadshot = headShot }, response =>
 			{

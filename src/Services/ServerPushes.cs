@@ -4,6 +4,7 @@ using zenmetor.Telbeto;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Services;
+using Zenmetor.ContractKiller3.Model;
 using Zenmetor.JSON;
 
 namespace Services

@@ -93,9 +93,9 @@ namespace Services
                     }
                 ),
                 new DCPGetEnvironment(
-                    environmentUrl:         Env.props.GetStartupUrl(),
-                    useDeltaPatching:       true,
-                    OnSuccess: (result) =>
+                    Env.props.GetStartupUrl(),
+                    true,
+                    (result) =>
                     {
                         // Unless running through the offline proxy, the forced update file must be
                         // confirmed online. Otherwise startup fails before any listener sees the
@@ -165,34 +165,34 @@ namespace Services
                         // Initialize must come before Connect. Success is reported as soon as
                         // Connect is called, not once the connection is established.
                         Env.telbeto.Initialize(
-                            cgsId:          result.environmentState.cgsId,
-                            gameId:         result.environmentState.gameId,
-                            edgeServerUrl:  result.environmentState.edgeServerUrl);
+                            result.environmentState.cgsId,
+                            result.environmentState.gameId,
+                            result.environmentState.edgeServerUrl);
 
                         Env.telbeto.Connect();
                         FinishWithSucceed();
                     },
-                    OnClientObsolete: () =>
+                    () =>
                     {    
                         error.failCode = OperationFailCode.DCPClientObsolete;
                         error.errCode = OperationErrorCode.INVALID_VERSION; 
                         FinishWithError();
                     },
 
-                    OnClientDeprecated: () =>
+                    () =>
                     {    
                         error.failCode = OperationFailCode.DCPClientDeprecated;
                         error.errCode = OperationErrorCode.INVALID_VERSION; 
                         FinishWithError();
                     },
 
-                    OnConfigsFailed: ( errCode ) => 
+                    ( errCode ) => 
                     {
                         error.failCode = OperationFailCode.DCPConfigsFailed;
                         error.errCode = errCode;
                         FinishWithError();
                     },
-                    OnFailed: ( exception, errCode, checkReportFiles ) => 
+                    ( exception, errCode, checkReportFiles ) => 
                     {
                         error.errCode = errCode;
 
@@ -238,7 +238,7 @@ namespace Services
                         FinishWithError();
                     },
 
-                    progress:               operationStatus
+                    operationStatus
                 )
             );            
             

@@ -151,7 +151,7 @@ namespace Zenmetor.ContractKiller3
             }
             catch (JSONException ex)
             {
-                Crittercism.LogHandledException(ex);
+                Crittercism.Crittercism.LogHandledException(ex);
             }
             return result;
         }

@@ -31,7 +31,7 @@ namespace Zenmetor.ContractKiller3
 		public static CraftPartRewardDialog Create(
 			Zenmetor.ContractKiller3.Model.StoreItemRef item,
 			bool goToCraftButton,
-			Action onClose)
+			Action onClose = null)
 		{
 			//skin parts have a different logic comparing to a normal ones
 			var part = (Zenmetor.ContractKiller3.Model.CraftPartRef) item.item;

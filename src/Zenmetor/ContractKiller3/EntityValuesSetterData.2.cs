@@ -24,6 +24,15 @@ namespace Zenmetor.ContractKiller3
 		}
 
 		/// <summary>
+		/// Starts an empty table; EntityValuesSetter adds the setters of each class as its
+		/// attributes are first read.
+		/// </summary>
+		public static void Init()
+		{
+			_setters = new Dictionary<Type, Dictionary<string, EntityValuesSetter.ValueSetter>>();
+		}
+
+		/// <summary>
 		/// Later reads of setters rebuild the table through Init.
 		/// </summary>
 		public static void Release()

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Zenmetor.ContractKiller3.Game.Server;
 using Object = UnityEngine.Object;
+using Debug = UnityEngine.Debug;
 
 namespace Zenmetor.JSON
 {

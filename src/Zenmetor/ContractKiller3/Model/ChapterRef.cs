@@ -46,5 +46,30 @@ namespace Zenmetor.ContractKiller3.Model
         public DateTime Get_unlock_date_utc() { return GetOverrideOrDefault("unlock_date_utc", unlock_date_utc); }
         public string Get_unlock_store_item_id() { return GetOverrideOrDefault("unlock_store_item_id", unlock_store_item_id); }
         public string Get_lid_badge_text() { return GetOverrideOrDefault("lid_badge_text", lid_badge_text); }
+
+        /// <summary>
+        /// The state of the chapter's packs: that of the first pack that is neither up to date nor
+        /// downloaded and unloaded, else UpToDate; without asset bundles the chapter is at hand.
+        /// </summary>
+        public global::DLC.AssetBundlePack.Status GetStatus()
+        {
+            if (!Env.props.UseAssetBundles || pack_id == null)
+            {
+                return global::DLC.AssetBundlePack.Status.UpToDate;
+            }
+            foreach (var pack in pack_id)
+            {
+                if (InternedString.IsNullOrEmpty(pack))
+                {
+                    continue;
+                }
+                var status = Env.dlc.dlc.GetPackStatus(pack);
+                if (status != global::DLC.AssetBundlePack.Status.UpToDate && status != global::DLC.AssetBundlePack.Status.Unloaded)
+                {
+                    return status;
+                }
+            }
+            return global::DLC.AssetBundlePack.Status.UpToDate;
+        }
     }
 }
