@@ -50,6 +50,25 @@ namespace Zenmetor.Actor
 			public virtual void Update()
 			{
 			}
+
+			public virtual void LateUpdate()
+			{
+			}
+
+			/// <summary>
+			/// Puts the behaviour (back) among those the actor updates; it is there once at most.
+			/// </summary>
+			protected void AddToUpdateQue()
+			{
+				if (actor != null && !actor._updatables.Contains(this))
+					actor._updatables.Add(this);
+			}
+
+			protected void RemoveFromUpdateQue()
+			{
+				if (actor != null)
+					actor._updatables.Remove(this);
+			}
 		}
 
 		public Team team;
@@ -83,6 +102,19 @@ namespace Zenmetor.Actor
 			{
 				if (behaviour.actor == this)
 					behaviour.Update();
+			}
+		}
+
+		/// <summary>
+		/// For an actor whose behaviours must also run after the frame's updates: called from its
+		/// own LateUpdate.
+		/// </summary>
+		protected void LateUpdateQue()
+		{
+			foreach (var behaviour in _updatables.ToArray())
+			{
+				if (behaviour.actor == this)
+					behaviour.LateUpdate();
 			}
 		}
 	}

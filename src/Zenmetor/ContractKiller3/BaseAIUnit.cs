@@ -701,7 +701,7 @@ public class BaseAIUnit : Unit, Message.ISubscriber, MessageAllertingShout.ISubs
 	public void OnFinalSequence(MessageFinalSequence.Type messageType)
     {
         // Final sequence events are ignored while the objective has no result yet.
-        if (GameplayController.ObjectiveController.Objective.Result == MissionObjective.ObjectiveResult.NONE)
+        if (GameplayController.ObjectiveController.Objective.Result == ObjectiveResult.None)
         {
             return;
         }
