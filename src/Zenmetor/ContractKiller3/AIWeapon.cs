@@ -15,6 +15,17 @@ namespace Zenmetor.ContractKiller3
 
 		public float CurrentDamage { get { return _damage.damage; } }
 
+		/// <summary>
+		/// What the unit fights with this weapon (the player's destructible), set when the weapon
+		/// is taken in hand.
+		/// </summary>
+		public Destructible.Destructible TargetDestructible { get; set; }
+
+		/// <summary>
+		/// Where the shots leave the gun: its firing dummy, or the gun itself without one.
+		/// </summary>
+		public Transform muzzle { get { return _firingDummy != null ? _firingDummy : transform; } }
+
 		public virtual void Init(AIWeaponProperties properties)
 		{
 			_properties = properties;

@@ -87,6 +87,15 @@ namespace Zenmetor.ContractKiller3
 			get { return _firingDummy != null ? _firingDummy.position : transform.position; }
 		}
 
+		/// <summary>
+		/// The angle between the aim and the farthest a bullet may stray, in degrees: the
+		/// dispersion is already that angle.
+		/// </summary>
+		public static float DispersionToSpreadAngle(float dispersion)
+		{
+			return dispersion;
+		}
+
 		public void SetupGlobalDamageMultiplier(float multiplier)
 		{
 			_globalDamageMultiplier = multiplier;

@@ -88,7 +88,7 @@ namespace Zenmetor.ContractKiller3
 				}
 				if (_targetNode.Type != PlayerNode.NodeType.Finish)
 				{
-					if (_targetNode.NodeOverpassType == PlayerNode.OverpassType.FromLeft)
+					if (_targetNode.NodeOverpassType == PlayerNode.OverpassType.Left)
 					{
 						targetPos += _cameraTransform.right * _cameraOffsetOnRunning.x * curOffset * -1f;
 					}

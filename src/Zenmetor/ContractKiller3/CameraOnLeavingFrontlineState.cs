@@ -54,7 +54,7 @@ namespace Zenmetor.ContractKiller3
 				// which side the overpass comes from.
 				if (_targetNode.Type != PlayerNode.NodeType.Finish)
 				{
-					if (_targetNode.NodeOverpassType == PlayerNode.OverpassType.FromLeft)
+					if (_targetNode.NodeOverpassType == PlayerNode.OverpassType.Left)
 					{
 						targetPos += _cameraTransform.right * _cameraOffsetOnRunning.x * curOffset * -1f;
 					}

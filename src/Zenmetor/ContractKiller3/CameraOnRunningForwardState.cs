@@ -58,7 +58,7 @@ namespace Zenmetor.ContractKiller3
 				targetPosition = targetPosition + _cameraTransform.right
 						* _cameraOffsetOnRunning.x 
 						* rp 
-						* (_targetNode.NodeOverpassType == PlayerNode.PlayerNodeOverpassType.Left ? -1 : 1);
+						* (_targetNode.NodeOverpassType == PlayerNode.OverpassType.Left ? -1 : 1);
 			}
 			
 			return targetPosition;			

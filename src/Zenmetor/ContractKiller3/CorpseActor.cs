@@ -116,7 +116,7 @@ namespace Zenmetor.ContractKiller3
 				Hitable.SurfaceType surfaceType = (deadActor as Unit).destructible.GetSurfaceType();
 				for (int k = 0; k < ragdollHitables.Length; k++)
 				{
-					ragdollHitables[k].surfaceType = surfaceType;
+					ragdollHitables[k].OverrideSurfaceType(surfaceType);
 				}
 			}
 			// The root takes the actor's world pose first; the ragdoll is then zeroed under it, so

@@ -19,6 +19,8 @@ namespace Zenmetor.ContractKiller3
         PreFinalSecuenceScope,
         NormalSyncPvP,
         ZoomedSyncPvP,
+        NormalSyncLocal,
+        ReadyToStart,
     }
 
     public enum EnvironmentSelectionMode

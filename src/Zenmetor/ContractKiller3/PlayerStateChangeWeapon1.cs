@@ -1,3 +1,4 @@
+using Zenmetor.CharacterActor;
 using Zenmetor.Actor;
 using System;
 using System.Collections.Generic;

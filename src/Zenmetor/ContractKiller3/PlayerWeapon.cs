@@ -630,6 +630,16 @@ namespace Zenmetor.ContractKiller3
 			}
 		}
 		
+		/// <summary>
+		/// Plays the muzzle flash once more at the given point and direction (the bullet camera's
+		/// shot), whatever the zoom.
+		/// </summary>
+		public void ReplayMuzzleEffect(Vector3 position, Vector3 direction)
+		{
+			if (muzzleEffect != null)
+				muzzleEffect.Play(position, direction);
+		}
+
 		protected override bool CanPlayMuzzleEffect()
 		{
 			// The muzzle effect is hidden while zoomed.

@@ -39,7 +39,7 @@ namespace Zenmetor.ContractKiller3
 			}
 		}
 
-		public IEnumerable<Unit> GetAllActiveUnits()
+		public List<Unit> GetAllActiveUnits()
 		{
 			return Units.FindAll(unit => unit != null && unit.isActive);
 		}

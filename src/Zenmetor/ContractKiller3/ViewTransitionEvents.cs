@@ -12,6 +12,7 @@ namespace Zenmetor.ContractKiller3
 		ScopeToThirdPlayerAppearance,
 		ThirdToScopePlayerDisappearance,
 		ThirdToFirstPlayerUnhideInCover,
-		FirstToThirdPlayerHideInCover
+		FirstToThirdPlayerHideInCover,
+		Start
 	}
 }

@@ -1,3 +1,4 @@
+using Zenmetor.ContractKiller3.Model;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3.HUD

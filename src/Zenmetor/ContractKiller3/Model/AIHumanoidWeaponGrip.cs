@@ -7,6 +7,7 @@ namespace Zenmetor.ContractKiller3.Model
 	{
 		AssaultRifle,
 		Pistol,
-		Minigun
+		Minigun,
+		Melee
 	}
 }

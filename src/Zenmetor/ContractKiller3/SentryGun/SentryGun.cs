@@ -128,7 +128,7 @@ namespace Zenmetor.ContractKiller3.SentryGun
 
 			// Returning to the pool happens only after the model's death sequence ends, not on
 			// Destruct.
-			this.Model.hideOnDieEvent += delegate() { Level.Instance.UnitsPool.ReturnUnit(this); };
+			this.Model.hideOnDieEvent += delegate() { Zenmetor.ContractKiller3.Level.Instance.UnitsPool.ReturnUnit(this); };
 		}
 
 		override protected void OnDestroy()
@@ -245,7 +245,7 @@ namespace Zenmetor.ContractKiller3.SentryGun
 
 		public void OnFinalSequence(MessageFinalSequence.Type messageType)
 		{
-			if ((GameplayController.ObjectiveController.Objective.Result != ObjectiveController.Status.NONE)
+			if ((GameplayController.ObjectiveController.Objective.Result != ObjectiveResult.None)
 				&& (this.Model != null))
 			{
 				_stateMachine.TriggerEvent(SentryGunEvents.FinalSequenceState.Instance);

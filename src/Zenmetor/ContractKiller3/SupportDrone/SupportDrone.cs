@@ -304,7 +304,7 @@ namespace Zenmetor.ContractKiller3.SupportDrone
             
             // Nothing happens when the objective has failed. Otherwise the final event is sent to
             // the state machine before it is torn down by Deactivate.
-            if (GameplayController.ObjectiveController.Objective.Result != GameplayObjective.ObjectiveResult.Fail && 
+            if (ObjectiveController.IsVictory(GameplayController.ObjectiveController.Objective.Result) && 
                 this.Model != null)
             {
                 _stateMachine.TriggerEvent(BaseEvent<SupportDroneEvents.FinalSequenceState>.Instance);

@@ -15,7 +15,7 @@ namespace Zenmetor.ContractKiller3.SupportDrone
         public List<DroneWeaponType> WeaponTypes = new List<DroneWeaponType>();
         public float TurnSpeed = 360f;
 
-        private Unit _target;
+        private Zenmetor.Actor.DestructibleActor _target;
         private bool _moving;
         private Vector3 _movePosition;
         private Quaternion _moveRotation;
@@ -64,7 +64,7 @@ namespace Zenmetor.ContractKiller3.SupportDrone
             _moving = true;
         }
 
-        public void LockTarget(Unit target)
+        public void LockTarget(Zenmetor.Actor.DestructibleActor target)
         {
             _target = target;
         }

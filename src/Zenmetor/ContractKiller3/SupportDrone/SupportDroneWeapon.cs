@@ -29,6 +29,12 @@ namespace Zenmetor.ContractKiller3.SupportDrone
 
 		protected ISoundEffect _hitSound;
 
+		/// <summary>
+		/// The scale of the muzzle flash of the ray weapons (heal, shield).
+		/// </summary>
+		[SerializeField]
+		protected float _muzzleEffectAlpha = 1f;
+
 		public override void SetInitialColdown ()
 		{
 			_initialCooldown = true;

@@ -67,7 +67,7 @@ namespace Zenmetor.ContractKiller3.AI.Humanoid
         {
             _currentParameters = (Parameters)parameters;
             _animatorTools.animator.SetInteger("RequestedMode", MOTIONSHOOTING_MODE);
-            _animatorTools.animator.SetInteger("ShootingPose", (int)ShootingPoses.ShortCrouch);
+            _animatorTools.animator.SetInteger("ShootingPose", (int)ShootingPoses.OpenSpaceCrouch);
             _animatorTools.SetTrigger(MOTIONSHOOTING_TRIGGER);
 
             // This seeds the last position so the first Tick measures real motion rather than a

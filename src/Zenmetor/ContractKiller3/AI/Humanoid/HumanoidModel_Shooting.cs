@@ -131,7 +131,7 @@ namespace Zenmetor.ContractKiller3.AI.Humanoid
 
 			if (_rootRotationTargeter != null)
 			{
-				if (_currentParameters.pose == ShootingPoses.OpenSpaceCrouch || _currentParameters.pose == ShootingPoses.OpenSpaceStand)
+				if (_currentParameters.pose == ShootingPoses.OpenSpaceCrouch || _currentParameters.pose == ShootingPoses.OpenSpaceStanding)
 				{
 					Vector3 direction = _rootRotationTargeter() - _rootMotion.position;
 					direction.y = 0.0f;

@@ -151,7 +151,7 @@ namespace Zenmetor.ContractKiller3.AI.Humanoid
             int layer;
             // The full-body hit layer is used only while XZ root motion is pinned to a fixed point
             // and the soldier is not in a crouched cover pose; otherwise the limited layer plays.
-            if ( _rootMotion.ModeXZ == RootMotionModeXZ.ByFixedPoint && ( !( _activeMode is HumanoidModel_Covered ) || _lastCoverPose == CoveredPoses.Standing ) )
+            if ( _rootMotion.ModeXZ == RootMotionModeXZ.ByFixedPoint && ( !( _activeMode is HumanoidModel_Covered ) || _lastCoverPose != CoveredPoses.Crouch ) )
             {
                 layer = HIT_FULL_LAYER;
                 _hitFullTimer = HIT_ENTER_TIME;

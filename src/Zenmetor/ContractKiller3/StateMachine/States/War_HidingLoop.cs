@@ -1,3 +1,4 @@
+using Zenmetor.ContractKiller3.Model;
 using UnityEngine;
 using Zenmetor.ContractKiller3.AI.Humanoid;
 using Zenmetor.ContractKiller3.StateMachine.Events;
@@ -92,7 +93,7 @@ namespace Zenmetor.ContractKiller3.StateMachine.States
                     yield return null;
                 }
             }
-            else if (me.settings.weapon_grip == Grips.Melee)
+            else if (me.settings.weapon_grip == AIHumanoidWeaponGrip.Melee)
             {
                 bool idlePlayed = false;
                 coveredModel.DoIdleAnim(() => idlePlayed = true);

@@ -43,8 +43,8 @@ namespace Zenmetor.ContractKiller3.StateMachine.States
             var nodeLookDirection = me.protagonistLookAtTargeter() - _destinationNode.transform.position;
             nodeLookDirection.y = 0;
             me.model.RelocateToIdle(
-                poseFrom: MotionPoses.Run, path: path, idlePoseDirection: nodeLookDirection, poseTo: IdlePoses.Standing, idleAction: null,
-                relocationCompleted: (IHumanoidIdleModel mm) => me.messaging.TriggerEvent(new FirePointOpenSpaceReached()));
+                motionPose: MotionPoses.Run, trajectory: path, finalDirection: nodeLookDirection, idlePose: IdlePoses.Standing, onMotionStarted: null,
+                onReady: (IHumanoidIdleModel mm) => me.messaging.TriggerEvent(new FirePointOpenSpaceReached()));
         }
 
         public void Deactivate()

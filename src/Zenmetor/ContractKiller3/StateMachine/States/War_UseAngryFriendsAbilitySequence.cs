@@ -1,3 +1,4 @@
+using Zenmetor.ContractKiller3.StateMachine.Events;
 using Zenmetor.ContractKiller3.AI;
 using UnityEngine;
 
