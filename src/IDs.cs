@@ -33,6 +33,15 @@ public class IDs
 	}
 
 	/// <summary>
+	/// What the ids of this platform's IAPs add to the plain id: an underscore and the name of
+	/// the platform the IAPs are sold on (Amazon's for an Amazon build, else Android's).
+	/// </summary>
+	public static string GetPlatformPostfix()
+	{
+		return AJavaTools.Properties.IsBuildAmazon() ? "_amazon" : "_android";
+	}
+
+	/// <summary>
 	/// The zone of this environment among an offer's zones: the first whose id names it.
 	/// </summary>
 	public string FindEndPointZoneId(IEnumerable<string> zoneIds)

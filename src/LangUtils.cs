@@ -240,6 +240,10 @@ public static class LangUtils {
 	public static bool IsNullOrEmpty(this string s) {
 		return string.IsNullOrEmpty(s);
 	}
+
+	public static bool IsNullOrEmpty(this Zenmetor.StringInterning.InternedString s) {
+		return Zenmetor.StringInterning.InternedString.IsNullOrEmpty(s);
+	}
 	
 	//Merges two instances of a given class, filling the empty fields in one of them with the values of another
 	//Values already set in the target instance take precedence

@@ -94,7 +94,7 @@ namespace Services
 			// store item passes nulls through.
 			this.TryToBuy((sItem != null) ? sItem.item : null, (sItem != null) ? sItem.item : null, sItem, currency, price, askForConversion, buy, onFail, findingOpponent);
 		}
-		public void TryToBuy(EntityRef buyingItem, EntityRef mainItem, StoreItemRef sItem, string currency, long price, bool askForConversion, Action<StoreItemRef, string, long, bool> buy, Action onFail, bool findingOpponent = false)
+		public void TryToBuy(EntityRef buyingItem, EntityRef mainItem, StoreItemRef sItem, string currency, long price, bool askForConversion, Action<StoreItemRef, string, long, bool> buy, Action onFail = null, bool findingOpponent = false)
 		{
 			if (this.NeedHcConfirmDialog(currency))
 			{

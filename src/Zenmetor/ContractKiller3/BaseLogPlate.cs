@@ -5,6 +5,7 @@ using Zenmetor;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
+using Zenmetor.Localization;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -28,7 +28,7 @@ namespace Zenmetor.ContractKiller3
         }
         public List<WidgetGroup> widgetGroups;
 
-        public void ApplyColor(int colorGroupIndex, int colorIndex, int widgetGroupIndex, bool preserveAlpha)
+        public void ApplyColor(int colorGroupIndex, int colorIndex, int widgetGroupIndex = 0, bool preserveAlpha = false)
         {
             // Out-of-range indices are ignored silently, leaving colours unchanged.
             if (widgetGroupIndex < 0 || widgetGroupIndex >= widgetGroups.Count)

@@ -15,7 +15,7 @@ namespace Zenmetor.ContractKiller3
         protected IParameterInfoProvider _infoProvider;
 		private bool _shortView;
 
-        public void Init(IParameterInfoProvider infoProvider, Model.UpgradeType parameter_type, bool shortView)
+        public void Init(IParameterInfoProvider infoProvider, Model.UpgradeType parameter_type, bool shortView = false)
         {
 			_shortView = shortView;
 

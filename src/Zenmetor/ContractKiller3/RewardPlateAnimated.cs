@@ -37,7 +37,7 @@ namespace Zenmetor.ContractKiller3
             var plate = RewardPlate.LoadPlate(ref rewardPlates, rewardPlatesPositions, prefabID);
 
             var animatedPlate = plate.GetComponent<RewardPlateAnimated>();
-            var animations = animatedPlate.GetComponentsInChildren<UIAnimation>();
+            var animations = animatedPlate.GetComponentsInChildren<Zenmetor.UIAnimation.UIAnimation>();
 
             delay = 0f;
             foreach (var anim in animations)

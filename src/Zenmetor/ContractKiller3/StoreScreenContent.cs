@@ -32,7 +32,7 @@ namespace Zenmetor.ContractKiller3
         /// buy button has been generated for an item with an IAP id.
         /// </summary>
         private IAPRef                  _iap;
-        protected StoreItemRef          _storeItem;
+        protected StoreItemRef          storeItem;
         protected TwoPricePlate         _buyButtons;
         protected int                   _level              = 0;
         protected int                   _clanLevel          = 0;
@@ -51,9 +51,17 @@ namespace Zenmetor.ContractKiller3
 
         protected StoreScreenContent() { }
 
+        /// <summary>
+        /// The clan-war and weapon panels read the shown item under this name.
+        /// </summary>
+        protected StoreItemRef cwl
+        {
+            get { return storeItem; }
+        }
+
         public StoreItemRef ItemRef 
         {
-            get { return _storeItem; }
+            get { return storeItem; }
         }
 
         public override bool IsActive()
@@ -68,12 +76,12 @@ namespace Zenmetor.ContractKiller3
 
         /// <summary>
         /// Clear runs before the fields are overwritten, so a subclass can still see the previous
-        /// item in _storeItem while it gets the next one as its argument.
+        /// item in storeItem while it gets the next one as its argument.
         /// </summary>
         public override void Init(StoreItemRef item, AssetBundlePack.Status status, Action onRefreshInvoked, Action<StoreItemRef> onReopenInvoked)
         {
             Clear(item);
-            _storeItem          = item;
+            storeItem          = item;
             _bundleStatus       = status;
             _onRefreshInvoked   = onRefreshInvoked;
             _onReopenInvoked    = onReopenInvoked;
@@ -87,11 +95,11 @@ namespace Zenmetor.ContractKiller3
             if (_active)
             {
                 _active = false;
-                // Clear gets null here because no next item follows; _storeItem is dropped only
+                // Clear gets null here because no next item follows; storeItem is dropped only
                 // after OnDeactivate has run, so overrides can still read it.
                 Clear(null);
                 OnDeactivate();
-                _storeItem = null;
+                storeItem = null;
             }
         }
 
@@ -230,7 +238,7 @@ namespace Zenmetor.ContractKiller3
 
         protected void GenerateBuyButtons()
         {
-            GenerateBuyButtons(_storeItem);
+            GenerateBuyButtons(storeItem);
         }
 
         protected void GenerateBuyButtons(IStoreItemPriceInfoProvider purchaseItem)
@@ -295,7 +303,7 @@ namespace Zenmetor.ContractKiller3
 
         private void OnIAPBuy()
         {
-            String              iapID               = _storeItem.Get_iap_id();
+            String              iapID               = storeItem.Get_iap_id();
             List<IAPRef>        iaps                = Services.IAPs.FindAllIAPsByPlatform();
             String              platform_postfix    = IDs.GetPlatformPostfix();
             // Looks the IAP up again from the platform's list with the same postfix-first order as

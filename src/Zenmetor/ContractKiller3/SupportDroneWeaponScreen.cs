@@ -430,7 +430,7 @@ namespace Zenmetor.ContractKiller3
                 xpAnimSlider.value2 = 0f;
 
                 frac = (float)finalExtraXp / (float)nextUpgradableLevel.xp_req;
-                UIAnimation xpAnim = UIAnimationPresets.SetValue2AndAnimate(xpAnimSlider, frac, 0, 1f);
+                Zenmetor.UIAnimation.UIAnimation xpAnim = UIAnimationPresets.SetValue2AndAnimate(xpAnimSlider, frac, 0, 1f);
 
                 while (!xpAnim.IsFinished())
                     yield return null;
@@ -459,7 +459,7 @@ namespace Zenmetor.ContractKiller3
                 xpAnimSlider.value1 = frac;
                 xpAnimSlider.value2 = 0f;
                 frac = (float)finalExtraXp / (float)extraXpMax;
-                UIAnimation xpAnim = UIAnimationPresets.SetValue2AndAnimate(xpAnimSlider, frac, 0, 1f);
+                Zenmetor.UIAnimation.UIAnimation xpAnim = UIAnimationPresets.SetValue2AndAnimate(xpAnimSlider, frac, 0, 1f);
 
                 while (!xpAnim.IsFinished()) // wait until level up
                 {
@@ -790,6 +790,39 @@ namespace Zenmetor.ContractKiller3
                                             () => { }
                                             );
             }
+        }
+
+        /// <summary>
+        /// How the arrow beside a changed parameter shows when the parameter is highlighted.
+        /// </summary>
+        private enum UpgradableArrowTransitionOptions
+        {
+            NoArrow,
+            From90
+        }
+
+        /// <summary>
+        /// After the delay, the parameter's label turns to the highlight colour and, with From90,
+        /// its arrow shows pointing up; then onComplete runs.
+        /// </summary>
+        private void AnimateHighlightTransition(Transform arrow, LabelLocalization label, UpgradableArrowTransitionOptions arrowOptions,
+            float delay, Action onComplete)
+        {
+            StartCoroutine(HighlightTransitionCoroutine(arrow, label, arrowOptions, delay, onComplete));
+        }
+
+        private IEnumerator HighlightTransitionCoroutine(Transform arrow, LabelLocalization label, UpgradableArrowTransitionOptions arrowOptions,
+            float delay, Action onComplete)
+        {
+            if (delay > 0)
+                yield return new WaitForSeconds(delay);
+            if (arrowOptions == UpgradableArrowTransitionOptions.From90)
+            {
+                arrow.gameObject.SetActive(true);
+                arrow.localEulerAngles = new Vector3(0, 0, 90);
+            }
+            label.label.color = ParamYellowColor;
+            LangUtils.InvokeEvent(onComplete);
         }
 
     } // SupportDroneWeaponScreen class

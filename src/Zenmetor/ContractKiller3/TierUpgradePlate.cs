@@ -4,7 +4,7 @@ using System;
 namespace Zenmetor.ContractKiller3
 {
     [RequireComponent(typeof(PanelBuyButtons))]
-    public class TierUpgradePlate : ITierUpgradePlate
+    public class TierUpgradePlate : ITierUpgradePlate, ITutorialButton
     {
         public GameObject AvailableGroup;
         public GameObject LockedGroup;
@@ -15,10 +15,14 @@ namespace Zenmetor.ContractKiller3
         public LabelLocalization LockedTitle;
         public LabelLocalization LockedInfo;
 
+        public Transform buyButton;
+        public UIWidget focusWidget;
+
         private PanelBuyButtons _buyButtons;
         private UpgradesScreen _screen;
         private Model.UpgradeRef _upgradeRef;
         private UpgradesIcon _icon;
+        private Action _buttonOverride;
 
         protected float _maxValue;
 
@@ -80,8 +84,28 @@ namespace Zenmetor.ContractKiller3
             Init(_screen, _upgradeRef);
         }
 
+        public UIWidget GetFocusWidget()
+        {
+            return focusWidget;
+        }
+
+        /// <summary>
+        /// The override runs once, in place of the buy, on the next press (a tutorial's).
+        /// </summary>
+        public void OverrideButtonHandler(Action onButtonPressed)
+        {
+            _buttonOverride = onButtonPressed;
+        }
+
         public void OnBuyButtonPressed(string currency, long price)
         {
+            if (_buttonOverride != null)
+            {
+                Action buttonOverride = _buttonOverride;
+                _buttonOverride = null;
+                buttonOverride();
+                return;
+            }
 
 			Env.play.TryToBuy( _upgradeRef, _screen.infoProvider.Ref as Model.EntityRef, Env.play.rules.GetStoreItemOf( _upgradeRef.id ), currency, price, true, ( i, c, p, w ) => _screen.Buy( _upgradeRef, i, c, p, w ) );
         }

@@ -55,12 +55,12 @@ namespace Zenmetor.ContractKiller3
 		/// The short text with a sign when asked (a plus for a positive value), one decimal when
 		/// fractional, and a percent sign when percent.
 		/// </summary>
-		public static string ToShortStringEx(float value, bool showSign = true, bool fractional = false, bool percent = false)
+		public static string ToShortStringEx(double value, bool showSign = true, bool fractional = false, bool percent = false)
 		{
-			string text = fractional && Math.Abs(value) < 10000f
+			string text = fractional && Math.Abs(value) < 10000
 				? value.ToString("0.#", System.Globalization.CultureInfo.InvariantCulture)
-				: ToShortString(value);
-			if (showSign && value > 0f)
+				: ToShortString((float)value);
+			if (showSign && value > 0)
 			{
 				text = "+" + text;
 			}

@@ -86,7 +86,7 @@ namespace Zenmetor.ContractKiller3
 			double val = upgrade.parameter_value;
 			// The shown value is the increase over the parent upgrade; for example a parent at 10
 			// and this node at 15 shows 5.
-			var parent_ref = upgrade is Model.BaseUpgradeRef ? Model.InventoryUtils.GetBaseUpgradeParent(upgrade as Model.BaseUpgradeRef) : Model.InventoryUtils.GetWeaponUpgradeParent(upgrade as Model.WeaponUpgradeRef);
+			Model.UpgradeRef parent_ref = upgrade is Model.BaseUpgradeRef ? Model.InventoryUtils.GetBaseUpgradeParent(upgrade as Model.BaseUpgradeRef) : Model.InventoryUtils.GetWeaponUpgradeParent(upgrade as Model.WeaponUpgradeRef);
 			if (parent_ref != null)
 			{
 				val -= parent_ref.parameter_value;
@@ -251,11 +251,11 @@ namespace Zenmetor.ContractKiller3
 			_completeAnims.Clear();
 			_unlockAnims.Clear();
 
-			_completeAnims.PopulateFrom(gameObject, true, delegate(UIAnimation a)
+			_completeAnims.PopulateFrom(gameObject, true, delegate(Zenmetor.UIAnimation.UIAnimation a)
 			{
 				return a.id == "complete";
 			});
-			_unlockAnims.PopulateFrom(gameObject, true, delegate(UIAnimation a)
+			_unlockAnims.PopulateFrom(gameObject, true, delegate(Zenmetor.UIAnimation.UIAnimation a)
 			{
 				return a.id == "unlock";
 			});
@@ -321,11 +321,11 @@ namespace Zenmetor.ContractKiller3
 			_selectionAnimLooped.Setup(1f, 1.03f, 0f, 1f, Interpolators.EasingType.SinusoidalInOut);
 			_selectionAnimLooped.SetLoopParameters(true, true);
 
-			_completeAnims.PopulateFrom(gameObject, true, delegate(UIAnimation a)
+			_completeAnims.PopulateFrom(gameObject, true, delegate(Zenmetor.UIAnimation.UIAnimation a)
 			{
 				return a.id == "complete";
 			});
-			_unlockAnims.PopulateFrom(gameObject, true, delegate(UIAnimation a)
+			_unlockAnims.PopulateFrom(gameObject, true, delegate(Zenmetor.UIAnimation.UIAnimation a)
 			{
 				return a.id == "unlock";
 			});

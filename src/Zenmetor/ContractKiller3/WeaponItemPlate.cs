@@ -1,4 +1,5 @@
 using UnityEngine;
+using Zenmetor.Localization;
 
 namespace Zenmetor.ContractKiller3
 {

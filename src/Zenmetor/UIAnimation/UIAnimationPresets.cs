@@ -115,6 +115,18 @@ namespace Zenmetor.UIAnimation
         }
 
         /// <summary>
+        /// The slider's second value moves from where it is to the new one; the caller can wait
+        /// for the returned animation to finish.
+        /// </summary>
+        public static UIAnimation SetValue2AndAnimate(UITwoValuesSlider slider, float value, float delay, float duration)
+        {
+            UIAnimationCustomFieldFloat move = NGUITools.AddMissingComponent<UIAnimationCustomFieldFloat>(slider.gameObject);
+            move.Setup(slider, "value2", slider.value2, value, delay, duration, Interpolators.EasingType.CircularOut);
+            move.ForcePlay();
+            return move;
+        }
+
+        /// <summary>
         /// Sets the shader animation up as one short blink; the caller gives it its timing and
         /// plays it.
         /// </summary>

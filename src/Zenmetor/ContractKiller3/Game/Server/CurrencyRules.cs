@@ -61,7 +61,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
         public string GetInvasionEventCurrency() { return GetCurrencyId("invasion_event", "tc"); }
         public string GetVIPEventCurrency() { return GetCurrencyId("vip_event", "tc"); }
         public string GetFreeMysteryBoxCurrency() { return GetCurrencyId("free_mystery_box", "hc"); }
-        public string GetIAPCurrency() { return GetCurrencyId("iap", "hc"); }
+        public CurrencyRef GetIAPCurrency() { return GetCurrency("iap", "hc"); }
         public string GetADsCurrency() { return GetCurrencyId("ads", "hc"); }
         public string GetRateMeCurrency() { return GetCurrencyId("rate_me", "hc"); }
         public string GetPushNotificationCurrency() { return GetCurrencyId("push_notification", "hc"); }
