@@ -67,6 +67,49 @@ namespace Zenmetor.ContractKiller3
             }
         }
 
+        /// <summary>
+        /// Shows the plate over a chapter that can't be played yet: its packs aren't downloaded,
+        /// its unlock date hasn't come, or it is a promo. onDownloaded runs once the packs are up
+        /// to date.
+        /// </summary>
+        public void Init(ChapterRef chapter, Action onDownloaded)
+        {
+            _chapter = chapter;
+            _onDownloaded = onDownloaded;
+            _cachedProgress = -1;
+
+            if(_chapter == null)
+            {
+                _packs = null;
+                _promoEarlyUnlocked = false;
+                gameObject.SetActive(false);
+                return;
+            }
+
+            DateTime now = Env.serverTime.UtcNow;
+            _timeForUnlock = _chapter.Get_unlock_date_utc();
+            _locked = _timeForUnlock > now;
+            _promo = _chapter.Get_promo();
+            _promoEarlyUnlocked = Env.play.rules.IsPromoEarlyUnlockActive(now, _chapter);
+
+            _packs = _chapter.pack_id == null ? new List<string>() : _chapter.pack_id.Select(p => (string)p).ToList();
+            // Pack sizes are in bytes; the loading label shows megabytes.
+            _packsSizes = Env.props.UseAssetBundles ? _packs.Select(p => Env.dlc.dlc.GetPackSize(p) / (1024f * 1024f)).ToList() : _packs.Select(p => 0f).ToList();
+            _loadingSize = _packsSizes.Sum();
+
+            Title.nonLocalizedText = Strings.GetString(_chapter.lid_episode);
+            EarlyUnlock.SetActive(_promoEarlyUnlocked);
+            EarlyUnlockButton.SetActive(_promoEarlyUnlocked && !Env.play.IsChapterEarlyUnlockHidden(_chapter));
+            if(_promoEarlyUnlocked)
+                EarlyUnlockTimer.UpdateTimer((int)(_timeForUnlock - now).TotalSeconds);
+
+            DLC.AssetBundlePack.Status status = _chapter.GetStatus();
+            bool downloaded = status == DLC.AssetBundlePack.Status.UpToDate || status == DLC.AssetBundlePack.Status.Unloaded;
+            gameObject.SetActive(_locked || _promo || !downloaded);
+
+            UpdateStatus(false);
+        }
+
         void Update()
         {
             // The countdown refreshes at most once a second. Once server time passes the unlock

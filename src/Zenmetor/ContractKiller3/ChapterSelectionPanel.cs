@@ -114,7 +114,7 @@ namespace Zenmetor.ContractKiller3
         /// The requested flag is kept so Refresh can reapply it. The switcher shows only when a
         /// plate with an elite chapter is selected and the tutorial allows it.
         /// </summary>
-        public void EnableModeSwitcher(bool enable)
+        public void EnableModeSwitcher(bool enable = true)
         {
             _isModeSwitcherEnabled = enable;
             var isEnabled = enable && _selectedItem != null && _selectedItem.HasEliteMode && TutorialProps.CanUseEliteModeSwitcher;

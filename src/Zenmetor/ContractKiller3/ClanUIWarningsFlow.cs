@@ -292,7 +292,7 @@ namespace Zenmetor.ContractKiller3
 			ShowNotificationDialog(notification, string.Empty, Zenmetor.Localization.Strings.GetString("LID_TITLE_CLAN_WARNING"), yesAction, noAction);
 		}
 
-		public static void ShowNotificationDialog(NOTIFICATION_TYPES notification, string parameter, Action yesAction, Action noAction)
+		public static void ShowNotificationDialog(NOTIFICATION_TYPES notification, string parameter, Action yesAction, Action noAction = null)
 		{
 			ShowNotificationDialog(notification, parameter, Zenmetor.Localization.Strings.GetString("LID_TITLE_CLAN_WARNING"), yesAction, noAction);
 		}

@@ -1,3 +1,4 @@
+using UnityEngine;
 using Zenmetor.ContractKiller3.Game.Server;
 
 namespace Zenmetor.ContractKiller3

@@ -21,7 +21,7 @@ namespace Zenmetor.ContractKiller3
 
         public static GirlStandardDialog Create(string title, string text,
                                                 string buttonText1, Action action1,
-                                                string buttonText2, Action action2)
+                                                string buttonText2 = null, Action action2 = null)
         {
             GirlStandardDialog dialog = ModalDialog.CreateFrom(RESOURCE_PATH) as GirlStandardDialog;
             dialog.Title.nonLocalizedText = title;

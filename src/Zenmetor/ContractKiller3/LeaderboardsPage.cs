@@ -120,7 +120,7 @@ namespace Zenmetor.ContractKiller3
         /// <param name="platePrefabPath">Plate prefab path.</param>
         /// <param name="scrollView">Scroll view.</param>
         /// <param name="uiGrid">UI grid.</param>
-        public void Init(string id, int maxEntries, string platePrefabPath, UIScrollView scrollView, UIGrid uiGrid,  System.Action<RankedLeaderboardEntry> onLeaderboardPlayerEntryReceived)
+        public void Init(string id, int maxEntries, string platePrefabPath, UIScrollView scrollView, UIGrid uiGrid,  System.Action<RankedLeaderboardEntry> onLeaderboardPlayerEntryReceived = null)
         {
             _id = id;
             _maxEntries = maxEntries;

@@ -4,6 +4,7 @@ using Zenmetor.ContractKiller3.Model;
 using UnityEngine;
 using static AJavaTools;
 using System.Collections.Generic;
+using Zenmetor.Localization;
 
 namespace Zenmetor.ContractKiller3
 {
@@ -36,7 +37,7 @@ namespace Zenmetor.ContractKiller3
             Show(Env.props.SKU.Runtime.LoadingScreens.DefaultScreenPrefabPath, null);
         }
 
-        public static void ShowBootLoading(string startMessage)
+        public static void ShowBootLoading(string startMessage = null)
         {
             if (!Properties.IsBuildAmazon() 
                 && CustomAndroidUtils.Instance != null 

@@ -38,7 +38,7 @@ namespace Zenmetor.ContractKiller3
 			return descriptor;
 		}
 		
-		public static MissionDescriptor CreatePVP(BaseDescriptor baseDesc, string opponentSkin, long sniperPower, long assaultPower, SupportDroneData64 droneData, List<SupportDroneWeaponData64> droneWeaponsData, bool revenge, int opponentClanLevel, int opponentPersonalContributionLevel)
+		public static MissionDescriptor CreatePVP(BaseDescriptor baseDesc, string opponentSkin, long sniperPower, long assaultPower, SupportDroneData64 droneData, List<SupportDroneWeaponData64> droneWeaponsData, bool revenge = false, int clanMaxLvl = 0, int personalClanMaxLvl = 0)
 		{
 			MissionDescriptor descriptor = new MissionDescriptor();
 			descriptor.pvpBossData = GetBossData(baseDesc, sniperPower, assaultPower, droneData, droneWeaponsData);
@@ -61,8 +61,8 @@ namespace Zenmetor.ContractKiller3
 			descriptor.AddClanPerksEffects(descriptor.clanLevel, false);
 			// The opponent's contribution and clan perks become enemy effects at the opponent's
 			// levels.
-			descriptor.AddPersonalContributionEffects(opponentPersonalContributionLevel, true);
-			descriptor.AddClanPerksEffects(opponentClanLevel, true);
+			descriptor.AddPersonalContributionEffects(personalClanMaxLvl, true);
+			descriptor.AddClanPerksEffects(clanMaxLvl, true);
 			return descriptor;
 		}
 

@@ -87,7 +87,7 @@ namespace Zenmetor.ContractKiller3
             State = state;
             // Completed nodes are drawn faded. The panel depth read here becomes the reference for
             // the key and non-key depths set in UpdateIcon.
-            _panel.alpha = State == TreeNodePlateState.Complete ? 0.3f : 1.0f;
+            _panel.alpha = State == TreeNodePlateState.EARNED ? 0.3f : 1.0f;
             _panelDefaultDepth = _panel.depth;
         }
 

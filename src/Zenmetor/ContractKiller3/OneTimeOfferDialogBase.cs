@@ -2,6 +2,7 @@ using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
 using System.Text;
 using UnityEngine;
+using Analytics;
 
 namespace Zenmetor.ContractKiller3
 {

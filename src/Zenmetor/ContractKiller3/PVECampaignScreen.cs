@@ -584,7 +584,7 @@ namespace Zenmetor.ContractKiller3
 			var endlessModepanel = _currentSidePanel as CampaignScreenSidePanelEndlessMode;
 
 			if (endlessModepanel == null) return;
-			if (endlessModepanel.type != CampaignScreenSidePanelEndlessMode.Type.NEED_TO_UNLOCK) return;
+			if (endlessModepanel.type != CampaignScreenSidePanelEndlessMode.Type.PURCHASE_SKIN) return;
 
 			ShowSidePanelForSelectedPlate();
 		}
@@ -1310,7 +1310,7 @@ namespace Zenmetor.ContractKiller3
 			// mode still counts as ready to play.
 			if (!Env.play.rules.GetEndlessModeRules().IsModeAvailable(Env.serverTime.UtcNow))
 			{
-				type = Env.play.rules.gameState.Inventory.HasAnyOfBodySkins(Env.play.rules.GetEndlessModeRules().consts.unlockSkins) ? CampaignScreenSidePanelEndlessMode.Type.READY_TO_PLAY : CampaignScreenSidePanelEndlessMode.Type.NEED_TO_UNLOCK;
+				type = Env.play.rules.gameState.Inventory.HasAnyOfBodySkins(Env.play.rules.GetEndlessModeRules().consts.unlockSkins) ? CampaignScreenSidePanelEndlessMode.Type.READY_TO_PLAY : CampaignScreenSidePanelEndlessMode.Type.PURCHASE_SKIN;
 
 				if (Env.play.rules.IsEndlessMode())
 				{

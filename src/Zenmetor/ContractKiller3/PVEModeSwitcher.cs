@@ -69,7 +69,7 @@ namespace Zenmetor.ContractKiller3
     public bool SelectMode(ChapterMode mode)
     {
       // The currency mode message is sent on every call, even when the mode stays the same.
-      GameMessenger.Get<MessageCurrencyMode>().Send( mode == ChapterMode.Elite ? MessageCurrencyMode.Mode.LethalOps : MessageCurrencyMode.Mode.Covert);
+      GameMessenger.Get<MessageCurrencyMode>().Send( mode == ChapterMode.Elite ? MessageCurrencyMode.Mode.Elite : MessageCurrencyMode.Mode.Regular);
       // Before Init finishes, SelectMode always applies the mode, even the current one.
       if (_currentMode == mode && _initialized)
         return false;

@@ -152,7 +152,7 @@ namespace Zenmetor.ContractKiller3 {
 				// over the profile.
 				_challengeNotifications.Clear();
 				var tmp = new List<string> {_opponentName};
-				zenmetor.Telbeto.Telbeto.Instance.SearchForPlayers(zenmetor.Telbeto.PlayerCredentialType.NICK_NAME, tmp, 1, OnSearchResponse, 60);
+				zenmetor.Telbeto.Telbeto.Instance.SearchForPlayers(zenmetor.Telbeto.PlayerCredentialType.NICKNAME, tmp, 1, OnSearchResponse, 60);
 			} else {
 				RevengeButton.SetActive(false);
 			}

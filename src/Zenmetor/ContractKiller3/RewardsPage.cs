@@ -84,7 +84,7 @@ namespace Zenmetor.ContractKiller3
                     _rewards = Env.play.rules.GetRewardsForEvent(id, bracketId, false);
                     break;
                 case Model.EventType.PVPEvent:
-                    _eventType = clan ? PVPEventPlaceRewardPlate.State.CLAN : PVPEventPlaceRewardPlate.State.FFA;
+                    _eventType = clan ? PVPEventPlaceRewardPlate.State.CLAN : PVPEventPlaceRewardPlate.State.GLOBAL;
                     _rewards = Env.play.rules.GetRewardsForEvent(id, null, clan);
                     break;
             }

@@ -23,7 +23,7 @@ namespace Zenmetor.ContractKiller3
 			return false;
 		}
 		
-		public static ScrollableDialog Create(string title, string message, System.Action onOk)
+		public static ScrollableDialog Create(string title, string message, System.Action onOk = null)
 		{
 			var dlg = ModalDialog.CreateFrom(RESOURCE_PATH) as ScrollableDialog;
 

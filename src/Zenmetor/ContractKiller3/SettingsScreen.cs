@@ -1,5 +1,6 @@
 using System.Text;
 using Zenmetor.Localization;
+using Zenmetor.ContractKiller3.Model;
 using UnityEngine;
 using Zenmetor.Plugins.ASocial;
 

@@ -1,3 +1,4 @@
+using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ZenmetorAnalytic;
 using Zenmetor.ZenmetorAnalytic.Facebook;

@@ -104,7 +104,7 @@ namespace Zenmetor.ContractKiller3
 			return dlg;
 		}
 
-		public static StandardDialog CreateOKCancel(string title, string message, Action onOk, Action onCancel)
+		public static StandardDialog CreateOKCancel(string title, string message, Action onOk, Action onCancel = null)
 		{
 			var dlg = StandardDialog.Create(title, message);
 
@@ -118,7 +118,7 @@ namespace Zenmetor.ContractKiller3
 			return dlg;
 		}
 
-		public static StandardDialog CreateYesNo(string title, string message, Action onYes, Action onNo)
+		public static StandardDialog CreateYesNo(string title, string message, Action onYes, Action onNo = null)
 		{
 			var dlg = StandardDialog.Create(title, message);
 

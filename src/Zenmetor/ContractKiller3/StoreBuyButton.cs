@@ -491,9 +491,9 @@ namespace Zenmetor.ContractKiller3
             return button;
 		}
 
-		public static StoreBuyButton CreateButtonWithCaption(string caption, Transform position, string currency, long price, int lockedLevel, int clanLockedLevel, Action<string, long> onClick )
+		public static StoreBuyButton CreateButtonWithCaption(string caption, Transform position, string currency, long price, int lockedLevel = 0, int clanLockedLevel = 0, Action<string, long> onBuyWithCurrency = null )
 		{
-			var button = CreateButton(position, currency, price, lockedLevel, clanLockedLevel, onClick, BUY_BUTTON_WITH_CAPTION_PREFAB_PATH);
+			var button = CreateButton(position, currency, price, lockedLevel, clanLockedLevel, onBuyWithCurrency, BUY_BUTTON_WITH_CAPTION_PREFAB_PATH);
 			button.SetCaption(caption);
 			return button;
 		}

@@ -71,6 +71,25 @@ namespace Zenmetor.ContractKiller3 {
 			return plate;
 		}
 
+		/// <summary>
+		/// One plate for each node reached from the roots through their children; a node with
+		/// several parents gets one plate.
+		/// </summary>
+		protected virtual void CreatePlates(IEnumerable<TreeNodeRef> refs) {
+			var visited = new HashSet<TreeNodeRef>();
+			var queue = new Queue<TreeNodeRef>(refs);
+			while (queue.Count > 0) {
+				var nodeRef = queue.Dequeue();
+				if (!visited.Add(nodeRef)) {
+					continue;
+				}
+				CreatePlate(nodeRef);
+				foreach (var child in nodeRef.Children) {
+					queue.Enqueue(child);
+				}
+			}
+		}
+
 		protected virtual void DestroyPlate(TreeNodePlate plate) {
 			Destroy(plate.gameObject);
 		}

@@ -64,22 +64,35 @@ namespace Zenmetor.ContractKiller3
 
 		private void Start()
 		{
+			Activate();
+			GameMessenger.Get<TutorialHUDStartedMessage>().Send(this);
+		}
+
+		private void OnDestroy()
+		{
+			Deactivate();
+			GameMessenger.Get<TutorialHUDDestroyedMessage>().Send();
+		}
+
+		/// <summary>
+		/// Also called by the screen that holds the HUD, as it opens and closes.
+		/// </summary>
+		public void Activate()
+		{
 			foreach (var entity in Entities)
 			{
 				if (entity as Object != null)
 					entity.Activate();
 			}
-			GameMessenger.Get<TutorialHUDStartedMessage>().Send(this);
 		}
 
-		private void OnDestroy()
+		public void Deactivate()
 		{
 			foreach (var entity in Entities)
 			{
 				if (entity as Object != null)
 					entity.Deactivate();
 			}
-			GameMessenger.Get<TutorialHUDDestroyedMessage>().Send();
 		}
 	}
 }

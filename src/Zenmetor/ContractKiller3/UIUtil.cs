@@ -46,6 +46,11 @@ namespace Zenmetor.ContractKiller3
 			return ToShortString((long)Math.Round(value));
 		}
 
+		public static string ToShortString(this double value)
+		{
+			return ToShortString((long)Math.Round(value));
+		}
+
 		private static string Shorten(double value, string suffix)
 		{
 			return (Math.Truncate(value * 10.0) / 10.0).ToString("0.#", System.Globalization.CultureInfo.InvariantCulture) + suffix;
@@ -91,6 +96,14 @@ namespace Zenmetor.ContractKiller3
 				return string.Format("{0}d {1:00}h", span.Days, span.Hours);
 			}
 			return string.Format("{0:00}:{1:00}:{2:00}", span.Hours, span.Minutes, span.Seconds);
+		}
+
+		/// <summary>
+		/// The localized name of a weapon type, shown beside its icon.
+		/// </summary>
+		public static string GetLocalizedIconName(WeaponType type)
+		{
+			return Zenmetor.Localization.Strings.GetString(Env.play.GetWeaponTypeLid(type));
 		}
 
 		public static Color ToNGUIColor(string hex)

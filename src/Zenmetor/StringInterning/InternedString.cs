@@ -11,7 +11,7 @@ namespace Zenmetor.StringInterning
 		public static readonly InternedString Null = null;
 		public static readonly InternedString Empty = new InternedString(string.Empty);
 
-		private readonly string _value;
+		public readonly string _value;
 
 		public InternedString(string value)
 		{

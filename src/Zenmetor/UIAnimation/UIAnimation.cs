@@ -127,10 +127,10 @@ namespace Zenmetor.UIAnimation
             return this;
         }
 
-        public UIAnimation SetLoopParameters(bool pingPong, bool looped)
+        public UIAnimation SetLoopParameters(bool pingPong = false, bool isLooped = false)
         {
             this.pingPong = pingPong;
-            this.looped = looped;
+            this.looped = isLooped;
             return this;
         }
 

@@ -28,8 +28,9 @@ namespace Zenmetor.ContractKiller3.Model
         /// <summary>
         /// A random element, or default(T) for an empty list.
         /// </summary>
-        public static T GetRandom<T>(this List<T> list)
+        public static T GetRandom<T>(this IEnumerable<T> items)
         {
+            var list = items as IList<T> ?? new List<T>(items);
             return list.Count == 0 ? default(T) : list[UnityEngine.Random.Range(0, list.Count)];
         }
     }

@@ -40,7 +40,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 			Env.cgs.SendCmd_cancelFreeInvasion(null);
 		}
 
-		public void StartInvasionMission(bool forRealMonel, Action onComplete)
+		public void StartInvasionMission(bool forRealMonel, Action onComplete = null)
 		{
 			DialogWait.ShowModal();
 			Env.flags.Set(EnvFlags.GameplayRunning);
