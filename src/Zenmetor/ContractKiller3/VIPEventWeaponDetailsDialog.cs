@@ -36,7 +36,7 @@ namespace Zenmetor.ContractKiller3
 			PlayerWeaponRef relatedWeapon = Env.play.GetRelatedWeapon(storeItem);
 			Name.nonLocalizedText = Zenmetor.Localization.Strings.GetString(relatedWeapon.lid);
 			Power.nonLocalizedText = UIUtil.ToShortString(relatedWeapon.power);
-			WeaponPlate.Init(relatedWeapon.type);
+			WeaponPlate.Init(relatedWeapon.Get_type());
 			StarsPlate.SetCount(relatedWeapon);
 			Exclusive.SetActive(exclusive);
 			// The base Init runs last, after every label and plate is filled in.

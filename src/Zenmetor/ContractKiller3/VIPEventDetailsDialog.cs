@@ -1,0 +1,17 @@
+namespace Zenmetor.ContractKiller3
+{
+	/// <summary>
+	/// The rules of the VIP event, as the prefab writes them, with a button that closes it.
+	/// </summary>
+	public class VIPEventDetailsDialog : ModalDialogContent
+	{
+		private const string RESOURCE_PATH = "GUI/Menu/Prefabs/VIPEventDetailsDialog";
+
+		public static VIPEventDetailsDialog Create()
+		{
+			VIPEventDetailsDialog dialog = ModalDialog.CreateFrom(RESOURCE_PATH) as VIPEventDetailsDialog;
+			dialog.Init();
+			return dialog;
+		}
+	}
+}
