@@ -1,3 +1,4 @@
+using UnityEngine;
 using Zenmetor.ContractKiller3.Game.Server;
 using Debug = UnityEngine.Debug;
 

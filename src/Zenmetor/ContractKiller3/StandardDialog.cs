@@ -118,7 +118,7 @@ namespace Zenmetor.ContractKiller3
 			return dlg;
 		}
 
-		public static StandardDialog CreateYesNo(string title, string message, Action onYes, Action onNo)
+		public static StandardDialog CreateYesNo(string title, string message, Action onYes, Action onNo = null)
 		{
 			var dlg = StandardDialog.Create(title, message);
 

@@ -98,6 +98,14 @@ namespace Zenmetor.ContractKiller3
 			return string.Format("{0:00}:{1:00}:{2:00}", span.Hours, span.Minutes, span.Seconds);
 		}
 
+		/// <summary>
+		/// The localized name of a weapon type, shown beside its icon.
+		/// </summary>
+		public static string GetLocalizedIconName(WeaponType type)
+		{
+			return Zenmetor.Localization.Strings.GetString(Env.play.GetWeaponTypeLid(type));
+		}
+
 		public static Color ToNGUIColor(string hex)
 		{
 			return NGUIText.ParseColor(hex);
