@@ -282,7 +282,8 @@ public static partial class Env
 	{
 		flags.Set(EnvFlags.GameStarted);
 		Debug.Log("Env: game started");
-		LevelLoader.LoadMenu();
+		// A running main tutorial resumes from its saved step, whose code loads the mission or menu.
+		if (tutorial != null) tutorial.Continue(); else LevelLoader.LoadMenu();
 	}
 
 	private static void ShutdownService<T>(ref T service) where T : class, IService
