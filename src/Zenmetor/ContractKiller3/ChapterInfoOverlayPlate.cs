@@ -1,6 +1,7 @@
 namespace Zenmetor.ContractKiller3
 {
     using Zenmetor.AOps;
+    using Env = global::Env;
     using System;
     using System.Linq;
     using UnityEngine;

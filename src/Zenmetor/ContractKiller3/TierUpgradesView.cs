@@ -6,6 +6,7 @@ namespace Zenmetor.ContractKiller3 {
 	using UnityEngine;
 	using Model;
 	using Zenmetor.AOps;
+	using Env = global::Env;
 	using Game.Server;
 	using UIAnimation;
 	using static Zenmetor.UIAnimation.Interpolators;

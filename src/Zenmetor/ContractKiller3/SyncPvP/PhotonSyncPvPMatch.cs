@@ -6,6 +6,7 @@ namespace Zenmetor.ContractKiller3.SyncPvP
 	using System.Linq;
 	using ExitGames.PUN;
 	using Zenmetor.AOps;
+	using Env = global::Env;
 	using Zenmetor.ContractKiller3.Model;
 	using Zenmetor.ObjectFsm;
 	using Photon;
