@@ -34,7 +34,7 @@ public static partial class Env
 	public static bool pauseMenuShowing;
 	public static bool nativeViewSemaphoreLocked;
 	public static bool pvpLockedByThrottle;
-	public static bool canAvoidMaintenance;
+	public static bool? canAvoidMaintenance;
 	public static bool shouldSoftRestart;
 	public static bool refreshBank;
 	public static bool facebookconfig;

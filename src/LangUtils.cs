@@ -193,7 +193,7 @@ public static class LangUtils {
 	}
 	
 	//Returns a string abbreviature: upper-cased first letters of the words separated by spaces or underscores
-	public static string AsAbbreviature(string s) {
+	public static string AsAbbreviature(this string s) {
 		if (string.IsNullOrEmpty(s)) {
 			return string.Empty;
 		}

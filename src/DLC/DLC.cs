@@ -249,7 +249,7 @@ namespace DLC
             return result;
         }
 
-        public void Load(InternedString packId, Action onCompleteAction, bool unloadAfterLoad = false, bool temporarily = false, bool needTryCache = false)
+        public void Load(InternedString packId, Action onCompleteAction = null, bool unloadAfterLoad = false, bool temporarily = false, bool needTryCache = false)
         {
             Load(new[] { packId }, onCompleteAction, unloadAfterLoad, temporarily, needTryCache ? new[] { packId } : null);
         }
@@ -459,6 +459,14 @@ namespace DLC
                 return ret;
             }
             return null;
+        }
+
+        /// <summary>
+        /// Ids with no pack in the table are left out, and a pack asked for twice comes once.
+        /// </summary>
+        private List<IAssetBundlePack> GetPacksByIds(IEnumerable<InternedString> packIds)
+        {
+            return packIds.Select(GetPackById).Where(p => p != null).Distinct().ToList();
         }
 
         public AssetBundlePack.Status GetPackStatus(InternedString packId)

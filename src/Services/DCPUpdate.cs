@@ -89,7 +89,7 @@ namespace Services
         /// </summary>
         private IEnumerator DCPSuccess(DCPGetContent.Result result)
         {
-            GameMessenger.Get<LoadingProgressMessage>().Send(new ProgressData_Message(1.0f, "Loading configs 70%"));
+            GameMessenger.Get<LoadingProgressMessage>().Send(new ProgressData_Message(1, "Loading configs 70%"));
             Env.crittercism.LeaveBreadcrumb("loading_configs_70");
 
             if (result.ABTestingResolve != null) {
@@ -132,7 +132,7 @@ namespace Services
             }
 
             // cache all references
-            GameMessenger.Get<LoadingProgressMessage>().Send(new ProgressData_Message(1.0f, "Loading configs 80%"));
+            GameMessenger.Get<LoadingProgressMessage>().Send(new ProgressData_Message(1, "Loading configs 80%"));
             Env.crittercism.LeaveBreadcrumb("loading_configs_80");
             IOperation cacheReferenceOp = Env.play.CacheAllReferences();
             while (cacheReferenceOp.isFinished == false) {
@@ -146,7 +146,7 @@ namespace Services
                 yield break;
             }
 
-            GameMessenger.Get<LoadingProgressMessage>().Send(new ProgressData_Message(1.0f, "Loading configs 90%"));
+            GameMessenger.Get<LoadingProgressMessage>().Send(new ProgressData_Message(1, "Loading configs 90%"));
             Env.crittercism.LeaveBreadcrumb("loading_configs_90");
             // Overrides are set up before the refresh below, which applies them to the references.
             if (result.reference_override != null) {
@@ -166,7 +166,7 @@ namespace Services
             }
             Env.play.FinalizeReferenceLoading();
             
-            GameMessenger.Get<LoadingProgressMessage>().Send(new ProgressData_Message(1.0f, "Loading configs 100%"));
+            GameMessenger.Get<LoadingProgressMessage>().Send(new ProgressData_Message(1, "Loading configs 100%"));
             Env.crittercism.LeaveBreadcrumb("loading_configs_100");
 
             FinishWithSucceed();

@@ -246,6 +246,21 @@ namespace Services
 			CompleteState();
 		}
 		
+		/// <summary>
+		/// The packs that the config names as always loaded ("packs_to_load").
+		/// </summary>
+		private void CollectPacksFromConfig()
+		{
+			foreach ( InternedString pack_id in GetMandatoryPacksToLoad() )
+			{
+				if ( !InternedString.IsNullOrEmpty( pack_id ) )
+				{
+					AddPackToLoad( pack_id );
+				}
+			}
+			CompleteState();
+		}
+		
 		private void CollectPacksFromDroneInventory()
 		{
 			foreach ( Zenmetor.ContractKiller3.Game.Server.SupportDroneWeaponData64 support_drone_weapon_data in Env.play.rules.GetEquippedSupportDroneWeaponsData() )
@@ -309,7 +324,7 @@ namespace Services
 			for ( int i = 0; i < _packsToLoad.Count; ++i )
 			{
 				var pack = _packsToLoad.ElementAt(i);
-				_dlc.Load( pack, on_all_loaded, false, false, all_packs_from_binary.Contains(pack) );
+				_dlc.Load( pack, on_all_loaded, false, false, all_packs_from_binary.Contains( (InternedString)pack ) );
 			}
 		}
 		

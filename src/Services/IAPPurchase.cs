@@ -154,21 +154,21 @@ namespace Services
                                 {
                                     validationCmd = Env.cgs.GetQueue().LastOrDefault(cmd =>          cmd is Cmd_IAPValidateGSS && 
                                                                                                     (cmd as Cmd_IAPValidateGSS).productId == iap.Get_product_id() &&
-                                                                                                    (cmd.state == CmdState.NotSent || cmd.state == CmdState.SentAndWaitingForResponse)
+                                                                                                    (cmd.state == CmdState.PendingForStart || cmd.state == CmdState.SentAndWaitingForResponse)
                                                                                     );
                                 }
                                 else if (Env.iaps.UseGVSValidation())
                                 {
                                     validationCmd = Env.cgs.GetQueue().LastOrDefault(cmd =>          cmd is Cmd_IAPValidateGVS && 
                                                                                                     (cmd as Cmd_IAPValidateGVS).associatedProductId == iap.Get_product_id() &&
-                                                                                                    (cmd.state == CmdState.NotSent || cmd.state == CmdState.SentAndWaitingForResponse)
+                                                                                                    (cmd.state == CmdState.PendingForStart || cmd.state == CmdState.SentAndWaitingForResponse)
                                                                                     );
                                 }
                                 else
                                 {
                                     validationCmd = Env.cgs.GetQueue().LastOrDefault(cmd =>          cmd is Cmd_validateIAP && 
                                                                                                     (cmd as Cmd_validateIAP).associatedProductId == iap.Get_product_id() &&
-                                                                                                    (cmd.state == CmdState.NotSent || cmd.state == CmdState.SentAndWaitingForResponse)
+                                                                                                    (cmd.state == CmdState.PendingForStart || cmd.state == CmdState.SentAndWaitingForResponse)
                                            
                                                                 );
                                 }

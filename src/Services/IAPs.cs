@@ -12,6 +12,7 @@ using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.AOps;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.Game.Server;
+using UnityEngine;
 
 
 
@@ -684,7 +685,7 @@ namespace Services {public class IAPs : Service
     /// 0.1 s of real time, then report. Starting again terminates the earlier sequence, so only the
     /// latest callbacks run.
     /// </summary>
-    public void BeginIAPs(System.Action onIAPsReady, System.Action onIAPsFailed)
+    public void BeginIAPs(System.Action OnSuccess, System.Action OnError)
     {
         if (this._beginIAPsOperationSequence != null)
         {
@@ -699,7 +700,7 @@ namespace Services {public class IAPs : Service
             new ActionDelayRealtimeSec(0.1f), 
             new ActionCall(delegate
             {
-                this.CheckIAPsState(onIAPsReady, onIAPsFailed);
+                this.CheckIAPsState(OnSuccess, OnError);
             })
         });
         this._beginIAPsOperationSequence.Start();
@@ -722,7 +723,7 @@ namespace Services {public class IAPs : Service
     /// purchase request, so store events can find it by product id. The 1 s realtime delay runs
     /// before the store request.
     /// </summary>
-    public void BuyIAP(IAPRef iapRef, System.Action onIAPComplete, System.Action onIAPCanceled, System.Action<int, string> onIAPTransactionFailed)
+    public void BuyIAP(IAPRef iap, System.Action OnPurchased, System.Action OnCanceled, System.Action<int, string> OnTransactionFailed)
     {
         if (this._buyIAPOperationSequence != null)
         {
@@ -734,7 +735,7 @@ namespace Services {public class IAPs : Service
         {
             throw new Exception("IAPS: Cannot process iaps purchase in illegal IAPs state.");
         }
-        string productId = iapRef.Get_product_id();
+        string productId = iap.Get_product_id();
         IAPs.Transaction newActiveTransaction = new IAPs.Transaction
         {
             productId = productId
@@ -752,7 +753,7 @@ namespace Services {public class IAPs : Service
             new ActionTrigger(() => newActiveTransaction.state > IAPs.Transaction.State.PROCESSING), 
             new ActionCall(delegate
             {
-                this.ValidateTransactionResult(newActiveTransaction, productId, onIAPComplete, onIAPCanceled, onIAPTransactionFailed);
+                this.ValidateTransactionResult(newActiveTransaction, productId, OnPurchased, OnCanceled, OnTransactionFailed);
             })
         });
         this._buyIAPOperationSequence.Start();

@@ -199,7 +199,7 @@ namespace Services
             if (!Env.supplyCollector.full)
             {
                 var baseDescriptor = Env.play.GetEquippedBaseDescriptor();
-                float dif = (1.0f - Env.supplyCollector.supplyPercent) * baseDescriptor.supply_cap;
+                float dif = (float)((1.0f - Env.supplyCollector.supplyPercent) * baseDescriptor.supply_cap);
                 // Seconds to fill = missing supply / per-second rate. Example: cap 1000 at 40%
                 // with 360 per hour gives 600 / 0.1 = 6000 seconds.
                 int timeToFull = (int)(dif / (baseDescriptor.tc_generation_per_hour / 3600.0f));

@@ -260,7 +260,7 @@ namespace Services
 
             // On resume, if the offerwall was closed in the meantime, request its placement once
             // and clear the flag.
-            Events.onApplicationSuspend += (suspending) =>
+            Zenmetor.Platform.Events.onApplicationSuspend += (suspending) =>
             {
                 if (!suspending && Env.isOfferWallClosed)
                 {

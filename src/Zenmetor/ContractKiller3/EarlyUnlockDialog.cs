@@ -76,7 +76,7 @@ namespace Zenmetor.ContractKiller3
 			}
 		}
 		
-		public static EarlyUnlockDialog Create(ChapterRef chapter, Action onDestroyAction, bool isRecommendedDialog)
+		public static EarlyUnlockDialog Create(ChapterRef chapter, Action onDestroyAction = null, bool isRecommendedDialog = true)
 		{
 			var result = ModalDialog.CreateFrom(EarlyUnlockDialog.RESOURCE_PATH) as EarlyUnlockDialog;
 			

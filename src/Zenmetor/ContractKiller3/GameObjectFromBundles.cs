@@ -1,5 +1,4 @@
 using Zenmetor.AOps;
-using Zenmetor.DLCManagement;
 using Zenmetor.StringInterning;
 using UnityEngine;
 

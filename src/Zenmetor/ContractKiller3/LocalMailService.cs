@@ -15,7 +15,7 @@ namespace Zenmetor.ContractKiller3
     /// </summary>
     public class LocalMailService: Service 
     {
-        public delegate void MsgHandler(Message msg, Action onRead);
+        public delegate void MsgHandler(Zenmetor.LocalMail.Message msg, Action onRead);
 
         public class Logger : LoggerSingleton<Logger> 
 		{
@@ -87,7 +87,7 @@ namespace Zenmetor.ContractKiller3
 			}
 		}
 
-		private void Read(Message msg)
+		private void Read(Zenmetor.LocalMail.Message msg)
         {
 			this.mail.Remove(msg);
 		}

@@ -61,7 +61,7 @@ namespace Zenmetor.ContractKiller3
 			return dlg;
 		}
 
-		public static StandardDialog CreateOK(string title, string message, Action onOk)
+		public static StandardDialog CreateOK(string title, string message, Action onOk = null)
 		{
 			var dlg = StandardDialog.Create(title, message);
 

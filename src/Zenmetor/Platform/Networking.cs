@@ -24,7 +24,10 @@ namespace Zenmetor.Platform
             WWAN,
 
             // We're using WiFi to connect to the internet.
-            WiFi
+            WiFi,
+
+            // The platform cannot tell.
+            Unsupported
         };
         
         public static event Action<InternetConnectionStatus> onConnectionStatusChanged = delegate {};

@@ -205,7 +205,7 @@ namespace Zenmetor.ContractKiller3.Facebook
                     url = Env.fb.shareStoryLink
                 },
                 caption = Zenmetor.Localization.Strings.GetString("LID_FIGHT"),
-                type = shareRef.post_as_photo ? StoryType.PhotoStory : StoryType.OpenGraphStory
+                type = shareRef.post_as_photo ? StoryType.Photo : StoryType.Default
             };
             
             // A feed post setting wins over the photo setting.

@@ -19,7 +19,7 @@ namespace Zenmetor.ContractKiller3.Model
 
         public MissionType mission_type;
         public MissionRoomSetType mission_room_set_type;
-        public MissionDifficulty difficulty;
+        public string difficulty;
         public ObjectiveType objective;
         public string objective_parameter;
         public string objective_parameter2;
