@@ -12,7 +12,7 @@ using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.AOps;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.Game.Server;
-using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 
 

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
+using EventType = Zenmetor.ContractKiller3.Model.EventType;
 
 namespace Zenmetor.ContractKiller3
 {
@@ -26,7 +27,7 @@ namespace Zenmetor.ContractKiller3
 
         private static bool _isShown;
 
-        public static void CreatePopupsForReward(PVPEventRewardRef rewardRef, long? rank, System.Action onClaimTapped, EventType eventType, bool isClanEvent)
+        public static void CreatePopupsForReward(PVPEventRewardRef rewardRef, long? rank = null, System.Action onClaimTapped = null, EventType eventType = EventType.PVPEvent, bool isClanEvent = false)
         {
             List<StoreItemRef> list = rewardRef.store_items.ToList();
 

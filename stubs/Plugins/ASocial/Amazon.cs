@@ -5,7 +5,10 @@ namespace Zenmetor.Plugins.ASocial
 {
     public static class Amazon
     {
-        public enum GameCircleFeatures { AchAndLeaderboards }
+        public enum GameCircleFeatures
+        {
+            AchAndLeaderboards
+        }
 
         public static event EventHandler<AchievementUpdateEventArgs> AchievementUpdateHandler;
         public static event EventHandler<LeaderboardUpdateArgs> LeaderboardUpdateHandler;

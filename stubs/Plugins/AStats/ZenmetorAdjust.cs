@@ -1,4 +1,4 @@
-// Stands in for the maker's native plugin wrapper of Adjust (purchase tracking): see README.md. Nothing is sent.
+// Stands in for the maker's native plugin wrapper AStats (its Adjust session and purchases): see README.md. Nothing is sent.
 namespace Zenmetor.Plugins.AStats
 {
     public static class ZenmetorAdjust

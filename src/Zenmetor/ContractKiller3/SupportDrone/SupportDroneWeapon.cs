@@ -29,6 +29,12 @@ namespace Zenmetor.ContractKiller3.SupportDrone
 
 		protected ISoundEffect _hitSound;
 
+		/// <summary>
+		/// The scale of the muzzle flash of the ray weapons (heal, shield).
+		/// </summary>
+		[SerializeField]
+		protected float _muzzleEffectAlpha = 1f;
+
 		public override void SetInitialColdown ()
 		{
 			_initialCooldown = true;
@@ -56,13 +62,13 @@ namespace Zenmetor.ContractKiller3.SupportDrone
 			}
 		}
 
-		public override void MakeShotToUnit(Unit player, float damageMultiplier)
+		public override void MakeShotToUnit(Unit player, float damageMultiplier = 1f)
 		{
 			_initialCooldown = false;
 			_lastShotTimePassed = 0;
 		}
 
-		public override void MakeShotToTarget(Vector3 target, float damageMultiplier)
+		public override void MakeShotToTarget(Vector3 target, float damageMultiplier = 1f)
 		{
 			_initialCooldown = false;
 			_lastShotTimePassed = 0;
