@@ -83,14 +83,13 @@ public static partial class Env
 		realTime = StartupService<Services.RealTime>();
 		playTime = StartupService<PlayTime>();
 		serverTime = StartupService<ServerTime>();
-		staticData = StartupService<StaticData>();
 		qualitySettings = StartupService<QualitySettingsService>();
 		resourcesManager = StartupService<ResourcesManager>();
 		gameAnalytics = StartupService<GameAnalytics>();
 		networkWatchdog = StartupService<NetworkWatchdog>();
 		netflow = StartupService<Netflow>();
 		cgs = props.Online ? StartupService<CGS>() : StartupService<CGSOffline>();
-		telbeto = StartupService<TelbeTo>();
+		telbeto = props.Online ? StartupService<TelbeTo>() : StartupService<TelbeToOffline>();
 		overrides = StartupService<Overrides>();
 		dlc = StartupService<DLCFlow>();
 		play = StartupService<Play>();
@@ -231,6 +230,7 @@ public static partial class Env
 	/// </summary>
 	private static void StartGameServices()
 	{
+		staticData = StartupService<StaticData>();
 		mail = props.Online ? StartupService<Mail>() : StartupService<MailOffline>();
 		clan = StartupService<ClanService>();
 		chat = StartupService<ChatService>();
@@ -245,6 +245,9 @@ public static partial class Env
 		achievements = StartupService<Achievements>();
 		notifications = StartupService<Notifications>();
 		localMail = StartupService<LocalMailService>();
+		fb = new FacebookService(new Zenmetor.Facebook.FacebookAdapter());
+		_services.Add(fb);
+		fb.StartUp();
 		serverPushes = StartupService<ServerPushes>();
 		voiceover = StartupService<Voiceover>();
 		videoAds = StartupService<VideoAds>();
