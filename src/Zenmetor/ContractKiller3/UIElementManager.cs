@@ -234,7 +234,7 @@ namespace Zenmetor.ContractKiller3
 		
 		System.DateTime _lastClearCache = System.DateTime.MinValue;
 		
-		public void ClearCache(bool forced)
+		public void ClearCache(bool forced = false)
 		{
 			Logging.LogToConsole("UIElementManager.ClearCache");
 
