@@ -78,7 +78,7 @@ namespace Zenmetor.ContractKiller3
 				// Zero means not yet fetched; the value is cached after the first read.
 				if (_maxBaseTier == 0f)
 				{
-					_maxBaseTier = Env.play.GetMaxBaseTier();
+					_maxBaseTier = (float)Env.play.GetMaxBaseTier();
 				}
 				return _maxBaseTier;
 			}

@@ -880,9 +880,9 @@ public class PlayerController : MonoBehaviour, ICameraDataProvider, MessageCheck
 	{
 		Vector3 startPoint = Position + 0.5f * Vector3.up;
 		Vector3 endPoint = startPoint + Look;
-		Debug.DrawLine(startPoint, endPoint, Color.red, 0.0f);
+		UnityEngine.Debug.DrawLine(startPoint, endPoint, Color.red, 0.0f);
 
-		Debug.DrawLine(startPoint, endPoint - new Vector3(0.0f, endPoint.y - startPoint.y, 0.0f), Color.blue, 0.0f);
+		UnityEngine.Debug.DrawLine(startPoint, endPoint - new Vector3(0.0f, endPoint.y - startPoint.y, 0.0f), Color.blue, 0.0f);
 	}
 }
 

@@ -35,6 +35,28 @@ namespace Zenmetor.ContractKiller3
 
 		readonly Dictionary<Sound, ISoundEffectInstance> _instances = new Dictionary<Sound, ISoundEffectInstance>();
 
+		/// <summary>
+		/// Fetches every sound at once, so the first play does not load anything.
+		/// </summary>
+		public void Init()
+		{
+			foreach (var sound in SOUND_IDS.Keys)
+				GetInstance(sound);
+		}
+
+		/// <summary>
+		/// Stops and lets go of every sound; Play fetches them again after this.
+		/// </summary>
+		public void Release()
+		{
+			foreach (var instance in _instances.Values)
+			{
+				instance.Stop();
+				instance.Dispose();
+			}
+			_instances.Clear();
+		}
+
 		public void Play(Sound sound)
 		{
 			var instance = GetInstance(sound);

@@ -140,6 +140,15 @@ namespace Zenmetor.ContractKiller3
 		}
 
 		/// <summary>
+		/// A unique room the player has left for good: it leaves the level and is destroyed.
+		/// </summary>
+		public void Destroy()
+		{
+			Level.Instance.Rooms.Remove(this);
+			Object.Destroy(gameObject);
+		}
+
+		/// <summary>
 		/// The player has come in: the room is shown and its scripts start.
 		/// </summary>
 		public void Activate()
