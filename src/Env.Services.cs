@@ -52,6 +52,10 @@ public static partial class Env
 	public static ServerPushes serverPushes;
 	public static Voiceover voiceover;
 	public static VideoAds videoAds;
+	public static DoMobVideo doMobVideo;
+	public static Fyber fyber;
+	public static FreeItems freeItems;
+	public static HelpShift helpShift;
 	public static Playhaven playhaven;
 	public static IAPs iaps;
 	public static RateMe rateMe;
@@ -244,6 +248,10 @@ public static partial class Env
 		serverPushes = StartupService<ServerPushes>();
 		voiceover = StartupService<Voiceover>();
 		videoAds = StartupService<VideoAds>();
+		doMobVideo = StartupService<DoMobVideo>();
+		fyber = StartupService<Fyber>();
+		freeItems = StartupService<FreeItems>();
+		helpShift = StartupService<HelpShift>();
 		playhaven = StartupService<Playhaven>();
 		iaps = StartupService<IAPs>();
 		rateMe = StartupService<RateMe>();
@@ -282,7 +290,8 @@ public static partial class Env
 	{
 		flags.Set(EnvFlags.GameStarted);
 		Debug.Log("Env: game started");
-		LevelLoader.LoadMenu();
+		// A running main tutorial resumes from its saved step, whose code loads the mission or menu.
+		if (tutorial != null) tutorial.Continue(); else LevelLoader.LoadMenu();
 	}
 
 	private static void ShutdownService<T>(ref T service) where T : class, IService

@@ -193,7 +193,7 @@ public static class LangUtils {
 	}
 	
 	//Returns a string abbreviature: upper-cased first letters of the words separated by spaces or underscores
-	public static string AsAbbreviature(string s) {
+	public static string AsAbbreviature(this string s) {
 		if (string.IsNullOrEmpty(s)) {
 			return string.Empty;
 		}
@@ -239,6 +239,19 @@ public static class LangUtils {
 
 	public static bool IsNullOrEmpty(this string s) {
 		return string.IsNullOrEmpty(s);
+	}
+
+	public static bool IsNull(this string s) {
+		return s == null;
+	}
+
+	// An empty id is no id, as BinaryConfigReader reads it.
+	public static bool IsNull(this Zenmetor.StringInterning.InternedString s) {
+		return Zenmetor.StringInterning.InternedString.IsNullOrEmpty(s);
+	}
+
+	public static bool IsNullOrEmpty(this Zenmetor.StringInterning.InternedString s) {
+		return Zenmetor.StringInterning.InternedString.IsNullOrEmpty(s);
 	}
 	
 	//Merges two instances of a given class, filling the empty fields in one of them with the values of another

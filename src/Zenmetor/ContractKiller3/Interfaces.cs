@@ -88,5 +88,6 @@ namespace Zenmetor.ContractKiller3
         Close,
         PlayerBanned,
         NoButtons,
+        None,
     }
 }

@@ -3,6 +3,7 @@ using Zenmetor.StringInterning;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using EventType = Zenmetor.ContractKiller3.Model.EventType;
 
 namespace Zenmetor.ContractKiller3.Game.Server
 {
@@ -40,7 +41,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 			Env.cgs.SendCmd_cancelFreeInvasion(null);
 		}
 
-		public void StartInvasionMission(bool forRealMonel, Action onComplete)
+		public void StartInvasionMission(bool forRealMonel, Action onComplete = null)
 		{
 			DialogWait.ShowModal();
 			Env.flags.Set(EnvFlags.GameplayRunning);
