@@ -130,7 +130,8 @@ namespace Analytics
 			ONLINE,
 			NOT_FOUND,
 			NO_ENERGY,
-			NOT_ENOUGH_MONEY
+			NOT_ENOUGH_MONEY,
+			LOCKED
 		}
 		
 		#region shared session parameters

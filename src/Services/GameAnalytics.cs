@@ -380,7 +380,7 @@ namespace Services
                 MergeDataForIAPEvents(context));
         }
 
-        public void IAPS__ADD_CURRENCY_BTN_CLICKED(IAPContext context)
+        public void IAPS__ADD_CURRENCY_BTN_CLICKED(IAPContext context = default)
         {
             LogEvent("IAP", "IAP_ADD_CURRENCY_CLICKED", string.Empty, 
                 Calculator.CurrentScreen(),

@@ -70,7 +70,7 @@ namespace Services
 			base.Update();
 		}
 
-		public void SyncIfNeeded(Action onComplete, bool forced = false)
+		public void SyncIfNeeded(Action onComplete = null, bool forced = false)
 		{
 			DateTime lastSync = _playerData.LastLeaderboardSync;
 

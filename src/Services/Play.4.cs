@@ -110,7 +110,7 @@ namespace Services
 				this.AgreeToBuy(buyingItem, mainItem, sItem, currency, price, askForConversion, buy, onFail, findingOpponent)();
 			}
 		}
-		public void ShowInsufficiencyOf(string currencyId, bool findingOpponent)
+		public void ShowInsufficiencyOf(string currencyId, bool findingOpponent = false)
 		{
 			// The vault currency has its own dialog and skips the per-currency message lookup
 			// entirely.

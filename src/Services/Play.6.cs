@@ -516,7 +516,7 @@ namespace Services
 			dialog.SetOnCloseAction(onWindowClosedAction);
 		}
 
-		public void PurchaseIAP(IAPRef iapRef, bool fromVgp, Action onSucceededAction, Action onEndPurchaseAction = null)
+		public void PurchaseIAP(IAPRef iapRef, bool fromVgp = false, Action onSucceededAction = null, Action onEndPurchaseAction = null)
 		{
 			var storeItem = Env.play.reference.Get<StoreItemRef>(iapRef.Get_store_item_id());
 			

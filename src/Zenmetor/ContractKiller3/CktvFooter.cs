@@ -30,9 +30,9 @@ namespace Zenmetor.ContractKiller3
 			replayTotalSteps.nonLocalizedText = "/ "+totalSteps;
 		}
 
-		public void SetSliderState(int currentStep, int totalSteps, bool setValue)
+		public void SetSliderState(int currentStep, int totalSteps, bool updatePercent)
 		{
-			if (setValue)
+			if (updatePercent)
 				replayStepSlider.value = (float) currentStep / (totalSteps > 1 ? totalSteps - 1 : 1);
 			
 			// The label is one-based and never goes below 1, even when the step is -1.

@@ -7,6 +7,8 @@ using Zenmetor.UIAnimation;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 using Services;
+using Analytics;
+using static Services.ClanService;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -83,7 +83,7 @@ namespace Zenmetor.ContractKiller3
         DoRarely _timerDoRarely = null;
         private Action _refreshOutMemberList;
         
-        public static PlayerProfileDialog Create(ClanMemberState userState, ClanState clanState, Action refresh)
+        public static PlayerProfileDialog Create(ClanMemberState userState, ClanState clanState, Action refresh = null)
         {
             PlayerProfileDialog dlg = ModalDialog.CreateFrom(PlayerProfileDialog.RESOURCE_PATH) as PlayerProfileDialog;
             dlg._clanName = clanState.name;

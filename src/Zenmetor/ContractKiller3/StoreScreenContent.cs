@@ -337,7 +337,7 @@ namespace Zenmetor.ContractKiller3
             LangUtils.InvokeEvent(_onRefreshInvoked);
         }
 
-        protected void OnReopenInvoked(StoreItemRef addInventoryItem)
+        protected void OnReopenInvoked(StoreItemRef addInventoryItem = null)
         {
             LangUtils.InvokeEvent(_onReopenInvoked, addInventoryItem);
         }

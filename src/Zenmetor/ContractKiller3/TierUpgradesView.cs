@@ -299,7 +299,7 @@ namespace Zenmetor.ContractKiller3 {
 		/// Refreshes labels and plates, then the lock line; onComplete fires later from the lock
 		/// line's delayed callback, not on return.
 		/// </summary>
-		public void UpdateView(Action onComplete) {
+		public void UpdateView(Action onComplete = null) {
 			Name.nonLocalizedText = _infoProvider.GetLocalizedName();
 			if(CategoryLabel != null) {
 				CategoryLabel.nonLocalizedText = _infoProvider.GetCategoryName();

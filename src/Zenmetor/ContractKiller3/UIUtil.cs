@@ -80,7 +80,7 @@ namespace Zenmetor.ContractKiller3
 		/// <summary>
 		/// "1d 02h" for a day or more, "02:03:04" below; a negative span reads as zero.
 		/// </summary>
-		public static string ToStringStyle1(TimeSpan span)
+		public static string ToStringStyle1(this TimeSpan span)
 		{
 			if (span < TimeSpan.Zero)
 			{
@@ -199,6 +199,23 @@ namespace Zenmetor.ContractKiller3
 			anyoneCanJoin.value = joinType == ClanState.JoinType.AnyoneCanJoin;
 			inviteOnly.value = joinType == ClanState.JoinType.InviteOnly;
 			applicationOnly.value = joinType == ClanState.JoinType.ApplicationOnly;
+		}
+
+		/// <summary>
+		/// The localized name of a clan's way of taking members, by the id "LID_" and its name.
+		/// </summary>
+		public static string GetLocalizedName(ClanState.JoinType joinType)
+		{
+			return Zenmetor.Localization.Strings.GetString("LID_" + joinType);
+		}
+
+		/// <summary>
+		/// The localized name of what a drone weapon's main parameter does (damage, healing,
+		/// shielding), by the id "LID_DAMAGE_PARAM_" and the weapon type in capitals.
+		/// </summary>
+		public static string GetLocalizedDamageParamName(DroneWeaponType weaponType)
+		{
+			return Zenmetor.Localization.Strings.GetString("LID_DAMAGE_PARAM_" + weaponType.ToString().ToUpperInvariant());
 		}
 
 		/// <summary>

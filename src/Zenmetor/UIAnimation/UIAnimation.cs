@@ -71,6 +71,14 @@ namespace Zenmetor.UIAnimation
             }
         }
 
+        /// <summary>
+        /// Whether the animation has run its course (or was never started).
+        /// </summary>
+        public bool IsFinished()
+        {
+            return !isPlaying;
+        }
+
         public bool isPlaying
         {
             get

@@ -7,7 +7,7 @@ namespace Zenmetor.UIAnimation
     [Serializable]
     public class UIAnimationList : List<Zenmetor.UIAnimation.UIAnimation>
     {
-        public UIAnimationList(int capacity) : base(capacity)
+        public UIAnimationList(int capacity = 0) : base(capacity)
         {
         }
 

@@ -68,7 +68,7 @@ namespace Zenmetor.UIAnimation
             return typing;
         }
 
-        public static UIAnimationCountText SetCountAndAnimate(LabelLocalization label, float count, Func<float, string> formatter)
+        public static UIAnimationCountText SetCountAndAnimate(this LabelLocalization label, float count, Func<float, string> formatter)
         {
             return SetCountAndAnimate(label, count, 0f, DefaultDuration, formatter);
         }

@@ -76,7 +76,7 @@ public abstract class UIRect : MonoBehaviour
         UpdateAnchors();
     }
 
-    protected virtual void Update()
+    public virtual void Update()
     {
         UpdateAnchors();
     }

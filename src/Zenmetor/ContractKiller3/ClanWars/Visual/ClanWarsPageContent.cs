@@ -321,7 +321,7 @@ namespace Zenmetor.ContractKiller3.ClanWars.Visual
 			{
 				// The cell is read again by coordinate once the packs are ready, so the fight
 				// starts only if its status is still Available or Lose.
-				GirlDownloadPacksDialog.Create(Env.play.GetRequiredDLCPacksForPVP(), showCancelButton: true, delegate
+				GirlDownloadPacksDialog.Create(Env.play.GetRequiredDLCPacksForPVP(), true, delegate
 				{
 					ClanWarsCellData cell = Env.clan.warRules.GetFieldRules()[cellGui.coord];
 					switch (cell.status)
@@ -417,11 +417,11 @@ namespace Zenmetor.ContractKiller3.ClanWars.Visual
 			UIUtil.ImmediatelyCreateDrawCalls(((Component)membersListScroll).gameObject, true);
 		}
 
-		private void SetGameObjectActive(GameObject go, bool value)
+		private void SetGameObjectActive(GameObject go, bool active)
 		{
-			if (go.activeSelf != value)
+			if (go.activeSelf != active)
 			{
-				go.SetActive(value);
+				go.SetActive(active);
 			}
 		}
 

@@ -10,6 +10,12 @@ namespace Zenmetor.ContractKiller3.Game.Server
 		Fight,
 		Win,
 		Lose,
-		None
+		None,
+
+		// The names the fight replay gives the same states: a cell taken, a cell the enemy
+		// held against the attack, and a cell with a defender still to fight.
+		GoodCell = Win,
+		EnemyWinCell = Lose,
+		EnemyCell = Fight
 	}
 }

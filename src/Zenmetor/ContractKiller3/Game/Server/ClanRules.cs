@@ -503,7 +503,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 			return GetClanLevelRefs()[maxLv];
 		}
 
-		public ClanLevelRef FindClanLevelByXp(long xp, int startingLevel)
+		public ClanLevelRef FindClanLevelByXp(long xp, int startingLevel = 1)
 		{
 			ClanLevelRef proposed = null;
 			ClanLevelRef best = null;

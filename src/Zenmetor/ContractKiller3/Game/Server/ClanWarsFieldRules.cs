@@ -80,6 +80,11 @@ namespace Zenmetor.ContractKiller3.Game.Server
             get { return cellDataWalker.GetMatrix()[coord]; }
         }
 
+        public ClanWarsCellData this[int row, int col]
+        {
+            get { return this[new Coord(row, col)]; }
+        }
+
         public bool IsValid(Coord coord)
         {
             return cellDataWalker.GetMatrix().IsValid(coord);
