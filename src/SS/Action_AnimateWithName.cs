@@ -2,6 +2,7 @@ using Zenmetor.ContractKiller3.Model;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using static Zenmetor.ContractKiller3.Model.ListUtils;
 namespace SS
 {
 	public class Action_AnimateWithName : Action

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Zenmetor.ContractKiller3.Game.Server;
+using Debug = UnityEngine.Debug;
 
 namespace Zenmetor.ContractKiller3
 {

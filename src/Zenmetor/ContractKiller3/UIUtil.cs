@@ -60,12 +60,12 @@ namespace Zenmetor.ContractKiller3
 		/// The short text with a sign when asked (a plus for a positive value), one decimal when
 		/// fractional, and a percent sign when percent.
 		/// </summary>
-		public static string ToShortStringEx(float value, bool showSign = true, bool fractional = false, bool percent = false)
+		public static string ToShortStringEx(double value, bool showSign = true, bool fractional = false, bool percent = false)
 		{
-			string text = fractional && Math.Abs(value) < 10000f
+			string text = fractional && Math.Abs(value) < 10000
 				? value.ToString("0.#", System.Globalization.CultureInfo.InvariantCulture)
-				: ToShortString(value);
-			if (showSign && value > 0f)
+				: ToShortString((float)value);
+			if (showSign && value > 0)
 			{
 				text = "+" + text;
 			}
@@ -85,7 +85,7 @@ namespace Zenmetor.ContractKiller3
 		/// <summary>
 		/// "1d 02h" for a day or more, "02:03:04" below; a negative span reads as zero.
 		/// </summary>
-		public static string ToStringStyle1(TimeSpan span)
+		public static string ToStringStyle1(this TimeSpan span)
 		{
 			if (span < TimeSpan.Zero)
 			{

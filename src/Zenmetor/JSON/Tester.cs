@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Zenmetor.ContractKiller3.Game.Server;
+using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
+using Debug = UnityEngine.Debug;
 
 namespace Zenmetor.JSON
 {
