@@ -60,12 +60,12 @@ namespace Zenmetor.ContractKiller3
 		/// The short text with a sign when asked (a plus for a positive value), one decimal when
 		/// fractional, and a percent sign when percent.
 		/// </summary>
-		public static string ToShortStringEx(float value, bool showSign = true, bool fractional = false, bool percent = false)
+		public static string ToShortStringEx(double value, bool showSign = true, bool fractional = false, bool percent = false)
 		{
-			string text = fractional && Math.Abs(value) < 10000f
+			string text = fractional && Math.Abs(value) < 10000
 				? value.ToString("0.#", System.Globalization.CultureInfo.InvariantCulture)
-				: ToShortString(value);
-			if (showSign && value > 0f)
+				: ToShortString((float)value);
+			if (showSign && value > 0)
 			{
 				text = "+" + text;
 			}
@@ -96,6 +96,14 @@ namespace Zenmetor.ContractKiller3
 				return string.Format("{0}d {1:00}h", span.Days, span.Hours);
 			}
 			return string.Format("{0:00}:{1:00}:{2:00}", span.Hours, span.Minutes, span.Seconds);
+		}
+
+		/// <summary>
+		/// The localized name of a weapon type, shown beside its icon.
+		/// </summary>
+		public static string GetLocalizedIconName(WeaponType type)
+		{
+			return Zenmetor.Localization.Strings.GetString(Env.play.GetWeaponTypeLid(type));
 		}
 
 		public static Color ToNGUIColor(string hex)

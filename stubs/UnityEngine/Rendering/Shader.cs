@@ -8,7 +8,7 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, int> s_PropertyIds = new Dictionary<string, int>();
         static readonly HashSet<string> s_GlobalKeywords = new HashSet<string>();
-        static readonly Dictionary<string, float> s_GlobalFloats = new Dictionary<string, float>();
+        static readonly Dictionary<int, float> s_GlobalFloats = new Dictionary<int, float>();
 
         public static int globalMaximumLOD = int.MaxValue;
 
@@ -29,6 +29,7 @@ namespace UnityEngine
 
         public static void EnableKeyword(string keyword) { s_GlobalKeywords.Add(keyword); }
         public static void DisableKeyword(string keyword) { s_GlobalKeywords.Remove(keyword); }
-        public static void SetGlobalFloat(string propertyName, float value) { s_GlobalFloats[propertyName] = value; }
+        public static void SetGlobalFloat(string propertyName, float value) { SetGlobalFloat(PropertyToID(propertyName), value); }
+        public static void SetGlobalFloat(int nameID, float value) { s_GlobalFloats[nameID] = value; }
     }
 }
