@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
+using EventType = Zenmetor.ContractKiller3.Model.EventType;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3;
@@ -130,7 +131,8 @@ namespace Analytics
 			ONLINE,
 			NOT_FOUND,
 			NO_ENERGY,
-			NOT_ENOUGH_MONEY
+			NOT_ENOUGH_MONEY,
+			LOCKED
 		}
 		
 		#region shared session parameters

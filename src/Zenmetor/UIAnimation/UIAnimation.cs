@@ -71,6 +71,14 @@ namespace Zenmetor.UIAnimation
             }
         }
 
+        /// <summary>
+        /// Whether the animation has run its course (or was never started).
+        /// </summary>
+        public bool IsFinished()
+        {
+            return !isPlaying;
+        }
+
         public bool isPlaying
         {
             get
@@ -127,10 +135,10 @@ namespace Zenmetor.UIAnimation
             return this;
         }
 
-        public UIAnimation SetLoopParameters(bool pingPong, bool looped)
+        public UIAnimation SetLoopParameters(bool pingPong = false, bool isLooped = false)
         {
             this.pingPong = pingPong;
-            this.looped = looped;
+            this.looped = isLooped;
             return this;
         }
 

@@ -68,7 +68,7 @@ namespace Zenmetor.UIAnimation
             return typing;
         }
 
-        public static UIAnimationCountText SetCountAndAnimate(LabelLocalization label, float count, Func<float, string> formatter)
+        public static UIAnimationCountText SetCountAndAnimate(this LabelLocalization label, float count, Func<float, string> formatter)
         {
             return SetCountAndAnimate(label, count, 0f, DefaultDuration, formatter);
         }
@@ -112,6 +112,18 @@ namespace Zenmetor.UIAnimation
             UIAnimationCustomFieldFloat move = NGUITools.AddMissingComponent<UIAnimationCustomFieldFloat>(slider.gameObject);
             move.Setup(slider, "value", slider.value, value, delay, duration, Interpolators.EasingType.CircularOut);
             move.ForcePlay();
+        }
+
+        /// <summary>
+        /// The slider's second value moves from where it is to the new one; the caller can wait
+        /// for the returned animation to finish.
+        /// </summary>
+        public static UIAnimation SetValue2AndAnimate(UITwoValuesSlider slider, float value, float delay, float duration)
+        {
+            UIAnimationCustomFieldFloat move = NGUITools.AddMissingComponent<UIAnimationCustomFieldFloat>(slider.gameObject);
+            move.Setup(slider, "value2", slider.value2, value, delay, duration, Interpolators.EasingType.CircularOut);
+            move.ForcePlay();
+            return move;
         }
 
         /// <summary>

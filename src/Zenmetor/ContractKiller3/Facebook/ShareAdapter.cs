@@ -1,4 +1,5 @@
 using UnityEngine;
+using EventType = Zenmetor.ContractKiller3.Model.EventType;
 using System;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Facebook;
@@ -205,7 +206,7 @@ namespace Zenmetor.ContractKiller3.Facebook
                     url = Env.fb.shareStoryLink
                 },
                 caption = Zenmetor.Localization.Strings.GetString("LID_FIGHT"),
-                type = shareRef.post_as_photo ? StoryType.PhotoStory : StoryType.OpenGraphStory
+                type = shareRef.post_as_photo ? StoryType.Photo : StoryType.Default
             };
             
             // A feed post setting wins over the photo setting.
