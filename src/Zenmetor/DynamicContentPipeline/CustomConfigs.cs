@@ -178,9 +178,18 @@ namespace Zenmetor.DynamicContentPipeline
 					var info = new CheckReport.FileInfo { Filename = file.localPath };
 					string checkPath = file.localPath + ".check";
 					yield return Fetch(file, resolution, checkPath, info);
-					if (info.onlineState == CheckReport.FileInfo.OnlineState.UpToDate)
+					// A file with no local copy needs the update even when the check could not
+					// fetch it, so that the update reports the failure.
+					if (!File.Exists(file.localPath))
 					{
-						changed |= !File.Exists(file.localPath) || !File.ReadAllBytes(checkPath).AsSpan().SequenceEqual(File.ReadAllBytes(file.localPath));
+						changed = true;
+					}
+					else if (info.onlineState == CheckReport.FileInfo.OnlineState.UpToDate)
+					{
+						changed |= !File.ReadAllBytes(checkPath).AsSpan().SequenceEqual(File.ReadAllBytes(file.localPath));
+					}
+					if (File.Exists(checkPath))
+					{
 						File.Delete(checkPath);
 					}
 					_done++;
