@@ -1,6 +1,7 @@
+using Zenmetor.AOps;
+
 namespace Zenmetor.ContractKiller3
 {
-    using Zenmetor.AOps;
     using System;
     using System.Linq;
     using UnityEngine;

@@ -33,13 +33,5 @@ namespace Zenmetor.ContractKiller3.Model
             var list = items as IList<T> ?? new List<T>(items);
             return list.Count == 0 ? default(T) : list[UnityEngine.Random.Range(0, list.Count)];
         }
-
-        /// <summary>
-        /// A random element of a sequence, or default(T) for an empty one.
-        /// </summary>
-        public static T GetRandom<T>(this IEnumerable<T> items)
-        {
-            return new List<T>(items).GetRandom();
-        }
     }
 }
