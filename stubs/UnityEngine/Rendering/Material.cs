@@ -51,6 +51,8 @@ namespace UnityEngine
         public void SetVector(string name, Vector4 value) { values[name] = value; }
         public void SetMatrix(string name, Matrix4x4 value) { values[name] = value; }
         public void SetTexture(string name, Texture value) { values[name] = value; }
+        // No shader is compiled, so the properties known are those that a value was set for.
+        public bool HasProperty(string name) { return values.ContainsKey(name); }
         public Color GetColor(string name)
         {
             object value;
