@@ -215,6 +215,23 @@ namespace Zenmetor.ContractKiller3
 		}
 
 		/// <summary>
+		/// The localized name of a clan's way of taking members, by the id "LID_" and its name.
+		/// </summary>
+		public static string GetLocalizedName(ClanState.JoinType joinType)
+		{
+			return Zenmetor.Localization.Strings.GetString("LID_" + joinType);
+		}
+
+		/// <summary>
+		/// The localized name of what a drone weapon's main parameter does (damage, healing,
+		/// shielding), by the id "LID_DAMAGE_PARAM_" and the weapon type in capitals.
+		/// </summary>
+		public static string GetLocalizedDamageParamName(DroneWeaponType weaponType)
+		{
+			return Zenmetor.Localization.Strings.GetString("LID_DAMAGE_PARAM_" + weaponType.ToString().ToUpperInvariant());
+		}
+
+		/// <summary>
 		/// A name is acceptable when it holds something besides spaces and no more than the
 		/// allowed length of letters, digits, spaces, '_' and '-'.
 		/// </summary>
