@@ -249,7 +249,7 @@ namespace DLC
             return result;
         }
 
-        public void Load(InternedString packId, Action onCompleteAction, bool unloadAfterLoad = false, bool temporarily = false, bool needTryCache = false)
+        public void Load(InternedString packId, Action onCompleteAction = null, bool unloadAfterLoad = false, bool temporarily = false, bool needTryCache = false)
         {
             Load(new[] { packId }, onCompleteAction, unloadAfterLoad, temporarily, needTryCache ? new[] { packId } : null);
         }

@@ -135,7 +135,7 @@ namespace Zenmetor.ContractKiller3
 			return result;
 		}
 
-		public void Init(Action onStateChanged, IEnumerable<InternedString> packs)
+		public void Init(Action onStateChanged, IEnumerable<InternedString> packs = null)
 		{
 			Init(onStateChanged, false, packs);
 		}

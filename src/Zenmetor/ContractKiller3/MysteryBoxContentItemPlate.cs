@@ -145,7 +145,7 @@ namespace Zenmetor.ContractKiller3 {
 
         void OnEnable() {
             if (_autoRotation) {
-                using(ISoundEffect effect = SoundManager.Instance.GetEffect("mystery_box_click")) {
+                using(ISoundEffect effect = Zenmetor.SoundManager.SoundManager.Instance.GetEffect("mystery_box_click")) {
                     effect.Play();
                 }
             }

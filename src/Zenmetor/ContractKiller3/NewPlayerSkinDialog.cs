@@ -4,6 +4,7 @@ using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Crittercism;
 using Zenmetor.Facebook;
 using UnityEngine;
+using DLC;
 
 namespace Zenmetor.ContractKiller3
 {

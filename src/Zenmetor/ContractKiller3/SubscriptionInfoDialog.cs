@@ -19,7 +19,8 @@ namespace Zenmetor.ContractKiller3
 		{
 			Platinum,
 			Gold,
-			None = -1
+			None = -1,
+			Invalid = None
 		}
 
 		public LabelLocalization Title;

@@ -8,6 +8,12 @@ namespace Zenmetor.ContractKiller3
 	/// </summary>
 	public abstract class TutorialStep : TutorialStepBase
 	{
+		/// <summary>
+		/// The tutorial step from which buying all upgrades of a tier at once is offered: the one
+		/// that opens the upgrades.
+		/// </summary>
+		public const TutorialData.Step BuyUpgradeAll = TutorialData.Step.After_Mission_003_WithUpgrade;
+
 		private readonly TutorialData.Step _type;
 		
 		public TutorialStep() : this(TutorialData.Step.Interim)

@@ -32,7 +32,7 @@ namespace Zenmetor.ContractKiller3
         /// Depth-first search: checks the direct children by name first, then descends into each
         /// child in order, returning the first match or null.
         /// </summary>
-        public static Transform FindChildTransform(Transform trans, string name)
+        public static Transform FindChildTransform(this Transform trans, string name)
         {
             Transform child = trans.FindChild(name);
             if (child != null)
@@ -86,6 +86,24 @@ namespace Zenmetor.ContractKiller3
                 str = t.name + @"\" + str;
             }
             return str;
+        }
+
+        /// <summary>
+        /// Runs the coroutine on the program's lasting host, so it goes on whatever screen or
+        /// object started it is destroyed.
+        /// </summary>
+        public static Coroutine StartCoroutine(System.Collections.IEnumerator routine)
+        {
+            return EnvComponent.Instance.StartCoroutine(routine);
+        }
+
+        /// <summary>
+        /// Waits for the delay, then runs the action.
+        /// </summary>
+        public static System.Collections.IEnumerator DelayCoroutine(TimeSpan delay, Action action)
+        {
+            yield return new WaitForSeconds((float)delay.TotalSeconds);
+            action();
         }
 
         public static GameObject LoadAndInstantiate(string resourcePath)
@@ -142,7 +160,7 @@ namespace Zenmetor.ContractKiller3
             return prefab != null ? Object.Instantiate(prefab) as GameObject : null;        
         }
 
-        public static void PlaceUnder(GameObject go, Transform parent)
+        public static void PlaceUnder(this GameObject go, Transform parent)
         {
             if (go == null)
             {
@@ -171,7 +189,7 @@ namespace Zenmetor.ContractKiller3
             NGUITools.AdjustDepth(go, shift);
         }
 
-        public static void PlaceUnderAndApplyLayer(GameObject go, Transform parent)
+        public static void PlaceUnderAndApplyLayer(this GameObject go, Transform parent)
         {
             // The layer is set before reparenting so the whole subtree already matches the
             // parent's camera layer once attached.

@@ -8,6 +8,6 @@ namespace Zenmetor.ContractKiller3.Model
     /// </summary>
     public class MysteryBoxFreeSpinRef : EntityRef, ICountableRef
     {
-        public List<InternedString> mystery_box_id = new List<InternedString>(0);
+        public List<string> mystery_box_id = new List<string>(0);
     }
 }

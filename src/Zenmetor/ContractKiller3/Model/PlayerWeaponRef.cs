@@ -425,6 +425,11 @@ namespace Zenmetor.ContractKiller3.Model
 			return this.templateRef.type;
 		}
 
+		public WeaponType type
+		{
+			get { return Get_type(); }
+		}
+
 		public float Get_charges_per_second()
 		{
 			return this.templateRef.charges_per_second;

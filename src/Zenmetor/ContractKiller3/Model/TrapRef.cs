@@ -15,21 +15,24 @@ namespace Zenmetor.ContractKiller3.Model
         public int trapSlotId;
         public List<string> evolves = new List<string>(0);
         public List<float> chanceByLevel = new List<float>(0);
-        public List<InternedString> gameplay_effect_ids = new List<InternedString>(0);
+        public List<InternedString> gameplayEffects = new List<InternedString>(0);
         [LocalizableField] public string lid_description;
         [LocalizableField] public string lid_description_for_enemy;
 
-        public List<GameplayEffectRef> gameplayEffects = new List<GameplayEffectRef>(0);
+        private List<GameplayEffectRef> _effects = new List<GameplayEffectRef>(0);
 
+        /// <summary>
+        /// The gameplay effects that gameplayEffects names, looked up when the reference is cached.
+        /// </summary>
         public List<GameplayEffectRef> effects
         {
-            get { return gameplayEffects; }
+            get { return _effects; }
         }
 
         public override void CacheReference(IReference iReference)
         {
             base.CacheReference(iReference);
-            gameplayEffects = gameplay_effect_ids.ConvertAll(effectId => iReference.Get<GameplayEffectRef>(effectId));
+            _effects = gameplayEffects.ConvertAll(effectId => iReference.Get<GameplayEffectRef>(effectId));
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace Zenmetor.ContractKiller3.SupportDrone
         public List<DroneWeaponType> WeaponTypes = new List<DroneWeaponType>();
         public float TurnSpeed = 360f;
 
-        private Unit _target;
+        private Zenmetor.Actor.DestructibleActor _target;
         private bool _moving;
         private Vector3 _movePosition;
         private Quaternion _moveRotation;
@@ -64,7 +64,7 @@ namespace Zenmetor.ContractKiller3.SupportDrone
             _moving = true;
         }
 
-        public void LockTarget(Unit target)
+        public void LockTarget(Zenmetor.Actor.DestructibleActor target)
         {
             _target = target;
         }
@@ -77,7 +77,7 @@ namespace Zenmetor.ContractKiller3.SupportDrone
         /// <summary>
         /// Plays one shot; onFinished when it is over (at once: there is no shot animation here).
         /// </summary>
-        public void StartFiring(Action onFinished)
+        public void StartFiring(Action onFinished, bool isWeak = false)
         {
             _firing = true;
             if (onFinished != null) onFinished();
