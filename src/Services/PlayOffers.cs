@@ -797,5 +797,13 @@ namespace Services
         {
             TryToBuy(item, currency, price, askForConversion, buy, null);
         }
+
+        /// <summary>
+        /// An item pack is bought as BuyItemPack does, once the purchase checks pass.
+        /// </summary>
+        public void TryToBuy(ItemPackRef itemPack, string currency, long price)
+        {
+            TryToBuy(itemPack, currency, price, true, (i, c, p, w) => BuyItemPack(itemPack, c, p, w));
+        }
     }
 }

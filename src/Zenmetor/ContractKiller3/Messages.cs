@@ -683,7 +683,8 @@ namespace Zenmetor.ContractKiller3
 		{
 			Elite,
 			Regular,
-			PVPEvent
+			PVPEvent,
+			Normal = Regular
 		}
 
 		public interface ISubscriber : Message.ISubscriber
@@ -1017,7 +1018,8 @@ namespace Zenmetor.ContractKiller3
 		{
 			COMPLETE,
 			CANCELED,
-			FAILED
+			FAILED,
+			Succeeded = COMPLETE
 		}
 		public interface ISubscriber : Message.ISubscriber
 		{

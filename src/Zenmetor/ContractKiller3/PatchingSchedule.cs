@@ -20,7 +20,7 @@ namespace Zenmetor.ContractKiller3
         public class OngoingPatch
         {
             public T patchContent;
-            public DateTime end;
+            public Timing.Range timeRange;
         }
 
         public List<OngoingPatch> GetOngoingPatches(DateTime utcNow)
@@ -33,7 +33,7 @@ namespace Zenmetor.ContractKiller3
                     DateTime end;
                     if (timing.IsOngoing(utcNow, out end))
                     {
-                        result.Add(new OngoingPatch { patchContent = patch.patchContent, end = end });
+                        result.Add(new OngoingPatch { patchContent = patch.patchContent, timeRange = new Timing.Range { end = end } });
                         break;
                     }
                 }

@@ -20,6 +20,7 @@ namespace Zenmetor.ContractKiller3
 		public string MenuMusicID;
 		public FontProvider FontProvider;
 		public ChatView ChatView;
+		public UnityEngine.Transform OverlayParent;
 
 		private BaseScreen _screen;
 		private BaseScreen _prevScreen;

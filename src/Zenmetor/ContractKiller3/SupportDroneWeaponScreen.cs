@@ -312,8 +312,8 @@ namespace Zenmetor.ContractKiller3
         }
 
         /// <summary>
-        /// Plays the fuse, then waits for FuseItemsManager to finish before it refreshes. The
-        /// conversion argument is not read here.
+        /// Plays the fuse, fuses the items through FuseItemsManager and waits for it to finish
+        /// before it refreshes.
         /// </summary>
         private IEnumerator FuseAnimationCoroutine(string currency, bool conversion)
         {
@@ -501,6 +501,7 @@ namespace Zenmetor.ContractKiller3
 
             // The upgrade message goes out after the animation. The coroutine then blocks until
             // the fuse operation it started has finished.
+            FuseItemsManager.FuseToItem(_weapon, _weaponInventoryIndex, _fuseItems, currency, conversion);
             GameMessenger.Get<MessageItemUpgraded>().Send((string)_weapon.id);
 
             while (FuseItemsManager.ItemFuseOperationInProgress)

@@ -88,6 +88,24 @@ namespace Zenmetor.ContractKiller3
             return str;
         }
 
+        /// <summary>
+        /// Runs the coroutine on the program's lasting host, so it goes on whatever screen or
+        /// object started it is destroyed.
+        /// </summary>
+        public static Coroutine StartCoroutine(System.Collections.IEnumerator routine)
+        {
+            return EnvComponent.Instance.StartCoroutine(routine);
+        }
+
+        /// <summary>
+        /// Waits for the delay, then runs the action.
+        /// </summary>
+        public static System.Collections.IEnumerator DelayCoroutine(TimeSpan delay, Action action)
+        {
+            yield return new WaitForSeconds((float)delay.TotalSeconds);
+            action();
+        }
+
         public static GameObject LoadAndInstantiate(string resourcePath)
         {
             Object obj = Load(resourcePath);
