@@ -1,7 +1,7 @@
-using Zenmetor.AOps;
-
 namespace Zenmetor.ContractKiller3
 {
+    using Zenmetor.AOps;
+    using Env = global::Env;
     using System;
     using System.Linq;
     using UnityEngine;
