@@ -4,7 +4,14 @@ namespace Zenmetor.ContractKiller3
 {
     public class MessageToggleBlur : Message
     {
-
+        /// <summary>
+        /// The spreads sent for blur on and off; BlurController switches the blur effect off at 0.
+        /// </summary>
+        public static class ToggleBlurMode
+        {
+            public const float TOGGLE_BLUR_ON = 2.0f;
+            public const float TOGGLE_BLUR_OFF = 0.0f;
+        }
 
         public interface ISubscriber : Message.ISubscriber
         {
