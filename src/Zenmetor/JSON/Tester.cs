@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Zenmetor.ContractKiller3.Game.Server;
 using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
-using Debug = UnityEngine.Debug;
 
 namespace Zenmetor.JSON
 {
