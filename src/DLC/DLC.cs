@@ -461,6 +461,14 @@ namespace DLC
             return null;
         }
 
+        /// <summary>
+        /// Ids with no pack in the table are left out, and a pack asked for twice comes once.
+        /// </summary>
+        private List<IAssetBundlePack> GetPacksByIds(IEnumerable<InternedString> packIds)
+        {
+            return packIds.Select(GetPackById).Where(p => p != null).Distinct().ToList();
+        }
+
         public AssetBundlePack.Status GetPackStatus(InternedString packId)
         {
             var pack = GetPackById(packId);

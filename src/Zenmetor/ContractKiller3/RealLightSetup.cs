@@ -1,24 +1,39 @@
-using System.Linq;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3
 {
 	/// <summary>
-	/// Keeps the materials of the renderers under this object, the ones the scene's real lights
-	/// are set on. Reinit takes them again after the materials or their shaders change.
+	/// Keeps the materials of a model that the scene's real lights shade. Init takes the materials
+	/// of the renderers under the object when none were handed in; Reinit takes them again after
+	/// the renderers got new materials (a weapon's evolved shader).
 	/// </summary>
 	public class RealLightSetup : MonoBehaviour
 	{
-		protected Material[] _materials = new Material[0];
+		public List<Material> RealLightsMaterials = new List<Material>();
 
-		protected virtual void Awake()
+		public virtual void Init()
 		{
-			Reinit();
+			if (RealLightsMaterials.Count == 0)
+				CollectMaterials();
 		}
 
 		public void Reinit()
 		{
-			_materials = GetComponentsInChildren<Renderer>(true).SelectMany(r => r.sharedMaterials).Where(m => m != null).ToArray();
+			RealLightsMaterials.Clear();
+			CollectMaterials();
+		}
+
+		private void CollectMaterials()
+		{
+			foreach (var objectRenderer in GetComponentsInChildren<Renderer>(true))
+			{
+				foreach (var material in objectRenderer.sharedMaterials)
+				{
+					if (material != null && !RealLightsMaterials.Contains(material))
+						RealLightsMaterials.Add(material);
+				}
+			}
 		}
 	}
 }

@@ -1,6 +1,5 @@
 using Zenmetor.ContractKiller3.Model;
 using UnityEngine;
-using static Zenmetor.ContractKiller3.Model.ListUtils;
 using System.Collections;
 
 namespace Zenmetor.ContractKiller3.Drone
