@@ -4,61 +4,6 @@ using UnityEngine;
 using static Zenmetor.ContractKiller3.Utils;
 
 
-/// <summary>
-/// Adds all configured clips to the actor at action time, then plays one by name. Parameters:
-/// "PlayAnimation;time;clipName".
-/// </summary>
-public class PlayAnimationCutSceneAction : ICutSceneAction {
-
-	#region Private Members
-	
-	private ICutSceneObject _object = null;
-	private List<AnimationClip> _clips = new List<AnimationClip>();
-	private string _clipName = string.Empty;
-	
-	#endregion
-	
-	#region Public Functions
-	
-	public PlayAnimationCutSceneAction(ICutSceneObject obj, string[] parameters, AnimationClip[] clips) {
-		
-		_object = obj;
-
-		// float.Parse uses the current culture, so a decimal comma or point in the settings must
-		// match it.
-		timeForAction = float.Parse(parameters[1]);
-
-		_clipName = parameters[2];
-
-		foreach (var clip in clips) {
-
-			if (clip != null) {
-
-				_clips.Add(clip);
-			}
-		}
-	}
-	
-	#endregion
-	
-	#region ICutSceneAction Members
-
-	public float timeForAction { get; set; }
-	
-	public void DoAction() {
-
-		foreach (var clip in _clips) {
-		
-			_object.AddAnimation(clip);
-		}
-
-		_object.PlayAnimation(_clipName);
-	} // DoAction()
-	
-	#endregion
-} // PlayAnimationCutSceneAction
-
-
 public class HideUnderDummyCutSceneAction : ICutSceneAction {
 	
 	#region Private Members
@@ -204,70 +149,6 @@ public class MakeShotCutSceneAction : ICutSceneAction {
 
 	#endregion
 } // MakeShotCutSceneAction
-
-
-public class PlaceOnDummyCutSceneAction : ICutSceneAction {
-
-	#region Private Members
-
-	private ICutSceneObject _object = null;
-	private GameObject _gameObject = null;
-	private string _dummyName = string.Empty;
-	private Vector3 _offset = Vector3.zero;
-	
-	#endregion
-
-	#region Public Functions
-	
-	/// <summary>
-	/// Parameters: "PlaceToDummy;time;objectName;dummy[;x;y;z]". The offset is used only when all
-	/// three numbers are present. If no additional object has that name, the game object stays
-	/// null.
-	/// </summary>
-	public PlaceOnDummyCutSceneAction(ICutSceneObject obj, string[] parameters, GameObject[] gameObjects) {
-
-		_object = obj;
-
-		timeForAction = float.Parse(parameters[1]);
-
-		if (parameters.Length > 2) {
-
-			var objName = parameters[2];
-
-			foreach (var go in gameObjects) {
-				
-				if (go != null && string.Equals(go.name, objName)) {
-					
-					_gameObject = go;
-					break;
-				}
-			}
-		}
-
-		if (parameters.Length > 3) {
-
-			_dummyName = parameters[3];
-		}
-
-		if (parameters.Length > 6) {
-
-			_offset = new Vector3(float.Parse(parameters[4]), float.Parse(parameters[5]), float.Parse(parameters[6]));
-		}
-	}
-	
-	#endregion
-
-	#region ICutSceneAction Members
-
-	public float timeForAction { get; set; }
-	
-	public void DoAction() {
-		
-		_object.PlaceObjectToDummy(_gameObject, _dummyName, _offset);
-	} // DoAction()
-
-	#endregion
-} // PlaceOnDummyCutSceneAction
 
 
 public class PlaySoundOnDummyCutSceneAction : ICutSceneAction {
