@@ -300,5 +300,59 @@ namespace Zenmetor.ContractKiller3
 		{
 			return text != null && text.Length >= maxLength ? (char)0 : addedChar;
 		}
+
+		/// <summary>
+		/// Gives a weapon's store icon the effect's icon shader, tinted with the effect colour.
+		/// </summary>
+		public static void ApplyStoreIconShaderEffect(PlayerWeaponEffectRef effect, Color effectColor, GameObject icon)
+		{
+			if (string.IsNullOrEmpty(effect.storeIconShader))
+				return;
+			foreach (var texture in icon.GetComponentsInChildren<UITexture>(true))
+			{
+				// Each texture gets its own material, so the shared asset stays unchanged.
+				var material = new Material(Shader.Find(effect.storeIconShader));
+				material.mainTexture = texture.mainTexture;
+				material.SetColor("_EffectColor", effectColor);
+				foreach (var floatParameter in effect.siShaderFloatParametersAndValues)
+				{
+					material.SetFloat(floatParameter.Key, floatParameter.Value);
+				}
+				texture.material = material;
+			}
+		}
+
+		/// <summary>
+		/// Shows a weapon's effect on its store icon: the icon shader, and the effect's coloured
+		/// background (and the plain one when withPlainBG is set) under bgParent, scaled by bgScale.
+		/// </summary>
+		public static void ModifyPlayerWeaponStoreIcon(PlayerWeaponEffectRef effect, GameObject icon, GameObject bgParent, Action<GameObject> onBGCreated, bool withPlainBG, float bgScale)
+		{
+			if (effect == null)
+				return;
+			var effectColor = NGUIText.ParseColor(effect.effectColor);
+			ApplyStoreIconShaderEffect(effect, effectColor, icon);
+			if (!string.IsNullOrEmpty(effect.siBGColoredPrefab))
+			{
+				var bg = AddStoreIconBG(effect.siBGColoredPrefab, bgParent, onBGCreated, bgScale);
+				foreach (var wgt in bg.GetComponentsInChildren<UIWidget>(true))
+				{
+					wgt.color = new Color(effectColor.r, effectColor.g, effectColor.b, wgt.color.a);
+				}
+			}
+			if (withPlainBG && !string.IsNullOrEmpty(effect.siBGPrefab))
+			{
+				AddStoreIconBG(effect.siBGPrefab, bgParent, onBGCreated, bgScale);
+			}
+		}
+
+		private static GameObject AddStoreIconBG(string prefab, GameObject bgParent, Action<GameObject> onBGCreated, float bgScale)
+		{
+			var bg = Utils.LoadAndInstantiate(prefab);
+			Utils.PlaceUnder(bg, bgParent.transform);
+			bg.transform.localScale *= bgScale;
+			LangUtils.InvokeEvent(onBGCreated, bg);
+			return bg;
+		}
 	}
 }
