@@ -23,7 +23,7 @@ public class PlayerUnit : CharacterUnit {
 	public CutSceneObject cutSceneObject { get; private set; }
 
 	[SerializeField]
-	private PlayerThrowingBehaviour _throwingBehaviour;
+	private PlayerThrowingBehaviour _throwingBehaviour = new PlayerThrowingBehaviour();
 	private PlayerNodeArrivalBehaviour _nodeArrivalBehaviour;
 	private PlayerLeaveNodeBehaviour _leaveNodeBehaviour;
 	private PlayerReactionBehaviour _reactionBehaviour;
