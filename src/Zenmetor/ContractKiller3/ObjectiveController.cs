@@ -65,6 +65,8 @@ namespace Zenmetor.ContractKiller3
 					return gameObject.AddComponent<ObjectiveKillBossWithHeadshot>();
 				case ObjectiveType.DestroyObject:
 					return gameObject.AddComponent<ObjectiveDestroyObject>();
+				case ObjectiveType.PlantBomb:
+					return gameObject.AddComponent<ObjectivePlantBomb>();
 				case ObjectiveType.StealthSneak:
 					return gameObject.AddComponent<ObjectiveStealthSneak>();
 				case ObjectiveType.KillSyncPvpOpponent:
