@@ -11,5 +11,10 @@ namespace Zenmetor.SoundManager
 	{
 		void Play();
 		void Play(Vector3 position);
+
+		/// <summary>
+		/// A new instance of this sound that can be stopped and moved, and outlives this effect.
+		/// </summary>
+		ISoundEffectInstance SpawnInstance();
 	}
 }

@@ -104,6 +104,7 @@ namespace Zenmetor.SoundManager
 			public readonly AudioType type;
 
 			readonly SoundManager _manager;
+			readonly string _soundId;
 			readonly AudioClip _clip;
 			GameObject _object;
 			AudioSource _source;
@@ -111,6 +112,7 @@ namespace Zenmetor.SoundManager
 			public Effect(SoundManager manager, string soundId)
 			{
 				_manager = manager;
+				_soundId = soundId;
 				type = TypeOf(soundId);
 				_clip = Resources.Load(CLIPS_PATH + soundId) as AudioClip;
 			}
@@ -135,6 +137,11 @@ namespace Zenmetor.SoundManager
 			{
 				position = at;
 				Play();
+			}
+
+			public ISoundEffectInstance SpawnInstance()
+			{
+				return _manager.CreateEffect(_soundId);
 			}
 
 			public void Stop()
