@@ -122,7 +122,7 @@ namespace Zenmetor.ContractKiller3
                     }
                     
                     pu.rigidbody.isKinematic = true;
-                    GameplayController.PlayerController.Protagonist.animationBehaviour.BaseLayerAction = PlayerAnimationBehaviour.Action.Run;
+                    GameplayController.PlayerController.Protagonist.animationBehaviour.BaseLayerAction = (int)Zenmetor.CharacterActor.AnimationBehaviour.BaseLayer.Default;
                 
                     List<PlayerNode> nodes = new List<PlayerNode>(pu.roomBehaviour.CurrentRoom.GetComponentsInChildren<PlayerNode>());
                     // Placement fallback order: the BomberExit node, then a Finish node that is
