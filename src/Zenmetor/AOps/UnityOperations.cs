@@ -18,6 +18,17 @@ namespace Zenmetor.AOps
             return new RoutineOperation(routine, coroutineStarter);
         }
 
+        /// <summary>
+        /// A routine that waits, frame by frame, until the operation is finished.
+        /// </summary>
+        public static IEnumerator ToRoutine(this IOperation operation)
+        {
+            while (!operation.isFinished)
+            {
+                yield return null;
+            }
+        }
+
         private class RoutineOperation : OperationBase
         {
             private readonly ICoroutineStarter _coroutineStarter;
