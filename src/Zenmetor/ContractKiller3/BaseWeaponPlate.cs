@@ -42,5 +42,17 @@ namespace Zenmetor.ContractKiller3
                 IconEnergy.SetActive(WeaponType == WeaponType.Energy);
             }
         }
+
+        /// <summary>
+        /// Opens the store on the item's category with the item selected; no item, no change.
+        /// </summary>
+        protected static void ShowInStore(StoreItemRef item)
+        {
+            if (item == null)
+                return;
+            ScreensManager.Instance.SwitchTo<StoreScreen>(
+                s => StoreScreen.SetupAsDefault(item.Get_category_id()),
+                s => s.SelectAfterUpdate(item.item.id));
+        }
     }
 }

@@ -94,12 +94,7 @@ namespace Zenmetor.ContractKiller3
 
         public void OnRecommended()
         {
-            StoreItemRef item = _recommendedItem;
-            if (item == null)
-                return;
-            ScreensManager.Instance.SwitchTo<StoreScreen>(
-                s => StoreScreen.SetupAsDefault(item.Get_category_id()),
-                s => s.SelectAfterUpdate(item.item.id));
+            ShowInStore(_recommendedItem);
         }
 
         private static void SetActive(GameObject go, bool active)
