@@ -102,8 +102,7 @@ namespace Zenmetor.ContractKiller3
         /// </summary>
         public static System.Collections.IEnumerator DelayCoroutine(TimeSpan delay, Action action)
         {
-            yield return new WaitForSeconds((float)delay.TotalSeconds);
-            action();
+            return CoroutineUtils.WaitFor((float)delay.TotalSeconds, action);
         }
 
         public static GameObject LoadAndInstantiate(string resourcePath)
