@@ -215,6 +215,11 @@ public static partial class Env
 		player.Init(play.reference, play.rules.gameState);
 		flags.Set(EnvFlags.PlayStateLoaded);
 		flags.Set(EnvFlags.SessionStarted);
+		// The clan rules work on the play rules; a soft restart makes new ones.
+		if (clan != null)
+		{
+			clan.AssignPlayRules(play.rules);
+		}
 		Debug.Log("Env: game state loaded, tutorial step " + TutorialProps.CurrentStep);
 
 		// The offline proxy keeps the state in its file from the first start on.
@@ -249,6 +254,7 @@ public static partial class Env
 		_services.Add(fb);
 		fb.StartUp();
 		serverPushes = StartupService<ServerPushes>();
+		clan.AssignPlayRules(play.rules);
 		voiceover = StartupService<Voiceover>();
 		videoAds = StartupService<VideoAds>();
 		doMobVideo = StartupService<DoMobVideo>();

@@ -74,6 +74,7 @@ public static partial class Env
 	public static void Startup()
 	{
 		Debug.Log("Env.Startup");
+		Shutdown();
 		props = GameProperties.Load();
 		flags = new FlagsWrapper<EnvFlags>();
 		if (!props.Online)

@@ -1,4 +1,5 @@
 using Services;
+using Zenmetor.ContractKiller3;
 using Xunit;
 
 namespace Tests.Core
@@ -48,6 +49,22 @@ namespace Tests.Core
             Assert.Equal(SrvState.Stoped, probe.srvState);
             Assert.Equal(1, probe.updates);
             Assert.True(Env.flags.Has(EnvFlags.UsesOfflineProxy));
+        }
+
+        // The first start creates the offline game from the reference data and saves it; a second
+        // start, as after the player quits, loads what the first saved.
+        [Fact]
+        public void TheOfflineGameIsCreatedOnTheFirstStartAndFoundOnTheNext()
+        {
+            Started.Program();
+            var inventory = Env.play.rules.gameState.Inventory;
+            Assert.Equal(1000, inventory.GetCurrencyAmount("sc"));
+            inventory.AddCurrency("sc", 5);
+            (Env.cgs as CGSOffline).SaveOfflineGame();
+
+            EnvComponent.Create();
+            Tests.Social.Frames.RunUntil(() => Env.flags.Has(EnvFlags.GameStarted), 3000);
+            Assert.Equal(1005, Env.play.rules.gameState.Inventory.GetCurrencyAmount("sc"));
         }
     }
 }

@@ -14,8 +14,7 @@ namespace Tests.Tutorials
         [Fact]
         public void TheStartedProgramRunsTheTutorialsAndTheFirstStepAdvances()
         {
-            EnvComponent.Create();
-            Frames.RunUntil(() => Env.flags.Has(EnvFlags.GameStarted), 3000);
+            Started.Program();
             Assert.True(Env.flags.Has(EnvFlags.GameStarted));
             var services = new Service[] { Env.tutorial, Env.eliteModeTutorial, Env.mduTutorial,
                 Env.droneTutorial, Env.supportDroneTutorial, Env.contextualTutorial };

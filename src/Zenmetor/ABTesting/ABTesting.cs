@@ -36,5 +36,14 @@ namespace Zenmetor.ABTesting
         }
 
         public static readonly Parameters parameters = new Parameters();
+
+        /// <summary>
+        /// Until the server hands one back (offline, never), the random id that throttling compares
+        /// with a percentage is drawn here, from 0 to 99.
+        /// </summary>
+        static ABTesting()
+        {
+            parameters.Set("__RandomId", new System.Random().Next(100));
+        }
     }
 }

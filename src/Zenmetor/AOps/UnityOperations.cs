@@ -11,7 +11,7 @@ namespace Zenmetor.AOps
     {
         /// <summary>
         /// Starts the routine on the starter; the operation ends when the routine does, with the
-        /// exception it threw if any. Cancelling stops the routine.
+        /// exception it threw if any, logged as the engine logs a coroutine's. Cancelling stops the routine.
         /// </summary>
         public static IOperation FromRoutine(IEnumerator routine, ICoroutineStarter coroutineStarter)
         {
@@ -54,6 +54,7 @@ namespace Zenmetor.AOps
                     }
                     catch (Exception e)
                     {
+                        UnityEngine.Debug.LogException(e);
                         FinishOperation(e);
                         yield break;
                     }

@@ -39,9 +39,14 @@ namespace Zenmetor.ContractKiller3
 					_dialogs = GetComponentInChildren<ModalDialogsParent>();
 					if (_dialogs == null)
 					{
+						// Made inactive so that its Awake finds the shadow that the scene would have set.
 						GameObject go = new GameObject("ModalDialogs");
+						go.SetActive(false);
 						go.transform.parent = transform;
 						_dialogs = go.AddComponent<ModalDialogsParent>();
+						_dialogs.Shadow = new GameObject("Shadow");
+						_dialogs.Shadow.transform.parent = go.transform;
+						go.SetActive(true);
 					}
 				}
 				return _dialogs;

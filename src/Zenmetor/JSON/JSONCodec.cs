@@ -1,26 +1,72 @@
 using System;
 using System.Collections.Generic;
-using LitJson;
+using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
 
 namespace Zenmetor.JSON
 {
     /// <summary>
-    /// Encodes objects to JSON text and decodes them back, handing the work on to LitJson.
-    /// The namespace prefix that the callers pass names where the decoded types live; the types
-    /// are given by T here, so it is not read.
+    /// Encodes objects to JSON text and decodes them back, handing the work on to Json.NET. As the
+    /// engine serializes them, an object's public fields and properties and its private fields marked
+    /// [SerializeField] are written, under the name a [JsonProperty] gives. The namespace prefix that
+    /// the callers pass names where the decoded types live; the types are given by T here, so it is
+    /// not read.
     /// </summary>
     public static class JSONCodec
     {
+        private class FieldsResolver : DefaultContractResolver
+        {
+            protected override List<MemberInfo> GetSerializableMembers(Type objectType)
+            {
+                var members = base.GetSerializableMembers(objectType);
+                for (Type t = objectType; t != null && t != typeof(object); t = t.BaseType)
+                {
+                    foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (field.IsDefined(typeof(UnityEngine.SerializeField), true) && !members.Contains(field))
+                        {
+                            members.Add(field);
+                        }
+                    }
+                }
+                return members;
+            }
+
+            protected override Newtonsoft.Json.Serialization.JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var property = base.CreateProperty(member, memberSerialization);
+                var name = member.GetCustomAttribute<JsonPropertyAttribute>();
+                if (name != null)
+                {
+                    property.PropertyName = name.PropertyName;
+                }
+                if (member is FieldInfo)
+                {
+                    property.Readable = property.Writable = true;
+                }
+                return property;
+            }
+        }
+
+        private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
+        {
+            ContractResolver = new FieldsResolver(),
+            ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
+            ObjectCreationHandling = ObjectCreationHandling.Replace,
+        };
+
         public static string Encode(object data, bool useBest = false)
         {
-            return JsonMapper.ToJson(data);
+            return JsonConvert.SerializeObject(data, Settings);
         }
 
         public static T Decode<T>(string json, string namespacePrefix = null)
         {
             try
             {
-                return JsonMapper.ToObject<T>(json);
+                return JsonConvert.DeserializeObject<T>(json, Settings);
             }
             catch (Exception e)
             {
@@ -32,7 +78,7 @@ namespace Zenmetor.JSON
         {
             try
             {
-                return JsonMapper.ToObject(json);
+                return JToken.Parse(json);
             }
             catch (Exception e)
             {

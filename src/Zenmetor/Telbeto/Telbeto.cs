@@ -41,6 +41,8 @@ namespace zenmetor.Telbeto
 			this.compression = true;
 			this.loginType = LoginType.NONE;
 			this.loginError = ErrorType.NO_ERROR;
+			// Until a login sets it, as offline, the player is the device's own.
+			this.playerInfo = new PlayerInfo(UnityEngine.SystemInfo.deviceUniqueIdentifier);
 		}
 
 		public bool encryption;
