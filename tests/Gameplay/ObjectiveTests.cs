@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+using Zenmetor.ContractKiller3;
+
+namespace Tests.Gameplay
+{
+    public class ObjectiveTests
+    {
+        class Results : MessageObjectiveResult.ISubscriber
+        {
+            public readonly List<ObjectiveResult> heard = new List<ObjectiveResult>();
+            public void OnObjectiveResult(ObjectiveResult result) { heard.Add(result); }
+        }
+
+        // An objective gives the mission's result once, through MessageObjectiveResult: the duel is
+        // won by the opponent's death and lost when the player drops out; a stealth mission fails
+        // at the first alerting shout.
+        [Fact]
+        public void ObjectivesReportTheirFirstResultOnce()
+        {
+            var results = new Results();
+            GameMessenger.Get<MessageObjectiveResult>().Subscribe(results);
+
+            var won = new GameObject("duel").AddComponent<ObjectiveKillSyncOpponent>();
+            GameMessenger.Get<MessageSyncPvpPlayerKilled>().SendWin(true);
+            Assert.True(won.isHeadshot);
+            GameMessenger.Get<MessageSyncPvpPlayerKilled>().SendLose(false);
+            Assert.Equal(ObjectiveResult.KilledSyncOpponent, won.Result);
+
+            var lost = new GameObject("duel").AddComponent<ObjectiveKillSyncOpponent>();
+            GameMessenger.Get<MessageSyncPvpPlayerDisconnected>().SendLose();
+            Assert.Equal(ObjectiveResult.SyncDisconnected, lost.Result);
+
+            var sneak = new GameObject("stealth").AddComponent<ObjectiveStealthSneak>();
+            GameMessenger.Get<MessageAllertingShout>().Send();
+            GameMessenger.Get<MessageAllertingShout>().Send();
+
+            GameMessenger.Get<MessageObjectiveResult>().Unsubscribe(results);
+            foreach (var objective in new Objective[] { won, lost, sneak })
+                Object.DestroyImmediate(objective.gameObject);
+            Assert.Equal(new[] { ObjectiveResult.KilledSyncOpponent, ObjectiveResult.SyncDisconnected, ObjectiveResult.PlayerDied }, results.heard);
+            Assert.Equal(new[] { true, false, false }, results.heard.ConvertAll(ObjectiveController.IsVictory));
+        }
+    }
+}
