@@ -25,6 +25,7 @@ namespace Tests
                 if (go.transform.parent == null) UnityEngine.Object.DestroyImmediate(go);
             if (Directory.Exists(data)) Directory.Delete(data, true);
             Directory.CreateDirectory(data);
+            Env.flags.Reset(EnvFlags.GameStarted); // set by an earlier start, it must not end the wait at once
             EnvComponent.Create();
             Frames.RunUntil(() => Env.flags.Has(EnvFlags.GameStarted), 3000);
         }

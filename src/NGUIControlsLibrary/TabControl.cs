@@ -43,6 +43,13 @@ namespace NGUIControlsLibrary
             {
                 button.tabControl = this;
             }
+            // The initial tab is selected as the control wakes, so the screen that holds it (and
+            // subscribed in its own Awake) opens on that tab; callers that subscribe later force a
+            // reselection.
+            if (InitiallySelectedItem != null)
+            {
+                SelectItem(InitiallySelectedItem, true);
+            }
         }
 
         public void AddButton(TabButton button)

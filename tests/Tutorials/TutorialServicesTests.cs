@@ -1,5 +1,6 @@
 using Services;
 using Tests.Social;
+using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
@@ -24,6 +25,15 @@ namespace Tests.Tutorials
             Frames.RunUntil(() => Env.tutorial.CurrentStepType != typeof(TutorialStep_Start));
             Assert.Equal(typeof(TutorialStep_Mission_001), Env.tutorial.CurrentStepType);
             Assert.Equal(TutorialData.Step.Mission_001, TutorialProps.CurrentStep);
+
+            // The mission step waits for its level: loading it is not enough, the step completes
+            // when the level's loader reports it loaded, and the tutorial goes on to the first hint.
+            float started = Time.time;
+            Frames.RunUntil(() => Time.time - Time.timeSinceLevelLoad > started);
+            Assert.Equal(typeof(TutorialStep_Mission_001), Env.tutorial.CurrentStepType);
+            GameMessenger.Get<LevelLoadedMessage>().Send();
+            Frames.RunUntil(() => Env.tutorial.CurrentStepType != typeof(TutorialStep_Mission_001));
+            Assert.Equal(typeof(TutorialStep_ShowHands), Env.tutorial.CurrentStepType);
         }
     }
 }
