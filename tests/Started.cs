@@ -21,10 +21,12 @@ namespace Tests
 
         public static void Program()
         {
+            // The coroutine host of the program's static callback pumps lives as long as the program.
             foreach (GameObject go in Resources.FindObjectsOfTypeAll<GameObject>())
-                if (go.transform.parent == null) UnityEngine.Object.DestroyImmediate(go);
+                if (go.transform.parent == null && go.name != "CoroutineStarter") UnityEngine.Object.DestroyImmediate(go);
             if (Directory.Exists(data)) Directory.Delete(data, true);
             Directory.CreateDirectory(data);
+            if (Env.flags != null) Env.flags.Reset(EnvFlags.GameStarted); // the last test's start
             EnvComponent.Create();
             Frames.RunUntil(() => Env.flags.Has(EnvFlags.GameStarted), 3000);
         }

@@ -57,7 +57,8 @@ namespace UnityEngine
 
         public static string GetString(string key) { return GetString(key, ""); }
 
-        public static string GetString(string key, string defaultValue) { return store.strings.TryGetValue(key, out string v) ? v : defaultValue; }
+        // A null key reads as the empty key, as the engine passes it on.
+        public static string GetString(string key, string defaultValue) { return store.strings.TryGetValue(key ?? "", out string v) ? v : defaultValue; }
 
         public static bool HasKey(string key) { return store.ints.ContainsKey(key) || store.floats.ContainsKey(key) || store.strings.ContainsKey(key); }
 

@@ -4,7 +4,7 @@ namespace Zenmetor.ContractKiller3.Model
     /// A currency the player holds (sc, hc, tc...): its name, the texts shown when there is not
     /// enough of it, and how it is reported to analytics.
     /// </summary>
-    public class CurrencyRef : EntityRef, ILocRef
+    public class CurrencyRef : EntityRef, ILocRef, IAlwaysAddableRef
     {
         [LocalizableField] public string lid { get; set; }
         [LocalizableField] public string notEnoughMsgTitle;

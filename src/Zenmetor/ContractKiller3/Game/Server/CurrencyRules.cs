@@ -48,7 +48,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
         public CurrencyRef GetNanocrystals() { return GetCurrency("nanocrystals", "nanocrystals"); }
         public CurrencyRef GetNanomaterials() { return GetCurrency("nanomaterials", "nanomaterials"); }
 
-        public string GetVaultCurrency() { return GetCurrencyId("vault", "sc"); }
+        public string GetVaultCurrency() { return GetCurrencyId("vault", "tc"); }
         public string GetTimeConversionCurrency() { return GetCurrencyId("time_conversion", "hc"); }
         public string GetDefaultConversionCurrency() { return GetCurrencyId("default_conversion", "hc"); }
         public string GetChangeNicknameCurrency() { return GetCurrencyId("change_nickname", "hc"); }
