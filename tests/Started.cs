@@ -7,8 +7,10 @@ using Zenmetor.ContractKiller3;
 
 namespace Tests
 {
-    // Starts the program as its player does (EnvComponent, then frames) on a new game: an empty scene
-    // and a data folder of the tests' own, emptied.
+    // Starts the program as its player does (EnvComponent, then frames) on a new game, in a data
+    // folder of the tests' own, emptied; a test class that starts it stops it when done (Dispose), so
+    // that the game does not run on in other tests' frames. What lives through level loads stays, as
+    // in one run of the player.
     static class Started
     {
         static readonly string data = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
@@ -19,14 +21,23 @@ namespace Tests
             Environment.SetEnvironmentVariable("PLAYER_DATA_DIR", data);
         }
 
-        public static void Program()
+        // With newGame false, the data that the last start saved is kept, as when the player starts again.
+        public static void Program(bool newGame = true)
         {
-            foreach (GameObject go in Resources.FindObjectsOfTypeAll<GameObject>())
-                if (go.transform.parent == null) UnityEngine.Object.DestroyImmediate(go);
-            if (Directory.Exists(data)) Directory.Delete(data, true);
+            Stop();
+            if (newGame && Directory.Exists(data)) Directory.Delete(data, true);
             Directory.CreateDirectory(data);
             EnvComponent.Create();
+            Frames.RunUntil(() => false, 1);
             Frames.RunUntil(() => Env.flags.Has(EnvFlags.GameStarted), 3000);
+        }
+
+        public static void Stop()
+        {
+            foreach (EnvComponent env in Resources.FindObjectsOfTypeAll<EnvComponent>())
+                UnityEngine.Object.DestroyImmediate(env.gameObject);
+            Application.LoadPending();
+            Scene.Unload();
         }
     }
 }

@@ -1,11 +1,15 @@
 using Services;
-using Zenmetor.ContractKiller3;
 using Xunit;
 
 namespace Tests.Core
 {
-    public class EnvTests
+    public class EnvTests : System.IDisposable
     {
+        public void Dispose()
+        {
+            Started.Stop();
+        }
+
         class ProbeService : Service
         {
             public int updates;
@@ -62,8 +66,7 @@ namespace Tests.Core
             inventory.AddCurrency("sc", 5);
             (Env.cgs as CGSOffline).SaveOfflineGame();
 
-            EnvComponent.Create();
-            Tests.Social.Frames.RunUntil(() => Env.flags.Has(EnvFlags.GameStarted), 3000);
+            Started.Program(newGame: false);
             Assert.Equal(1005, Env.play.rules.gameState.Inventory.GetCurrencyAmount("sc"));
         }
     }

@@ -6,8 +6,13 @@ using Zenmetor.ContractKiller3.Game.Server;
 
 namespace Tests.Tutorials
 {
-    public class TutorialServicesTests
+    public class TutorialServicesTests : System.IDisposable
     {
+        public void Dispose()
+        {
+            Started.Stop();
+        }
+
         // The started program on a new game: Env starts every tutorial service, and the main tutorial
         // continues from its saved first step, which is done at once and hands on to the first mission,
         // whose step the game state saves.
