@@ -14,8 +14,13 @@ using Zenmetor.ContractKiller3.Model;
 namespace Tests.Play
 {
     // The game's rules through Env.play on the started program, each job called as its menu calls it.
-    public class PlayJobsTests
+    public class PlayJobsTests : IDisposable
     {
+        public void Dispose()
+        {
+            Started.Stop();
+        }
+
         static PlayRules Rules { get { return Env.play.rules; } }
         static InventoryData Inventory { get { return Rules.gameState.Inventory; } }
         static StoreItemRef Store(string id) { return Env.play.reference.Get<StoreItemRef>(id); }
@@ -179,6 +184,8 @@ namespace Tests.Play
             var chapter = Ref<ChapterRef>("chapter_02");
             Assert.True(Rules.IsPromoEarlyUnlockActive(DateTime.UtcNow, chapter));
             Env.play.BuyRegionUnlock(Store("store_unlock_chapter_02"), "hc", 20, false);
+            Assert.True(Amount("hc") == 30, "after region hc=" + Amount("hc"));
+            Env.play.BuyWeapon(Store("store_drone_rocket"), "hc", 30, false);
             Assert.False(Rules.IsPromoEarlyUnlockActive(DateTime.UtcNow, chapter));
 
             Rules.gameState.PlayerData.LastTimeOfCollectSupply = DateTime.UtcNow.AddHours(-1);
@@ -187,6 +194,34 @@ namespace Tests.Play
             Frames.RunUntil(() => collected >= 0, 100);
             Assert.Equal(10, Amount("tc"));
             Assert.Equal(10, collected);
+        }
+    
+        // The rules refuse what the player may not have. The offline server checks each purchase
+        // against the reference price, the player's money and level and what is owned; the store
+        // does not craft without the parts, an item not owned is not equipped, and a mission
+        // waits for the one before it.
+        [Fact]
+        public void TheRulesRefuseWhatThePlayerMayNotHave()
+        {
+            Started.Program();
+            Func<string, string, long, bool> serverAccepts = (id, currency, price) => Env.store.CanBeBought(
+                id, Store(id).item.id, Store(id).item.id, currency, price, DateTime.UtcNow, Env.play.GetTierCoeffForItem(id));
+            Assert.True(serverAccepts("store_weapon_rifle", "sc", 200));
+            Assert.False(serverAccepts("store_weapon_rifle", "sc", 150));
+            Assert.False(serverAccepts("store_skin_elite", "hc", 10));
+            Env.play.BuyWeapon(Store("store_weapon_rifle"), "sc", 200, false);
+            Env.play.BuyRegionUnlock(Store("store_unlock_chapter_02"), "hc", 20, false);
+            Env.play.BuyWeapon(Store("store_drone_rocket"), "hc", 30, false);
+            Assert.False(serverAccepts("store_weapon_rifle", "sc", 200));
+            Assert.False(serverAccepts("store_unlock_chapter_02", "hc", 20));
+            Assert.False(serverAccepts("store_drone_rocket", "hc", 30));
+
+            Env.play.CraftItem(Store("store_drone_gun"));
+            Assert.DoesNotContain(Inventory.GetSupportDroneWeapons(), w => w.Id == "drone_gun");
+            Env.play.EquipItem("skin_elite");
+            Assert.Equal("", Inventory.GetEquippedBodySkin());
+            Assert.False(Rules.IsMissionAvailable("Mission_002", DateTime.UtcNow));
+            Assert.True(Rules.IsMissionAvailable("Mission_001", DateTime.UtcNow));
         }
     }
 }
