@@ -41,6 +41,17 @@ namespace Tests.Play
 
         static IEnumerator Message(Action message) { message(); yield break; }
 
+        // A player past the main tutorial: its last step is set and the game saved, and the program
+        // started again on that game, so the tutorial takes the player into no mission while a job
+        // runs frames.
+        static void StartedPastTheTutorial()
+        {
+            Started.Program();
+            Env.play.SetTutorialStep(TutorialData.Step.Completed, true);
+            ((CGSOffline)Env.cgs).SaveOfflineGame();
+            Started.Program(newGame: false);
+        }
+
         // Each kind of store item is bought as its store plate buys it: the price is taken and the
         // item is in the inventory, and the offline server keeps the state in its save file.
         [Fact]
@@ -93,7 +104,7 @@ namespace Tests.Play
         [Fact]
         public void APvPDuelIsFoundStartedAndFinished()
         {
-            Started.Program();
+            StartedPastTheTutorial();
             Cmd_findOpponent.Response found = null;
             Env.play.TryToFindOpponent((currency, price, conversion) =>
                 Env.play.FindOpponent(null, currency, price, conversion, response => found = response), null);
@@ -121,7 +132,7 @@ namespace Tests.Play
         [Fact]
         public void ItemsAreCraftedEquippedFusedWonAndEvolved()
         {
-            Started.Program();
+            StartedPastTheTutorial();
             for (int i = 0; i < 3; i++)
                 Env.play.BuyCountable(Store("store_part_drone_gun"), "hc", 5, false);
             Env.play.CraftItem(Store("store_drone_gun"));
@@ -155,7 +166,7 @@ namespace Tests.Play
         [Fact]
         public void AWeaponAndTheBaseAreUpgraded()
         {
-            Started.Program();
+            StartedPastTheTutorial();
             Env.play.BuyWeapon(Store("store_weapon_rifle"), "sc", 200, false);
             Env.play.BuyWeaponUpgrade(Ref<PlayerWeaponRef>("weapon_rifle"), Ref<WeaponUpgradeRef>("rifle_damage_1"),
                 Store("store_rifle_damage_1"), "sc", 100, false, null);
@@ -167,12 +178,14 @@ namespace Tests.Play
             Assert.Equal(600, Amount("sc"));
         }
 
-        // The player's account: the tutorial step is set, the nickname changed, a region unlocked
-        // early and the supply gathered over an hour collected into the vault.
+        // The player's account: the saved tutorial step is found again on the next start and no
+        // tutorial runs; the step is set, the nickname changed, a region unlocked early and the
+        // supply gathered over an hour collected into the vault.
         [Fact]
         public void TheTutorialStepNicknameRegionAndSupplyChange()
         {
-            Started.Program();
+            StartedPastTheTutorial();
+            Assert.Null(Env.tutorial);
             Env.play.SetTutorialStep(TutorialData.Step.Complete, true);
             Assert.Equal(TutorialData.Step.Complete, TutorialProps.CurrentStep);
 
