@@ -60,14 +60,14 @@ namespace Tests.Play
             Started.Program();
             Env.play.BuyWeapon(Store("store_weapon_rifle"), "sc", 200, false);
             Env.play.BuyArmor(Store("store_armor_light"), "sc", 300, false);
-            Env.play.BuyBodySkin(Store("store_skin_agent"), "hc", 10, false);
+            Env.play.BuyBodySkin(Store("store_skin_agent"), "sc", 100, false);
             Env.play.BuyWeapon(Store("store_drone_rocket"), "hc", 30, false);
             Env.play.BuyCountable(Store("store_medkit"), "sc", 50, false);
-            Env.play.BuyItemPack(Env.play.reference.Get<ItemPackRef>("pack_starter"), "hc", 10, false);
+            Env.play.BuyItemPack(Ref<ItemPackRef>("pack_starter"), "hc", 12, false);
             Env.play.BuyBaseUnitSet(Store("store_base_set_02"), "sc", 100, false);
 
-            Assert.Equal(1000 - 200 - 300 - 50 + 500 - 100, Amount("sc"));
-            Assert.Equal(50 - 10 - 30 - 10, Amount("hc"));
+            Assert.Equal(1000 - 200 - 300 - 100 - 50 + 500 - 100, Amount("sc"));
+            Assert.Equal(50 - 30 - 12, Amount("hc"));
             Assert.True(Inventory.HasWeapon("weapon_rifle"));
             Assert.True(Inventory.HasArmor("armor_light"));
             Assert.True(Inventory.HasBodySkin("skin_agent"));
