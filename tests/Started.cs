@@ -25,6 +25,7 @@ namespace Tests
                 if (go.transform.parent == null) UnityEngine.Object.DestroyImmediate(go);
             if (Directory.Exists(data)) Directory.Delete(data, true);
             Directory.CreateDirectory(data);
+            Env.flags.Reset(EnvFlags.GameStarted); // the last test's start is not this one's
             EnvComponent.Create();
             Frames.RunUntil(() => Env.flags.Has(EnvFlags.GameStarted), 3000);
         }

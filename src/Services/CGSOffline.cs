@@ -798,6 +798,13 @@ namespace Services
 
 		public override void SendCmd_createClan(Cmd_createClan.Request.Parameters args, Action<Cmd_createClan.Response> onResponse)
 		{
+			// The offline clans refuse only a name that another group has.
+			Env.clan.API.CreateGroup(args.name, "clan", new List<GroupAttribute>(), args.joinType == ClanState.JoinType.AnyoneCanJoin, default(CreateGroupRequest.OwnerAbandonBehaviour),
+				(CreateGroupMessage message) =>
+				{
+					if (message.response.status == TelbetoResponseStatus.SUCCESS) OnCreateClanResponse(null, args, onResponse);
+					else onResponse.Invoke(new Cmd_createClan.Response { status = Cmd_createClan.Status.ClanNameExist });
+				}, 1f);
 		}
 
         private void OnCreateClanResponse(ClanState clanState, Cmd_createClan.Request.Parameters args, Action<Cmd_createClan.Response> onResponse)
@@ -846,7 +853,7 @@ namespace Services
                                                         Env.play.rules.gameState, 
                                                         Env.play.reference);
 
-            SetMemberAttributes(args.name, playerData, () => { onResponse.Invoke(new Cmd_joinClan.Response()); });
+            SetMemberAttributes(args.name, playerData, () => { onResponse.Invoke(new Cmd_joinClan.Response { status = Cmd_joinClan.Status.NO_ERROR }); });
         }
 
 		public override void SendCmd_kickFromClan(Cmd_kickFromClan.Request.Parameters args, System.Action<RemoveFromClanCmdResponse> onResponse)

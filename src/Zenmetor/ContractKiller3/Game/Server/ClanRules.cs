@@ -409,7 +409,8 @@ namespace Zenmetor.ContractKiller3.Game.Server
 		
 		public PlayerInfo GetCurrentPlayerInfo()
 		{
-			return IFace.Instance.playerInfo;
+			// The player as GetCurrentMember finds him: offline the clan API has a player of its own.
+			return Env.clan.API.PlayerInfo;
 		}
 
 		private void AssertPlayerNotInClan()

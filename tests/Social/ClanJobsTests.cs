@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Model;
+
+namespace Tests.Social
+{
+    public class ClanJobsTests
+    {
+        // On the started program, offline, as the clan screens call Env.clan: a clan is created with the
+        // player as its leader and left; the clans on offer are listed, one is joined, its state and
+        // members come with the next status update, and it is left.
+        [Fact]
+        public void CreateLeaveListJoinSeeMembersAndLeaveAClan()
+        {
+            Started.Program();
+            string me = Env.clan.API.PlayerInfo.playerId;
+
+            Cmd_createClan.Status? created = null;
+            Env.clan.CreateClan("Wolves", "the pack", string.Empty, ClanState.JoinType.AnyoneCanJoin, 2, 0, s => created = s);
+            Frames.RunUntil(() => created != null);
+            Assert.Equal(Cmd_createClan.Status.Success, created);
+            Assert.Equal("Wolves", Env.clan.rules.GetClanName());
+            Assert.True(Env.clan.rules.IsClanLeader());
+            Assert.Equal(me, Env.clan.rules.GetCurrentMember().player_info.playerId);
+            Leave();
+
+            IEnumerable<ClanState> offered = null;
+            Env.clan.GetRandomClans(10, list => offered = list, () => { });
+            Frames.RunUntil(() => offered != null);
+            Assert.DoesNotContain(offered, c => c.name == "Wolves");
+            ClanState other = offered.First();
+
+            Cmd_joinClan.Response joined = null;
+            Env.clan.JoinClan(other.name, r => joined = r);
+            Frames.RunUntil(() => joined != null);
+            Assert.Equal(Cmd_joinClan.Status.NO_ERROR, joined.status);
+
+            bool updated = false;
+            Env.clan.ForceUpdateStatus(() => updated = true, () => { });
+            Frames.RunUntil(() => updated);
+            Assert.Equal(other.name, Env.clan.rules.GetClanName());
+            Assert.False(Env.clan.rules.IsClanLeader());
+
+            int listed = other.members_count;
+            bool seen = false;
+            Env.clan.GetClanMembers(other, () => seen = true, fail => { });
+            Frames.RunUntil(() => seen);
+            Assert.Equal(listed + 1, other.members.Count);
+            Assert.Contains(other.members, m => m.player_info.playerId == me);
+            Leave();
+        }
+
+        static void Leave()
+        {
+            RemoveFromClanCmdResponse.Status? left = null;
+            Env.clan.LeaveClan(s => left = s);
+            Frames.RunUntil(() => left != null);
+            Assert.Equal(RemoveFromClanCmdResponse.Status.Success, left);
+            Assert.False(Env.clan.rules.IsInClan());
+        }
+    }
+}
