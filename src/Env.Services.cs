@@ -249,6 +249,7 @@ public static partial class Env
 		events = StartupService<Events>();
 		achievements = StartupService<Achievements>();
 		notifications = StartupService<Notifications>();
+		notifications.CacheReferenceData();
 		localMail = StartupService<LocalMailService>();
 		fb = new FacebookService(new Zenmetor.Facebook.FacebookAdapter());
 		_services.Add(fb);

@@ -25,6 +25,8 @@ namespace Tests
                 if (go.transform.parent == null) UnityEngine.Object.DestroyImmediate(go);
             if (Directory.Exists(data)) Directory.Delete(data, true);
             Directory.CreateDirectory(data);
+            // The last test's Env may still say it has started; the new one says so once it has.
+            Env.flags.Reset(EnvFlags.GameStarted);
             EnvComponent.Create();
             Frames.RunUntil(() => Env.flags.Has(EnvFlags.GameStarted), 3000);
         }

@@ -92,6 +92,8 @@ namespace Services
                 if (dlc != null)
                     Env.dlc.dlc.SetSuperPack(dlc);
 
+                // The offline resolution sets the analytics throttling up, as the server's does.
+                Env.gameAnalytics.throttling.Init(result.ABTestingResolve);
                 LangUtils.InvokeEvent(onDCPSuccess, result);
                 Finish();
                 return;

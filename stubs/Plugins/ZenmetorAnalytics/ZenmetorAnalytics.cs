@@ -1,4 +1,4 @@
-// Stands in for the maker's native plugin wrapper ZenmetorAnalytics (its analytics client): see README.md. Nothing is sent.
+// Stands in for the maker's native plugin wrapper ZenmetorAnalytics (its analytics client): see README.md. Nothing is sent; the events handed to it are kept.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -18,6 +18,9 @@ namespace Zenmetor.Plugins.ZenmetorAnalytics
 
     public class ZenmetorAnalyticsFactory
     {
+        /// <summary>The events handed to the clients, in order: group, event and name.</summary>
+        public static readonly List<string[]> LoggedEvents = new List<string[]>();
+
         public IZenmetorAnalytics CreateZenmetorAnalytics(GameObject host, IDictionary<string, object> properties)
         {
             return new LocalAnalytics(properties);
@@ -51,6 +54,7 @@ namespace Zenmetor.Plugins.ZenmetorAnalytics
 
             public void LogEvent(string name, string st1, string st2, string st3, int value, int level, Dictionary<string, object> data)
             {
+                LoggedEvents.Add(new[] { st1, st2, name });
             }
         }
     }
