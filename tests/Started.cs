@@ -27,8 +27,6 @@ namespace Tests
             Stop();
             if (newGame && Directory.Exists(data)) Directory.Delete(data, true);
             Directory.CreateDirectory(data);
-            // The last test's Env may still say it has started; the new one says so once it has.
-            Env.flags.Reset(EnvFlags.GameStarted);
             EnvComponent.Create();
             Frames.RunUntil(() => false, 1);
             Frames.RunUntil(() => Env.flags.Has(EnvFlags.GameStarted), 3000);

@@ -8,8 +8,13 @@ using Zenmetor.Plugins.ZenmetorAnalytics;
 namespace Tests.Platform
 {
     // The platform jobs on the started program: analytics, purchases, notifications and local mail.
-    public class PlatformJobsTests
+    public class PlatformJobsTests : System.IDisposable
     {
+        public void Dispose()
+        {
+            Started.Stop();
+        }
+
         // Events built before the analytics sender is set up wait in a queue; the status check that
         // the game runs before its server actions sets the sender up, and the queue and every event
         // after it reach the analytics client.
@@ -60,7 +65,6 @@ namespace Tests.Platform
             Env.OnApplicationPause(true);
             Assert.Empty(scheduled);
 
-            Env.OnApplicationPause(false);
             Env.notifications.anyNotificationsEnabled = true;
             scheduled.Clear();
             Env.OnApplicationPause(true);
