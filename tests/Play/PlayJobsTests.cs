@@ -14,7 +14,7 @@ using Zenmetor.ContractKiller3.Model;
 namespace Tests.Play
 {
     // The game's rules through Env.play on the started program, each job called as its menu calls it.
-    public class PlayJobsTests : IDisposable
+    public class PlayJobsTests : System.IDisposable
     {
         public void Dispose()
         {
