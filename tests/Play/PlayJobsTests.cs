@@ -110,6 +110,7 @@ namespace Tests.Play
                 Env.play.FindOpponent(null, currency, price, conversion, response => found = response), null);
             Frames.RunUntil(() => found != null, 100);
             Assert.Equal(found.duelData.opponentId, Rules.gameState.ActiveDuelData.opponentId);
+            Assert.Equal(1000 - 50, Amount("sc"));
 
             bool started = false;
             Env.play.StartDuel(null, false, () => started = true);
