@@ -1,0 +1,100 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Model;
+
+namespace Tests.Social
+{
+    public class ClanChatTests
+    {
+        static void CreateClan(string name, System.Action<Cmd_createClan.Status> onComplete)
+        {
+            Env.clan.CreateClan(name, string.Empty, string.Empty, ClanState.JoinType.AnyoneCanJoin, 2, 0, s => onComplete(s));
+        }
+
+        static ChatChannel Joined(string room)
+        {
+            var channel = new ChatChannel(room, Env.chat.API);
+            channel.Join();
+            Frames.RunUntil(() => channel.GetState() == ChatChannel.State.Joined);
+            return channel;
+        }
+
+        static ChatMessage Message(string text, string playerId)
+        {
+            return ChatMessage.Create(null, "Trololo", System.DateTime.UtcNow, text, 1, string.Empty, playerId);
+        }
+
+        // On the started program, in a new clan, its chat room is joined through Env.chat as ChatPresenter
+        // joins it; a message sent there is read back once, with its sender.
+        [Fact]
+        public void ClanChatIsSentAndRead()
+        {
+            Started.Program();
+            Cmd_createClan.Status? created = null;
+            CreateClan("Owls", s => created = s);
+            Frames.RunUntil(() => created != null);
+
+            ChatChannel clanChat = Joined(Env.clan.rules.GetClanChannelName());
+            clanChat.SendMessage(Message("hoot \"all\"", Env.clan.API.PlayerInfo.playerId));
+            Frames.RunUntil(() => clanChat.GetMessages().Any(), 60);
+            Frames.RunUntil(() => false, 30);
+
+            IChatMessage read = Assert.Single(clanChat.GetMessages());
+            Assert.Equal("hoot \"all\"", read.GetText());
+            Assert.Equal(Env.clan.API.PlayerInfo.playerId, read.GetPlayerId());
+            clanChat.Leave(null);
+            Frames.RunUntil(() => clanChat.GetState() == ChatChannel.State.NotJoined);
+        }
+
+        // Refusals: a clan name that another clan has is refused; a name shorter than the least length
+        // leaves the create dialog's buttons off; a message from a player the chat filter hides is not kept.
+        [Fact]
+        public void TakenOrShortClanNamesAndHiddenPlayersMessagesAreRefused()
+        {
+            Started.Program();
+            System.Collections.Generic.IEnumerable<ClanState> offered = null;
+            Env.clan.GetRandomClans(10, list => offered = list, () => { });
+            Frames.RunUntil(() => offered != null);
+            Cmd_createClan.Status? created = null;
+            CreateClan(offered.First().name, s => created = s);
+            Frames.RunUntil(() => created != null);
+            Assert.Equal(Cmd_createClan.Status.ClanNameExist, created);
+            Assert.False(Env.clan.rules.IsInClan());
+
+            var dialog = new GameObject("ClanCreateDialog").AddComponent<ClanCreateDialog>();
+            dialog.ClanNameInput = dialog.gameObject.AddComponent<UIInput>();
+            dialog.LevelInput = dialog.gameObject.AddComponent<UIInput>();
+            dialog.VPInput = dialog.gameObject.AddComponent<UIInput>();
+            dialog.buyClanCost = dialog.gameObject.AddComponent<LabelLocalization>();
+            dialog.CreateButton = new GameObject("Create").AddComponent<UIWidget>();
+            dialog.BuyButton = new GameObject("Buy").AddComponent<UIWidget>();
+            dialog.CreateButton.gameObject.AddComponent<BoxCollider>();
+            dialog.BuyButton.gameObject.AddComponent<BoxCollider>();
+            foreach (string name in new[] { string.Empty, "Elk", "Elks" })
+            {
+                dialog.ClanNameInput.value = name;
+                dialog.OnNameChanged();
+                Assert.Equal(name.Length >= 4, dialog.BuyButton.collider.enabled);
+            }
+            Object.DestroyImmediate(dialog.gameObject);
+
+            ChatChannel global = Joined(Env.play.rules.gameState.globalChatChannelName);
+            ChatPlayerFilter.Instance.SetViewType("id_troll", "Troll", ChatPlayerFilter.ViewType.HIDDEN);
+            try
+            {
+                global.SendMessage(Message("spam", "id_troll"));
+                global.SendMessage(Message("hello", "id_friend"));
+                Frames.RunUntil(() => global.GetMessages().Any(), 60);
+                Frames.RunUntil(() => false, 30);
+                Assert.Equal(new[] { "hello" }, global.GetMessages().Select(m => m.GetText()));
+            }
+            finally
+            {
+                ChatPlayerFilter.Instance.SetViewType("id_troll", "Troll", ChatPlayerFilter.ViewType.OTHER);
+            }
+        }
+    }
+}
