@@ -7,8 +7,13 @@ using Zenmetor.ContractKiller3.Model;
 
 namespace Tests.Social
 {
-    public class ClanJobsTests
+    public class ClanJobsTests : System.IDisposable
     {
+        public void Dispose()
+        {
+            Started.Stop();
+        }
+
         // On the started program, offline, as the clan screens call Env.clan: a clan is created with the
         // player as its leader and left; the clans on offer are listed, one is joined, its state and
         // members come with the next status update, and it is left.
