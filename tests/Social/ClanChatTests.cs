@@ -7,8 +7,13 @@ using Zenmetor.ContractKiller3.Model;
 
 namespace Tests.Social
 {
-    public class ClanChatTests
+    public class ClanChatTests : System.IDisposable
     {
+        public void Dispose()
+        {
+            Started.Stop();
+        }
+
         static void CreateClan(string name, System.Action<Cmd_createClan.Status> onComplete)
         {
             Env.clan.CreateClan(name, string.Empty, string.Empty, ClanState.JoinType.AnyoneCanJoin, 2, 0, s => onComplete(s));

@@ -5,8 +5,16 @@ using Zenmetor.ContractKiller3;
 
 namespace Tests.Social
 {
-    public class MailLeaderboardsTests
+    public class MailLeaderboardsTests : System.IDisposable
     {
+        GameObject _menu;
+
+        public void Dispose()
+        {
+            if (_menu != null) Object.DestroyImmediate(_menu);
+            Started.Stop();
+        }
+
         // Mail waits for the menu and for the end of gameplay: on the started program, its tutorial mission
         // taken as over (its level is not written) and the menu up, as the battle log calls Env.mail, the
         // inbox is received, all of it marked read, and a mail deleted is gone from the next page.
@@ -16,7 +24,9 @@ namespace Tests.Social
             Started.Program();
             Frames.RunUntil(() => Env.flags.Has(EnvFlags.GameplayRunning));
             Env.flags.Reset(EnvFlags.GameplayRunning);
-            Object.DontDestroyOnLoad(new GameObject("Menu").AddComponent<ScreensManager>().gameObject);
+            _menu = new GameObject("Menu");
+            Object.DontDestroyOnLoad(_menu);
+            _menu.AddComponent<ScreensManager>();
 
             GetMailResponse inbox = null;
             Env.mail.GetMail(r => inbox = r, () => { }, 0, false);
