@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using zenmetor.Telbeto;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
@@ -27,9 +28,11 @@ namespace Tests.Social
             return channel;
         }
 
-        static ChatMessage Message(string text, string playerId)
+        // As ChatPresenter makes a message of what the player typed.
+        static ChatMessage Message(ChatChannel channel, string text, string playerId)
         {
-            return ChatMessage.Create(null, "Trololo", System.DateTime.UtcNow, text, 1, string.Empty, playerId);
+            return ChatMessage.Create(channel.Name, Telbeto.Instance.playerInfo.nickName, System.DateTime.UtcNow, text,
+                Env.play.rules.GetPlayerLevel(), string.Empty, playerId);
         }
 
         // On the started program, in a new clan, its chat room is joined through Env.chat as ChatPresenter
@@ -43,13 +46,13 @@ namespace Tests.Social
             Frames.RunUntil(() => created != null);
 
             ChatChannel clanChat = Joined(Env.clan.rules.GetClanChannelName());
-            clanChat.SendMessage(Message("hoot \"all\"", Env.clan.API.PlayerInfo.playerId));
+            clanChat.SendMessage(Message(clanChat, "hoot \"all\"", Telbeto.Instance.playerInfo.playerId));
             Frames.RunUntil(() => clanChat.GetMessages().Any(), 60);
             Frames.RunUntil(() => false, 30);
 
             IChatMessage read = Assert.Single(clanChat.GetMessages());
             Assert.Equal("hoot \"all\"", read.GetText());
-            Assert.Equal(Env.clan.API.PlayerInfo.playerId, read.GetPlayerId());
+            Assert.Equal(Telbeto.Instance.playerInfo.playerId, read.GetPlayerId());
             clanChat.Leave(null);
             Frames.RunUntil(() => clanChat.GetState() == ChatChannel.State.NotJoined);
         }
@@ -82,7 +85,7 @@ namespace Tests.Social
             {
                 dialog.ClanNameInput.value = name;
                 dialog.OnNameChanged();
-                Assert.Equal(name.Length >= 4, dialog.BuyButton.collider.enabled);
+                Assert.Equal(name.Length >= Env.play.rules.consts.ClanNameLengthMin, dialog.BuyButton.collider.enabled);
             }
             Object.DestroyImmediate(dialog.gameObject);
 
@@ -90,8 +93,8 @@ namespace Tests.Social
             ChatPlayerFilter.Instance.SetViewType("id_troll", "Troll", ChatPlayerFilter.ViewType.HIDDEN);
             try
             {
-                global.SendMessage(Message("spam", "id_troll"));
-                global.SendMessage(Message("hello", "id_friend"));
+                global.SendMessage(Message(global, "spam", "id_troll"));
+                global.SendMessage(Message(global, "hello", "id_friend"));
                 Frames.RunUntil(() => global.GetMessages().Any(), 60);
                 Frames.RunUntil(() => false, 30);
                 Assert.Equal(new[] { "hello" }, global.GetMessages().Select(m => m.GetText()));
