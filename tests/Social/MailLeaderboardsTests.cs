@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using Services;
 using UnityEngine;
 using Xunit;
 using zenmetor.Telbeto;
@@ -8,16 +10,29 @@ namespace Tests.Social
     public class MailLeaderboardsTests : System.IDisposable
     {
         GameObject _menu;
+        readonly Announced _announced = new Announced();
+
+        class Announced : MessageMailReceived.ISubscriber
+        {
+            public List<MailMessage> last = new List<MailMessage>();
+
+            public void OnMailReceived(IEnumerable<MailMessage> messages)
+            {
+                last = new List<MailMessage>(messages);
+            }
+        }
 
         public void Dispose()
         {
+            GameMessenger.Get<MessageMailReceived>().Unsubscribe(_announced);
             if (_menu != null) Object.DestroyImmediate(_menu);
             Started.Stop();
         }
 
         // Mail waits for the menu and for the end of gameplay: on the started program, its tutorial mission
         // taken as over (its level is not written) and the menu up, as the battle log calls Env.mail, the
-        // inbox is received, all of it marked read, and a mail deleted is gone from the next page.
+        // inbox is received, all of it marked read, and a mail deleted is gone from the next page; mail
+        // that comes in later is announced, and only that.
         [Fact]
         public void MailIsReceivedReadAndDeleted()
         {
@@ -49,6 +64,12 @@ namespace Tests.Social
             Frames.RunUntil(() => after != null);
             Assert.Equal(inbox.messages.Count - 1, after.messages.Count);
             Assert.DoesNotContain(after.messages, m => m.id == deleted);
+
+            GameMessenger.Get<MessageMailReceived>().Subscribe(_announced);
+            MailOffline.TestReceiveMessage();
+            Frames.RunUntil(() => _announced.last.Count > 0);
+            Assert.Equal(2, _announced.last.Count);
+            Assert.All(_announced.last, m => Assert.Equal("trololosha", m.fromPlayerInfo.nickName));
         }
 
         // On the started program Env.leaderboards syncs when asked: the offline server's leaderboard is
