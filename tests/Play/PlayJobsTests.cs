@@ -41,6 +41,17 @@ namespace Tests.Play
 
         static IEnumerator Message(Action message) { message(); yield break; }
 
+        // A player past the main tutorial: its last step is set and the game saved, and the program
+        // started again on that game, so the tutorial takes the player into no mission while a job
+        // runs frames.
+        static void StartedPastTheTutorial()
+        {
+            Started.Program();
+            Env.play.SetTutorialStep(TutorialData.Step.Completed, true);
+            ((CGSOffline)Env.cgs).SaveOfflineGame();
+            Started.Program(newGame: false);
+        }
+
         // Each kind of store item is bought as its store plate buys it: the price is taken and the
         // item is in the inventory, and the offline server keeps the state in its save file.
         [Fact]
@@ -49,14 +60,14 @@ namespace Tests.Play
             Started.Program();
             Env.play.BuyWeapon(Store("store_weapon_rifle"), "sc", 200, false);
             Env.play.BuyArmor(Store("store_armor_light"), "sc", 300, false);
-            Env.play.BuyBodySkin(Store("store_skin_agent"), "hc", 10, false);
+            Env.play.BuyBodySkin(Store("store_skin_agent"), "sc", 100, false);
             Env.play.BuyWeapon(Store("store_drone_rocket"), "hc", 30, false);
             Env.play.BuyCountable(Store("store_medkit"), "sc", 50, false);
-            Env.play.BuyItemPack(Env.play.reference.Get<ItemPackRef>("pack_starter"), "hc", 10, false);
+            Env.play.BuyItemPack(Ref<ItemPackRef>("pack_starter"), "hc", 12, false);
             Env.play.BuyBaseUnitSet(Store("store_base_set_02"), "sc", 100, false);
 
-            Assert.Equal(1000 - 200 - 300 - 50 + 500 - 100, Amount("sc"));
-            Assert.Equal(50 - 10 - 30 - 10, Amount("hc"));
+            Assert.Equal(1000 - 200 - 300 - 100 - 50 + 500 - 100, Amount("sc"));
+            Assert.Equal(50 - 30 - 12, Amount("hc"));
             Assert.True(Inventory.HasWeapon("weapon_rifle"));
             Assert.True(Inventory.HasArmor("armor_light"));
             Assert.True(Inventory.HasBodySkin("skin_agent"));
@@ -93,12 +104,13 @@ namespace Tests.Play
         [Fact]
         public void APvPDuelIsFoundStartedAndFinished()
         {
-            Started.Program();
+            StartedPastTheTutorial();
             Cmd_findOpponent.Response found = null;
             Env.play.TryToFindOpponent((currency, price, conversion) =>
                 Env.play.FindOpponent(null, currency, price, conversion, response => found = response), null);
             Frames.RunUntil(() => found != null, 100);
             Assert.Equal(found.duelData.opponentId, Rules.gameState.ActiveDuelData.opponentId);
+            Assert.Equal(1000 - 50, Amount("sc"));
 
             bool started = false;
             Env.play.StartDuel(null, false, () => started = true);
@@ -121,7 +133,7 @@ namespace Tests.Play
         [Fact]
         public void ItemsAreCraftedEquippedFusedWonAndEvolved()
         {
-            Started.Program();
+            StartedPastTheTutorial();
             for (int i = 0; i < 3; i++)
                 Env.play.BuyCountable(Store("store_part_drone_gun"), "hc", 5, false);
             Env.play.CraftItem(Store("store_drone_gun"));
@@ -155,7 +167,7 @@ namespace Tests.Play
         [Fact]
         public void AWeaponAndTheBaseAreUpgraded()
         {
-            Started.Program();
+            StartedPastTheTutorial();
             Env.play.BuyWeapon(Store("store_weapon_rifle"), "sc", 200, false);
             Env.play.BuyWeaponUpgrade(Ref<PlayerWeaponRef>("weapon_rifle"), Ref<WeaponUpgradeRef>("rifle_damage_1"),
                 Store("store_rifle_damage_1"), "sc", 100, false, null);
@@ -167,12 +179,14 @@ namespace Tests.Play
             Assert.Equal(600, Amount("sc"));
         }
 
-        // The player's account: the tutorial step is set, the nickname changed, a region unlocked
-        // early and the supply gathered over an hour collected into the vault.
+        // The player's account: the saved tutorial step is found again on the next start and no
+        // tutorial runs; the step is set, the nickname changed, a region unlocked early and the
+        // supply gathered over an hour collected into the vault.
         [Fact]
         public void TheTutorialStepNicknameRegionAndSupplyChange()
         {
-            Started.Program();
+            StartedPastTheTutorial();
+            Assert.Null(Env.tutorial);
             Env.play.SetTutorialStep(TutorialData.Step.Complete, true);
             Assert.Equal(TutorialData.Step.Complete, TutorialProps.CurrentStep);
 
@@ -184,6 +198,8 @@ namespace Tests.Play
             var chapter = Ref<ChapterRef>("chapter_02");
             Assert.True(Rules.IsPromoEarlyUnlockActive(DateTime.UtcNow, chapter));
             Env.play.BuyRegionUnlock(Store("store_unlock_chapter_02"), "hc", 20, false);
+            Assert.True(Amount("hc") == 30, "after region hc=" + Amount("hc"));
+            Env.play.BuyWeapon(Store("store_drone_rocket"), "hc", 30, false);
             Assert.False(Rules.IsPromoEarlyUnlockActive(DateTime.UtcNow, chapter));
 
             Rules.gameState.PlayerData.LastTimeOfCollectSupply = DateTime.UtcNow.AddHours(-1);
@@ -192,6 +208,34 @@ namespace Tests.Play
             Frames.RunUntil(() => collected >= 0, 100);
             Assert.Equal(10, Amount("tc"));
             Assert.Equal(10, collected);
+        }
+    
+        // The rules refuse what the player may not have. The offline server checks each purchase
+        // against the reference price, the player's money and level and what is owned; the store
+        // does not craft without the parts, an item not owned is not equipped, and a mission
+        // waits for the one before it.
+        [Fact]
+        public void TheRulesRefuseWhatThePlayerMayNotHave()
+        {
+            Started.Program();
+            Func<string, string, long, bool> serverAccepts = (id, currency, price) => Env.store.CanBeBought(
+                id, Store(id).item.id, Store(id).item.id, currency, price, DateTime.UtcNow, Env.play.GetTierCoeffForItem(id));
+            Assert.True(serverAccepts("store_weapon_rifle", "sc", 200));
+            Assert.False(serverAccepts("store_weapon_rifle", "sc", 150));
+            Assert.False(serverAccepts("store_skin_elite", "hc", 10));
+            Env.play.BuyWeapon(Store("store_weapon_rifle"), "sc", 200, false);
+            Env.play.BuyRegionUnlock(Store("store_unlock_chapter_02"), "hc", 20, false);
+            Env.play.BuyWeapon(Store("store_drone_rocket"), "hc", 30, false);
+            Assert.False(serverAccepts("store_weapon_rifle", "sc", 200));
+            Assert.False(serverAccepts("store_unlock_chapter_02", "hc", 20));
+            Assert.False(serverAccepts("store_drone_rocket", "hc", 30));
+
+            Env.play.CraftItem(Store("store_drone_gun"));
+            Assert.DoesNotContain(Inventory.GetSupportDroneWeapons(), w => w.Id == "drone_gun");
+            Env.play.EquipItem("skin_elite");
+            Assert.Equal("", Inventory.GetEquippedBodySkin());
+            Assert.False(Rules.IsMissionAvailable("Mission_002", DateTime.UtcNow));
+            Assert.True(Rules.IsMissionAvailable("Mission_001", DateTime.UtcNow));
         }
     }
 }
