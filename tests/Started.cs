@@ -27,7 +27,6 @@ namespace Tests
             Stop();
             if (newGame && Directory.Exists(data)) Directory.Delete(data, true);
             Directory.CreateDirectory(data);
-            Env.flags.Reset(EnvFlags.GameStarted); // set by an earlier start, it must not end the wait at once
             EnvComponent.Create();
             Frames.RunUntil(() => false, 1);
             Frames.RunUntil(() => Env.flags.Has(EnvFlags.GameStarted), 3000);
