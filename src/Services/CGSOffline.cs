@@ -1235,7 +1235,8 @@ namespace Services
 			victoryPoints = 42,
 			baseData = CreateOpponentBaseData(),
 			sniperPower = 1000000,
-			assaultPower = 1000000
+			assaultPower = 1000000,
+			weapons = new List<string>()
 		};
 			
 			{

@@ -3,6 +3,7 @@ using Services;
 using Tests.Social;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Plugins.ZenmetorAnalytics;
 
 namespace Tests.Platform
@@ -33,23 +34,25 @@ namespace Tests.Platform
             Assert.Equal("GAME_PLAYER_INFO", ZenmetorAnalyticsFactory.LoggedEvents.Last()[1]);
         }
 
-        // The billing stand-in answers unpaid: the game's purchase operation ends on its failed
-        // transaction path (not as bought, not as cancelled), nothing is granted and no receipt is kept.
+        // The billing stand-in answers unpaid: a purchase from the bank (Env.play.PurchaseIAP) ends on
+        // its failed transaction path, with its refusal dialog, the end-of-purchase callback and the
+        // IAP_FAIL event (not as bought, not as cancelled); nothing is granted and no receipt is kept.
         [Fact]
         public void APurchaseTheStoreDoesNotPayIsRefusedAndGrantsNothing()
         {
             Started.Program();
             long hc = Env.play.rules.GetAmount("hc");
-            var outcomes = new System.Collections.Generic.List<string>();
-            var purchase = new IAPPurchase(IAPs.FindIAPByProductId("iap_hc_small"));
-            purchase.OnSucceed = () => outcomes.Add("bought");
-            purchase.OnCanceled = () => outcomes.Add("cancelled");
-            purchase.OnTransactionFailed = code => outcomes.Add("failed");
+            ZenmetorAnalyticsFactory.LoggedEvents.Clear();
+            Env.netflow.FlushOperationsQueue(null); // sets the analytics sender up
+            bool bought = false, ended = false;
+            int dialogs = UnityEngine.Resources.FindObjectsOfTypeAll<StandardDialog>().Length;
+            Env.play.PurchaseIAP(Env.play.reference.Get<IAPRef>("iap_hc_small"), false, () => bought = true, () => ended = true);
+            Frames.RunUntil(() => ended, 600);
 
-            Env.netflow.ExecuteOperation(purchase);
-            Frames.RunUntil(() => outcomes.Count > 0, 600);
-
-            Assert.Equal(new[] { "failed" }, outcomes);
+            Assert.False(bought);
+            Assert.True(ended);
+            Assert.Equal(dialogs + 1, UnityEngine.Resources.FindObjectsOfTypeAll<StandardDialog>().Length);
+            Assert.Contains(ZenmetorAnalyticsFactory.LoggedEvents, e => e[1] == "IAP_FAIL");
             Assert.Equal(hc, Env.play.rules.GetAmount("hc"));
             Assert.Empty(Env.androidreceipt);
         }

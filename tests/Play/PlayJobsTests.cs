@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -27,19 +26,27 @@ namespace Tests.Play
         static long Amount(string currency) { return Rules.GetCurrencyRules().GetCurrencyAmount(currency); }
         static T Ref<T>(string id) where T : EntityRef { return Env.play.reference.Get<T>(id); }
 
-        // A mission ends as its gameplay scene ends it, in a message of the scene's controller, which
-        // holds the objective that the finish reads (scenes are not written, so it is made here).
+        // A mission ends as its gameplay scene ends it: the scene's controller holds the objective
+        // that the finish and its result dialog read (scenes are not written, so it is made here).
         static void EndInScene(Action finish)
         {
             var scene = new GameObject("gameplay");
-            var controller = scene.AddComponent<GameplayController>();
             typeof(GameplayController).GetField("_objectiveController", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(controller, scene.AddComponent<ObjectiveController>());
-            controller.StartCoroutine(Message(finish));
+                .SetValue(scene.AddComponent<GameplayController>(), scene.AddComponent<ObjectiveController>());
+            finish();
             UnityEngine.Object.DestroyImmediate(scene);
         }
 
-        static IEnumerator Message(Action message) { message(); yield break; }
+        // The player taps on past the result dialog, and the mission's end puts up the loading screen
+        // (the one that led into the mission is taken down first, as the mission's scene load does).
+        static void TapPastTheResult<T>() where T : ModalDialogContent
+        {
+            LoadingScreen.HideImmediately();
+            UnityEngine.Object.FindObjectOfType<T>().SendMessage("OnNextTapped");
+            Frames.RunUntil(() => LoadingScreen.Present, 100);
+            Assert.True(LoadingScreen.Present);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<T>());
+        }
 
         // A player past the main tutorial: its last step is set and the game saved, and the program
         // started again on that game, so the tutorial takes the player into no mission while a job
@@ -97,6 +104,7 @@ namespace Tests.Play
             Env.play.UnlockRepeatableMissionsSet("store_set_repeatable_01", "hc", false);
             Assert.False(Rules.IsMissionLockedByTimer("Mission_003", DateTime.UtcNow));
             Assert.Equal(45, Amount("hc"));
+            TapPastTheResult<ResultPVEDialog>();
         }
 
         // A PvP opponent is found for the search price, the duel takes an energy bar, which an
@@ -126,6 +134,7 @@ namespace Tests.Play
             EndInScene(() => Env.play.FinishDuel(new MissionResult { win = true }));
             Frames.RunUntil(() => !Env.flags.Has(EnvFlags.GameplayRunning), 200);
             Assert.Equal(10, Rules.gameState.pvpWinPoints);
+            TapPastTheResult<ResultPVPDialog>();
         }
 
         // Items are worked on from the store's screens: a drone weapon is crafted from bought parts
