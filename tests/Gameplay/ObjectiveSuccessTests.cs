@@ -23,7 +23,7 @@ namespace Tests.Gameplay
 
         // The gameplay scene's root: its controller (which never starts here, as the unwritten
         // scene would not load) and the objective controller it adds for the mission.
-        static ObjectiveController GameplayOn(string missionId)
+        internal static ObjectiveController GameplayOn(string missionId)
         {
             PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>(missionId));
             var root = new GameObject("gameplay");
@@ -120,7 +120,7 @@ namespace Tests.Gameplay
         }
 
         // The player's character, as the scene's PlayerController loads it, on a node.
-        static void PlayerOn(ObjectiveController gameplay, PlayerNode node)
+        internal static PlayerUnit PlayerOn(ObjectiveController gameplay, PlayerNode node = null)
         {
             var players = new GameObject("players").AddComponent<PlayerController>();
             players.enabled = false;
@@ -128,7 +128,8 @@ namespace Tests.Gameplay
             typeof(PlayerController).GetProperty("Protagonist").SetValue(players, player);
             typeof(GameplayController).GetField("_playerController", BindingFlags.NonPublic | BindingFlags.Instance)
                 .SetValue(gameplay.GetComponent<GameplayController>(), players);
-            player.travelingBehaviour.PlaceOnNode(node);
+            if (node != null) player.travelingBehaviour.PlaceOnNode(node);
+            return player;
         }
 
         // At the bomb spot the bomb's button shows; the bomb is planted by holding still there
