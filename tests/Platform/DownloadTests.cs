@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using UnityEngine;
+using Tests.Social;
 using Xunit;
+using Zenmetor.ContractKiller3;
 using Zenmetor.DownloadableFiles;
 
 namespace Tests.Platform
@@ -36,7 +39,7 @@ namespace Tests.Platform
                 HttpListenerContext context;
                 try { context = _server.GetContext(); } catch (Exception) { return; }
                 byte[] body = Encoding.UTF8.GetBytes("<alerts><alert id=\"a1\"/></alerts>");
-                context.Response.StatusCode = context.Request.Url.AbsolutePath == "/alerts.xml" ? 200 : 404;
+                context.Response.StatusCode = context.Request.Url.AbsolutePath.StartsWith("/alert") ? 200 : 404;
                 if (context.Response.StatusCode == 200)
                 {
                     context.Response.ContentLength64 = body.Length;
@@ -48,14 +51,15 @@ namespace Tests.Platform
 
         public void Dispose()
         {
+            Started.Stop();
             _server.Close();
         }
 
-        static void RunUntilComplete(GameAction action)
+        static void RunUntilComplete(GameAction action, bool started = false)
         {
             bool complete = false;
             action.Complete += a => complete = true;
-            action.Start();
+            if (!started) action.Start();
             var deadline = DateTime.UtcNow.AddSeconds(10);
             while (!complete && DateTime.UtcNow < deadline)
             {
@@ -65,17 +69,29 @@ namespace Tests.Platform
             Assert.True(complete);
         }
 
+        // The status check refreshes the content (RewardEvents): the alerts file comes from the startup
+        // address that the settings give and is stored in the cache. That address is read only online,
+        // so for the refresh the settings are online and point at this machine.
         [Fact]
-        public void AFileIsFetchedFromTheConfiguredAddressAndStoredInTheCache()
+        public void TheAlertsComeFromTheStartupAddressTheSettingsGiveAndAreStoredInTheCache()
         {
-            string path = Path.Combine(Application.temporaryCachePath, "alerts.xml");
-            var download = DownloadToFileAction.DownloadToTempCachePath(_baseUrl + "alerts.xml", "alerts.xml");
+            Started.Program();
+            Frames.RunUntil(() => false, 500); // 15 s past the refresh that the start's own status check made
+            string path = Path.Combine(Application.temporaryCachePath, "alertevents.xml");
+            var props = Env.props;
+            props.EnvironmentSelection = EnvironmentSelectionMode.FOR_EDITOR;
+            props.SKU.URLs.EditorStartupUrlsPerEnv = new List<string> { _baseUrl.TrimEnd('/') };
+            props.Online = true;
+            Env.rewardEvents.RefreshContent();
+            props.Online = false;
+            var download = (DownloadToFileAction)typeof(Services.RewardEvents)
+                .GetField("_alertDownload", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Env.rewardEvents);
 
-            RunUntilComplete(download);
+            RunUntilComplete(download, started: true);
 
             Assert.True(download.success);
             Assert.Equal("<alerts><alert id=\"a1\"/></alerts>", File.ReadAllText(path));
-            Assert.False(File.Exists(Path.Combine(Application.temporaryCachePath, "tempDownloadPath", "alerts.xml")));
+            Assert.False(File.Exists(Path.Combine(Application.temporaryCachePath, "tempDownloadPath", "alertevents.xml")));
         }
 
         [Fact]
