@@ -215,8 +215,9 @@ public static partial class Env
 		player.Init(play.reference, play.rules.gameState);
 		flags.Set(EnvFlags.PlayStateLoaded);
 		flags.Set(EnvFlags.SessionStarted);
-		// The clan rules work on the play rules; a soft restart makes new ones.
-		if (clan != null)
+		// The clan rules work on the play rules; a soft restart makes new ones. On a start the clan
+		// service gets them once it runs (StartGameServices); the one a restart shut down is left be.
+		if (flags.Has(EnvFlags.GameServicesStarted))
 		{
 			clan.AssignPlayRules(play.rules);
 		}
