@@ -15,10 +15,10 @@ namespace Tests.Social
         }
 
         // On the started program, offline, as the clan screens call Env.clan: a clan is created with the
-        // player as its leader and left; the clans on offer are listed, one is joined, its state and
-        // members come with the next status update, and it is left.
+        // player as its leader and left; the clans on offer are listed and searched by name, one is
+        // joined, its state and members come with the next status update, and it is left.
         [Fact]
-        public void CreateLeaveListJoinSeeMembersAndLeaveAClan()
+        public void CreateLeaveListSearchJoinSeeMembersAndLeaveAClan()
         {
             Started.Program();
             string me = Env.clan.API.PlayerInfo.playerId;
@@ -36,7 +36,13 @@ namespace Tests.Social
             Env.clan.GetRandomClans(10, list => offered = list, () => { });
             Frames.RunUntil(() => offered != null);
             Assert.DoesNotContain(offered, c => c.name == "Wolves");
-            ClanState other = offered.First();
+            Assert.Empty(Search("Wolves", 0).Key);
+
+            // Searched by name, a page of two: the second page holds the third and fourth clan on offer.
+            var page = Search(offered.First().name.Substring(0, 3), 1);
+            Assert.Equal(offered.Count(), page.Value);
+            Assert.Equal(offered.Skip(2).Take(2).Select(c => c.name), page.Key.Select(c => c.name));
+            ClanState other = page.Key.First();
 
             Cmd_joinClan.Response joined = null;
             Env.clan.JoinClan(other.name, r => joined = r);
@@ -56,6 +62,14 @@ namespace Tests.Social
             Assert.Equal(listed + 1, other.members.Count);
             Assert.Contains(other.members, m => m.player_info.playerId == me);
             Leave();
+        }
+
+        static KeyValuePair<IEnumerable<ClanState>, long> Search(string name, int pageIndex)
+        {
+            KeyValuePair<IEnumerable<ClanState>, long>? found = null;
+            Env.clan.SearchForClans(name, pageIndex, 2, (clans, total) => found = new KeyValuePair<IEnumerable<ClanState>, long>(clans, total), () => { });
+            Frames.RunUntil(() => found != null);
+            return found.Value;
         }
 
         static void Leave()

@@ -77,7 +77,26 @@ namespace Zenmetor.ContractKiller3
 		}
 
 		public void SearchForGroups(SearchForGroupsRequest.SearchType searchType, string searchString, string groupType, int pageSize, int pageIndex, SearchForGroupsMessage.OnResponse deleg, float? timeoutInSeconds) {
-			throw new NotSupportedException();
+			// Names are matched as the search type asks. The reply holds the page asked for, and
+			// the total counts every match.
+			List<GroupSummary> found = _groups.FindAll(g => searchType == SearchForGroupsRequest.SearchType.STARTS_WITH
+				? g.name.StartsWith(searchString, StringComparison.Ordinal) : g.name.Contains(searchString));
+
+			SearchForGroupsResponse response = new SearchForGroupsResponse {
+				status = TelbetoResponseStatus.SUCCESS,
+				groups = new List<GroupSummary>(),
+				totalGroupsFound = found.Count
+			};
+
+			foreach (GroupSummary group in found.Skip(pageIndex * pageSize).Take(pageSize)) {
+				GroupSummary clonedGroup = CloneGroup(group);
+				clonedGroup.members = new List<PlayerInfo>();
+				response.groups.Add(clonedGroup);
+			}
+
+			SearchForGroupsMessage message = new SearchForGroupsMessage(searchType, searchString, groupType, pageSize, pageIndex) { response = response };
+
+			DelayedCall.ExecuteAfterSeconds(() => { deleg(message); }, SIMULATED_DELAY);
 		}
 
 		public void CreateGroup(string groupName, string groupType, List<GroupAttribute> attributes, bool isGroupOpen, CreateGroupRequest.OwnerAbandonBehaviour ownerAbandonBehaviour, CreateGroupMessage.OnResponse deleg, float? timeoutInSeconds) {
