@@ -36,13 +36,13 @@ namespace Tests.Social
             Env.clan.GetRandomClans(10, list => offered = list, () => { });
             Frames.RunUntil(() => offered != null);
             Assert.DoesNotContain(offered, c => c.name == "Wolves");
-            Assert.Empty(Search("Wolves", 0).Key);
+            Assert.Empty(Search("Wolves", 0).clans);
 
             // Searched by name, a page of two: the second page holds the third and fourth clan on offer.
             var page = Search(offered.First().name.Substring(0, 3), 1);
-            Assert.Equal(offered.Count(), page.Value);
-            Assert.Equal(offered.Skip(2).Take(2).Select(c => c.name), page.Key.Select(c => c.name));
-            ClanState other = page.Key.First();
+            Assert.Equal(offered.Count(), page.total);
+            Assert.Equal(offered.Skip(2).Take(2).Select(c => c.name), page.clans.Select(c => c.name));
+            ClanState other = page.clans.First();
 
             Cmd_joinClan.Response joined = null;
             Env.clan.JoinClan(other.name, r => joined = r);
@@ -64,10 +64,10 @@ namespace Tests.Social
             Leave();
         }
 
-        static KeyValuePair<IEnumerable<ClanState>, long> Search(string name, int pageIndex)
+        static (IEnumerable<ClanState> clans, long total) Search(string name, int pageIndex)
         {
-            KeyValuePair<IEnumerable<ClanState>, long>? found = null;
-            Env.clan.SearchForClans(name, pageIndex, 2, (clans, total) => found = new KeyValuePair<IEnumerable<ClanState>, long>(clans, total), () => { });
+            (IEnumerable<ClanState> clans, long total)? found = null;
+            Env.clan.SearchForClans(name, pageIndex, 2, (clans, total) => found = (clans, total), () => { });
             Frames.RunUntil(() => found != null);
             return found.Value;
         }
