@@ -34,13 +34,13 @@ namespace Tests.Menus
             var currencies = Env.play.rules.GetCurrencyRules();
             currencies.ConsumeCurrency("sc", sc - 299); // the armor costs 300
             int dialogs = Resources.FindObjectsOfTypeAll<StandardDialog>().Length;
-            buy.OnButtonClicked();
+            buy.SendMessage("OnClick");
             Assert.False(inventory.HasArmor("armor_light"));
             Assert.Equal(299, inventory.GetCurrencyAmount("sc"));
             Assert.Equal(dialogs + 1, Resources.FindObjectsOfTypeAll<StandardDialog>().Length);
             currencies.AddCurrency("sc", sc - 299);
 
-            buy.OnButtonClicked();
+            buy.SendMessage("OnClick");
             Assert.True(inventory.HasArmor("armor_light"));
             Assert.Equal(sc - 300, inventory.GetCurrencyAmount("sc"));
         }

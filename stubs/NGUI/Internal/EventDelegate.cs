@@ -6,15 +6,18 @@ using UnityEngine;
 /// <summary>
 /// A handler that the UI calls on an event: a delegate, or a method named on a behaviour (found by
 /// name when called, as the editor would hook it up). Two delegates to the same method are equal, so
-/// a handler can be removed from a list by a new delegate to it.
+/// a handler can be removed from a list by a new delegate to it. A prefab names its target and method.
 /// </summary>
+[System.Serializable]
 public class EventDelegate
 {
     public delegate void Callback();
 
-    MonoBehaviour mTarget;
-    string mMethodName;
+    [SerializeField] MonoBehaviour mTarget;
+    [SerializeField] string mMethodName;
     Callback mCallback;
+
+    public EventDelegate() { }
 
     public EventDelegate(Callback call)
     {
