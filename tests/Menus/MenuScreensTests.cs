@@ -1,16 +1,19 @@
+using System;
 using System.IO;
 using System.Reflection;
+using Services;
 using Tests.Social;
 using UnityEngine;
 using Xunit;
-using Services;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 
 namespace Tests.Menus
 {
-    public class MenuScreensTests : System.IDisposable
+    // The menu as its scene holds it: ScreensManager opens each screen from its prefab, and the
+    // screens' buttons reach their handlers.
+    public class MenuScreensTests : IDisposable
     {
         public void Dispose()
         {
@@ -24,7 +27,7 @@ namespace Tests.Menus
             byte[] json = File.ReadAllBytes(Path.Combine(Application.rootFolder, "tests", "Menus", "MenuScene.json"));
             var prefab = (GameObject)typeof(Resources).GetMethod("ReadScriptableObject", BindingFlags.NonPublic | BindingFlags.Static)
                 .Invoke(null, new object[] { json, typeof(GameObject) });
-            var menu = ((GameObject)Object.Instantiate(prefab)).GetComponent<ScreensManager>();
+            var menu = ((GameObject)UnityEngine.Object.Instantiate(prefab)).GetComponent<ScreensManager>();
             menu.TopBoard.Title.GetComponent<UILabel>().trueTypeFont = new Font(); // its labels have their font
             Frames.RunUntil(() => ScreensManager.Instance == menu && menu.GetCurrentScreen() != null && menu.IsSwitchEnabled);
             return menu;
@@ -41,13 +44,49 @@ namespace Tests.Menus
             Started.Program(newGame: false);
         }
 
+        // What the program logs while the action and the frames after it run.
+        internal static string Logged(Action action, Func<bool> until = null)
+        {
+            TextWriter console = Console.Out;
+            var log = new StringWriter();
+            Console.SetOut(log);
+            try
+            {
+                action();
+                Frames.RunUntil(until ?? (() => false), until == null ? 5 : 300);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return log.ToString();
+        }
+
+        // The screen opens by SwitchTo with nothing failing and switching released, and the menu goes
+        // back from it: by the top board's back button where the screen has one, else by the home tab.
+        static void OpensAndGoesBack<T>(ScreensManager menu, Action<T> init) where T : BaseScreen
+        {
+            string log = Logged(() => menu.SwitchTo(init), () => menu.GetCurrentScreen() is T && menu.IsSwitchEnabled);
+            Assert.True(menu.GetCurrentScreen() is T, typeof(T).Name + " did not open:\n" + log);
+            Assert.False(log.Contains("Exception"), log);
+            GameObject back = menu.TopBoard.BackButton;
+            log = Logged(() => (back.activeSelf ? back : menu.BottomBoard.HomeButton.gameObject).SendMessage("OnClick"),
+                () => menu.GetCurrentScreen() is LandingScreen && menu.IsSwitchEnabled);
+            Assert.True(menu.GetCurrentScreen() is LandingScreen, "no way back from " + typeof(T).Name + ":\n" + log);
+            Assert.False(log.Contains("Exception"), log);
+        }
+
         [Fact]
         public void TheMenuOpensTheLandingScreenAndEachScreenOpensAndGoesBack()
         {
             StartedPastTheTutorial();
-            var menu = MenuScene();
+            ScreensManager menu = null;
+            string log = Logged(() => menu = MenuScene());
             Assert.IsType<LandingScreen>(menu.GetCurrentScreen());
             Assert.True(menu.IsSwitchEnabled);
+            Assert.False(log.Contains("Exception"), log);
+
+            OpensAndGoesBack<PVECampaignScreen>(menu, null);
         }
     }
 }
