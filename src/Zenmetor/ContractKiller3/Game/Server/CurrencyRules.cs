@@ -59,7 +59,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
         public string GetEndlessModeResetCurrency() { return GetCurrencyId("endless_mode_reset", "hc"); }
         public string GetEndlessModeTicketCurrency() { return GetCurrencyId("endless_mode_ticket", "tc"); }
         public string GetInvasionEventCurrency() { return GetCurrencyId("invasion_event", "tc"); }
-        public string GetVIPEventCurrency() { return GetCurrencyId("vip_event", "tc"); }
+        public string GetVIPEventCurrency() { return GetCurrencyId("vip_event", "hc"); }
         public string GetFreeMysteryBoxCurrency() { return GetCurrencyId("free_mystery_box", "hc"); }
         public CurrencyRef GetIAPCurrency() { return GetCurrency("iap", "hc"); }
         public string GetADsCurrency() { return GetCurrencyId("ads", "hc"); }
