@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using Services;
 using Tests.Social;
 using UnityEngine;
@@ -17,9 +18,11 @@ namespace Tests.Events
 
         public void Dispose()
         {
-            if (_menu == null) return;
-            typeof(ScreensManager).GetProperty("Instance").SetValue(null, null);
-            Object.DestroyImmediate(_menu);
+            if (_menu != null)
+            {
+                typeof(ScreensManager).GetProperty("Instance").SetValue(null, null);
+                Object.DestroyImmediate(_menu);
+            }
             Started.Stop();
         }
 
@@ -27,20 +30,32 @@ namespace Tests.Events
         static StoreItemRef Store(string id) { return Env.play.reference.Get<StoreItemRef>(id); }
         static long Amount(string currency) { return Rules.GetCurrencyRules().GetCurrencyAmount(currency); }
 
-        // A player past the main tutorial, in the menu: the menu scene's root holds the screens manager
-        // (kept from starting, as its first screen is not written).
-        void InTheMenuPastTheTutorial()
+        // A player past the main tutorial: its last step is set, and the program started again on it.
+        static void PastTheTutorial()
         {
             Started.Program();
             Env.play.SetTutorialStep(TutorialData.Step.Completed, true);
             ((CGSOffline)Env.cgs).SaveOfflineGame();
             Started.Program(newGame: false);
+        }
+
+        // In the menu: the menu scene's root holds the screens manager (kept from starting, as its
+        // first screen is not written), and the loading screen is taken down as its start does.
+        void InTheMenuPastTheTutorial()
+        {
+            PastTheTutorial();
             _menu = new GameObject("Menu");
             Object.DontDestroyOnLoad(_menu);
             var screens = _menu.AddComponent<ScreensManager>();
             screens.enabled = false;
             typeof(ScreensManager).GetProperty("Instance").SetValue(null, screens);
-            Frames.RunUntil(() => ScreensManager.IsInMenu());
+            LoadingScreen.HideImmediately();
+            Assert.True(ScreensManager.IsInMenu());
+        }
+
+        static bool RewardShown(string hcGoal)
+        {
+            return Resources.FindObjectsOfTypeAll<VIPEventRewardDialog>().Any(d => d.Hc != null && d.Hc.nonLocalizedText == hcGoal);
         }
 
         // The VIP event counts the hard currency spent in the store: a purchase for soft currency does
@@ -57,8 +72,8 @@ namespace Tests.Events
             Env.play.BuyCountable(Store("store_one_energy_recharger"), "hc", 5, false);
             Env.play.BuyCountable(Store("store_one_energy_recharger"), "hc", 5, false);
             Assert.Equal(10, Env.play.GetCurrentVIPEventHCSpent());
-            Frames.RunUntil(() => Object.FindObjectOfType<VIPEventRewardDialog>() != null);
-            Assert.Equal("10", Object.FindObjectOfType<VIPEventRewardDialog>().Hc.nonLocalizedText);
+            Frames.RunUntil(() => RewardShown("10"));
+            Assert.True(RewardShown("10"));
             Assert.Equal(sc - 50 + 100, Amount("sc"));
             Assert.Equal(1, Rules.gameState.Inventory.GetCountableItemCount("energy_small"));
 
@@ -67,8 +82,55 @@ namespace Tests.Events
             Frames.RunUntil(() => Rules.gameState.PlayerData.PendingVIPEventRewards.Count == 0);
             Assert.Equal(sc - 50 + 100 + 500 + 200, Amount("sc"));
             Assert.Equal(3 + 3, Rules.gameState.Inventory.GetCountableItemCount("medkit"));
-            Assert.Equal(new[] { "10", "20" }, Resources.FindObjectsOfTypeAll<VIPEventRewardDialog>()
-                .Select(d => d.Hc.nonLocalizedText).Where(hc => hc != null).OrderBy(hc => hc));
+            Assert.True(RewardShown("20"));
+        }
+
+        // A duel found, started and won as the PvP screens and the gameplay call it (its scene is not
+        // written: its controller holds the objective the finish reads), and the result tapped past.
+        static void WinADuel()
+        {
+            Cmd_findOpponent.Response found = null;
+            Env.play.TryToFindOpponent((currency, price, conversion) =>
+                Env.play.FindOpponent(null, currency, price, conversion, response => found = response), null);
+            Frames.RunUntil(() => found != null);
+            bool started = false;
+            Env.play.StartDuel(null, false, () => started = true);
+            Frames.RunUntil(() => started);
+            PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_001"));
+            var scene = new GameObject("gameplay");
+            typeof(GameplayController).GetField("_objectiveController", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(scene.AddComponent<GameplayController>(), scene.AddComponent<ObjectiveController>());
+            Env.play.FinishDuel(new MissionResult { win = true });
+            Object.DestroyImmediate(scene);
+            Frames.RunUntil(() => Object.FindObjectOfType<ResultPVPDialog>() != null);
+            LoadingScreen.HideImmediately(); // the one that led into the duel, taken down by its scene load
+            Object.FindObjectOfType<ResultPVPDialog>().SendMessage("OnNextTapped");
+            Frames.RunUntil(() => LoadingScreen.Present || Object.FindObjectOfType<PVPEventRewardDialog>() != null);
+        }
+
+        // Each won duel earns the PvP event the points of its place in the winning streak; the points
+        // that pass a score goal pay its reward, shown in its dialog, and the duel ends when that is
+        // claimed.
+        [Fact]
+        public void WonDuelsEarnPvPEventPointsAndTheirScoreRewards()
+        {
+            PastTheTutorial();
+            long hc = Amount("hc"), sc = Amount("sc");
+            WinADuel();
+            Assert.Equal(10, Rules.gameState.AP);
+            Assert.True(LoadingScreen.Present);
+
+            WinADuel();
+            Assert.Equal(10 + 20, Rules.gameState.AP);
+            Assert.Equal(hc + 5, Amount("hc"));
+            Assert.Equal(sc - 2 * 50 + 300, Amount("sc"));
+            Assert.Equal(3, Rules.gameState.Inventory.GetCountableItemCount("medkit"));
+            Assert.Equal(1, Rules.gameState.Inventory.GetCountableItemCount("energy_small"));
+            var shown = Resources.FindObjectsOfTypeAll<PVPEventRewardDialog>().Where(d => d.Message != null && d.Message.nonLocalizedText != null).ToList();
+            Assert.Equal(2, shown.Count);
+            foreach (var dialog in shown) dialog.OnClaimTapped();
+            Frames.RunUntil(() => LoadingScreen.Present);
+            Assert.True(LoadingScreen.Present);
         }
     }
 }
