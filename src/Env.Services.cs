@@ -255,6 +255,7 @@ public static partial class Env
 		fb = new FacebookService(new Zenmetor.Facebook.FacebookAdapter());
 		_services.Add(fb);
 		fb.StartUp();
+		fb.Init();
 		serverPushes = StartupService<ServerPushes>();
 		clan.AssignPlayRules(play.rules);
 		voiceover = StartupService<Voiceover>();
@@ -301,6 +302,7 @@ public static partial class Env
 	{
 		flags.Set(EnvFlags.GameStarted);
 		Debug.Log("Env: game started");
+		deepLinking.StartProcessing();
 		// A running main tutorial resumes from its saved step, whose code loads the mission or menu.
 		if (tutorial != null) tutorial.Continue(); else LevelLoader.LoadMenu();
 	}

@@ -287,6 +287,7 @@ namespace Services
         /// </summary>
         public void ClearAllDeviceLocalNotifications()
         {
+            ANM_Wrapper.Instance.ClearAllNotifications();
         }
 
         public void ClearNotificationsCount()

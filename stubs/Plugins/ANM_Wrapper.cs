@@ -32,4 +32,10 @@ public class ANM_Wrapper
     {
         Scheduled.Add(new KeyValuePair<int, string>(seconds, message));
     }
+
+    /// <summary>Cancels every notification scheduled so far.</summary>
+    public void ClearAllNotifications()
+    {
+        Scheduled.Clear();
+    }
 }

@@ -3,6 +3,7 @@ using Services;
 using Tests.Social;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Facebook;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Plugins.ZenmetorAnalytics;
 
@@ -32,6 +33,53 @@ namespace Tests.Platform
 
             Assert.Contains(ZenmetorAnalyticsFactory.LoggedEvents, e => e[0] == "APP" && e[1] == "AB_TEST");
             Assert.Equal("GAME_PLAYER_INFO", ZenmetorAnalyticsFactory.LoggedEvents.Last()[1]);
+        }
+
+        // A weapon upgrade bought on its upgrades screen is in force at once on the weapon that the
+        // screens and the mission read, and on that weapon alone.
+        [Fact]
+        public void ABoughtWeaponUpgradeIsInForceAtOnce()
+        {
+            Started.Program();
+            var reference = Env.play.reference;
+            Env.play.BuyWeapon(reference.Get<StoreItemRef>("store_weapon_rifle"), "sc", 200, false);
+            Env.play.BuyWeapon(reference.Get<StoreItemRef>("store_weapon_sniper"), "sc", 200, false);
+            var rifle = Env.player.GetWeapon("weapon_rifle");
+            Assert.Equal(20, rifle.damage_value);
+
+            rifle.Buy(reference.Get<WeaponUpgradeRef>("rifle_damage_1"), reference.Get<StoreItemRef>("store_rifle_damage_1"), "sc", 100, false, null);
+
+            Assert.Equal(25, Env.player.GetWeapon("weapon_rifle").damage_value);
+            Assert.Equal(50, Env.player.GetWeapon("weapon_sniper").damage_value);
+        }
+
+        // The menu's Facebook button is offered once the service has read its settings; the login that
+        // it offers is refused by the SDK stand-in (nobody is logged in), and the button stays offered.
+        [Fact]
+        public void TheFacebookLoginIsOfferedAndRefused()
+        {
+            Started.Program();
+            var button = new UnityEngine.GameObject("FacebookButton");
+            button.SetActive(false);
+            var login = button.AddComponent<FacebookLoginButton>();
+            login.Button = button.AddComponent<UIButton>();
+            login.Icons = new UnityEngine.GameObject("Icons").transform;
+            login.ImportantIcon = new UnityEngine.GameObject("Important").transform;
+            login.RewardIcon = new UnityEngine.GameObject("Reward").transform;
+            login.InviteFriendsIcon = new UnityEngine.GameObject("Invite").AddComponent<UISprite>();
+            button.SetActive(true);
+            Frames.RunUntil(() => false, 1);
+            Assert.True(button.activeSelf);
+
+            Zenmetor.Facebook.SDKError error = null;
+            Env.fb.Login(e => error = e);
+            Frames.RunUntil(() => error != null);
+
+            Assert.NotNull(error);
+            Assert.False(Env.fb.loggedIn);
+            Assert.False(Env.fb.loginFeatureUsed);
+            Assert.True(button.activeSelf);
+            UnityEngine.Object.DestroyImmediate(button);
         }
 
         // The billing stand-in answers unpaid: a purchase from the bank (Env.play.PurchaseIAP) ends on
@@ -74,6 +122,24 @@ namespace Tests.Platform
 
             Assert.Contains(scheduled, n => n.Key == 3 * 24 * 3600);
             Assert.Contains(scheduled, n => n.Key == 21 * 24 * 3600);
+        }
+
+        // The scheduled notifications are cleared on resume and before each new set, so pause, resume,
+        // pause leaves the one set (the player's turning them on scheduled one already).
+        [Fact]
+        public void ResumingClearsTheScheduledNotifications()
+        {
+            Started.Program();
+            var scheduled = ANM_Wrapper.Instance.Scheduled;
+            Env.notifications.anyNotificationsEnabled = true;
+            Env.OnApplicationPause(true);
+            Assert.Equal(5, scheduled.Count);
+
+            Env.OnApplicationPause(false);
+            Assert.Empty(scheduled);
+            Env.OnApplicationPause(true);
+
+            Assert.Equal(5, scheduled.Count);
         }
 
         // A local message is kept (in the player's prefs) until a menu is up, then handed to the

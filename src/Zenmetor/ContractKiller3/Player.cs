@@ -7,9 +7,9 @@ namespace Zenmetor.ContractKiller3
 {
 	/// <summary>
 	/// The player's weapons as descriptors, by weapon id, each with the upgrades the game state
-	/// holds for it.
+	/// holds for it; an upgrade bought later is added to its weapon as the purchase announces it.
 	/// </summary>
-	public class Player
+	public class Player : MessageWeaponUpgradeBought.ISubscriber
 	{
 		private readonly Dictionary<InternedString, PlayerWeaponDescriptor> _weapons = new Dictionary<InternedString, PlayerWeaponDescriptor>();
 		private GameState _gameState;
@@ -17,6 +17,7 @@ namespace Zenmetor.ContractKiller3
 		public void Init(IReference reference, GameState gameState)
 		{
 			_gameState = gameState;
+			GameMessenger.Get<MessageWeaponUpgradeBought>().Subscribe(this);
 			foreach (string weaponId in gameState.Inventory.GetAllWeapons())
 			{
 				AddWeapon(reference, reference.Get<WeaponRef>((InternedString)weaponId));
@@ -40,6 +41,15 @@ namespace Zenmetor.ContractKiller3
 			return _weapons.TryGetValue(id, out weapon) ? weapon : null;
 		}
 
+		public void OnWeaponUpgradeBought(PlayerWeaponRef weaponRef, WeaponUpgradeRef upRef)
+		{
+			PlayerWeaponDescriptor weapon = GetWeapon(weaponRef.id);
+			if (weapon != null)
+			{
+				weapon.AddUpgrade(upRef);
+			}
+		}
+
 		public void ClearWeapons()
 		{
 			foreach (var weapon in _weapons.Values)
@@ -52,6 +62,7 @@ namespace Zenmetor.ContractKiller3
 		public void Restart()
 		{
 			ClearWeapons();
+			GameMessenger.Get<MessageWeaponUpgradeBought>().Unsubscribe(this);
 			_gameState = null;
 		}
 	}
