@@ -83,7 +83,7 @@ namespace Tests.Menus
             ScreensManager menu = null;
             string log = Logged(() => menu = MenuScene());
             Assert.IsType<LandingScreen>(menu.GetCurrentScreen());
-            Assert.True(menu.IsSwitchEnabled);
+            Assert.True(menu.IsSwitchEnabled, log);
             Assert.False(log.Contains("Exception"), log);
 
             OpensAndGoesBack<PVECampaignScreen>(menu, null);
