@@ -87,6 +87,9 @@ namespace Tests.Menus
             Assert.False(log.Contains("Exception"), log);
 
             OpensAndGoesBack<PVECampaignScreen>(menu, null);
+            OpensAndGoesBack<StoreCategoriesScreen>(menu, null);
+            OpensAndGoesBack<StoreScreen>(menu, s => StoreScreen.SetupAsDefault("weapons"));
+            OpensAndGoesBack<EquipmentStoreScreen>(menu, null);
         }
     }
 }
