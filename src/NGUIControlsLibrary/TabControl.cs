@@ -6,7 +6,8 @@ namespace NGUIControlsLibrary
 {
     /// <summary>
     /// A group of tab buttons of which at most one is selected. Selecting a button marks it and
-    /// unmarks the others; with the event asked for, OnSelected is told of the new selection.
+    /// unmarks the others; with the event asked for, the button's click handlers run as a click on
+    /// it runs them, and OnSelected is told of the new selection.
     /// </summary>
     public class TabControl : MonoBehaviour
     {
@@ -103,6 +104,13 @@ namespace NGUIControlsLibrary
                 if (button != null)
                 {
                     button.SetSelected(button == selectedItem);
+                }
+            }
+            if (shouldInvokeEvent && selectedItem != null)
+            {
+                foreach (UIButton button in selectedItem.GetComponents<UIButton>())
+                {
+                    EventDelegate.Execute(button.onClick);
                 }
             }
             if (shouldInvokeEvent && OnSelected != null)

@@ -17,7 +17,31 @@ namespace Tests.Menus
     {
         public void Dispose()
         {
+            LeaveTheMenu();
+        }
+
+        // The menu is left as a level load leaves it, and the dialogs that it left open, which outlive
+        // the scene, go with their parent; then the program stops.
+        internal static void LeaveTheMenu()
+        {
+            if (ScreensManager.Instance != null)
+                ScreensManager.Instance.OnLoadLevel();
+            UnityEngine.Object.DestroyImmediate(Singleton.Instance.gameObject);
             Started.Stop();
+        }
+
+        // A click as the UI camera delivers it to the object under the finger.
+        internal static void Click(GameObject button)
+        {
+            button.SendMessage("OnClick");
+        }
+
+        // The screen that the menu has switched to, once switching is released.
+        internal static T Opened<T>(ScreensManager menu) where T : BaseScreen
+        {
+            Frames.RunUntil(() => menu.GetCurrentScreen() is T && menu.IsSwitchEnabled);
+            Assert.IsType<T>(menu.GetCurrentScreen());
+            return (T)menu.GetCurrentScreen();
         }
 
         // The menu scene's root object as the scene holds it (scenes are not written): ScreensManager
@@ -90,6 +114,16 @@ namespace Tests.Menus
             OpensAndGoesBack<StoreCategoriesScreen>(menu, null);
             OpensAndGoesBack<StoreScreen>(menu, s => StoreScreen.SetupAsDefault("weapons"));
             OpensAndGoesBack<EquipmentStoreScreen>(menu, null);
+            OpensAndGoesBack<BodySkinStoreScreen>(menu, s => s.Init());
+            OpensAndGoesBack<CraftCategoriesScreen>(menu, null);
+            OpensAndGoesBack<BaseCategoriesScreen>(menu, null);
+            OpensAndGoesBack<UpgradesScreen>(menu, s => s.Init(Env.play.GetEquippedBaseDescriptor()));
+            OpensAndGoesBack<VIPEventScreen>(menu, null);
+            OpensAndGoesBack<ClansScreen>(menu, null);
+            OpensAndGoesBack<SocialScreen>(menu, s => s.Init(0, 0));
+            OpensAndGoesBack<PVPLandingScreen>(menu, null);
+            OpensAndGoesBack<SettingsScreen>(menu, null);
+            OpensAndGoesBack<SyncPVPScreen>(menu, null);
         }
     }
 }

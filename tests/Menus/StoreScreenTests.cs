@@ -1,7 +1,9 @@
+using System.Linq;
 using Tests.Social;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using static Tests.Menus.MenuScreensTests;
 
 namespace Tests.Menus
 {
@@ -9,40 +11,45 @@ namespace Tests.Menus
     {
         public void Dispose()
         {
-            Started.Stop();
+            LeaveTheMenu();
         }
 
-        // The equipment store, made from its prefab as ScreensManager makes a screen, opens on its armor
-        // tab and lays out its big plates; the plate's buy button buys the armor through Env.play.
-        // With too little money the buy is refused with its dialog, nothing changes, and the button
-        // takes the next click.
+        // The store tab opens the store's categories, the weapons tile the store on its weapons, and
+        // a click on the sniper's plate shows its page, whose buy button buys it through Env.play.
+        // With too little money the buy is refused with a dialog whose OK closes it; nothing changes,
+        // and the button takes the next click.
         [Fact]
-        public void TheEquipmentStoresBuyButtonBuysTheArmor()
+        public void TheStoreScreensBuyButtonBuysTheSelectedWeapon()
         {
-            Started.Program();
-            // The new game goes on into the first tutorial mission, whose level load clears the scene.
-            float started = Time.time;
-            Frames.RunUntil(() => Time.time - Time.timeSinceLevelLoad > started);
+            StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
             var inventory = Env.play.rules.gameState.Inventory;
+            Click(menu.BottomBoard.StoreButton.gameObject);
+            var categories = Opened<StoreCategoriesScreen>(menu);
+            Click(categories.transform.Find("WeaponsPlate").gameObject);
+            var store = Opened<StoreScreen>(menu);
+            Assert.Equal("weapons", StoreScreen.displaySettings.categoryId);
+            Frames.RunUntil(() => false, 1); // it selects the best item the player has of them
+            Click(store.GetComponentsInChildren<WeaponItemPlate>().Single(p => p.Item.id == "store_weapon_sniper").gameObject);
+            Frames.RunUntil(() => false, 1); // its page's new buy button takes clicks from the next frame
+
             long sc = inventory.GetCurrencyAmount("sc");
-            var screen = (EquipmentStoreScreen)UIElement.CreateNGUI<BaseScreen>(
-                "GUI/Menu/Prefabs/Screens/" + typeof(EquipmentStoreScreen).Name, new GameObject("GUI").transform);
-            StoreBuyButton buy = null;
-            Frames.RunUntil(() => (buy = screen.GetComponentInChildren<StoreBuyButton>()) != null);
-            Frames.RunUntil(() => false, 6); // in the tutorial a new button takes clicks after 5 frames
-
             var currencies = Env.play.rules.GetCurrencyRules();
-            currencies.ConsumeCurrency("sc", sc - 299); // the armor costs 300
-            int dialogs = Resources.FindObjectsOfTypeAll<StandardDialog>().Length;
-            buy.SendMessage("OnClick");
-            Assert.False(inventory.HasArmor("armor_light"));
-            Assert.Equal(299, inventory.GetCurrencyAmount("sc"));
-            Assert.Equal(dialogs + 1, Resources.FindObjectsOfTypeAll<StandardDialog>().Length);
-            currencies.AddCurrency("sc", sc - 299);
+            currencies.ConsumeCurrency("sc", sc - 199); // the sniper costs 200
+            StoreBuyButton buy = store.GetCurrentStoreScreenContent().GetComponentInChildren<StoreBuyButton>();
+            Click(buy.gameObject);
+            Assert.False(inventory.HasWeapon("weapon_sniper"));
+            Assert.Equal(199, inventory.GetCurrencyAmount("sc"));
+            StandardDialog refused = Object.FindObjectOfType<StandardDialog>();
+            Click(refused.OkGroup.transform.Find("ButtonOK").gameObject);
+            Frames.RunUntil(() => refused == null);
+            Assert.True(refused == null);
 
-            buy.SendMessage("OnClick");
-            Assert.True(inventory.HasArmor("armor_light"));
-            Assert.Equal(sc - 300, inventory.GetCurrencyAmount("sc"));
+            currencies.AddCurrency("sc", sc - 199);
+            Click(buy.gameObject);
+            Frames.RunUntil(() => inventory.HasWeapon("weapon_sniper"));
+            Assert.True(inventory.HasWeapon("weapon_sniper"));
+            Assert.Equal(sc - 200, inventory.GetCurrencyAmount("sc"));
         }
     }
 }

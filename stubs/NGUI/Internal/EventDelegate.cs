@@ -6,15 +6,24 @@ using UnityEngine;
 /// <summary>
 /// A handler that the UI calls on an event: a delegate, or a method named on a behaviour (found by
 /// name when called, as the editor would hook it up). Two delegates to the same method are equal, so
-/// a handler can be removed from a list by a new delegate to it. A prefab names its target and method.
+/// a handler can be removed from a list by a new delegate to it. A prefab names its target and method,
+/// and the objects it is called with.
 /// </summary>
 [System.Serializable]
 public class EventDelegate
 {
     public delegate void Callback();
 
+    /// <summary>An argument of the method: an object of the scene or an asset.</summary>
+    [System.Serializable]
+    public class Parameter
+    {
+        public Object obj;
+    }
+
     [SerializeField] MonoBehaviour mTarget;
     [SerializeField] string mMethodName;
+    [SerializeField] Parameter[] mParameters;
     Callback mCallback;
 
     public EventDelegate() { }
@@ -39,14 +48,15 @@ public class EventDelegate
             return true;
         }
         if (mTarget == null || string.IsNullOrEmpty(mMethodName)) return false;
-        MethodInfo method = mTarget.GetType().GetMethod(mMethodName,
-            BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
+        int count = mParameters == null ? 0 : mParameters.Length;
+        MethodInfo method = System.Array.Find(mTarget.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic),
+            m => m.Name == mMethodName && m.GetParameters().Length == count);
         if (method == null)
         {
-            Debug.LogError("EventDelegate: " + mTarget.GetType() + " has no method " + mMethodName + "()");
+            Debug.LogError("EventDelegate: " + mTarget.GetType() + " has no method " + mMethodName + " of " + count + " parameters");
             return false;
         }
-        method.Invoke(mTarget, null);
+        method.Invoke(mTarget, count == 0 ? null : System.Array.ConvertAll(mParameters, p => (object)p.obj));
         return true;
     }
 
