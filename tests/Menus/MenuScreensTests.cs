@@ -54,17 +54,29 @@ namespace Tests.Menus
             var menu = ((GameObject)UnityEngine.Object.Instantiate(prefab)).GetComponent<ScreensManager>();
             menu.TopBoard.Title.GetComponent<UILabel>().trueTypeFont = new Font(); // its labels have their font
             Frames.RunUntil(() => ScreensManager.Instance == menu && menu.GetCurrentScreen() != null && menu.IsSwitchEnabled);
+            Frames.RunUntil(() => false, 30); // the dialogs waiting for the menu come up
             return menu;
         }
 
-        // A player past the main tutorial, wearing a skin bought in the store, starts the game again.
+        // A player past the main tutorial, wearing the default skin as a new game's state gives it,
+        // starts the game again as the application starts: no dialog open or waiting for the menu
+        // from an earlier start.
         internal static void StartedPastTheTutorial()
         {
             Started.Program();
             Env.play.SetTutorialStep(TutorialData.Step.Completed, true);
-            Env.play.BuyBodySkin(Env.play.reference.Get<StoreItemRef>("store_skin_agent"), "sc", 100, false);
-            Env.play.EquipItem("skin_agent");
+            GameStateUtils.AddAndEquipBodySkin(Env.play.reference, Env.play.rules.gameState.Inventory, "skin_default");
             ((CGSOffline)Env.cgs).SaveOfflineGame();
+            Started.Stop();
+            foreach (Singleton dialogs in Resources.FindObjectsOfTypeAll<Singleton>())
+                UnityEngine.Object.DestroyImmediate(dialogs.gameObject);
+            foreach (string name in new[] { "_dialogsQueue", "_mainScreenDialogsQueue" })
+            {
+                var queue = (Zenmetor.ContractKiller3.Game.GameActionQueue)typeof(ScreensManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                GameAction waiting = queue.currentAction;
+                queue.Clear();
+                waiting?.Terminate();
+            }
             Started.Program(newGame: false);
         }
 
@@ -78,6 +90,7 @@ namespace Tests.Menus
             {
                 action();
                 Frames.RunUntil(until ?? (() => false), until == null ? 5 : 300);
+                Frames.RunUntil(() => false, 3); // its first frames
             }
             finally
             {

@@ -3,6 +3,7 @@ using Tests.Social;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Model;
 using static Tests.Menus.MenuScreensTests;
 
 namespace Tests.Menus
@@ -34,22 +35,23 @@ namespace Tests.Menus
             Frames.RunUntil(() => false, 1); // its page's new buy button takes clicks from the next frame
 
             long sc = inventory.GetCurrencyAmount("sc");
+            long price = Env.play.reference.Get<StoreItemRef>("store_weapon_sniper").mainPrice;
             var currencies = Env.play.rules.GetCurrencyRules();
-            currencies.ConsumeCurrency("sc", sc - 199); // the sniper costs 200
+            currencies.ConsumeCurrency("sc", sc - price + 1);
             StoreBuyButton buy = store.GetCurrentStoreScreenContent().GetComponentInChildren<StoreBuyButton>();
             Click(buy.gameObject);
             Assert.False(inventory.HasWeapon("weapon_sniper"));
-            Assert.Equal(199, inventory.GetCurrencyAmount("sc"));
+            Assert.Equal(price - 1, inventory.GetCurrencyAmount("sc"));
             StandardDialog refused = Object.FindObjectOfType<StandardDialog>();
             Click(refused.OkGroup.transform.Find("ButtonOK").gameObject);
             Frames.RunUntil(() => refused == null);
             Assert.True(refused == null);
 
-            currencies.AddCurrency("sc", sc - 199);
+            currencies.AddCurrency("sc", sc - price + 1);
             Click(buy.gameObject);
             Frames.RunUntil(() => inventory.HasWeapon("weapon_sniper"));
             Assert.True(inventory.HasWeapon("weapon_sniper"));
-            Assert.Equal(sc - 200, inventory.GetCurrencyAmount("sc"));
+            Assert.Equal(sc - price, inventory.GetCurrencyAmount("sc"));
         }
     }
 }

@@ -1,0 +1,81 @@
+using System.Linq;
+using Tests.Social;
+using UnityEngine;
+using Xunit;
+using Zenmetor.ContractKiller3;
+using static Tests.Menus.MenuScreensTests;
+
+namespace Tests.Menus
+{
+    // The menu's jobs, each through clicks on the buttons of its screen and dialogs.
+    public class MenuJobsTests : System.IDisposable
+    {
+        public void Dispose()
+        {
+            LeaveTheMenu();
+        }
+
+        // The button of the dialog that is shown, found by its path.
+        static GameObject Button(Component dialog, string path)
+        {
+            Transform button = dialog.transform.Find(path);
+            Assert.True(button != null && button.gameObject.activeInHierarchy, path);
+            return button.gameObject;
+        }
+
+        // The dialog of that type once it is open and started; popups that came up over it (the
+        // rewards the menu announces) are closed first, as the player closes them.
+        static T Shown<T>() where T : ModalDialogContent
+        {
+            T dialog = null;
+            Frames.RunUntil(() => (dialog = Resources.FindObjectsOfTypeAll<T>().FirstOrDefault(d => d.Parent != null)) != null);
+            Assert.NotNull(dialog);
+            for (int round = 0; round < 3; round++)
+            {
+                for (int i = 0; i < 30 && !dialog.IsVisible(); i++)
+                {
+                    Object.FindObjectOfType<ModalDialog>().GetComponentInChildren<ModalDialogContent>().Destroy();
+                    Frames.RunUntil(() => false, 1);
+                }
+                System.Threading.Thread.Sleep(300); // the server operations that announce them wait real time
+                Frames.RunUntil(() => false, 3);
+            }
+            Assert.True(dialog.IsVisible());
+            return dialog;
+        }
+
+        // A new player opening the PvP screen is asked for a nickname: an empty one is refused with
+        // an error whose OK gives the field back, a new one is taken. The screen's nickname button
+        // then opens the dialog that changes it for its price.
+        [Fact]
+        public void ANicknameIsChangedInItsDialog()
+        {
+            StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            string before = Env.play.rules.gameState.nickname;
+            Click(menu.BottomBoard.PVPButton.gameObject);
+            var pvp = Opened<PVPLandingScreen>(menu);
+            var first = Shown<NicknameDialog>();
+
+            first.InputControl.value = "";
+            Click(Button(first, "OkButton"));
+            var error = Shown<StandardDialog>();
+            Assert.Equal(before, Env.play.rules.gameState.nickname);
+            Click(Button(error, "OkGroup/ButtonOK"));
+            Assert.True(first.InputControl.isSelected);
+            first.InputControl.value = "Wolf42";
+            Click(Button(first, "OkButton"));
+            Frames.RunUntil(() => first == null);
+            Assert.Equal("Wolf42", Env.play.rules.gameState.nickname);
+
+            Click(pvp.transform.Find("CommonPanel/ChangeNicknameButton").gameObject);
+            var change = Shown<ChangeNicknameDialog>();
+            Assert.Equal("Wolf42", change.InputControl.value);
+            change.InputControl.value = "Fox77";
+            Frames.RunUntil(() => false, 1);
+            Click(Button(change, change.OkButtonFree.activeSelf ? "OkButtonFree" : "OkButtonBuy"));
+            Frames.RunUntil(() => change == null);
+            Assert.Equal("Fox77", Env.play.rules.gameState.nickname);
+        }
+    }
+}
