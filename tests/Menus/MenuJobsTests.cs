@@ -77,5 +77,26 @@ namespace Tests.Menus
             Frames.RunUntil(() => change == null);
             Assert.Equal("Fox77", Env.play.rules.gameState.nickname);
         }
+
+        // The top board's settings button opens the settings; a tap on the sound's "off" turns the
+        // sound off, and leaving the screen keeps the setting in the game state that is saved.
+        [Fact]
+        public void ASettingIsChangedOnTheSettingsScreen()
+        {
+            StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            var settings = Env.play.rules.gameState.gameSettingsData;
+            Assert.True(settings.SoundsEnabled);
+            Click(menu.TopBoard.SettingsButton.gameObject);
+            var screen = Opened<SettingsScreen>(menu);
+            Click(screen.transform.Find("Selectors/Sound/Option0").gameObject);
+            Assert.False(Env.play.rules.gameState.gameSettingsData.SoundsEnabled);
+            Assert.True(Env.play.rules.gameState.gameSettingsData.MusicEnabled);
+
+            Click(menu.TopBoard.BackButton);
+            Opened<LandingScreen>(menu);
+            Started.Program(newGame: false);
+            Assert.False(Env.play.rules.gameState.gameSettingsData.SoundsEnabled);
+        }
     }
 }

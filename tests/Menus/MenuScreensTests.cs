@@ -30,9 +30,11 @@ namespace Tests.Menus
             Started.Stop();
         }
 
-        // A click as the UI camera delivers it to the object under the finger.
+        // A tap as the UI camera delivers it to the object under the finger: it selects the object,
+        // then clicks it.
         internal static void Click(GameObject button)
         {
+            button.SendMessage("OnSelect", true, SendMessageOptions.DontRequireReceiver);
             button.SendMessage("OnClick");
         }
 
@@ -90,7 +92,7 @@ namespace Tests.Menus
             {
                 action();
                 Frames.RunUntil(until ?? (() => false), until == null ? 5 : 300);
-                Frames.RunUntil(() => false, 3); // its first frames
+                Frames.RunUntil(() => false, 30); // its first second, in which offline answers come
             }
             finally
             {

@@ -1,11 +1,13 @@
 // Stands in for NGUI (UIInput): see README.md.
+using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
 /// <summary>
 /// A text field: the value set on it is passed through its validation and character limit and shown
 /// on its label (the default text while it is empty and not selected). It can keep its value in
-/// PlayerPrefs under savedAs. There is no keyboard here; the keyboard type is kept.
+/// PlayerPrefs under savedAs; a change of the value calls its onChange handlers. There is no keyboard
+/// here; the keyboard type is kept.
 /// </summary>
 public class UIInput : MonoBehaviour
 {
@@ -26,6 +28,7 @@ public class UIInput : MonoBehaviour
     public delegate char OnValidate(string text, int charIndex, char addedChar);
 
     public UILabel label;
+    public List<EventDelegate> onChange = new List<EventDelegate>();
     public Validation validation = Validation.None;
     public OnValidate onValidate;
     public KeyboardType keyboardType = KeyboardType.Default;
@@ -41,8 +44,10 @@ public class UIInput : MonoBehaviour
         get { return mValue; }
         set
         {
+            string before = mValue;
             mValue = Validate(value ?? "");
             UpdateLabel();
+            if (mValue != before) EventDelegate.Execute(onChange);
         }
     }
 
