@@ -44,7 +44,7 @@ namespace Tests.Gameplay
             return unit;
         }
 
-        static Zenmetor.ContractKiller3.Drone.Drone Enemy(string unitId)
+        internal static Zenmetor.ContractKiller3.Drone.Drone Enemy(string unitId)
         {
             var drone = Placed<Zenmetor.ContractKiller3.Drone.Drone>(unitId);
             drone.InitByRef(Env.play.reference.Get<DroneRef>(unitId), false);
@@ -59,7 +59,7 @@ namespace Tests.Gameplay
             return sequence;
         }
 
-        static void Kill(Unit unit)
+        internal static void Kill(Unit unit)
         {
             unit.destructible.ReceiveDamage(null, new DamageDescription(1000f, 1, 1, 1, false, false));
         }
