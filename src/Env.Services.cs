@@ -126,6 +126,7 @@ public static partial class Env
 		cgs.SendCmd_startSession(new Cmd_startSession.Request.Parameters(), response =>
 		{
 			AssignSession(response);
+			watchdog.UpdateWatchers(play.rules.gameState.WatchdogItems, serverTime.UtcNow);
 			dlc.StartGameAfterSoftRestart(OnGameStarted);
 		});
 	}
@@ -194,6 +195,7 @@ public static partial class Env
 	{
 		AssignSession(response);
 		StartGameServices();
+		watchdog.UpdateWatchers(play.rules.gameState.WatchdogItems, serverTime.UtcNow);
 		leaderboards.UpdateLeaderboards(response.activeLeaderboards);
 		StartTutorials();
 

@@ -51,7 +51,7 @@ namespace Tests.Play
         // A player past the main tutorial: its last step is set and the game saved, and the program
         // started again on that game, so the tutorial takes the player into no mission while a job
         // runs frames.
-        static void StartedPastTheTutorial()
+        internal static void StartedPastTheTutorial()
         {
             Started.Program();
             Env.play.SetTutorialStep(TutorialData.Step.Completed, true);
