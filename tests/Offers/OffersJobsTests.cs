@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using Services;
 using Tests.Social;
 using UnityEngine;
@@ -19,6 +21,57 @@ namespace Tests.Offers
 
         static PlayRules Rules { get { return Env.play.rules; } }
         static T Ref<T>(string id) where T : EntityRef { return Env.play.reference.Get<T>(id); }
+
+        static long Amount(string currency) { return Rules.GetCurrencyRules().GetCurrencyAmount(currency); }
+
+        // A mission is started and won, ended as its gameplay scene ends it.
+        static void WinMission(string id)
+        {
+            PrototypeGame.Mission = MissionDescriptor.CreatePVE(Ref<MissionRef>(id));
+            Env.play.StartMission(id);
+            Play.PlayJobsTests.EndInScene(() => Env.play.FinishMission(new MissionResult { win = true }));
+        }
+
+        // The buy button that a plate under this object made.
+        static StoreBuyButton BuyButton(Component plate)
+        {
+            return plate.GetComponentInChildren<StoreBuyButton>();
+        }
+
+        // Winning the mission that a limited-time offer names starts the offer for its hours; the
+        // landing screen's popup shows its two packs, once. The player buys one from its plate at
+        // its deal price, which closes the dialog and ends the offer, since that pack holds no
+        // weapon the player lacks any more.
+        [Fact]
+        public void AWonMissionStartsALimitedTimeOfferWhosePackIsBoughtFromItsDialog()
+        {
+            Play.PlayJobsTests.StartedPastTheTutorial();
+            Assert.Null(Env.offers.GetActiveLimitedTimeOffer());
+            WinMission("Mission_003");
+            Assert.Equal("lto_mission_003", Env.offers.GetActiveLimitedTimeOffer().id);
+            TimeSpan left;
+            Assert.True(Env.offers.HasActualLimitedTimeOffer(out left));
+            Assert.InRange(left.TotalHours, 47.9, 48);
+
+            Env.offers.TryShowLimitedTimeOfferPopup();
+            Env.offers.TryShowLimitedTimeOfferPopup();
+            var dialog = Assert.Single(Resources.FindObjectsOfTypeAll<LimitedTimeOfferDialog>());
+            var plates = dialog.GetComponentsInChildren<ItemPackContentPlate>();
+            Assert.Equal(new[] { "pack_starter", "pack_arsenal" }, plates.Select(p => (string)p.Item.id));
+            Assert.Single(plates[1].GetComponentsInChildren<ItemPackContentWeaponPlate>());
+            Assert.Single(plates[1].GetComponentsInChildren<ItemPackContentCountablePlate>());
+            Assert.Equal("20", BuyButton(plates[1]).CurrencyAmountLabel.nonLocalizedText);
+
+            long hc = Amount("hc");
+            Frames.RunUntil(() => false, 1);
+            BuyButton(plates[1]).OnButtonClicked();
+            Frames.RunUntil(() => dialog == null, 100);
+            Assert.True(dialog == null);
+            Assert.Single(Resources.FindObjectsOfTypeAll<StoryDialog>()).OnContinue();
+            Assert.True(Rules.gameState.Inventory.HasWeapon("weapon_rifle"));
+            Assert.Equal(hc - 20, Amount("hc"));
+            Assert.Null(Env.offers.GetActiveLimitedTimeOffer());
+        }
 
         // A weapon upgrade with a timer on its store row is bought from the upgrade screen: it is
         // watched for that time and in force once it is over, also when the program was started

@@ -28,7 +28,7 @@ namespace Tests.Play
 
         // A mission ends as its gameplay scene ends it: the scene's controller holds the objective
         // that the finish and its result dialog read (scenes are not written, so it is made here).
-        static void EndInScene(Action finish)
+        internal static void EndInScene(Action finish)
         {
             var scene = new GameObject("gameplay");
             typeof(GameplayController).GetField("_objectiveController", BindingFlags.NonPublic | BindingFlags.Instance)
