@@ -126,6 +126,7 @@ public static partial class Env
 		cgs.SendCmd_startSession(new Cmd_startSession.Request.Parameters(), response =>
 		{
 			AssignSession(response);
+			watchdog.UpdateWatchers(play.rules.gameState.WatchdogItems, serverTime.UtcNow);
 			dlc.StartGameAfterSoftRestart(OnGameStarted);
 		});
 	}
@@ -194,6 +195,7 @@ public static partial class Env
 	{
 		AssignSession(response);
 		StartGameServices();
+		watchdog.UpdateWatchers(play.rules.gameState.WatchdogItems, serverTime.UtcNow);
 		leaderboards.UpdateLeaderboards(response.activeLeaderboards);
 		StartTutorials();
 
@@ -255,6 +257,7 @@ public static partial class Env
 		fb = new FacebookService(new Zenmetor.Facebook.FacebookAdapter());
 		_services.Add(fb);
 		fb.StartUp();
+		fb.Init();
 		serverPushes = StartupService<ServerPushes>();
 		clan.AssignPlayRules(play.rules);
 		voiceover = StartupService<Voiceover>();
@@ -301,6 +304,7 @@ public static partial class Env
 	{
 		flags.Set(EnvFlags.GameStarted);
 		Debug.Log("Env: game started");
+		deepLinking.StartProcessing();
 		// A running main tutorial resumes from its saved step, whose code loads the mission or menu.
 		if (tutorial != null) tutorial.Continue(); else LevelLoader.LoadMenu();
 	}

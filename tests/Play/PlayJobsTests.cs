@@ -28,7 +28,7 @@ namespace Tests.Play
 
         // A mission ends as its gameplay scene ends it: the scene's controller holds the objective
         // that the finish and its result dialog read (scenes are not written, so it is made here).
-        static void EndInScene(Action finish)
+        internal static void EndInScene(Action finish)
         {
             var scene = new GameObject("gameplay");
             typeof(GameplayController).GetField("_objectiveController", BindingFlags.NonPublic | BindingFlags.Instance)
@@ -51,7 +51,7 @@ namespace Tests.Play
         // A player past the main tutorial: its last step is set and the game saved, and the program
         // started again on that game, so the tutorial takes the player into no mission while a job
         // runs frames.
-        static void StartedPastTheTutorial()
+        internal static void StartedPastTheTutorial()
         {
             Started.Program();
             Env.play.SetTutorialStep(TutorialData.Step.Completed, true);
