@@ -85,8 +85,11 @@ namespace Tests.Modes
 
         static void TapNext<T>() where T : ModalDialogContent
         {
-            UnityEngine.Object.FindObjectOfType<T>().SendMessage("OnNextTapped");
-            Frames.RunUntil(() => Resources.FindObjectsOfTypeAll<T>().Length == 0, 100);
+            T[] open = Resources.FindObjectsOfTypeAll<T>();
+            T dialog = open[open.Length - 1]; // the one just opened
+            dialog.SendMessage("OnNextTapped");
+            Frames.RunUntil(() => dialog == null, 100);
+            Assert.True(dialog == null);
         }
 
         // The player dies; the gameplay finishes the run with the mission's result, and the player
