@@ -1,9 +1,11 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
+using Services;
 using Tests.Social;
 using UnityEngine;
 using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
 
 namespace Tests
 {
@@ -30,6 +32,17 @@ namespace Tests
             EnvComponent.Create();
             Frames.RunUntil(() => false, 1);
             Frames.RunUntil(() => Env.flags.Has(EnvFlags.GameStarted), 3000);
+        }
+
+        // A player past the main tutorial: its last step is set and the game saved, and the program
+        // started again on that game, so the tutorial takes the player into no mission while a job
+        // runs frames.
+        public static void PastTheTutorial()
+        {
+            Program();
+            Env.play.SetTutorialStep(TutorialData.Step.Completed, true);
+            ((CGSOffline)Env.cgs).SaveOfflineGame();
+            Program(newGame: false);
         }
 
         public static void Stop()

@@ -48,15 +48,9 @@ namespace Tests.Play
             Assert.Null(UnityEngine.Object.FindObjectOfType<T>());
         }
 
-        // A player past the main tutorial: its last step is set and the game saved, and the program
-        // started again on that game, so the tutorial takes the player into no mission while a job
-        // runs frames.
         static void StartedPastTheTutorial()
         {
-            Started.Program();
-            Env.play.SetTutorialStep(TutorialData.Step.Completed, true);
-            ((CGSOffline)Env.cgs).SaveOfflineGame();
-            Started.Program(newGame: false);
+            Started.PastTheTutorial();
         }
 
         // Each kind of store item is bought as its store plate buys it: the price is taken and the

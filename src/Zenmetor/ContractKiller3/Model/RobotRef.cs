@@ -21,8 +21,8 @@ namespace Zenmetor.ContractKiller3.Model
             base.CacheReference(iReference);
             robotEvolves = iReference.GetAll<RobotEvolveRef>().FindAll(e => e.robot_id == id);
             robotEvolves.Sort((a, b) => a.level.CompareTo(b.level));
-            maxLevel = robotEvolves.Count;
-            maxPower = maxLevel == 0 ? 0 : robotEvolves[maxLevel - 1].power;
+            maxLevel = robotEvolves.Count - 1;
+            maxPower = maxLevel < 0 ? 0 : robotEvolves[maxLevel].power;
         }
     }
 }

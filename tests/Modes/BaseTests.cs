@@ -1,0 +1,90 @@
+using System;
+using Tests.Social;
+using UnityEngine;
+using Xunit;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Model;
+
+namespace Tests.Modes
+{
+    // The base's upgrades, bought as its upgrade screen buys them (the screen's buy button asks
+    // Env.play to try the buy, and its buy hands on to the base's descriptor).
+    public class BaseTests : IDisposable
+    {
+        public void Dispose()
+        {
+            Started.Stop();
+        }
+
+        static CurrencyRules Currencies { get { return Env.play.rules.GetCurrencyRules(); } }
+
+        static void BuyUpgrade(BaseDescriptor baseInfo, string upgradeId, long price)
+        {
+            var upgrade = Env.play.reference.Get<BaseUpgradeRef>(upgradeId);
+            bool done = false;
+            Env.play.TryToBuy(upgrade, baseInfo.Ref as EntityRef, baseInfo.GetStoreItemForUpgrade(upgrade), "sc", price, true,
+                (item, currency, paid, conversion) => baseInfo.Buy(upgrade, item, currency, paid, conversion, () => done = true));
+            Frames.RunUntil(() => done, 100);
+        }
+
+        static float CollectSupplyOfAnHour()
+        {
+            Env.play.rules.gameState.PlayerData.LastTimeOfCollectSupply = DateTime.UtcNow.AddHours(-1);
+            float collected = -1;
+            Env.play.CollectSupply(count => collected = count);
+            Frames.RunUntil(() => collected >= 0, 100);
+            return collected;
+        }
+
+        // The vault cap upgrade raises the cap that the upgrade screen and its completion dialog
+        // show, 500 to 600, and the one the rules fill the vault to: the supply of an hour fills
+        // it up to 600, and once it is full the next hour's supply is not taken.
+        [Fact]
+        public void TheVaultCapUpgradeRaisesTheCapTheRulesApply()
+        {
+            Started.PastTheTutorial();
+            BaseDescriptor baseInfo = Env.play.GetEquippedBaseDescriptor();
+            Assert.Equal(500, baseInfo.vault_cap);
+            BuyUpgrade(baseInfo, "base_vault_cap_1", 100);
+            Assert.Equal(600, baseInfo.vault_cap);
+            Assert.Equal(600, Env.play.GetEquippedBaseDescriptor().vault_cap);
+            var row = UnityEngine.Object.FindObjectOfType<UpgradeCompletedWideDialog>().Grid.GetComponentsInChildren<LabelLocalization>();
+            Assert.Equal(new[] { "Vault capacity", "500", "600" }, Array.ConvertAll(row, label => label.nonLocalizedText));
+
+            Currencies.AddCurrency("tc", 595);
+            Assert.Equal(5, CollectSupplyOfAnHour());
+            Assert.Equal(600, Currencies.GetCurrencyAmount("tc"));
+            Assert.Equal(0, CollectSupplyOfAnHour());
+            Assert.Equal(600, Currencies.GetCurrencyAmount("tc"));
+        }
+
+        // The base's name shows its tier's. Its tier-up is locked on the upgrade screen until the
+        // tier's upgrade is bought; bought then, it raises the tier (and the name and the vault cap
+        // with it), and the base moves to a room set of the next group.
+        [Fact]
+        public void TheBaseTiersUpWithItsRoomSet()
+        {
+            Started.PastTheTutorial();
+            var inventory = Env.play.rules.gameState.Inventory;
+            BaseDescriptor baseInfo = Env.play.GetEquippedBaseDescriptor();
+            Assert.Equal("Hideout", baseInfo.GetLocalizedName());
+            Assert.Equal("room_set_01", inventory.GetBaseRoomSet());
+            Assert.True(Env.play.rules.IsUpgradeLocked("base_set_01", "base_tier_up_1"));
+
+            long sc = Currencies.GetCurrencyAmount("sc");
+            BuyUpgrade(baseInfo, "base_vault_cap_1", 100);
+            Assert.False(Env.play.rules.IsUpgradeLocked("base_set_01", "base_tier_up_1"));
+            Assert.Equal("room_set_01", inventory.GetBaseRoomSet());
+            BuyUpgrade(baseInfo, "base_tier_up_1", 300);
+            Assert.Equal(sc - 100 - 300, Currencies.GetCurrencyAmount("sc"));
+            baseInfo = Env.play.GetEquippedBaseDescriptor();
+            Assert.Equal(2, baseInfo.Tier);
+            Assert.Equal(2, Env.play.rules.reference.GetBaseTier(inventory));
+            Assert.Equal("Stronghold", baseInfo.GetLocalizedName());
+            Assert.Equal(1100, baseInfo.vault_cap);
+            Assert.Equal(1100, Env.play.rules.GetInitEconomyBaseParameter(UpgradeType.base_parameter_vault_cap));
+            Assert.Equal("room_set_02", inventory.GetBaseRoomSet());
+        }
+    }
+}
