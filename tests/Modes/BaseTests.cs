@@ -9,7 +9,7 @@ using Zenmetor.ContractKiller3.Model;
 namespace Tests.Modes
 {
     // The base's upgrades, bought as its upgrade screen buys them (the screen's buy button asks
-    // Env.play to try the buy, and its buy hands on to the base's descriptor).
+    // Env.play to try the buy; its buy hands on to the base's descriptor, then reloads the base).
     public class BaseTests : IDisposable
     {
         public void Dispose()
@@ -24,7 +24,11 @@ namespace Tests.Modes
             var upgrade = Env.play.reference.Get<BaseUpgradeRef>(upgradeId);
             bool done = false;
             Env.play.TryToBuy(upgrade, baseInfo.Ref as EntityRef, baseInfo.GetStoreItemForUpgrade(upgrade), "sc", price, true,
-                (item, currency, paid, conversion) => baseInfo.Buy(upgrade, item, currency, paid, conversion, () => done = true));
+                (item, currency, paid, conversion) => baseInfo.Buy(upgrade, item, currency, paid, conversion, () =>
+                {
+                    Env.supplyCollector.UpdateBaseDescriptor();
+                    done = true;
+                }));
             Frames.RunUntil(() => done, 100);
         }
 
@@ -43,7 +47,7 @@ namespace Tests.Modes
         [Fact]
         public void TheVaultCapUpgradeRaisesTheCapTheRulesApply()
         {
-            Started.PastTheTutorial();
+            Play.PlayJobsTests.StartedPastTheTutorial();
             BaseDescriptor baseInfo = Env.play.GetEquippedBaseDescriptor();
             Assert.Equal(500, baseInfo.vault_cap);
             BuyUpgrade(baseInfo, "base_vault_cap_1", 100);
@@ -59,16 +63,17 @@ namespace Tests.Modes
             Assert.Equal(600, Currencies.GetCurrencyAmount("tc"));
         }
 
-        // The base's name shows its tier's. Its tier-up is locked on the upgrade screen until the
-        // tier's upgrade is bought; bought then, it raises the tier (and the name and the vault cap
-        // with it), and the base moves to a room set of the next group.
+        // The landing screen shows the base's name, its tier's. The tier-up is locked on the upgrade
+        // screen until the tier's upgrade is bought; bought then, it raises the tier (the name and
+        // the vault cap with it), and the base moves to a room set of the next group.
         [Fact]
         public void TheBaseTiersUpWithItsRoomSet()
         {
-            Started.PastTheTutorial();
+            Menus.MenuScreensTests.StartedPastTheTutorial();
+            var landing = (LandingScreen)Menus.MenuScreensTests.MenuScene().GetCurrentScreen();
             var inventory = Env.play.rules.gameState.Inventory;
             BaseDescriptor baseInfo = Env.play.GetEquippedBaseDescriptor();
-            Assert.Equal("Hideout", baseInfo.GetLocalizedName());
+            Assert.Equal("Hideout", landing.BaseNameLabel.nonLocalizedText);
             Assert.Equal("room_set_01", inventory.GetBaseRoomSet());
             Assert.True(Env.play.rules.IsUpgradeLocked("base_set_01", "base_tier_up_1"));
 
@@ -81,7 +86,7 @@ namespace Tests.Modes
             baseInfo = Env.play.GetEquippedBaseDescriptor();
             Assert.Equal(2, baseInfo.Tier);
             Assert.Equal(2, Env.play.rules.reference.GetBaseTier(inventory));
-            Assert.Equal("Stronghold", baseInfo.GetLocalizedName());
+            Assert.Equal("Stronghold", landing.BaseNameLabel.nonLocalizedText);
             Assert.Equal(1100, baseInfo.vault_cap);
             Assert.Equal(1100, Env.play.rules.GetInitEconomyBaseParameter(UpgradeType.base_parameter_vault_cap));
             Assert.Equal("room_set_02", inventory.GetBaseRoomSet());

@@ -22,15 +22,22 @@ namespace Tests.Modes
 
         static void Tap(Component button) { button.gameObject.SendMessage("OnClick"); }
 
+        // The base screen's robots plate opens the robot slots screen.
+        static RobotSlotsScreen OpenRobotSlots(ScreensManager menu)
+        {
+            menu.SwitchTo<RobotSlotsScreen>(s => s.Init());
+            Frames.RunUntil(() => menu.GetCurrentScreen() is RobotSlotsScreen && menu.IsSwitchEnabled);
+            return (RobotSlotsScreen)menu.GetCurrentScreen();
+        }
+
         // The robot box, paid with a robotoken (the robot tutorial's gift), drops two copies of the
-        // robot. On the robot slots screen (made from its prefab as ScreensManager makes a screen,
-        // and opened as the base's screen opens it) the robot is first put in the slot that the
+        // robot. On the robot slots screen the robot is first put in the slot that the
         // second mission opens, which is refused, then in the open slot. Its store page evolves it
         // with its second copy, and the screen opened again shows the evolved robot's power.
         [Fact]
         public void ARobotIsBoughtPutInASlotEvolvedAndCounted()
         {
-            Started.PastTheTutorial();
+            Menus.MenuScreensTests.StartedPastTheTutorial();
             var inventory = Env.play.rules.gameState.Inventory;
             Env.play.rules.GetCurrencyRules().AddCurrency("robotokens", 1);
             List<KeyValuePair<string, Action>> won = null;
@@ -40,9 +47,8 @@ namespace Tests.Modes
             Assert.Equal(0, Amount("robotokens"));
             Assert.Equal(2, inventory.GetRobotCount("robot_guardian"));
 
-            var screen = (RobotSlotsScreen)UIElement.CreateNGUI<BaseScreen>(
-                "GUI/Menu/Prefabs/Screens/" + typeof(RobotSlotsScreen).Name, new GameObject("GUI").transform);
-            screen.Init();
+            ScreensManager menu = Menus.MenuScreensTests.MenuScene();
+            RobotSlotsScreen screen = OpenRobotSlots(menu);
             Assert.NotNull(screen.transform.FindChild("StoreButton").GetComponent<UIWidget>()); // the robot tutorial points at it
             Assert.False(screen.powerBlock.activeSelf);
             RobotSlotPlate open = screen.GetPlateOfSlot((InternedString)"robot_slot_1"), locked = screen.GetPlateOfSlot((InternedString)"robot_slot_2");
@@ -59,16 +65,17 @@ namespace Tests.Modes
             Assert.Equal(RobotSlotPlate.Status.Equipped, open.status);
             Assert.Equal("100", screen.currentPower.nonLocalizedText);
 
+            long sc = Amount("sc");
             var page = new RobotStoreInfoProvider();
             page.Init(Env.play.reference.Get<StoreItemRef>("store_robot_guardian"));
             Assert.Equal(1, page.GetPartsCount());
             page.Upgrade("sc");
             Assert.Equal(1, inventory.GetRobotLevel("robot_guardian"));
             Assert.Equal(1, inventory.GetRobotCount("robot_guardian"));
-            Assert.Equal(1000 - 200, Amount("sc"));
+            Assert.Equal(sc - 200, Amount("sc"));
             Assert.Equal(2, page.GetItemTier());
 
-            screen.Init();
+            Assert.Same(screen, OpenRobotSlots(menu));
             Assert.True(screen.powerBlock.activeSelf);
             Assert.Equal("150", screen.currentPower.nonLocalizedText);
         }
@@ -78,7 +85,7 @@ namespace Tests.Modes
         [Fact]
         public void TheRobotTutorialGivesARobotokenThatItsSpinSpends()
         {
-            Started.PastTheTutorial();
+            Play.PlayJobsTests.StartedPastTheTutorial();
             Env.play.SetMDUTutorialState(MDUTutorialState.GaveRoboToken);
             Assert.Equal(1, Amount("robotokens"));
 

@@ -28,7 +28,7 @@ namespace Tests.Play
 
         // A mission ends as its gameplay scene ends it: the scene's controller holds the objective
         // that the finish and its result dialog read (scenes are not written, so it is made here).
-        static void EndInScene(Action finish)
+        internal static void EndInScene(Action finish)
         {
             var scene = new GameObject("gameplay");
             typeof(GameplayController).GetField("_objectiveController", BindingFlags.NonPublic | BindingFlags.Instance)
@@ -48,9 +48,15 @@ namespace Tests.Play
             Assert.Null(UnityEngine.Object.FindObjectOfType<T>());
         }
 
-        static void StartedPastTheTutorial()
+        // A player past the main tutorial: its last step is set and the game saved, and the program
+        // started again on that game, so the tutorial takes the player into no mission while a job
+        // runs frames.
+        internal static void StartedPastTheTutorial()
         {
-            Started.PastTheTutorial();
+            Started.Program();
+            Env.play.SetTutorialStep(TutorialData.Step.Completed, true);
+            ((CGSOffline)Env.cgs).SaveOfflineGame();
+            Started.Program(newGame: false);
         }
 
         // Each kind of store item is bought as its store plate buys it: the price is taken and the
