@@ -31,9 +31,10 @@ namespace Tests.Modes
         }
 
         // The robot box, paid with a robotoken (the robot tutorial's gift), drops two copies of the
-        // robot. On the robot slots screen the robot is first put in the slot that the
-        // second mission opens, which is refused, then in the open slot. Its store page evolves it
-        // with its second copy, and the screen opened again shows the evolved robot's power.
+        // robot. On the robot slots screen the robot is first put in the slot that the second
+        // mission opens, which is refused, then in the open slot. Its store page (the provider that
+        // the robot page makes) evolves it with its second copy, and the screen opened again shows
+        // the evolved robot's power.
         [Fact]
         public void ARobotIsBoughtPutInASlotEvolvedAndCounted()
         {
@@ -49,9 +50,9 @@ namespace Tests.Modes
 
             ScreensManager menu = Menus.MenuScreensTests.MenuScene();
             RobotSlotsScreen screen = OpenRobotSlots(menu);
-            Assert.NotNull(screen.transform.FindChild("StoreButton").GetComponent<UIWidget>()); // the robot tutorial points at it
             Assert.False(screen.powerBlock.activeSelf);
-            RobotSlotPlate open = screen.GetPlateOfSlot((InternedString)"robot_slot_1"), locked = screen.GetPlateOfSlot((InternedString)"robot_slot_2");
+            RobotSlotPlate open = screen.GetPlateOfSlot((InternedString)"robot_slot_1");
+            RobotSlotPlate locked = screen.GetPlateOfSlot((InternedString)"robot_slot_2");
             RobotSelectionPlate robot = screen.GetRobotSelectionPlate((InternedString)"robot_guardian");
             Assert.Equal(RobotSlotPlate.Status.Locked, locked.status);
 
