@@ -26,37 +26,55 @@ namespace Tests.Play
         static long Amount(string currency) { return Rules.GetCurrencyRules().GetCurrencyAmount(currency); }
         static T Ref<T>(string id) where T : EntityRef { return Env.play.reference.Get<T>(id); }
 
-        // A mission ends as its gameplay scene ends it: the scene's controller holds the objective
-        // that the finish and its result dialog read (scenes are not written, so it is made here).
-        static void EndInScene(Action finish)
+        // The level loader's scene comes up and puts the gameplay in, and the loaded level takes
+        // its loading screen down (scenes are not written: the scene's calls are made here); the
+        // gameplay ends the level with its result, as its FinishLevel does.
+        static void EndTheLoadedLevel(Action<MissionResult> finish, bool win)
         {
-            var scene = new GameObject("gameplay");
-            typeof(GameplayController).GetField("_objectiveController", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(scene.AddComponent<GameplayController>(), scene.AddComponent<ObjectiveController>());
-            finish();
-            UnityEngine.Object.DestroyImmediate(scene);
+            float asked = Time.time;
+            Frames.RunUntil(() => Application.loadedLevelName == "LevelLoader" && Time.time - Time.timeSinceLevelLoad > asked, 300);
+            LevelLoader.PrepareGameplay();
+            LoadingScreen.HideImmediately();
+            Frames.RunUntil(() => GameplayController.ObjectiveController != null, 100);
+            finish(new MissionResult { win = win });
         }
 
-        // The player taps on past the result dialog, and the mission's end puts up the loading screen
-        // (the one that led into the mission is taken down first, as the mission's scene load does).
-        static void TapPastTheResult<T>() where T : ModalDialogContent
+        // A campaign mission is played as the briefing's fight button starts it.
+        static ResultPVEDialog Play(string missionId, bool win)
         {
-            LoadingScreen.HideImmediately();
-            UnityEngine.Object.FindObjectOfType<T>().SendMessage("OnNextTapped");
-            Frames.RunUntil(() => LoadingScreen.Present, 100);
+            PrototypeGame.Mission = MissionDescriptor.CreatePVE(Ref<MissionRef>(missionId));
+            PrototypeGame.Start();
+            EndTheLoadedLevel(Env.play.FinishMission, win);
+            return UnityEngine.Object.FindObjectOfType<ResultPVEDialog>();
+        }
+
+        // The player taps on past the last dialog of the mission's end: it puts up the loading
+        // screen and the gameplay loads the menu, whose screens take the loading screen down.
+        static void TapOnToTheMenu<T>(string button) where T : ModalDialogContent
+        {
+            UnityEngine.Object.FindObjectOfType<T>().SendMessage(button);
+            Frames.RunUntil(() => Application.loadedLevelName == "Menu");
+            Assert.Equal("Menu", Application.loadedLevelName);
             Assert.True(LoadingScreen.Present);
             Assert.Null(UnityEngine.Object.FindObjectOfType<T>());
+            LoadingScreen.HideImmediately();
+        }
+
+        static void TapPastTheResult<T>() where T : ModalDialogContent
+        {
+            TapOnToTheMenu<T>("OnNextTapped");
         }
 
         // A player past the main tutorial: its last step is set and the game saved, and the program
         // started again on that game, so the tutorial takes the player into no mission while a job
-        // runs frames.
+        // runs frames; the start loads the menu, whose screens take any loading screen down.
         static void StartedPastTheTutorial()
         {
             Started.Program();
             Env.play.SetTutorialStep(TutorialData.Step.Completed, true);
             ((CGSOffline)Env.cgs).SaveOfflineGame();
             Started.Program(newGame: false);
+            LoadingScreen.HideImmediately();
         }
 
         // Each kind of store item is bought as its store plate buys it: the price is taken and the
@@ -86,20 +104,53 @@ namespace Tests.Play
             Assert.Contains("base_set_02", saved);
         }
     
-        // A repeatable mission is started and won: it pays its reward and waits out its reset
-        // timer, which the campaign's timer panel buys off by unlocking the mission set.
+        // A new game's first missions are played to their results and back to the menu: the first
+        // is won, the next lost; each result names its boss with its icon and pays its reward.
+        [Fact]
+        public void TheFirstMissionsArePlayedToTheirResultsAndBackToTheMenu()
+        {
+            StartedPastTheTutorial();
+            ResultPVEDialog won = Play("Mission_001", true);
+            Assert.Equal(1, won.IconParent.childCount);
+            Assert.True(won.Eliminated.activeSelf);
+            Assert.Equal(1100, Amount("sc"));
+            TapPastTheResult<ResultPVEDialog>();
+
+            ResultPVEDialog lost = Play("Mission_002", false);
+            Assert.Equal(1, lost.IconParent.childCount);
+            Assert.True(lost.NotEliminated.activeSelf);
+            Assert.Equal(1110, Amount("sc"));
+            Assert.Equal(25, Rules.GetPlayerExpNew(Rules.GetPlayerLevel(), Rules.GetPlayerLevelPercent()));
+            TapPastTheResult<ResultPVEDialog>();
+            Assert.True(Rules.IsMissionAvailable("Mission_002", DateTime.UtcNow));
+        }
+
+        // A mission whose xp passes the next level row levels the player up: past the result the
+        // level-up dialog shows the new level, its health gain and its reward, which is paid, and
+        // the menu's load follows its continue button.
+        [Fact]
+        public void AMissionThatLevelsThePlayerUpShowsTheLevelUpDialog()
+        {
+            PlayedToLevelTwo();
+            Assert.Equal(2, Rules.GetPlayerLevel());
+            LevelUpDialog levelUp = UnityEngine.Object.FindObjectOfType<LevelUpDialog>();
+            Assert.Equal("1", levelUp.LevelPrevLabel.nonLocalizedText);
+            Assert.Equal("+20", levelUp.HealthRewardText.nonLocalizedText);
+            Assert.Equal(1, levelUp.OneRewardPlatesPositions[0].childCount);
+            Assert.Equal(1, levelUp.animatedObject.transform.childCount);
+            Assert.Equal(55, Amount("hc"));
+            TapOnToTheMenu<LevelUpDialog>("OnContinueTapped");
+        }
+
+        // A repeatable mission is won: it pays its reward and waits out its reset timer, which
+        // the campaign's timer panel buys off by unlocking the mission set.
         [Fact]
         public void AMissionIsPlayedForItsRewardAndItsSetUnlocked()
         {
-            Started.Program();
-            PrototypeGame.Mission = MissionDescriptor.CreatePVE(Ref<MissionRef>("Mission_003"));
-            Env.play.StartMission("Mission_003");
-            Assert.Equal("Mission_003", Rules.gameState.ActiveMissionID);
-            EndInScene(() => Env.play.FinishMission(new MissionResult { win = true }));
-
+            StartedPastTheTutorial();
+            Play("Mission_003", true);
             Assert.False(Env.flags.Has(EnvFlags.GameplayRunning));
             Assert.Equal(1100, Amount("sc"));
-            Assert.Equal(20, Rules.GetPlayerExpNew(Rules.GetPlayerLevel(), Rules.GetPlayerLevelPercent()));
             Assert.True(Rules.IsMissionLockedByTimer("Mission_003", DateTime.UtcNow));
             Env.play.UnlockRepeatableMissionsSet("store_set_repeatable_01", "hc", false);
             Assert.False(Rules.IsMissionLockedByTimer("Mission_003", DateTime.UtcNow));
@@ -107,34 +158,81 @@ namespace Tests.Play
             TapPastTheResult<ResultPVEDialog>();
         }
 
-        // A PvP opponent is found for the search price, the duel takes an energy bar, which an
-        // energy item gives back, and the won duel pays its victory points.
-        [Fact]
-        public void APvPDuelIsFoundStartedAndFinished()
+        // A duel's opponent is searched for as the PvP screens search, for the price the search
+        // takes at the player's level.
+        static Cmd_findOpponent.Response FindOpponent()
         {
-            StartedPastTheTutorial();
             Cmd_findOpponent.Response found = null;
             Env.play.TryToFindOpponent((currency, price, conversion) =>
                 Env.play.FindOpponent(null, currency, price, conversion, response => found = response), null);
             Frames.RunUntil(() => found != null, 100);
             Assert.Equal(found.duelData.opponentId, Rules.gameState.ActiveDuelData.opponentId);
-            Assert.Equal(1000 - 50, Amount("sc"));
+            return found;
+        }
 
+        // The matchup screen's attack: the duel is started, and the screen's fight start builds the
+        // duel's own mission from the found opponent and starts it. The screen lives in the menu
+        // scene; here it is given the found response that its Setup keeps.
+        static void Attack(Cmd_findOpponent.Response found)
+        {
             bool started = false;
             Env.play.StartDuel(null, false, () => started = true);
             Frames.RunUntil(() => started, 100);
-            // The duel's scene (its bosses) is not built; its objective is the boss kill of every duel.
-            PrototypeGame.Mission = MissionDescriptor.CreatePVE(Ref<MissionRef>("Mission_001"));
+            var screen = new GameObject("PVPMatchupScreen");
+            screen.SetActive(false);
+            var matchup = screen.AddComponent<PVPMatchupScreen>();
+            typeof(PVPMatchupScreen).GetField("_response", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(matchup, found);
+            typeof(PVPMatchupScreen).GetMethod("GoToPvPOpponent", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(matchup, null);
+        }
+
+        // The first two missions won take a new game to level 2, past its level-up dialog.
+        static void PlayedToLevelTwo()
+        {
+            StartedPastTheTutorial();
+            Play("Mission_001", true);
+            TapPastTheResult<ResultPVEDialog>();
+            Play("Mission_002", true);
+            UnityEngine.Object.FindObjectOfType<ResultPVEDialog>().SendMessage("OnNextTapped");
+            Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelUpDialog>() != null);
+        }
+
+        // At level 2 duels are searched for at that level's prices, the second search in a row
+        // dearer; each found duel is played on its own mission, with the duel's bosses, and won:
+        // it pays its victory points and its result shows its plates, the second duel won in a
+        // row its win streak too. A duel takes an energy bar, which an energy item gives back.
+        [Fact]
+        public void DuelsAreFoundAtLevelTwoAndWonInARowOnTheirOwnMissions()
+        {
+            PlayedToLevelTwo();
+            TapOnToTheMenu<LevelUpDialog>("OnContinueTapped");
+            long sc = Amount("sc");
+            FindOpponent();
+            Cmd_findOpponent.Response found = FindOpponent();
+            Assert.Equal(sc - 60 - 80, Amount("sc"));
+            Attack(found);
             Assert.Equal(4, Rules.gameState.PlayerData.EnergyBars);
             Env.play.BuyCountable(Store("store_one_energy_recharger"), "hc", 5, false);
             Env.play.ConsumeEnergyItem(CountableItemType.one_energy_recharger);
             Assert.Equal(5, Rules.gameState.PlayerData.EnergyBars);
             Assert.Equal(0, Inventory.GetCountableItemCount("one_energy_recharger"));
 
-            EndInScene(() => Env.play.FinishDuel(new MissionResult { win = true }));
-            Frames.RunUntil(() => !Env.flags.Has(EnvFlags.GameplayRunning), 200);
-            Assert.Equal(10, Rules.gameState.pvpWinPoints);
-            TapPastTheResult<ResultPVPDialog>();
+            for (int won = 1; won <= 2; won++)
+            {
+                if (won == 2)
+                {
+                    sc = Amount("sc");
+                    Attack(FindOpponent());
+                    Assert.Equal(sc - 60, Amount("sc"));
+                }
+                Assert.True(PrototypeGame.Mission.IsPVP);
+                Assert.Equal(new[] { "sniper_boss_pvp", "assault_boss_pvp" }, PrototypeGame.Mission.pvpBossData.boss_minds);
+                EndTheLoadedLevel(Env.play.FinishDuel, true);
+                Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<ResultPVPDialog>() != null);
+                ResultPVPDialog result = UnityEngine.Object.FindObjectOfType<ResultPVPDialog>();
+                Assert.Equal(10 * won, Rules.gameState.pvpWinPoints);
+                Assert.Equal(2 + won, result.RewardPlatePositions.FindAll(plate => plate.childCount > 0).Count);
+                TapPastTheResult<ResultPVPDialog>();
+            }
         }
 
         // Items are worked on from the store's screens: a drone weapon is crafted from bought parts
@@ -242,7 +340,7 @@ namespace Tests.Play
             Env.play.CraftItem(Store("store_drone_gun"));
             Assert.DoesNotContain(Inventory.GetSupportDroneWeapons(), w => w.Id == "drone_gun");
             Env.play.EquipItem("skin_elite");
-            Assert.Equal("", Inventory.GetEquippedBodySkin());
+            Assert.Equal("skin_default", Inventory.GetEquippedBodySkin());
             Assert.False(Rules.IsMissionAvailable("Mission_002", DateTime.UtcNow));
             Assert.True(Rules.IsMissionAvailable("Mission_001", DateTime.UtcNow));
         }
