@@ -235,28 +235,35 @@ namespace Tests.Play
             }
         }
 
-        // Items are worked on from the store's screens: a drone weapon is crafted from bought parts
-        // and equipped, a second one is fused into it; traps won from a mystery box are evolved.
+        // Items are worked on from the store's screens: the support drone and a drone weapon are
+        // crafted from bought parts, a rocket is bought, and both weapons go into the drone's
+        // slots as the drone store's equip button puts them; a second rocket is fused into the
+        // equipped one. Armor is equipped, and traps won from a mystery box are evolved.
         [Fact]
         public void ItemsAreCraftedEquippedFusedWonAndEvolved()
         {
             StartedPastTheTutorial();
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < 5; i++)
                 Env.play.BuyCountable(Store("store_part_drone_gun"), "hc", 5, false);
+            Env.play.CraftItem(Store("store_support_drone_1"));
             Env.play.CraftItem(Store("store_drone_gun"));
             Assert.Equal(0, Inventory.GetCountableItemCount("part_drone_gun"));
-            Assert.Contains(Inventory.GetSupportDroneWeapons(), w => w.Id == "drone_gun");
-
-            Env.play.BuyArmor(Store("store_armor_light"), "sc", 300, false);
-            Env.play.EquipItem("armor_light");
-            Assert.Equal("armor_light", Inventory.GetEquippedArmor().Id);
+            Assert.True(Inventory.HasSupportDrone("Support_drone_1"));
+            Env.play.BuyWeapon(Store("store_drone_rocket"), "hc", 30, false);
+            foreach (var weapon in Inventory.GetSupportDroneWeapons())
+                if (Env.store.CanItemBeEquipped(weapon.Id, weapon.Inventory_index))
+                    Env.play.EquipItem(weapon.Id, weapon.Inventory_index);
+            Assert.Equal(new[] { "drone_gun", "drone_rocket" }, Rules.GetEquippedSupportDroneWeaponsData().ConvertAll(w => w.Id));
 
             Env.play.BuyWeapon(Store("store_drone_rocket"), "hc", 30, false);
-            Env.play.BuyWeapon(Store("store_drone_rocket"), "hc", 30, false);
-            var rocket = Inventory.GetSupportDroneWeapons().Find(w => w.Id == "drone_rocket");
+            var rocket = Rules.GetEquippedSupportDroneWeaponDataByType(DroneWeaponType.rocket_launcher);
             int fused = Env.play.FuseToItem(Ref<EntityRef>("drone_rocket"), rocket.Inventory_index,
                 new List<FuseItemData> { new FuseItemData { id = "drone_rocket", count = 1, inventoryIndex = rocket.Inventory_index } }, "sc", false);
             Assert.Equal(5, Inventory.GetSupportDroneWeaponXp(fused));
+            Assert.Equal(2, Rules.GetCurrentUpgradableLevel<SupportDroneWeaponLevelRef>(Ref<EntityRef>("drone_rocket"), fused).level);
+            Env.play.BuyArmor(Store("store_armor_light"), "sc", 300, false);
+            Env.play.EquipItem("armor_light");
+            Assert.Equal("armor_light", Inventory.GetEquippedArmor().Id);
 
             List<KeyValuePair<string, Action>> rewards = null;
             Env.play.BuyAndOpenMysteryBox(Store("box_traps"), "hc", 10, false, won => rewards = won);
