@@ -40,7 +40,7 @@ namespace Tests.Play
         }
 
         // A campaign mission is played as the briefing's fight button starts it.
-        static ResultPVEDialog Play(string missionId, bool win)
+        internal static ResultPVEDialog Play(string missionId, bool win)
         {
             PrototypeGame.Mission = MissionDescriptor.CreatePVE(Ref<MissionRef>(missionId));
             PrototypeGame.Start();
@@ -68,7 +68,7 @@ namespace Tests.Play
         // A player past the main tutorial: its last step is set and the game saved, and the program
         // started again on that game, so the tutorial takes the player into no mission while a job
         // runs frames; the start loads the menu, whose screens take any loading screen down.
-        static void StartedPastTheTutorial()
+        internal static void StartedPastTheTutorial()
         {
             Started.Program();
             Env.play.SetTutorialStep(TutorialData.Step.Completed, true);
