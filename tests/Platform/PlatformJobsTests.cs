@@ -43,7 +43,7 @@ namespace Tests.Platform
             Started.Program();
             var reference = Env.play.reference;
             Env.play.BuyWeapon(reference.Get<StoreItemRef>("store_weapon_rifle"), "sc", 200, false);
-            Env.play.BuyWeapon(reference.Get<StoreItemRef>("store_weapon_sniper"), "sc", 200, false);
+            Env.play.BuyWeapon(reference.Get<StoreItemRef>("store_weapon_sniper"), "sc", 300, false);
             var rifle = Env.player.GetWeapon("weapon_rifle");
             Assert.Equal(20, rifle.damage_value);
 
