@@ -1,5 +1,6 @@
 using System;
 using Tests.Social;
+using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
@@ -19,16 +20,16 @@ namespace Tests.Modes
 
         static StoreItemRef Store(string id) { return Env.play.reference.Get<StoreItemRef>(id); }
 
-        // An elite mission is won: its result is the elite one, and the win is found again on the
-        // next start. The tutorial's weapon evolves once the upgrade of its tier is bought, not before.
+        static EliteModeTutorialState TutorialState { get { return Rules.gameState.EliteModeTutorialState; } }
+
+        // An elite mission is won: its result is the elite one, and the win is found again on the next
+        // start. The tutorial's weapon evolves once the upgrade of its tier is bought, not before.
         [Fact]
         public void AnEliteMissionIsWonAndSavedAndAWeaponEvolved()
         {
-            StartedPastTheTutorial();
-            EndlessModeTests.Play(Env.play.reference.Get<MissionRef>("IntroEMT"));
-            Scene();
-            Env.play.FinishMission(new MissionResult { win = true });
-            Leave<ResultPVEDialog>();
+            Play.PlayJobsTests.StartedPastTheTutorial();
+            var result = Play.PlayJobsTests.Play("IntroEMT", true);
+            OnToTheMenu(result, result.OnNextTapped);
             Started.Program(newGame: false);
             Assert.True(Rules.IsMissionCompleted("IntroEMT"));
 

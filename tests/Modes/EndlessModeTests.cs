@@ -1,6 +1,5 @@
 using System;
-using System.Reflection;
-using Services;
+using Tests.Play;
 using Tests.Social;
 using UnityEngine;
 using Xunit;
@@ -13,7 +12,7 @@ using static Tests.Gameplay.ObjectiveSuccessTests;
 namespace Tests.Modes
 {
     // The endless mode on the started program, through the calls that its campaign side panel and
-    // the gameplay scene make.
+    // the gameplay make.
     public class EndlessModeTests : IDisposable
     {
         public void Dispose()
@@ -24,52 +23,21 @@ namespace Tests.Modes
         internal static PlayRules Rules { get { return Env.play.rules; } }
         static long Amount(string currency) { return Rules.GetCurrencyRules().GetCurrencyAmount(currency); }
 
-        // A player past the main tutorial: its last step is saved and the program started again on it.
-        internal static void StartedPastTheTutorial()
+        // The side panel's play starts the endless mission with the ticket chosen; the level loader's
+        // scene comes up and puts the gameplay in, whose controller makes the run's endless controller,
+        // and the loaded level takes its loading screen down (scenes are not written: the scene's calls
+        // are made here).
+        static EndlessModeController Play(MissionRef mission, TicketRef ticket = null)
         {
-            Started.Program();
-            Env.play.SetTutorialStep(TutorialData.Step.Completed, true);
-            ((CGSOffline)Env.cgs).SaveOfflineGame();
-            Started.Program(newGame: false);
-        }
-
-        // A mission is started from the menu (whose load ends by taking down its loading screen) as its
-        // panel starts it; its level loads, and the loading screen that led into it is taken down, as
-        // the mission's scene does.
-        internal static void Play(MissionRef mission, TicketRef ticket = null)
-        {
-            LoadingScreen.HideImmediately();
             PrototypeGame.Mission = MissionDescriptor.CreatePVE(mission);
             PrototypeGame.Mission.ticket = ticket;
-            float started = Time.time;
+            float asked = Time.time;
             PrototypeGame.Start();
-            Frames.RunUntil(() => Time.time - Time.timeSinceLevelLoad > started, 200);
-            Assert.True(Time.time - Time.timeSinceLevelLoad > started);
+            Frames.RunUntil(() => Application.loadedLevelName == "LevelLoader" && Time.time - Time.timeSinceLevelLoad > asked, 300);
+            LevelLoader.PrepareGameplay();
             LoadingScreen.HideImmediately();
-        }
-
-        // The gameplay scene's root as its controller loads it (the scene is not written, so its
-        // controller never starts, and what it makes for the mission is made here as it makes it).
-        internal static GameplayController Scene(EndlessModeController endless = null)
-        {
-            var controller = new GameObject("gameplay").AddComponent<GameplayController>();
-            controller.enabled = false;
-            Set(controller, "_objectiveController", controller.gameObject.AddComponent<ObjectiveController>());
-            if (endless != null) Set(controller, "_endlessModeController", endless);
-            return controller;
-        }
-
-        static void Set(GameplayController controller, string field, object value)
-        {
-            typeof(GameplayController).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(controller, value);
-        }
-
-        static EndlessModeController EndlessScene()
-        {
-            var endless = new EndlessModeController();
-            endless.SetLastHighScore(Rules.gameState.endlessModeHiScore);
-            Scene(endless);
-            return endless;
+            Frames.RunUntil(() => GameplayController.Present && GameplayController.EndlessModeController != null, 100);
+            return GameplayController.EndlessModeController;
         }
 
         static void KillEnemies(int count)
@@ -83,32 +51,36 @@ namespace Tests.Modes
             GameMessenger.Get<MessageCheckPointTriggered>().Send();
         }
 
-        static void TapNext<T>() where T : ModalDialogContent
+        // The player taps on past the checkpoint's result that the run opened.
+        static void TapNext()
         {
-            T[] open = Resources.FindObjectsOfTypeAll<T>();
-            T dialog = open[open.Length - 1]; // the one just opened
-            dialog.SendMessage("OnNextTapped");
+            ResultCheckpointDialog[] open = Resources.FindObjectsOfTypeAll<ResultCheckpointDialog>();
+            var dialog = open[open.Length - 1];
+            dialog.OnNextTapped();
             Frames.RunUntil(() => dialog == null, 100);
             Assert.True(dialog == null);
         }
 
-        // The player dies; the gameplay finishes the run with the mission's result, and the player
-        // leaves the result for the menu's load.
+        // The player taps on past the last dialog of the mission's end, and the gameplay loads the
+        // menu, whose screens take the loading screen down.
+        internal static void OnToTheMenu(ModalDialogContent dialog, Action tap)
+        {
+            tap();
+            Frames.RunUntil(() => Application.loadedLevelName == "Menu");
+            Assert.Equal("Menu", Application.loadedLevelName);
+            Assert.True(dialog == null);
+            LoadingScreen.HideImmediately();
+        }
+
+        // The player dies and the gameplay finishes the run with the mission's result, as its
+        // FinishLevel does; the player leaves the result for the menu.
         static void DieAndLeave(EndlessModeController run)
         {
             GameMessenger.Get<MessagePlayer>().Send(MessagePlayer.Type.Died);
             run.FinishMission(GameplayController.CurrentMissionResult);
             Assert.Equal(ObjectiveResult.PlayerDied, GameplayController.ObjectiveController.Objective.Result);
-            Leave<ResultCheckpointDialog>();
-        }
-
-        // The result's next puts up the loading screen of the menu's load, which clears the scene.
-        internal static void Leave<T>() where T : ModalDialogContent
-        {
-            TapNext<T>();
-            Assert.True(LoadingScreen.Present);
-            UnityEngine.Object.DestroyImmediate(UnityEngine.Object.FindObjectOfType<GameplayController>().gameObject);
-            LoadingScreen.HideImmediately();
+            ResultCheckpointDialog[] open = Resources.FindObjectsOfTypeAll<ResultCheckpointDialog>();
+            OnToTheMenu(open[open.Length - 1], TapNext);
         }
 
         // The landing's redirect finds the endless mission once the mission before it is won. A first
@@ -119,13 +91,11 @@ namespace Tests.Modes
         [Fact]
         public void AnEndlessRunReachesItsCheckpointAndTheNextStartsWithItsTicket()
         {
-            StartedPastTheTutorial();
+            PlayJobsTests.StartedPastTheTutorial();
             Env.play.BuyWeapon(Env.play.reference.Get<StoreItemRef>("store_weapon_rifle"), "sc", 200, false);
             Assert.Null(StoreUtils.GetEndlessMissionFromChapter());
-            Play(Env.play.reference.Get<MissionRef>("Mission_003"));
-            Scene();
-            Env.play.FinishMission(new MissionResult { win = true });
-            Leave<ResultPVEDialog>();
+            var result = PlayJobsTests.Play("Mission_003", true);
+            OnToTheMenu(result, result.OnNextTapped);
             MissionRef mission = StoreUtils.GetEndlessMissionFromChapter();
             Assert.Equal("Mission_endless", (string)mission.id);
             TicketRef ticket = Rules.GetEndlessModeRules().GetModeRef().tickets[0];
@@ -134,8 +104,7 @@ namespace Tests.Modes
             Assert.False(plate.buyButton.activeSelf);
 
             long tc = Amount("tc");
-            Play(mission);
-            var run = EndlessScene();
+            var run = Play(mission);
             KillEnemies(3);
             Assert.Equal(10 + 12 + 14, run.Score);
             Assert.Equal(2, run.Combo);
@@ -145,14 +114,13 @@ namespace Tests.Modes
             FloorCleared();
             Assert.Equal(120, Rules.gameState.endlessModeHiScore);
             Assert.Equal(tc + 50, Amount("tc"));
-            TapNext<ResultCheckpointDialog>();
+            TapNext();
             Assert.Equal(6, run.Floor);
             DieAndLeave(run);
 
             plate.Init(Rules.gameState.endlessModeHiScorePerFloor);
             Assert.True(plate.buyButton.activeSelf);
-            Play(mission, ticket);
-            run = EndlessScene();
+            run = Play(mission, ticket);
             Assert.Equal(6, run.Floor);
             Assert.Equal(120, run.Score);
             Assert.Equal(tc + 50 - 20 + 50, Amount("tc"));
