@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using Tests.Social;
 using UnityEngine;
@@ -26,6 +27,7 @@ namespace Tests
         {
             Stop();
             if (newGame && Directory.Exists(data)) Directory.Delete(data, true);
+            if (newGame) typeof(PlayerPrefs).GetField("_store", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null); // read again from the emptied folder
             Directory.CreateDirectory(data);
             EnvComponent.Create();
             Frames.RunUntil(() => false, 1);

@@ -22,14 +22,29 @@ namespace Tests.Modes
 
         static EliteModeTutorialState TutorialState { get { return Rules.gameState.EliteModeTutorialState; } }
 
+        // The elite tutorial starts on the menu once the mission it waits for is won: not on the menu
+        // before, nor while the popup that the win brings up (an offer) is open, but once it is closed.
         // An elite mission is won: its result is the elite one, and the win is found again on the next
         // start. The tutorial's weapon evolves once the upgrade of its tier is bought, not before.
         [Fact]
-        public void AnEliteMissionIsWonAndSavedAndAWeaponEvolved()
+        public void TheEliteTutorialStartsAnEliteMissionIsWonAndSavedAndAWeaponEvolved()
         {
-            Play.PlayJobsTests.StartedPastTheTutorial();
-            var result = Play.PlayJobsTests.Play("IntroEMT", true);
-            OnToTheMenu(result, result.OnNextTapped);
+            Menus.MenuScreensTests.StartedPastTheTutorial();
+            Menus.MenuScreensTests.MenuScene();
+            Frames.RunUntil(() => false, 10);
+            Assert.Equal(EliteModeTutorialState.NotStarted, TutorialState);
+            Win("Mission_003");
+            Menus.MenuScreensTests.MenuScene();
+            var popups = Resources.FindObjectsOfTypeAll<ModalDialogContent>();
+            Assert.NotEmpty(popups);
+            Frames.RunUntil(() => false, 10);
+            Assert.Equal(EliteModeTutorialState.NotStarted, TutorialState);
+            foreach (var popup in popups) popup.Destroy();
+            Frames.RunUntil(() => TutorialState != EliteModeTutorialState.NotStarted, 100);
+            Assert.Equal(EliteModeTutorialState.RequiredMissionsCompleted, TutorialState);
+            Assert.True(Env.eliteModeTutorial.Executing);
+
+            Win("IntroEMT");
             Started.Program(newGame: false);
             Assert.True(Rules.IsMissionCompleted("IntroEMT"));
 
@@ -45,7 +60,7 @@ namespace Tests.Modes
             Frames.RunUntil(() => Rules.IsWeaponEvolved("weapon_rifle"), 100);
             Assert.True(Rules.IsWeaponEvolved("weapon_rifle"));
             Assert.Equal(2, InventoryUtils.GetWeaponEvolutionTier(Env.play.reference, Rules.gameState.Inventory.GetUpgrades("weapon_rifle")));
-            Assert.Equal(1100 - 200 - 100 - 300, Rules.GetCurrencyRules().GetCurrencyAmount("sc"));
+            Assert.Equal(1000 - 100 + 100 + 100 - 200 - 100 - 300, Rules.GetCurrencyRules().GetCurrencyAmount("sc"));
         }
     }
 }

@@ -63,13 +63,20 @@ namespace Tests.Modes
 
         // The player taps on past the last dialog of the mission's end, and the gameplay loads the
         // menu, whose screens take the loading screen down.
-        internal static void OnToTheMenu(ModalDialogContent dialog, Action tap)
+        static void OnToTheMenu(ModalDialogContent dialog, Action tap)
         {
             tap();
             Frames.RunUntil(() => Application.loadedLevelName == "Menu");
             Assert.Equal("Menu", Application.loadedLevelName);
             Assert.True(dialog == null);
             LoadingScreen.HideImmediately();
+        }
+
+        // A mission is won as the briefing's fight button plays it, and its result left for the menu.
+        internal static void Win(string missionId)
+        {
+            var result = PlayJobsTests.Play(missionId, true);
+            OnToTheMenu(result, result.OnNextTapped);
         }
 
         // The player dies and the gameplay finishes the run with the mission's result, as its
@@ -94,8 +101,7 @@ namespace Tests.Modes
             PlayJobsTests.StartedPastTheTutorial();
             Env.play.BuyWeapon(Env.play.reference.Get<StoreItemRef>("store_weapon_rifle"), "sc", 200, false);
             Assert.Null(StoreUtils.GetEndlessMissionFromChapter());
-            var result = PlayJobsTests.Play("Mission_003", true);
-            OnToTheMenu(result, result.OnNextTapped);
+            Win("Mission_003");
             MissionRef mission = StoreUtils.GetEndlessMissionFromChapter();
             Assert.Equal("Mission_endless", (string)mission.id);
             TicketRef ticket = Rules.GetEndlessModeRules().GetModeRef().tickets[0];
