@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Tests.Gameplay;
+using UnityEngine;
+using Xunit;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Model;
+using Zenmetor.Destructible;
+
+namespace Tests.Play
+{
+    public class WeaponDamageTests : System.IDisposable
+    {
+        public void Dispose()
+        {
+            Started.Stop();
+        }
+
+        // The sniper (50 damage, one bullet a shot), made as the player's weapon controller makes it
+        // and held by the player, hits a 100-health boss: the first hit leaves him half his health,
+        // the second kills him. Raycasts hit nothing here, so each hit is handed to the weapon as its
+        // shot's raycast hands it on; the shot starts from the player's camera.
+        [Fact]
+        public void TheSniperKillsABossOfTwiceItsDamageWithTheSecondHit()
+        {
+            Started.Program();
+            var player = ObjectiveSuccessTests.PlayerOn(ObjectiveSuccessTests.GameplayOn("Mission_001"));
+            var sniper = WeaponConfigurator.CreatePlayerWeaponInstance(
+                new PlayerWeaponDescriptor(Env.play.reference.Get<PlayerWeaponRef>("weapon_sniper"), new List<WeaponUpgradeRef>()), player);
+            new GameObject("camera").AddComponent<Camera>().tag = "MainCamera";
+            var boss = ObjectiveSuccessTests.Enemy("drone_boss");
+            Hitable body = boss.gameObject.AddComponent<Hitable>();
+            MethodInfo hit = typeof(PlayerWeapon).GetMethod("Damage", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            hit.Invoke(sniper, new object[] { body, 10f, Vector3.zero });
+            Assert.Equal(50f, boss.destructible.hp);
+            Assert.True(boss.destructible.enabled);
+            hit.Invoke(sniper, new object[] { body, 10f, Vector3.zero });
+            Assert.Equal(0f, boss.destructible.hp);
+            Assert.False(boss.destructible.enabled);
+        }
+    }
+}
