@@ -24,10 +24,12 @@ namespace Tests.Offers
 
         static long Amount(string currency) { return Rules.GetCurrencyRules().GetCurrencyAmount(currency); }
 
-        // A mission is started from its fight button and won, as its gameplay ends it.
+        // A mission is started from its fight button and won, as its gameplay ends it, and the
+        // player taps past its result, back to the menu.
         static void WinMission(string id)
         {
             Play.PlayJobsTests.Play(id, true);
+            Play.PlayJobsTests.TapPastTheResult<ResultPVEDialog>();
         }
 
         // The buy button that a plate under this object made.

@@ -60,7 +60,7 @@ namespace Tests.Play
             LoadingScreen.HideImmediately();
         }
 
-        static void TapPastTheResult<T>() where T : ModalDialogContent
+        internal static void TapPastTheResult<T>() where T : ModalDialogContent
         {
             TapOnToTheMenu<T>("OnNextTapped");
         }
