@@ -35,18 +35,22 @@ namespace Tests.Social
                 Env.play.rules.GetPlayerLevel(), string.Empty, playerId);
         }
 
-        // On the started program, in a new clan, its chat room is joined through Env.chat as ChatPresenter
-        // joins it; a message sent there is read back once, with its sender.
+        // On the started program, a player in a new clan has the menu's chat join his clan's room
+        // (ChatPresenter); a message typed in the clan tab and sent with its send button reaches
+        // the room once, with its sender.
         [Fact]
         public void ClanChatIsSentAndRead()
         {
-            Started.Program();
+            Play.PlayJobsTests.StartedPastTheTutorial();
             Cmd_createClan.Status? created = null;
             CreateClan("Owls", s => created = s);
             Frames.RunUntil(() => created != null);
-
             ChatChannel clanChat = Joined(Env.clan.rules.GetClanChannelName());
-            clanChat.SendMessage(Message(clanChat, "hoot \"all\"", Telbeto.Instance.playerInfo.playerId));
+
+            ChatPresenter chat = Menus.MenuScreensTests.MenuScene().GetComponentInChildren<ChatPresenter>();
+            Frames.RunUntil(() => chat.IsJoinedToClanChannel());
+            chat.ChatView.Clan.Input.value = "hoot \"all\"";
+            chat.ChatView.Clan.OnSend();
             Frames.RunUntil(() => clanChat.GetMessages().Any(), 60);
             Frames.RunUntil(() => false, 30);
 

@@ -64,6 +64,40 @@ namespace Tests.Social
             Leave();
         }
 
+        // A player in a clan opens its overview from the clan page's info button: it shows the
+        // clan's name, its level from the clan level rows, his own leave button and, once loaded,
+        // its members (the offline server gives a new clan four). The contribution page prices clan xp in each currency and refuses more
+        // than the day's limit.
+        [Fact]
+        public void AClanMemberSeesHisClansOverviewAndWhatAContributionTakes()
+        {
+            Started.Program();
+            Cmd_createClan.Status? created = null;
+            Env.clan.CreateClan("Hawks", "the sky", string.Empty, ClanState.JoinType.AnyoneCanJoin, 2, 0, s => created = s);
+            Frames.RunUntil(() => created != null);
+            var page = new UnityEngine.GameObject("ClanOverviewInClanPage");
+            page.SetActive(false);
+            page.AddComponent<ClanOverviewInClanPageContent>().OnInfoButton();
+
+            var overview = UnityEngine.Object.FindObjectOfType<ClanOverviewDialog>();
+            Frames.RunUntil(() => overview.UIGrid.transform.childCount > 0);
+            Assert.Equal("Hawks", overview.ClanName.nonLocalizedText);
+            Assert.Equal("1", overview.ClanLevel.nonLocalizedText);
+            Assert.True(overview.LeaveButton.gameObject.activeSelf);
+            Assert.False(overview.JoinButton.gameObject.activeSelf);
+            Assert.Equal(4, overview.UIGrid.transform.childCount);
+            Assert.Equal("4", overview.MembersCount.nonLocalizedText);
+            Assert.False(overview.Loading.activeSelf);
+            overview.Destroy();
+            UnityEngine.Object.DestroyImmediate(page);
+
+            Assert.Equal(200, Env.clan.rules.GetCurrentContributionDailyLimit());
+            Assert.Equal(100, Env.clan.rules.CalculateCurrencyFromClanXP("sc", 50));
+            Assert.Equal(5, Env.clan.rules.CalculateCurrencyFromClanXP("hc", 50));
+            Assert.Equal(ContributionResult.ResultType.Ok, Env.clan.rules.GetCurrencyContributionAvailability("sc", 200));
+            Assert.Equal(ContributionResult.ResultType.ExceedsDailyLimit, Env.clan.rules.GetCurrencyContributionAvailability("sc", 250));
+        }
+
         static (IEnumerable<ClanState> clans, long total) Search(string name, int pageIndex)
         {
             (IEnumerable<ClanState> clans, long total)? found = null;

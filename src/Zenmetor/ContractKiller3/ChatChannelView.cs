@@ -40,11 +40,14 @@ namespace Zenmetor.ContractKiller3 {
         }
 
         /// <summary>
-        /// Shows the view; a channel that can be refreshed is asked for its newest messages.
+        /// Shows the view; coming into sight, a channel that can be refreshed is asked for its
+        /// newest messages (a view already shown, as the clan tab when its player joins a clan
+        /// before the channel is joined, asks nothing).
         /// </summary>
         public void Show () {
+            bool hidden = !gameObject.activeSelf;
             gameObject.SetActive(true);
-            if (CanBeRefreshed())
+            if (hidden && CanBeRefreshed())
                 LangUtils.InvokeEvent(OnRefresh);
         }
 
