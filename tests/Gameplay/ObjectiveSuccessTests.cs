@@ -44,7 +44,7 @@ namespace Tests.Gameplay
             return unit;
         }
 
-        static Zenmetor.ContractKiller3.Drone.Drone Enemy(string unitId)
+        internal static Zenmetor.ContractKiller3.Drone.Drone Enemy(string unitId)
         {
             var drone = Placed<Zenmetor.ContractKiller3.Drone.Drone>(unitId);
             drone.InitByRef(Env.play.reference.Get<DroneRef>(unitId), false);

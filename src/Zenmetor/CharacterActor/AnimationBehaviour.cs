@@ -50,9 +50,12 @@ namespace Zenmetor.CharacterActor
 		private readonly Stack<float> _speeds = new Stack<float>();
 		private readonly Dictionary<int, Watch> _watches = new Dictionary<int, Watch>();
 
-		public override void Init(Actor.Actor actor)
+		/// <summary>
+		/// The character's Animator and spine are known from the unit's Awake on: its loader slows
+		/// the Animator and mounts weapons on the spine before the unit is activated.
+		/// </summary>
+		public AnimationBehaviour(Component actor)
 		{
-			base.Init(actor);
 			animator = actor.GetComponentInChildren<Animator>();
 			foreach (var child in actor.GetComponentsInChildren<Transform>(true))
 			{
@@ -64,6 +67,11 @@ namespace Zenmetor.CharacterActor
 			}
 			if (spineTransform == null)
 				spineTransform = actor.transform;
+		}
+
+		public override void Init(Actor.Actor actor)
+		{
+			base.Init(actor);
 			_baseLayerTag = animator != null ? animator.GetCurrentAnimatorStateInfo(BASE_LAYER_INDEX).tagHash : 0;
 		}
 

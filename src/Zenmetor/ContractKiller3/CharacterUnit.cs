@@ -48,7 +48,7 @@ namespace Zenmetor.ContractKiller3
 		{
 			rootMotion = GetComponent<RootMotionBehaviour>() ?? gameObject.AddComponent<RootMotionBehaviour>();
 			motionBehaviour = new CharacterMotionBehaviour();
-			animationBehaviour = new AnimationBehaviour();
+			animationBehaviour = new AnimationBehaviour(this);
 			coveringBehaviour = new CoveringBehaviour();
 			crouchingBehaviour = CreateCrouchingBehaviour();
 			weaponBehaviour = CreateCharacterWeaponBehaviour();

@@ -674,9 +674,17 @@ namespace Zenmetor.ContractKiller3
 			}
 		}
 
+		/// <summary>
+		/// The final sequences (the win's, or the death's or other failure's) have all played when
+		/// Finished comes: the gameplay is over and the level finishes. That is told on the next
+		/// frame, since Finished can come while the objective's result is still being told and
+		/// this controller may not have had it yet (listeners are told in no fixed order).
+		/// </summary>
 		public void OnFinalSequence(MessageFinalSequence.Type messageType)
 		{
 			isGameplayActive = false;
+			if (messageType == MessageFinalSequence.Type.Finished)
+				DelayedCall.ExecuteOnNextFrame(() => GameMessenger.Get<MessageGame>().Send(MessageGame.Type.GameplayFinished));
 		}
 
 		public void OnClearAfterCutscene()

@@ -106,6 +106,9 @@ namespace Zenmetor.ContractKiller3
 					}
 				}
 			}
+			// With none in the scene there is nothing to play, and the final sequence state ends at once.
+			if (FinalSequences.Count == 0)
+				FinalSequences = null;
 		}
 
 		public void OnPlayer(MessagePlayer.Type messageType)

@@ -8,13 +8,25 @@ namespace UnityEngine
     public sealed class Animation : Behaviour, IEnumerable
     {
         readonly List<AnimationState> m_States = new List<AnimationState>();
+        // The clips it is given (in a prefab); each has its state under the clip's name from the first use on.
+        [SerializeField] AnimationClip[] m_Animations;
+
+        List<AnimationState> States
+        {
+            get
+            {
+                foreach (AnimationClip given in m_Animations ?? new AnimationClip[0]) AddClip(given, given.name);
+                m_Animations = null;
+                return m_States;
+            }
+        }
 
         public AnimationClip clip { get; set; }
         public bool isPlaying { get { return false; } }
 
         public AnimationState this[string name]
         {
-            get { return m_States.Find(s => s.name == name); }
+            get { return States.Find(s => s.name == name); }
         }
 
         public AnimationClip GetClip(string name)
@@ -46,6 +58,6 @@ namespace UnityEngine
         public void Stop(string name) { }
         public void Sample() { }
 
-        public IEnumerator GetEnumerator() { return m_States.GetEnumerator(); }
+        public IEnumerator GetEnumerator() { return States.GetEnumerator(); }
     }
 }

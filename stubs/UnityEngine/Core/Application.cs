@@ -8,8 +8,8 @@ namespace UnityEngine
     public static class Application
     {
         static string _dataFolder;
-        static string _pendingLevel;
-        static bool _pendingAdditive;
+        // The levels asked for during the frame, in order, each with whether it is added to the scene.
+        static readonly Queue<KeyValuePair<string, bool>> _pending = new Queue<KeyValuePair<string, bool>>();
         // The levels by their build index; the player names the first.
         internal static readonly List<string> levels = new List<string>();
         // Fills a level that is loaded: set by the player, which knows what each scene holds.
@@ -72,17 +72,19 @@ namespace UnityEngine
 
         static void Load(string name, bool additive)
         {
-            _pendingLevel = name;
-            _pendingAdditive = additive;
+            _pending.Enqueue(new KeyValuePair<string, bool>(name, additive));
         }
 
-        // A level asked for during the frame is loaded at its end.
+        // The levels asked for during the frame are loaded at its end, in the order they were asked for.
         internal static void LoadPending()
         {
-            if (_pendingLevel == null) return;
-            string name = _pendingLevel;
-            _pendingLevel = null;
-            if (!_pendingAdditive)
+            while (_pending.Count > 0) LoadNext(_pending.Dequeue());
+        }
+
+        static void LoadNext(KeyValuePair<string, bool> level)
+        {
+            string name = level.Key;
+            if (!level.Value)
             {
                 Scene.Unload();
                 if (!levels.Contains(name)) levels.Add(name);

@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Tests.Social;
+using UnityEngine;
+using Xunit;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Model;
+using Zenmetor.Destructible;
+
+namespace Tests.Gameplay
+{
+    // A mission played on the started program: the level load runs from the mission's start, and the
+    // mission ends from its own gameplay (its objective's result, the final sequence, the gameplay's
+    // finish, the offline server's reward, the result dialog).
+    public class MissionEndTests : IDisposable
+    {
+        static readonly FieldInfo sceneLoader = typeof(Application).GetField("sceneLoader", BindingFlags.NonPublic | BindingFlags.Static);
+
+        readonly List<string> scenes = new List<string>();
+        readonly List<ResultPVEDialog> earlierDialogs = new List<ResultPVEDialog>();
+
+        // The menu's scene, which would take the loading screen down, is not written; a loader whose
+        // load stopped is let go.
+        public void Dispose()
+        {
+            sceneLoader.SetValue(null, null);
+            LoadingScreen.HideImmediately();
+            foreach (LevelLoader loader in Resources.FindObjectsOfTypeAll<LevelLoader>())
+                UnityEngine.Object.DestroyImmediate(loader.gameObject);
+            Started.Stop();
+        }
+
+        // The engine's scenes are not written: each level the load asks for is noted, and the loader's
+        // scene holds its LevelLoader; with rooms, the navigation scene holds the room's pivot and the
+        // room's scene the room, whose start node leads to its first cover.
+        void ScenesHold(bool rooms)
+        {
+            sceneLoader.SetValue(null, (Action<string>)(name =>
+            {
+                scenes.Add(name);
+                if (name == "LevelLoader") new GameObject(name).AddComponent<LevelLoader>();
+                if (!rooms) return;
+                if (name == "navmesh_01")
+                {
+                    NavigationPivot.Create("pivot_room_01", "room_01", Vector3.zero);
+                    Navigation.CreateObjectAndCollectPivots();
+                }
+                if (name == "room_01")
+                {
+                    var room = new GameObject(name).AddComponent<Room>();
+                    var start = new GameObject("start").AddComponent<PlayerNode>();
+                    var cover = new GameObject("cover").AddComponent<PlayerNode>();
+                    cover.Type = PlayerNode.NodeType.Other;
+                    start.transform.parent = cover.transform.parent = room.transform;
+                    UnitNode.Connect(start, cover);
+                }
+            }));
+        }
+
+        static long Amount(string currency) { return Env.play.rules.GetCurrencyRules().GetCurrencyAmount(currency); }
+
+        // A player past the tutorial buys a rifle and equips it, and starts the repeatable mission as
+        // the campaign's fight button does: the level loads and its gameplay starts.
+        PlayerUnit MissionStarted()
+        {
+            Play.PlayJobsTests.StartedPastTheTutorial();
+            Env.play.BuyWeapon(Env.play.reference.Get<StoreItemRef>("store_weapon_rifle"), "sc", 200, false);
+            Env.play.EquipItem("weapon_rifle");
+            ScenesHold(rooms: true);
+            // What earlier missions left up, the menu's scene (not written) would have taken down.
+            LoadingScreen.HideImmediately();
+            earlierDialogs.AddRange(Resources.FindObjectsOfTypeAll<ResultPVEDialog>());
+            PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_003"));
+            PrototypeGame.Start();
+            Frames.RunUntil(() => GameplayController.isGameplayActive, 600);
+            Assert.True(GameplayController.isGameplayActive);
+            Assert.Equal(new[] { "LevelLoader", "navmesh_01", "room_01", "HUD" }, scenes.GetRange(scenes.Count - 4, 4));
+            return GameplayController.PlayerController.Protagonist;
+        }
+
+        // A shot (from a weapon its holder owns) hits a unit, in cover or not.
+        static void Hit(Component unit, float damage, Unit shooter = null)
+        {
+            var weapon = new GameObject("weapon").AddComponent<Weapon>();
+            weapon.owner = shooter;
+            unit.GetComponent<Destructible>().ReceiveDamage(weapon, new DamageDescription(damage, 1, 1, 1, damage));
+        }
+
+        // The result dialog is up once the mission's end has gone through the offline server; the
+        // player taps past it, and the level finishes into the menu's scene.
+        void Ended()
+        {
+            Func<ResultPVEDialog> shown = () => Array.Find(Resources.FindObjectsOfTypeAll<ResultPVEDialog>(), d => !earlierDialogs.Contains(d));
+            Frames.RunUntil(() => shown() != null, 300);
+            Assert.False(Env.flags.Has(EnvFlags.GameplayRunning));
+            Assert.False(GameplayController.isGameplayActive);
+            shown().OnNextTapped();
+            Frames.RunUntil(() => scenes[scenes.Count - 1] == "Menu", 300);
+            Assert.Equal("Menu", scenes[scenes.Count - 1]);
+            Assert.Null(shown());
+            Assert.False(GameplayController.Present);
+        }
+
+        // The mission's boss is killed: a minion's death does not end it, the boss's wins it, and the
+        // win's reward is paid.
+        [Fact]
+        public void KillingTheBossWinsTheMission()
+        {
+            MissionStarted();
+            Hit(ObjectiveSuccessTests.Enemy("drone_minion"), 1000f);
+            Frames.RunUntil(() => false, 30);
+            Assert.True(GameplayController.isGameplayActive);
+            Hit(ObjectiveSuccessTests.Enemy("drone_boss"), 1000f);
+            Ended();
+            Assert.Equal(800 + 100, Amount("sc"));
+            Assert.True(Env.play.rules.IsMissionCompleted("Mission_003"));
+        }
+
+        // The player is shot: a wound does not end the mission, death loses it, and the loss's reward
+        // is paid.
+        [Fact]
+        public void ThePlayersDeathLosesTheMission()
+        {
+            var player = MissionStarted();
+            var enemy = ObjectiveSuccessTests.Enemy("drone_minion");
+            Hit(player, 1f, enemy);
+            Frames.RunUntil(() => false, 30);
+            Assert.True(GameplayController.isGameplayActive);
+            Hit(player, 100000f, enemy);
+            Ended();
+            Assert.Equal(800 + 10, Amount("sc"));
+            Assert.False(Env.play.rules.IsMissionCompleted("Mission_003"));
+        }
+
+        // On a new game the main tutorial starts its first mission from the program's start. The
+        // level load asks for the loader's, the navigation's and the room's scenes, and stops where it
+        // links the mission's rooms: with the room scenes empty, no room is there, and no gameplay starts.
+        [Fact]
+        public void TheTutorialsFirstMissionLoadsUntilItLinksItsRooms()
+        {
+            ScenesHold(rooms: false);
+            Started.Program();
+            Frames.RunUntil(() => scenes.Contains("room_01"), 300);
+            Frames.RunUntil(() => false, 30);
+            Assert.Equal("Mission_001", PrototypeGame.Mission.Ref.id);
+            Assert.Equal(new[] { "LevelLoader", "navmesh_01", "room_01" }, scenes);
+            Assert.Empty(Level.Instance.Rooms);
+            Assert.False(GameplayController.Present);
+        }
+    }
+}
