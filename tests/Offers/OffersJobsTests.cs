@@ -24,12 +24,10 @@ namespace Tests.Offers
 
         static long Amount(string currency) { return Rules.GetCurrencyRules().GetCurrencyAmount(currency); }
 
-        // A mission is started and won, ended as its gameplay scene ends it.
+        // A mission is started from its fight button and won, as its gameplay ends it.
         static void WinMission(string id)
         {
-            PrototypeGame.Mission = MissionDescriptor.CreatePVE(Ref<MissionRef>(id));
-            Env.play.StartMission(id);
-            Play.PlayJobsTests.EndInScene(() => Env.play.FinishMission(new MissionResult { win = true }));
+            Play.PlayJobsTests.Play(id, true);
         }
 
         // The buy button that a plate under this object made.
