@@ -7,6 +7,7 @@ using Xunit;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
+using Zenmetor.Localization;
 
 namespace Tests.Offers
 {
@@ -38,32 +39,36 @@ namespace Tests.Offers
             return plate.GetComponentInChildren<StoreBuyButton>();
         }
 
-        // Winning the mission that a limited-time offer names starts the offer for its hours; the
-        // landing screen's popup shows its two packs, once. The player buys one from its plate at
-        // its deal price, which closes the dialog and ends the offer, since that pack holds no
-        // weapon the player lacks any more.
+        // Winning the mission that a limited-time offer names starts the offer for its hours: the
+        // menu's landing screen pops its dialog with its two packs up, once, and its plate shows the
+        // time left. One pack is on a timed deal (a price patch of reference_override.xml): its plate
+        // shows the old and new price and the time the deal has left. The player buys that pack
+        // from its plate at its deal price, which closes the dialog and ends the offer, since the
+        // pack holds no weapon the player lacks any more.
         [Fact]
-        public void AWonMissionStartsALimitedTimeOfferWhosePackIsBoughtFromItsDialog()
+        public void AWonMissionStartsALimitedTimeOfferWhosePackIsBoughtAtItsTimedDealPrice()
         {
             Play.PlayJobsTests.StartedPastTheTutorial();
             Assert.Null(Env.offers.GetActiveLimitedTimeOffer());
             WinMission("Mission_003");
-            Assert.Equal("lto_mission_003", Env.offers.GetActiveLimitedTimeOffer().id);
-            TimeSpan left;
-            Assert.True(Env.offers.HasActualLimitedTimeOffer(out left));
-            Assert.InRange(left.TotalHours, 47.9, 48);
+            var landing = (LandingScreen)Menus.MenuScreensTests.MenuScene().GetCurrentScreen();
+            Env.offers.TryShowLimitedTimeOfferPopup(); // as the landing screen does on each return
 
-            Env.offers.TryShowLimitedTimeOfferPopup();
-            Env.offers.TryShowLimitedTimeOfferPopup();
             var dialog = Assert.Single(Resources.FindObjectsOfTypeAll<LimitedTimeOfferDialog>());
+            Assert.Equal("1d 23h", landing.LTOPlate.Label.nonLocalizedText); // 48 hours from the win
             var plates = dialog.GetComponentsInChildren<ItemPackContentPlate>();
             Assert.Equal(new[] { "pack_starter", "pack_arsenal" }, plates.Select(p => (string)p.Item.id));
             Assert.Single(plates[1].GetComponentsInChildren<ItemPackContentWeaponPlate>());
             Assert.Single(plates[1].GetComponentsInChildren<ItemPackContentCountablePlate>());
             Assert.Equal("20", BuyButton(plates[1]).CurrencyAmountLabel.nonLocalizedText);
+            Assert.Equal("30", BuyButton(plates[1]).OldCurrencyAmountLabel.nonLocalizedText);
+            Assert.False(BuyButton(plates[0]).Sale.activeSelf);
+            Frames.RunUntil(() => false, 1);
+            // The deal's time left, to the end of the price patch's timing, on the plate's badge.
+            var dealLeft = new DateTime(2050, 1, 1, 0, 0, 0, DateTimeKind.Utc) - DateTime.UtcNow;
+            Assert.StartsWith(dealLeft.Days + " ", plates[1].Badge.Timer.Label.nonLocalizedText);
 
             long hc = Amount("hc");
-            Frames.RunUntil(() => false, 1);
             BuyButton(plates[1]).OnButtonClicked();
             Frames.RunUntil(() => dialog == null, 100);
             Assert.True(dialog == null);
@@ -71,6 +76,34 @@ namespace Tests.Offers
             Assert.True(Rules.gameState.Inventory.HasWeapon("weapon_rifle"));
             Assert.Equal(hc - 20, Amount("hc"));
             Assert.Null(Env.offers.GetActiveLimitedTimeOffer());
+        }
+
+        // The store shows an item pack while it holds a weapon the player lacks, and sends the
+        // weapon's page to it; bought from the store, the pack gives each of its items, and then
+        // the store hides it.
+        [Fact]
+        public void AnItemPackIsShownWhileItHoldsAWeaponThePlayerLacks()
+        {
+            Started.Program();
+            var pack = Ref<ItemPackRef>("pack_starter");
+            var sniper = Ref<StoreItemRef>("store_weapon_sniper");
+            Func<StoreItemRef, bool> deals = item => item.Get_category_id() == "deals";
+            string text;
+            Action redirect;
+            Assert.Contains(pack, Env.play.GetStoreItemsInStore(deals));
+            Assert.True(StoreScreenContent.GetRedirectInfo(sniper, out text, out redirect));
+            Assert.Equal(Strings.GetString("LID_GO_TO_SPECIAL"), text);
+            Assert.Equal(pack, Env.play.GetItemPackWithContent(sniper));
+
+            long sc = Amount("sc"), hc = Amount("hc");
+            Env.play.TryToBuy(pack, "hc", 12);
+            Assert.True(Rules.gameState.Inventory.HasWeapon("weapon_sniper"));
+            Assert.Equal(1, Rules.gameState.Inventory.GetCountableItemCount("energy_small"));
+            Assert.Equal(sc + 500, Amount("sc"));
+            Assert.Equal(hc - 12, Amount("hc"));
+            Assert.DoesNotContain(pack, Env.play.GetStoreItemsInStore(deals));
+            Assert.Contains(Ref<ItemPackRef>("pack_arsenal"), Env.play.GetStoreItemsInStore(deals));
+            Assert.False(StoreScreenContent.GetRedirectInfo(sniper, out text, out redirect));
         }
 
         // A weapon upgrade with a timer on its store row is bought from the upgrade screen: it is
