@@ -25,12 +25,14 @@ namespace Tests.Offers
 
         static long Amount(string currency) { return Rules.GetCurrencyRules().GetCurrencyAmount(currency); }
 
-        // A mission is started and won, ended as its gameplay scene ends it.
+        // A mission is started and won, ended as its gameplay scene ends it, and the player taps on
+        // past its result.
         static void WinMission(string id)
         {
             PrototypeGame.Mission = MissionDescriptor.CreatePVE(Ref<MissionRef>(id));
             Env.play.StartMission(id);
             Play.PlayJobsTests.EndInScene(() => Env.play.FinishMission(new MissionResult { win = true }));
+            Play.PlayJobsTests.TapPastTheResult<ResultPVEDialog>();
         }
 
         // The buy button that a plate under this object made.
@@ -76,6 +78,30 @@ namespace Tests.Offers
             Assert.True(Rules.gameState.Inventory.HasWeapon("weapon_rifle"));
             Assert.Equal(hc - 20, Amount("hc"));
             Assert.Null(Env.offers.GetActiveLimitedTimeOffer());
+        }
+
+        // After a won contract the campaign screen offers the one-time offer that a row names for a
+        // win on that mission, not the one for a death; the player buys its item from the offer's
+        // plate, which closes the offer, and it is not offered again.
+        [Fact]
+        public void AWonContractOffersItsOneTimeOfferOnce()
+        {
+            Play.PlayJobsTests.StartedPastTheTutorial();
+            WinMission("Mission_003");
+            Env.play.TryToShowOneTimeOffer(); // as the campaign screen does when it shows again
+            var offer = Assert.Single(Resources.FindObjectsOfTypeAll<OneTimeOfferDialogItem>());
+            Assert.Equal(Strings.GetString("LID_MEDKIT"), offer.Name.nonLocalizedText);
+            Assert.Equal("0", offer.Amount.nonLocalizedText);
+
+            long sc = Amount("sc");
+            Frames.RunUntil(() => false, 1);
+            BuyButton(offer.Plate).OnButtonClicked();
+            Frames.RunUntil(() => offer == null, 100);
+            Assert.True(offer == null);
+            Assert.Equal(3, Rules.gameState.Inventory.GetCountableItemCount("medkit"));
+            Assert.Equal(sc - 50, Amount("sc"));
+            Env.play.TryToShowOneTimeOffer();
+            Assert.Empty(Resources.FindObjectsOfTypeAll<OneTimeOfferDialogItem>());
         }
 
         // The store shows an item pack while it holds a weapon the player lacks, and sends the

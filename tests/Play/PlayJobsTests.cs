@@ -39,7 +39,7 @@ namespace Tests.Play
 
         // The player taps on past the result dialog, and the mission's end puts up the loading screen
         // (the one that led into the mission is taken down first, as the mission's scene load does).
-        static void TapPastTheResult<T>() where T : ModalDialogContent
+        internal static void TapPastTheResult<T>() where T : ModalDialogContent
         {
             LoadingScreen.HideImmediately();
             UnityEngine.Object.FindObjectOfType<T>().SendMessage("OnNextTapped");
