@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Services;
 using Tests.Social;
@@ -130,6 +132,47 @@ namespace Tests.Offers
             Assert.DoesNotContain(pack, Env.play.GetStoreItemsInStore(deals));
             Assert.Contains(Ref<ItemPackRef>("pack_arsenal"), Env.play.GetStoreItemsInStore(deals));
             Assert.False(StoreScreenContent.GetRedirectInfo(sniper, out text, out redirect));
+        }
+
+        // The achievement progress that the sign-in services are handed while the action runs, as
+        // their wrapper logs it (nobody is signed in, so it goes no further).
+        static List<string> Reported(Action action)
+        {
+            const string prefix = "DDD: ASocial_Wrapper.UpdateAchievementProgress -> ";
+            var log = new StringWriter();
+            TextWriter output = Console.Out;
+            Console.SetOut(log);
+            try { action(); } finally { Console.SetOut(output); }
+            return log.ToString().Split('\n').Where(line => line.StartsWith(prefix) && !line.Contains("No data"))
+                .Select(line => line.Substring(prefix.Length).Trim()).ToList();
+        }
+
+        // The gameplay's finish hands a won duel, completed contracts and the killed last boss to
+        // the achievements service: it keeps the progress in the player's prefs and reports each
+        // achievement of those kinds at its share of the row's goal; a boss that no row names is
+        // not kept. The progress stays over a restart of the program.
+        [Fact]
+        public void AchievementsReportTheProgressKeptForThemOverARestart()
+        {
+            Started.Program();
+            List<string> reports = Reported(() =>
+            {
+                Env.achievements.Process(AchievementType.WinPVP);
+                Env.achievements.Process(AchievementType.CompleteContract);
+                Env.achievements.Process(AchievementType.KillBoss, "Mission_001");
+                Env.achievements.Process(AchievementType.CompleteContract);
+                Env.achievements.Process(AchievementType.KillBoss, "Mission_003");
+                Env.achievements.Flush();
+            });
+            Assert.Equal(new[] { "ACHIEVEMENT_DUELIST = 25%", "ACHIEVEMENT_CONTRACTOR = 100%", "ACHIEVEMENT_BOSS_HUNTER = 100%" }, reports);
+
+            Started.Program(newGame: false);
+            reports = Reported(() =>
+            {
+                Env.achievements.Process(AchievementType.WinPVP);
+                Env.achievements.Flush();
+            });
+            Assert.Equal(new[] { "ACHIEVEMENT_DUELIST = 50%" }, reports);
         }
 
         // A weapon upgrade with a timer on its store row is bought from the upgrade screen: it is

@@ -10,9 +10,10 @@ namespace Zenmetor.JSON
     /// <summary>
     /// Encodes objects to JSON text and decodes them back, handing the work on to Json.NET. As the
     /// engine serializes them, an object's public fields and properties and its private fields marked
-    /// [SerializeField] are written, under the name a [JsonProperty] gives. The namespace prefix that
-    /// the callers pass names where the decoded types live; the types are given by T here, so it is
-    /// not read.
+    /// [SerializeField] are written, under the name a [JsonProperty] gives. An object whose class is
+    /// not the one its field or list declares is written with its class, so that it is read back as
+    /// that class. The namespace prefix that the callers pass names where the decoded types live;
+    /// the types are written in full here, so it is not read.
     /// </summary>
     public static class JSONCodec
     {
@@ -55,6 +56,7 @@ namespace Zenmetor.JSON
             ContractResolver = new FieldsResolver(),
             ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
             ObjectCreationHandling = ObjectCreationHandling.Replace,
+            TypeNameHandling = TypeNameHandling.Auto,
         };
 
         public static string Encode(object data, bool useBest = false)
