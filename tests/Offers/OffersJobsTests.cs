@@ -27,13 +27,11 @@ namespace Tests.Offers
 
         static long Amount(string currency) { return Rules.GetCurrencyRules().GetCurrencyAmount(currency); }
 
-        // A mission is started and won, ended as its gameplay scene ends it, and the player taps on
-        // past its result.
+        // A mission is started from its fight button and won, as its gameplay ends it, and the
+        // player taps on past its result to the menu.
         static void WinMission(string id)
         {
-            PrototypeGame.Mission = MissionDescriptor.CreatePVE(Ref<MissionRef>(id));
-            Env.play.StartMission(id);
-            Play.PlayJobsTests.EndInScene(() => Env.play.FinishMission(new MissionResult { win = true }));
+            Play.PlayJobsTests.Play(id, true);
             Play.PlayJobsTests.TapPastTheResult<ResultPVEDialog>();
         }
 
