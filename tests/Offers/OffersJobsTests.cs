@@ -42,22 +42,23 @@ namespace Tests.Offers
         }
 
         // Winning the mission that a limited-time offer names starts the offer for its hours: the
-        // menu's landing screen pops its dialog with its two packs up, once, and its plate shows the
-        // time left. One pack is on a timed deal (a price patch of reference_override.xml): its plate
-        // shows the old and new price and the time the deal has left. The player buys that pack
-        // from its plate at its deal price, which closes the dialog and ends the offer, since the
-        // pack holds no weapon the player lacks any more.
+        // menu's landing screen pops its dialog up, once, with its two packs and the time left. One
+        // pack is on a timed deal (a price patch of reference_override.xml): its plate shows the old
+        // and new price and the time the deal has left. The player buys that pack from its plate at
+        // its deal price, which closes the dialog and ends the offer, since the pack holds no weapon
+        // the player lacks any more.
         [Fact]
         public void AWonMissionStartsALimitedTimeOfferWhosePackIsBoughtAtItsTimedDealPrice()
         {
             Play.PlayJobsTests.StartedPastTheTutorial();
             Assert.Null(Env.offers.GetActiveLimitedTimeOffer());
             WinMission("Mission_003");
-            var landing = (LandingScreen)Menus.MenuScreensTests.MenuScene().GetCurrentScreen();
+            Menus.MenuScreensTests.MenuScene();
             Env.offers.TryShowLimitedTimeOfferPopup(); // as the landing screen does on each return
 
             var dialog = Assert.Single(Resources.FindObjectsOfTypeAll<LimitedTimeOfferDialog>());
-            Assert.Equal("1d 23h", landing.LTOPlate.Label.nonLocalizedText); // 48 hours from the win
+            Frames.RunUntil(() => dialog.TimeLeft.nonLocalizedText != null, 30);
+            Assert.Equal("1d 23h left", dialog.TimeLeft.nonLocalizedText); // 48 hours from the win
             var plates = dialog.GetComponentsInChildren<ItemPackContentPlate>();
             Assert.Equal(new[] { "pack_starter", "pack_arsenal" }, plates.Select(p => (string)p.Item.id));
             Assert.Single(plates[1].GetComponentsInChildren<ItemPackContentWeaponPlate>());
@@ -130,6 +131,58 @@ namespace Tests.Offers
             Assert.DoesNotContain(pack, Env.play.GetStoreItemsInStore(deals));
             Assert.Contains(Ref<ItemPackRef>("pack_arsenal"), Env.play.GetStoreItemsInStore(deals));
             Assert.False(StoreScreenContent.GetRedirectInfo(sniper, out text, out redirect));
+        }
+
+        // The names on the drop plates of a drop dialog or table.
+        static IEnumerable<string> Shown(Component dialog)
+        {
+            return dialog.GetComponentsInChildren<DropItemPlate>().Select(plate => plate.NameLabel.nonLocalizedText);
+        }
+
+        // A won mission drops one item of each sub-group of the drop group its row names into the
+        // inventory, and past its result the drop dialog shows them.
+        [Fact]
+        public void AWonMissionDropsAnItemOfEachSubGroupOfItsDropGroup()
+        {
+            Play.PlayJobsTests.StartedPastTheTutorial();
+            Play.PlayJobsTests.Play("Mission_004", true).SendMessage("OnNextTapped");
+            Assert.Equal(3, Rules.gameState.Inventory.GetCountableItemCount("medkit"));
+            Assert.Equal(1, Rules.gameState.Inventory.GetCountableItemCount("energy_small"));
+            DropDialog drops = null;
+            Frames.RunUntil(() => (drops = UnityEngine.Object.FindObjectOfType<DropDialog>()) != null, 100);
+            Assert.Equal(new[] { Strings.GetString("LID_MEDKIT"), Strings.GetString("LID_ENERGY_SMALL") }, Shown(drops));
+            Play.PlayJobsTests.TapOnToTheMenu<DropDialog>("OnCloseTapped");
+        }
+
+        // A duel drops the group of the PvP drop row of the player's base tier: none at tier 1, so
+        // the PvP panel offers no drop table; once the base is upgraded to tier 2 the panel's drop
+        // table lists that tier's drops, and a won duel drops one of each of its sub-groups.
+        [Fact]
+        public void AWonDuelDropsTheGroupOfThePlayersBaseTier()
+        {
+            Play.PlayJobsTests.StartedPastTheTutorial();
+            Assert.Empty(Env.play.GetPossibleDropForDuel());
+            foreach (string upgrade in new[] { "base_vault_cap_1", "base_tier_up_1" })
+            {
+                Env.play.BuyBaseUpgrade(Ref<StoreItemRef>("store_" + upgrade), "sc", Ref<StoreItemRef>("store_" + upgrade).GetMainPrice(), false, null);
+                Frames.RunUntil(() => Rules.IsUpgradePurchaised("base_set_01", upgrade), 100);
+            }
+            Assert.Equal(2, Env.play.GetPossibleDropForDuel().Count());
+            PVPDropTableDialog table = PVPDropTableDialog.Create();
+            Assert.True(Assert.Single(table.GetComponentsInChildren<LootItemBaseTierPlate>()).MyBaseTier.activeSelf);
+            Assert.Equal(new[] { Strings.GetString("LID_WEAPON_SNIPER"), Strings.GetString("LID_MEDKIT") }, Shown(table));
+            table.Destroy();
+
+            Play.PlayJobsTests.Attack(Play.PlayJobsTests.FindOpponent());
+            Play.PlayJobsTests.EndTheLoadedLevel(Env.play.FinishDuel, true);
+            Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<ResultPVPDialog>() != null);
+            Assert.True(Rules.gameState.Inventory.HasWeapon("weapon_sniper"));
+            Assert.Equal(3, Rules.gameState.Inventory.GetCountableItemCount("medkit"));
+            UnityEngine.Object.FindObjectOfType<ResultPVPDialog>().SendMessage("OnNextTapped");
+            DropDialog drops = null;
+            Frames.RunUntil(() => (drops = UnityEngine.Object.FindObjectOfType<DropDialog>()) != null, 100);
+            Assert.Equal(new[] { Strings.GetString("LID_WEAPON_SNIPER"), Strings.GetString("LID_MEDKIT") }, Shown(drops));
+            Play.PlayJobsTests.TapOnToTheMenu<DropDialog>("OnCloseTapped");
         }
 
         // The achievement progress that the sign-in services are handed while the action runs, as

@@ -29,7 +29,7 @@ namespace Tests.Play
         // The level loader's scene comes up and puts the gameplay in, and the loaded level takes
         // its loading screen down (scenes are not written: the scene's calls are made here); the
         // gameplay ends the level with its result, as its FinishLevel does.
-        static void EndTheLoadedLevel(Action<MissionResult> finish, bool win)
+        internal static void EndTheLoadedLevel(Action<MissionResult> finish, bool win)
         {
             float asked = Time.time;
             Frames.RunUntil(() => Application.loadedLevelName == "LevelLoader" && Time.time - Time.timeSinceLevelLoad > asked, 300);
@@ -50,7 +50,7 @@ namespace Tests.Play
 
         // The player taps on past the last dialog of the mission's end: it puts up the loading
         // screen and the gameplay loads the menu, whose screens take the loading screen down.
-        static void TapOnToTheMenu<T>(string button) where T : ModalDialogContent
+        internal static void TapOnToTheMenu<T>(string button) where T : ModalDialogContent
         {
             UnityEngine.Object.FindObjectOfType<T>().SendMessage(button);
             Frames.RunUntil(() => Application.loadedLevelName == "Menu");
@@ -160,7 +160,7 @@ namespace Tests.Play
 
         // A duel's opponent is searched for as the PvP screens search, for the price the search
         // takes at the player's level.
-        static Cmd_findOpponent.Response FindOpponent()
+        internal static Cmd_findOpponent.Response FindOpponent()
         {
             Cmd_findOpponent.Response found = null;
             Env.play.TryToFindOpponent((currency, price, conversion) =>
@@ -173,7 +173,7 @@ namespace Tests.Play
         // The matchup screen's attack: the duel is started, and the screen's fight start builds the
         // duel's own mission from the found opponent and starts it. The screen lives in the menu
         // scene; here it is given the found response that its Setup keeps.
-        static void Attack(Cmd_findOpponent.Response found)
+        internal static void Attack(Cmd_findOpponent.Response found)
         {
             bool started = false;
             Env.play.StartDuel(null, false, () => started = true);
