@@ -1,0 +1,132 @@
+using System;
+using Tests.Play;
+using Tests.Social;
+using UnityEngine;
+using Xunit;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.EndlessMode;
+using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Model;
+using static Tests.Gameplay.ObjectiveSuccessTests;
+
+namespace Tests.Modes
+{
+    // The endless mode on the started program, through the calls that its campaign side panel and
+    // the gameplay make.
+    public class EndlessModeTests : IDisposable
+    {
+        public void Dispose()
+        {
+            Started.Stop();
+        }
+
+        internal static PlayRules Rules { get { return Env.play.rules; } }
+        static long Amount(string currency) { return Rules.GetCurrencyRules().GetCurrencyAmount(currency); }
+
+        // The side panel's play starts the endless mission with the ticket chosen; the level loader's
+        // scene comes up and puts the gameplay in, whose controller makes the run's endless controller,
+        // and the loaded level takes its loading screen down (scenes are not written: the scene's calls
+        // are made here).
+        static EndlessModeController Play(MissionRef mission, TicketRef ticket = null)
+        {
+            PrototypeGame.Mission = MissionDescriptor.CreatePVE(mission);
+            PrototypeGame.Mission.ticket = ticket;
+            float asked = Time.time;
+            PrototypeGame.Start();
+            Frames.RunUntil(() => Application.loadedLevelName == "LevelLoader" && Time.time - Time.timeSinceLevelLoad > asked, 300);
+            LevelLoader.PrepareGameplay();
+            LoadingScreen.HideImmediately();
+            Frames.RunUntil(() => GameplayController.Present && GameplayController.EndlessModeController != null, 100);
+            return GameplayController.EndlessModeController;
+        }
+
+        static void KillEnemies(int count)
+        {
+            for (int i = 0; i < count; i++) Kill(Enemy("drone_minion"));
+        }
+
+        // The scene's trigger at the floor's exit.
+        static void FloorCleared()
+        {
+            GameMessenger.Get<MessageCheckPointTriggered>().Send();
+        }
+
+        // The player taps on past the checkpoint's result that the run opened.
+        static void TapNext()
+        {
+            ResultCheckpointDialog[] open = Resources.FindObjectsOfTypeAll<ResultCheckpointDialog>();
+            var dialog = open[open.Length - 1];
+            dialog.OnNextTapped();
+            Frames.RunUntil(() => dialog == null, 100);
+            Assert.True(dialog == null);
+        }
+
+        // The player taps on past the last dialog of the mission's end, and the gameplay loads the
+        // menu, whose screens take the loading screen down.
+        internal static void OnToTheMenu(ModalDialogContent dialog, Action tap)
+        {
+            tap();
+            Frames.RunUntil(() => Application.loadedLevelName == "Menu");
+            Assert.Equal("Menu", Application.loadedLevelName);
+            Assert.True(dialog == null);
+            LoadingScreen.HideImmediately();
+        }
+
+        // The player dies and the gameplay finishes the run with the mission's result, as its
+        // FinishLevel does; the player leaves the result for the menu.
+        static void DieAndLeave(EndlessModeController run)
+        {
+            GameMessenger.Get<MessagePlayer>().Send(MessagePlayer.Type.Died);
+            run.FinishMission(GameplayController.CurrentMissionResult);
+            Assert.Equal(ObjectiveResult.PlayerDied, GameplayController.ObjectiveController.Objective.Result);
+            ResultCheckpointDialog[] open = Resources.FindObjectsOfTypeAll<ResultCheckpointDialog>();
+            OnToTheMenu(open[open.Length - 1], TapNext);
+        }
+
+        // The landing's redirect finds the endless mission once the mission before it is won. A first
+        // run from the bottom scores its kills and combos by floor, reaches the checkpoint of floor 5,
+        // which pays the score's reward, and ends in the player's death. The ticket of floor 5, not
+        // for sale before, is bought with that reward: the second run starts on floor 6 from the
+        // checkpoint's score.
+        [Fact]
+        public void AnEndlessRunReachesItsCheckpointAndTheNextStartsWithItsTicket()
+        {
+            PlayJobsTests.StartedPastTheTutorial();
+            Env.play.BuyWeapon(Env.play.reference.Get<StoreItemRef>("store_weapon_rifle"), "sc", 200, false);
+            Assert.Null(StoreUtils.GetEndlessMissionFromChapter());
+            var result = PlayJobsTests.Play("Mission_003", true);
+            OnToTheMenu(result, result.OnNextTapped);
+            MissionRef mission = StoreUtils.GetEndlessMissionFromChapter();
+            Assert.Equal("Mission_endless", (string)mission.id);
+            TicketRef ticket = Rules.GetEndlessModeRules().GetModeRef().tickets[0];
+            var plate = BuyTicketPlate.Create(ticket, BuyTicketPlate.Type.Gold, null);
+            plate.Init(Rules.gameState.endlessModeHiScorePerFloor);
+            Assert.False(plate.buyButton.activeSelf);
+
+            long tc = Amount("tc");
+            var run = Play(mission);
+            KillEnemies(3);
+            Assert.Equal(10 + 12 + 14, run.Score);
+            Assert.Equal(2, run.Combo);
+            for (int floor = 1; floor < 5; floor++) FloorCleared();
+            KillEnemies(3);
+            Assert.Equal(36 + 3 * 28, run.Score);
+            FloorCleared();
+            Assert.Equal(120, Rules.gameState.endlessModeHiScore);
+            Assert.Equal(tc + 50, Amount("tc"));
+            TapNext();
+            Assert.Equal(6, run.Floor);
+            DieAndLeave(run);
+
+            plate.Init(Rules.gameState.endlessModeHiScorePerFloor);
+            Assert.True(plate.buyButton.activeSelf);
+            run = Play(mission, ticket);
+            Assert.Equal(6, run.Floor);
+            Assert.Equal(120, run.Score);
+            Assert.Equal(tc + 50 - 20 + 50, Amount("tc"));
+            KillEnemies(1);
+            Assert.Equal(140, run.Score);
+            DieAndLeave(run);
+        }
+    }
+}
