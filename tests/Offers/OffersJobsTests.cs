@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Services;
 using Tests.Social;
@@ -7,6 +9,7 @@ using Xunit;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
+using Zenmetor.Localization;
 
 namespace Tests.Offers
 {
@@ -24,10 +27,12 @@ namespace Tests.Offers
 
         static long Amount(string currency) { return Rules.GetCurrencyRules().GetCurrencyAmount(currency); }
 
-        // A mission is started from its fight button and won, as its gameplay ends it.
+        // A mission is started from its fight button and won, as its gameplay ends it, and the
+        // player taps on past its result to the menu.
         static void WinMission(string id)
         {
             Play.PlayJobsTests.Play(id, true);
+            Play.PlayJobsTests.TapPastTheResult<ResultPVEDialog>();
         }
 
         // The buy button that a plate under this object made.
@@ -36,32 +41,37 @@ namespace Tests.Offers
             return plate.GetComponentInChildren<StoreBuyButton>();
         }
 
-        // Winning the mission that a limited-time offer names starts the offer for its hours; the
-        // landing screen's popup shows its two packs, once. The player buys one from its plate at
-        // its deal price, which closes the dialog and ends the offer, since that pack holds no
-        // weapon the player lacks any more.
+        // Winning the mission that a limited-time offer names starts the offer for its hours: the
+        // menu's landing screen pops its dialog up, once, with its two packs and the time left. One
+        // pack is on a timed deal (a price patch of reference_override.xml): its plate shows the old
+        // and new price and the time the deal has left. The player buys that pack from its plate at
+        // its deal price, which closes the dialog and ends the offer, since the pack holds no weapon
+        // the player lacks any more.
         [Fact]
-        public void AWonMissionStartsALimitedTimeOfferWhosePackIsBoughtFromItsDialog()
+        public void AWonMissionStartsALimitedTimeOfferWhosePackIsBoughtAtItsTimedDealPrice()
         {
             Play.PlayJobsTests.StartedPastTheTutorial();
             Assert.Null(Env.offers.GetActiveLimitedTimeOffer());
             WinMission("Mission_003");
-            Assert.Equal("lto_mission_003", Env.offers.GetActiveLimitedTimeOffer().id);
-            TimeSpan left;
-            Assert.True(Env.offers.HasActualLimitedTimeOffer(out left));
-            Assert.InRange(left.TotalHours, 47.9, 48);
+            Menus.MenuScreensTests.MenuScene();
+            Env.offers.TryShowLimitedTimeOfferPopup(); // as the landing screen does on each return
 
-            Env.offers.TryShowLimitedTimeOfferPopup();
-            Env.offers.TryShowLimitedTimeOfferPopup();
             var dialog = Assert.Single(Resources.FindObjectsOfTypeAll<LimitedTimeOfferDialog>());
+            Frames.RunUntil(() => dialog.TimeLeft.nonLocalizedText != null, 30);
+            Assert.Equal("1d 23h left", dialog.TimeLeft.nonLocalizedText); // 48 hours from the win
             var plates = dialog.GetComponentsInChildren<ItemPackContentPlate>();
             Assert.Equal(new[] { "pack_starter", "pack_arsenal" }, plates.Select(p => (string)p.Item.id));
             Assert.Single(plates[1].GetComponentsInChildren<ItemPackContentWeaponPlate>());
             Assert.Single(plates[1].GetComponentsInChildren<ItemPackContentCountablePlate>());
             Assert.Equal("20", BuyButton(plates[1]).CurrencyAmountLabel.nonLocalizedText);
+            Assert.Equal("30", BuyButton(plates[1]).OldCurrencyAmountLabel.nonLocalizedText);
+            Assert.False(BuyButton(plates[0]).Sale.activeSelf);
+            Frames.RunUntil(() => false, 1);
+            // The deal's time left, to the end of the price patch's timing, on the plate's badge.
+            var dealLeft = new DateTime(2050, 1, 1, 0, 0, 0, DateTimeKind.Utc) - DateTime.UtcNow;
+            Assert.StartsWith(dealLeft.Days + " ", plates[1].Badge.Timer.Label.nonLocalizedText);
 
             long hc = Amount("hc");
-            Frames.RunUntil(() => false, 1);
             BuyButton(plates[1]).OnButtonClicked();
             Frames.RunUntil(() => dialog == null, 100);
             Assert.True(dialog == null);
@@ -69,6 +79,151 @@ namespace Tests.Offers
             Assert.True(Rules.gameState.Inventory.HasWeapon("weapon_rifle"));
             Assert.Equal(hc - 20, Amount("hc"));
             Assert.Null(Env.offers.GetActiveLimitedTimeOffer());
+        }
+
+        // After a won contract the campaign screen offers the one-time offer that a row names for a
+        // win on that mission, not the one for a death; the player buys its item from the offer's
+        // plate, which closes the offer, and it is not offered again.
+        [Fact]
+        public void AWonContractOffersItsOneTimeOfferOnce()
+        {
+            Play.PlayJobsTests.StartedPastTheTutorial();
+            WinMission("Mission_003");
+            Env.play.TryToShowOneTimeOffer(); // as the campaign screen does when it shows again
+            var offer = Assert.Single(Resources.FindObjectsOfTypeAll<OneTimeOfferDialogItem>());
+            Assert.Equal(Strings.GetString("LID_MEDKIT"), offer.Name.nonLocalizedText);
+            Assert.Equal("0", offer.Amount.nonLocalizedText);
+
+            long sc = Amount("sc");
+            Frames.RunUntil(() => false, 1);
+            BuyButton(offer.Plate).OnButtonClicked();
+            Frames.RunUntil(() => offer == null, 100);
+            Assert.True(offer == null);
+            Assert.Equal(3, Rules.gameState.Inventory.GetCountableItemCount("medkit"));
+            Assert.Equal(sc - 50, Amount("sc"));
+            Env.play.TryToShowOneTimeOffer();
+            Assert.Empty(Resources.FindObjectsOfTypeAll<OneTimeOfferDialogItem>());
+        }
+
+        // The store shows an item pack while it holds a weapon the player lacks, and sends the
+        // weapon's page to it; bought from the store, the pack gives each of its items, and then
+        // the store hides it.
+        [Fact]
+        public void AnItemPackIsShownWhileItHoldsAWeaponThePlayerLacks()
+        {
+            Started.Program();
+            var pack = Ref<ItemPackRef>("pack_starter");
+            var sniper = Ref<StoreItemRef>("store_weapon_sniper");
+            Func<StoreItemRef, bool> deals = item => item.Get_category_id() == "deals";
+            string text;
+            Action redirect;
+            Assert.Contains(pack, Env.play.GetStoreItemsInStore(deals));
+            Assert.True(StoreScreenContent.GetRedirectInfo(sniper, out text, out redirect));
+            Assert.Equal(Strings.GetString("LID_GO_TO_SPECIAL"), text);
+            Assert.Equal(pack, Env.play.GetItemPackWithContent(sniper));
+
+            long sc = Amount("sc"), hc = Amount("hc");
+            Env.play.TryToBuy(pack, "hc", 12);
+            Assert.True(Rules.gameState.Inventory.HasWeapon("weapon_sniper"));
+            Assert.Equal(1, Rules.gameState.Inventory.GetCountableItemCount("energy_small"));
+            Assert.Equal(sc + 500, Amount("sc"));
+            Assert.Equal(hc - 12, Amount("hc"));
+            Assert.DoesNotContain(pack, Env.play.GetStoreItemsInStore(deals));
+            Assert.Contains(Ref<ItemPackRef>("pack_arsenal"), Env.play.GetStoreItemsInStore(deals));
+            Assert.False(StoreScreenContent.GetRedirectInfo(sniper, out text, out redirect));
+        }
+
+        // The names on the drop plates of a drop dialog or table.
+        static IEnumerable<string> Shown(Component dialog)
+        {
+            return dialog.GetComponentsInChildren<DropItemPlate>().Select(plate => plate.NameLabel.nonLocalizedText);
+        }
+
+        // A won mission drops one item of each sub-group of the drop group its row names into the
+        // inventory, and past its result the drop dialog shows them.
+        [Fact]
+        public void AWonMissionDropsAnItemOfEachSubGroupOfItsDropGroup()
+        {
+            Play.PlayJobsTests.StartedPastTheTutorial();
+            Play.PlayJobsTests.Play("Mission_004", true).SendMessage("OnNextTapped");
+            Assert.Equal(3, Rules.gameState.Inventory.GetCountableItemCount("medkit"));
+            Assert.Equal(1, Rules.gameState.Inventory.GetCountableItemCount("energy_small"));
+            DropDialog drops = null;
+            Frames.RunUntil(() => (drops = UnityEngine.Object.FindObjectOfType<DropDialog>()) != null, 100);
+            Assert.Equal(new[] { Strings.GetString("LID_MEDKIT"), Strings.GetString("LID_ENERGY_SMALL") }, Shown(drops));
+            Play.PlayJobsTests.TapOnToTheMenu<DropDialog>("OnCloseTapped");
+        }
+
+        // A duel drops the group of the PvP drop row of the player's base tier: none at tier 1, so
+        // the PvP panel offers no drop table; once the base is upgraded to tier 2 the panel's drop
+        // table lists that tier's drops, and a won duel drops one of each of its sub-groups.
+        [Fact]
+        public void AWonDuelDropsTheGroupOfThePlayersBaseTier()
+        {
+            Play.PlayJobsTests.StartedPastTheTutorial();
+            Assert.Empty(Env.play.GetPossibleDropForDuel());
+            foreach (string upgrade in new[] { "base_vault_cap_1", "base_tier_up_1" })
+            {
+                Env.play.BuyBaseUpgrade(Ref<StoreItemRef>("store_" + upgrade), "sc", Ref<StoreItemRef>("store_" + upgrade).GetMainPrice(), false, null);
+                Frames.RunUntil(() => Rules.IsUpgradePurchaised("base_set_01", upgrade), 100);
+            }
+            Assert.Equal(2, Env.play.GetPossibleDropForDuel().Count());
+            PVPDropTableDialog table = PVPDropTableDialog.Create();
+            Assert.True(Assert.Single(table.GetComponentsInChildren<LootItemBaseTierPlate>()).MyBaseTier.activeSelf);
+            Assert.Equal(new[] { Strings.GetString("LID_WEAPON_SNIPER"), Strings.GetString("LID_MEDKIT") }, Shown(table));
+            table.Destroy();
+
+            Play.PlayJobsTests.Attack(Play.PlayJobsTests.FindOpponent());
+            Play.PlayJobsTests.EndTheLoadedLevel(Env.play.FinishDuel, true);
+            Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<ResultPVPDialog>() != null);
+            Assert.True(Rules.gameState.Inventory.HasWeapon("weapon_sniper"));
+            Assert.Equal(3, Rules.gameState.Inventory.GetCountableItemCount("medkit"));
+            UnityEngine.Object.FindObjectOfType<ResultPVPDialog>().SendMessage("OnNextTapped");
+            DropDialog drops = null;
+            Frames.RunUntil(() => (drops = UnityEngine.Object.FindObjectOfType<DropDialog>()) != null, 100);
+            Assert.Equal(new[] { Strings.GetString("LID_WEAPON_SNIPER"), Strings.GetString("LID_MEDKIT") }, Shown(drops));
+            Play.PlayJobsTests.TapOnToTheMenu<DropDialog>("OnCloseTapped");
+        }
+
+        // The achievement progress that the sign-in services are handed while the action runs, as
+        // their wrapper logs it (nobody is signed in, so it goes no further).
+        static List<string> Reported(Action action)
+        {
+            const string prefix = "DDD: ASocial_Wrapper.UpdateAchievementProgress -> ";
+            var log = new StringWriter();
+            TextWriter output = Console.Out;
+            Console.SetOut(log);
+            try { action(); } finally { Console.SetOut(output); }
+            return log.ToString().Split('\n').Where(line => line.StartsWith(prefix) && !line.Contains("No data"))
+                .Select(line => line.Substring(prefix.Length).Trim()).ToList();
+        }
+
+        // The gameplay's finish hands a won duel, completed contracts and the killed last boss to
+        // the achievements service: it keeps the progress in the player's prefs and reports each
+        // achievement of those kinds at its share of the row's goal; a boss that no row names is
+        // not kept. The progress stays over a restart of the program.
+        [Fact]
+        public void AchievementsReportTheProgressKeptForThemOverARestart()
+        {
+            Started.Program();
+            List<string> reports = Reported(() =>
+            {
+                Env.achievements.Process(AchievementType.WinPVP);
+                Env.achievements.Process(AchievementType.CompleteContract);
+                Env.achievements.Process(AchievementType.KillBoss, "Mission_001");
+                Env.achievements.Process(AchievementType.CompleteContract);
+                Env.achievements.Process(AchievementType.KillBoss, "Mission_003");
+                Env.achievements.Flush();
+            });
+            Assert.Equal(new[] { "ACHIEVEMENT_DUELIST = 25%", "ACHIEVEMENT_CONTRACTOR = 100%", "ACHIEVEMENT_BOSS_HUNTER = 100%" }, reports);
+
+            Started.Program(newGame: false);
+            reports = Reported(() =>
+            {
+                Env.achievements.Process(AchievementType.WinPVP);
+                Env.achievements.Flush();
+            });
+            Assert.Equal(new[] { "ACHIEVEMENT_DUELIST = 50%" }, reports);
         }
 
         // A weapon upgrade with a timer on its store row is bought from the upgrade screen: it is
