@@ -5,6 +5,7 @@ using Tests.Social;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Destructible;
 
@@ -18,7 +19,7 @@ namespace Tests.Gameplay
         static readonly FieldInfo sceneLoader = typeof(Application).GetField("sceneLoader", BindingFlags.NonPublic | BindingFlags.Static);
 
         readonly List<string> scenes = new List<string>();
-        readonly List<ResultPVEDialog> earlierDialogs = new List<ResultPVEDialog>();
+        readonly List<ModalDialogContent> earlierDialogs = new List<ModalDialogContent>();
 
         // The menu's scene, which would take the loading screen down, is not written; a loader whose
         // load stopped is let go.
@@ -58,6 +59,13 @@ namespace Tests.Gameplay
             }));
         }
 
+        // What earlier missions left up, the menu's scene (not written) would have taken down.
+        void InTheMenu()
+        {
+            LoadingScreen.HideImmediately();
+            earlierDialogs.AddRange(Resources.FindObjectsOfTypeAll<ModalDialogContent>());
+        }
+
         static long Amount(string currency) { return Env.play.rules.GetCurrencyRules().GetCurrencyAmount(currency); }
 
         // A player past the tutorial buys a rifle and equips it, and starts the repeatable mission as
@@ -68,9 +76,7 @@ namespace Tests.Gameplay
             Env.play.BuyWeapon(Env.play.reference.Get<StoreItemRef>("store_weapon_rifle"), "sc", 200, false);
             Env.play.EquipItem("weapon_rifle");
             ScenesHold(rooms: true);
-            // What earlier missions left up, the menu's scene (not written) would have taken down.
-            LoadingScreen.HideImmediately();
-            earlierDialogs.AddRange(Resources.FindObjectsOfTypeAll<ResultPVEDialog>());
+            InTheMenu();
             PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_003"));
             PrototypeGame.Start();
             Frames.RunUntil(() => GameplayController.isGameplayActive, 600);
@@ -89,17 +95,38 @@ namespace Tests.Gameplay
 
         // The result dialog is up once the mission's end has gone through the offline server; the
         // player taps past it, and the level finishes into the menu's scene.
-        void Ended()
+        void Ended<T>() where T : ModalDialogContent
         {
-            Func<ResultPVEDialog> shown = () => Array.Find(Resources.FindObjectsOfTypeAll<ResultPVEDialog>(), d => !earlierDialogs.Contains(d));
+            Func<T> shown = () => Array.Find(Resources.FindObjectsOfTypeAll<T>(), d => !earlierDialogs.Contains(d));
             Frames.RunUntil(() => shown() != null, 300);
             Assert.False(Env.flags.Has(EnvFlags.GameplayRunning));
             Assert.False(GameplayController.isGameplayActive);
-            shown().OnNextTapped();
+            shown().SendMessage("OnNextTapped");
             Frames.RunUntil(() => scenes[scenes.Count - 1] == "Menu", 300);
             Assert.Equal("Menu", scenes[scenes.Count - 1]);
             Assert.Null(shown());
             Assert.False(GameplayController.Present);
+        }
+
+        // The duel with the opponent the PvP screen found starts as its attack button starts it.
+        void DuelStarted()
+        {
+            InTheMenu();
+            Cmd_findOpponent.Response found = null;
+            Env.play.TryToFindOpponent((currency, price, conversion) =>
+                Env.play.FindOpponent(null, currency, price, conversion, response => found = response), null);
+            Frames.RunUntil(() => found != null, 100);
+            bool started = false;
+            Env.play.StartDuel(null, false, () => started = true);
+            Frames.RunUntil(() => started, 100);
+            var opponent = found.opponentStats;
+            var opponentBase = new BaseDescriptorPVP(found.duelData.opponentRoomSetId, opponent.baseData.UnitSetId,
+                InventoryUtils.GetUpgradesRef<BaseUpgradeRef>(Env.play.reference, opponent.baseData.Upgrades), opponent.level);
+            PrototypeGame.Mission = MissionDescriptor.CreatePVP(opponentBase, opponent.opponentSkin, opponent.sniperPower,
+                opponent.assaultPower, opponent.supportDrone, opponent.equippedSupportDroneWeapons);
+            PrototypeGame.Start();
+            Frames.RunUntil(() => GameplayController.isGameplayActive, 600);
+            Assert.True(GameplayController.isGameplayActive);
         }
 
         // The mission's boss is killed: a minion's death does not end it, the boss's wins it, and the
@@ -112,9 +139,14 @@ namespace Tests.Gameplay
             Frames.RunUntil(() => false, 30);
             Assert.True(GameplayController.isGameplayActive);
             Hit(ObjectiveSuccessTests.Enemy("drone_boss"), 1000f);
-            Ended();
+            Ended<ResultPVEDialog>();
             Assert.Equal(800 + 100, Amount("sc"));
             Assert.True(Env.play.rules.IsMissionCompleted("Mission_003"));
+
+            DuelStarted();
+            Hit(ObjectiveSuccessTests.Enemy("drone_boss"), 1000f);
+            Ended<ResultPVPDialog>();
+            Assert.Equal(10, Env.play.rules.gameState.pvpWinPoints);
         }
 
         // The player is shot: a wound does not end the mission, death loses it, and the loss's reward
@@ -128,7 +160,7 @@ namespace Tests.Gameplay
             Frames.RunUntil(() => false, 30);
             Assert.True(GameplayController.isGameplayActive);
             Hit(player, 100000f, enemy);
-            Ended();
+            Ended<ResultPVEDialog>();
             Assert.Equal(800 + 10, Amount("sc"));
             Assert.False(Env.play.rules.IsMissionCompleted("Mission_003"));
         }
