@@ -130,9 +130,9 @@ namespace Tests.Gameplay
         }
 
         // The mission's boss is killed: a minion's death does not end it, the boss's wins it, and the
-        // win's reward is paid.
+        // win's reward is paid. A duel goes the same way to its own finish: its victory points.
         [Fact]
-        public void KillingTheBossWinsTheMission()
+        public void KillingTheBossWinsTheMissionAndTheDuel()
         {
             MissionStarted();
             Hit(ObjectiveSuccessTests.Enemy("drone_minion"), 1000f);
