@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using Tests.Social;
 using UnityEngine;
@@ -26,6 +27,8 @@ namespace Tests
         {
             Stop();
             if (newGame && Directory.Exists(data)) Directory.Delete(data, true);
+            // A new game's player prefs are read anew from its emptied folder, as a new install's are.
+            if (newGame) typeof(PlayerPrefs).GetField("_store", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Directory.CreateDirectory(data);
             EnvComponent.Create();
             Frames.RunUntil(() => false, 1);
