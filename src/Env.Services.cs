@@ -213,6 +213,8 @@ public static partial class Env
 	{
 		serverTime.UpdateServerTime(response.serverTime);
 		play.AssignGameState(response.data);
+		// The last session's player stops taking the upgrades bought from now on.
+		if (player != null) player.Restart();
 		player = new Player();
 		player.Init(play.reference, play.rules.gameState);
 		flags.Set(EnvFlags.PlayStateLoaded);
