@@ -226,6 +226,49 @@ namespace Tests.Offers
             Assert.Equal(new[] { "ACHIEVEMENT_DUELIST = 50%" }, reports);
         }
 
+        // The texts of the active plates of a subscription page's list.
+        static IEnumerable<string> Texts<T>(IEnumerable<T> plates, Func<T, LabelLocalization> label) where T : Component
+        {
+            return plates.Where(plate => plate.gameObject.activeSelf).Select(plate => label(plate).nonLocalizedText);
+        }
+
+        // The bank's subscription page shows the subscription rows in two tiers, platinum (the
+        // higher group) and gold, each with its benefits and its periods at their store prices.
+        // The bank opens on the menu as its top board button opens it when online; the offline store
+        // validates no product, so the page is set up as the bank does for the subscriptions that a
+        // store offers. Buying one
+        // is refused, since billing answers unpaid, and the player has no subscription. The page's
+        // tier buttons call its tier selections.
+        [Fact]
+        public void TheBanksSubscriptionPageShowsItsTiersAndABuyIsRefused()
+        {
+            Play.PlayJobsTests.StartedPastTheTutorial();
+            Menus.MenuScreensTests.MenuScene();
+            BankDialog bank = BankDialog.Create();
+            Frames.RunUntil(() => !bank.LoadPart.activeSelf, 100);
+            BankSubscriptionTab page = bank.subscriptionPage;
+            page.Init();
+            bank.OnSelectSubscriptionMode();
+            Frames.RunUntil(() => false, 1);
+            page.SelectPlatinumTab();
+            Func<string, string> text = Strings.GetString;
+            Assert.Equal(new[] { "LID_BENEFIT_ENERGY", "LID_BENEFIT_VIDEO", "LID_BENEFIT_INSTANT_UPGRADES" }.Select(text),
+                Texts(page.benefitsPlates, plate => plate.message));
+            Assert.Equal(new[] { "$3.99 a week", "$9.99 a month" }, Texts(page.periodPlates, plate => plate.mainLabels[0]));
+
+            page.SelectGoldTab();
+            Assert.Equal(new[] { "LID_BENEFIT_ENERGY", "LID_BENEFIT_VIDEO" }.Select(text), Texts(page.benefitsPlates, plate => plate.message));
+            Assert.Equal(new[] { "$1.99 a week", "$4.99 a month" }, Texts(page.periodPlates, plate => plate.mainLabels[0]));
+            Assert.True(page.purchaseButton.activeSelf);
+
+            int dialogs = Resources.FindObjectsOfTypeAll<StandardDialog>().Length;
+            page.Purchase();
+            Frames.RunUntil(() => Resources.FindObjectsOfTypeAll<StandardDialog>().Length > dialogs, 600);
+            Assert.Equal(dialogs + 1, Resources.FindObjectsOfTypeAll<StandardDialog>().Length);
+            Assert.Empty(Rules.gameState.subscriptions);
+            Assert.True(page.purchaseButton.activeSelf);
+        }
+
         // A weapon upgrade with a timer on its store row is bought from the upgrade screen: it is
         // watched for that time and in force once it is over, also when the program was started
         // again on the saved game and soft-restarted meanwhile.
