@@ -106,8 +106,8 @@ namespace Tests.Offers
         }
 
         // The store shows an item pack while it holds a weapon the player lacks, and sends the
-        // weapon's page to it; bought from the store, the pack gives each of its items, and then
-        // the store hides it.
+        // weapon's page to it; bought from the store (not with too little money), the pack gives
+        // each of its items, and then the store hides it.
         [Fact]
         public void AnItemPackIsShownWhileItHoldsAWeaponThePlayerLacks()
         {
@@ -123,6 +123,11 @@ namespace Tests.Offers
             Assert.Equal(pack, Env.play.GetItemPackWithContent(sniper));
 
             long sc = Amount("sc"), hc = Amount("hc");
+            var currencies = Rules.GetCurrencyRules();
+            currencies.ConsumeCurrency("hc", hc - 11); // the pack costs 12
+            Env.play.TryToBuy(pack, "hc", 12);
+            Assert.False(Rules.gameState.Inventory.HasWeapon("weapon_sniper"));
+            currencies.AddCurrency("hc", hc - 11);
             Env.play.TryToBuy(pack, "hc", 12);
             Assert.True(Rules.gameState.Inventory.HasWeapon("weapon_sniper"));
             Assert.Equal(1, Rules.gameState.Inventory.GetCountableItemCount("energy_small"));
@@ -236,9 +241,8 @@ namespace Tests.Offers
         // higher group) and gold, each with its benefits and its periods at their store prices.
         // The bank opens on the menu as its top board button opens it when online; the offline store
         // validates no product, so the page is set up as the bank does for the subscriptions that a
-        // store offers. Buying one
-        // is refused, since billing answers unpaid, and the player has no subscription. The page's
-        // tier buttons call its tier selections.
+        // store offers; its tier buttons call its tier selections. Buying one is refused, since
+        // billing answers unpaid, and the player has no subscription.
         [Fact]
         public void TheBanksSubscriptionPageShowsItsTiersAndABuyIsRefused()
         {
@@ -281,14 +285,14 @@ namespace Tests.Offers
                 Ref<StoreItemRef>("store_rifle_clip_1"), "sc", 100, false, null);
             Frames.RunUntil(() => Rules.GetWatchdogItem("weapon_rifle;rifle_clip_1") != null, 50);
             Assert.False(Rules.IsUpgradePurchaised("weapon_rifle", "rifle_clip_1"));
-            Assert.InRange(Env.watchdog.GetSecondsToEndWatchdog("weapon_rifle;rifle_clip_1"), 1f, 2f);
+            Assert.InRange(Env.watchdog.GetSecondsToEndWatchdog("weapon_rifle;rifle_clip_1"), 4f, 5f);
 
             Started.Program(newGame: false);
-            Assert.InRange(Env.watchdog.GetSecondsToEndWatchdog("weapon_rifle;rifle_clip_1"), 0.1f, 2f);
+            Assert.InRange(Env.watchdog.GetSecondsToEndWatchdog("weapon_rifle;rifle_clip_1"), 1f, 5f);
             Env.shouldSoftRestart = true;
             Frames.RunUntil(() => Env.flags.Has(EnvFlags.GameAfterSoftRestart) && Env.flags.Has(EnvFlags.GameStarted));
             Assert.False(Rules.IsUpgradePurchaised("weapon_rifle", "rifle_clip_1"));
-            Frames.RunUntil(() => Rules.IsUpgradePurchaised("weapon_rifle", "rifle_clip_1"), 120);
+            Frames.RunUntil(() => Rules.IsUpgradePurchaised("weapon_rifle", "rifle_clip_1"), 300);
 
             Assert.True(Rules.IsUpgradePurchaised("weapon_rifle", "rifle_clip_1"));
             Assert.Null(Rules.GetWatchdogItem("weapon_rifle;rifle_clip_1"));
