@@ -59,7 +59,7 @@ namespace Tests.Gameplay
             return sequence;
         }
 
-        static void Kill(Unit unit)
+        internal static void Kill(Unit unit)
         {
             unit.destructible.ReceiveDamage(null, new DamageDescription(1000f, 1, 1, 1, false, false));
         }
