@@ -231,6 +231,12 @@ namespace Tests.Offers
             Assert.Equal(new[] { "ACHIEVEMENT_DUELIST = 50%" }, reports);
         }
 
+        // A tap on a button, as the UI camera sends it.
+        static void Click(GameObject button)
+        {
+            button.SendMessage("OnClick");
+        }
+
         // The texts of the active plates of a subscription page's list.
         static IEnumerable<string> Texts<T>(IEnumerable<T> plates, Func<T, LabelLocalization> label) where T : Component
         {
@@ -241,8 +247,8 @@ namespace Tests.Offers
         // higher group) and gold, each with its benefits and its periods at their store prices.
         // The bank opens on the menu as its top board button opens it when online; the offline store
         // validates no product, so the page is set up as the bank does for the subscriptions that a
-        // store offers; its tier buttons call its tier selections. Buying one is refused, since
-        // billing answers unpaid, and the player has no subscription.
+        // store offers. The player taps the subscription tab and each tier's button; buying one is
+        // refused, since billing answers unpaid, and the player has no subscription.
         [Fact]
         public void TheBanksSubscriptionPageShowsItsTiersAndABuyIsRefused()
         {
@@ -252,21 +258,21 @@ namespace Tests.Offers
             Frames.RunUntil(() => !bank.LoadPart.activeSelf, 100);
             BankSubscriptionTab page = bank.subscriptionPage;
             page.Init();
-            bank.OnSelectSubscriptionMode();
+            Click(bank.tabControl.Items[1].gameObject);
             Frames.RunUntil(() => false, 1);
-            page.SelectPlatinumTab();
+            Click(page.tabControl.Items[0].gameObject);
             Func<string, string> text = Strings.GetString;
             Assert.Equal(new[] { "LID_BENEFIT_ENERGY", "LID_BENEFIT_VIDEO", "LID_BENEFIT_INSTANT_UPGRADES" }.Select(text),
                 Texts(page.benefitsPlates, plate => plate.message));
             Assert.Equal(new[] { "$3.99 a week", "$9.99 a month" }, Texts(page.periodPlates, plate => plate.mainLabels[0]));
 
-            page.SelectGoldTab();
+            Click(page.tabControl.Items[1].gameObject);
             Assert.Equal(new[] { "LID_BENEFIT_ENERGY", "LID_BENEFIT_VIDEO" }.Select(text), Texts(page.benefitsPlates, plate => plate.message));
             Assert.Equal(new[] { "$1.99 a week", "$4.99 a month" }, Texts(page.periodPlates, plate => plate.mainLabels[0]));
             Assert.True(page.purchaseButton.activeSelf);
 
             int dialogs = Resources.FindObjectsOfTypeAll<StandardDialog>().Length;
-            page.Purchase();
+            Click(page.purchaseButton);
             Frames.RunUntil(() => Resources.FindObjectsOfTypeAll<StandardDialog>().Length > dialogs, 600);
             Assert.Equal(dialogs + 1, Resources.FindObjectsOfTypeAll<StandardDialog>().Length);
             Assert.Empty(Rules.gameState.subscriptions);
