@@ -106,8 +106,8 @@ namespace Tests.Offers
         }
 
         // The store shows an item pack while it holds a weapon the player lacks, and sends the
-        // weapon's page to it; bought from the store, the pack gives each of its items, and then
-        // the store hides it.
+        // weapon's page to it; bought from the store (not with too little money), the pack gives
+        // each of its items, and then the store hides it.
         [Fact]
         public void AnItemPackIsShownWhileItHoldsAWeaponThePlayerLacks()
         {
@@ -123,6 +123,11 @@ namespace Tests.Offers
             Assert.Equal(pack, Env.play.GetItemPackWithContent(sniper));
 
             long sc = Amount("sc"), hc = Amount("hc");
+            var currencies = Rules.GetCurrencyRules();
+            currencies.ConsumeCurrency("hc", hc - 11); // the pack costs 12
+            Env.play.TryToBuy(pack, "hc", 12);
+            Assert.False(Rules.gameState.Inventory.HasWeapon("weapon_sniper"));
+            currencies.AddCurrency("hc", hc - 11);
             Env.play.TryToBuy(pack, "hc", 12);
             Assert.True(Rules.gameState.Inventory.HasWeapon("weapon_sniper"));
             Assert.Equal(1, Rules.gameState.Inventory.GetCountableItemCount("energy_small"));
@@ -226,6 +231,54 @@ namespace Tests.Offers
             Assert.Equal(new[] { "ACHIEVEMENT_DUELIST = 50%" }, reports);
         }
 
+        // A tap on a button, as the UI camera sends it.
+        static void Click(GameObject button)
+        {
+            button.SendMessage("OnClick");
+        }
+
+        // The texts of the active plates of a subscription page's list.
+        static IEnumerable<string> Texts<T>(IEnumerable<T> plates, Func<T, LabelLocalization> label) where T : Component
+        {
+            return plates.Where(plate => plate.gameObject.activeSelf).Select(plate => label(plate).nonLocalizedText);
+        }
+
+        // The bank's subscription page shows the subscription rows in two tiers, platinum (the
+        // higher group) and gold, each with its benefits and its periods at their store prices.
+        // The bank opens on the menu as its top board button opens it when online; the offline store
+        // validates no product, so the page is set up as the bank does for the subscriptions that a
+        // store offers. The player taps the subscription tab and each tier's button; buying one is
+        // refused, since billing answers unpaid, and the player has no subscription.
+        [Fact]
+        public void TheBanksSubscriptionPageShowsItsTiersAndABuyIsRefused()
+        {
+            Play.PlayJobsTests.StartedPastTheTutorial();
+            Menus.MenuScreensTests.MenuScene();
+            BankDialog bank = BankDialog.Create();
+            Frames.RunUntil(() => !bank.LoadPart.activeSelf, 100);
+            BankSubscriptionTab page = bank.subscriptionPage;
+            page.Init();
+            Click(bank.tabControl.Items[1].gameObject);
+            Frames.RunUntil(() => false, 1);
+            Click(page.tabControl.Items[0].gameObject);
+            Func<string, string> text = Strings.GetString;
+            Assert.Equal(new[] { "LID_BENEFIT_ENERGY", "LID_BENEFIT_VIDEO", "LID_BENEFIT_INSTANT_UPGRADES" }.Select(text),
+                Texts(page.benefitsPlates, plate => plate.message));
+            Assert.Equal(new[] { "$3.99 a week", "$9.99 a month" }, Texts(page.periodPlates, plate => plate.mainLabels[0]));
+
+            Click(page.tabControl.Items[1].gameObject);
+            Assert.Equal(new[] { "LID_BENEFIT_ENERGY", "LID_BENEFIT_VIDEO" }.Select(text), Texts(page.benefitsPlates, plate => plate.message));
+            Assert.Equal(new[] { "$1.99 a week", "$4.99 a month" }, Texts(page.periodPlates, plate => plate.mainLabels[0]));
+            Assert.True(page.purchaseButton.activeSelf);
+
+            int dialogs = Resources.FindObjectsOfTypeAll<StandardDialog>().Length;
+            Click(page.purchaseButton);
+            Frames.RunUntil(() => Resources.FindObjectsOfTypeAll<StandardDialog>().Length > dialogs, 600);
+            Assert.Equal(dialogs + 1, Resources.FindObjectsOfTypeAll<StandardDialog>().Length);
+            Assert.Empty(Rules.gameState.subscriptions);
+            Assert.True(page.purchaseButton.activeSelf);
+        }
+
         // A weapon upgrade with a timer on its store row is bought from the upgrade screen: it is
         // watched for that time and in force once it is over, also when the program was started
         // again on the saved game and soft-restarted meanwhile.
@@ -238,14 +291,14 @@ namespace Tests.Offers
                 Ref<StoreItemRef>("store_rifle_clip_1"), "sc", 100, false, null);
             Frames.RunUntil(() => Rules.GetWatchdogItem("weapon_rifle;rifle_clip_1") != null, 50);
             Assert.False(Rules.IsUpgradePurchaised("weapon_rifle", "rifle_clip_1"));
-            Assert.InRange(Env.watchdog.GetSecondsToEndWatchdog("weapon_rifle;rifle_clip_1"), 1f, 2f);
+            Assert.InRange(Env.watchdog.GetSecondsToEndWatchdog("weapon_rifle;rifle_clip_1"), 4f, 5f);
 
             Started.Program(newGame: false);
-            Assert.InRange(Env.watchdog.GetSecondsToEndWatchdog("weapon_rifle;rifle_clip_1"), 0.1f, 2f);
+            Assert.InRange(Env.watchdog.GetSecondsToEndWatchdog("weapon_rifle;rifle_clip_1"), 1f, 5f);
             Env.shouldSoftRestart = true;
             Frames.RunUntil(() => Env.flags.Has(EnvFlags.GameAfterSoftRestart) && Env.flags.Has(EnvFlags.GameStarted));
             Assert.False(Rules.IsUpgradePurchaised("weapon_rifle", "rifle_clip_1"));
-            Frames.RunUntil(() => Rules.IsUpgradePurchaised("weapon_rifle", "rifle_clip_1"), 120);
+            Frames.RunUntil(() => Rules.IsUpgradePurchaised("weapon_rifle", "rifle_clip_1"), 300);
 
             Assert.True(Rules.IsUpgradePurchaised("weapon_rifle", "rifle_clip_1"));
             Assert.Null(Rules.GetWatchdogItem("weapon_rifle;rifle_clip_1"));
