@@ -27,7 +27,8 @@ namespace Tests
         {
             Stop();
             if (newGame && Directory.Exists(data)) Directory.Delete(data, true);
-            if (newGame) typeof(PlayerPrefs).GetField("_store", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null); // read again from the emptied folder
+            // A new game's player prefs are read anew from its emptied folder, as a new install's are.
+            if (newGame) typeof(PlayerPrefs).GetField("_store", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Directory.CreateDirectory(data);
             EnvComponent.Create();
             Frames.RunUntil(() => false, 1);
