@@ -37,6 +37,7 @@ namespace Tests
 
         public static void Stop()
         {
+            Gameplay.MissionEndTests.ScenesLeft();
             foreach (EnvComponent env in Resources.FindObjectsOfTypeAll<EnvComponent>())
                 UnityEngine.Object.DestroyImmediate(env.gameObject);
             Application.LoadPending();

@@ -18,25 +18,29 @@ namespace Tests.Gameplay
     {
         static readonly FieldInfo sceneLoader = typeof(Application).GetField("sceneLoader", BindingFlags.NonPublic | BindingFlags.Static);
 
-        readonly List<string> scenes = new List<string>();
-        readonly List<ModalDialogContent> earlierDialogs = new List<ModalDialogContent>();
+        static readonly List<string> scenes = new List<string>();
+
+        public void Dispose()
+        {
+            Started.Stop();
+        }
 
         // The menu's scene, which would take the loading screen down, is not written; a loader whose
-        // load stopped is let go.
-        public void Dispose()
+        // load stopped is let go, and the scenes hold nothing again.
+        internal static void ScenesLeft()
         {
             sceneLoader.SetValue(null, null);
             LoadingScreen.HideImmediately();
             foreach (LevelLoader loader in Resources.FindObjectsOfTypeAll<LevelLoader>())
                 UnityEngine.Object.DestroyImmediate(loader.gameObject);
-            Started.Stop();
         }
 
         // The engine's scenes are not written: each level the load asks for is noted, and the loader's
         // scene holds its LevelLoader; with rooms, the navigation scene holds the room's pivot and the
         // room's scene the room, whose start node leads to its first cover.
-        void ScenesHold(bool rooms)
+        internal static void ScenesHold(bool rooms)
         {
+            scenes.Clear();
             sceneLoader.SetValue(null, (Action<string>)(name =>
             {
                 scenes.Add(name);
@@ -59,74 +63,53 @@ namespace Tests.Gameplay
             }));
         }
 
-        // What earlier missions left up, the menu's scene (not written) would have taken down.
-        void InTheMenu()
-        {
-            LoadingScreen.HideImmediately();
-            earlierDialogs.AddRange(Resources.FindObjectsOfTypeAll<ModalDialogContent>());
-        }
-
         static long Amount(string currency) { return Env.play.rules.GetCurrencyRules().GetCurrencyAmount(currency); }
 
-        // A player past the tutorial buys a rifle and equips it, and starts the repeatable mission as
-        // the campaign's fight button does: the level loads and its gameplay starts.
-        PlayerUnit MissionStarted()
+        // The level that the mission's or duel's start asked for loads into its gameplay, which starts.
+        internal static void Loaded()
         {
-            Play.PlayJobsTests.StartedPastTheTutorial();
-            Env.play.BuyWeapon(Env.play.reference.Get<StoreItemRef>("store_weapon_rifle"), "sc", 200, false);
-            Env.play.EquipItem("weapon_rifle");
             ScenesHold(rooms: true);
-            InTheMenu();
-            PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_003"));
-            PrototypeGame.Start();
             Frames.RunUntil(() => GameplayController.isGameplayActive, 600);
             Assert.True(GameplayController.isGameplayActive);
             Assert.Equal(new[] { "LevelLoader", "navmesh_01", "room_01", "HUD" }, scenes.GetRange(scenes.Count - 4, 4));
+        }
+
+        // A player past the tutorial starts the repeatable mission as the campaign's fight button
+        // does: the level loads and its gameplay starts.
+        static PlayerUnit MissionStarted()
+        {
+            Play.PlayJobsTests.StartedPastTheTutorial();
+            PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_003"));
+            PrototypeGame.Start();
+            Loaded();
             return GameplayController.PlayerController.Protagonist;
         }
 
         // A shot (from a weapon its holder owns) hits a unit, in cover or not.
-        static void Hit(Component unit, float damage, Unit shooter = null)
+        internal static void Hit(Component unit, float damage, Unit shooter = null)
         {
             var weapon = new GameObject("weapon").AddComponent<Weapon>();
             weapon.owner = shooter;
             unit.GetComponent<Destructible>().ReceiveDamage(weapon, new DamageDescription(damage, 1, 1, 1, damage));
         }
 
-        // The result dialog is up once the mission's end has gone through the offline server; the
-        // player taps past it, and the level finishes into the menu's scene.
-        void Ended<T>() where T : ModalDialogContent
+        // The result dialog is up once the fight's end has gone through the offline server, and the
+        // gameplay is over.
+        internal static T Ended<T>() where T : ModalDialogContent
         {
-            Func<T> shown = () => Array.Find(Resources.FindObjectsOfTypeAll<T>(), d => !earlierDialogs.Contains(d));
-            Frames.RunUntil(() => shown() != null, 300);
+            Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<T>() != null, 300);
             Assert.False(Env.flags.Has(EnvFlags.GameplayRunning));
             Assert.False(GameplayController.isGameplayActive);
-            shown().SendMessage("OnNextTapped");
-            Frames.RunUntil(() => scenes[scenes.Count - 1] == "Menu", 300);
-            Assert.Equal("Menu", scenes[scenes.Count - 1]);
-            Assert.Null(shown());
-            Assert.False(GameplayController.Present);
+            return UnityEngine.Object.FindObjectOfType<T>();
         }
 
-        // The duel with the opponent the PvP screen found starts as its attack button starts it.
-        void DuelStarted()
+        // The player taps past the result, and the level finishes into the menu's scene.
+        static void TappedPast<T>() where T : ModalDialogContent
         {
-            InTheMenu();
-            Cmd_findOpponent.Response found = null;
-            Env.play.TryToFindOpponent((currency, price, conversion) =>
-                Env.play.FindOpponent(null, currency, price, conversion, response => found = response), null);
-            Frames.RunUntil(() => found != null, 100);
-            bool started = false;
-            Env.play.StartDuel(null, false, () => started = true);
-            Frames.RunUntil(() => started, 100);
-            var opponent = found.opponentStats;
-            var opponentBase = new BaseDescriptorPVP(found.duelData.opponentRoomSetId, opponent.baseData.UnitSetId,
-                InventoryUtils.GetUpgradesRef<BaseUpgradeRef>(Env.play.reference, opponent.baseData.Upgrades), opponent.level);
-            PrototypeGame.Mission = MissionDescriptor.CreatePVP(opponentBase, opponent.opponentSkin, opponent.sniperPower,
-                opponent.assaultPower, opponent.supportDrone, opponent.equippedSupportDroneWeapons);
-            PrototypeGame.Start();
-            Frames.RunUntil(() => GameplayController.isGameplayActive, 600);
-            Assert.True(GameplayController.isGameplayActive);
+            Ended<T>();
+            Play.PlayJobsTests.TapPastTheResult<T>();
+            Assert.Equal("Menu", scenes[scenes.Count - 1]);
+            Assert.False(GameplayController.Present);
         }
 
         // The mission's boss is killed: a minion's death does not end it, the boss's wins it, and the
@@ -139,13 +122,14 @@ namespace Tests.Gameplay
             Frames.RunUntil(() => false, 30);
             Assert.True(GameplayController.isGameplayActive);
             Hit(ObjectiveSuccessTests.Enemy("drone_boss"), 1000f);
-            Ended<ResultPVEDialog>();
-            Assert.Equal(800 + 100, Amount("sc"));
+            TappedPast<ResultPVEDialog>();
+            Assert.Equal(1000 + 100, Amount("sc"));
             Assert.True(Env.play.rules.IsMissionCompleted("Mission_003"));
 
-            DuelStarted();
+            Play.PlayJobsTests.Attack(Play.PlayJobsTests.FindOpponent());
+            Loaded();
             Hit(ObjectiveSuccessTests.Enemy("drone_boss"), 1000f);
-            Ended<ResultPVPDialog>();
+            TappedPast<ResultPVPDialog>();
             Assert.Equal(10, Env.play.rules.gameState.pvpWinPoints);
         }
 
@@ -160,8 +144,8 @@ namespace Tests.Gameplay
             Frames.RunUntil(() => false, 30);
             Assert.True(GameplayController.isGameplayActive);
             Hit(player, 100000f, enemy);
-            Ended<ResultPVEDialog>();
-            Assert.Equal(800 + 10, Amount("sc"));
+            TappedPast<ResultPVEDialog>();
+            Assert.Equal(1000 + 10, Amount("sc"));
             Assert.False(Env.play.rules.IsMissionCompleted("Mission_003"));
         }
 
@@ -171,8 +155,8 @@ namespace Tests.Gameplay
         [Fact]
         public void TheTutorialsFirstMissionLoadsUntilItLinksItsRooms()
         {
-            ScenesHold(rooms: false);
             Started.Program();
+            ScenesHold(rooms: false);
             Frames.RunUntil(() => scenes.Contains("room_01"), 300);
             Frames.RunUntil(() => false, 30);
             Assert.Equal("Mission_001", PrototypeGame.Mission.Ref.id);

@@ -179,8 +179,8 @@ namespace Tests.Offers
             table.Destroy();
 
             Play.PlayJobsTests.Attack(Play.PlayJobsTests.FindOpponent());
-            Play.PlayJobsTests.EndTheLoadedLevel(Env.play.FinishDuel, true);
-            Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<ResultPVPDialog>() != null);
+            Play.PlayJobsTests.EndTheLoadedLevel(true);
+            Gameplay.MissionEndTests.Ended<ResultPVPDialog>();
             Assert.True(Rules.gameState.Inventory.HasWeapon("weapon_sniper"));
             Assert.Equal(3, Rules.gameState.Inventory.GetCountableItemCount("medkit"));
             UnityEngine.Object.FindObjectOfType<ResultPVPDialog>().SendMessage("OnNextTapped");

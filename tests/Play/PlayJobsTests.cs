@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Services;
+using Tests.Gameplay;
 using Tests.Social;
 using UnityEngine;
 using Xunit;
@@ -26,17 +27,13 @@ namespace Tests.Play
         static long Amount(string currency) { return Rules.GetCurrencyRules().GetCurrencyAmount(currency); }
         static T Ref<T>(string id) where T : EntityRef { return Env.play.reference.Get<T>(id); }
 
-        // The level loader's scene comes up and puts the gameplay in, and the loaded level takes
-        // its loading screen down (scenes are not written: the scene's calls are made here); the
-        // gameplay ends the level with its result, as its FinishLevel does.
-        internal static void EndTheLoadedLevel(Action<MissionResult> finish, bool win)
+        // The level that the fight's start asked for loads into its gameplay, and the fight ends from
+        // it: the boss is killed, or the player.
+        internal static void EndTheLoadedLevel(bool win)
         {
-            float asked = Time.time;
-            Frames.RunUntil(() => Application.loadedLevelName == "LevelLoader" && Time.time - Time.timeSinceLevelLoad > asked, 300);
-            LevelLoader.PrepareGameplay();
-            LoadingScreen.HideImmediately();
-            Frames.RunUntil(() => GameplayController.ObjectiveController != null, 100);
-            finish(new MissionResult { win = win });
+            MissionEndTests.Loaded();
+            if (win) MissionEndTests.Hit(ObjectiveSuccessTests.Enemy("drone_boss"), 1000f);
+            else MissionEndTests.Hit(GameplayController.PlayerController.Protagonist, 100000f, ObjectiveSuccessTests.Enemy("drone_minion"));
         }
 
         // A campaign mission is played as the briefing's fight button starts it.
@@ -44,8 +41,8 @@ namespace Tests.Play
         {
             PrototypeGame.Mission = MissionDescriptor.CreatePVE(Ref<MissionRef>(missionId));
             PrototypeGame.Start();
-            EndTheLoadedLevel(Env.play.FinishMission, win);
-            return UnityEngine.Object.FindObjectOfType<ResultPVEDialog>();
+            EndTheLoadedLevel(win);
+            return MissionEndTests.Ended<ResultPVEDialog>();
         }
 
         // The player taps on past the last dialog of the mission's end: it puts up the loading
@@ -226,9 +223,8 @@ namespace Tests.Play
                 }
                 Assert.True(PrototypeGame.Mission.IsPVP);
                 Assert.Equal(new[] { "sniper_boss_pvp", "assault_boss_pvp" }, PrototypeGame.Mission.pvpBossData.boss_minds);
-                EndTheLoadedLevel(Env.play.FinishDuel, true);
-                Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<ResultPVPDialog>() != null);
-                ResultPVPDialog result = UnityEngine.Object.FindObjectOfType<ResultPVPDialog>();
+                EndTheLoadedLevel(true);
+                ResultPVPDialog result = MissionEndTests.Ended<ResultPVPDialog>();
                 Assert.Equal(10 * won, Rules.gameState.pvpWinPoints);
                 Assert.Equal(2 + won, result.RewardPlatePositions.FindAll(plate => plate.childCount > 0).Count);
                 TapPastTheResult<ResultPVPDialog>();
