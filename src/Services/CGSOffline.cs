@@ -946,6 +946,19 @@ namespace Services
 		
 		public override void SendCmd_clanContributeCurrency(Cmd_clanContributeCurrency.Request.Parameters args, Action<Cmd_clanContributeCurrency.Response> onResponse)
 		{
+			SimulateDelay(1.0f, () =>
+			{
+				LangUtils.InvokeEvent(onResponse, new Cmd_clanContributeCurrency.Response
+				{
+					contributionResult = new ContributionResult
+					{
+						resultType = Env.clan.rules.GetCurrencyContributionAvailability(args.currencyType, args.cxpToGain),
+						clanXp = Env.clan.rules.GetClanXP(),
+					},
+					serverTime = DateTime.UtcNow
+				});
+				SaveOfflineGame();
+			});
 		}
 
 		

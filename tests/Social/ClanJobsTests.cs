@@ -98,6 +98,72 @@ namespace Tests.Social
             Assert.Equal(ContributionResult.ResultType.ExceedsDailyLimit, Env.clan.rules.GetCurrencyContributionAvailability("sc", 250));
         }
 
+        // The contribution page of the clan contribution screen, as the menu scene holds it.
+        static ClanContributionCurrencyPage ContributionPage()
+        {
+            var page = new UnityEngine.GameObject("ClanContributionCurrencyPage").AddComponent<ClanContributionCurrencyPage>();
+            page.currencyFilter = page.gameObject.AddComponent<UIPopupList>();
+            page.currencySlider = page.gameObject.AddComponent<StepMarkSlider>();
+            page.leftIcon = new UnityEngine.GameObject("left").AddComponent<CurrencyIcon>();
+            page.rightIcon = new UnityEngine.GameObject("right").AddComponent<CurrencyIcon>();
+            page.arrows = page.gameObject.AddComponent<UISprite>();
+            page.currencyLabel = page.gameObject.AddComponent<LabelLocalization>();
+            page.currencyMap = new[] { new ClanContributionCurrencyPage.CurrencyMapItem { currencyId = "sc" } };
+            page.Init(null);
+            return page;
+        }
+
+        // A player in a clan contributes soft currency from the contribution page, twice, as far as
+        // its slider goes: the offline server accepts each, the price in currency is taken and the
+        // clan xp counted to the clan and to his own contribution, whose level rises in its dialog.
+        // At the day's limit the slider gives nothing, and a contribution the server is asked for
+        // anyway is refused in the error dialog, taking nothing.
+        [Fact]
+        public void AClanMemberContributesCurrencyUpToTheDailyLimit()
+        {
+            Play.PlayJobsTests.StartedPastTheTutorial();
+            Menus.MenuScreensTests.MenuScene();
+            Cmd_createClan.Status? created = null;
+            Env.clan.CreateClan("Owls", "the night", string.Empty, ClanState.JoinType.AnyoneCanJoin, 2, 0, s => created = s);
+            Frames.RunUntil(() => created != null);
+            var page = ContributionPage();
+            long sc = Amount("sc");
+            foreach (float slid in new[] { 0.25f, 1f })
+            {
+                page.currencySlider.value = slid;
+                page.Contribute();
+                Frames.RunUntil(() => Amount("sc") < sc);
+                sc = Amount("sc");
+                page.Refresh();
+            }
+            Assert.Equal(1000 - 2 * 200, sc);
+            Assert.Equal(200, Env.clan.rules.GetClanXP());
+            Assert.Equal(200, Env.clan.rules.GetContributedToday());
+            Assert.True(Env.clan.rules.IsDailyLimitReached());
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<ClanContributionLevelUp>());
+
+            page.currencySlider.value = 1f;
+            page.Contribute();
+            Refused("LID_ZERO_CXP_CONTRIBUTION");
+            Env.clan.ContributeCurrency("sc", 10, () => { });
+            Refused("LID_EXCEEDS_DAILY_LIMIT");
+            Assert.Equal(sc, Amount("sc"));
+            Assert.Equal(200, Env.clan.rules.GetClanXP());
+        }
+
+        // The contribution error dialog shows why, and its OK closes it.
+        static void Refused(string why)
+        {
+            StandardDialog dialog = null;
+            Frames.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<StandardDialog>()) != null);
+            Assert.NotNull(dialog);
+            Assert.Equal(Zenmetor.Localization.Strings.GetString(why), dialog.Message.nonLocalizedText);
+            dialog.OnOKTapped();
+            Frames.RunUntil(() => dialog == null);
+        }
+
+        static long Amount(string currency) { return Env.play.rules.GetCurrencyRules().GetCurrencyAmount(currency); }
+
         static (IEnumerable<ClanState> clans, long total) Search(string name, int pageIndex)
         {
             (IEnumerable<ClanState> clans, long total)? found = null;
