@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Reflection;
 using Services;
+using Tests.Menus;
 using Tests.Social;
 using UnityEngine;
 using Xunit;
@@ -14,15 +15,8 @@ namespace Tests.Events
     // service makes.
     public class EventJobsTests : System.IDisposable
     {
-        GameObject _menu;
-
         public void Dispose()
         {
-            if (_menu != null)
-            {
-                typeof(ScreensManager).GetProperty("Instance").SetValue(null, null);
-                Object.DestroyImmediate(_menu);
-            }
             Started.Stop();
         }
 
@@ -30,41 +24,21 @@ namespace Tests.Events
         static StoreItemRef Store(string id) { return Env.play.reference.Get<StoreItemRef>(id); }
         static long Amount(string currency) { return Rules.GetCurrencyRules().GetCurrencyAmount(currency); }
 
-        // A player past the main tutorial: its last step is set, and the program started again on it.
-        static void PastTheTutorial()
-        {
-            Started.Program();
-            Env.play.SetTutorialStep(TutorialData.Step.Completed, true);
-            ((CGSOffline)Env.cgs).SaveOfflineGame();
-            Started.Program(newGame: false);
-        }
-
-        // In the menu: the menu scene's root holds the screens manager (kept from starting, as its
-        // first screen is not written), and the loading screen is taken down as its start does.
-        void InTheMenuPastTheTutorial()
-        {
-            PastTheTutorial();
-            _menu = new GameObject("Menu");
-            Object.DontDestroyOnLoad(_menu);
-            var screens = _menu.AddComponent<ScreensManager>();
-            screens.enabled = false;
-            typeof(ScreensManager).GetProperty("Instance").SetValue(null, screens);
-            LoadingScreen.HideImmediately();
-            Assert.True(ScreensManager.IsInMenu());
-        }
-
         static bool RewardShown(string hcGoal)
         {
             return Resources.FindObjectsOfTypeAll<VIPEventRewardDialog>().Any(d => d.Hc != null && d.Hc.nonLocalizedText == hcGoal);
         }
 
-        // The VIP event counts the hard currency spent in the store: a purchase for soft currency does
-        // not move it, one for hard currency starts it and moves it on, and each goal passed is
-        // verified back in the menu, paid with its currency and store items and shown in its dialog.
+        // The menu announces the VIP event on the rows' dates, which counts the hard currency spent in
+        // the store: a purchase for soft currency does not move it, those for hard currency move it on,
+        // and each goal passed is verified back in the menu, paid with its currency and store items and
+        // shown in its dialog.
         [Fact]
         public void SpendingHardCurrencyInTheStoreMovesTheVIPEventAndPaysItsRewards()
         {
-            InTheMenuPastTheTutorial();
+            MenuScreensTests.StartedPastTheTutorial();
+            MenuScreensTests.MenuScene();
+            Assert.Equal("LID_VIP_EVENT_01", Resources.FindObjectsOfTypeAll<VIPEventStartedDialog>().Single(d => d.Name != null).Name.nonLocalizedText);
             long sc = Amount("sc");
             Env.play.BuyCountable(Store("store_medkit"), "sc", 50, false);
             Assert.Equal(0, Env.play.GetCurrentVIPEventHCSpent());
@@ -114,7 +88,7 @@ namespace Tests.Events
         [Fact]
         public void WonDuelsEarnPvPEventPointsAndTheirScoreRewards()
         {
-            PastTheTutorial();
+            MenuScreensTests.StartedPastTheTutorial();
             long hc = Amount("hc"), sc = Amount("sc");
             WinADuel();
             Assert.Equal(10, Rules.gameState.AP);
