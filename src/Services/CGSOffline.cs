@@ -1156,7 +1156,7 @@ namespace Services
 			var errorCode = Env.play.invasion.CanStartInvasionMission(args.forCurrency);
 			if (errorCode == Zenmetor.ContractKiller3.Model.CanStartInvasionStatus.CanStart)
 			{
-				var invasionBot = Env.play.invasion.activeInvasionBotRef;
+				var invasionBot = Env.play.invasion.GetActiveInvasionBotRef();
 				var missionId = Env.play.invasion.FindMissionForInvasionBot(invasionBot.id);
 				var levels = Env.play.invasion.GetInvasionBaseUpgradeDataByPower(missionId);
 				var response = new StartInvasionMissionCmdResponse
@@ -1179,7 +1179,7 @@ namespace Services
 				return;
 			}
 
-			var invasionBot = Env.play.invasion.activeInvasionBotRef;
+			var invasionBot = Env.play.invasion.GetActiveInvasionBotRef();
 			var droppedItems = Env.play.rules.GenerateDrop(invasionBot.dropGroup_id);
 			
 			var response = new FinishInvasionMissionCmdResponse

@@ -59,8 +59,19 @@ namespace Tests.Events
             Assert.True(RewardShown("20"));
         }
 
-        // A duel found, started and won as the PvP screens and the gameplay call it (its scene is not
-        // written: its controller holds the objective the finish reads), and the result tapped past.
+        // The gameplay ends a fight as its scene does (scenes are not written: the scene's controller
+        // holds the objective that the finish reads).
+        static void EndInScene(System.Action finish)
+        {
+            var scene = new GameObject("gameplay");
+            typeof(GameplayController).GetField("_objectiveController", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(scene.AddComponent<GameplayController>(), scene.AddComponent<ObjectiveController>());
+            finish();
+            Object.DestroyImmediate(scene);
+        }
+
+        // A duel found, started and won as the PvP screens and the gameplay call it, and the result
+        // tapped past.
         static void WinADuel()
         {
             Cmd_findOpponent.Response found = null;
@@ -71,11 +82,7 @@ namespace Tests.Events
             Env.play.StartDuel(null, false, () => started = true);
             Frames.RunUntil(() => started);
             PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_001"));
-            var scene = new GameObject("gameplay");
-            typeof(GameplayController).GetField("_objectiveController", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(scene.AddComponent<GameplayController>(), scene.AddComponent<ObjectiveController>());
-            Env.play.FinishDuel(new MissionResult { win = true });
-            Object.DestroyImmediate(scene);
+            EndInScene(() => Env.play.FinishDuel(new MissionResult { win = true }));
             Frames.RunUntil(() => Object.FindObjectOfType<ResultPVPDialog>() != null);
             LoadingScreen.HideImmediately(); // the one that led into the duel, taken down by its scene load
             Object.FindObjectOfType<ResultPVPDialog>().SendMessage("OnNextTapped");
@@ -105,6 +112,46 @@ namespace Tests.Events
             foreach (var dialog in shown) dialog.OnClaimTapped();
             Frames.RunUntil(() => LoadingScreen.Present);
             Assert.True(LoadingScreen.Present);
+        }
+
+        // The PvP event's invasion bot is fought as the PvP screen and the invasion screen call it: a
+        // free invasion is refused until one is found, the found one takes energy, and the won fight
+        // pays the bot's reward and the event points of a win, which pass both score goals; a paid one
+        // costs the first of the bot's prices and raises the next.
+        [Fact]
+        public void AnInvasionIsFoundFoughtAndPaidForByTheEventsBot()
+        {
+            MenuScreensTests.StartedPastTheTutorial();
+            long hc = Amount("hc"), sc = Amount("sc");
+            var invasion = Env.play.invasion;
+            Assert.Equal(CanStartInvasionStatus.NoFreeInvasions, invasion.CanStartInvasionMission(false));
+            bool found = false;
+            invasion.FindFreeInvasion(() => found = true);
+            Frames.RunUntil(() => found);
+            invasion.StartInvasionMission(false);
+            Frames.RunUntil(() => PrototypeGame.Mission != null && PrototypeGame.Mission.IsInvasionMission);
+            Assert.Equal("Invasion_001", Rules.gameState.ActiveInvasionMissionID);
+            Assert.Equal(5 - 1, Rules.gameState.PlayerData.EnergyBars);
+
+            System.Threading.Thread.Sleep(1100); // a won fight lasts the rows' least time
+            EndInScene(() => invasion.FinishInvasionMission(new MissionResult { win = true }, new MissionStats()));
+            Frames.RunUntil(() => Object.FindObjectOfType<ResultPVEDialog>() != null);
+            Assert.Equal(30, Rules.gameState.AP);
+            Assert.Equal(hc + 5, Amount("hc"));
+            Assert.Equal(sc + 150 + 300, Amount("sc"));
+            LoadingScreen.HideImmediately();
+            Object.FindObjectOfType<ResultPVEDialog>().SendMessage("OnNextTapped");
+            Frames.RunUntil(() => Object.FindObjectOfType<PVPEventRewardDialog>() != null);
+            var shown = Resources.FindObjectsOfTypeAll<PVPEventRewardDialog>().Where(d => d.Message != null && d.Message.nonLocalizedText != null).ToList();
+            Assert.Equal(2, shown.Count);
+            foreach (var dialog in shown) dialog.OnClaimTapped();
+            Frames.RunUntil(() => LoadingScreen.Present);
+            Assert.True(LoadingScreen.Present);
+
+            invasion.StartInvasionMission(true);
+            Frames.RunUntil(() => Rules.gameState.purchasedInvasionCount == 1);
+            Assert.Equal(hc + 5 - 10, Amount("hc"));
+            Assert.Equal(20, invasion.GetInvasionMissionStartPrice(invasion.GetActiveInvasionBotRef()));
         }
     }
 }
