@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Services;
@@ -24,9 +25,10 @@ namespace Tests.Events
         static StoreItemRef Store(string id) { return Env.play.reference.Get<StoreItemRef>(id); }
         static long Amount(string currency) { return Rules.GetCurrencyRules().GetCurrencyAmount(currency); }
 
-        static bool RewardShown(string hcGoal)
+        // The dialogs of a kind that are up (shown or waiting their turn), those of earlier tests left out.
+        static List<T> Dialogs<T>(IEnumerable<T> before = null) where T : ModalDialogContent
         {
-            return Resources.FindObjectsOfTypeAll<VIPEventRewardDialog>().Any(d => d.Hc != null && d.Hc.nonLocalizedText == hcGoal);
+            return Resources.FindObjectsOfTypeAll<T>().Except(before ?? new T[0]).ToList();
         }
 
         // The menu announces the VIP event on the rows' dates, which counts the hard currency spent in
@@ -40,23 +42,41 @@ namespace Tests.Events
             MenuScreensTests.MenuScene();
             Assert.Equal("LID_VIP_EVENT_01", Resources.FindObjectsOfTypeAll<VIPEventStartedDialog>().Single(d => d.Name != null).Name.nonLocalizedText);
             long sc = Amount("sc");
+            var before = Dialogs<VIPEventRewardDialog>();
             Env.play.BuyCountable(Store("store_medkit"), "sc", 50, false);
             Assert.Equal(0, Env.play.GetCurrentVIPEventHCSpent());
 
-            Env.play.BuyCountable(Store("store_one_energy_recharger"), "hc", 5, false);
-            Env.play.BuyCountable(Store("store_one_energy_recharger"), "hc", 5, false);
-            Assert.Equal(10, Env.play.GetCurrentVIPEventHCSpent());
-            Frames.RunUntil(() => RewardShown("10"));
-            Assert.True(RewardShown("10"));
+            Env.play.BuyWeapon(Store("store_drone_rocket"), "hc", 30, false);
+            Assert.Equal(30, Env.play.GetCurrentVIPEventHCSpent());
+            Frames.RunUntil(() => Dialogs(before).Count == 1);
+            Assert.Equal("25", Dialogs(before).Single().Hc.nonLocalizedText);
             Assert.Equal(sc - 50 + 100, Amount("sc"));
             Assert.Equal(1, Rules.gameState.Inventory.GetCountableItemCount("energy_small"));
 
             Env.play.BuyItemPack(Env.play.reference.Get<ItemPackRef>("pack_starter"), "hc", 12, false);
-            Assert.Equal(22, Env.play.GetCurrentVIPEventHCSpent());
+            Assert.Equal(42, Env.play.GetCurrentVIPEventHCSpent());
             Frames.RunUntil(() => Rules.gameState.PlayerData.PendingVIPEventRewards.Count == 0);
             Assert.Equal(sc - 50 + 100 + 500 + 200, Amount("sc"));
             Assert.Equal(3 + 3, Rules.gameState.Inventory.GetCountableItemCount("medkit"));
-            Assert.True(RewardShown("20"));
+            Assert.Equal(new[] { "25", "40" }, Dialogs(before).Select(d => d.Hc.nonLocalizedText).OrderBy(hc => hc));
+        }
+
+        // A goal passed away from the menu waits for it; the game started again before that, the check
+        // of the old session ends with it, and the menu of the new one verifies and pays the goal once.
+        [Fact]
+        public void AVIPGoalPassedAwayFromTheMenuIsPaidOnceInTheNextSessionsMenu()
+        {
+            MenuScreensTests.StartedPastTheTutorial();
+            Env.play.BuyWeapon(Store("store_drone_rocket"), "hc", 30, false);
+            Frames.RunUntil(() => false, 5);
+            Started.Program(newGame: false);
+            long sc = Amount("sc");
+            var before = Dialogs<VIPEventRewardDialog>();
+            MenuScreensTests.MenuScene();
+            Frames.RunUntil(() => Dialogs(before).Count > 0);
+            Frames.RunUntil(() => false, 30);
+            Assert.Equal(new[] { "25" }, Dialogs(before).Select(d => d.Hc.nonLocalizedText));
+            Assert.Equal(sc + 100, Amount("sc"));
         }
 
         // The gameplay ends a fight as its scene does (scenes are not written: the scene's controller
@@ -86,28 +106,37 @@ namespace Tests.Events
             Frames.RunUntil(() => Object.FindObjectOfType<ResultPVPDialog>() != null);
             LoadingScreen.HideImmediately(); // the one that led into the duel, taken down by its scene load
             Object.FindObjectOfType<ResultPVPDialog>().SendMessage("OnNextTapped");
-            Frames.RunUntil(() => LoadingScreen.Present || Object.FindObjectOfType<PVPEventRewardDialog>() != null);
+            Frames.RunUntil(() => LoadingScreen.Present, 60); // or its event rewards are shown
         }
 
         // Each won duel earns the PvP event the points of its place in the winning streak; the points
-        // that pass a score goal pay its reward, shown in its dialog, and the duel ends when that is
-        // claimed.
+        // that pass score goals pay their rewards, shown in their dialogs, and the duel ends when
+        // those are claimed.
         [Fact]
         public void WonDuelsEarnPvPEventPointsAndTheirScoreRewards()
         {
             MenuScreensTests.StartedPastTheTutorial();
             long hc = Amount("hc"), sc = Amount("sc");
+            var before = Dialogs<PVPEventRewardDialog>();
             WinADuel();
-            Assert.Equal(10, Rules.gameState.AP);
+            WinADuel();
+            Assert.Equal(10 + 20, Rules.gameState.AP);
+            Assert.Equal(hc, Amount("hc"));
             Assert.True(LoadingScreen.Present);
 
             WinADuel();
-            Assert.Equal(10 + 20, Rules.gameState.AP);
+            Assert.Equal(10 + 20 + 20, Rules.gameState.AP);
             Assert.Equal(hc + 5, Amount("hc"));
-            Assert.Equal(sc - 2 * 50 + 300, Amount("sc"));
+            Assert.Equal(sc - 3 * 50 + 300, Amount("sc"));
             Assert.Equal(3, Rules.gameState.Inventory.GetCountableItemCount("medkit"));
             Assert.Equal(1, Rules.gameState.Inventory.GetCountableItemCount("energy_small"));
-            var shown = Resources.FindObjectsOfTypeAll<PVPEventRewardDialog>().Where(d => d.Message != null && d.Message.nonLocalizedText != null).ToList();
+            ClaimTheEventRewards(before);
+        }
+
+        // The two score rewards passed are shown, each claimed, and the fight ends.
+        static void ClaimTheEventRewards(List<PVPEventRewardDialog> before)
+        {
+            var shown = Dialogs(before);
             Assert.Equal(2, shown.Count);
             foreach (var dialog in shown) dialog.OnClaimTapped();
             Frames.RunUntil(() => LoadingScreen.Present);
@@ -117,13 +146,14 @@ namespace Tests.Events
         // The PvP event's invasion bot is fought as the PvP screen and the invasion screen call it: a
         // free invasion is refused until one is found, the found one takes energy, and the won fight
         // pays the bot's reward and the event points of a win, which pass both score goals; a paid one
-        // costs the first of the bot's prices and raises the next.
+        // costs the first of the bot's prices and raises the next, and lost, pays nothing.
         [Fact]
         public void AnInvasionIsFoundFoughtAndPaidForByTheEventsBot()
         {
             MenuScreensTests.StartedPastTheTutorial();
             long hc = Amount("hc"), sc = Amount("sc");
             var invasion = Env.play.invasion;
+            var before = Dialogs<PVPEventRewardDialog>();
             Assert.Equal(CanStartInvasionStatus.NoFreeInvasions, invasion.CanStartInvasionMission(false));
             bool found = false;
             invasion.FindFreeInvasion(() => found = true);
@@ -134,24 +164,31 @@ namespace Tests.Events
             Assert.Equal(5 - 1, Rules.gameState.PlayerData.EnergyBars);
 
             System.Threading.Thread.Sleep(1100); // a won fight lasts the rows' least time
-            EndInScene(() => invasion.FinishInvasionMission(new MissionResult { win = true }, new MissionStats()));
-            Frames.RunUntil(() => Object.FindObjectOfType<ResultPVEDialog>() != null);
-            Assert.Equal(30, Rules.gameState.AP);
+            Fight(true);
+            Assert.Equal(50, Rules.gameState.AP);
             Assert.Equal(hc + 5, Amount("hc"));
             Assert.Equal(sc + 150 + 300, Amount("sc"));
-            LoadingScreen.HideImmediately();
-            Object.FindObjectOfType<ResultPVEDialog>().SendMessage("OnNextTapped");
-            Frames.RunUntil(() => Object.FindObjectOfType<PVPEventRewardDialog>() != null);
-            var shown = Resources.FindObjectsOfTypeAll<PVPEventRewardDialog>().Where(d => d.Message != null && d.Message.nonLocalizedText != null).ToList();
-            Assert.Equal(2, shown.Count);
-            foreach (var dialog in shown) dialog.OnClaimTapped();
-            Frames.RunUntil(() => LoadingScreen.Present);
-            Assert.True(LoadingScreen.Present);
+            Frames.RunUntil(() => Dialogs(before).Count == 2);
+            ClaimTheEventRewards(before);
 
             invasion.StartInvasionMission(true);
             Frames.RunUntil(() => Rules.gameState.purchasedInvasionCount == 1);
             Assert.Equal(hc + 5 - 10, Amount("hc"));
             Assert.Equal(20, invasion.GetInvasionMissionStartPrice(invasion.GetActiveInvasionBotRef()));
+            Fight(false);
+            Assert.Equal(50, Rules.gameState.AP);
+            Assert.Equal(sc + 150 + 300, Amount("sc"));
+            Frames.RunUntil(() => LoadingScreen.Present);
+            Assert.True(LoadingScreen.Present);
+        }
+
+        // The invasion's scene ends the fight, and its result is tapped past.
+        static void Fight(bool win)
+        {
+            EndInScene(() => Env.play.invasion.FinishInvasionMission(new MissionResult { win = win }, new MissionStats()));
+            Frames.RunUntil(() => Object.FindObjectOfType<ResultPVEDialog>() != null);
+            LoadingScreen.HideImmediately(); // the one that led into the fight, taken down by its scene load
+            Object.FindObjectOfType<ResultPVEDialog>().SendMessage("OnNextTapped");
         }
     }
 }
