@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using Services;
 using Tests.Menus;
 using Tests.Social;
 using UnityEngine;
@@ -9,6 +7,7 @@ using Xunit;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
+using static Tests.Play.PlayJobsTests;
 
 namespace Tests.Events
 {
@@ -31,16 +30,25 @@ namespace Tests.Events
             return Resources.FindObjectsOfTypeAll<T>().Except(before ?? new T[0]).ToList();
         }
 
-        // The menu announces the VIP event on the rows' dates, which counts the hard currency spent in
-        // the store: a purchase for soft currency does not move it, those for hard currency move it on,
-        // and each goal passed is verified back in the menu, paid with its currency and store items and
-        // shown in its dialog.
+        // A player past the tutorial who has won the mission after which the VIP event of the rows runs.
+        static void PastTheVIPEventsMission()
+        {
+            StartedPastTheTutorial();
+            Tests.Play.PlayJobsTests.Play("Mission_001", true);
+            TapPastTheResult<ResultPVEDialog>();
+        }
+
+        // The menu announces the VIP event, which counts the hard currency spent in the store: a
+        // purchase for soft currency does not move it, those for hard currency move it on, and each
+        // goal passed is verified back in the menu, paid with its currency and store items and shown
+        // in its dialog.
         [Fact]
         public void SpendingHardCurrencyInTheStoreMovesTheVIPEventAndPaysItsRewards()
         {
-            MenuScreensTests.StartedPastTheTutorial();
+            PastTheVIPEventsMission();
+            var announced = Dialogs<VIPEventStartedDialog>();
             MenuScreensTests.MenuScene();
-            Assert.Equal("LID_VIP_EVENT_01", Resources.FindObjectsOfTypeAll<VIPEventStartedDialog>().Single(d => d.Name != null).Name.nonLocalizedText);
+            Assert.Equal("LID_VIP_EVENT_01", Dialogs(announced).Single().Name.nonLocalizedText);
             long sc = Amount("sc");
             var before = Dialogs<VIPEventRewardDialog>();
             Env.play.BuyCountable(Store("store_medkit"), "sc", 50, false);
@@ -66,7 +74,7 @@ namespace Tests.Events
         [Fact]
         public void AVIPGoalPassedAwayFromTheMenuIsPaidOnceInTheNextSessionsMenu()
         {
-            MenuScreensTests.StartedPastTheTutorial();
+            PastTheVIPEventsMission();
             Env.play.BuyWeapon(Store("store_drone_rocket"), "hc", 30, false);
             Frames.RunUntil(() => false, 5);
             Started.Program(newGame: false);
@@ -79,34 +87,26 @@ namespace Tests.Events
             Assert.Equal(sc + 100, Amount("sc"));
         }
 
-        // The gameplay ends a fight as its scene does (scenes are not written: the scene's controller
-        // holds the objective that the finish reads).
-        static void EndInScene(System.Action finish)
-        {
-            var scene = new GameObject("gameplay");
-            typeof(GameplayController).GetField("_objectiveController", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(scene.AddComponent<GameplayController>(), scene.AddComponent<ObjectiveController>());
-            finish();
-            Object.DestroyImmediate(scene);
-        }
-
-        // A duel found, started and won as the PvP screens and the gameplay call it, and the result
-        // tapped past.
+        // A duel found and won as the PvP screens and its gameplay play it, and its result tapped past:
+        // the duel ends, or its event rewards are shown.
         static void WinADuel()
         {
-            Cmd_findOpponent.Response found = null;
-            Env.play.TryToFindOpponent((currency, price, conversion) =>
-                Env.play.FindOpponent(null, currency, price, conversion, response => found = response), null);
-            Frames.RunUntil(() => found != null);
-            bool started = false;
-            Env.play.StartDuel(null, false, () => started = true);
-            Frames.RunUntil(() => started);
-            PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_001"));
-            EndInScene(() => Env.play.FinishDuel(new MissionResult { win = true }));
+            Attack(FindOpponent());
+            EndTheLoadedLevel(Env.play.FinishDuel, true);
             Frames.RunUntil(() => Object.FindObjectOfType<ResultPVPDialog>() != null);
-            LoadingScreen.HideImmediately(); // the one that led into the duel, taken down by its scene load
             Object.FindObjectOfType<ResultPVPDialog>().SendMessage("OnNextTapped");
-            Frames.RunUntil(() => LoadingScreen.Present, 60); // or its event rewards are shown
+            Frames.RunUntil(() => LoadingScreen.Present, 60);
+        }
+
+        // The two score rewards passed are shown, each claimed, and the fight ends in the menu.
+        static void ClaimTheEventRewards(List<PVPEventRewardDialog> before)
+        {
+            var shown = Dialogs(before);
+            Assert.Equal(2, shown.Count);
+            foreach (var dialog in shown) dialog.OnClaimTapped();
+            Frames.RunUntil(() => Application.loadedLevelName == "Menu" && LoadingScreen.Present);
+            Assert.Equal("Menu", Application.loadedLevelName);
+            LoadingScreen.HideImmediately();
         }
 
         // Each won duel earns the PvP event the points of its place in the winning streak; the points
@@ -115,7 +115,7 @@ namespace Tests.Events
         [Fact]
         public void WonDuelsEarnPvPEventPointsAndTheirScoreRewards()
         {
-            MenuScreensTests.StartedPastTheTutorial();
+            StartedPastTheTutorial();
             long hc = Amount("hc"), sc = Amount("sc");
             var before = Dialogs<PVPEventRewardDialog>();
             WinADuel();
@@ -133,14 +133,12 @@ namespace Tests.Events
             ClaimTheEventRewards(before);
         }
 
-        // The two score rewards passed are shown, each claimed, and the fight ends.
-        static void ClaimTheEventRewards(List<PVPEventRewardDialog> before)
+        // The invasion's gameplay ends the fight, and its result is tapped past.
+        static void Fight(bool win)
         {
-            var shown = Dialogs(before);
-            Assert.Equal(2, shown.Count);
-            foreach (var dialog in shown) dialog.OnClaimTapped();
-            Frames.RunUntil(() => LoadingScreen.Present);
-            Assert.True(LoadingScreen.Present);
+            EndTheLoadedLevel(result => Env.play.invasion.FinishInvasionMission(result, new MissionStats()), win);
+            Frames.RunUntil(() => Object.FindObjectOfType<ResultPVEDialog>() != null);
+            Object.FindObjectOfType<ResultPVEDialog>().SendMessage("OnNextTapped");
         }
 
         // The PvP event's invasion bot is fought as the PvP screen and the invasion screen call it: a
@@ -150,7 +148,7 @@ namespace Tests.Events
         [Fact]
         public void AnInvasionIsFoundFoughtAndPaidForByTheEventsBot()
         {
-            MenuScreensTests.StartedPastTheTutorial();
+            StartedPastTheTutorial();
             long hc = Amount("hc"), sc = Amount("sc");
             var invasion = Env.play.invasion;
             var before = Dialogs<PVPEventRewardDialog>();
@@ -178,17 +176,8 @@ namespace Tests.Events
             Fight(false);
             Assert.Equal(50, Rules.gameState.AP);
             Assert.Equal(sc + 150 + 300, Amount("sc"));
-            Frames.RunUntil(() => LoadingScreen.Present);
-            Assert.True(LoadingScreen.Present);
-        }
-
-        // The invasion's scene ends the fight, and its result is tapped past.
-        static void Fight(bool win)
-        {
-            EndInScene(() => Env.play.invasion.FinishInvasionMission(new MissionResult { win = win }, new MissionStats()));
-            Frames.RunUntil(() => Object.FindObjectOfType<ResultPVEDialog>() != null);
-            LoadingScreen.HideImmediately(); // the one that led into the fight, taken down by its scene load
-            Object.FindObjectOfType<ResultPVEDialog>().SendMessage("OnNextTapped");
+            Frames.RunUntil(() => Application.loadedLevelName == "Menu" && LoadingScreen.Present);
+            Assert.Equal("Menu", Application.loadedLevelName);
         }
     }
 }
