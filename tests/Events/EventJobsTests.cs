@@ -3,10 +3,12 @@ using System.Linq;
 using Tests.Menus;
 using Tests.Social;
 using UnityEngine;
+using zenmetor.Telbeto;
 using Xunit;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
+using Zenmetor.JSON;
 using static Tests.Play.PlayJobsTests;
 
 namespace Tests.Events
@@ -178,6 +180,60 @@ namespace Tests.Events
             Assert.Equal(sc + 150 + 300, Amount("sc"));
             Frames.RunUntil(() => Application.loadedLevelName == "Menu" && LoadingScreen.Present);
             Assert.Equal("Menu", Application.loadedLevelName);
+        }
+
+        // The clan war season's end comes by mail (the offline server sends none; here the mail service
+        // announces it as it does a received mail): the clan's place pays the season's reward for that
+        // place, shown in its dialog in the menu; a later mail of the same season is only marked read.
+        [Fact]
+        public void TheClanWarSeasonsEndPaysTheRewardOfTheClansPlace()
+        {
+            StartedPastTheTutorial();
+            MenuScreensTests.MenuScene();
+            long hc = Amount("hc");
+            var before = Dialogs<ClanWarsSeasonRewardDialog>();
+            GameMessenger.Get<MessageMailReceived>().Send(new[] { SeasonFinished("season_mail_2", 1, 1), SeasonFinished("season_mail_1", 2, 0) });
+            Frames.RunUntil(() => Dialogs(before).Count > 0);
+            Frames.RunUntil(() => false, 30);
+            Assert.Equal(hc + 10, Amount("hc"));
+            Assert.Equal(1, Rules.gameState.Inventory.GetCountableItemCount("energy_small"));
+            Assert.Equal(0, Rules.gameState.Inventory.GetCountableItemCount("medkit"));
+            Assert.Single(Dialogs(before));
+        }
+
+        static MailMessage SeasonFinished(string id, long rank, int daysLater)
+        {
+            var body = new ClanWarsSeasonFinishedBody { season = "clan_season_01", rank = rank };
+            return new MailMessage(id, new PlayerInfo("uid_season", "ClanWars"), null, "ClanWarsSeasonFinished",
+                JSONCodec.Encode(body, true), false, System.DateTime.UtcNow.AddDays(daysLater), new List<string>());
+        }
+
+        // The clan's perks reach the mission the fight button starts: none while the player is in no
+        // clan; in the clan he has made, at its level from the clan level rows, the perk's effect with
+        // that level's value. His contribution level is still 0 (the offline server takes no
+        // contribution), so its perks stay out.
+        [Fact]
+        public void TheClansPerksReachTheMission()
+        {
+            StartedPastTheTutorial();
+            Assert.Empty(PerksOfAMission());
+
+            Cmd_createClan.Status? created = null;
+            Env.clan.CreateClan("Owls", "the night", string.Empty, ClanState.JoinType.AnyoneCanJoin, 2, 0, status => created = status);
+            Frames.RunUntil(() => created != null);
+            Assert.Equal(new[] { (GameplayEffectType.BonusTotalHP, 1, 0.05f) }, PerksOfAMission().Select(e => (e.conf.type, e.lvl, e.value)));
+        }
+
+        // The player's effects of a campaign mission that the fight button starts and the gameplay
+        // has loaded, as the level holds them before it ends.
+        static List<GameplayEffect> PerksOfAMission()
+        {
+            List<GameplayEffect> effects = null;
+            PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_003"));
+            PrototypeGame.Start();
+            EndTheLoadedLevel(result => { effects = PrototypeGame.Mission.playerEffects; Env.play.FinishMission(result); }, true);
+            TapPastTheResult<ResultPVEDialog>();
+            return effects;
         }
     }
 }
