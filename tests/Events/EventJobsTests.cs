@@ -211,8 +211,8 @@ namespace Tests.Events
 
         // The clan's perks reach the mission the fight button starts: none while the player is in no
         // clan; in the clan he has made, at its level from the clan level rows, the perk's effect with
-        // that level's value. His contribution level is still 0 (the offline server takes no
-        // contribution), so its perks stay out.
+        // that level's value. His contribution level is still 0 (he has contributed nothing), so its
+        // perks stay out.
         [Fact]
         public void TheClansPerksReachTheMission()
         {
@@ -229,12 +229,12 @@ namespace Tests.Events
         // has loaded, as the level holds them before it ends.
         static List<GameplayEffect> PerksOfAMission()
         {
-            List<GameplayEffect> effects = null;
-            PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_003"));
+            var mission = PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_003"));
             PrototypeGame.Start();
-            EndTheLoadedLevel(result => { effects = PrototypeGame.Mission.playerEffects; Env.play.FinishMission(result); }, true);
+            EndTheLoadedLevel(true);
+            Gameplay.MissionEndTests.Ended<ResultPVEDialog>();
             TapPastTheResult<ResultPVEDialog>();
-            return effects;
+            return mission.playerEffects;
         }
     }
 }
