@@ -160,6 +160,8 @@ public static partial class Env
 
 	private static void Shutdown()
 	{
+		// The session's pending VIP event check ends with it, so that it does not fire on the next one's menu.
+		if (play != null) play.Reset();
 		for (int i = _services.Count - 1; i >= 0; i--)
 		{
 			_services[i].ShutDown();

@@ -946,6 +946,19 @@ namespace Services
 		
 		public override void SendCmd_clanContributeCurrency(Cmd_clanContributeCurrency.Request.Parameters args, Action<Cmd_clanContributeCurrency.Response> onResponse)
 		{
+			SimulateDelay(1.0f, () =>
+			{
+				LangUtils.InvokeEvent(onResponse, new Cmd_clanContributeCurrency.Response
+				{
+					contributionResult = new ContributionResult
+					{
+						resultType = Env.clan.rules.GetCurrencyContributionAvailability(args.currencyType, args.cxpToGain),
+						clanXp = Env.clan.rules.GetClanXP(),
+					},
+					serverTime = DateTime.UtcNow
+				});
+				SaveOfflineGame();
+			});
 		}
 
 		
@@ -1156,7 +1169,7 @@ namespace Services
 			var errorCode = Env.play.invasion.CanStartInvasionMission(args.forCurrency);
 			if (errorCode == Zenmetor.ContractKiller3.Model.CanStartInvasionStatus.CanStart)
 			{
-				var invasionBot = Env.play.invasion.activeInvasionBotRef;
+				var invasionBot = Env.play.invasion.GetActiveInvasionBotRef();
 				var missionId = Env.play.invasion.FindMissionForInvasionBot(invasionBot.id);
 				var levels = Env.play.invasion.GetInvasionBaseUpgradeDataByPower(missionId);
 				var response = new StartInvasionMissionCmdResponse
@@ -1179,7 +1192,7 @@ namespace Services
 				return;
 			}
 
-			var invasionBot = Env.play.invasion.activeInvasionBotRef;
+			var invasionBot = Env.play.invasion.GetActiveInvasionBotRef();
 			var droppedItems = Env.play.rules.GenerateDrop(invasionBot.dropGroup_id);
 			
 			var response = new FinishInvasionMissionCmdResponse

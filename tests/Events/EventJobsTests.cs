@@ -1,12 +1,15 @@
+using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using Services;
+using Tests.Menus;
 using Tests.Social;
 using UnityEngine;
+using zenmetor.Telbeto;
 using Xunit;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
+using Zenmetor.JSON;
+using static Tests.Play.PlayJobsTests;
 
 namespace Tests.Events
 {
@@ -14,15 +17,8 @@ namespace Tests.Events
     // service makes.
     public class EventJobsTests : System.IDisposable
     {
-        GameObject _menu;
-
         public void Dispose()
         {
-            if (_menu != null)
-            {
-                typeof(ScreensManager).GetProperty("Instance").SetValue(null, null);
-                Object.DestroyImmediate(_menu);
-            }
             Started.Stop();
         }
 
@@ -30,107 +26,215 @@ namespace Tests.Events
         static StoreItemRef Store(string id) { return Env.play.reference.Get<StoreItemRef>(id); }
         static long Amount(string currency) { return Rules.GetCurrencyRules().GetCurrencyAmount(currency); }
 
-        // A player past the main tutorial: its last step is set, and the program started again on it.
-        static void PastTheTutorial()
+        // The dialogs of a kind that are up (shown or waiting their turn), those of earlier tests left out.
+        static List<T> Dialogs<T>(IEnumerable<T> before = null) where T : ModalDialogContent
         {
-            Started.Program();
-            Env.play.SetTutorialStep(TutorialData.Step.Completed, true);
-            ((CGSOffline)Env.cgs).SaveOfflineGame();
-            Started.Program(newGame: false);
+            return Resources.FindObjectsOfTypeAll<T>().Except(before ?? new T[0]).ToList();
         }
 
-        // In the menu: the menu scene's root holds the screens manager (kept from starting, as its
-        // first screen is not written), and the loading screen is taken down as its start does.
-        void InTheMenuPastTheTutorial()
+        // A player past the tutorial who has won the mission after which the VIP event of the rows runs.
+        static void PastTheVIPEventsMission()
         {
-            PastTheTutorial();
-            _menu = new GameObject("Menu");
-            Object.DontDestroyOnLoad(_menu);
-            var screens = _menu.AddComponent<ScreensManager>();
-            screens.enabled = false;
-            typeof(ScreensManager).GetProperty("Instance").SetValue(null, screens);
-            LoadingScreen.HideImmediately();
-            Assert.True(ScreensManager.IsInMenu());
+            StartedPastTheTutorial();
+            Tests.Play.PlayJobsTests.Play("Mission_001", true);
+            TapPastTheResult<ResultPVEDialog>();
         }
 
-        static bool RewardShown(string hcGoal)
-        {
-            return Resources.FindObjectsOfTypeAll<VIPEventRewardDialog>().Any(d => d.Hc != null && d.Hc.nonLocalizedText == hcGoal);
-        }
-
-        // The VIP event counts the hard currency spent in the store: a purchase for soft currency does
-        // not move it, one for hard currency starts it and moves it on, and each goal passed is
-        // verified back in the menu, paid with its currency and store items and shown in its dialog.
+        // The menu announces the VIP event, which counts the hard currency spent in the store: a
+        // purchase for soft currency does not move it, those for hard currency move it on, and each
+        // goal passed is verified back in the menu, paid with its currency and store items and shown
+        // in its dialog.
         [Fact]
         public void SpendingHardCurrencyInTheStoreMovesTheVIPEventAndPaysItsRewards()
         {
-            InTheMenuPastTheTutorial();
+            PastTheVIPEventsMission();
+            var announced = Dialogs<VIPEventStartedDialog>();
+            MenuScreensTests.MenuScene();
+            Assert.Equal("LID_VIP_EVENT_01", Dialogs(announced).Single().Name.nonLocalizedText);
             long sc = Amount("sc");
+            var before = Dialogs<VIPEventRewardDialog>();
             Env.play.BuyCountable(Store("store_medkit"), "sc", 50, false);
             Assert.Equal(0, Env.play.GetCurrentVIPEventHCSpent());
 
-            Env.play.BuyCountable(Store("store_one_energy_recharger"), "hc", 5, false);
-            Env.play.BuyCountable(Store("store_one_energy_recharger"), "hc", 5, false);
-            Assert.Equal(10, Env.play.GetCurrentVIPEventHCSpent());
-            Frames.RunUntil(() => RewardShown("10"));
-            Assert.True(RewardShown("10"));
+            Env.play.BuyWeapon(Store("store_drone_rocket"), "hc", 30, false);
+            Assert.Equal(30, Env.play.GetCurrentVIPEventHCSpent());
+            Frames.RunUntil(() => Dialogs(before).Count == 1);
+            Assert.Equal("25", Dialogs(before).Single().Hc.nonLocalizedText);
             Assert.Equal(sc - 50 + 100, Amount("sc"));
             Assert.Equal(1, Rules.gameState.Inventory.GetCountableItemCount("energy_small"));
 
             Env.play.BuyItemPack(Env.play.reference.Get<ItemPackRef>("pack_starter"), "hc", 12, false);
-            Assert.Equal(22, Env.play.GetCurrentVIPEventHCSpent());
+            Assert.Equal(42, Env.play.GetCurrentVIPEventHCSpent());
             Frames.RunUntil(() => Rules.gameState.PlayerData.PendingVIPEventRewards.Count == 0);
             Assert.Equal(sc - 50 + 100 + 500 + 200, Amount("sc"));
             Assert.Equal(3 + 3, Rules.gameState.Inventory.GetCountableItemCount("medkit"));
-            Assert.True(RewardShown("20"));
+            Assert.Equal(new[] { "25", "40" }, Dialogs(before).Select(d => d.Hc.nonLocalizedText).OrderBy(hc => hc));
         }
 
-        // A duel found, started and won as the PvP screens and the gameplay call it (its scene is not
-        // written: its controller holds the objective the finish reads), and the result tapped past.
+        // A goal passed away from the menu waits for it; the game started again before that, the check
+        // of the old session ends with it, and the menu of the new one verifies and pays the goal once.
+        [Fact]
+        public void AVIPGoalPassedAwayFromTheMenuIsPaidOnceInTheNextSessionsMenu()
+        {
+            PastTheVIPEventsMission();
+            Env.play.BuyWeapon(Store("store_drone_rocket"), "hc", 30, false);
+            Frames.RunUntil(() => false, 5);
+            Started.Program(newGame: false);
+            long sc = Amount("sc");
+            var before = Dialogs<VIPEventRewardDialog>();
+            MenuScreensTests.MenuScene();
+            Frames.RunUntil(() => Dialogs(before).Count > 0);
+            Frames.RunUntil(() => false, 30);
+            Assert.Equal(new[] { "25" }, Dialogs(before).Select(d => d.Hc.nonLocalizedText));
+            Assert.Equal(sc + 100, Amount("sc"));
+        }
+
+        // A duel found and won as the PvP screens and its gameplay play it, and its result tapped past:
+        // the duel ends, or its event rewards are shown.
         static void WinADuel()
         {
-            Cmd_findOpponent.Response found = null;
-            Env.play.TryToFindOpponent((currency, price, conversion) =>
-                Env.play.FindOpponent(null, currency, price, conversion, response => found = response), null);
-            Frames.RunUntil(() => found != null);
-            bool started = false;
-            Env.play.StartDuel(null, false, () => started = true);
-            Frames.RunUntil(() => started);
-            PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_001"));
-            var scene = new GameObject("gameplay");
-            typeof(GameplayController).GetField("_objectiveController", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(scene.AddComponent<GameplayController>(), scene.AddComponent<ObjectiveController>());
-            Env.play.FinishDuel(new MissionResult { win = true });
-            Object.DestroyImmediate(scene);
-            Frames.RunUntil(() => Object.FindObjectOfType<ResultPVPDialog>() != null);
-            LoadingScreen.HideImmediately(); // the one that led into the duel, taken down by its scene load
+            LoadingScreen.HideImmediately(); // as the menu's scene (not written) takes it down
+            Attack(FindOpponent());
+            EndTheLoadedLevel(true);
+            Gameplay.MissionEndTests.Ended<ResultPVPDialog>();
             Object.FindObjectOfType<ResultPVPDialog>().SendMessage("OnNextTapped");
-            Frames.RunUntil(() => LoadingScreen.Present || Object.FindObjectOfType<PVPEventRewardDialog>() != null);
+            Frames.RunUntil(() => LoadingScreen.Present, 60);
+        }
+
+        // The two score rewards passed are shown, each claimed, and the fight ends in the menu.
+        static void ClaimTheEventRewards(List<PVPEventRewardDialog> before)
+        {
+            var shown = Dialogs(before);
+            Assert.Equal(2, shown.Count);
+            foreach (var dialog in shown) dialog.OnClaimTapped();
+            Frames.RunUntil(() => Application.loadedLevelName == "Menu" && LoadingScreen.Present);
+            Assert.Equal("Menu", Application.loadedLevelName);
+            LoadingScreen.HideImmediately();
         }
 
         // Each won duel earns the PvP event the points of its place in the winning streak; the points
-        // that pass a score goal pay its reward, shown in its dialog, and the duel ends when that is
-        // claimed.
+        // that pass score goals pay their rewards, shown in their dialogs, and the duel ends when
+        // those are claimed.
         [Fact]
         public void WonDuelsEarnPvPEventPointsAndTheirScoreRewards()
         {
-            PastTheTutorial();
+            StartedPastTheTutorial();
             long hc = Amount("hc"), sc = Amount("sc");
+            var before = Dialogs<PVPEventRewardDialog>();
             WinADuel();
-            Assert.Equal(10, Rules.gameState.AP);
+            WinADuel();
+            Assert.Equal(10 + 20, Rules.gameState.AP);
+            Assert.Equal(hc, Amount("hc"));
             Assert.True(LoadingScreen.Present);
 
             WinADuel();
-            Assert.Equal(10 + 20, Rules.gameState.AP);
+            Assert.Equal(10 + 20 + 20, Rules.gameState.AP);
             Assert.Equal(hc + 5, Amount("hc"));
-            Assert.Equal(sc - 2 * 50 + 300, Amount("sc"));
+            Assert.Equal(sc - 3 * 50 + 300, Amount("sc"));
             Assert.Equal(3, Rules.gameState.Inventory.GetCountableItemCount("medkit"));
             Assert.Equal(1, Rules.gameState.Inventory.GetCountableItemCount("energy_small"));
-            var shown = Resources.FindObjectsOfTypeAll<PVPEventRewardDialog>().Where(d => d.Message != null && d.Message.nonLocalizedText != null).ToList();
-            Assert.Equal(2, shown.Count);
-            foreach (var dialog in shown) dialog.OnClaimTapped();
-            Frames.RunUntil(() => LoadingScreen.Present);
-            Assert.True(LoadingScreen.Present);
+            ClaimTheEventRewards(before);
+        }
+
+        // The invasion's gameplay ends the fight, and its result is tapped past.
+        static void Fight(bool win)
+        {
+            EndTheLoadedLevel(win);
+            Gameplay.MissionEndTests.Ended<ResultPVEDialog>();
+            Object.FindObjectOfType<ResultPVEDialog>().SendMessage("OnNextTapped");
+        }
+
+        // The PvP event's invasion bot is fought as the PvP screen and the invasion screen call it: a
+        // free invasion is refused until one is found, the found one takes energy, and the won fight
+        // pays the bot's reward and the event points of a win, which pass both score goals; a paid one
+        // costs the first of the bot's prices and raises the next, and lost, pays nothing.
+        [Fact]
+        public void AnInvasionIsFoundFoughtAndPaidForByTheEventsBot()
+        {
+            StartedPastTheTutorial();
+            long hc = Amount("hc"), sc = Amount("sc");
+            var invasion = Env.play.invasion;
+            var before = Dialogs<PVPEventRewardDialog>();
+            Assert.Equal(CanStartInvasionStatus.NoFreeInvasions, invasion.CanStartInvasionMission(false));
+            bool found = false;
+            invasion.FindFreeInvasion(() => found = true);
+            Frames.RunUntil(() => found);
+            invasion.StartInvasionMission(false);
+            Frames.RunUntil(() => PrototypeGame.Mission != null && PrototypeGame.Mission.IsInvasionMission);
+            Assert.Equal("Invasion_001", Rules.gameState.ActiveInvasionMissionID);
+            Assert.Equal(5 - 1, Rules.gameState.PlayerData.EnergyBars);
+
+            System.Threading.Thread.Sleep(2100); // a won fight lasts the rows' least time, and 2 s a kill
+            Fight(true);
+            Assert.Equal(50, Rules.gameState.AP);
+            Assert.Equal(hc + 5, Amount("hc"));
+            Assert.Equal(sc + 150 + 300, Amount("sc"));
+            Frames.RunUntil(() => Dialogs(before).Count == 2);
+            ClaimTheEventRewards(before);
+
+            invasion.StartInvasionMission(true);
+            Frames.RunUntil(() => Rules.gameState.purchasedInvasionCount == 1);
+            Assert.Equal(hc + 5 - 10, Amount("hc"));
+            Assert.Equal(20, invasion.GetInvasionMissionStartPrice(invasion.GetActiveInvasionBotRef()));
+            Fight(false);
+            Assert.Equal(50, Rules.gameState.AP);
+            Assert.Equal(sc + 150 + 300, Amount("sc"));
+            Frames.RunUntil(() => Application.loadedLevelName == "Menu" && LoadingScreen.Present);
+            Assert.Equal("Menu", Application.loadedLevelName);
+        }
+
+        // The clan war season's end comes by mail (the offline server sends none; here the mail service
+        // announces it as it does a received mail): the clan's place pays the season's reward for that
+        // place, shown in its dialog in the menu; a later mail of the same season is only marked read.
+        [Fact]
+        public void TheClanWarSeasonsEndPaysTheRewardOfTheClansPlace()
+        {
+            StartedPastTheTutorial();
+            MenuScreensTests.MenuScene();
+            long hc = Amount("hc");
+            var before = Dialogs<ClanWarsSeasonRewardDialog>();
+            GameMessenger.Get<MessageMailReceived>().Send(new[] { SeasonFinished("season_mail_2", 1, 1), SeasonFinished("season_mail_1", 2, 0) });
+            Frames.RunUntil(() => Dialogs(before).Count > 0);
+            Frames.RunUntil(() => false, 30);
+            Assert.Equal(hc + 10, Amount("hc"));
+            Assert.Equal(1, Rules.gameState.Inventory.GetCountableItemCount("energy_small"));
+            Assert.Equal(0, Rules.gameState.Inventory.GetCountableItemCount("medkit"));
+            Assert.Single(Dialogs(before));
+        }
+
+        static MailMessage SeasonFinished(string id, long rank, int daysLater)
+        {
+            var body = new ClanWarsSeasonFinishedBody { season = "clan_season_01", rank = rank };
+            return new MailMessage(id, new PlayerInfo("uid_season", "ClanWars"), null, "ClanWarsSeasonFinished",
+                JSONCodec.Encode(body, true), false, System.DateTime.UtcNow.AddDays(daysLater), new List<string>());
+        }
+
+        // The clan's perks reach the mission the fight button starts: none while the player is in no
+        // clan; in the clan he has made, at its level from the clan level rows, the perk's effect with
+        // that level's value. His contribution level is still 0 (he has contributed nothing), so its
+        // perks stay out.
+        [Fact]
+        public void TheClansPerksReachTheMission()
+        {
+            StartedPastTheTutorial();
+            Assert.Empty(PerksOfAMission());
+
+            Cmd_createClan.Status? created = null;
+            Env.clan.CreateClan("Owls", "the night", string.Empty, ClanState.JoinType.AnyoneCanJoin, 2, 0, status => created = status);
+            Frames.RunUntil(() => created != null);
+            Assert.Equal(new[] { (GameplayEffectType.BonusTotalHP, 1, 0.05f) }, PerksOfAMission().Select(e => (e.conf.type, e.lvl, e.value)));
+        }
+
+        // The player's effects of a campaign mission that the fight button starts and the gameplay
+        // has loaded, as the level holds them before it ends.
+        static List<GameplayEffect> PerksOfAMission()
+        {
+            var mission = PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_003"));
+            PrototypeGame.Start();
+            EndTheLoadedLevel(true);
+            Gameplay.MissionEndTests.Ended<ResultPVEDialog>();
+            TapPastTheResult<ResultPVEDialog>();
+            return mission.playerEffects;
         }
     }
 }

@@ -98,5 +98,37 @@ namespace Tests.Menus
             Started.Program(newGame: false);
             Assert.False(Env.play.rules.gameState.gameSettingsData.SoundsEnabled);
         }
+
+        // The clans tab opens the clans screen on its overview for a player in no clan; its create
+        // button opens the dialog. A name too short leaves its create button off, so a tap on it
+        // makes nothing; with a name typed the button is on and the clan is made, the player in it.
+        [Fact]
+        public void AClanIsCreatedInItsDialog()
+        {
+            StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            Click(menu.BottomBoard.ClansButton.gameObject);
+            var clans = Opened<ClansScreen>(menu);
+            GameObject create = null;
+            Frames.RunUntil(() => (create = GameObject.Find("CreateClanButton")) != null);
+            Click(create);
+            var dialog = Shown<ClanCreateDialog>();
+            string ok = dialog.CreateButton.gameObject.activeSelf ? "CreateButton" : "BuyButton";
+
+            dialog.ClanNameInput.value = "W";
+            Click(Button(dialog, ok));
+            Frames.RunUntil(() => false, 30);
+            Assert.False(Env.clan.rules.IsInClan());
+            Assert.True(dialog.IsVisible());
+
+            dialog.ClanNameInput.value = "Wolves";
+            dialog.ClanDescriptionInput.value = "We hunt in packs";
+            Click(Button(dialog, ok));
+            Frames.RunUntil(() => Env.clan.rules.IsInClan());
+            Assert.True(Env.clan.rules.IsInClan());
+            Assert.Equal("WOLVES", Env.clan.rules.GetClanState().name); // clan names are typed in capitals
+            Frames.RunUntil(() => dialog == null);
+            Assert.True(dialog == null);
+        }
     }
 }

@@ -31,7 +31,15 @@ namespace Tests.Menus
             var store = Opened<StoreScreen>(menu);
             Assert.Equal("weapons", StoreScreen.displaySettings.categoryId);
             Frames.RunUntil(() => false, 1); // it selects the best item the player has of them
-            Click(store.GetComponentsInChildren<WeaponItemPlate>().Single(p => p.Item.id == "store_weapon_sniper").gameObject);
+            WeaponItemPlate sniper = null;
+            foreach (float at in new[] { 0f, 0.5f, 1f }) // the player scrolls the list to its plate
+            {
+                store.ScrollBar.value = at;
+                Frames.RunUntil(() => false, 2);
+                if ((sniper = store.GetComponentsInChildren<WeaponItemPlate>().SingleOrDefault(p => p.Item.id == "store_weapon_sniper")) != null)
+                    break;
+            }
+            Click(sniper.gameObject);
             Frames.RunUntil(() => false, 1); // its page's new buy button takes clicks from the next frame
 
             long sc = inventory.GetCurrencyAmount("sc");

@@ -64,6 +64,106 @@ namespace Tests.Social
             Leave();
         }
 
+        // A player in a clan opens its overview from the clan page's info button: it shows the
+        // clan's name, its level from the clan level rows, his own leave button and, once loaded,
+        // its members (the offline server gives a new clan four). The contribution page prices clan xp in each currency and refuses more
+        // than the day's limit.
+        [Fact]
+        public void AClanMemberSeesHisClansOverviewAndWhatAContributionTakes()
+        {
+            Started.Program();
+            Cmd_createClan.Status? created = null;
+            Env.clan.CreateClan("Hawks", "the sky", string.Empty, ClanState.JoinType.AnyoneCanJoin, 2, 0, s => created = s);
+            Frames.RunUntil(() => created != null);
+            var page = new UnityEngine.GameObject("ClanOverviewInClanPage");
+            page.SetActive(false);
+            page.AddComponent<ClanOverviewInClanPageContent>().OnInfoButton();
+
+            var overview = UnityEngine.Object.FindObjectOfType<ClanOverviewDialog>();
+            Frames.RunUntil(() => overview.UIGrid.transform.childCount > 0);
+            Assert.Equal("Hawks", overview.ClanName.nonLocalizedText);
+            Assert.Equal("1", overview.ClanLevel.nonLocalizedText);
+            Assert.True(overview.LeaveButton.gameObject.activeSelf);
+            Assert.False(overview.JoinButton.gameObject.activeSelf);
+            Assert.Equal(4, overview.UIGrid.transform.childCount);
+            Assert.Equal("4", overview.MembersCount.nonLocalizedText);
+            Assert.False(overview.Loading.activeSelf);
+            overview.Destroy();
+            UnityEngine.Object.DestroyImmediate(page);
+
+            Assert.Equal(200, Env.clan.rules.GetCurrentContributionDailyLimit());
+            Assert.Equal(100, Env.clan.rules.CalculateCurrencyFromClanXP("sc", 50));
+            Assert.Equal(5, Env.clan.rules.CalculateCurrencyFromClanXP("hc", 50));
+            Assert.Equal(ContributionResult.ResultType.Ok, Env.clan.rules.GetCurrencyContributionAvailability("sc", 200));
+            Assert.Equal(ContributionResult.ResultType.ExceedsDailyLimit, Env.clan.rules.GetCurrencyContributionAvailability("sc", 250));
+        }
+
+        // The contribution page of the clan contribution screen, as the menu scene holds it.
+        static ClanContributionCurrencyPage ContributionPage()
+        {
+            var page = new UnityEngine.GameObject("ClanContributionCurrencyPage").AddComponent<ClanContributionCurrencyPage>();
+            page.currencyFilter = page.gameObject.AddComponent<UIPopupList>();
+            page.currencySlider = page.gameObject.AddComponent<StepMarkSlider>();
+            page.leftIcon = new UnityEngine.GameObject("left").AddComponent<CurrencyIcon>();
+            page.rightIcon = new UnityEngine.GameObject("right").AddComponent<CurrencyIcon>();
+            page.arrows = page.gameObject.AddComponent<UISprite>();
+            page.currencyLabel = page.gameObject.AddComponent<LabelLocalization>();
+            page.currencyMap = new[] { new ClanContributionCurrencyPage.CurrencyMapItem { currencyId = "sc" } };
+            page.Init(null);
+            return page;
+        }
+
+        // A player in a clan contributes soft currency from the contribution page, twice, as far as
+        // its slider goes: the offline server accepts each, the price in currency is taken and the
+        // clan xp counted to the clan and to his own contribution, whose level rises in its dialog.
+        // At the day's limit the slider gives nothing, and a contribution the server is asked for
+        // anyway is refused in the error dialog, taking nothing.
+        [Fact]
+        public void AClanMemberContributesCurrencyUpToTheDailyLimit()
+        {
+            Play.PlayJobsTests.StartedPastTheTutorial();
+            Menus.MenuScreensTests.MenuScene();
+            Cmd_createClan.Status? created = null;
+            Env.clan.CreateClan("Owls", "the night", string.Empty, ClanState.JoinType.AnyoneCanJoin, 2, 0, s => created = s);
+            Frames.RunUntil(() => created != null);
+            var page = ContributionPage();
+            long sc = Amount("sc");
+            foreach (float slid in new[] { 0.25f, 1f })
+            {
+                page.currencySlider.value = slid;
+                page.Contribute();
+                Frames.RunUntil(() => Amount("sc") < sc);
+                sc = Amount("sc");
+                page.Refresh();
+            }
+            Assert.Equal(1000 - 2 * 200, sc);
+            Assert.Equal(200, Env.clan.rules.GetClanXP());
+            Assert.Equal(200, Env.clan.rules.GetContributedToday());
+            Assert.True(Env.clan.rules.IsDailyLimitReached());
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<ClanContributionLevelUp>());
+
+            page.currencySlider.value = 1f;
+            page.Contribute();
+            Refused("LID_ZERO_CXP_CONTRIBUTION");
+            Env.clan.ContributeCurrency("sc", 10, () => { });
+            Refused("LID_EXCEEDS_DAILY_LIMIT");
+            Assert.Equal(sc, Amount("sc"));
+            Assert.Equal(200, Env.clan.rules.GetClanXP());
+        }
+
+        // The contribution error dialog shows why, and its OK closes it.
+        static void Refused(string why)
+        {
+            StandardDialog dialog = null;
+            Frames.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<StandardDialog>()) != null);
+            Assert.NotNull(dialog);
+            Assert.Equal(Zenmetor.Localization.Strings.GetString(why), dialog.Message.nonLocalizedText);
+            dialog.OnOKTapped();
+            Frames.RunUntil(() => dialog == null);
+        }
+
+        static long Amount(string currency) { return Env.play.rules.GetCurrencyRules().GetCurrencyAmount(currency); }
+
         static (IEnumerable<ClanState> clans, long total) Search(string name, int pageIndex)
         {
             (IEnumerable<ClanState> clans, long total)? found = null;
