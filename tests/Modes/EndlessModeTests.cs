@@ -1,4 +1,5 @@
 using System;
+using Tests.Menus;
 using Tests.Play;
 using Tests.Social;
 using UnityEngine;
@@ -23,20 +24,35 @@ namespace Tests.Modes
         internal static PlayRules Rules { get { return Env.play.rules; } }
         static long Amount(string currency) { return Rules.GetCurrencyRules().GetCurrencyAmount(currency); }
 
-        // The side panel's play starts the endless mission with the ticket chosen; the level loader's
-        // scene comes up and puts the gameplay in, whose controller makes the run's endless controller,
-        // and the loaded level takes its loading screen down (scenes are not written: the scene's calls
-        // are made here).
-        static EndlessModeController Play(MissionRef mission, TicketRef ticket = null)
+        // The campaign screen on the menu, once its map is laid out and takes taps; the player closes
+        // the popups that it puts up as it opens (the offers that the won mission brings).
+        static PVECampaignScreen Campaign(ScreensManager menu)
         {
-            PrototypeGame.Mission = MissionDescriptor.CreatePVE(mission);
-            PrototypeGame.Mission.ticket = ticket;
+            PVECampaignScreen campaign = null;
+            Frames.RunUntil(() => (campaign = menu.GetCurrentScreen() as PVECampaignScreen) != null && menu.IsSwitchEnabled
+                && !campaign.IsReorganizing && !campaign.Blocker.activeSelf, 300);
+            Assert.False(campaign.Blocker.activeSelf);
+            foreach (var popup in Resources.FindObjectsOfTypeAll<ModalDialogContent>()) popup.Destroy();
+            return campaign;
+        }
+
+        // The bottom board's play button.
+        static void PlayTapped()
+        {
+            ScreensManager.Instance.BottomBoard.PlayButton.SendMessage("OnClick");
+        }
+
+        // The run starts from the panel; the level loader's scene comes up and puts the gameplay in,
+        // whose controller makes the run's endless controller, and the loaded level takes its loading
+        // screen down (scenes are not written: the scene's calls are made here).
+        static EndlessModeController RunStarted(Action start)
+        {
             float asked = Time.time;
-            PrototypeGame.Start();
+            start();
             Frames.RunUntil(() => Application.loadedLevelName == "LevelLoader" && Time.time - Time.timeSinceLevelLoad > asked, 300);
             LevelLoader.PrepareGameplay();
             LoadingScreen.HideImmediately();
-            Frames.RunUntil(() => GameplayController.Present && GameplayController.EndlessModeController != null, 100);
+            Frames.RunUntil(() => GameplayController.Present && GameplayController.PlayerController != null, 100);
             return GameplayController.EndlessModeController;
         }
 
@@ -90,27 +106,32 @@ namespace Tests.Modes
             OnToTheMenu(open[open.Length - 1], TapNext);
         }
 
-        // The landing's redirect finds the endless mission once the mission before it is won. A first
-        // run from the bottom scores its kills and combos by floor, reaches the checkpoint of floor 5,
-        // which pays the score's reward, and ends in the player's death. The ticket of floor 5, not
-        // for sale before, is bought with that reward: the second run starts on floor 6 from the
+        // The landing screen's endless button finds the endless mission once the mission before it is
+        // won, and opens the campaign on its pin's side panel, which lists the score's rewards. The
+        // bottom board's play offers the ticket of floor 5, not for sale yet, and a second play starts
+        // from the bottom: the run scores its kills and combos by floor, its enemies at the floor's
+        // tier, reaches the checkpoint of floor 5, which pays the score's reward, and ends in the
+        // player's death. Back on the campaign the player taps the endless pin; the ticket, now for
+        // sale, is bought with that reward, and the second run starts on floor 6 from the
         // checkpoint's score.
         [Fact]
         public void AnEndlessRunReachesItsCheckpointAndTheNextStartsWithItsTicket()
         {
-            PlayJobsTests.StartedPastTheTutorial();
+            MenuScreensTests.StartedPastTheTutorial();
             Env.play.BuyWeapon(Env.play.reference.Get<StoreItemRef>("store_weapon_rifle"), "sc", 200, false);
             Assert.Null(StoreUtils.GetEndlessMissionFromChapter());
             Win("Mission_003");
-            MissionRef mission = StoreUtils.GetEndlessMissionFromChapter();
-            Assert.Equal("Mission_endless", (string)mission.id);
-            TicketRef ticket = Rules.GetEndlessModeRules().GetModeRef().tickets[0];
-            var plate = BuyTicketPlate.Create(ticket, BuyTicketPlate.Type.Gold, null);
-            plate.Init(Rules.gameState.endlessModeHiScorePerFloor);
+            ScreensManager menu = MenuScreensTests.MenuScene();
+            ((LandingScreen)menu.GetCurrentScreen()).EndlessModeButton.SendMessage("OnClick");
+            var panel = (CampaignScreenSidePanelEndlessMode)Campaign(menu).CurrentSidePanel;
+            PlayTapped();
+            var plate = panel.ticketsGrid.GetComponentInChildren<BuyTicketPlate>();
             Assert.False(plate.buyButton.activeSelf);
-
+            Assert.Equal(2, panel.rewards.uiGrid.transform.childCount); // the score's reward and the chase's
             long tc = Amount("tc");
-            var run = Play(mission);
+            var run = RunStarted(PlayTapped);
+            Assert.Equal("Mission_endless", Rules.gameState.ActiveMissionID);
+            Assert.Equal(1, run.EnemyLevel);
             KillEnemies(3);
             Assert.Equal(10 + 12 + 14, run.Score);
             Assert.Equal(2, run.Combo);
@@ -124,11 +145,17 @@ namespace Tests.Modes
             Assert.Equal(6, run.Floor);
             DieAndLeave(run);
 
-            plate.Init(Rules.gameState.endlessModeHiScorePerFloor);
+            var campaign = Campaign(MenuScreensTests.MenuScene());
+            Array.Find(campaign.GetComponentsInChildren<MissionNodePlate>(), p => p.CurrentMission.mission_type == MissionType.endless).OnPlateClicked();
+            panel = (CampaignScreenSidePanelEndlessMode)campaign.CurrentSidePanel;
+            PlayTapped();
+            plate = panel.ticketsGrid.GetComponentInChildren<BuyTicketPlate>();
             Assert.True(plate.buyButton.activeSelf);
-            run = Play(mission, ticket);
+            Frames.RunUntil(() => false, 1); // the plate's button takes clicks from its first frame on
+            run = RunStarted(plate.buyButton.GetComponent<StoreBuyButton>().OnButtonClicked);
             Assert.Equal(6, run.Floor);
             Assert.Equal(120, run.Score);
+            Assert.Equal(23, run.EnemyLevel);
             Assert.Equal(tc + 50 - 20 + 50, Amount("tc"));
             KillEnemies(1);
             Assert.Equal(140, run.Score);
