@@ -36,7 +36,8 @@ namespace Tests.Platform
         }
 
         // A weapon upgrade bought on its upgrades screen is in force at once on the weapon that the
-        // screens and the mission read, and on that weapon alone.
+        // screens and the mission read, and on that weapon alone; one with a timer on its store row,
+        // once its time is up.
         [Fact]
         public void ABoughtWeaponUpgradeIsInForceAtOnce()
         {
@@ -51,6 +52,11 @@ namespace Tests.Platform
 
             Assert.Equal(25, Env.player.GetWeapon("weapon_rifle").damage_value);
             Assert.Equal(50, Env.player.GetWeapon("weapon_sniper").damage_value);
+
+            rifle.Buy(reference.Get<WeaponUpgradeRef>("rifle_clip_1"), reference.Get<StoreItemRef>("store_rifle_clip_1"), "sc", 100, false, null);
+            Assert.Equal(30, rifle.clip_size);
+            Frames.RunUntil(() => Env.play.rules.IsUpgradePurchaised("weapon_rifle", "rifle_clip_1"), 300);
+            Assert.Equal(35, rifle.clip_size);
         }
 
         // The menu's Facebook button is offered once the service has read its settings; the login that
