@@ -130,5 +130,36 @@ namespace Tests.Menus
             Frames.RunUntil(() => dialog == null);
             Assert.True(dialog == null);
         }
+
+        // The chat's tongue opens the chat on its global channel; a message typed in its field is sent
+        // with the send button and comes back from the channel as the player's own plate; blanks
+        // alone are not sent.
+        [Fact]
+        public void AChatMessageIsSentFromTheChatView()
+        {
+            StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            ChatView chat = menu.ChatView;
+            Click(chat.Tongue.gameObject);
+            Assert.True(chat.Panel.activeSelf);
+            ChatChannelView global = chat.Global;
+            GameObject send = global.transform.Find("SendButton").gameObject;
+
+            global.Input.value = "   ";
+            Click(send);
+            Frames.RunUntil(() => false, 30);
+            Assert.Empty(global.GetComponentsInChildren<ChatMessagePlate>());
+            Assert.Equal("   ", global.Input.value);
+
+            global.Input.value = "hello agents";
+            Frames.RunUntil(() => !global.BusyIndicator.activeSelf);
+            Click(send);
+            Assert.Equal("", global.Input.value);
+            ChatMessagePlate own = null;
+            Frames.RunUntil(() => (own = global.GetComponentsInChildren<ChatMessagePlate>().FirstOrDefault()) != null);
+            Assert.NotNull(own);
+            Assert.Equal("hello agents", own.Text.currentText);
+            Assert.EndsWith("ChatMessagePlateOwn", own.prefabPath);
+        }
     }
 }
