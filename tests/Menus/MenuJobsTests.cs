@@ -3,6 +3,7 @@ using Tests.Social;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Model;
 using static Tests.Menus.MenuScreensTests;
 
 namespace Tests.Menus
@@ -160,6 +161,28 @@ namespace Tests.Menus
             Assert.NotNull(own);
             Assert.Equal("hello agents", own.Text.currentText);
             Assert.EndsWith("ChatMessagePlateOwn", own.prefabPath);
+        }
+
+        // The campaign tab opens the map; a tap on a mission's node shows its briefing, whose play
+        // button starts the mission: its level loads with the mission set for the gameplay.
+        [Fact]
+        public void TheMissionBriefingsPlayButtonStartsAMission()
+        {
+            StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            Click(menu.BottomBoard.CampaignButton.gameObject);
+            var campaign = Opened<PVECampaignScreen>(menu);
+            MissionNodePlate node = null;
+            Frames.RunUntil(() => (node = campaign.GetComponentsInChildren<MissionNodePlate>().FirstOrDefault(p => p.CurrentMission != null)) != null);
+            MissionRef mission = node.CurrentMission;
+            Frames.RunUntil(() => false, 1); // a node takes taps from its first frame on
+            Click(node.gameObject);
+            CampaignScreenSidePanelBriefing briefing = null;
+            Frames.RunUntil(() => (briefing = campaign.GetComponentInChildren<CampaignScreenSidePanelBriefing>()) != null);
+            Click(briefing.transform.Find("PlayButton").gameObject);
+            Frames.RunUntil(() => Application.loadedLevelName == "LevelLoader");
+            Assert.Equal("LevelLoader", Application.loadedLevelName);
+            Assert.Same(mission, PrototypeGame.Mission.Ref);
         }
     }
 }
