@@ -3,6 +3,7 @@ using Tests.Social;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Model;
 using static Tests.Menus.MenuScreensTests;
 
 namespace Tests.Menus
@@ -129,6 +130,59 @@ namespace Tests.Menus
             Assert.Equal("WOLVES", Env.clan.rules.GetClanState().name); // clan names are typed in capitals
             Frames.RunUntil(() => dialog == null);
             Assert.True(dialog == null);
+        }
+
+        // The chat's tongue opens the chat on its global channel; a message typed in its field is sent
+        // with the send button and comes back from the channel as the player's own plate; blanks
+        // alone are not sent.
+        [Fact]
+        public void AChatMessageIsSentFromTheChatView()
+        {
+            StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            ChatView chat = menu.ChatView;
+            Click(chat.Tongue.gameObject);
+            Assert.True(chat.Panel.activeSelf);
+            ChatChannelView global = chat.Global;
+            GameObject send = global.transform.Find("SendButton").gameObject;
+
+            global.Input.value = "   ";
+            Click(send);
+            Frames.RunUntil(() => false, 30);
+            Assert.Empty(global.GetComponentsInChildren<ChatMessagePlate>());
+            Assert.Equal("   ", global.Input.value);
+
+            global.Input.value = "hello agents";
+            Frames.RunUntil(() => !global.BusyIndicator.activeSelf);
+            Click(send);
+            Assert.Equal("", global.Input.value);
+            ChatMessagePlate own = null;
+            Frames.RunUntil(() => (own = global.GetComponentsInChildren<ChatMessagePlate>().FirstOrDefault()) != null);
+            Assert.NotNull(own);
+            Assert.Equal("hello agents", own.Text.currentText);
+            Assert.EndsWith("ChatMessagePlateOwn", own.prefabPath);
+        }
+
+        // The campaign tab opens the map; a tap on a mission's node shows its briefing, whose play
+        // button starts the mission: its level loads with the mission set for the gameplay.
+        [Fact]
+        public void TheMissionBriefingsPlayButtonStartsAMission()
+        {
+            StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            Click(menu.BottomBoard.CampaignButton.gameObject);
+            var campaign = Opened<PVECampaignScreen>(menu);
+            MissionNodePlate node = null;
+            Frames.RunUntil(() => (node = campaign.GetComponentsInChildren<MissionNodePlate>().FirstOrDefault(p => p.CurrentMission != null)) != null);
+            MissionRef mission = node.CurrentMission;
+            Frames.RunUntil(() => false, 1); // a node takes taps from its first frame on
+            Click(node.gameObject);
+            CampaignScreenSidePanelBriefing briefing = null;
+            Frames.RunUntil(() => (briefing = campaign.GetComponentInChildren<CampaignScreenSidePanelBriefing>()) != null);
+            Click(briefing.transform.Find("PlayButton").gameObject);
+            Frames.RunUntil(() => Application.loadedLevelName == "LevelLoader");
+            Assert.Equal("LevelLoader", Application.loadedLevelName);
+            Assert.Same(mission, PrototypeGame.Mission.Ref);
         }
     }
 }
