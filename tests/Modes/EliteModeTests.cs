@@ -22,17 +22,35 @@ namespace Tests.Modes
 
         static EliteModeTutorialState TutorialState { get { return Rules.gameState.EliteModeTutorialState; } }
 
-        // The elite tutorial starts on the menu once the mission it waits for is won: not on the menu
-        // before, nor while the popup that the win brings up (an offer) is open, but once it is closed.
-        // An elite mission is won: its result is the elite one, and the win is found again on the next
-        // start. The tutorial's weapon evolves once the upgrade of its tier is bought, not before.
+        // On the menu the rifle's upgrades screen shows its evolution locked until the upgrade of its
+        // tier is bought there; its evolve plate then evolves it, and the evolution's result shows. The elite tutorial starts on the menu
+        // once the mission it waits for is won: not before, nor while the popup that the win brings
+        // up (an offer) is open, but once it is closed. An elite mission is won: its result is the
+        // elite one, and the win is found again on the next start.
         [Fact]
-        public void TheEliteTutorialStartsAnEliteMissionIsWonAndSavedAndAWeaponEvolved()
+        public void AWeaponIsEvolvedTheEliteTutorialStartsAndAnEliteMissionIsWonAndSaved()
         {
             Menus.MenuScreensTests.StartedPastTheTutorial();
-            Menus.MenuScreensTests.MenuScene();
-            Frames.RunUntil(() => false, 10);
+            Env.play.BuyWeapon(Store("store_weapon_rifle"), "sc", 200, false);
+            ScreensManager menu = Menus.MenuScreensTests.MenuScene();
+            menu.SwitchTo<UpgradesScreen>(s => s.Init(Env.player.GetWeapon("weapon_rifle")));
+            Frames.RunUntil(() => menu.GetCurrentScreen() is UpgradesScreen && menu.IsSwitchEnabled);
+            Assert.True(menu.IsSwitchEnabled);
+            var screen = (UpgradesScreen)menu.GetCurrentScreen();
+            var evolve = (TierUpgradePlate)screen.currentUpgradesView.TierUpgradePlate;
+            Assert.True(evolve.LockedGroup.activeSelf);
+            screen.Buy(Env.play.reference.Get<WeaponUpgradeRef>("rifle_damage_1"), Store("store_rifle_damage_1"), "sc", 100, false);
+            Frames.RunUntil(() => evolve.AvailableGroup.activeSelf, 100);
+            Frames.RunUntil(() => false, 1); // its buy button takes clicks from its first frame on
+            evolve.GetComponentInChildren<StoreBuyButton>().OnButtonClicked();
+            EvolutionResultDialog result = null;
+            Frames.RunUntil(() => (result = UnityEngine.Object.FindObjectOfType<EvolutionResultDialog>()) != null, 100);
+            Assert.True(Rules.IsWeaponEvolved("weapon_rifle"));
+            result.OnClose();
+            Assert.Equal(2, InventoryUtils.GetWeaponEvolutionTier(Env.play.reference, Rules.gameState.Inventory.GetUpgrades("weapon_rifle")));
+            Assert.Equal(1000 - 100 - 200 - 100 - 300, Rules.GetCurrencyRules().GetCurrencyAmount("sc"));
             Assert.Equal(EliteModeTutorialState.NotStarted, TutorialState);
+
             Win("Mission_003");
             Menus.MenuScreensTests.MenuScene();
             var popups = Resources.FindObjectsOfTypeAll<ModalDialogContent>();
@@ -47,20 +65,6 @@ namespace Tests.Modes
             Win("IntroEMT");
             Started.Program(newGame: false);
             Assert.True(Rules.IsMissionCompleted("IntroEMT"));
-
-            var rifle = Env.play.reference.Get<PlayerWeaponRef>("weapon_rifle");
-            var evolution = InventoryUtils.GetWeaponTierUpgradeRef(rifle, 1);
-            Env.play.BuyWeapon(Store("store_weapon_rifle"), "sc", 200, false);
-            Assert.True(Rules.IsUpgradeLocked("weapon_rifle", evolution.id));
-            Env.play.BuyWeaponUpgrade(rifle, Env.play.reference.Get<WeaponUpgradeRef>("rifle_damage_1"),
-                Store("store_rifle_damage_1"), "sc", 100, false, null);
-            Frames.RunUntil(() => Rules.IsUpgradePurchaised("weapon_rifle", "rifle_damage_1"), 100);
-            Assert.Equal(UpgradeLockStatus.Unlocked, Rules.GetUpgradeLockStatus("weapon_rifle", evolution.id));
-            Env.play.BuyWeaponUpgrade(rifle, evolution, Rules.GetStoreItemForWeaponUpgrade(rifle, evolution), "sc", 300, false, null);
-            Frames.RunUntil(() => Rules.IsWeaponEvolved("weapon_rifle"), 100);
-            Assert.True(Rules.IsWeaponEvolved("weapon_rifle"));
-            Assert.Equal(2, InventoryUtils.GetWeaponEvolutionTier(Env.play.reference, Rules.gameState.Inventory.GetUpgrades("weapon_rifle")));
-            Assert.Equal(1000 - 100 + 100 + 100 - 200 - 100 - 300, Rules.GetCurrencyRules().GetCurrencyAmount("sc"));
         }
     }
 }
