@@ -1,6 +1,7 @@
 // Stands in for the maker's native plugin wrapper ASocial_Wrapper (sign-in services): see README.md.
 /// <summary>
-/// Holds the game's sign-in services manager. Created on first use; the services behind it
+/// Holds the game's sign-in services manager. Created on first use, when it starts the manager
+/// (its first SignIn initializes it and hooks it to the plugins' handlers); the services behind it
 /// (Play Games, Facebook) have nobody signed in.
 /// </summary>
 public class ASocial_Wrapper
@@ -17,6 +18,7 @@ public class ASocial_Wrapper
             {
                 _instance = new ASocial_Wrapper();
                 _instance.AndroidGameServices = new AndroidGameServicesManager();
+                _instance.AndroidGameServices.SignIn();
             }
             return _instance;
         }

@@ -59,12 +59,16 @@ namespace Tests.Platform
             Assert.Equal(35, rifle.clip_size);
         }
 
-        // The menu's Facebook button is offered once the service has read its settings; the login that
-        // it offers is refused by the SDK stand-in (nobody is logged in), and the button stays offered.
+        // The menu's Facebook button is offered once the service has read its settings, to a player past
+        // the tutorial. A tap opens its login dialog, whose login tapped with no network (the player's
+        // device has none) only shows the network error: nothing waits; the error and the dialog are
+        // closed. Opened again and tapped on a network, the login waits for the sign-in plugin, which
+        // ends it on a later frame with nobody logged in: the wait and the dialog go, the login is not
+        // counted as used, and the button stays offered.
         [Fact]
-        public void TheFacebookLoginIsOfferedAndRefused()
+        public void TheFacebookLoginFromTheMenuButtonIsRefused()
         {
-            Started.Program();
+            Tests.Menus.MenuScreensTests.StartedPastTheTutorial();
             var button = new UnityEngine.GameObject("FacebookButton");
             button.SetActive(false);
             var login = button.AddComponent<FacebookLoginButton>();
@@ -77,15 +81,33 @@ namespace Tests.Platform
             Frames.RunUntil(() => false, 1);
             Assert.True(button.activeSelf);
 
-            Zenmetor.Facebook.SDKError error = null;
-            Env.fb.Login(e => error = e);
-            Frames.RunUntil(() => error != null);
+            button.SendMessage("OnClick");
+            var dialog = Assert.Single(UnityEngine.Resources.FindObjectsOfTypeAll<FacebookCallToActionDialog>());
+            Tap(dialog, "ActionButton");
+            Tap(Assert.Single(UnityEngine.Resources.FindObjectsOfTypeAll<StandardDialog>()), "OkGroup/ButtonOK");
+            Assert.Empty(UnityEngine.Resources.FindObjectsOfTypeAll<DialogWait>());
+            Tap(dialog, "CloseButton");
+            Frames.RunUntil(() => UnityEngine.Resources.FindObjectsOfTypeAll<ModalDialogContent>().Length == 0);
 
-            Assert.NotNull(error);
-            Assert.False(Env.fb.loggedIn);
+            button.SendMessage("OnClick");
+            UnityEngine.Application.internetReachability = UnityEngine.NetworkReachability.ReachableViaLocalAreaNetwork;
+            try { Tap(Assert.Single(UnityEngine.Resources.FindObjectsOfTypeAll<FacebookCallToActionDialog>()), "ActionButton"); }
+            finally { UnityEngine.Application.internetReachability = UnityEngine.NetworkReachability.NotReachable; }
+            Assert.Single(UnityEngine.Resources.FindObjectsOfTypeAll<DialogWait>());
+            Frames.RunUntil(() => UnityEngine.Resources.FindObjectsOfTypeAll<ModalDialogContent>().Length == 0, 30);
+
+            Assert.Empty(UnityEngine.Resources.FindObjectsOfTypeAll<ModalDialogContent>());
+            Assert.False(Zenmetor.Plugins.ASocial.Facebook.IsLoggedIn());
+            Assert.Null(Zenmetor.Plugins.ASocial.Facebook.GetID());
             Assert.False(Env.fb.loginFeatureUsed);
             Assert.True(button.activeSelf);
             UnityEngine.Object.DestroyImmediate(button);
+        }
+
+        // A tap on the dialog's button at that path.
+        static void Tap(ModalDialogContent dialog, string path)
+        {
+            dialog.transform.Find(path).gameObject.SendMessage("OnClick");
         }
 
         // The billing stand-in answers unpaid: a purchase from the bank (Env.play.PurchaseIAP) ends on

@@ -1,12 +1,14 @@
-// Stands in for the maker's native plugin wrapper ASocial (its Facebook part): see README.md. Nobody is ever logged in.
+// Stands in for the maker's native plugin wrapper ASocial (its Facebook part): see README.md. A login ends with nobody logged in.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace Zenmetor.Plugins.ASocial
 {
     /// <summary>
-    /// With no Facebook app on the device nobody is logged in: the ids are null, the invited
-    /// friends none, and no handler is ever raised.
+    /// With no Facebook app on the device nobody is logged in: a login ends on a later frame
+    /// (FacebookLoginHandler) with still nobody logged in, the ids are null, the invited friends
+    /// none, and no other handler is raised.
     /// </summary>
     public static class Facebook
     {
@@ -37,6 +39,7 @@ namespace Zenmetor.Plugins.ASocial
 
         public static void Login()
         {
+            new GameObject("FacebookLogin").AddComponent<LoginEnd>();
         }
 
         public static string GetID()
@@ -69,6 +72,17 @@ namespace Zenmetor.Plugins.ASocial
 
         public static void LogPurchase(double amount, string currencyCode)
         {
+        }
+
+        // Ends a login on the frame after it was asked for, as the device answers, then goes.
+        private class LoginEnd : MonoBehaviour
+        {
+            private void Update()
+            {
+                Destroy(gameObject);
+                if (FacebookLoginHandler != null)
+                    FacebookLoginHandler(null, new FacebookEventArgs());
+            }
         }
     }
 

@@ -55,8 +55,8 @@ namespace UnityEngine
 
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
-        // The player has no network but the loopback.
-        public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
+        // The player has no network but the loopback; only a test's own call puts it on one.
+        public static NetworkReachability internetReachability { get; internal set; } = NetworkReachability.NotReachable;
 
         public static int targetFrameRate { get; set; } = -1;
 
