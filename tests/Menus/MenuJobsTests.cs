@@ -24,6 +24,15 @@ namespace Tests.Menus
             return button.gameObject;
         }
 
+        // A player past the tutorial in the menu taps one of the bottom board's tabs: its screen opens.
+        static T OpenedByTab<T>(System.Func<BottomBoard, Component> tab) where T : BaseScreen
+        {
+            StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            Click(tab(menu.BottomBoard).gameObject);
+            return Opened<T>(menu);
+        }
+
         // The dialog of that type once it is open and started; popups that came up over it (the
         // rewards the menu announces) are closed first, as the player closes them.
         static T Shown<T>() where T : ModalDialogContent
@@ -51,11 +60,8 @@ namespace Tests.Menus
         [Fact]
         public void ANicknameIsChangedInItsDialog()
         {
-            StartedPastTheTutorial();
-            ScreensManager menu = MenuScene();
+            var pvp = OpenedByTab<PVPLandingScreen>(board => board.PVPButton);
             string before = Env.play.rules.gameState.nickname;
-            Click(menu.BottomBoard.PVPButton.gameObject);
-            var pvp = Opened<PVPLandingScreen>(menu);
             var first = Shown<NicknameDialog>();
 
             first.InputControl.value = "";
@@ -106,10 +112,7 @@ namespace Tests.Menus
         [Fact]
         public void AClanIsCreatedInItsDialog()
         {
-            StartedPastTheTutorial();
-            ScreensManager menu = MenuScene();
-            Click(menu.BottomBoard.ClansButton.gameObject);
-            var clans = Opened<ClansScreen>(menu);
+            OpenedByTab<ClansScreen>(board => board.ClansButton);
             GameObject create = null;
             Frames.RunUntil(() => (create = GameObject.Find("CreateClanButton")) != null);
             Click(create);
@@ -168,10 +171,7 @@ namespace Tests.Menus
         [Fact]
         public void TheMissionBriefingsPlayButtonStartsAMission()
         {
-            StartedPastTheTutorial();
-            ScreensManager menu = MenuScene();
-            Click(menu.BottomBoard.CampaignButton.gameObject);
-            var campaign = Opened<PVECampaignScreen>(menu);
+            var campaign = OpenedByTab<PVECampaignScreen>(board => board.CampaignButton);
             MissionNodePlate node = null;
             Frames.RunUntil(() => (node = campaign.GetComponentsInChildren<MissionNodePlate>().FirstOrDefault(p => p.CurrentMission != null)) != null);
             MissionRef mission = node.CurrentMission;

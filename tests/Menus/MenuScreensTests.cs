@@ -60,7 +60,8 @@ namespace Tests.Menus
         }
 
         // A player past the main tutorial, wearing a skin bought in the store, starts the game again as
-        // the application starts: no dialog open or waiting for the menu from an earlier start.
+        // the application starts: no dialog open or waiting for the menu from an earlier start, nor
+        // screens kept for reuse.
         internal static void StartedPastTheTutorial()
         {
             Started.Program();
@@ -79,6 +80,8 @@ namespace Tests.Menus
                 waiting?.Terminate();
             }
             Started.Program(newGame: false);
+            UIElement.manager.ClearCache(true);
+            Frames.RunUntil(() => false, 1);
         }
 
         // What the program logs while the action and the frames after it run.
