@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Services;
@@ -142,6 +143,22 @@ namespace Tests.Menus
             OpensAndGoesBack<PVPLandingScreen>(menu, null);
             OpensAndGoesBack<SettingsScreen>(menu, null);
             OpensAndGoesBack<SyncPVPScreen>(menu, null);
+
+            // The screens of a support drone and its weapons and of a clan open for a player who has
+            // them.
+            var store = Env.play.reference;
+            for (int i = 0; i < 5; i++)
+                Env.play.BuyCountable(store.Get<StoreItemRef>("store_part_drone_gun"), "hc", 5, false);
+            Env.play.CraftItem(store.Get<StoreItemRef>("store_support_drone_1"));
+            Env.play.CraftItem(store.Get<StoreItemRef>("store_drone_gun"));
+            var gun = store.Get<SupportDroneWeaponRef>("drone_gun");
+            OpensAndGoesBack<SupportDroneScreen>(menu, s => s.Init());
+            OpensAndGoesBack<SupportDroneWeaponScreen>(menu, s => s.Init(gun, 0));
+            OpensAndGoesBack<FuseItemsScreen>(menu, s => s.Init(gun, 0, new List<FuseItemData>()));
+            Cmd_createClan.Status? created = null;
+            Env.clan.CreateClan("OWLS", "", "", ClanState.JoinType.AnyoneCanJoin, 1, 0, status => created = status);
+            Frames.RunUntil(() => created != null);
+            OpensAndGoesBack<ClanContributionScreen>(menu, null);
         }
     }
 }
