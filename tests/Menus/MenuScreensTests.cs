@@ -159,6 +159,16 @@ namespace Tests.Menus
             Env.clan.CreateClan("OWLS", "", "", ClanState.JoinType.AnyoneCanJoin, 1, 0, status => created = status);
             Frames.RunUntil(() => created != null);
             OpensAndGoesBack<ClanContributionScreen>(menu, null);
+
+            // A found duel's screen opens for a player with a gun for the opponent's short-range
+            // rooms.
+            Env.play.BuyWeapon(store.Get<StoreItemRef>("store_weapon_shotgun"), "sc", 200, false);
+            Env.play.EquipItem("weapon_shotgun");
+            Cmd_findOpponent.Response found = null;
+            Env.play.TryToFindOpponent((currency, price, conversion) =>
+                Env.play.FindOpponent(null, currency, price, conversion, response => found = response), null);
+            Frames.RunUntil(() => found != null);
+            OpensAndGoesBack<PVPMatchupScreen>(menu, s => s.Setup(found));
         }
     }
 }
