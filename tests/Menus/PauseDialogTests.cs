@@ -5,7 +5,6 @@ using Tests.Social;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
-using Zenmetor.ContractKiller3.Model;
 using static Tests.Menus.MenuScreensTests;
 
 namespace Tests.Menus
@@ -28,7 +27,7 @@ namespace Tests.Menus
         static PauseDialog MissionWithTheHUD()
         {
             Play.PlayJobsTests.StartedPastTheTutorial();
-            PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_003"));
+            PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<Zenmetor.ContractKiller3.Model.MissionRef>("Mission_003"));
             PrototypeGame.Start();
             MissionEndTests.Loaded();
             hud = new GameObject("HUD");
