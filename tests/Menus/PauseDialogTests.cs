@@ -18,7 +18,7 @@ namespace Tests.Menus
         {
             UnityEngine.Object.DestroyImmediate(hud);
             UnityEngine.Object.DestroyImmediate(Singleton.Instance.gameObject); // it holds this mission's dialogs
-            Time.timeScale = 1;
+            Env.playTime.ResetTimeScale(); // a pause or a mission's end that a failed test left
             Started.Stop();
         }
 
@@ -48,7 +48,7 @@ namespace Tests.Menus
         }
 
         // The pause input stops time and shows the dialog; its resume button hides it and lets time
-        // run again, and a second pause shows it again.
+        // run again, and a second pause shows it again (and its resume closes it again).
         [Fact]
         public void ThePauseDialogsResumeButtonGoesOnWithTheMission()
         {
@@ -61,6 +61,8 @@ namespace Tests.Menus
             Assert.Equal(1f, Time.timeScale);
             Assert.True(GameplayController.isGameplayActive);
             Paused(dialog);
+            Click(dialog.transform.Find("ButtonResume").gameObject);
+            Assert.Equal(1f, Time.timeScale);
         }
 
         // The dialog's forfeit button asks first: no keeps the mission paused, yes loses it.
