@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Services;
@@ -61,7 +62,8 @@ namespace Tests.Menus
         }
 
         // A player past the main tutorial, wearing a skin bought in the store, starts the game again as
-        // the application starts: no dialog open or waiting for the menu from an earlier start.
+        // the application starts: no dialog open or waiting for the menu from an earlier start, nor
+        // screens kept for reuse.
         internal static void StartedPastTheTutorial()
         {
             Started.Program();
@@ -80,6 +82,8 @@ namespace Tests.Menus
                 waiting?.Terminate();
             }
             Started.Program(newGame: false);
+            UIElement.manager.ClearCache(true);
+            Frames.RunUntil(() => false, 1);
         }
 
         // What the program logs while the action and the frames after it run.
@@ -139,6 +143,32 @@ namespace Tests.Menus
             OpensAndGoesBack<PVPLandingScreen>(menu, null);
             OpensAndGoesBack<SettingsScreen>(menu, null);
             OpensAndGoesBack<SyncPVPScreen>(menu, null);
+
+            // The screens of a support drone and its weapons and of a clan open for a player who has
+            // them.
+            var store = Env.play.reference;
+            for (int i = 0; i < 5; i++)
+                Env.play.BuyCountable(store.Get<StoreItemRef>("store_part_drone_gun"), "hc", 5, false);
+            Env.play.CraftItem(store.Get<StoreItemRef>("store_support_drone_1"));
+            Env.play.CraftItem(store.Get<StoreItemRef>("store_drone_gun"));
+            var gun = store.Get<SupportDroneWeaponRef>("drone_gun");
+            OpensAndGoesBack<SupportDroneScreen>(menu, s => s.Init());
+            OpensAndGoesBack<SupportDroneWeaponScreen>(menu, s => s.Init(gun, 0));
+            OpensAndGoesBack<FuseItemsScreen>(menu, s => s.Init(gun, 0, new List<FuseItemData>()));
+            Cmd_createClan.Status? created = null;
+            Env.clan.CreateClan("OWLS", "", "", ClanState.JoinType.AnyoneCanJoin, 1, 0, status => created = status);
+            Frames.RunUntil(() => created != null);
+            OpensAndGoesBack<ClanContributionScreen>(menu, null);
+
+            // A found duel's screen opens for a player with a gun for the opponent's short-range
+            // rooms.
+            Env.play.BuyWeapon(store.Get<StoreItemRef>("store_weapon_shotgun"), "sc", 200, false);
+            Env.play.EquipItem("weapon_shotgun");
+            Cmd_findOpponent.Response found = null;
+            Env.play.TryToFindOpponent((currency, price, conversion) =>
+                Env.play.FindOpponent(null, currency, price, conversion, response => found = response), null);
+            Frames.RunUntil(() => found != null);
+            OpensAndGoesBack<PVPMatchupScreen>(menu, s => s.Setup(found));
         }
     }
 }
