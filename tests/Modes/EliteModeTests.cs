@@ -23,10 +23,10 @@ namespace Tests.Modes
         static EliteModeTutorialState TutorialState { get { return Rules.gameState.EliteModeTutorialState; } }
 
         // On the menu the rifle's upgrades screen shows its evolution locked until the upgrade of its
-        // tier is bought there; its evolve plate then evolves it, and the evolution's result shows. The elite tutorial starts on the menu
-        // once the mission it waits for is won: not before, nor while the popup that the win brings
-        // up (an offer) is open, but once it is closed. An elite mission is won: its result is the
-        // elite one, and the win is found again on the next start.
+        // tier is bought there; its evolve plate then evolves it, and the evolution's result shows.
+        // The elite tutorial starts on the menu once the mission it waits for is won: not before, nor
+        // while the popup that the win brings up (an offer) is open, but once it is closed. An elite
+        // mission is won: its result is the elite one, and the win is found again on the next start.
         [Fact]
         public void AWeaponIsEvolvedTheEliteTutorialStartsAndAnEliteMissionIsWonAndSaved()
         {
