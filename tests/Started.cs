@@ -40,6 +40,8 @@ namespace Tests
             Gameplay.MissionEndTests.ScenesLeft();
             foreach (EnvComponent env in Resources.FindObjectsOfTypeAll<EnvComponent>())
                 UnityEngine.Object.DestroyImmediate(env.gameObject);
+            // A loading screen that the stopped program left up would load its level in another test's frames.
+            LoadingScreen.HideImmediately();
             Application.LoadPending();
             Scene.Unload();
         }
