@@ -42,6 +42,7 @@ namespace Tests
                 UnityEngine.Object.DestroyImmediate(env.gameObject);
             Application.LoadPending();
             Scene.Unload();
+            Time.timeScale = 1; // as a new run's: a fight that ended froze the game's clock
         }
     }
 }

@@ -107,7 +107,7 @@ namespace Tests.Menus
 
         // The screen opens by SwitchTo with nothing failing and switching released, and the menu goes
         // back from it: by the top board's back button where the screen has one, else by the home tab.
-        static void OpensAndGoesBack<T>(ScreensManager menu, Action<T> init) where T : BaseScreen
+        internal static void OpensAndGoesBack<T>(ScreensManager menu, Action<T> init) where T : BaseScreen
         {
             string log = Logged(() => menu.SwitchTo(init), () => menu.GetCurrentScreen() is T && menu.IsSwitchEnabled);
             Assert.True(menu.GetCurrentScreen() is T, typeof(T).Name + " did not open:\n" + log);

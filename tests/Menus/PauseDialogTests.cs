@@ -5,7 +5,6 @@ using Tests.Social;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
-using static Tests.Menus.MenuScreensTests;
 
 namespace Tests.Menus
 {
@@ -18,7 +17,6 @@ namespace Tests.Menus
         {
             UnityEngine.Object.DestroyImmediate(hud);
             UnityEngine.Object.DestroyImmediate(Singleton.Instance.gameObject); // it holds this mission's dialogs
-            Env.playTime.ResetTimeScale(); // a pause or a mission's end that a failed test left
             Started.Stop();
         }
 
@@ -54,14 +52,14 @@ namespace Tests.Menus
         {
             PauseDialog dialog = MissionWithTheHUD();
             Paused(dialog);
-            Click(dialog.transform.Find("ButtonResume").gameObject);
+            MenuScreensTests.Click(dialog.transform.Find("ButtonResume").gameObject);
             Frames.RunUntil(() => false, 1);
             Assert.False(dialog.IsVisible());
             Assert.False(Env.pauseMenuShowing);
             Assert.Equal(1f, Time.timeScale);
             Assert.True(GameplayController.isGameplayActive);
             Paused(dialog);
-            Click(dialog.transform.Find("ButtonResume").gameObject);
+            MenuScreensTests.Click(dialog.transform.Find("ButtonResume").gameObject);
             Assert.Equal(1f, Time.timeScale);
         }
 
@@ -71,17 +69,17 @@ namespace Tests.Menus
         {
             PauseDialog dialog = MissionWithTheHUD();
             Paused(dialog);
-            Click(dialog.ButtonExit);
+            MenuScreensTests.Click(dialog.ButtonExit);
             StandardDialog ask = null;
             Frames.RunUntil(() => (ask = UnityEngine.Object.FindObjectOfType<StandardDialog>()) != null);
-            Click(ask.transform.Find("YesNoGroup/ButtonNo").gameObject);
+            MenuScreensTests.Click(ask.transform.Find("YesNoGroup/ButtonNo").gameObject);
             Frames.RunUntil(() => false, 1);
             Assert.True(dialog.IsVisible());
             Assert.True(GameplayController.isGameplayActive);
 
-            Click(dialog.ButtonExit);
+            MenuScreensTests.Click(dialog.ButtonExit);
             Frames.RunUntil(() => (ask = UnityEngine.Object.FindObjectOfType<StandardDialog>()) != null);
-            Click(ask.transform.Find("YesNoGroup/ButtonYes").gameObject);
+            MenuScreensTests.Click(ask.transform.Find("YesNoGroup/ButtonYes").gameObject);
             MissionEndTests.Ended<ResultPVEDialog>();
             Assert.False(dialog.IsVisible());
             Assert.False(Env.pauseMenuShowing);
