@@ -169,6 +169,13 @@ namespace Tests.Menus
                 Env.play.FindOpponent(null, currency, price, conversion, response => found = response), null);
             Frames.RunUntil(() => found != null);
             OpensAndGoesBack<PVPMatchupScreen>(menu, s => s.Setup(found));
+
+            // The invasion screen shows the bot of the PvP event that the synced leaderboards hold
+            // as running; the offline game syncs none, so the screen hands over to the PvP landing.
+            log = Logged(() => menu.SwitchTo<InvasionMatchupScreen>(s => s.Setup(true)),
+                () => menu.GetCurrentScreen() is PVPLandingScreen && menu.IsSwitchEnabled);
+            Assert.IsType<PVPLandingScreen>(menu.GetCurrentScreen());
+            Assert.False(log.Contains("Exception"), log);
         }
     }
 }
