@@ -166,6 +166,29 @@ namespace Tests.Menus
             Assert.EndsWith("ChatMessagePlateOwn", own.prefabPath);
         }
 
+        // The top board's energy button opens the energy dialog, which its OK button closes; opened
+        // again, it offers a player with energy left a duel instead, and its PvP button takes him to
+        // the PvP screen.
+        [Fact]
+        public void TheEnergyDialogLeadsToThePvPScreen()
+        {
+            StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            GameObject energy = menu.TopBoard.transform.Find("EnergyButton").gameObject;
+            Click(energy);
+            var dialog = Shown<EnergyDialog>();
+            Click(Button(dialog, "OKButton"));
+            Frames.RunUntil(() => dialog == null);
+            Assert.True(dialog == null);
+
+            Click(energy);
+            dialog = Shown<EnergyDialog>();
+            Click(Button(dialog, "GoToPVPButton"));
+            Opened<PVPLandingScreen>(menu);
+            Frames.RunUntil(() => dialog == null);
+            Assert.True(dialog == null);
+        }
+
         // The campaign tab opens the map; a tap on a mission's node shows its briefing, whose play
         // button starts the mission: its level loads with the mission set for the gameplay.
         [Fact]
