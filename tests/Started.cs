@@ -44,6 +44,7 @@ namespace Tests
             LoadingScreen.HideImmediately();
             Application.LoadPending();
             Scene.Unload();
+            Time.timeScale = 1; // as a new run's: a fight that ended froze the game's clock
         }
     }
 }

@@ -107,7 +107,7 @@ namespace Tests.Menus
 
         // The screen opens by SwitchTo with nothing failing and switching released, and the menu goes
         // back from it: by the top board's back button where the screen has one, else by the home tab.
-        static void OpensAndGoesBack<T>(ScreensManager menu, Action<T> init) where T : BaseScreen
+        internal static void OpensAndGoesBack<T>(ScreensManager menu, Action<T> init) where T : BaseScreen
         {
             string log = Logged(() => menu.SwitchTo(init), () => menu.GetCurrentScreen() is T && menu.IsSwitchEnabled);
             Assert.True(menu.GetCurrentScreen() is T, typeof(T).Name + " did not open:\n" + log);
@@ -169,6 +169,13 @@ namespace Tests.Menus
                 Env.play.FindOpponent(null, currency, price, conversion, response => found = response), null);
             Frames.RunUntil(() => found != null);
             OpensAndGoesBack<PVPMatchupScreen>(menu, s => s.Setup(found));
+
+            // The invasion screen shows the bot of the PvP event that the synced leaderboards hold
+            // as running; the offline game syncs none, so the screen hands over to the PvP landing.
+            log = Logged(() => menu.SwitchTo<InvasionMatchupScreen>(s => s.Setup(true)),
+                () => menu.GetCurrentScreen() is PVPLandingScreen && menu.IsSwitchEnabled);
+            Assert.IsType<PVPLandingScreen>(menu.GetCurrentScreen());
+            Assert.False(log.Contains("Exception"), log);
         }
     }
 }
