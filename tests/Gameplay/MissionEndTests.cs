@@ -113,9 +113,9 @@ namespace Tests.Gameplay
         }
 
         // The mission's boss is killed: a minion's death does not end it, the boss's wins it, and the
-        // win's reward is paid. A duel goes the same way to its own finish: its victory points.
+        // win's reward is paid (a duel goes the same way, tests/Play).
         [Fact]
-        public void KillingTheBossWinsTheMissionAndTheDuel()
+        public void KillingTheBossWinsTheMission()
         {
             MissionStarted();
             Hit(ObjectiveSuccessTests.Enemy("drone_minion"), 1000f);
@@ -125,12 +125,6 @@ namespace Tests.Gameplay
             TappedPast<ResultPVEDialog>();
             Assert.Equal(1000 + 100, Amount("sc"));
             Assert.True(Env.play.rules.IsMissionCompleted("Mission_003"));
-
-            Play.PlayJobsTests.Attack(Play.PlayJobsTests.FindOpponent());
-            Loaded();
-            Hit(ObjectiveSuccessTests.Enemy("drone_boss"), 1000f);
-            TappedPast<ResultPVPDialog>();
-            Assert.Equal(10, Env.play.rules.gameState.pvpWinPoints);
         }
 
         // The player is shot: a wound does not end the mission, death loses it, and the loss's reward
