@@ -17,7 +17,7 @@ namespace Tests.Menus
         }
 
         // The button of the dialog that is shown, found by its path.
-        static GameObject Button(Component dialog, string path)
+        internal static GameObject Button(Component dialog, string path)
         {
             Transform button = dialog.transform.Find(path);
             Assert.True(button != null && button.gameObject.activeInHierarchy, path);
@@ -35,7 +35,7 @@ namespace Tests.Menus
 
         // The dialog of that type once it is open and started; popups that came up over it (the
         // rewards the menu announces) are closed first, as the player closes them.
-        static T Shown<T>() where T : ModalDialogContent
+        internal static T Shown<T>() where T : ModalDialogContent
         {
             T dialog = null;
             Frames.RunUntil(() => (dialog = Resources.FindObjectsOfTypeAll<T>().FirstOrDefault(d => d.Parent != null)) != null);
