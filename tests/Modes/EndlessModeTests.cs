@@ -106,6 +106,7 @@ namespace Tests.Modes
             OnToTheMenu(open[open.Length - 1], TapNext);
         }
 
+        // The player bought no weapon: the floors' enemy tier comes from the new game's starter assault.
         // The landing screen's endless button finds the endless mission once the mission before it is
         // won, and opens the campaign on its pin's side panel, which lists the score's rewards. The
         // bottom board's play offers the ticket of floor 5, not for sale yet, and a second play starts
@@ -118,7 +119,6 @@ namespace Tests.Modes
         public void AnEndlessRunReachesItsCheckpointAndTheNextStartsWithItsTicket()
         {
             MenuScreensTests.StartedPastTheTutorial();
-            Env.play.BuyWeapon(Env.play.reference.Get<StoreItemRef>("store_weapon_rifle"), "sc", 200, false);
             Assert.Null(StoreUtils.GetEndlessMissionFromChapter());
             Win("Mission_003");
             ScreensManager menu = MenuScreensTests.MenuScene();
