@@ -160,10 +160,8 @@ namespace Tests.Menus
             Frames.RunUntil(() => created != null);
             OpensAndGoesBack<ClanContributionScreen>(menu, null);
 
-            // A found duel's screen opens for a player with a gun for the opponent's short-range
-            // rooms.
-            Env.play.BuyWeapon(store.Get<StoreItemRef>("store_weapon_shotgun"), "sc", 200, false);
-            Env.play.EquipItem("weapon_shotgun");
+            // A found duel's screen opens for a player who bought no gun: the new game's starter
+            // assault is the gun for the opponent's short-range rooms.
             Cmd_findOpponent.Response found = null;
             Env.play.TryToFindOpponent((currency, price, conversion) =>
                 Env.play.FindOpponent(null, currency, price, conversion, response => found = response), null);

@@ -530,8 +530,8 @@ namespace Zenmetor.ContractKiller3
 
       SetupRangePanel(shortRange);
 
-      var gun = Env.play.rules.GetEquippedWeaponByType(shortRange ? WeaponType.ShortRangeGun : WeaponType.LongRangeGun);
-      var launcher = Env.play.rules.GetEquippedWeaponByType(shortRange ? WeaponType.ShortRangeLauncher : WeaponType.LongRangeLauncher);
+      var gun = Env.play.rules.GetEquippedWeaponByType(shortRange ? WeaponType.Assault : WeaponType.Sniper);
+      var launcher = Env.play.rules.GetEquippedWeaponByType(shortRange ? WeaponType.Heavy : WeaponType.Energy);
       // The launcher is used when its power is equal to or higher than the gun's. With no launcher
       // the gun is used. Both range branches apply the same rule.
       var weaponRef = (shortRange && launcher != null && Env.play.GetPower(gun) <= Env.play.GetPower(launcher)) ||
@@ -541,8 +541,8 @@ namespace Zenmetor.ContractKiller3
       PlayerAttackPower.nonLocalizedText = UIUtil.ToShortString(weaponPower);
       PlayerStarsPlate.SetCount(weaponRef);
 
-      var gunOff = Env.play.rules.GetEquippedWeaponByType(shortRange ? WeaponType.ShortRangeGun : WeaponType.LongRangeGun);
-      var launcherOff = Env.play.rules.GetEquippedWeaponByType(shortRange ? WeaponType.ShortRangeLauncher : WeaponType.LongRangeLauncher);
+      var gunOff = Env.play.rules.GetEquippedWeaponByType(shortRange ? WeaponType.Assault : WeaponType.Sniper);
+      var launcherOff = Env.play.rules.GetEquippedWeaponByType(shortRange ? WeaponType.Heavy : WeaponType.Energy);
       var weaponRefOff = (shortRange && launcherOff != null && Env.play.GetEvolvePower(gunOff) <= Env.play.GetEvolvePower(launcherOff)) ||
                       (!shortRange && launcherOff != null && Env.play.GetEvolvePower(gunOff) <= Env.play.GetEvolvePower(launcherOff)) ? launcherOff : gunOff;
 
