@@ -41,8 +41,6 @@ namespace Tests.Menus
             Env.play.rules.gameState.nicknameChanged = true;
             Env.play.BuyWeapon(Store("store_weapon_rifle"), "sc", 200, false);
             Env.play.BuyWeapon(Store("store_weapon_sniper"), "sc", 300, false);
-            Env.play.BuyWeapon(Store("store_weapon_shotgun"), "sc", 200, false);
-            Env.play.EquipItem("weapon_shotgun"); // the opponent's rooms are short-range
             ScreensManager menu = MenuScene();
             Click(menu.BottomBoard.PVPButton.gameObject);
             var pvp = Opened<PVPLandingScreen>(menu);
