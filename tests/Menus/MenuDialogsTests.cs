@@ -74,5 +74,62 @@ namespace Tests.Menus
             Opened<PVPMatchupScreen>(menu);
             Assert.Equal(sc - price, inventory.GetCurrencyAmount("sc"));
         }
+
+        // A player with a rifle opens its upgrades from its store page and buys its clip upgrade,
+        // which runs on a timer, with too little soft currency: the dialog that offers to pay the
+        // lack in hard currency is refused with the not-enough dialog while he has too little of
+        // that too (its OK closes it); with enough, its buy button buys the upgrade, the lack paid
+        // in hard currency. Back on the store, once the timer is over, the dialog that tells of the
+        // finished upgrade shows, and its button goes to the rifle's upgrades.
+        [Fact]
+        public void AnUpgradeIsBoughtWithConversionAndItsCompletionLeadsBackToIt()
+        {
+            StartedPastTheTutorial();
+            Env.play.BuyWeapon(Store("store_weapon_rifle"), "sc", 200, false);
+            ScreensManager menu = MenuScene();
+            Click(menu.BottomBoard.StoreButton.gameObject);
+            Click(Opened<StoreCategoriesScreen>(menu).transform.Find("WeaponsPlate").gameObject);
+            var store = Opened<StoreScreen>(menu);
+            Frames.RunUntil(() => false, 1); // it selects the best weapon the player has: the rifle
+            Click(Button(store.GetCurrentStoreScreenContent(), "UpgradeButton"));
+            var upgrades = Opened<UpgradesScreen>(menu);
+            Assert.Equal("weapon_rifle", upgrades.GetUpgradeableItemId());
+            Frames.RunUntil(() => !upgrades.IsAnimating); // its plates take taps once they are in place
+            Click(upgrades.GetPlateForUpgradeId("rifle_clip_1").gameObject);
+            Frames.RunUntil(() => false, 1); // the buy button of the selected upgrade takes clicks from the next frame
+            GameObject buy = upgrades.currentUpgradesView.UpgradeInfoPlate.GetComponentInChildren<StoreBuyButton>().gameObject;
+
+            var currencies = Env.play.rules.GetCurrencyRules();
+            long price = Store("store_rifle_clip_1").mainPrice;
+            currencies.ConsumeCurrency("sc", currencies.GetCurrencyAmount("sc") - (price - 50));
+            currencies.ConsumeCurrency("hc", currencies.GetCurrencyAmount("hc"));
+            Click(buy);
+            var conversion = Shown<CurrencyConversionDialog>();
+            GameObject pay = conversion.BuyButtonOffset.GetComponentInChildren<StoreBuyButton>().gameObject;
+            Click(pay);
+            var refused = Shown<StandardDialog>();
+            Assert.Equal(Strings.GetString("LID_NOT_ENOUGH_HC_BODY"), refused.Message.nonLocalizedText);
+            Click(Button(refused, "OkGroup/ButtonOK"));
+            Frames.RunUntil(() => refused == null);
+            Assert.False(Env.play.rules.IsUpgradePurchaised("weapon_rifle", "rifle_clip_1"));
+            Assert.Equal(price - 50, currencies.GetCurrencyAmount("sc"));
+
+            currencies.AddCurrency("hc", 10);
+            Click(pay);
+            Frames.RunUntil(() => conversion == null && Env.play.rules.GetWatchdogItem("weapon_rifle;rifle_clip_1") != null);
+            Assert.Equal(0, currencies.GetCurrencyAmount("sc"));
+            Assert.Equal(10 - 1, currencies.GetCurrencyAmount("hc")); // 50 sc are 1 hc
+
+            Click(menu.TopBoard.BackButton);
+            Opened<StoreScreen>(menu);
+            for (int i = 0; i < 100 && Object.FindObjectOfType<UpgradeCompletedDialog>() == null; i++)
+            {
+                System.Threading.Thread.Sleep(100); // the upgrade's timer runs on the clock
+                Frames.RunUntil(() => false, 3);
+            }
+            Assert.True(Env.play.rules.IsUpgradePurchaised("weapon_rifle", "rifle_clip_1"));
+            Click(Button(Shown<UpgradeCompletedDialog>(), "GoToButton"));
+            Assert.Equal("weapon_rifle", Opened<UpgradesScreen>(menu).GetUpgradeableItemId());
+        }
     }
 }

@@ -17,8 +17,8 @@ namespace Tests.Menus
 
         // The store tab opens the store's categories, the weapons tile the store on its weapons, and
         // a click on the sniper's plate shows its page, whose buy button buys it through Env.play.
-        // With too little money the buy is refused with a dialog whose OK closes it; nothing changes,
-        // and the button takes the next click.
+        // With too little money the buy offers to pay the lack in hard currency; the player closes
+        // that dialog: nothing changes, and the button takes the next click.
         [Fact]
         public void TheStoreScreensBuyButtonBuysTheSelectedWeapon()
         {
@@ -50,8 +50,8 @@ namespace Tests.Menus
             Click(buy.gameObject);
             Assert.False(inventory.HasWeapon("weapon_sniper"));
             Assert.Equal(price - 1, inventory.GetCurrencyAmount("sc"));
-            StandardDialog refused = Object.FindObjectOfType<StandardDialog>();
-            Click(refused.OkGroup.transform.Find("ButtonOK").gameObject);
+            var refused = Object.FindObjectOfType<CurrencyConversionDialog>();
+            Click(refused.transform.Find("CloseButton").gameObject);
             Frames.RunUntil(() => refused == null);
             Assert.True(refused == null);
 
