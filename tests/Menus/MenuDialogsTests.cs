@@ -131,5 +131,40 @@ namespace Tests.Menus
             Click(Button(Shown<UpgradeCompletedDialog>(), "GoToButton"));
             Assert.Equal("weapon_rifle", Opened<UpgradesScreen>(menu).GetUpgradeableItemId());
         }
+
+        // A player in a clan taps the clans tab: its overview page's info button opens the clan's
+        // overview, and a tap on a member's plate that member's profile, which waits for his stats
+        // (the offline server has none of other players); its close button closes it, and the next
+        // member's plate opens his.
+        [Fact]
+        public void AClanMembersProfileOpensFromTheClansOverview()
+        {
+            StartedPastTheTutorial();
+            Zenmetor.ContractKiller3.Game.Server.Cmd_createClan.Status? created = null;
+            Env.clan.CreateClan("OWLS", "", "", ClanState.JoinType.AnyoneCanJoin, 1, 0, status => created = status);
+            Frames.RunUntil(() => created != null);
+            ScreensManager menu = MenuScene();
+            Click(menu.BottomBoard.ClansButton.gameObject);
+            Opened<ClansScreen>(menu);
+            GameObject info = null;
+            Frames.RunUntil(() => (info = GameObject.Find("InfoButton")) != null);
+            Click(info);
+            var overview = Shown<ClanOverviewDialog>();
+            Frames.RunUntil(() => overview.UIGrid.GetComponentsInChildren<ClanMemberPlate>().Length > 1);
+            ClanMemberPlate[] members = overview.UIGrid.GetComponentsInChildren<ClanMemberPlate>();
+
+            Click(Button(members[0], "Plate"));
+            var profile = Shown<PlayerProfileDialog>();
+            Frames.RunUntil(() => false, 30);
+            Assert.True(profile.WaitingUserGameStatsGO.activeSelf);
+            Assert.False(profile.UserGameStatsGO.activeSelf);
+            Click(Button(profile, "CloseButton"));
+            Frames.RunUntil(() => profile == null);
+            Assert.True(profile == null);
+            Assert.True(overview.IsVisible());
+
+            Click(Button(members[1], "Plate"));
+            Assert.True(Shown<PlayerProfileDialog>().WaitingUserGameStatsGO.activeSelf);
+        }
     }
 }
