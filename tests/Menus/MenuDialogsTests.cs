@@ -166,5 +166,60 @@ namespace Tests.Menus
             Click(Button(members[1], "Plate"));
             Assert.True(Shown<PlayerProfileDialog>().WaitingUserGameStatsGO.activeSelf);
         }
+
+        // The settings screen's buttons open their dialogs: "about" its text, which OK closes; the
+        // blocked players the players muted or hidden in the chat, where a plate's mute button
+        // lets its player back and a tap on a plate shows his profile; "clear cache" asks first,
+        // and its close button leaves the cache alone, its confirm button marks it to be cleared
+        // and restarts the game.
+        [Fact]
+        public void TheSettingsScreensButtonsOpenTheirDialogs()
+        {
+            StartedPastTheTutorial();
+            ChatPlayerFilter.Instance.SetViewType("uid_Pasha", "Pasha", ChatPlayerFilter.ViewType.MUTED);
+            ChatPlayerFilter.Instance.SetViewType("uid_Kasha", "Kasha", ChatPlayerFilter.ViewType.HIDDEN);
+            ScreensManager menu = MenuScene();
+            Click(menu.TopBoard.SettingsButton.gameObject);
+            var settings = Opened<SettingsScreen>(menu);
+            System.Func<string, GameObject> button = name => settings.GetComponentsInChildren<UIButton>().Single(b => b.name == name).gameObject;
+
+            Click(button("AboutButton"));
+            var about = Shown<ScrollableDialog>();
+            Assert.Equal(Strings.GetString("LID_ABOUT_TITLE"), about.Title.nonLocalizedText);
+            Click(Button(about, "OKButton"));
+            Frames.RunUntil(() => about == null);
+            Assert.True(about == null);
+
+            Click(button("BlockedPlayersButton"));
+            var blocked = Shown<BlackListDialog>();
+            BlackListPlate[] plates = blocked.UIGrid.GetComponentsInChildren<BlackListPlate>();
+            Assert.Equal(new[] { "Kasha", "Pasha" }, plates.Select(p => p.PlayerName.nonLocalizedText));
+            Click(Button(plates[0], "MuteButton"));
+            Frames.RunUntil(() => blocked.UIGrid.GetComponentsInChildren<BlackListPlate>().Length == 1);
+            Assert.Equal(ChatPlayerFilter.ViewType.OTHER, ChatPlayerFilter.Instance.GetViewType("uid_Kasha"));
+            Click(plates[1].gameObject);
+            var profile = Shown<PlayerProfileDialog>();
+            Click(Button(profile, "CloseButton"));
+            Frames.RunUntil(() => profile == null);
+            Click(Button(plates[1], "MuteButton"));
+            Frames.RunUntil(() => blocked.UIGrid.GetComponentsInChildren<BlackListPlate>().Length == 0);
+            Assert.Equal(ChatPlayerFilter.ViewType.OTHER, ChatPlayerFilter.Instance.GetViewType("uid_Pasha"));
+            Click(Button(blocked, "CloseButton"));
+            Frames.RunUntil(() => blocked == null);
+            Assert.True(blocked == null);
+
+            Click(button("ClearCacheButton"));
+            var ask = Shown<HelpDialog>();
+            Assert.Equal(Strings.GetString("LID_CLEAR_CACHE_MESSAGE"), ask.ScrollView.GetComponentInChildren<LabelLocalization>().nonLocalizedText);
+            Click(Button(ask, "CloseButton"));
+            Frames.RunUntil(() => ask == null);
+            Assert.NotEqual("clear_me", PlayerPrefs.GetString("actual_asset_bundles_version"));
+            Click(button("ClearCacheButton"));
+            ask = Shown<HelpDialog>();
+            Assert.Equal(Strings.GetString("LID_CONFIRM"), ask.buttonLabel.nonLocalizedText);
+            string log = Logged(() => Click(Button(ask, "Button")));
+            Assert.Equal("clear_me", PlayerPrefs.GetString("actual_asset_bundles_version"));
+            Assert.Contains("Env.Restart", log);
+        }
     }
 }
