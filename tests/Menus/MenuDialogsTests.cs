@@ -221,5 +221,40 @@ namespace Tests.Menus
             Assert.Equal("clear_me", PlayerPrefs.GetString("actual_asset_bundles_version"));
             Assert.Contains("Env.Restart", log);
         }
+
+        // A player who has reached the endless mode's ticket floor in an earlier run taps the
+        // landing screen's endless button, then play: the floor's ticket is for sale, and with
+        // too little tournament currency its buy button is refused with the dialog that says so,
+        // whose button takes him to the PvP screen, where that currency is won.
+        [Fact]
+        public void ATicketWithTooLittleTournamentCurrencyLeadsToThePvPScreen()
+        {
+            StartedPastTheTutorial();
+            Tests.Modes.EndlessModeTests.Win("Mission_003");
+            var rules = Env.play.rules;
+            var ticket = Env.play.reference.GetAll<TicketRef>()[0];
+            rules.gameState.endlessModeHiScorePerFloor[ticket.floor] = 120; // the earlier run's
+            var currencies = rules.GetCurrencyRules();
+            currencies.ConsumeCurrency("tc", currencies.GetCurrencyAmount("tc") - (ticket.price - 1));
+            ScreensManager menu = MenuScene();
+            Click(((LandingScreen)menu.GetCurrentScreen()).EndlessModeButton.gameObject);
+            var campaign = Opened<PVECampaignScreen>(menu);
+            Frames.RunUntil(() => campaign.CurrentSidePanel is CampaignScreenSidePanelEndlessMode && !campaign.IsReorganizing && !campaign.Blocker.activeSelf);
+            foreach (var popup in Resources.FindObjectsOfTypeAll<ModalDialogContent>()) popup.Destroy(); // the offers that the won mission brings
+            Click(menu.BottomBoard.PlayButton);
+            var panel = (CampaignScreenSidePanelEndlessMode)campaign.CurrentSidePanel;
+            BuyTicketPlate plate = panel.ticketsGrid.GetComponentInChildren<BuyTicketPlate>();
+            Assert.True(plate.buyButton.activeSelf);
+            Frames.RunUntil(() => false, 1); // the plate's button takes clicks from its first frame on
+
+            Click(plate.buyButton);
+            var refused = Shown<NotEnoughTCDialog>();
+            Assert.Equal(ticket.price - 1, currencies.GetCurrencyAmount("tc"));
+            Assert.NotEqual("LevelLoader", Application.loadedLevelName);
+            Click(Button(refused, "GoToPVPButton"));
+            Opened<PVPLandingScreen>(menu);
+            Frames.RunUntil(() => refused == null);
+            Assert.True(refused == null);
+        }
     }
 }
