@@ -45,6 +45,7 @@ namespace Tests
             Application.LoadPending();
             Scene.Unload();
             Time.timeScale = 1; // as a new run's: a fight that ended froze the game's clock
+            PVECampaignScreen.LastTimeSidePanelWasShown = false; // as a new run's: the campaign map opens without a side panel
         }
     }
 }
