@@ -38,9 +38,16 @@ namespace Tests
         public static void Stop()
         {
             Gameplay.MissionEndTests.ScenesLeft();
+            // A flush of the net flow that the stopped program waits on (to load a mission's level) ends with it.
+            if (Env.netflow != null)
+                ((GameAction)typeof(Services.Netflow).GetField("flushingOperation", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .GetValue(Env.netflow))?.TerminateIfRunning();
             foreach (EnvComponent env in Resources.FindObjectsOfTypeAll<EnvComponent>())
                 UnityEngine.Object.DestroyImmediate(env.gameObject);
-            // A loading screen that the stopped program left up would load its level in another test's frames.
+            // A loading screen that the stopped program left up would load its level in another test's frames;
+            // it goes at once, as no frame of this program ends to destroy it.
+            foreach (LoadingScreen loading in Resources.FindObjectsOfTypeAll<LoadingScreen>())
+                UnityEngine.Object.DestroyImmediate(loading.gameObject);
             LoadingScreen.HideImmediately();
             Application.LoadPending();
             Scene.Unload();
