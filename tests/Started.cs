@@ -38,10 +38,8 @@ namespace Tests
         public static void Stop()
         {
             Gameplay.MissionEndTests.ScenesLeft();
-            // A flush of the net flow that the stopped program waits on (to load a mission's level) ends with it.
-            if (Env.netflow != null)
-                ((GameAction)typeof(Services.Netflow).GetField("flushingOperation", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .GetValue(Env.netflow))?.TerminateIfRunning();
+            // The net flow's operations and the flush that the stopped program waits on (to load a mission's level) end with it.
+            Env.netflow?.Restart();
             foreach (EnvComponent env in Resources.FindObjectsOfTypeAll<EnvComponent>())
                 UnityEngine.Object.DestroyImmediate(env.gameObject);
             // A loading screen that the stopped program left up would load its level in another test's frames;
