@@ -76,7 +76,7 @@ namespace Tests.Offers
             BuyButton(plates[1]).OnButtonClicked();
             Frames.RunUntil(() => dialog == null, 100);
             Assert.True(dialog == null);
-            Assert.Single(Resources.FindObjectsOfTypeAll<StoryDialog>()).OnContinue();
+            Click(Assert.Single(Resources.FindObjectsOfTypeAll<StoryDialog>()).transform.Find("ButtonContinue").gameObject);
             Assert.True(Rules.gameState.Inventory.HasWeapon("weapon_rifle"));
             Assert.Equal(hc - 20, Amount("hc"));
             Assert.Null(Env.offers.GetActiveLimitedTimeOffer());
