@@ -106,6 +106,33 @@ namespace Tests.Modes
             OnToTheMenu(open[open.Length - 1], TapNext);
         }
 
+        // The campaign is played in order: Mission_001, Mission_002 past its level-up, and the repeatable
+        // Mission_003, whose node stays up beside that of Mission_004, next after it. The map shows the
+        // completion and ends its sequence, so the landing screen's endless button opens the endless
+        // pin's side panel; a tap on Mission_004's node shows its briefing, whose play starts it.
+        [Fact]
+        public void TheCampaignGoesOnFromMission003WonToMission004()
+        {
+            MenuScreensTests.StartedPastTheTutorial();
+            Win("Mission_001");
+            PlayJobsTests.Play("Mission_002", true).SendMessage("OnNextTapped");
+            Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelUpDialog>() != null);
+            PlayJobsTests.TapOnToTheMenu<LevelUpDialog>("OnContinueTapped");
+            Win("Mission_003");
+            ScreensManager menu = MenuScreensTests.MenuScene();
+            MenuScreensTests.Click(((LandingScreen)menu.GetCurrentScreen()).EndlessModeButton.gameObject);
+            var campaign = Campaign(menu);
+            Assert.False(campaign.IsReorganizing);
+            Assert.IsType<CampaignScreenSidePanelEndlessMode>(campaign.CurrentSidePanel);
+            var node = Array.Find(campaign.GetComponentsInChildren<MissionNodePlate>(), p => p.CurrentMission.id == "Mission_004");
+            MenuScreensTests.Click(node.gameObject);
+            CampaignScreenSidePanelBriefing briefing = null;
+            Frames.RunUntil(() => (briefing = campaign.GetComponentInChildren<CampaignScreenSidePanelBriefing>()) != null);
+            MenuScreensTests.Click(briefing.transform.Find("PlayButton").gameObject);
+            Frames.RunUntil(() => Application.loadedLevelName == "LevelLoader");
+            Assert.Equal("Mission_004", PrototypeGame.Mission.Ref.id);
+        }
+
         // The player bought no weapon: the floors' enemy tier comes from the new game's starter assault.
         // The landing screen's endless button finds the endless mission once the mission before it is
         // won, and opens the campaign on its pin's side panel, which lists the score's rewards. The
