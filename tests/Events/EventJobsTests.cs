@@ -97,7 +97,7 @@ namespace Tests.Events
             Attack(FindOpponent());
             EndTheLoadedLevel(true);
             Gameplay.MissionEndTests.Ended<ResultPVPDialog>();
-            Object.FindObjectOfType<ResultPVPDialog>().SendMessage("OnNextTapped");
+            MenuScreensTests.Click(Object.FindObjectOfType<ResultPVPDialog>().ClaimButton);
             Frames.RunUntil(() => LoadingScreen.Present, 60);
         }
 
@@ -141,7 +141,7 @@ namespace Tests.Events
         {
             EndTheLoadedLevel(win);
             Gameplay.MissionEndTests.Ended<ResultPVEDialog>();
-            Object.FindObjectOfType<ResultPVEDialog>().SendMessage("OnNextTapped");
+            MenuScreensTests.Click(Object.FindObjectOfType<ResultPVEDialog>().ClaimButton);
         }
 
         // The PvP event's invasion bot is fought as the PvP screen and the invasion screen call it: a

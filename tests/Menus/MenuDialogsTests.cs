@@ -222,6 +222,23 @@ namespace Tests.Menus
             Assert.Contains("Env.Restart", log);
         }
 
+        // A player on the landing screen gets a new skin: its dialog shows, and its close button opens
+        // the store on the body skins with that skin selected.
+        [Fact]
+        public void ANewSkinsDialogClosesIntoTheSkinStore()
+        {
+            Play.PlayJobsTests.StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            Env.play.BuyBodySkin(Store("store_skin_agent"), "sc", 100, false);
+            var dialog = Shown<NewPlayerSkinDialog>();
+            Click(Button(dialog, "CloseButton"));
+            var store = Opened<StoreScreen>(menu);
+            Assert.Equal("body_skin", StoreScreen.displaySettings.categoryId);
+            Frames.RunUntil(() => false, 1);
+            Assert.True(store.GetCurrentStoreScreenContent().IsForStoreItem(Store("store_skin_agent")));
+            Assert.True(dialog == null);
+        }
+
         // A player who has reached the endless mode's ticket floor in an earlier run taps the
         // landing screen's endless button, then play: the floor's ticket is for sale, and with
         // too little tournament currency its buy button is refused with the dialog that says so,

@@ -189,6 +189,55 @@ namespace Tests.Menus
             Assert.True(dialog == null);
         }
 
+        // A player past the tutorial whose base was attacked while he was away, and whose base has
+        // made an hour's supply, comes to the landing screen: the new battle log shows, and its close
+        // button closes it. The landing screen's social button opens the social screen, its skin store
+        // button the store on the body skins with the player's skin selected, its base upgrade button
+        // the base's upgrades, each back to it; its collect button takes the supply into the vault.
+        [Fact]
+        public void TheLandingScreensButtonsOpenTheirScreensPastTheNewBattleLog()
+        {
+            StartedPastTheTutorial();
+            var inbox = (System.Collections.Generic.List<zenmetor.Telbeto.MailMessage>)typeof(Services.MailOffline)
+                .GetField("Messages", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Env.mail);
+            inbox.First(m => m.subject == "Defense").isRead = false; // the offline server's mail of the attack
+            Env.play.rules.gameState.PlayerData.LastTimeOfCollectSupply = System.DateTime.UtcNow.AddHours(-1);
+            ScreensManager menu = MenuScene();
+            var landing = (LandingScreen)menu.GetCurrentScreen();
+            var log = Shown<NewBattleLogDialog>();
+            Click(Button(log, "CloseButton"));
+            Frames.RunUntil(() => log == null);
+            Assert.True(log == null);
+
+            T OpenedBy<T>(Component button) where T : BaseScreen
+            {
+                Click(button.gameObject);
+                return Opened<T>(menu);
+            }
+            void Back()
+            {
+                Click(menu.TopBoard.BackButton.activeSelf ? menu.TopBoard.BackButton : menu.BottomBoard.HomeButton.gameObject);
+                Opened<LandingScreen>(menu);
+            }
+            OpenedBy<SocialScreen>(landing.SocialButton);
+            Back();
+            var store = OpenedBy<StoreScreen>(landing.SkinStoreButton);
+            Assert.Equal("body_skin", StoreScreen.displaySettings.categoryId);
+            Frames.RunUntil(() => false, 1);
+            Assert.True(store.GetCurrentStoreScreenContent().IsForStoreItem(Env.play.reference.Get<StoreItemRef>("store_skin_agent")));
+            Back();
+            Assert.Equal("base_set_01", OpenedBy<UpgradesScreen>(landing.BaseUpgradeButton).GetUpgradeableItemId());
+            Back();
+
+            var currencies = Env.play.rules.GetCurrencyRules();
+            long tc = currencies.GetCurrencyAmount("tc");
+            Frames.RunUntil(() => Env.supplyCollector.canCollect);
+            Click(Button(landing, "SupplyCollectButton"));
+            Frames.RunUntil(() => currencies.GetCurrencyAmount("tc") > tc);
+            Assert.True(currencies.GetCurrencyAmount("tc") > tc);
+            Assert.Equal(0, Env.supplyCollector.collectedCount);
+        }
+
         // The campaign tab opens the map; a tap on a mission's node shows its briefing, whose play
         // button starts the mission: its level loads with the mission set for the gameplay.
         [Fact]

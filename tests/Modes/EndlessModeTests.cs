@@ -92,7 +92,7 @@ namespace Tests.Modes
         internal static void Win(string missionId)
         {
             var result = PlayJobsTests.Play(missionId, true);
-            OnToTheMenu(result, result.OnNextTapped);
+            OnToTheMenu(result, () => MenuScreensTests.Click(result.ClaimButton));
         }
 
         // The player dies and the gameplay finishes the run with the mission's result, as its

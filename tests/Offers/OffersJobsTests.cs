@@ -55,7 +55,10 @@ namespace Tests.Offers
             WinMission("Mission_003");
             Menus.MenuScreensTests.MenuScene();
             Env.offers.TryShowLimitedTimeOfferPopup(); // as the landing screen does on each return
-            foreach (var offer in Resources.FindObjectsOfTypeAll<EarlyUnlockDialog>()) offer.Destroy(); // the chapter's early unlock, put up over it
+            var early = Assert.Single(Resources.FindObjectsOfTypeAll<EarlyUnlockDialog>(), d => d.IsVisible()); // the chapter's early unlock, put up over it
+            Menus.MenuScreensTests.Click(Menus.MenuJobsTests.Button(early, "CloseButton"));
+            Frames.RunUntil(() => early == null);
+            Assert.True(early == null);
 
             var dialog = Assert.Single(Resources.FindObjectsOfTypeAll<LimitedTimeOfferDialog>());
             Frames.RunUntil(() => dialog.TimeLeft.nonLocalizedText != null, 30);
@@ -151,13 +154,13 @@ namespace Tests.Offers
         public void AWonMissionDropsAnItemOfEachSubGroupOfItsDropGroup()
         {
             Play.PlayJobsTests.StartedPastTheTutorial();
-            Play.PlayJobsTests.Play("Mission_004", true).SendMessage("OnNextTapped");
+            Menus.MenuScreensTests.Click(Play.PlayJobsTests.Play("Mission_004", true).ClaimButton);
             Assert.Equal(3, Rules.gameState.Inventory.GetCountableItemCount("medkit"));
             Assert.Equal(1, Rules.gameState.Inventory.GetCountableItemCount("energy_small"));
             DropDialog drops = null;
             Frames.RunUntil(() => (drops = UnityEngine.Object.FindObjectOfType<DropDialog>()) != null, 100);
             Assert.Equal(new[] { Strings.GetString("LID_MEDKIT"), Strings.GetString("LID_ENERGY_SMALL") }, Shown(drops));
-            Play.PlayJobsTests.TapOnToTheMenu<DropDialog>("OnCloseTapped");
+            Play.PlayJobsTests.TapOnToTheMenu<DropDialog>("CloseButton");
         }
 
         // A duel drops the group of the PvP drop row of the player's base tier: none at tier 1, so
@@ -184,11 +187,11 @@ namespace Tests.Offers
             Gameplay.MissionEndTests.Ended<ResultPVPDialog>();
             Assert.True(Rules.gameState.Inventory.HasWeapon("weapon_sniper"));
             Assert.Equal(3, Rules.gameState.Inventory.GetCountableItemCount("medkit"));
-            UnityEngine.Object.FindObjectOfType<ResultPVPDialog>().SendMessage("OnNextTapped");
+            Menus.MenuScreensTests.Click(UnityEngine.Object.FindObjectOfType<ResultPVPDialog>().ClaimButton);
             DropDialog drops = null;
             Frames.RunUntil(() => (drops = UnityEngine.Object.FindObjectOfType<DropDialog>()) != null, 100);
             Assert.Equal(new[] { Strings.GetString("LID_WEAPON_SNIPER"), Strings.GetString("LID_MEDKIT") }, Shown(drops));
-            Play.PlayJobsTests.TapOnToTheMenu<DropDialog>("OnCloseTapped");
+            Play.PlayJobsTests.TapOnToTheMenu<DropDialog>("CloseButton");
         }
 
         // The achievement progress that the sign-in services are handed while the action runs, as

@@ -69,39 +69,38 @@ namespace Tests.Platform
         public void TheFacebookLoginFromTheMenuButtonIsRefused()
         {
             Tests.Menus.MenuScreensTests.StartedPastTheTutorial();
-            var button = new UnityEngine.GameObject("FacebookButton");
-            button.SetActive(false);
-            var login = button.AddComponent<FacebookLoginButton>();
-            login.Button = button.AddComponent<UIButton>();
-            login.Icons = new UnityEngine.GameObject("Icons").transform;
-            login.ImportantIcon = new UnityEngine.GameObject("Important").transform;
-            login.RewardIcon = new UnityEngine.GameObject("Reward").transform;
-            login.InviteFriendsIcon = new UnityEngine.GameObject("Invite").AddComponent<UISprite>();
-            button.SetActive(true);
-            Frames.RunUntil(() => false, 1);
-            Assert.True(button.activeSelf);
+            try
+            {
+                var button = ((LandingScreen)Tests.Menus.MenuScreensTests.MenuScene().GetCurrentScreen()).FacebookButton.gameObject;
+                Assert.True(button.activeInHierarchy);
 
-            button.SendMessage("OnClick");
-            var dialog = Assert.Single(UnityEngine.Resources.FindObjectsOfTypeAll<FacebookCallToActionDialog>());
-            Tap(dialog, "ActionButton");
-            Tap(Assert.Single(UnityEngine.Resources.FindObjectsOfTypeAll<StandardDialog>()), "OkGroup/ButtonOK");
-            Assert.Empty(UnityEngine.Resources.FindObjectsOfTypeAll<DialogWait>());
-            Tap(dialog, "CloseButton");
-            Frames.RunUntil(() => UnityEngine.Resources.FindObjectsOfTypeAll<ModalDialogContent>().Length == 0);
+                Tests.Menus.MenuScreensTests.Click(button);
+                var dialog = Tests.Menus.MenuJobsTests.Shown<FacebookCallToActionDialog>();
+                Tap(dialog, "ActionButton");
+                Tap(Assert.Single(UnityEngine.Resources.FindObjectsOfTypeAll<StandardDialog>()), "OkGroup/ButtonOK");
+                Assert.Empty(UnityEngine.Resources.FindObjectsOfTypeAll<DialogWait>());
+                Tap(dialog, "CloseButton");
+                Frames.RunUntil(() => dialog == null);
 
-            button.SendMessage("OnClick");
-            UnityEngine.Application.internetReachability = UnityEngine.NetworkReachability.ReachableViaLocalAreaNetwork;
-            try { Tap(Assert.Single(UnityEngine.Resources.FindObjectsOfTypeAll<FacebookCallToActionDialog>()), "ActionButton"); }
-            finally { UnityEngine.Application.internetReachability = UnityEngine.NetworkReachability.NotReachable; }
-            Assert.Single(UnityEngine.Resources.FindObjectsOfTypeAll<DialogWait>());
-            Frames.RunUntil(() => UnityEngine.Resources.FindObjectsOfTypeAll<ModalDialogContent>().Length == 0, 30);
+                Tests.Menus.MenuScreensTests.Click(button);
+                dialog = Tests.Menus.MenuJobsTests.Shown<FacebookCallToActionDialog>();
+                UnityEngine.Application.internetReachability = UnityEngine.NetworkReachability.ReachableViaLocalAreaNetwork;
+                try { Tap(dialog, "ActionButton"); }
+                finally { UnityEngine.Application.internetReachability = UnityEngine.NetworkReachability.NotReachable; }
+                Assert.Single(UnityEngine.Resources.FindObjectsOfTypeAll<DialogWait>());
+                Frames.RunUntil(() => dialog == null && UnityEngine.Resources.FindObjectsOfTypeAll<DialogWait>().Length == 0, 30);
 
-            Assert.Empty(UnityEngine.Resources.FindObjectsOfTypeAll<ModalDialogContent>());
-            Assert.False(Zenmetor.Plugins.ASocial.Facebook.IsLoggedIn());
-            Assert.Null(Zenmetor.Plugins.ASocial.Facebook.GetID());
-            Assert.False(Env.fb.loginFeatureUsed);
-            Assert.True(button.activeSelf);
-            UnityEngine.Object.DestroyImmediate(button);
+                Assert.True(dialog == null);
+                Assert.Empty(UnityEngine.Resources.FindObjectsOfTypeAll<DialogWait>());
+                Assert.False(Zenmetor.Plugins.ASocial.Facebook.IsLoggedIn());
+                Assert.Null(Zenmetor.Plugins.ASocial.Facebook.GetID());
+                Assert.False(Env.fb.loginFeatureUsed);
+                Assert.True(button.activeSelf);
+            }
+            finally
+            {
+                Tests.Menus.MenuScreensTests.LeaveTheMenu();
+            }
         }
 
         // A tap on the dialog's button at that path.

@@ -45,11 +45,12 @@ namespace Tests.Play
             return MissionEndTests.Ended<ResultPVEDialog>();
         }
 
-        // The player taps on past the last dialog of the mission's end: it puts up the loading
-        // screen and the gameplay loads the menu, whose screens take the loading screen down.
+        // The player taps on past the last dialog of the mission's end, on its button at that path:
+        // it puts up the loading screen and the gameplay loads the menu, whose screens take the
+        // loading screen down.
         internal static void TapOnToTheMenu<T>(string button) where T : ModalDialogContent
         {
-            UnityEngine.Object.FindObjectOfType<T>().SendMessage(button);
+            Menus.MenuScreensTests.Click(Menus.MenuJobsTests.Button(UnityEngine.Object.FindObjectOfType<T>(), button));
             Frames.RunUntil(() => Application.loadedLevelName == "Menu");
             Assert.Equal("Menu", Application.loadedLevelName);
             Assert.True(LoadingScreen.Present);
@@ -59,7 +60,7 @@ namespace Tests.Play
 
         internal static void TapPastTheResult<T>() where T : ModalDialogContent
         {
-            TapOnToTheMenu<T>("OnNextTapped");
+            TapOnToTheMenu<T>("ClaimButton");
         }
 
         // A player past the main tutorial: its last step is set and the game saved, and the program
@@ -136,7 +137,7 @@ namespace Tests.Play
             Assert.Equal(1, levelUp.OneRewardPlatesPositions[0].childCount);
             Assert.Equal(1, levelUp.animatedObject.transform.childCount);
             Assert.Equal(55, Amount("hc"));
-            TapOnToTheMenu<LevelUpDialog>("OnContinueTapped");
+            TapOnToTheMenu<LevelUpDialog>("ContinueButton");
         }
 
         // A repeatable mission is won: it pays its reward and waits out its reset timer, which
@@ -189,7 +190,7 @@ namespace Tests.Play
             Play("Mission_001", true);
             TapPastTheResult<ResultPVEDialog>();
             Play("Mission_002", true);
-            UnityEngine.Object.FindObjectOfType<ResultPVEDialog>().SendMessage("OnNextTapped");
+            Menus.MenuScreensTests.Click(UnityEngine.Object.FindObjectOfType<ResultPVEDialog>().ClaimButton);
             Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelUpDialog>() != null);
         }
 
@@ -201,7 +202,7 @@ namespace Tests.Play
         public void DuelsAreFoundAtLevelTwoAndWonInARowOnTheirOwnMissions()
         {
             PlayedToLevelTwo();
-            TapOnToTheMenu<LevelUpDialog>("OnContinueTapped");
+            TapOnToTheMenu<LevelUpDialog>("ContinueButton");
             long sc = Amount("sc");
             FindOpponent();
             Cmd_findOpponent.Response found = FindOpponent();
