@@ -115,9 +115,9 @@ namespace Tests.Modes
         {
             MenuScreensTests.StartedPastTheTutorial();
             Win("Mission_001");
-            PlayJobsTests.Play("Mission_002", true).SendMessage("OnNextTapped");
+            MenuScreensTests.Click(MenuJobsTests.Button(PlayJobsTests.Play("Mission_002", true), "ClaimButton"));
             Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelUpDialog>() != null);
-            PlayJobsTests.TapOnToTheMenu<LevelUpDialog>("OnContinueTapped");
+            PlayJobsTests.TapOnToTheMenu<LevelUpDialog>("ContinueButton");
             Win("Mission_003");
             ScreensManager menu = MenuScreensTests.MenuScene();
             MenuScreensTests.Click(((LandingScreen)menu.GetCurrentScreen()).EndlessModeButton.gameObject);
