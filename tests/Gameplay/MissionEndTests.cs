@@ -93,6 +93,17 @@ namespace Tests.Gameplay
             unit.GetComponent<Destructible>().ReceiveDamage(weapon, new DamageDescription(damage, 1, 1, 1, damage));
         }
 
+        // The final sequences that the fight's end made for its outcome, of their kinds; the
+        // statuses they end with are kept.
+        internal static List<FinalSequence.CompleteStatus> Plays(params Type[] kinds)
+        {
+            var sequences = GameplayController.ObjectiveController.FinalSequences;
+            Assert.Equal(kinds, sequences.ConvertAll(sequence => sequence.GetType()));
+            var ended = new List<FinalSequence.CompleteStatus>();
+            sequences.ForEach(sequence => sequence.onComplete += ended.Add);
+            return ended;
+        }
+
         // The result dialog is up once the fight's end has gone through the offline server, and the
         // gameplay is over.
         internal static T Ended<T>() where T : ModalDialogContent
@@ -112,8 +123,9 @@ namespace Tests.Gameplay
             Assert.False(GameplayController.Present);
         }
 
-        // The mission's boss is killed: a minion's death does not end it, the boss's wins it, and the
-        // win's reward is paid (a duel goes the same way, tests/Play).
+        // The mission's boss is killed: a minion's death does not end it, the player's shot at the
+        // boss wins it; the bullet camera follows the shot, the boss dies as it arrives, the win's
+        // sequence plays to its end, and the win's reward is paid (a duel goes the same way, tests/Play).
         [Fact]
         public void KillingTheBossWinsTheMission()
         {
@@ -121,14 +133,20 @@ namespace Tests.Gameplay
             Hit(ObjectiveSuccessTests.Enemy("drone_minion"), 1000f);
             Frames.RunUntil(() => false, 30);
             Assert.True(GameplayController.isGameplayActive);
-            Hit(ObjectiveSuccessTests.Enemy("drone_boss"), 1000f);
+            var boss = ObjectiveSuccessTests.Enemy("drone_boss");
+            var weapon = GameplayController.PlayerController.WeaponController.CurrentWeapon;
+            boss.destructible.ReceiveDamage(weapon, new DamageDescription(1000f, 1, 1, 1, 1000f), boss.gameObject.AddComponent<Hitable>());
+            var win = Plays(typeof(BulletCamera), typeof(EndSequence));
+            Assert.True(boss.destructible.enabled);
             TappedPast<ResultPVEDialog>();
+            Assert.Equal(new[] { FinalSequence.CompleteStatus.Complete, FinalSequence.CompleteStatus.Complete }, win);
+            Assert.False(boss.destructible.enabled);
             Assert.Equal(1000 + 100, Amount("sc"));
             Assert.True(Env.play.rules.IsMissionCompleted("Mission_003"));
         }
 
-        // The player is shot: a wound does not end the mission, death loses it, and the loss's reward
-        // is paid.
+        // The player is shot: a wound does not end the mission, death loses it, its fail sequence
+        // plays to its end, and the loss's reward is paid.
         [Fact]
         public void ThePlayersDeathLosesTheMission()
         {
@@ -138,7 +156,9 @@ namespace Tests.Gameplay
             Frames.RunUntil(() => false, 30);
             Assert.True(GameplayController.isGameplayActive);
             Hit(player, 100000f, enemy);
+            var fail = Plays(typeof(PlayerFailSequence));
             TappedPast<ResultPVEDialog>();
+            Assert.Equal(new[] { FinalSequence.CompleteStatus.Complete }, fail);
             Assert.Equal(1000 + 10, Amount("sc"));
             Assert.False(Env.play.rules.IsMissionCompleted("Mission_003"));
         }

@@ -95,19 +95,19 @@ namespace Tests.Gameplay
 
         // A stealth mission takes one of the level's stealth exits, and the other objective nodes
         // and the last room's finish leave the level; reaching another node does not end it, the
-        // exit wins it, and with no stealth win sequence in the scene the controller plays the
-        // usual win.
+        // exit wins it with the stealth win, made from the equipped skin's cut-scene.
         [Fact]
         public void ReachingTheStealthExitWinsTheStealthObjective()
         {
             Started.Program();
-            var win = Sequence(ObjectiveFinalSequenceType.PVEWin);
             var room = new GameObject("room").AddComponent<Room>();
             var finish = Node(room, PlayerNode.NodeType.Finish);
             var bombSpot = Node(room, PlayerNode.NodeType.Objective, PlayerNode.ObjectiveType.BomberPlant);
             var exit = Node(room, PlayerNode.NodeType.Objective, PlayerNode.ObjectiveType.Stealth);
             room.Init(false);
-            var objective = GameplayOn("Mission_stealth").Objective;
+            var gameplay = GameplayOn("Mission_stealth");
+            PlayerOn(gameplay);
+            var objective = gameplay.Objective;
             Assert.IsType<ObjectiveStealthSneak>(objective);
             Assert.False(finish.gameObject.activeSelf);
             Assert.False(bombSpot.gameObject.activeSelf);
@@ -116,7 +116,8 @@ namespace Tests.Gameplay
             Assert.Equal(ObjectiveResult.None, objective.Result);
             GameMessenger.Get<MessagePlayerNodeChangeFinished>().Send(exit);
             Assert.Equal(ObjectiveResult.LastNodeReached, objective.Result);
-            Assert.Equal(new[] { win }, objective.GetComponent<ObjectiveController>().FinalSequences);
+            var win = Assert.IsType<StealthCutsceneSequence>(Assert.Single(gameplay.FinalSequences));
+            Assert.Equal(ObjectiveFinalSequenceType.StealthWin, win.sequenceType);
         }
 
         // The player's character, as the scene's PlayerController loads it, on a node.

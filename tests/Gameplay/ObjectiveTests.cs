@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
@@ -19,6 +20,9 @@ namespace Tests.Gameplay
         [Fact]
         public void ObjectivesReportTheirFirstResultOnce()
         {
+            // The scene's end sequences that these objectives ask for.
+            var sequences = System.Array.ConvertAll(new[] { ObjectiveFinalSequenceType.PVEWin, ObjectiveFinalSequenceType.FailByDeath, ObjectiveFinalSequenceType.StealthFail },
+                type => { var sequence = new GameObject().AddComponent<FinalSequence>(); sequence.sequenceType = type; return sequence; });
             var results = new Results();
             GameMessenger.Get<MessageObjectiveResult>().Subscribe(results);
 
@@ -37,8 +41,8 @@ namespace Tests.Gameplay
             GameMessenger.Get<MessageAllertingShout>().Send();
 
             GameMessenger.Get<MessageObjectiveResult>().Unsubscribe(results);
-            foreach (var objective in new Objective[] { won, lost, sneak })
-                Object.DestroyImmediate(objective.gameObject);
+            foreach (var component in new Component[] { won, lost, sneak }.Concat(sequences))
+                Object.DestroyImmediate(component.gameObject);
             Assert.Equal(new[] { ObjectiveResult.KilledSyncOpponent, ObjectiveResult.SyncDisconnected, ObjectiveResult.PlayerDied }, results.heard);
             Assert.Equal(new[] { true, false, false }, results.heard.ConvertAll(ObjectiveController.IsVictory));
         }

@@ -195,8 +195,8 @@ namespace Tests.Play
 
         // At level 2 duels are searched for at that level's prices, the second search in a row
         // dearer; each found duel is played on its own mission, with the duel's bosses, and won:
-        // it pays its victory points and its result shows its plates, the second duel won in a
-        // row its win streak too. A duel takes an energy bar, which an energy item gives back.
+        // the duel's win sequence plays to its end, it pays its victory points and its result shows
+        // its plates, the second duel won in a row its win streak too. A duel takes an energy bar, which an energy item gives back.
         [Fact]
         public void DuelsAreFoundAtLevelTwoAndWonInARowOnTheirOwnMissions()
         {
@@ -224,7 +224,9 @@ namespace Tests.Play
                 Assert.True(PrototypeGame.Mission.IsPVP);
                 Assert.Equal(new[] { "sniper_boss_pvp", "assault_boss_pvp" }, PrototypeGame.Mission.pvpBossData.boss_minds);
                 EndTheLoadedLevel(true);
+                var win = MissionEndTests.Plays(typeof(PVPWinInRoomSequence));
                 ResultPVPDialog result = MissionEndTests.Ended<ResultPVPDialog>();
+                Assert.Equal(new[] { FinalSequence.CompleteStatus.Complete }, win);
                 Assert.Equal(10 * won, Rules.gameState.pvpWinPoints);
                 Assert.Equal(2 + won, result.RewardPlatePositions.FindAll(plate => plate.childCount > 0).Count);
                 TapPastTheResult<ResultPVPDialog>();

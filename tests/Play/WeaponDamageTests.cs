@@ -19,12 +19,13 @@ namespace Tests.Play
         // The sniper (50 damage, one bullet a shot), made as the player's weapon controller makes it
         // and held by the player, hits a 100-health boss: the first hit leaves him half his health,
         // the second kills him. Raycasts hit nothing here, so each hit is handed to the weapon as its
-        // shot's raycast hands it on; the shot starts from the player's camera.
+        // shot's raycast hands it on; the shot starts from the player's camera. He is one of the
+        // mission's two bosses, so his death is not its closing kill (which the bullet camera shows).
         [Fact]
         public void TheSniperKillsABossOfTwiceItsDamageWithTheSecondHit()
         {
             Started.Program();
-            var player = ObjectiveSuccessTests.PlayerOn(ObjectiveSuccessTests.GameplayOn("Mission_001"));
+            var player = ObjectiveSuccessTests.PlayerOn(ObjectiveSuccessTests.GameplayOn("Mission_two_bosses"));
             var sniper = WeaponConfigurator.CreatePlayerWeaponInstance(
                 new PlayerWeaponDescriptor(Env.play.reference.Get<PlayerWeaponRef>("weapon_sniper"), new List<WeaponUpgradeRef>()), player);
             new GameObject("camera").AddComponent<Camera>().tag = "MainCamera";

@@ -92,8 +92,8 @@ namespace Zenmetor.ContractKiller3
 		protected virtual void OnObjectiveUnitReadyToDie(Unit unit, IWeapon weapon, Hitable hitable, Action onDeath)
 		{
 			ResetFinalSequence();
-			var bullet = GetFinalSequence(ObjectiveFinalSequenceType.BulletCamera) as BulletCamera;
-			if (bullet != null && weapon is PlayerWeapon && hitable != null)
+			var bullet = weapon is PlayerWeapon && hitable != null ? GetFinalSequence(ObjectiveFinalSequenceType.BulletCamera) as BulletCamera : null;
+			if (bullet != null)
 			{
 				bullet.Init(hitable, onDeath);
 				AddFinalSequence(bullet);
@@ -102,7 +102,8 @@ namespace Zenmetor.ContractKiller3
 			{
 				onDeath();
 			}
-			AddFinalSequence(GetFinalSequence(CanStartIntelCutscene() ? ObjectiveFinalSequenceType.Intel : ObjectiveFinalSequenceType.PVEWin));
+			AddFinalSequence(GetFinalSequence(PrototypeGame.Mission.IsPVPDuel ? ObjectiveFinalSequenceType.PVPWin
+				: CanStartIntelCutscene() ? ObjectiveFinalSequenceType.Intel : ObjectiveFinalSequenceType.PVEWin));
 		}
 
 		protected virtual void OnNonObjectiveUnitReadyToDie(Unit unit, IWeapon weapon, Hitable hitable, Action onDeath)
@@ -160,13 +161,76 @@ namespace Zenmetor.ContractKiller3
 			return PrototypeGame.Mission.Ref.intel > 0 && GetFinalSequence(ObjectiveFinalSequenceType.Intel) != null;
 		}
 
-		protected FinalSequence GetFinalSequence(ObjectiveFinalSequenceType type)
+		/// <summary>
+		/// The level's sequence of that type, else one made for it: the bullet camera, or the
+		/// equipped skin's cut-scene for that outcome as the intro's is made.
+		/// </summary>
+		protected internal FinalSequence GetFinalSequence(ObjectiveFinalSequenceType type)
 		{
 			foreach (var sequence in Resources.FindObjectsOfTypeAll<FinalSequence>())
 			{
 				if (sequence.sequenceType == type)
 					return sequence;
 			}
+			var created = type == ObjectiveFinalSequenceType.BulletCamera ? BulletCamera.Create() : CreateCutscene(type);
+			if (created != null)
+				created.sequenceType = type;
+			return created;
+		}
+
+		/// <summary>
+		/// One of the settings assets of the skin's cut-scene tag (on low quality only a "_low"
+		/// variant, else none), played by the sequence that the settings' kind names; a sequence
+		/// whose scene objects are not in the level is none.
+		/// </summary>
+		private static FinalSequence CreateCutscene(ObjectiveFinalSequenceType type)
+		{
+			var skin = Env.play.reference.Get<PlayerBodySkinRef>(Env.play.rules.gameState.Inventory.GetEquippedBodySkin());
+			string tag = CutsceneConsts.GetObjectiveCutsceneTag(type, skin);
+			string path = Env.play.GetAvailableOptionalAssetsByTag(tag).GetRandom().path;
+			if (Env.qualitySettings.Quality.currentQuality.useLowQualityCutscenes)
+			{
+				var lowQualitySettingRefs = Env.play.GetAvailableOptionalAssetsByTag(tag + "_low");
+				path = lowQualitySettingRefs.Count > 0 ? lowQualitySettingRefs.GetRandom().path : string.Empty;
+			}
+			if (string.IsNullOrEmpty(path))
+				return null;
+
+			var settings = Utils.Load(path);
+			var global = settings as GlobalCutsceneSettings;
+			if (global != null)
+			{
+				var sequence = GlobalCutsceneSequence.Create(global);
+				return Playable(sequence, sequence.IsSceneAvailaibleForPlaying());
+			}
+			var cutscene = (DefaultCutsceneSettings)settings;
+			switch (cutscene.cutsceneType)
+			{
+				case FinalSequenceType.Fail:
+					return PlayerFailSequence.Create(cutscene);
+				case FinalSequenceType.Bomb:
+					return BombObjectiveSequence.Create(cutscene);
+				case FinalSequenceType.Stealth:
+					return StealthCutsceneSequence.Create(cutscene);
+				case FinalSequenceType.Intel:
+					return IntelCutsceneSequence.Create(cutscene);
+				case FinalSequenceType.PVPWinWithSafe:
+					var safe = PVPWinSequence.Create(cutscene);
+					safe.Init(FindObjectOfType<PVPSafeController>());
+					return safe;
+				case FinalSequenceType.PVPWinWithKilling:
+					var inRoom = PVPWinInRoomSequence.Create(cutscene);
+					return Playable(inRoom, inRoom.IsSceneAvailaibleForPlaying());
+				default:
+					return EndSequence.Create(cutscene);
+			}
+		}
+
+		private static FinalSequence Playable(FinalSequence sequence, bool available)
+		{
+			if (available)
+				return sequence;
+			Destroy(sequence);
 			return null;
 		}
 

@@ -97,16 +97,11 @@ namespace Zenmetor.ContractKiller3
 		{
 			if (FinalSequences.Count == 0 && IsVictory(objective.Result))
 			{
-				foreach (var sequence in Resources.FindObjectsOfTypeAll<FinalSequence>())
-				{
-					if (sequence.sequenceType == ObjectiveFinalSequenceType.PVEWin)
-					{
-						FinalSequences.Add(sequence);
-						break;
-					}
-				}
+				var sequence = objective.GetFinalSequence(ObjectiveFinalSequenceType.PVEWin);
+				if (sequence != null)
+					FinalSequences.Add(sequence);
 			}
-			// With none in the scene there is nothing to play, and the final sequence state ends at once.
+			// With none to play, the final sequence state ends at once.
 			if (FinalSequences.Count == 0)
 				FinalSequences = null;
 		}
