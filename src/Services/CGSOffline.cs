@@ -1043,6 +1043,22 @@ namespace Services
 			LangUtils.InvokeEvent(onResponse, new Cmd_lockClanBase.Response ());
 		}
 
+
+		public override void SendCmd_updateClanBaseSetup(Cmd_updateClanBaseSetup.Request req, Action<Cmd_updateClanBaseSetup.Response> onResponse)
+		{
+			// The clan rules' verdict on the setup; one that holds is kept with the clan (a copy, as the
+			// server keeps what it was sent) under its map's name, where the clan's next status reads it.
+			var errorCode = Env.clan.defenderRules.UpdateClanBaseSetupAndValidate(req.defendersSetup, req.clanMapId);
+			if (errorCode != ClanWarRules.ErrorCode.NO_ERROR)
+			{
+				LangUtils.InvokeEvent(onResponse, new Cmd_updateClanBaseSetup.Response { errorCode = errorCode });
+				return;
+			}
+			var attributes = new List<GroupAttribute> { new GroupAttribute("equippedClanBaseMap", req.clanMapId), new GroupAttribute(req.clanMapId, new Dictionary<string, string>(req.defendersSetup)) };
+			Env.clan.API.SetGroupAttributes(Env.clan.rules.GetClanName(), "clan", attributes,
+				(SetGroupAttributesMessage message) => { onResponse.Invoke(new Cmd_updateClanBaseSetup.Response { errorCode = errorCode }); }, 1f);
+		}
+
 		
 		public override void SendCmd_unlockClanBase(Action<Cmd_unlockClanBase.Response> onResponse)
 		{

@@ -318,7 +318,11 @@ namespace Services
                 return;
             }
 
-
+            // Same default-map fallback as in SyncClan, as the server may return no equipped map.
+            if (_getFullClanState.clanState != null && string.IsNullOrEmpty(_getFullClanState.clanState.clanInventory.GetEquippedBaseMap()))
+            {
+                ClanMapUtils.SetDefaultField(_getFullClanState.clanState.clanInventory, Env.play.rules.reference);
+            }
             SetState(_getFullClanState.clanState);
             clanMetaData = _getFullClanState.clanMetaData;
             // A null clan state means the server says the player has no clan. The left-clan

@@ -1,9 +1,12 @@
+using System.Collections.Generic;
 using System.Linq;
 using Tests.Social;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.ClanWars.Visual;
 using Zenmetor.ContractKiller3.Model;
+using Zenmetor.Localization;
 using static Tests.Menus.MenuScreensTests;
 
 namespace Tests.Menus
@@ -135,6 +138,74 @@ namespace Tests.Menus
             Assert.True(dialog == null);
         }
 
+        // A clan member opens the clans screen's base tab: its edit button takes the base's lock, and
+        // its finish button applies the setup. An empty base is refused in a warning dialog, whose OK
+        // closes it; a tap on his own plate and one on the field's cell put him there, and the finish
+        // button sends the setup to the offline server, whose answer takes the wait dialog down. The
+        // clan's status, read anew, holds him on that cell and its description still, and a mission
+        // started from its briefing then loads.
+        [Fact]
+        public void AClanMemberSetsTheClanBaseAndThenAMissionLoads()
+        {
+            StartedPastTheTutorial();
+            IEnumerable<ClanState> offered = null;
+            Env.clan.GetRandomClans(10, list => offered = list, () => { });
+            Frames.RunUntil(() => offered != null);
+            Zenmetor.ContractKiller3.Game.Server.Cmd_joinClan.Response joined = null;
+            Env.clan.JoinClan(offered.First().name, response => joined = response);
+            Frames.RunUntil(() => joined != null);
+            string me = Env.clan.API.PlayerInfo.playerId;
+            ScreensManager menu = MenuScene();
+            var page = BasePage(menu);
+            CellGui cell = page.GetComponentsInChildren<CellGui>().Single();
+            Assert.False(cell.defenderAssigned);
+
+            Click(Button(page, "EditModeButtons/EditButton"));
+            Frames.RunUntil(() => Env.clan.defenderRules.IsBaseInEditMode());
+            Click(Button(page, "EditModeButtons/EditButton"));
+            var warning = Shown<StandardDialog>();
+            Assert.Equal(Strings.GetString("LID_SHOULD_ASSIGN_MORE_MEMBERS"), warning.Message.nonLocalizedText);
+            Click(Button(warning, "OkGroup/ButtonOK"));
+            Frames.RunUntil(() => warning == null);
+            Assert.True(Env.clan.defenderRules.IsBaseInEditMode());
+
+            Click(page.membersList.GetComponentsInChildren<ClanWarsMemberInfo>().Single(p => p.state.player_info.playerId == me).gameObject);
+            Click(cell.gameObject);
+            Assert.True(cell.defenderAssigned);
+            Click(Button(page, "EditModeButtons/EditButton"));
+            Assert.NotNull(Object.FindObjectOfType<DialogWait>());
+            Frames.RunUntil(() => Object.FindObjectOfType<DialogWait>() == null);
+            Assert.Null(Object.FindObjectOfType<DialogWait>());
+            Assert.False(Env.clan.defenderRules.IsBaseInEditMode());
+
+            Click(menu.BottomBoard.HomeButton.gameObject);
+            Opened<LandingScreen>(menu);
+            bool updated = false;
+            Env.clan.ForceUpdateStatus(() => updated = true, () => { });
+            Frames.RunUntil(() => updated);
+            cell = BasePage(menu).GetComponentsInChildren<CellGui>().Single();
+            Assert.True(cell.defenderAssigned);
+            Assert.Equal(me, Env.clan.defenderRules.GetDefender(cell.coord));
+            Assert.Equal(offered.First().desc, Env.clan.rules.state.desc);
+
+            PlayedFromItsBriefing(menu);
+            Gameplay.MissionEndTests.Loaded();
+        }
+
+        // The clans tab, then the clans screen's base tab once the clan's status is in: its page,
+        // with a plate for each member.
+        static ClanBaseManagementPageContent BasePage(ScreensManager menu)
+        {
+            Click(menu.BottomBoard.ClansButton.gameObject);
+            var clans = Opened<ClansScreen>(menu);
+            Frames.RunUntil(() => !clans.UpdateStatusCircle.activeSelf);
+            Click(Button(clans, "Tabs/ClanBaseTab"));
+            ClanBaseManagementPageContent page = null;
+            Frames.RunUntil(() => (page = clans.GetComponentInChildren<ClanBaseManagementPageContent>()) != null);
+            Frames.RunUntil(() => page.membersList.transform.childCount == Env.clan.rules.state.members.Count);
+            return page;
+        }
+
         // The chat's tongue opens the chat on its global channel; a message typed in its field is sent
         // with the send button and comes back from the channel as the player's own plate; blanks
         // alone are not sent.
@@ -194,7 +265,19 @@ namespace Tests.Menus
         [Fact]
         public void TheMissionBriefingsPlayButtonStartsAMission()
         {
-            var campaign = OpenedByTab<PVECampaignScreen>(board => board.CampaignButton);
+            StartedPastTheTutorial();
+            MissionRef mission = PlayedFromItsBriefing(MenuScene());
+            Frames.RunUntil(() => Application.loadedLevelName == "LevelLoader");
+            Assert.Equal("LevelLoader", Application.loadedLevelName);
+            Assert.Same(mission, PrototypeGame.Mission.Ref);
+        }
+
+        // The campaign tab opens the map, a tap on a mission's node its briefing, and its play button
+        // starts the mission.
+        static MissionRef PlayedFromItsBriefing(ScreensManager menu)
+        {
+            Click(menu.BottomBoard.CampaignButton.gameObject);
+            var campaign = Opened<PVECampaignScreen>(menu);
             MissionNodePlate node = null;
             Frames.RunUntil(() => (node = campaign.GetComponentsInChildren<MissionNodePlate>().FirstOrDefault(p => p.CurrentMission != null)) != null);
             MissionRef mission = node.CurrentMission;
@@ -203,9 +286,7 @@ namespace Tests.Menus
             CampaignScreenSidePanelBriefing briefing = null;
             Frames.RunUntil(() => (briefing = campaign.GetComponentInChildren<CampaignScreenSidePanelBriefing>()) != null);
             Click(briefing.transform.Find("PlayButton").gameObject);
-            Frames.RunUntil(() => Application.loadedLevelName == "LevelLoader");
-            Assert.Equal("LevelLoader", Application.loadedLevelName);
-            Assert.Same(mission, PrototypeGame.Mission.Ref);
+            return mission;
         }
     }
 }

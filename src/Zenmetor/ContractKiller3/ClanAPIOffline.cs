@@ -188,8 +188,12 @@ namespace Zenmetor.ContractKiller3
 		public void SetGroupAttributes(string groupName, string groupType, List<GroupAttribute> attributes, SetGroupAttributesMessage.OnResponse deleg, float? timeoutInSeconds) {
 			AssertThatPlayerInGroup();
 
+			// Each attribute given takes the place of the group's one of that name; the others stay.
 			GroupSummary groupSummary = _groups.Find(g => g.name == groupName);
-			groupSummary.attributes = attributes;
+			foreach (GroupAttribute attribute in attributes) {
+				groupSummary.attributes.RemoveAll(a => a.name == attribute.name);
+				groupSummary.attributes.Add(attribute);
+			}
 
 			SetGroupAttributesMessage message = new SetGroupAttributesMessage(groupName, groupType, attributes) { response = new SetGroupAttributesResponse { status = TelbetoResponseStatus.SUCCESS } };
 

@@ -130,7 +130,8 @@ namespace UnityEngine
         internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
         {
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
-            var map = new Dictionary<object, object>();
+            // Keyed by the objects themselves: two values that compare equal (two handlers of one method) are two copies.
+            var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             if (!(original is GameObject) && !(original is Component))
             {
                 Object copy = original.Copy();
