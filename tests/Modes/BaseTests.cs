@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Tests.Social;
 using UnityEngine;
 using Xunit;
@@ -61,6 +62,31 @@ namespace Tests.Modes
             Assert.Equal(600, Currencies.GetCurrencyAmount("tc"));
             Assert.Equal(0, CollectSupplyOfAnHour());
             Assert.Equal(600, Currencies.GetCurrencyAmount("tc"));
+        }
+
+        // The base tab's traps plate opens the traps' store, which lists the traps; a trap's page
+        // shows its banner, and a tap on the other trap's plate shows that one's.
+        [Fact]
+        public void TheTrapsPlateOpensTheTrapsStore()
+        {
+            Menus.MenuScreensTests.StartedPastTheTutorial();
+            ScreensManager menu = Menus.MenuScreensTests.MenuScene();
+            Menus.MenuScreensTests.Click(menu.BottomBoard.BaseButton.gameObject);
+            var categories = Menus.MenuScreensTests.Opened<BaseCategoriesScreen>(menu);
+            Menus.MenuScreensTests.Click(categories.TrapsPlate.gameObject);
+            StoreScreen store = Menus.MenuScreensTests.Opened<StoreScreen>(menu);
+            Frames.RunUntil(() => false, 2);
+            Assert.Equal("traps", StoreScreen.displaySettings.categoryId);
+            TrapItemPlate[] plates = store.Grid.GetComponentsInChildren<TrapItemPlate>();
+            Assert.Equal(new[] { "store_trap_mine", "store_trap_slow" }, plates.Select(p => (string)p.Item.id).OrderBy(id => id));
+            var page = (StoreScreenContentTrap)store.GetCurrentStoreScreenContent();
+            Assert.Equal(1, page.IconContainer.childCount);
+
+            TrapItemPlate other = plates.Single(p => p.Item.id != page.ItemRef.id);
+            Menus.MenuScreensTests.Click(other.gameObject);
+            Frames.RunUntil(() => false, 1);
+            Assert.Same(other.Item, ((StoreScreenContentTrap)store.GetCurrentStoreScreenContent()).ItemRef);
+            Assert.Equal(1, page.IconContainer.childCount);
         }
 
         // The landing screen shows the base's name, its tier's. The tier-up is locked on the upgrade

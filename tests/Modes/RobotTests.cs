@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Tests.Social;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.StringInterning;
+using static Tests.Menus.MenuScreensTests;
 
 namespace Tests.Modes
 {
@@ -30,26 +32,47 @@ namespace Tests.Modes
             return (RobotSlotsScreen)menu.GetCurrentScreen();
         }
 
-        // The robot box, paid with a robotoken (the robot tutorial's gift), drops two copies of the
-        // robot. On the robot slots screen the robot is first put in the slot that the second
-        // mission opens, which is refused, then in the open slot. Its store page (the provider that
-        // the robot page makes) evolves it with its second copy, and the screen opened again shows
-        // the evolved robot's power.
+        // The store's page of a category, opened from its plate on the store tab.
+        static StoreScreen OpenStore(ScreensManager menu, string plate)
+        {
+            Click(menu.BottomBoard.StoreButton.gameObject);
+            Click(Opened<StoreCategoriesScreen>(menu).transform.Find(plate).gameObject);
+            StoreScreen store = Opened<StoreScreen>(menu);
+            Frames.RunUntil(() => false, 1); // it selects its first plate
+            return store;
+        }
+
+        // The repeatable mission's win pays a robotoken. The deals plate opens the deals, whose
+        // robot box's page spins the box for it: its claim button gives the two copies of the robot
+        // that the box drops. On the robot slots screen, opened from the base tab's robots plate, the
+        // robot is first put in the slot that the second mission opens, which is refused, then in
+        // the open slot. Its store page (the provider that the robot page makes) evolves it with its
+        // second copy, and the screen opened again shows the evolved robot's power.
         [Fact]
-        public void ARobotIsBoughtPutInASlotEvolvedAndCounted()
+        public void ARobotIsWonFromTheRobotBoxPutInASlotEvolvedAndCounted()
         {
             Menus.MenuScreensTests.StartedPastTheTutorial();
             var inventory = Env.play.rules.gameState.Inventory;
-            Env.play.rules.GetCurrencyRules().AddCurrency("robotokens", 1);
-            List<KeyValuePair<string, Action>> won = null;
-            Env.play.BuyAndOpenMysteryBox(Env.play.reference.Get<StoreItemRef>("box_robots"), "robotokens", 1, false, rewards => won = rewards);
-            Frames.RunUntil(() => won != null, 100);
-            won.ForEach(reward => reward.Value());
-            Assert.Equal(0, Amount("robotokens"));
-            Assert.Equal(2, inventory.GetRobotCount("robot_guardian"));
+            EndlessModeTests.Win("Mission_003");
+            Assert.Equal(1, Amount("robotokens"));
+            ScreensManager menu = MenuScene();
 
-            ScreensManager menu = Menus.MenuScreensTests.MenuScene();
-            RobotSlotsScreen screen = OpenRobotSlots(menu);
+            StoreScreen deals = OpenStore(menu, "DealsPlate");
+            Click(deals.GetComponentsInChildren<MysteryBoxItemPlate>().Single(p => p.Item.id == "box_robots").gameObject);
+            Frames.RunUntil(() => false, 1); // its page's buy button takes clicks from the next frame
+            var box = (StoreScreenContentMysteryBox)deals.GetCurrentStoreScreenContent();
+            Assert.False(box.ClaimButton.activeSelf);
+            Click(box.StoreBuyButtonNormal.gameObject);
+            Frames.RunUntil(() => box.ClaimButton.activeSelf, 100);
+            Assert.Equal(0, Amount("robotokens"));
+            Assert.Equal(0, inventory.GetRobotCount("robot_guardian"));
+            Click(box.ClaimButton);
+            Assert.Equal(2, inventory.GetRobotCount("robot_guardian"));
+            Assert.False(box.ClaimButton.activeSelf);
+
+            Click(menu.BottomBoard.BaseButton.gameObject);
+            Click(Opened<BaseCategoriesScreen>(menu).RobotsPlate.gameObject);
+            RobotSlotsScreen screen = Opened<RobotSlotsScreen>(menu);
             Assert.False(screen.powerBlock.activeSelf);
             RobotSlotPlate open = screen.GetPlateOfSlot((InternedString)"robot_slot_1");
             RobotSlotPlate locked = screen.GetPlateOfSlot((InternedString)"robot_slot_2");
@@ -79,6 +102,30 @@ namespace Tests.Modes
             Assert.Same(screen, OpenRobotSlots(menu));
             Assert.True(screen.powerBlock.activeSelf);
             Assert.Equal("150", screen.currentPower.nonLocalizedText);
+        }
+
+        // The robot slots screen's store button opens the robot page, which lists the robot once,
+        // as it stays over the frames; its redirect button goes to the deals on the robot box that
+        // drops the robot, whose page is shown.
+        [Fact]
+        public void TheRobotPageListsEachRobotOnceAndRedirectsToTheRobotBox()
+        {
+            Menus.MenuScreensTests.StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            Click(menu.BottomBoard.BaseButton.gameObject);
+            Click(Opened<BaseCategoriesScreen>(menu).RobotsPlate.gameObject);
+            Click(Opened<RobotSlotsScreen>(menu).transform.Find("StoreButton").gameObject);
+            StoreScreen store = Opened<StoreScreen>(menu);
+            Frames.RunUntil(() => false, 10);
+            Assert.Equal("robots", StoreScreen.displaySettings.categoryId);
+            Assert.Equal(new[] { "store_robot_guardian" }, store.Grid.GetComponentsInChildren<BaseItemPlate>().Select(p => (string)p.Item.id));
+
+            var page = (StoreScreenContentRobo)store.GetCurrentStoreScreenContent();
+            Click(page.transform.Find("RedirectButton").gameObject);
+            Frames.RunUntil(() => StoreScreen.displaySettings.categoryId == "deals" && menu.IsSwitchEnabled);
+            Frames.RunUntil(() => store.GetCurrentStoreScreenContent() is StoreScreenContentMysteryBox, 10);
+            Assert.Equal("deals", StoreScreen.displaySettings.categoryId);
+            Assert.Equal("box_robots", ((StoreScreenContentMysteryBox)store.GetCurrentStoreScreenContent()).ItemRef.id);
         }
 
         // The robot tutorial gives a robotoken, which its spin of the robotoken box spends on

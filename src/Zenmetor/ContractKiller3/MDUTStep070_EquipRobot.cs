@@ -125,9 +125,9 @@ namespace Zenmetor.ContractKiller3
             // again.
             _slotsModel.SkipCommandWhileEquippingRobot = false;
             
-            // Saves the slot and robot with the state, which lets later steps whose required state
-            // is RobotEquipped resume after a restart.
-            Env.play.SetMDUTutorialState(MDUTutorialState.RobotEquipped, (string)takenSlotId, (string)takenRobot);
+            // Saves the robot and its slot with the state, which lets later steps whose required
+            // state is RobotEquipped resume after a restart.
+            Env.play.SetMDUTutorialState(MDUTutorialState.RobotEquipped, (string)takenRobot, (string)takenSlotId);
             
             Env.gameAnalytics.tutorial.Process(TutorialAnalytics.Step.TCONT9_TAP_EQUIP );
             

@@ -9,6 +9,7 @@ namespace Zenmetor.ContractKiller3
 	public class StoreScreenContentMysteryBox : StoreScreenContent
 	{
 		public StoreBuyButton StoreBuyButtonNormal;
+		public GameObject ClaimButton;
 
 		/// <summary>
 		/// Raised when the box is spun, before it is bought, and when its reward is claimed.
@@ -31,13 +32,34 @@ namespace Zenmetor.ContractKiller3
 			return storeItem is MysteryBoxRef && !storeItem.Get_coming_soon();
 		}
 
+		protected override void OnActivate()
+		{
+			base.OnActivate();
+			OnRefresh();
+		}
+
+		/// <summary>
+		/// A spun box shows its claim button instead of its buy button until its rewards are
+		/// claimed.
+		/// </summary>
+		protected override void OnRefresh()
+		{
+			base.OnRefresh();
+			ClaimButton.SetActive(_rewards.Count > 0);
+			StoreBuyButtonNormal.gameObject.SetActive(_rewards.Count == 0);
+			StoreBuyButtonNormal.InitRegular(storeItem, OnBuy);
+		}
+
 		protected override void OnBuy(string currency, long price)
 		{
 			// The flag is read before onSpin, whose handler may clear it.
 			bool skip = SkipBuyRoutine;
 			onSpin.InvokeEvent();
 			if (skip)
+			{
+				Refresh();
 				return;
+			}
 			Env.play.TryToBuy(storeItem, currency, price, true, Buy);
 		}
 
@@ -47,6 +69,7 @@ namespace Zenmetor.ContractKiller3
 			{
 				_rewards = rewards;
 				GameMessenger.Get<MessageItemBought>().Send(item.id, currency);
+				Refresh();
 			});
 		}
 
