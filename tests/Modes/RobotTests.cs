@@ -24,14 +24,6 @@ namespace Tests.Modes
 
         static void Tap(Component button) { button.gameObject.SendMessage("OnClick"); }
 
-        // The base screen's robots plate opens the robot slots screen.
-        static RobotSlotsScreen OpenRobotSlots(ScreensManager menu)
-        {
-            menu.SwitchTo<RobotSlotsScreen>(s => s.Init());
-            Frames.RunUntil(() => menu.GetCurrentScreen() is RobotSlotsScreen && menu.IsSwitchEnabled);
-            return (RobotSlotsScreen)menu.GetCurrentScreen();
-        }
-
         // The store's page of a category, opened from its plate on the store tab.
         static StoreScreen OpenStore(ScreensManager menu, string plate)
         {
@@ -46,8 +38,8 @@ namespace Tests.Modes
         // robot box's page spins the box for it: its claim button gives the two copies of the robot
         // that the box drops. On the robot slots screen, opened from the base tab's robots plate, the
         // robot is first put in the slot that the second mission opens, which is refused, then in
-        // the open slot. Its store page (the provider that the robot page makes) evolves it with its
-        // second copy, and the screen opened again shows the evolved robot's power.
+        // the open slot. The screen's store button opens its page, whose buy button evolves it with
+        // its second copy, and back on the screen it shows the evolved robot's power.
         [Fact]
         public void ARobotIsWonFromTheRobotBoxPutInASlotEvolvedAndCounted()
         {
@@ -90,16 +82,18 @@ namespace Tests.Modes
             Assert.Equal("100", screen.currentPower.nonLocalizedText);
 
             long sc = Amount("sc");
-            var page = new RobotStoreInfoProvider();
-            page.Init(Env.play.reference.Get<StoreItemRef>("store_robot_guardian"));
-            Assert.Equal(1, page.GetPartsCount());
-            page.Upgrade("sc");
-            Assert.Equal(1, inventory.GetRobotLevel("robot_guardian"));
+            Click(screen.transform.Find("StoreButton").gameObject);
+            var page = (StoreScreenContentRobo)Opened<StoreScreen>(menu).GetCurrentStoreScreenContent();
+            Frames.RunUntil(() => false, 1); // its buy buttons take clicks from the next frame
+            Assert.Equal("1/1", page.PartsLabel.nonLocalizedText);
+            Click(page.BuyButtonsRoot.GetComponentInChildren<StoreBuyButton>().gameObject);
+            Frames.RunUntil(() => inventory.GetRobotLevel("robot_guardian") == 1, 100);
             Assert.Equal(1, inventory.GetRobotCount("robot_guardian"));
             Assert.Equal(sc - 200, Amount("sc"));
-            Assert.Equal(2, page.GetItemTier());
+            Assert.Equal("2", page.TierLabel.nonLocalizedText);
 
-            Assert.Same(screen, OpenRobotSlots(menu));
+            Click(menu.TopBoard.BackButton);
+            screen = Opened<RobotSlotsScreen>(menu);
             Assert.True(screen.powerBlock.activeSelf);
             Assert.Equal("150", screen.currentPower.nonLocalizedText);
         }

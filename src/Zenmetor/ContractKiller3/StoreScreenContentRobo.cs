@@ -14,6 +14,7 @@ namespace Zenmetor.ContractKiller3
 		{
 			event System.Action itemChanged;
 
+			IStoreItemPriceInfoProvider GetItemPrice();
 			string GetItemName();
 			bool IsItemLocked();
 			long GetItemPower();
@@ -69,6 +70,7 @@ namespace Zenmetor.ContractKiller3
 			GameObject iconPrefab = _infoProvider.GetItemIconPrefab();
 			if (iconPrefab != null)
 				((GameObject)Instantiate(iconPrefab)).PlaceUnder(IconContainer);
+			OnRefresh();
 		}
 
 		protected override void OnDeactivate()
@@ -90,6 +92,11 @@ namespace Zenmetor.ContractKiller3
 			PartsLabel.nonLocalizedText = _infoProvider.GetPartsCount() + "/" + _infoProvider.GetRequiredPartsCountForEvolve();
 			AbilityLabel.nonLocalizedText = _infoProvider.GetAbilityDescription();
 			LockedBlock.SetActive(_infoProvider.IsItemLocked());
+			// The evolve is bought with the buy buttons; a robot with no next evolve has none.
+			if (_infoProvider.GetItemPrice() != null)
+				GenerateBuyButtons(_infoProvider.GetItemPrice());
+			else
+				HideBuyButtons();
 		}
 
 		protected override void OnBuy(string currency, long price)
