@@ -1,10 +1,13 @@
 using System;
+using System.Linq;
+using Tests.Play;
 using Tests.Social;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
+using static Tests.Menus.MenuScreensTests;
 using static Tests.Modes.EndlessModeTests;
 
 namespace Tests.Modes
@@ -24,11 +27,8 @@ namespace Tests.Modes
 
         // On the menu the rifle's upgrades screen shows its evolution locked until the upgrade of its
         // tier is bought there; its evolve plate then evolves it, and the evolution's result shows.
-        // The elite tutorial starts on the menu once the mission it waits for is won: not before, nor
-        // while the popup that the win brings up (an offer) is open, but once it is closed. An elite
-        // mission is won: its result is the elite one, and the win is found again on the next start.
         [Fact]
-        public void AWeaponIsEvolvedTheEliteTutorialStartsAndAnEliteMissionIsWonAndSaved()
+        public void AWeaponIsEvolvedOnItsUpgradesScreen()
         {
             Menus.MenuScreensTests.StartedPastTheTutorial();
             Env.play.BuyWeapon(Store("store_weapon_rifle"), "sc", 200, false);
@@ -50,21 +50,87 @@ namespace Tests.Modes
             Assert.Equal(2, InventoryUtils.GetWeaponEvolutionTier(Env.play.reference, Rules.gameState.Inventory.GetUpgrades("weapon_rifle")));
             Assert.Equal(1000 - 100 - 200 - 100 - 300, Rules.GetCurrencyRules().GetCurrencyAmount("sc"));
             Assert.Equal(EliteModeTutorialState.NotStarted, TutorialState);
+        }
 
+        // The campaign screen's chapter once the map has laid it out, and the mode switcher's tap.
+        static ChapterRef Chapter(PVECampaignScreen campaign)
+        {
+            Frames.RunUntil(() => campaign.IsChapterAvailable && !campaign.IsReorganizing, 100);
+            return campaign.SelectedChapter;
+        }
+
+        static void Switch(PVECampaignScreen campaign)
+        {
+            Click(campaign.ChapterSelectionPanel.ModeSwitcher.toggleCollider.gameObject);
+        }
+
+        // The elite tutorial starts on the menu once the mission it waits for is won: not while the
+        // popup that the win brings up (an offer) is open, but once it is closed. It opens the campaign
+        // on the chapter that introduces the elite mode and leaves only the mode switcher to tap: the
+        // bottom board's play does nothing, and the switcher turns the map to the elite chapter, whose
+        // intro mission it selects. The briefing and the fight button start the mission; won, the
+        // tutorial shows the switcher again, which turns the map back to the campaign's chapter. Turned
+        // to elite once more, the first elite mission's node shows its briefing with the player's
+        // weapons (its play is left to the tutorial's later step, after a weapon is evolved). The
+        // intro mission's win and the tutorial's state are found again on the next start.
+        [Fact]
+        public void TheEliteTutorialRunsThroughTheModeSwitcherAndItsIntroMissionToTheFirstEliteBriefing()
+        {
+            StartedPastTheTutorial();
+            MenuScene();
             Win("Mission_003");
-            Menus.MenuScreensTests.MenuScene();
+            ScreensManager menu = MenuScene();
             var popups = Resources.FindObjectsOfTypeAll<ModalDialogContent>();
             Assert.NotEmpty(popups);
             Frames.RunUntil(() => false, 10);
             Assert.Equal(EliteModeTutorialState.NotStarted, TutorialState);
             foreach (var popup in popups) popup.Destroy();
-            Frames.RunUntil(() => TutorialState != EliteModeTutorialState.NotStarted, 100);
+            var campaign = Opened<PVECampaignScreen>(menu);
             Assert.Equal(EliteModeTutorialState.RequiredMissionsCompleted, TutorialState);
-            Assert.True(Env.eliteModeTutorial.Executing);
+            var play = menu.BottomBoard.PlayButton.GetComponent<Collider>();
+            Frames.RunUntil(() => !play.enabled && campaign.IsChapterAvailable, 100); // the tutorial's arrow is at the switcher
+            Assert.Equal("chapter_01", Chapter(campaign).id);
 
-            Win("IntroEMT");
+            Click(menu.BottomBoard.PlayButton);
+            Frames.RunUntil(() => false, 10);
+            Assert.Null(campaign.GetComponentInChildren<CampaignScreenSidePanelBriefing>());
+            Switch(campaign);
+            Frames.RunUntil(() => play.enabled, 100); // the tutorial's arrow is at the fight button
+            Assert.Equal("Elite_Chapter_1", Chapter(campaign).id);
+            Click(menu.BottomBoard.PlayButton);
+            Frames.RunUntil(() => campaign.GetComponentInChildren<CampaignScreenSidePanelBriefing>() != null, 100);
+            Click(menu.BottomBoard.PlayButton);
+            PlayJobsTests.EndTheLoadedLevel(true);
+            Assert.Equal("IntroEMT", PrototypeGame.Mission.Ref.id);
+            Gameplay.MissionEndTests.Ended<ResultPVEDialog>().OnNextTapped();
+            Frames.RunUntil(() => Application.loadedLevelName == "Menu");
+            LoadingScreen.HideImmediately();
+            Assert.Equal(EliteModeTutorialState.IntroMissionCompleted, TutorialState);
+
+            menu = MenuScene();
+            foreach (var popup in Resources.FindObjectsOfTypeAll<ModalDialogContent>()) popup.Destroy();
+            campaign = Opened<PVECampaignScreen>(menu);
+            play = menu.BottomBoard.PlayButton.GetComponent<Collider>();
+            Frames.RunUntil(() => !play.enabled && campaign.IsChapterAvailable, 100);
+            Switch(campaign);
+            Assert.Equal("chapter_01", Chapter(campaign).id);
+            Frames.RunUntil(() => TutorialState == EliteModeTutorialState.IntroductionShown, 10);
+            Assert.Equal(EliteModeTutorialState.IntroductionShown, TutorialState);
+            Switch(campaign);
+            Assert.Equal("Elite_Chapter_1", Chapter(campaign).id);
+            MissionNodePlate first = null;
+            Frames.RunUntil(() => (first = campaign.GetComponentsInChildren<MissionNodePlate>().FirstOrDefault(p => p.CurrentMission?.id == "1EMT")) != null);
+            Frames.RunUntil(() => false, 1); // a node takes taps from its first frame on
+            Click(first.gameObject);
+            CampaignScreenSidePanelBriefing briefing = null;
+            Frames.RunUntil(() => (briefing = campaign.GetComponentInChildren<CampaignScreenSidePanelBriefing>()) != null, 100);
+            Assert.NotNull(briefing.LeftWeaponParent.GetComponentInChildren<WeaponPlate>());
+            Assert.NotNull(briefing.RightWeaponParent.GetComponentInChildren<WeaponPlate>());
+
+            LeaveTheMenu();
             Started.Program(newGame: false);
             Assert.True(Rules.IsMissionCompleted("IntroEMT"));
+            Assert.Equal(EliteModeTutorialState.IntroductionShown, TutorialState);
         }
     }
 }
