@@ -77,7 +77,6 @@ namespace Tests.Modes
         public void TheEliteTutorialRunsThroughTheModeSwitcherAndItsIntroMissionToTheFirstEliteBriefing()
         {
             StartedPastTheTutorial();
-            MenuScene();
             Win("Mission_003");
             ScreensManager menu = MenuScene();
             var popups = Resources.FindObjectsOfTypeAll<ModalDialogContent>();
