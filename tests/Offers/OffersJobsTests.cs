@@ -106,6 +106,43 @@ namespace Tests.Offers
             Assert.Empty(Resources.FindObjectsOfTypeAll<OneTimeOfferDialogItem>());
         }
 
+        // A death on a contract: back in the menu, the campaign tab opens the map, which offers the
+        // one-time offer for a death on that mission, a weapon with its name, power and buy button.
+        // Tapped with too little money, the buy is refused with the conversion dialog, which the player
+        // closes; with enough, the weapon is bought and equipped, and the offer closes.
+        [Fact]
+        public void ADeathOnAContractOffersAWeaponThatCanBeBought()
+        {
+            Menus.MenuScreensTests.StartedPastTheTutorial();
+            Play.PlayJobsTests.Play("Mission_003", false);
+            Play.PlayJobsTests.TapPastTheResult<ResultPVEDialog>();
+            ScreensManager menu = Menus.MenuScreensTests.MenuScene();
+            Click(menu.BottomBoard.CampaignButton.gameObject);
+            var offer = Menus.MenuJobsTests.Shown<OneTimeOfferDialogItem>();
+            Assert.Equal(Strings.GetString("LID_WEAPON_RIFLE"), offer.Name.nonLocalizedText);
+            Assert.True(offer.Weapon.activeSelf);
+            Assert.Equal("10", offer.Power.nonLocalizedText);
+
+            var currencies = Rules.GetCurrencyRules();
+            long sc = Amount("sc");
+            currencies.ConsumeCurrency("sc", sc - 199); // the rifle costs 200
+            Frames.RunUntil(() => false, 1); // the plate's buy button takes clicks from its first frame on
+            Click(BuyButton(offer.Plate).gameObject);
+            var refused = Menus.MenuJobsTests.Shown<CurrencyConversionDialog>();
+            Click(refused.transform.Find("CloseButton").gameObject);
+            Frames.RunUntil(() => refused == null);
+            Assert.False(Rules.gameState.Inventory.HasWeapon("weapon_rifle"));
+            Assert.Equal(199, Amount("sc"));
+
+            currencies.AddCurrency("sc", 1);
+            Click(BuyButton(offer.Plate).gameObject);
+            Frames.RunUntil(() => offer == null, 100);
+            Assert.True(offer == null);
+            Assert.True(Rules.gameState.Inventory.HasWeapon("weapon_rifle"));
+            Assert.Equal(0, Amount("sc"));
+            Assert.Contains("weapon_rifle", Rules.gameState.Inventory.GetEquippedWeaponIds());
+        }
+
         // The store shows an item pack while it holds a weapon the player lacks, and sends the
         // weapon's page to it; bought from the store (not with too little money), the pack gives
         // each of its items, and then the store hides it.
