@@ -16,7 +16,29 @@ namespace Tests.Menus
         }
 
         // The store tab opens the store's categories, the weapons tile the store on its weapons, and
-        // a click on the sniper's plate shows its page, whose buy button buys it through Env.play.
+        // a click on the weapon's plate shows its page.
+        internal static StoreScreen WeaponPage(ScreensManager menu, string storeItemId)
+        {
+            Click(menu.BottomBoard.StoreButton.gameObject);
+            var categories = Opened<StoreCategoriesScreen>(menu);
+            Click(categories.transform.Find("WeaponsPlate").gameObject);
+            var store = Opened<StoreScreen>(menu);
+            Assert.Equal("weapons", StoreScreen.displaySettings.categoryId);
+            Frames.RunUntil(() => false, 1); // it selects the best item the player has of them
+            WeaponItemPlate plate = null;
+            foreach (float at in new[] { 0f, 0.5f, 1f }) // the player scrolls the list to its plate
+            {
+                store.ScrollBar.value = at;
+                Frames.RunUntil(() => false, 2);
+                if ((plate = store.GetComponentsInChildren<WeaponItemPlate>().SingleOrDefault(p => p.Item.id == storeItemId)) != null)
+                    break;
+            }
+            Click(plate.gameObject);
+            Frames.RunUntil(() => false, 1); // its page's new buy button takes clicks from the next frame
+            return store;
+        }
+
+        // The sniper's page in the store: its buy button buys it through Env.play.
         // With too little money the buy offers to pay the lack in hard currency; the player closes
         // that dialog: nothing changes, and the button takes the next click.
         [Fact]
@@ -25,22 +47,7 @@ namespace Tests.Menus
             StartedPastTheTutorial();
             ScreensManager menu = MenuScene();
             var inventory = Env.play.rules.gameState.Inventory;
-            Click(menu.BottomBoard.StoreButton.gameObject);
-            var categories = Opened<StoreCategoriesScreen>(menu);
-            Click(categories.transform.Find("WeaponsPlate").gameObject);
-            var store = Opened<StoreScreen>(menu);
-            Assert.Equal("weapons", StoreScreen.displaySettings.categoryId);
-            Frames.RunUntil(() => false, 1); // it selects the best item the player has of them
-            WeaponItemPlate sniper = null;
-            foreach (float at in new[] { 0f, 0.5f, 1f }) // the player scrolls the list to its plate
-            {
-                store.ScrollBar.value = at;
-                Frames.RunUntil(() => false, 2);
-                if ((sniper = store.GetComponentsInChildren<WeaponItemPlate>().SingleOrDefault(p => p.Item.id == "store_weapon_sniper")) != null)
-                    break;
-            }
-            Click(sniper.gameObject);
-            Frames.RunUntil(() => false, 1); // its page's new buy button takes clicks from the next frame
+            var store = WeaponPage(menu, "store_weapon_sniper");
 
             long sc = inventory.GetCurrencyAmount("sc");
             long price = Env.play.reference.Get<StoreItemRef>("store_weapon_sniper").mainPrice;
@@ -60,6 +67,32 @@ namespace Tests.Menus
             Frames.RunUntil(() => inventory.HasWeapon("weapon_sniper"));
             Assert.True(inventory.HasWeapon("weapon_sniper"));
             Assert.Equal(sc - price, inventory.GetCurrencyAmount("sc"));
+        }
+
+        // A weapon bought from its store page is announced by the new weapon's dialog, which offers
+        // its share. Shared with no network, the share is refused with an error that the player
+        // closes, and the dialog stays; its continue button closes it on the store's weapons.
+        [Fact]
+        public void TheNewWeaponsDialogOffersItsShare()
+        {
+            StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            var store = WeaponPage(menu, "store_weapon_rifle");
+            Click(store.GetCurrentStoreScreenContent().GetComponentInChildren<StoreBuyButton>().gameObject);
+            var dialog = MenuJobsTests.Shown<Zenmetor.ContractKiller3.Facebook.NewWeaponDialog>();
+            Assert.Equal("LID_WEAPON_RIFLE", dialog.weaponTitle.nonLocalizedText);
+            Click(MenuJobsTests.Button(dialog, "shareButton"));
+            var refused = MenuJobsTests.Shown<StandardDialog>();
+            Assert.StartsWith("NETWORK ERROR HAS OCCURRED", refused.Message.nonLocalizedText);
+            Click(MenuJobsTests.Button(refused, "OkGroup/ButtonOK"));
+            Frames.RunUntil(() => refused == null);
+            Assert.True(dialog != null && dialog.shareButton.activeSelf);
+
+            Click(MenuJobsTests.Button(dialog, "buttons/ContinueButton"));
+            Frames.RunUntil(() => dialog == null);
+            Assert.True(dialog == null);
+            Assert.Same(store, Opened<StoreScreen>(menu));
+            Assert.Equal("weapons", StoreScreen.displaySettings.categoryId);
         }
     }
 }

@@ -117,7 +117,7 @@ namespace Tests.Modes
             Win("Mission_001");
             PlayJobsTests.Play("Mission_002", true).SendMessage("OnNextTapped");
             Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelUpDialog>() != null);
-            PlayJobsTests.TapOnToTheMenu<LevelUpDialog>("OnContinueTapped");
+            PlayJobsTests.PastTheLevelUp();
             Win("Mission_003");
             ScreensManager menu = MenuScreensTests.MenuScene();
             MenuScreensTests.Click(((LandingScreen)menu.GetCurrentScreen()).EndlessModeButton.gameObject);

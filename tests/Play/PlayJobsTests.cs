@@ -57,6 +57,21 @@ namespace Tests.Play
             LoadingScreen.HideImmediately();
         }
 
+        // The player continues past the level-up dialog, which then offers the new level's share; the
+        // player cancels it, and the gameplay loads the menu.
+        internal static void PastTheLevelUp()
+        {
+            UnityEngine.Object.FindObjectOfType<LevelUpDialog>().SendMessage("OnContinueTapped");
+            Zenmetor.ContractKiller3.Facebook.FacebookShareStoryDialog share = null;
+            Frames.RunUntil(() => (share = UnityEngine.Object.FindObjectOfType<Zenmetor.ContractKiller3.Facebook.FacebookShareStoryDialog>()) != null);
+            Assert.Equal("LID_SHARE_LEVEL_TITLE", share.Title.nonLocalizedText);
+            share.transform.Find("CancelButton").SendMessage("OnClick");
+            Frames.RunUntil(() => Application.loadedLevelName == "Menu");
+            Assert.Equal("Menu", Application.loadedLevelName);
+            Assert.True(share == null);
+            LoadingScreen.HideImmediately();
+        }
+
         internal static void TapPastTheResult<T>() where T : ModalDialogContent
         {
             TapOnToTheMenu<T>("OnNextTapped");
@@ -124,7 +139,7 @@ namespace Tests.Play
 
         // A mission whose xp passes the next level row levels the player up: past the result the
         // level-up dialog shows the new level, its health gain and its reward, which is paid, and
-        // the menu's load follows its continue button.
+        // the menu's load follows its continue button and the level's share that it offers.
         [Fact]
         public void AMissionThatLevelsThePlayerUpShowsTheLevelUpDialog()
         {
@@ -136,7 +151,7 @@ namespace Tests.Play
             Assert.Equal(1, levelUp.OneRewardPlatesPositions[0].childCount);
             Assert.Equal(1, levelUp.animatedObject.transform.childCount);
             Assert.Equal(55, Amount("hc"));
-            TapOnToTheMenu<LevelUpDialog>("OnContinueTapped");
+            PastTheLevelUp();
         }
 
         // A repeatable mission is won: it pays its reward and waits out its reset timer, which
@@ -201,7 +216,7 @@ namespace Tests.Play
         public void DuelsAreFoundAtLevelTwoAndWonInARowOnTheirOwnMissions()
         {
             PlayedToLevelTwo();
-            TapOnToTheMenu<LevelUpDialog>("OnContinueTapped");
+            PastTheLevelUp();
             long sc = Amount("sc");
             FindOpponent();
             Cmd_findOpponent.Response found = FindOpponent();
