@@ -222,6 +222,23 @@ namespace Tests.Menus
             Assert.Contains("Env.Restart", log);
         }
 
+        // The settings screen's links open their addresses in the browser, which the engine stand-in
+        // logs: the forums, the privacy terms and the licenses.
+        [Fact]
+        public void TheSettingsScreensLinksOpenTheirAddresses()
+        {
+            StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            Click(menu.TopBoard.SettingsButton.gameObject);
+            var settings = Opened<SettingsScreen>(menu);
+            foreach (string link in new[] { "Forums", "Privacy", "Licenses" })
+            {
+                GameObject button = settings.GetComponentsInChildren<UIButton>().Single(b => b.name == link + "Button").gameObject;
+                string log = Logged(() => Click(button));
+                Assert.Contains("Application.OpenURL: http://localhost/" + link.ToLower() + "\n", log);
+            }
+        }
+
         // A player who has reached the endless mode's ticket floor in an earlier run taps the
         // landing screen's endless button, then play: the floor's ticket is for sale, and with
         // too little tournament currency its buy button is refused with the dialog that says so,
