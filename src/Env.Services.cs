@@ -78,7 +78,6 @@ public static partial class Env
 		eliteModeTutorial = null;
 		mduTutorial = null;
 		GameStateFactory.GameStateVersion = props.SKU.Runtime.GameStateVersion;
-		store = new StoreRules();
 
 		realTime = StartupService<Services.RealTime>();
 		playTime = StartupService<PlayTime>();
@@ -212,6 +211,8 @@ public static partial class Env
 	private static void AssignSession(Cmd_startSession.Response response)
 	{
 		serverTime.UpdateServerTime(response.serverTime);
+		// Each session has a store of its own, to which its rules add their item vendors: the rules of the sessions before answer no more.
+		store = new StoreRules();
 		play.AssignGameState(response.data);
 		// The last session's player stops taking the upgrades bought from now on.
 		if (player != null) player.Restart();

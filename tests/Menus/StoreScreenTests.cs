@@ -94,5 +94,37 @@ namespace Tests.Menus
             Assert.Same(store, Opened<StoreScreen>(menu));
             Assert.Equal("weapons", StoreScreen.displaySettings.categoryId);
         }
+    
+
+        // The player leaves the game and comes back to it three times; offline, each resume restarts
+        // the session. Bought then, a base set is equipped (not before it is bought), and the rifle
+        // bought from its store page is equipped by the page at once: the store asks the session's
+        // own rules alone, not the ones of the sessions before.
+        [Fact]
+        public void ItemsBoughtAfterResumesAreEquipped()
+        {
+            StartedPastTheTutorial();
+            for (int i = 0; i < 3; i++)
+            {
+                Env.OnApplicationPause(true);
+                Env.OnApplicationPause(false);
+                Frames.RunUntil(() => !Env.flags.Has(EnvFlags.GameStarted), 5);
+                Frames.RunUntil(() => Env.flags.Has(EnvFlags.GameStarted));
+                Assert.True(Env.flags.Has(EnvFlags.GameAfterSoftRestart) && Env.flags.Has(EnvFlags.GameStarted));
+            }
+            var inventory = Env.play.rules.gameState.Inventory;
+            Env.play.EquipItem("base_set_02");
+            Assert.Equal("base_set_01", inventory.GetEquippedBaseUnitSet());
+            Env.play.BuyBaseUnitSet(Env.play.reference.Get<StoreItemRef>("store_base_set_02"), "sc", 100, false);
+            Env.play.EquipItem("base_set_02");
+            Assert.Equal("base_set_02", inventory.GetEquippedBaseUnitSet());
+
+            ScreensManager menu = MenuScene();
+            var store = WeaponPage(menu, "store_weapon_rifle");
+            Click(store.GetCurrentStoreScreenContent().GetComponentInChildren<StoreBuyButton>().gameObject);
+            Frames.RunUntil(() => inventory.HasWeapon("weapon_rifle"));
+            Assert.True(inventory.HasWeapon("weapon_rifle"));
+            Assert.Contains("weapon_rifle", inventory.GetEquippedWeaponIds());
+        }
     }
 }
