@@ -117,7 +117,7 @@ namespace Tests.Modes
             Win("Mission_001");
             MenuScreensTests.Click(MenuJobsTests.Button(PlayJobsTests.Play("Mission_002", true), "ClaimButton"));
             Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelUpDialog>() != null);
-            PlayJobsTests.TapOnToTheMenu<LevelUpDialog>("ContinueButton");
+            PlayJobsTests.PastTheLevelUp();
             Win("Mission_003");
             ScreensManager menu = MenuScreensTests.MenuScene();
             MenuScreensTests.Click(((LandingScreen)menu.GetCurrentScreen()).EndlessModeButton.gameObject);

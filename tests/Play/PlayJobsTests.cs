@@ -58,6 +58,21 @@ namespace Tests.Play
             LoadingScreen.HideImmediately();
         }
 
+        // The player continues past the level-up dialog, which then offers the new level's share; the
+        // player cancels it, and the gameplay loads the menu.
+        internal static void PastTheLevelUp()
+        {
+            Menus.MenuScreensTests.Click(Menus.MenuJobsTests.Button(UnityEngine.Object.FindObjectOfType<LevelUpDialog>(), "ContinueButton"));
+            Zenmetor.ContractKiller3.Facebook.FacebookShareStoryDialog share = null;
+            Frames.RunUntil(() => (share = UnityEngine.Object.FindObjectOfType<Zenmetor.ContractKiller3.Facebook.FacebookShareStoryDialog>()) != null);
+            Assert.Equal("LID_SHARE_LEVEL_TITLE", share.Title.nonLocalizedText);
+            Menus.MenuScreensTests.Click(share.transform.Find("CancelButton").gameObject);
+            Frames.RunUntil(() => Application.loadedLevelName == "Menu");
+            Assert.Equal("Menu", Application.loadedLevelName);
+            Assert.True(share == null);
+            LoadingScreen.HideImmediately();
+        }
+
         internal static void TapPastTheResult<T>() where T : ModalDialogContent
         {
             TapOnToTheMenu<T>("ClaimButton");
@@ -125,7 +140,7 @@ namespace Tests.Play
 
         // A mission whose xp passes the next level row levels the player up: past the result the
         // level-up dialog shows the new level, its health gain and its reward, which is paid, and
-        // the menu's load follows its continue button.
+        // the menu's load follows its continue button and the level's share that it offers.
         [Fact]
         public void AMissionThatLevelsThePlayerUpShowsTheLevelUpDialog()
         {
@@ -137,7 +152,7 @@ namespace Tests.Play
             Assert.Equal(1, levelUp.OneRewardPlatesPositions[0].childCount);
             Assert.Equal(1, levelUp.animatedObject.transform.childCount);
             Assert.Equal(55, Amount("hc"));
-            TapOnToTheMenu<LevelUpDialog>("ContinueButton");
+            PastTheLevelUp();
         }
 
         // A repeatable mission is won: it pays its reward and waits out its reset timer, which
@@ -202,7 +217,7 @@ namespace Tests.Play
         public void DuelsAreFoundAtLevelTwoAndWonInARowOnTheirOwnMissions()
         {
             PlayedToLevelTwo();
-            TapOnToTheMenu<LevelUpDialog>("ContinueButton");
+            PastTheLevelUp();
             long sc = Amount("sc");
             FindOpponent();
             Cmd_findOpponent.Response found = FindOpponent();
