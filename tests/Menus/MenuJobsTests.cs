@@ -53,6 +53,7 @@ namespace Tests.Menus
                 System.Threading.Thread.Sleep(300); // the server operations that announce them wait real time
                 Frames.RunUntil(() => false, 3);
             }
+            Frames.RunUntil(() => dialog.IsVisible(), 30); // a store's relist puts its wait up for a frame or two
             Assert.True(dialog.IsVisible());
             return dialog;
         }
