@@ -34,6 +34,30 @@ namespace Tests.Modes
             return store;
         }
 
+        // The robot box's page on the deals, shown from its plate.
+        static StoreScreenContentMysteryBox RobotBox(StoreScreen deals)
+        {
+            Click(deals.GetComponentsInChildren<MysteryBoxItemPlate>().Single(p => p.Item.id == "box_robots").gameObject);
+            Frames.RunUntil(() => false, 1); // its page's buy button takes clicks from the next frame
+            return (StoreScreenContentMysteryBox)deals.GetCurrentStoreScreenContent();
+        }
+
+        // The robot tutorial's next step starts on the frame after a tap or a screen has opened.
+        static void Next() { Frames.RunUntil(() => false, 1); }
+
+        static T Led<T>(ScreensManager menu) where T : BaseScreen
+        {
+            T screen = Opened<T>(menu);
+            Next();
+            return screen;
+        }
+
+        static void Spin(StoreScreenContentMysteryBox box)
+        {
+            Click(box.StoreBuyButtonNormal.gameObject);
+            Frames.RunUntil(() => box.ClaimButton.activeSelf, 100);
+        }
+
         // The repeatable mission's win pays a robotoken. The deals plate opens the deals, whose
         // robot box's page spins the box for it: its claim button gives the two copies of the robot
         // that the box drops. On the robot slots screen, opened from the base tab's robots plate, the
@@ -49,13 +73,9 @@ namespace Tests.Modes
             Assert.Equal(1, Amount("robotokens"));
             ScreensManager menu = MenuScene();
 
-            StoreScreen deals = OpenStore(menu, "DealsPlate");
-            Click(deals.GetComponentsInChildren<MysteryBoxItemPlate>().Single(p => p.Item.id == "box_robots").gameObject);
-            Frames.RunUntil(() => false, 1); // its page's buy button takes clicks from the next frame
-            var box = (StoreScreenContentMysteryBox)deals.GetCurrentStoreScreenContent();
+            var box = RobotBox(OpenStore(menu, "DealsPlate"));
             Assert.False(box.ClaimButton.activeSelf);
-            Click(box.StoreBuyButtonNormal.gameObject);
-            Frames.RunUntil(() => box.ClaimButton.activeSelf, 100);
+            Spin(box);
             Assert.Equal(0, Amount("robotokens"));
             Assert.Equal(0, inventory.GetRobotCount("robot_guardian"));
             Click(box.ClaimButton);
@@ -120,6 +140,64 @@ namespace Tests.Modes
             Frames.RunUntil(() => store.GetCurrentStoreScreenContent() is StoreScreenContentMysteryBox, 10);
             Assert.Equal("deals", StoreScreen.displaySettings.categoryId);
             Assert.Equal("box_robots", ((StoreScreenContentMysteryBox)store.GetCurrentStoreScreenContent()).ItemRef.id);
+        }
+
+        // A player past the elite tutorial who wins a robot from the box for Mission_003's robotoken
+        // is led by the robot tutorial from the landing screen, through taps on what it leaves
+        // tappable (not the store tab, while it points at the base tab): the robots plate, the robot
+        // slots screen's store button, the stats dialog, back, the open slot's equip and the robot's,
+        // which put the robot in the slot; back, the store tab, the deals plate and the robot box's
+        // spin for the robotoken that it gives, whose claim brings its last dialog. Its OK ends the
+        // tutorial, and the menu takes taps again.
+        [Fact]
+        public void TheRobotTutorialLeadsByTapsToTheRobotEquippedAndTheBoxSpun()
+        {
+            Menus.MenuScreensTests.StartedPastTheTutorial();
+            Env.play.SetEliteModeTutorialState(EliteModeTutorialState.Completed);
+            var inventory = Env.play.rules.gameState.Inventory;
+            EndlessModeTests.Win("Mission_003");
+            ScreensManager menu = MenuScene();
+            foreach (var popup in Resources.FindObjectsOfTypeAll<ModalDialogContent>()) popup.Destroy();
+            var box = RobotBox(OpenStore(menu, "DealsPlate"));
+            Spin(box);
+            Click(box.ClaimButton);
+
+            Led<LandingScreen>(menu);
+            var storeTab = menu.BottomBoard.StoreButton.GetComponent<Collider>();
+            Frames.RunUntil(() => !storeTab.enabled, 10); // the tutorial's arrow is at the base tab
+            Assert.False(storeTab.enabled);
+            Click(menu.BottomBoard.BaseButton.gameObject);
+            Click(Led<BaseCategoriesScreen>(menu).RobotsPlate.gameObject);
+            Click(Led<RobotSlotsScreen>(menu).transform.Find("StoreButton").gameObject);
+            Led<StoreScreen>(menu);
+            HelpDialog stats = null;
+            Frames.RunUntil(() => (stats = UnityEngine.Object.FindObjectOfType<HelpDialog>()) != null, 10);
+            Click(stats.transform.Find("Button").gameObject);
+            Next();
+            Click(menu.TopBoard.BackButton);
+            RobotSlotsScreen screen = Led<RobotSlotsScreen>(menu);
+            Click(screen.GetPlateOfSlot((InternedString)"robot_slot_1").equipButton.gameObject);
+            Click(screen.GetRobotSelectionPlate((InternedString)"robot_guardian").equipButton.gameObject);
+            Assert.Equal("robot_guardian", inventory.GetRobotInSlot("robot_slot_1"));
+            Assert.Equal(MDUTutorialState.RobotEquipped, Env.play.rules.gameState.MDUTutorialState);
+            Next();
+
+            Click(menu.TopBoard.BackButton);
+            Led<BaseCategoriesScreen>(menu);
+            Click(menu.BottomBoard.StoreButton.gameObject);
+            Click(Led<StoreCategoriesScreen>(menu).transform.Find("DealsPlate").gameObject);
+            box = (StoreScreenContentMysteryBox)Led<StoreScreen>(menu).GetCurrentStoreScreenContent();
+            Assert.Equal(1, Amount("robotokens"));
+            Spin(box);
+            Click(box.ClaimButton);
+            StandardDialog last = null;
+            Frames.RunUntil(() => (last = UnityEngine.Object.FindObjectOfType<StandardDialog>()) != null, 10);
+            Click(last.OkCancelGroup.transform.Find("ButtonCancel").gameObject);
+            Frames.RunUntil(() => Env.play.IsMDUTutorialCompleted(), 10);
+            Assert.True(Env.play.IsMDUTutorialCompleted());
+            Assert.True(storeTab.enabled);
+            Assert.Equal(0, Amount("robotokens"));
+            Assert.Equal(1, Amount("nanocrystals"));
         }
 
         // The robot tutorial gives a robotoken, which its spin of the robotoken box spends on

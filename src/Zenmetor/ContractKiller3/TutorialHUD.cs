@@ -57,6 +57,9 @@ namespace Zenmetor.ContractKiller3
 		public TutorialHands Hands;
 		public TutorialElement TouchInput;
 
+		// The HUD that the tutorials hold: the last one activated. Only its destruction is told.
+		private static TutorialHUD _latest;
+
 		private ITutorialEntity[] Entities
 		{
 			get { return new ITutorialEntity[] { Message, Elements, Arrow, Focus, Hands }; }
@@ -65,17 +68,19 @@ namespace Zenmetor.ContractKiller3
 		private void Start()
 		{
 			Activate();
-			GameMessenger.Get<TutorialHUDStartedMessage>().Send(this);
 		}
 
 		private void OnDestroy()
 		{
 			Deactivate();
-			GameMessenger.Get<TutorialHUDDestroyedMessage>().Send();
+			if (_latest == this)
+				GameMessenger.Get<TutorialHUDDestroyedMessage>().Send();
 		}
 
 		/// <summary>
-		/// Also called by the screen that holds the HUD, as it opens and closes.
+		/// Also called by the screen that holds the HUD each time it opens, one kept for reuse too:
+		/// the tutorials then use this HUD, and the HUD of the screen it replaced, destroyed later,
+		/// is no longer theirs.
 		/// </summary>
 		public void Activate()
 		{
@@ -84,6 +89,8 @@ namespace Zenmetor.ContractKiller3
 				if (entity as Object != null)
 					entity.Activate();
 			}
+			_latest = this;
+			GameMessenger.Get<TutorialHUDStartedMessage>().Send(this);
 		}
 
 		public void Deactivate()
