@@ -236,6 +236,9 @@ namespace Zenmetor.ContractKiller3.Game.Server
 
 		public T GetCurrentUpgradableLevel<T>(EntityRef item, int inventoryIndex) where T : EntityRef, IUpgradableLevelRef
 		{
+			// No item (a player with no drone yet) has no level.
+			if (item == null)
+				return null;
 			return GetUpgradableLevelForXP<T>(item, GetUpgradableLevelItemXP(item, inventoryIndex));
 		}
 
@@ -405,13 +408,13 @@ namespace Zenmetor.ContractKiller3.Game.Server
 				long itemXp = gameState.Inventory.GetSupportDroneWeaponXp(inventoryIndex);
 				long sum = GetItemsFuseXp(item, fuseItems);
 				// The power check uses the level the weapon would reach after fusing, so a fuse
-				// that would outgrow the drone's power is refused.
+				// that would outgrow the drone's power is refused, as is any fuse for a player with no drone.
 				SupportDroneWeaponLevelRef maxWeaponLevel = GetUpgradableLevelForXP<SupportDroneWeaponLevelRef>(item, itemXp + sum);
 
 				SupportDroneRef droneRef = GetCurrentSupportDroneRef();
 				SupportDroneLevelRef droneLevel = GetCurrentUpgradableLevel<SupportDroneLevelRef>(droneRef, 0);
 
-				return droneLevel.power >= maxWeaponLevel.power;
+				return droneLevel != null && droneLevel.power >= maxWeaponLevel.power;
 			}
 
 			return false;
