@@ -145,12 +145,10 @@ namespace Tests.Menus
             OpensAndGoesBack<SyncPVPScreen>(menu, null);
 
             // The screens of a support drone and its weapons and of a clan open for a player who has
-            // them.
+            // them: the drone and its drone guns are the support drone mission's reward, paid as the
+            // offline server pays a mission won.
             var store = Env.play.reference;
-            for (int i = 0; i < 5; i++)
-                Env.play.BuyCountable(store.Get<StoreItemRef>("store_part_drone_gun"), "hc", 5, false);
-            Env.play.CraftItem(store.Get<StoreItemRef>("store_support_drone_1"));
-            Env.play.CraftItem(store.Get<StoreItemRef>("store_drone_gun"));
+            Env.play.rules.GiveReward(Env.play.rules.GetRewardsForMission(store.Get<MissionRef>("Mission_002"), true), DateTime.UtcNow, EventSource.Game);
             var gun = store.Get<SupportDroneWeaponRef>("drone_gun");
             OpensAndGoesBack<SupportDroneScreen>(menu, s => s.Init());
             OpensAndGoesBack<SupportDroneWeaponScreen>(menu, s => s.Init(gun, 0));

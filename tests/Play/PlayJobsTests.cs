@@ -32,6 +32,9 @@ namespace Tests.Play
         internal static void EndTheLoadedLevel(bool win)
         {
             MissionEndTests.Loaded();
+            // The room's scene holds a checkpoint at its start node, which puts the player (and the
+            // support drone beside it) in the room.
+            GameMessenger.Get<MessageCheckPointTriggered>().Send();
             if (win) MissionEndTests.Hit(ObjectiveSuccessTests.Enemy("drone_boss"), 1000f);
             else MissionEndTests.Hit(GameplayController.PlayerController.Protagonist, 100000f, ObjectiveSuccessTests.Enemy("drone_minion"));
         }
@@ -182,14 +185,18 @@ namespace Tests.Play
             typeof(PVPMatchupScreen).GetMethod("GoToPvPOpponent", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(matchup, null);
         }
 
-        // The first two missions won take a new game to level 2, past its level-up dialog.
-        static void PlayedToLevelTwo()
+        // The first two missions won take a new game to level 2, past its level-up dialog; the
+        // second, the support drone mission, pays the support drone and its drone guns, which
+        // its reward dialog shows before the claim button takes the player on.
+        internal static void PlayedToLevelTwo()
         {
             StartedPastTheTutorial();
             Play("Mission_001", true);
             TapPastTheResult<ResultPVEDialog>();
             Play("Mission_002", true);
             UnityEngine.Object.FindObjectOfType<ResultPVEDialog>().SendMessage("OnNextTapped");
+            Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<MissionRewardDialog>() != null);
+            UnityEngine.Object.FindObjectOfType<MissionRewardDialog>().transform.Find("ClaimButton").SendMessage("OnClick");
             Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelUpDialog>() != null);
         }
 
@@ -231,20 +238,23 @@ namespace Tests.Play
             }
         }
 
-        // Items are worked on from the store's screens: the support drone and a drone weapon are
-        // crafted from bought parts, a rocket is bought, and both weapons go into the drone's
-        // slots as the drone store's equip button puts them; a second rocket is fused into the
-        // equipped one. Armor is equipped, and traps won from a mystery box are evolved.
+        // Items are worked on from the store's screens: the support drone and its drone guns are
+        // won with the support drone mission, one more drone gun is crafted from bought parts, a
+        // rocket is bought, and both weapons go into the drone's slots as the drone store's equip
+        // button puts them; a second rocket is fused into the equipped one. Armor is equipped, and
+        // traps won from a mystery box are evolved.
         [Fact]
         public void ItemsAreCraftedEquippedFusedWonAndEvolved()
         {
-            StartedPastTheTutorial();
-            for (int i = 0; i < 5; i++)
+            PlayedToLevelTwo();
+            TapOnToTheMenu<LevelUpDialog>("OnContinueTapped");
+            Assert.True(Inventory.HasSupportDrone("Support_drone_1"));
+            Assert.Equal(3, Inventory.GetSupportDroneWeapons().Find(w => w.Id == "drone_gun").Count);
+            for (int i = 0; i < 3; i++)
                 Env.play.BuyCountable(Store("store_part_drone_gun"), "hc", 5, false);
-            Env.play.CraftItem(Store("store_support_drone_1"));
             Env.play.CraftItem(Store("store_drone_gun"));
             Assert.Equal(0, Inventory.GetCountableItemCount("part_drone_gun"));
-            Assert.True(Inventory.HasSupportDrone("Support_drone_1"));
+            Assert.Equal(4, Inventory.GetSupportDroneWeapons().Find(w => w.Id == "drone_gun").Count);
             Env.play.BuyWeapon(Store("store_drone_rocket"), "hc", 30, false);
             foreach (var weapon in Inventory.GetSupportDroneWeapons())
                 if (Env.store.CanItemBeEquipped(weapon.Id, weapon.Inventory_index))
