@@ -57,6 +57,7 @@ namespace Tests.Menus
                 .Invoke(null, new object[] { json, typeof(GameObject) });
             var menu = ((GameObject)UnityEngine.Object.Instantiate(prefab)).GetComponent<ScreensManager>();
             menu.TopBoard.Title.GetComponent<UILabel>().trueTypeFont = new Font(); // its labels have their font
+            UICamera.list[0].gameObject.layer = LayerMask.NameToLayer("Overlay"); // its UI camera draws the overlay layer
             Frames.RunUntil(() => ScreensManager.Instance == menu && menu.GetCurrentScreen() != null && menu.IsSwitchEnabled);
             return menu;
         }
@@ -72,6 +73,15 @@ namespace Tests.Menus
             Env.play.EquipItem("skin_agent");
             ((CGSOffline)Env.cgs).SaveOfflineGame();
             Started.Stop();
+            NoDialogsLeft();
+            Started.Program(newGame: false);
+            UIElement.manager.ClearCache(true);
+            Frames.RunUntil(() => false, 1);
+        }
+
+        // No dialog is open or waiting for the menu from an earlier start, as in a new run.
+        internal static void NoDialogsLeft()
+        {
             foreach (Singleton dialogs in Resources.FindObjectsOfTypeAll<Singleton>())
                 UnityEngine.Object.DestroyImmediate(dialogs.gameObject);
             foreach (string name in new[] { "_dialogsQueue", "_mainScreenDialogsQueue" })
@@ -81,9 +91,6 @@ namespace Tests.Menus
                 queue.Clear();
                 waiting?.Terminate();
             }
-            Started.Program(newGame: false);
-            UIElement.manager.ClearCache(true);
-            Frames.RunUntil(() => false, 1);
         }
 
         // What the program logs while the action and the frames after it run.

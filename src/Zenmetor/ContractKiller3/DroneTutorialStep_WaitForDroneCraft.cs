@@ -94,8 +94,14 @@ namespace Zenmetor.ContractKiller3
 			OverwriteCraftHandler();
 		}
 
+		/// <summary>
+		/// The store's craft button reaches OnCraft instead of crafting; the weapon is the server's
+		/// to give when the tutorial completes.
+		/// </summary>
 		private void OverwriteCraftHandler()
 		{
+			StoreScreen screen = ScreensManager.Instance.GetCurrentScreen() as StoreScreen;
+			Array.ForEach(screen.Contents, c => c.SetCraftOverride(OnCraft));
 		}
 	}
 }

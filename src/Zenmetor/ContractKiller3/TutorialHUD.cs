@@ -45,8 +45,9 @@ namespace Zenmetor.ContractKiller3
 {
 	/// <summary>
 	/// The tutorial's layer of the HUD: the message box, the pointing arrow, the focus, the hands,
-	/// the HUD's tutorial elements and the touch area. It tells the tutorials when it comes and
-	/// goes, so they can use it while it is there.
+	/// the HUD's tutorial elements and the touch area. It tells the tutorials when it comes (it
+	/// starts, or the screen that holds it opens) and when the one they use goes, so they use the
+	/// HUD of the screen in front.
 	/// </summary>
 	public class TutorialHUD : MonoBehaviour
 	{
@@ -62,15 +63,23 @@ namespace Zenmetor.ContractKiller3
 			get { return new ITutorialEntity[] { Message, Elements, Arrow, Focus, Hands }; }
 		}
 
+		// The HUD that came last, the one the tutorials use.
+		private static TutorialHUD _current;
+
 		private void Start()
 		{
 			Activate();
-			GameMessenger.Get<TutorialHUDStartedMessage>().Send(this);
 		}
 
+		/// <summary>
+		/// A screen's HUD goes after the next screen's has come: only the one in use is told.
+		/// </summary>
 		private void OnDestroy()
 		{
 			Deactivate();
+			if (_current != this)
+				return;
+			_current = null;
 			GameMessenger.Get<TutorialHUDDestroyedMessage>().Send();
 		}
 
@@ -84,6 +93,8 @@ namespace Zenmetor.ContractKiller3
 				if (entity as Object != null)
 					entity.Activate();
 			}
+			_current = this;
+			GameMessenger.Get<TutorialHUDStartedMessage>().Send(this);
 		}
 
 		public void Deactivate()

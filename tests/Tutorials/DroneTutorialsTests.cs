@@ -1,0 +1,136 @@
+using System.Linq;
+using Services;
+using Tests.Social;
+using UnityEngine;
+using Xunit;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
+using static Tests.Menus.MenuScreensTests;
+
+namespace Tests.Tutorials
+{
+    // The drone tutorials, run by taps on the menu's screens as the player makes them.
+    public class DroneTutorialsTests : System.IDisposable
+    {
+        public void Dispose()
+        {
+            Application.internetReachability = NetworkReachability.NotReachable;
+            LeaveTheMenu();
+        }
+
+        // A tutorial takes the player longer in the menu than the game waits on a device with no
+        // network before it asks for a restart: the device is on one.
+        static void OnANetwork()
+        {
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        }
+
+        static InventoryData Inventory { get { return Env.play.rules.gameState.Inventory; } }
+
+        // The tutorial's next tap goes to the object on the screen that it points at.
+        static void Tap(GameObject button, System.Func<bool> until)
+        {
+            string log = Logged(() => Click(button), until);
+            Assert.True(until(), log);
+        }
+
+        // The object on the screen in front that a tutorial step looks up, if it shows.
+        static GameObject Element(TutorialElements.ItemType type)
+        {
+            return Object.FindObjectsOfType<TutorialElement>().SingleOrDefault(e => e.ItemType == type && e.gameObject.activeInHierarchy)?.gameObject;
+        }
+
+        // The menu first shows the player its dialogs (the log of the base's defences, the VIP
+        // event's start, the next region's early unlock), which their close buttons close; then
+        // the tutorial starts.
+        static void ClosedTheMenusDialogsUntil(System.Func<bool> started)
+        {
+            for (int frame = 0; frame < 600 && !started(); frame++)
+            {
+                var dialog = Object.FindObjectOfType<ModalDialogContent>();
+                if (dialog != null)
+                    Click(dialog.transform.Find("CloseButton").gameObject);
+                Frames.RunUntil(() => false, 1);
+            }
+            Assert.True(started());
+        }
+
+        // The support drone mission won gives the support drone and its drone guns; in the menu
+        // its tutorial starts and leads the player by taps, each on the one control it leaves
+        // open: the base, the Drones plate, the drone's minigun slot, the equip button of a drone
+        // gun and its upgrade button; its drone weapon screen ends it, and the server's completion
+        // equips a drone gun and fuses two more into it; its completion dialog's OK button closes
+        // the tutorial.
+        [Fact]
+        public void TheSupportDroneMissionGivesTheDroneAndItsTutorialRunsToItsEnd()
+        {
+            NoDialogsLeft();
+            Play.PlayJobsTests.PlayedToLevelTwo();
+            Play.PlayJobsTests.TapOnToTheMenu<LevelUpDialog>("OnContinueTapped");
+            Assert.True(Inventory.HasSupportDrone("Support_drone_1"));
+            OnANetwork();
+            ScreensManager menu = MenuScene();
+            ClosedTheMenusDialogsUntil(() => TutorialProps.SupportDroneTutorialInProgress);
+
+            Tap(menu.BottomBoard.BaseButton.gameObject, () => menu.GetCurrentScreen() is BaseCategoriesScreen);
+            // The step leaves only the Drones plate open to taps: the robots' plate takes none.
+            Click(((BaseCategoriesScreen)menu.GetCurrentScreen()).RobotsPlate.gameObject);
+            Frames.RunUntil(() => false, 30);
+            Assert.IsType<BaseCategoriesScreen>(menu.GetCurrentScreen());
+            Tap(Element(TutorialElements.ItemType.Drones), () => menu.GetCurrentScreen() is SupportDroneScreen);
+            Tap(menu.GetCurrentScreen().GetComponentsInChildren<SupportDroneWeaponPlate>().Single(p => p.WeaponSlotRef.id == "slot_minigun").gameObject,
+                () => menu.GetCurrentScreen() is StoreScreen);
+            Tap(Element(TutorialElements.ItemType.Equip), () => Inventory.GetEquippedSupportDroneWeaponsIndexes().Count == 1);
+            Tap(Element(TutorialElements.ItemType.Upgrade), () => menu.GetCurrentScreen() is SupportDroneWeaponScreen);
+            Frames.RunUntil(() => Object.FindObjectOfType<StandardDialog>() != null);
+            Tap(Object.FindObjectOfType<StandardDialog>().transform.Find("OkGroup/ButtonOK").gameObject, () => !TutorialProps.SupportDroneTutorialInProgress);
+
+            Assert.True(Env.play.rules.gameState.SupportDroneTutorialCompleted);
+            var gun = Env.play.rules.GetEquippedSupportDroneWeaponsData().Single();
+            Assert.Equal("drone_gun", gun.Id);
+            Assert.Equal(5, gun.Xp);
+            Assert.Null(Env.supportDroneTutorial);
+        }
+
+        // A player past the support drone tutorial buys the parts of the tutorial's drone weapon;
+        // in the menu the drone tutorial starts and leads the player by taps: the base, the Drones
+        // plate and the drone's minigun slot; the store selects the drone gun, whose craft the
+        // story dialog introduces and the craft button starts: the server crafts it from the parts
+        // as the tutorial completes, the store shows it and its equip button equips it, and the
+        // story dialog that follows, closed, ends the tutorial.
+        [Fact]
+        public void TheDroneTutorialCraftsAndEquipsItsDroneWeapon()
+        {
+            NoDialogsLeft();
+            Play.PlayJobsTests.PlayedToLevelTwo();
+            Play.PlayJobsTests.TapOnToTheMenu<LevelUpDialog>("OnContinueTapped");
+            Env.play.CompleteSupportDroneTutorial();
+            Frames.RunUntil(() => Env.play.rules.gameState.SupportDroneTutorialCompleted);
+            ((CGSOffline)Env.cgs).SaveOfflineGame();
+            Started.Program(newGame: false);
+            LoadingScreen.HideImmediately();
+            var equipped = Env.play.rules.GetEquippedSupportDroneWeaponsData().Single();
+            for (int i = 0; i < 3; i++)
+                Env.play.BuyCountable(Env.play.reference.Get<Zenmetor.ContractKiller3.Model.StoreItemRef>("store_part_drone_gun"), "hc", 5, false);
+            OnANetwork();
+            ScreensManager menu = MenuScene();
+            ClosedTheMenusDialogsUntil(() => TutorialProps.DroneTutorialInProgress);
+
+            Tap(menu.BottomBoard.BaseButton.gameObject, () => menu.GetCurrentScreen() is BaseCategoriesScreen);
+            Tap(Element(TutorialElements.ItemType.Drones), () => menu.GetCurrentScreen() is SupportDroneScreen);
+            Tap(menu.GetCurrentScreen().GetComponentsInChildren<SupportDroneWeaponPlate>().Single(p => p.WeaponSlotRef.id == "slot_minigun").gameObject,
+                () => Object.FindObjectOfType<StoryDialog>() != null);
+            Tap(Object.FindObjectOfType<StoryDialog>().transform.Find("ButtonContinue").gameObject, () => Element(TutorialElements.ItemType.Craft)?.GetComponent<Collider>().enabled == true);
+            Tap(Element(TutorialElements.ItemType.Craft), () => Env.play.rules.gameState.DroneTutorialCompleted);
+            Assert.Equal(0, Inventory.GetCountableItemCount("part_drone_gun"));
+            var crafted = Inventory.GetSupportDroneWeapons().Last();
+            Assert.NotEqual(equipped.Inventory_index, crafted.Inventory_index);
+
+            Frames.RunUntil(() => Element(TutorialElements.ItemType.Equip)?.GetComponent<Collider>().enabled == true);
+            Tap(Element(TutorialElements.ItemType.Equip), () => Object.FindObjectOfType<StoryDialog>() != null);
+            Assert.Equal(new[] { crafted.Inventory_index }, Inventory.GetEquippedSupportDroneWeaponsIndexes());
+            Tap(Object.FindObjectOfType<StoryDialog>().transform.Find("ButtonContinue").gameObject, () => !TutorialProps.DroneTutorialInProgress);
+            Assert.Null(Env.droneTutorial);
+        }
+    }
+}
