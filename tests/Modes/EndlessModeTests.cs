@@ -115,8 +115,7 @@ namespace Tests.Modes
         {
             MenuScreensTests.StartedPastTheTutorial();
             Win("Mission_001");
-            MenuScreensTests.Click(MenuJobsTests.Button(PlayJobsTests.Play("Mission_002", true), "ClaimButton"));
-            Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelUpDialog>() != null);
+            PlayJobsTests.PastTheSupportDroneMissionsRewards(PlayJobsTests.Play("Mission_002", true));
             PlayJobsTests.PastTheLevelUp();
             Win("Mission_003");
             ScreensManager menu = MenuScreensTests.MenuScene();
