@@ -126,11 +126,11 @@ namespace Zenmetor.ContractKiller3
 		protected override void OnFinish()
 		{
 			TutorialBottomBoard.SetButtonFocus(TutorialBottomBoard.Button.Base, false);
-			BaseScreen.OnScreenOpened -= OnScreenOpened;
 		}
 
 		protected override void OnCleanup()
 		{
+			BaseScreen.OnScreenOpened -= OnScreenOpened;
 		}
 
 		protected override bool IsComplete()
