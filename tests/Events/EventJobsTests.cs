@@ -101,12 +101,21 @@ namespace Tests.Events
             Frames.RunUntil(() => LoadingScreen.Present, 60);
         }
 
-        // The two score rewards passed are shown, each claimed, and the fight ends in the menu.
+        // The two score rewards passed are shown, one at a time, each claimed by its button, and the
+        // fight ends in the menu.
         static void ClaimTheEventRewards(List<PVPEventRewardDialog> before)
         {
             var shown = Dialogs(before);
             Assert.Equal(2, shown.Count);
-            foreach (var dialog in shown) dialog.OnClaimTapped();
+            foreach (var _ in shown.ToArray())
+            {
+                PVPEventRewardDialog dialog = null;
+                Frames.RunUntil(() => (dialog = shown.FirstOrDefault(d => d != null && d.IsVisible())) != null, 30);
+                MenuScreensTests.Click(MenuJobsTests.Button(dialog, "ClaimButton"));
+                System.Threading.Thread.Sleep(1100); // it closes once the server operations are flushed, after a real second
+                Frames.RunUntil(() => dialog == null, 100);
+                Assert.True(dialog == null);
+            }
             Frames.RunUntil(() => Application.loadedLevelName == "Menu" && LoadingScreen.Present);
             Assert.Equal("Menu", Application.loadedLevelName);
             LoadingScreen.HideImmediately();

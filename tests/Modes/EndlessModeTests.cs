@@ -72,7 +72,7 @@ namespace Tests.Modes
         {
             ResultCheckpointDialog[] open = Resources.FindObjectsOfTypeAll<ResultCheckpointDialog>();
             var dialog = open[open.Length - 1];
-            dialog.OnNextTapped();
+            MenuScreensTests.Click(MenuJobsTests.Button(dialog, "NextButton"));
             Frames.RunUntil(() => dialog == null, 100);
             Assert.True(dialog == null);
         }
@@ -173,13 +173,13 @@ namespace Tests.Modes
             DieAndLeave(run);
 
             var campaign = Campaign(MenuScreensTests.MenuScene());
-            Array.Find(campaign.GetComponentsInChildren<MissionNodePlate>(), p => p.CurrentMission.mission_type == MissionType.endless).OnPlateClicked();
+            MenuScreensTests.Click(Array.Find(campaign.GetComponentsInChildren<MissionNodePlate>(), p => p.CurrentMission.mission_type == MissionType.endless).gameObject);
             panel = (CampaignScreenSidePanelEndlessMode)campaign.CurrentSidePanel;
             PlayTapped();
             plate = panel.ticketsGrid.GetComponentInChildren<BuyTicketPlate>();
             Assert.True(plate.buyButton.activeSelf);
             Frames.RunUntil(() => false, 1); // the plate's button takes clicks from its first frame on
-            run = RunStarted(plate.buyButton.GetComponent<StoreBuyButton>().OnButtonClicked);
+            run = RunStarted(() => MenuScreensTests.Click(plate.buyButton));
             Assert.Equal(6, run.Floor);
             Assert.Equal(120, run.Score);
             Assert.Equal(23, run.EnemyLevel);

@@ -76,7 +76,7 @@ namespace Tests.Offers
             Assert.StartsWith(dealLeft.Days + " ", plates[1].Badge.Timer.Label.nonLocalizedText);
 
             long hc = Amount("hc");
-            BuyButton(plates[1]).OnButtonClicked();
+            Menus.MenuScreensTests.Click(BuyButton(plates[1]).gameObject);
             Frames.RunUntil(() => dialog == null, 100);
             Assert.True(dialog == null);
             Click(Assert.Single(Resources.FindObjectsOfTypeAll<StoryDialog>()).transform.Find("ButtonContinue").gameObject);
@@ -165,7 +165,8 @@ namespace Tests.Offers
 
         // A duel drops the group of the PvP drop row of the player's base tier: none at tier 1, so
         // the PvP panel offers no drop table; once the base is upgraded to tier 2 the panel's drop
-        // table lists that tier's drops, and a won duel drops one of each of its sub-groups.
+        // table lists that tier's drops until its close button closes it, and a won duel drops one
+        // of each of its sub-groups.
         [Fact]
         public void AWonDuelDropsTheGroupOfThePlayersBaseTier()
         {
@@ -180,7 +181,9 @@ namespace Tests.Offers
             PVPDropTableDialog table = PVPDropTableDialog.Create();
             Assert.True(Assert.Single(table.GetComponentsInChildren<LootItemBaseTierPlate>()).MyBaseTier.activeSelf);
             Assert.Equal(new[] { Strings.GetString("LID_WEAPON_SNIPER"), Strings.GetString("LID_MEDKIT") }, Shown(table));
-            table.Destroy();
+            Menus.MenuScreensTests.Click(Menus.MenuJobsTests.Button(table, "CloseButton"));
+            Frames.RunUntil(() => table == null);
+            Assert.True(table == null);
 
             Play.PlayJobsTests.Attack(Play.PlayJobsTests.FindOpponent());
             Play.PlayJobsTests.EndTheLoadedLevel(true);

@@ -12,7 +12,7 @@ namespace Tests.Social
     {
         public void Dispose()
         {
-            Started.Stop();
+            Menus.MenuScreensTests.LeaveTheMenu();
         }
 
         static void CreateClan(string name, System.Action<Cmd_createClan.Status> onComplete)
@@ -36,7 +36,7 @@ namespace Tests.Social
         }
 
         // On the started program, a player in a new clan has the menu's chat join his clan's room
-        // (ChatPresenter); a message typed in the clan tab and sent with its send button reaches
+        // (ChatPresenter); a message typed in the chat's clan tab and sent with its send button reaches
         // the room once, with its sender.
         [Fact]
         public void ClanChatIsSentAndRead()
@@ -49,8 +49,10 @@ namespace Tests.Social
 
             ChatPresenter chat = Menus.MenuScreensTests.MenuScene().GetComponentInChildren<ChatPresenter>();
             Frames.RunUntil(() => chat.IsJoinedToClanChannel());
+            Menus.MenuScreensTests.Click(chat.ChatView.Tongue.gameObject);
+            Menus.MenuScreensTests.Click(chat.ChatView.Panel.transform.Find("ClanTab").gameObject);
             chat.ChatView.Clan.Input.value = "hoot \"all\"";
-            chat.ChatView.Clan.OnSend();
+            Menus.MenuScreensTests.Click(Menus.MenuJobsTests.Button(chat.ChatView.Clan, "SendButton"));
             Frames.RunUntil(() => clanChat.GetMessages().Any(), 60);
             Frames.RunUntil(() => false, 30);
 
@@ -76,22 +78,16 @@ namespace Tests.Social
             Assert.Equal(Cmd_createClan.Status.ClanNameExist, created);
             Assert.False(Env.clan.rules.IsInClan());
 
-            var dialog = new GameObject("ClanCreateDialog").AddComponent<ClanCreateDialog>();
-            dialog.ClanNameInput = dialog.gameObject.AddComponent<UIInput>();
-            dialog.LevelInput = dialog.gameObject.AddComponent<UIInput>();
-            dialog.VPInput = dialog.gameObject.AddComponent<UIInput>();
-            dialog.buyClanCost = dialog.gameObject.AddComponent<LabelLocalization>();
-            dialog.CreateButton = new GameObject("Create").AddComponent<UIWidget>();
-            dialog.BuyButton = new GameObject("Buy").AddComponent<UIWidget>();
-            dialog.CreateButton.gameObject.AddComponent<BoxCollider>();
-            dialog.BuyButton.gameObject.AddComponent<BoxCollider>();
-            foreach (string name in new[] { string.Empty, "Elk", "Elks" })
+            var dialog = ClanCreateDialog.Create(); // as the clans screen's create button opens it
+            Frames.RunUntil(() => false, 1); // it starts
+            foreach (string name in new[] { "Elk", string.Empty, "Elks" }) // each a change of its field's value
             {
                 dialog.ClanNameInput.value = name;
-                dialog.OnNameChanged();
                 Assert.Equal(name.Length >= Env.play.rules.consts.ClanNameLengthMin, dialog.BuyButton.collider.enabled);
             }
-            Object.DestroyImmediate(dialog.gameObject);
+            Menus.MenuScreensTests.Click(Menus.MenuJobsTests.Button(dialog, "CloseButton"));
+            Frames.RunUntil(() => dialog == null);
+            Assert.True(dialog == null);
 
             ChatChannel global = Joined(Env.play.rules.gameState.globalChatChannelName);
             ChatPlayerFilter.Instance.SetViewType("id_troll", "Troll", ChatPlayerFilter.ViewType.HIDDEN);

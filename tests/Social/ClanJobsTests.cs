@@ -11,7 +11,7 @@ namespace Tests.Social
     {
         public void Dispose()
         {
-            Started.Stop();
+            Menus.MenuScreensTests.LeaveTheMenu();
         }
 
         // On the started program, offline, as the clan screens call Env.clan: a clan is created with the
@@ -64,22 +64,25 @@ namespace Tests.Social
             Leave();
         }
 
-        // A player in a clan opens its overview from the clan page's info button: it shows the
+        // A player in a clan opens its overview from the clans tab's info button: it shows the
         // clan's name, its level from the clan level rows, his own leave button and, once loaded,
-        // its members (the offline server gives a new clan four). The contribution page prices clan xp in each currency and refuses more
-        // than the day's limit.
+        // its members (the offline server gives a new clan four); its close button closes it. The
+        // contribution page prices clan xp in each currency and refuses more than the day's limit.
         [Fact]
         public void AClanMemberSeesHisClansOverviewAndWhatAContributionTakes()
         {
-            Started.Program();
+            Menus.MenuScreensTests.StartedPastTheTutorial();
             Cmd_createClan.Status? created = null;
             Env.clan.CreateClan("Hawks", "the sky", string.Empty, ClanState.JoinType.AnyoneCanJoin, 2, 0, s => created = s);
             Frames.RunUntil(() => created != null);
-            var page = new UnityEngine.GameObject("ClanOverviewInClanPage");
-            page.SetActive(false);
-            page.AddComponent<ClanOverviewInClanPageContent>().OnInfoButton();
+            ScreensManager menu = Menus.MenuScreensTests.MenuScene();
+            Menus.MenuScreensTests.Click(menu.BottomBoard.ClansButton.gameObject);
+            Menus.MenuScreensTests.Opened<ClansScreen>(menu);
+            UnityEngine.GameObject info = null;
+            Frames.RunUntil(() => (info = UnityEngine.GameObject.Find("InfoButton")) != null);
+            Menus.MenuScreensTests.Click(info);
 
-            var overview = UnityEngine.Object.FindObjectOfType<ClanOverviewDialog>();
+            var overview = Menus.MenuJobsTests.Shown<ClanOverviewDialog>();
             Frames.RunUntil(() => overview.UIGrid.transform.childCount > 0);
             Assert.Equal("Hawks", overview.ClanName.nonLocalizedText);
             Assert.Equal("1", overview.ClanLevel.nonLocalizedText);
@@ -88,8 +91,9 @@ namespace Tests.Social
             Assert.Equal(4, overview.UIGrid.transform.childCount);
             Assert.Equal("4", overview.MembersCount.nonLocalizedText);
             Assert.False(overview.Loading.activeSelf);
-            overview.Destroy();
-            UnityEngine.Object.DestroyImmediate(page);
+            Menus.MenuScreensTests.Click(Menus.MenuJobsTests.Button(overview, "CloseButton"));
+            Frames.RunUntil(() => overview == null);
+            Assert.True(overview == null);
 
             Assert.Equal(200, Env.clan.rules.GetCurrentContributionDailyLimit());
             Assert.Equal(100, Env.clan.rules.CalculateCurrencyFromClanXP("sc", 50));
@@ -151,14 +155,14 @@ namespace Tests.Social
             Assert.Equal(200, Env.clan.rules.GetClanXP());
         }
 
-        // The contribution error dialog shows why, and its OK closes it.
+        // The contribution error dialog shows why, and a tap on its OK closes it.
         static void Refused(string why)
         {
             StandardDialog dialog = null;
             Frames.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<StandardDialog>()) != null);
             Assert.NotNull(dialog);
             Assert.Equal(Zenmetor.Localization.Strings.GetString(why), dialog.Message.nonLocalizedText);
-            dialog.OnOKTapped();
+            Menus.MenuScreensTests.Click(Menus.MenuJobsTests.Button(dialog, "OkGroup/ButtonOK"));
             Frames.RunUntil(() => dialog == null);
         }
 
