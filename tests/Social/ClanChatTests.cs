@@ -78,8 +78,8 @@ namespace Tests.Social
             Assert.Equal(Cmd_createClan.Status.ClanNameExist, created);
             Assert.False(Env.clan.rules.IsInClan());
 
-            var dialog = ClanCreateDialog.Create(); // as the clans screen's create button opens it
-            Frames.RunUntil(() => false, 1); // it starts
+            ClanCreateDialog.Create(); // as the clans screen's create button opens it
+            var dialog = Menus.MenuJobsTests.Shown<ClanCreateDialog>();
             foreach (string name in new[] { "Elk", string.Empty, "Elks" }) // each a change of its field's value
             {
                 dialog.ClanNameInput.value = name;

@@ -159,7 +159,7 @@ namespace Tests.Social
         static void Refused(string why)
         {
             StandardDialog dialog = null;
-            Frames.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<StandardDialog>()) != null);
+            Frames.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<StandardDialog>()) != null && dialog.IsVisible());
             Assert.NotNull(dialog);
             Assert.Equal(Zenmetor.Localization.Strings.GetString(why), dialog.Message.nonLocalizedText);
             Menus.MenuScreensTests.Click(Menus.MenuJobsTests.Button(dialog, "OkGroup/ButtonOK"));
