@@ -148,7 +148,7 @@ namespace Tests.Modes
         // slots screen's store button, the stats dialog, back, the open slot's equip and the robot's,
         // which put the robot in the slot; back, the store tab, the deals plate and the robot box's
         // spin for the robotoken that it gives, whose claim brings its last dialog. Its OK ends the
-        // tutorial, and the menu takes taps again.
+        // tutorial, and the menu takes taps again; the robotoken it gave is not given again.
         [Fact]
         public void TheRobotTutorialLeadsByTapsToTheRobotEquippedAndTheBoxSpun()
         {
@@ -198,27 +198,8 @@ namespace Tests.Modes
             Assert.True(storeTab.enabled);
             Assert.Equal(0, Amount("robotokens"));
             Assert.Equal(1, Amount("nanocrystals"));
-        }
-
-        // The robot tutorial gives a robotoken, which its spin of the robotoken box spends on
-        // nanocrystals; a step it has passed is not given again, and it ends completed.
-        [Fact]
-        public void TheRobotTutorialGivesARobotokenThatItsSpinSpends()
-        {
-            Play.PlayJobsTests.StartedPastTheTutorial();
-            Env.play.SetMDUTutorialState(MDUTutorialState.GaveRoboToken);
-            Assert.Equal(1, Amount("robotokens"));
-
-            Env.play.rules.ConsumeRobotokenForMDUTMysteryBox();
-            Env.play.rules.GiveMDUTMysteryBoxReward();
-            Env.play.SetMDUTutorialState(MDUTutorialState.MysteryBoxSpun, string.Empty, string.Empty, false);
+            Env.play.SetMDUTutorialState(MDUTutorialState.GaveRoboToken); // a state passed is not given again
             Assert.Equal(0, Amount("robotokens"));
-            Assert.Equal(1, Amount("nanocrystals"));
-
-            Env.play.SetMDUTutorialState(MDUTutorialState.GaveRoboToken);
-            Assert.Equal(0, Amount("robotokens"));
-            Env.play.SetMDUTutorialState(MDUTutorialState.Completed);
-            Assert.True(Env.play.IsMDUTutorialCompleted());
         }
     }
 }
