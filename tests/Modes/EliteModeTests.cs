@@ -42,11 +42,13 @@ namespace Tests.Modes
             screen.Buy(Env.play.reference.Get<WeaponUpgradeRef>("rifle_damage_1"), Store("store_rifle_damage_1"), "sc", 100, false);
             Frames.RunUntil(() => evolve.AvailableGroup.activeSelf, 100);
             Frames.RunUntil(() => false, 1); // its buy button takes clicks from its first frame on
-            evolve.GetComponentInChildren<StoreBuyButton>().OnButtonClicked();
+            Click(evolve.GetComponentInChildren<StoreBuyButton>().gameObject);
             EvolutionResultDialog result = null;
             Frames.RunUntil(() => (result = UnityEngine.Object.FindObjectOfType<EvolutionResultDialog>()) != null, 100);
             Assert.True(Rules.IsWeaponEvolved("weapon_rifle"));
-            result.OnClose();
+            Click(Menus.MenuJobsTests.Button(result, "CloseButton"));
+            Frames.RunUntil(() => result == null);
+            Assert.True(result == null);
             Assert.Equal(2, InventoryUtils.GetWeaponEvolutionTier(Env.play.reference, Rules.gameState.Inventory.GetUpgrades("weapon_rifle")));
             Assert.Equal(1000 - 100 - 200 - 100 - 300, Rules.GetCurrencyRules().GetCurrencyAmount("sc"));
             Assert.Equal(EliteModeTutorialState.NotStarted, TutorialState);
@@ -83,7 +85,9 @@ namespace Tests.Modes
             Assert.NotEmpty(popups);
             Frames.RunUntil(() => false, 10);
             Assert.Equal(EliteModeTutorialState.NotStarted, TutorialState);
-            foreach (var popup in popups) popup.Destroy();
+            Click(Menus.MenuJobsTests.Button(Menus.MenuJobsTests.Shown<EarlyUnlockDialog>(), "CloseButton"));
+            Click(Menus.MenuJobsTests.Button(Menus.MenuJobsTests.Shown<LimitedTimeOfferDialog>(), "CloseButton"));
+            Frames.RunUntil(() => popups.All(popup => popup == null));
             var campaign = Opened<PVECampaignScreen>(menu);
             Assert.Equal(EliteModeTutorialState.RequiredMissionsCompleted, TutorialState);
             var play = menu.BottomBoard.PlayButton.GetComponent<Collider>();
@@ -101,13 +105,11 @@ namespace Tests.Modes
             Click(menu.BottomBoard.PlayButton);
             PlayJobsTests.EndTheLoadedLevel(true);
             Assert.Equal("IntroEMT", PrototypeGame.Mission.Ref.id);
-            Gameplay.MissionEndTests.Ended<ResultPVEDialog>().OnNextTapped();
-            Frames.RunUntil(() => Application.loadedLevelName == "Menu");
-            LoadingScreen.HideImmediately();
+            Gameplay.MissionEndTests.Ended<ResultPVEDialog>();
+            PlayJobsTests.TapPastTheResult<ResultPVEDialog>();
             Assert.Equal(EliteModeTutorialState.IntroMissionCompleted, TutorialState);
 
             menu = MenuScene();
-            foreach (var popup in Resources.FindObjectsOfTypeAll<ModalDialogContent>()) popup.Destroy();
             campaign = Opened<PVECampaignScreen>(menu);
             play = menu.BottomBoard.PlayButton.GetComponent<Collider>();
             Frames.RunUntil(() => !play.enabled && campaign.IsChapterAvailable, 100);

@@ -86,8 +86,9 @@ namespace Tests.Offers
         }
 
         // After a won contract the campaign screen offers the one-time offer that a row names for a
-        // win on that mission, not the one for a death; the player buys its item from the offer's
-        // plate, which closes the offer, and it is not offered again.
+        // win on that mission, not the one for a death. Its close button asks first, and the player
+        // answers no: the offer stays. He buys its item from the offer's plate, which closes the
+        // offer, and it is not offered again.
         [Fact]
         public void AWonContractOffersItsOneTimeOfferOnce()
         {
@@ -99,8 +100,13 @@ namespace Tests.Offers
             Assert.Equal("0", offer.Amount.nonLocalizedText);
 
             long sc = Amount("sc");
+            Click(Menus.MenuJobsTests.Button(offer, "CloseButton"));
+            var confirm = Assert.Single(Resources.FindObjectsOfTypeAll<StandardDialog>(), d => d.IsVisible());
+            Assert.Equal(Strings.GetString("LID_ONE_TIME_OFFER_CLOSING_CONFIRMATION_MESSAGE"), confirm.Message.nonLocalizedText);
+            Click(Menus.MenuJobsTests.Button(confirm, "YesNoGroup/ButtonNo"));
+            Assert.True(offer != null);
             Frames.RunUntil(() => false, 1);
-            BuyButton(offer.Plate).OnButtonClicked();
+            Click(BuyButton(offer.Plate).gameObject);
             Frames.RunUntil(() => offer == null, 100);
             Assert.True(offer == null);
             Assert.Equal(3, Rules.gameState.Inventory.GetCountableItemCount("medkit"));
@@ -201,9 +207,9 @@ namespace Tests.Offers
         }
 
         // A duel drops the group of the PvP drop row of the player's base tier: none at tier 1, so
-        // the PvP panel offers no drop table; once the base is upgraded to tier 2 the panel's drop
-        // table lists that tier's drops until its close button closes it, and a won duel drops one
-        // of each of its sub-groups.
+        // the PvP panel offers no drop table; once the base is upgraded to tier 2 the PvP screen's
+        // drop button opens the table of that tier's drops until its close button closes it, and a
+        // won duel drops one of each of its sub-groups.
         [Fact]
         public void AWonDuelDropsTheGroupOfThePlayersBaseTier()
         {
@@ -215,7 +221,12 @@ namespace Tests.Offers
                 Frames.RunUntil(() => Rules.IsUpgradePurchaised("base_set_01", upgrade), 100);
             }
             Assert.Equal(2, Env.play.GetPossibleDropForDuel().Count());
-            PVPDropTableDialog table = PVPDropTableDialog.Create();
+            Env.play.rules.gameState.nicknameChanged = true;
+            ScreensManager menu = Menus.MenuScreensTests.MenuScene();
+            Menus.MenuScreensTests.Click(menu.BottomBoard.PVPButton.gameObject);
+            var pvp = Menus.MenuScreensTests.Opened<PVPLandingScreen>(menu);
+            Menus.MenuScreensTests.Click(Menus.MenuJobsTests.Button(pvp, "CommonPanel/ViewDropButton"));
+            var table = Menus.MenuJobsTests.Shown<PVPDropTableDialog>();
             Assert.True(Assert.Single(table.GetComponentsInChildren<LootItemBaseTierPlate>()).MyBaseTier.activeSelf);
             Assert.Equal(new[] { Strings.GetString("LID_WEAPON_SNIPER"), Strings.GetString("LID_MEDKIT") }, Shown(table));
             Menus.MenuScreensTests.Click(Menus.MenuJobsTests.Button(table, "CloseButton"));
