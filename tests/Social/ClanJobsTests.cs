@@ -102,61 +102,55 @@ namespace Tests.Social
             Assert.Equal(ContributionResult.ResultType.ExceedsDailyLimit, Env.clan.rules.GetCurrencyContributionAvailability("sc", 250));
         }
 
-        // The contribution page of the clan contribution screen, as the menu scene holds it.
-        static ClanContributionCurrencyPage ContributionPage()
-        {
-            var page = new UnityEngine.GameObject("ClanContributionCurrencyPage").AddComponent<ClanContributionCurrencyPage>();
-            page.currencyFilter = page.gameObject.AddComponent<UIPopupList>();
-            page.currencySlider = page.gameObject.AddComponent<StepMarkSlider>();
-            page.leftIcon = new UnityEngine.GameObject("left").AddComponent<CurrencyIcon>();
-            page.rightIcon = new UnityEngine.GameObject("right").AddComponent<CurrencyIcon>();
-            page.arrows = page.gameObject.AddComponent<UISprite>();
-            page.currencyLabel = page.gameObject.AddComponent<LabelLocalization>();
-            page.currencyMap = new[] { new ClanContributionCurrencyPage.CurrencyMapItem { currencyId = "sc" } };
-            page.Init(null);
-            return page;
-        }
-
-        // A player in a clan contributes soft currency from the contribution page, twice, as far as
-        // its slider goes: the offline server accepts each, the price in currency is taken and the
-        // clan xp counted to the clan and to his own contribution, whose level rises in its dialog.
-        // At the day's limit the slider gives nothing, and a contribution the server is asked for
-        // anyway is refused in the error dialog, taking nothing.
+        // A player in a clan opens the contribution screen from the clans tab's contribution button
+        // and contributes soft currency from its currency page (not before its slider is moved),
+        // twice, as far as its slider goes: the offline server accepts each, the price in currency
+        // is taken and the clan xp counted to the clan and to his own contribution, whose level
+        // rises in its dialog. At the day's limit the screen shows its daily limit page in place of
+        // the contribute button, and a contribution the server is asked for anyway is refused in
+        // the error dialog, taking nothing.
         [Fact]
         public void AClanMemberContributesCurrencyUpToTheDailyLimit()
         {
             Play.PlayJobsTests.StartedPastTheTutorial();
-            Menus.MenuScreensTests.MenuScene();
+            ScreensManager menu = Menus.MenuScreensTests.MenuScene();
             Cmd_createClan.Status? created = null;
             Env.clan.CreateClan("Owls", "the night", string.Empty, ClanState.JoinType.AnyoneCanJoin, 2, 0, s => created = s);
             Frames.RunUntil(() => created != null);
-            var page = ContributionPage();
+            Menus.MenuScreensTests.Click(menu.BottomBoard.ClansButton.gameObject);
+            Menus.MenuScreensTests.Opened<ClansScreen>(menu);
+            UnityEngine.GameObject button = null;
+            Frames.RunUntil(() => (button = UnityEngine.GameObject.Find("ContributionButton")) != null);
+            Menus.MenuScreensTests.Click(button);
+            var screen = Menus.MenuScreensTests.Opened<ClanContributionScreen>(menu);
+            var page = screen.GetComponentInChildren<ClanContributionCurrencyPage>();
             long sc = Amount("sc");
+            Menus.MenuScreensTests.Click(screen.contributeButton); // the slider at nothing: the button takes no tap
             foreach (float slid in new[] { 0.25f, 1f })
             {
-                page.currencySlider.value = slid;
-                page.Contribute();
+                page.currencySlider.value = slid; // as the player drags it
+                Menus.MenuScreensTests.Click(screen.contributeButton);
                 Frames.RunUntil(() => Amount("sc") < sc);
                 sc = Amount("sc");
-                page.Refresh();
+                Closed("LID_CONTRIBUTION_SUCCESSFUL");
             }
             Assert.Equal(1000 - 2 * 200, sc);
             Assert.Equal(200, Env.clan.rules.GetClanXP());
             Assert.Equal(200, Env.clan.rules.GetContributedToday());
             Assert.True(Env.clan.rules.IsDailyLimitReached());
             Assert.Single(UnityEngine.Object.FindObjectsOfType<ClanContributionLevelUp>());
+            Assert.True(screen.DailyLimitPage.gameObject.activeSelf);
+            Assert.False(screen.contributeButton.activeInHierarchy);
 
-            page.currencySlider.value = 1f;
-            page.Contribute();
-            Refused("LID_ZERO_CXP_CONTRIBUTION");
             Env.clan.ContributeCurrency("sc", 10, () => { });
-            Refused("LID_EXCEEDS_DAILY_LIMIT");
+            Closed("LID_EXCEEDS_DAILY_LIMIT");
             Assert.Equal(sc, Amount("sc"));
             Assert.Equal(200, Env.clan.rules.GetClanXP());
         }
 
-        // The contribution error dialog shows why, and a tap on its OK closes it.
-        static void Refused(string why)
+        // The contribution's dialog shows its success or why it was refused, and a tap on its OK
+        // closes it.
+        static void Closed(string why)
         {
             StandardDialog dialog = null;
             Frames.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<StandardDialog>()) != null && dialog.IsVisible());

@@ -1,10 +1,11 @@
 // Stands in for NGUI (UIProgressBar): see README.md.
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// A bar that shows a value from 0 to 1 as the shown part of its foreground widget (its draw region,
 /// from the side its fill direction starts at). With numberOfSteps above one, the value snaps to as
-/// many even steps.
+/// many even steps. A change of value calls its onChange handlers.
 /// </summary>
 public class UIProgressBar : UIWidgetContainer
 {
@@ -17,6 +18,7 @@ public class UIProgressBar : UIWidgetContainer
     }
 
     public int numberOfSteps;
+    public List<EventDelegate> onChange = new List<EventDelegate>();
 
     [SerializeField] protected UIWidget mFG;
     [SerializeField] protected UIWidget mBG;
@@ -44,8 +46,10 @@ public class UIProgressBar : UIWidgetContainer
         }
         set
         {
+            float before = this.value;
             mValue = Mathf.Clamp01(value);
             ForceUpdate();
+            if (this.value != before) EventDelegate.Execute(onChange);
         }
     }
 
