@@ -124,7 +124,7 @@ namespace Tests.Offers
             var offer = Menus.MenuJobsTests.Shown<OneTimeOfferDialogItem>();
             Assert.Equal(Strings.GetString("LID_WEAPON_RIFLE"), offer.Name.nonLocalizedText);
             Assert.True(offer.Weapon.activeSelf);
-            Assert.Equal("10", offer.Power.nonLocalizedText);
+            Assert.Equal("30", offer.Power.nonLocalizedText);
 
             var currencies = Rules.GetCurrencyRules();
             long sc = Amount("sc");

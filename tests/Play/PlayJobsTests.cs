@@ -121,7 +121,8 @@ namespace Tests.Play
         }
     
         // A new game's first missions are played to their results and back to the menu: the first
-        // is won, the next lost; each result names its boss with its icon and pays its reward.
+        // is won, the next lost; each result names its boss with its icon and pays its reward. The
+        // second asks for a stronger assault than the starter: it is played again once one is bought and equipped.
         [Fact]
         public void TheFirstMissionsArePlayedToTheirResultsAndBackToTheMenu()
         {
@@ -138,6 +139,9 @@ namespace Tests.Play
             Assert.Equal(1110, Amount("sc"));
             Assert.Equal(25, Rules.GetPlayerExpNew(Rules.GetPlayerLevel(), Rules.GetPlayerLevelPercent()));
             TapPastTheResult<ResultPVEDialog>();
+            Assert.False(Rules.IsMissionAvailable("Mission_002", DateTime.UtcNow));
+            Env.play.BuyWeapon(Store("store_weapon_rifle"), "sc", 200, false);
+            Env.play.EquipItem("weapon_rifle");
             Assert.True(Rules.IsMissionAvailable("Mission_002", DateTime.UtcNow));
         }
 

@@ -28,14 +28,14 @@ namespace Tests.Tutorials
         static InventoryData Inventory { get { return Env.play.rules.gameState.Inventory; } }
 
         // The tutorial's next tap goes to the object on the screen that it points at.
-        static void Tap(GameObject button, System.Func<bool> until)
+        internal static void Tap(GameObject button, System.Func<bool> until)
         {
             string log = Logged(() => Click(button), until);
             Assert.True(until(), log);
         }
 
         // The object on the screen in front that a tutorial step looks up, if it shows.
-        static GameObject Element(TutorialElements.ItemType type)
+        internal static GameObject Element(TutorialElements.ItemType type)
         {
             return Object.FindObjectsOfType<TutorialElement>().SingleOrDefault(e => e.ItemType == type && e.gameObject.activeInHierarchy)?.gameObject;
         }

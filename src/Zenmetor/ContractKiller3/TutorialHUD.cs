@@ -90,6 +90,8 @@ namespace Zenmetor.ContractKiller3
 		/// </summary>
 		public void Activate()
 		{
+			if (Focus != null)
+				Focus.SetElements(Elements);
 			foreach (var entity in Entities)
 			{
 				if (entity as Object != null)

@@ -138,7 +138,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
         private static void AddWeapon(PlayRules rules, string weaponId)
         {
             rules.gameState.Inventory.AddWeapon(weaponId);
-            rules.gameState.Inventory.EquipWeapon(weaponId);
+            rules.EquipWeapon(weaponId);
         }
 
         /// <summary>
