@@ -93,8 +93,9 @@ namespace Tests.Events
         // the duel ends, or its event rewards are shown.
         static void WinADuel()
         {
-            LoadingScreen.HideImmediately(); // as the menu's scene (not written) takes it down
-            Attack(FindOpponent());
+            Frames.RunUntil(() => Application.loadedLevelName == "Menu");
+            LoadingScreen.HideImmediately(); // as the menu's scene takes it down
+            Attack(FindOpponent(MenuScreensTests.MenuScene(), true));
             EndTheLoadedLevel(true);
             Gameplay.MissionEndTests.Ended<ResultPVPDialog>();
             MenuScreensTests.Click(Object.FindObjectOfType<ResultPVPDialog>().ClaimButton);
@@ -127,6 +128,7 @@ namespace Tests.Events
         [Fact]
         public void WonDuelsEarnPvPEventPointsAndTheirScoreRewards()
         {
+            MenuScreensTests.NoDialogsLeft();
             StartedPastTheTutorial();
             long hc = Amount("hc"), sc = Amount("sc");
             var before = Dialogs<PVPEventRewardDialog>();

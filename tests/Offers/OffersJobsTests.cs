@@ -233,7 +233,7 @@ namespace Tests.Offers
             Frames.RunUntil(() => table == null);
             Assert.True(table == null);
 
-            Play.PlayJobsTests.Attack(Play.PlayJobsTests.FindOpponent());
+            Play.PlayJobsTests.Attack(Play.PlayJobsTests.FindOpponent(menu, true));
             Play.PlayJobsTests.EndTheLoadedLevel(true);
             Gameplay.MissionEndTests.Ended<ResultPVPDialog>();
             Assert.True(Rules.gameState.Inventory.HasWeapon("weapon_sniper"));

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
+using System.Linq;
 using Services;
 using Tests.Gameplay;
 using Tests.Social;
@@ -174,31 +174,33 @@ namespace Tests.Play
             TapPastTheResult<ResultPVEDialog>();
         }
 
-        // A duel's opponent is searched for as the PvP screens search, for the price the search
-        // takes at the player's level.
-        internal static Cmd_findOpponent.Response FindOpponent()
+        // A duel's opponent is found as the player finds one: the bottom board's PvP tab opens the PvP
+        // screen; the popups that the menu puts up are closed by their close (or continue) buttons,
+        // and the screen's find button searches, for the price the search takes at the player's
+        // level. A duel hard for the player's weapons (as a level-1 player's are) brings the dialog
+        // that says so, answered with its attack button; then the matchup screen opens on the found
+        // duel. The player has chosen his nickname.
+        internal static PVPMatchupScreen FindOpponent(ScreensManager menu, bool hard)
         {
-            Cmd_findOpponent.Response found = null;
-            Env.play.TryToFindOpponent((currency, price, conversion) =>
-                Env.play.FindOpponent(null, currency, price, conversion, response => found = response), null);
-            Frames.RunUntil(() => found != null, 100);
-            Assert.Equal(found.duelData.opponentId, Rules.gameState.ActiveDuelData.opponentId);
-            return found;
+            Rules.gameState.nicknameChanged = true;
+            Menus.MenuScreensTests.Click(menu.BottomBoard.PVPButton.gameObject);
+            var pvp = Menus.MenuScreensTests.Opened<PVPLandingScreen>(menu);
+            Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<DialogWait>() == null);
+            for (ModalDialogContent popup; (popup = UnityEngine.Object.FindObjectsOfType<ModalDialogContent>().FirstOrDefault(d => d.IsVisible() && !(d is DialogWait))) != null; Frames.RunUntil(() => popup == null))
+                Menus.MenuScreensTests.Click((popup.transform.Find("CloseButton") ?? popup.transform.Find("buttons/ContinueButton")).gameObject);
+            Menus.MenuScreensTests.Click(pvp.transform.Find("CommonPanel/FindTargetButton").gameObject);
+            if (hard)
+                Menus.MenuScreensTests.Click(Menus.MenuJobsTests.Button(Menus.MenuJobsTests.Shown<PVPIsHardDialog>(), "AttackButton"));
+            var matchup = Menus.MenuScreensTests.Opened<PVPMatchupScreen>(menu);
+            Assert.NotNull(Rules.gameState.ActiveDuelData);
+            return matchup;
         }
 
-        // The matchup screen's attack: the duel is started, and the screen's fight start builds the
-        // duel's own mission from the found opponent and starts it. The screen lives in the menu
-        // scene; here it is given the found response that its Setup keeps.
-        internal static void Attack(Cmd_findOpponent.Response found)
+        // The matchup screen's attack button starts the duel, and the screen's fight start builds the
+        // duel's own mission from the found opponent and starts it.
+        internal static void Attack(PVPMatchupScreen matchup)
         {
-            bool started = false;
-            Env.play.StartDuel(null, false, () => started = true);
-            Frames.RunUntil(() => started, 100);
-            var screen = new GameObject("PVPMatchupScreen");
-            screen.SetActive(false);
-            var matchup = screen.AddComponent<PVPMatchupScreen>();
-            typeof(PVPMatchupScreen).GetField("_response", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(matchup, found);
-            typeof(PVPMatchupScreen).GetMethod("GoToPvPOpponent", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(matchup, null);
+            Menus.MenuScreensTests.Click(matchup.AttackButton);
         }
 
         // The first two missions won take a new game to level 2, past its level-up dialog; the
@@ -222,8 +224,9 @@ namespace Tests.Play
             Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelUpDialog>() != null);
         }
 
-        // At level 2 duels are searched for at that level's prices, the second search in a row
-        // dearer; each found duel is played on its own mission, with the duel's bosses, and won:
+        // At level 2 duels are searched for from the PvP screen at that level's prices, the second
+        // search in a row (the matchup screen's find button) dearer; the matchup screen's attack
+        // button plays each found duel on its own mission, with the duel's bosses, and it is won:
         // the duel's win sequence plays to its end, it pays its victory points and its result shows
         // its plates, the second duel won in a row its win streak too. A duel takes an energy bar, which an energy item gives back.
         [Fact]
@@ -231,28 +234,30 @@ namespace Tests.Play
         {
             PlayedToLevelTwo();
             PastTheLevelUp();
+            // The player has been through the support drone tutorial that the menu starts first (tests/Tutorials).
+            Rules.gameState.SupportDroneTutorialCompleted = true;
+            ((CGSOffline)Env.cgs).SaveOfflineGame();
+            Started.Program(newGame: false);
+            LoadingScreen.HideImmediately();
             long sc = Amount("sc");
-            FindOpponent();
-            Cmd_findOpponent.Response found = FindOpponent();
+            PVPMatchupScreen matchup = FindOpponent(Menus.MenuScreensTests.MenuScene(), false);
+            Frames.RunUntil(() => false, 1); // its find button takes clicks from its first frame on
+            Menus.MenuScreensTests.Click(matchup.FindNewTargetButton.GetComponentInChildren<StoreBuyButton>().gameObject);
+            Frames.RunUntil(() => Amount("sc") == sc - 60 - 80 && UnityEngine.Object.FindObjectOfType<DialogWait>() == null, 100);
             Assert.Equal(sc - 60 - 80, Amount("sc"));
-            Attack(found);
-            Assert.Equal(4, Rules.gameState.PlayerData.EnergyBars);
-            Env.play.BuyCountable(Store("store_one_energy_recharger"), "hc", 5, false);
-            Env.play.ConsumeEnergyItem(CountableItemType.one_energy_recharger);
-            Assert.Equal(5, Rules.gameState.PlayerData.EnergyBars);
-            Assert.Equal(0, Inventory.GetCountableItemCount("one_energy_recharger"));
 
             for (int won = 1; won <= 2; won++)
             {
                 if (won == 2)
                 {
                     sc = Amount("sc");
-                    Attack(FindOpponent());
+                    matchup = FindOpponent(Menus.MenuScreensTests.MenuScene(), false);
                     Assert.Equal(sc - 60, Amount("sc"));
                 }
+                Attack(matchup);
+                EndTheLoadedLevel(true);
                 Assert.True(PrototypeGame.Mission.IsPVP);
                 Assert.Equal(new[] { "sniper_boss_pvp", "assault_boss_pvp" }, PrototypeGame.Mission.pvpBossData.boss_minds);
-                EndTheLoadedLevel(true);
                 var win = MissionEndTests.Plays(typeof(PVPWinInRoomSequence));
                 ResultPVPDialog result = MissionEndTests.Ended<ResultPVPDialog>();
                 Assert.Equal(new[] { FinalSequence.CompleteStatus.Complete }, win);
@@ -260,6 +265,11 @@ namespace Tests.Play
                 Assert.Equal(2 + won, result.RewardPlatePositions.FindAll(plate => plate.childCount > 0).Count);
                 TapPastTheResult<ResultPVPDialog>();
             }
+            Assert.Equal(3, Rules.gameState.PlayerData.EnergyBars);
+            Env.play.BuyCountable(Store("store_one_energy_recharger"), "hc", 5, false);
+            Env.play.ConsumeEnergyItem(CountableItemType.one_energy_recharger);
+            Assert.Equal(4, Rules.gameState.PlayerData.EnergyBars);
+            Assert.Equal(0, Inventory.GetCountableItemCount("one_energy_recharger"));
         }
 
         // Items are worked on from the store's screens: the support drone and its drone guns are
