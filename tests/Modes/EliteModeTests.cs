@@ -25,21 +25,28 @@ namespace Tests.Modes
 
         static EliteModeTutorialState TutorialState { get { return Rules.gameState.EliteModeTutorialState; } }
 
-        // On the menu the rifle's upgrades screen shows its evolution locked until the upgrade of its
-        // tier is bought there; its evolve plate then evolves it, and the evolution's result shows.
+        // On the menu the rifle's upgrades screen, opened from its store page, shows its evolution
+        // locked until the upgrade of its tier is bought there, from its plate's buy button; its
+        // evolve plate then evolves it, and the evolution's result shows.
         [Fact]
         public void AWeaponIsEvolvedOnItsUpgradesScreen()
         {
             Menus.MenuScreensTests.StartedPastTheTutorial();
             Env.play.BuyWeapon(Store("store_weapon_rifle"), "sc", 200, false);
             ScreensManager menu = Menus.MenuScreensTests.MenuScene();
-            menu.SwitchTo<UpgradesScreen>(s => s.Init(Env.player.GetWeapon("weapon_rifle")));
-            Frames.RunUntil(() => menu.GetCurrentScreen() is UpgradesScreen && menu.IsSwitchEnabled);
-            Assert.True(menu.IsSwitchEnabled);
-            var screen = (UpgradesScreen)menu.GetCurrentScreen();
+            Click(menu.BottomBoard.StoreButton.gameObject);
+            Click(Opened<StoreCategoriesScreen>(menu).transform.Find("WeaponsPlate").gameObject);
+            var store = Opened<StoreScreen>(menu);
+            Frames.RunUntil(() => false, 1); // it selects the best weapon the player has: the rifle
+            Click(Menus.MenuJobsTests.Button(store.GetCurrentStoreScreenContent(), "UpgradeButton"));
+            var screen = Opened<UpgradesScreen>(menu);
+            Assert.Equal("weapon_rifle", screen.GetUpgradeableItemId());
             var evolve = (TierUpgradePlate)screen.currentUpgradesView.TierUpgradePlate;
             Assert.True(evolve.LockedGroup.activeSelf);
-            screen.Buy(Env.play.reference.Get<WeaponUpgradeRef>("rifle_damage_1"), Store("store_rifle_damage_1"), "sc", 100, false);
+            Frames.RunUntil(() => !screen.IsAnimating); // its plates take taps once they are in place
+            Click(screen.GetPlateForUpgradeId("rifle_damage_1").gameObject);
+            Frames.RunUntil(() => false, 1); // the buy button of the selected upgrade takes clicks from the next frame
+            Click(screen.currentUpgradesView.UpgradeInfoPlate.GetComponentInChildren<StoreBuyButton>().gameObject);
             Frames.RunUntil(() => evolve.AvailableGroup.activeSelf, 100);
             Frames.RunUntil(() => false, 1); // its buy button takes clicks from its first frame on
             Click(evolve.GetComponentInChildren<StoreBuyButton>().gameObject);

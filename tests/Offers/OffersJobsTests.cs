@@ -10,6 +10,7 @@ using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
+using static Tests.Menus.MenuScreensTests;
 
 namespace Tests.Offers
 {
@@ -19,7 +20,7 @@ namespace Tests.Offers
     {
         public void Dispose()
         {
-            Started.Stop();
+            LeaveTheMenu();
         }
 
         static PlayRules Rules { get { return Env.play.rules; } }
@@ -53,8 +54,7 @@ namespace Tests.Offers
             Play.PlayJobsTests.StartedPastTheTutorial();
             Assert.Null(Env.offers.GetActiveLimitedTimeOffer());
             WinMission("Mission_003");
-            Menus.MenuScreensTests.MenuScene();
-            Env.offers.TryShowLimitedTimeOfferPopup(); // as the landing screen does on each return
+            Menus.MenuScreensTests.MenuScene(); // its landing screen shows the offer
             var early = Assert.Single(Resources.FindObjectsOfTypeAll<EarlyUnlockDialog>(), d => d.IsVisible()); // the chapter's early unlock, put up over it
             Menus.MenuScreensTests.Click(Menus.MenuJobsTests.Button(early, "CloseButton"));
             Frames.RunUntil(() => early == null);
@@ -85,17 +85,18 @@ namespace Tests.Offers
             Assert.Null(Env.offers.GetActiveLimitedTimeOffer());
         }
 
-        // After a won contract the campaign screen offers the one-time offer that a row names for a
-        // win on that mission, not the one for a death. Its close button asks first, and the player
+        // After a won contract the campaign tab opens the map, which offers the one-time offer that a
+        // row names for a win on that mission, not the one for a death. Its close button asks first, and the player
         // answers no: the offer stays. He buys its item from the offer's plate, which closes the
-        // offer, and it is not offered again.
+        // offer, and the map opened again does not offer it again.
         [Fact]
         public void AWonContractOffersItsOneTimeOfferOnce()
         {
             Play.PlayJobsTests.StartedPastTheTutorial();
             WinMission("Mission_003");
-            Env.play.TryToShowOneTimeOffer(); // as the campaign screen does when it shows again
-            var offer = Assert.Single(Resources.FindObjectsOfTypeAll<OneTimeOfferDialogItem>());
+            ScreensManager menu = Menus.MenuScreensTests.MenuScene();
+            Click(menu.BottomBoard.CampaignButton.gameObject);
+            var offer = Menus.MenuJobsTests.Shown<OneTimeOfferDialogItem>();
             Assert.Equal(Strings.GetString("LID_MEDKIT"), offer.Name.nonLocalizedText);
             Assert.Equal("0", offer.Amount.nonLocalizedText);
 
@@ -111,7 +112,11 @@ namespace Tests.Offers
             Assert.True(offer == null);
             Assert.Equal(3, Rules.gameState.Inventory.GetCountableItemCount("medkit"));
             Assert.Equal(sc - 50, Amount("sc"));
-            Env.play.TryToShowOneTimeOffer();
+            Click(menu.BottomBoard.HomeButton.gameObject);
+            Menus.MenuScreensTests.Opened<LandingScreen>(menu);
+            Click(menu.BottomBoard.CampaignButton.gameObject);
+            Menus.MenuScreensTests.Opened<PVECampaignScreen>(menu);
+            Frames.RunUntil(() => false, 30);
             Assert.Empty(Resources.FindObjectsOfTypeAll<OneTimeOfferDialogItem>());
         }
 
@@ -286,12 +291,6 @@ namespace Tests.Offers
             Assert.Equal(new[] { "ACHIEVEMENT_DUELIST = 50%" }, reports);
         }
 
-        // A tap on a button, as the UI camera sends it.
-        static void Click(GameObject button)
-        {
-            button.SendMessage("OnClick");
-        }
-
         // The texts of the active plates of a subscription page's list.
         static IEnumerable<string> Texts<T>(IEnumerable<T> plates, Func<T, LabelLocalization> label) where T : Component
         {
@@ -300,15 +299,20 @@ namespace Tests.Offers
 
         // The bank's subscription page shows the subscription rows in two tiers, platinum (the
         // higher group) and gold, each with its benefits and its periods at their store prices.
-        // The bank opens on the menu as its top board button opens it when online; the offline store
-        // validates no product, so the page is set up as the bank does for the subscriptions that a
-        // store offers. The player taps the subscription tab and each tier's button; buying one is
+        // The top board's bank button checks the connection first: the offline game has none, and it
+        // says so. The bank opens as that check opens it when online; the offline store validates no
+        // product, so the page is set up as the bank does for the subscriptions that a store offers. The player taps the subscription tab and each tier's button; buying one is
         // refused, since billing answers unpaid, and the player has no subscription.
         [Fact]
         public void TheBanksSubscriptionPageShowsItsTiersAndABuyIsRefused()
         {
             Play.PlayJobsTests.StartedPastTheTutorial();
-            Menus.MenuScreensTests.MenuScene();
+            ScreensManager menu = Menus.MenuScreensTests.MenuScene();
+            var before = Resources.FindObjectsOfTypeAll<StandardDialog>();
+            Click(menu.TopBoard.BankButton.gameObject);
+            var offline = Assert.Single(Resources.FindObjectsOfTypeAll<StandardDialog>().Except(before));
+            Assert.Equal(Strings.GetString("LID_CHECK_YOUR_CONNECTION"), offline.Message.nonLocalizedText);
+            Click(Menus.MenuJobsTests.Button(offline, "OkGroup/ButtonOK"));
             BankDialog bank = BankDialog.Create();
             Frames.RunUntil(() => !bank.LoadPart.activeSelf, 100);
             BankSubscriptionTab page = bank.subscriptionPage;
