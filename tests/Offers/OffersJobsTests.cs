@@ -86,9 +86,9 @@ namespace Tests.Offers
         }
 
         // After a won contract the campaign tab opens the map, which offers the one-time offer that a
-        // row names for a win on that mission, not the one for a death. Its close button asks first, and the player
-        // answers no: the offer stays. He buys its item from the offer's plate, which closes the
-        // offer, and the map opened again does not offer it again.
+        // row names for a win on that mission, not the one for a death. Its close button asks first,
+        // and the player answers no: the offer stays. He buys its item from the offer's plate, which
+        // closes the offer, and the map opened again does not offer it again.
         [Fact]
         public void AWonContractOffersItsOneTimeOfferOnce()
         {
@@ -116,7 +116,7 @@ namespace Tests.Offers
             Menus.MenuScreensTests.Opened<LandingScreen>(menu);
             Click(menu.BottomBoard.CampaignButton.gameObject);
             Menus.MenuScreensTests.Opened<PVECampaignScreen>(menu);
-            Frames.RunUntil(() => false, 30);
+            Frames.RunUntil(() => false, 30); // the map's offers come up as it opens
             Assert.Empty(Resources.FindObjectsOfTypeAll<OneTimeOfferDialogItem>());
         }
 
@@ -218,6 +218,7 @@ namespace Tests.Offers
         [Fact]
         public void AWonDuelDropsTheGroupOfThePlayersBaseTier()
         {
+            NoDialogsLeft();
             Play.PlayJobsTests.StartedPastTheTutorial();
             Assert.Empty(Env.play.GetPossibleDropForDuel());
             foreach (string upgrade in new[] { "base_vault_cap_1", "base_tier_up_1" })
@@ -301,8 +302,9 @@ namespace Tests.Offers
         // higher group) and gold, each with its benefits and its periods at their store prices.
         // The top board's bank button checks the connection first: the offline game has none, and it
         // says so. The bank opens as that check opens it when online; the offline store validates no
-        // product, so the page is set up as the bank does for the subscriptions that a store offers. The player taps the subscription tab and each tier's button; buying one is
-        // refused, since billing answers unpaid, and the player has no subscription.
+        // product, so the page is set up as the bank does for the subscriptions that a store offers.
+        // The player taps the subscription tab and each tier's button; buying one is refused, since
+        // billing answers unpaid, and the player has no subscription.
         [Fact]
         public void TheBanksSubscriptionPageShowsItsTiersAndABuyIsRefused()
         {

@@ -232,6 +232,7 @@ namespace Tests.Play
         [Fact]
         public void DuelsAreFoundAtLevelTwoAndWonInARowOnTheirOwnMissions()
         {
+            Menus.MenuScreensTests.NoDialogsLeft();
             PlayedToLevelTwo();
             PastTheLevelUp();
             // The player has been through the support drone tutorial that the menu starts first (tests/Tutorials).
