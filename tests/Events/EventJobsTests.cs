@@ -43,13 +43,13 @@ namespace Tests.Events
         // The menu announces the VIP event, which counts the hard currency spent in the store: a
         // purchase for soft currency does not move it, those for hard currency move it on, and each
         // goal passed is verified back in the menu, paid with its currency and store items and shown
-        // in its dialog.
+        // in its dialog, which its claim button closes.
         [Fact]
         public void SpendingHardCurrencyInTheStoreMovesTheVIPEventAndPaysItsRewards()
         {
             PastTheVIPEventsMission();
             var announced = Dialogs<VIPEventStartedDialog>();
-            MenuScreensTests.MenuScene();
+            ScreensManager menu = MenuScreensTests.MenuScene();
             Assert.Equal("LID_VIP_EVENT_01", Dialogs(announced).Single().Name.nonLocalizedText);
             long sc = Amount("sc");
             var before = Dialogs<VIPEventRewardDialog>();
@@ -62,13 +62,25 @@ namespace Tests.Events
             Assert.Equal("25", Dialogs(before).Single().Hc.nonLocalizedText);
             Assert.Equal(sc - 50 + 100, Amount("sc"));
             Assert.Equal(1, Rules.gameState.Inventory.GetCountableItemCount("energy_small"));
+            Claim(Dialogs(before).Single(), menu);
 
             Env.play.BuyItemPack(Env.play.reference.Get<ItemPackRef>("pack_starter"), "hc", 12, false);
             Assert.Equal(42, Env.play.GetCurrentVIPEventHCSpent());
             Frames.RunUntil(() => Rules.gameState.PlayerData.PendingVIPEventRewards.Count == 0);
             Assert.Equal(sc - 50 + 100 + 500 + 200, Amount("sc"));
             Assert.Equal(3 + 3, Rules.gameState.Inventory.GetCountableItemCount("medkit"));
-            Assert.Equal(new[] { "25", "40" }, Dialogs(before).Select(d => d.Hc.nonLocalizedText).OrderBy(hc => hc));
+            Assert.Equal("40", Dialogs(before).Single().Hc.nonLocalizedText);
+            Claim(Dialogs(before).Single(), menu);
+        }
+
+        // The reward's dialog, on top, claimed by its claim button: it closes, and the last reward of
+        // its claim takes the menu to the VIP event screen.
+        static void Claim(VIPEventRewardDialog dialog, ScreensManager menu)
+        {
+            MenuScreensTests.Click(MenuJobsTests.Button(dialog, "ClaimButton"));
+            Frames.RunUntil(() => dialog == null);
+            Assert.True(dialog == null);
+            MenuScreensTests.Opened<VIPEventScreen>(menu);
         }
 
         // A goal passed away from the menu waits for it; the game started again before that, the check

@@ -27,6 +27,28 @@ namespace Tests.Menus
             return button.gameObject;
         }
 
+        // The upgrades screen of the weapon that the store's weapons page selects (the best one the
+        // player has), opened by that page's upgrade button.
+        internal static UpgradesScreen WeaponUpgradesScreen(ScreensManager menu)
+        {
+            Click(menu.BottomBoard.StoreButton.gameObject);
+            Click(Opened<StoreCategoriesScreen>(menu).transform.Find("WeaponsPlate").gameObject);
+            var store = Opened<StoreScreen>(menu);
+            Frames.RunUntil(() => false, 1); // it selects the best weapon the player has
+            Click(Button(store.GetCurrentStoreScreenContent(), "UpgradeButton"));
+            return Opened<UpgradesScreen>(menu);
+        }
+
+        // An upgrade bought on the upgrades screen: a tap on its plate, then on the buy button of the
+        // selected upgrade.
+        internal static void BuyOnTheUpgradesScreen(UpgradesScreen screen, string upgradeId)
+        {
+            Frames.RunUntil(() => !screen.IsAnimating); // its plates take taps once they are in place
+            Click(screen.GetPlateForUpgradeId(upgradeId).gameObject);
+            Frames.RunUntil(() => false, 1); // the buy button of the selected upgrade takes clicks from the next frame
+            Click(screen.currentUpgradesView.UpgradeInfoPlate.GetComponentInChildren<StoreBuyButton>().gameObject);
+        }
+
         // A player past the tutorial in the menu taps one of the bottom board's tabs: its screen opens.
         static T OpenedByTab<T>(System.Func<BottomBoard, Component> tab) where T : BaseScreen
         {

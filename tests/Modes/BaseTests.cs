@@ -9,28 +9,28 @@ using Zenmetor.ContractKiller3.Model;
 
 namespace Tests.Modes
 {
-    // The base's upgrades, bought as its upgrade screen buys them (the screen's buy button asks
-    // Env.play to try the buy; its buy hands on to the base's descriptor, then reloads the base).
+    // The base's upgrades, bought on the equipped base's upgrades screen (opened by the landing
+    // screen's base upgrade button) by taps on an upgrade's plate and its buy button.
     public class BaseTests : IDisposable
     {
         public void Dispose()
         {
-            Started.Stop();
+            Menus.MenuScreensTests.LeaveTheMenu();
         }
 
         static CurrencyRules Currencies { get { return Env.play.rules.GetCurrencyRules(); } }
 
-        static void BuyUpgrade(BaseDescriptor baseInfo, string upgradeId, long price)
+        // The equipped base's upgrades screen, opened by the landing screen's base upgrade button.
+        static UpgradesScreen BaseUpgradesScreen(ScreensManager menu)
         {
-            var upgrade = Env.play.reference.Get<BaseUpgradeRef>(upgradeId);
-            bool done = false;
-            Env.play.TryToBuy(upgrade, baseInfo.Ref as EntityRef, baseInfo.GetStoreItemForUpgrade(upgrade), "sc", price, true,
-                (item, currency, paid, conversion) => baseInfo.Buy(upgrade, item, currency, paid, conversion, () =>
-                {
-                    Env.supplyCollector.UpdateBaseDescriptor();
-                    done = true;
-                }));
-            Frames.RunUntil(() => done, 100);
+            Menus.MenuScreensTests.Click(((LandingScreen)menu.GetCurrentScreen()).BaseUpgradeButton.gameObject);
+            return Menus.MenuScreensTests.Opened<UpgradesScreen>(menu);
+        }
+
+        static void BuyUpgrade(UpgradesScreen screen, string upgradeId)
+        {
+            Menus.MenuJobsTests.BuyOnTheUpgradesScreen(screen, upgradeId);
+            Frames.RunUntil(() => Env.play.rules.IsUpgradePurchaised("base_set_01", upgradeId), 100);
         }
 
         static float CollectSupplyOfAnHour()
@@ -48,10 +48,11 @@ namespace Tests.Modes
         [Fact]
         public void TheVaultCapUpgradeRaisesTheCapTheRulesApply()
         {
-            Play.PlayJobsTests.StartedPastTheTutorial();
-            BaseDescriptor baseInfo = Env.play.GetEquippedBaseDescriptor();
+            Menus.MenuScreensTests.StartedPastTheTutorial();
+            UpgradesScreen screen = BaseUpgradesScreen(Menus.MenuScreensTests.MenuScene());
+            var baseInfo = (BaseDescriptor)screen.infoProvider;
             Assert.Equal(500, baseInfo.vault_cap);
-            BuyUpgrade(baseInfo, "base_vault_cap_1", 100);
+            BuyUpgrade(screen, "base_vault_cap_1");
             Assert.Equal(600, baseInfo.vault_cap);
             Assert.Equal(600, Env.play.GetEquippedBaseDescriptor().vault_cap);
             var row = UnityEngine.Object.FindObjectOfType<UpgradeCompletedWideDialog>().Grid.GetComponentsInChildren<LabelLocalization>();
@@ -90,26 +91,35 @@ namespace Tests.Modes
         }
 
         // The landing screen shows the base's name, its tier's. The tier-up is locked on the upgrade
-        // screen until the tier's upgrade is bought; bought then, it raises the tier (the name and
-        // the vault cap with it), and the base moves to a room set of the next group.
+        // screen until the tier's upgrade is bought; bought then by its plate's buy button, it raises
+        // the tier (the name and the vault cap with it), and the base moves to a room set of the next
+        // group.
         [Fact]
         public void TheBaseTiersUpWithItsRoomSet()
         {
             Menus.MenuScreensTests.StartedPastTheTutorial();
-            var landing = (LandingScreen)Menus.MenuScreensTests.MenuScene().GetCurrentScreen();
+            ScreensManager menu = Menus.MenuScreensTests.MenuScene();
+            var landing = (LandingScreen)menu.GetCurrentScreen();
             var inventory = Env.play.rules.gameState.Inventory;
-            BaseDescriptor baseInfo = Env.play.GetEquippedBaseDescriptor();
             Assert.Equal("Hideout", landing.BaseNameLabel.nonLocalizedText);
             Assert.Equal("room_set_01", inventory.GetBaseRoomSet());
             Assert.True(Env.play.rules.IsUpgradeLocked("base_set_01", "base_tier_up_1"));
 
             long sc = Currencies.GetCurrencyAmount("sc");
-            BuyUpgrade(baseInfo, "base_vault_cap_1", 100);
+            UpgradesScreen screen = BaseUpgradesScreen(menu);
+            var tierUp = (TierUpgradePlate)screen.currentUpgradesView.TierUpgradePlate;
+            Assert.True(tierUp.LockedGroup.activeSelf);
+            BuyUpgrade(screen, "base_vault_cap_1");
             Assert.False(Env.play.rules.IsUpgradeLocked("base_set_01", "base_tier_up_1"));
             Assert.Equal("room_set_01", inventory.GetBaseRoomSet());
-            BuyUpgrade(baseInfo, "base_tier_up_1", 300);
+            Frames.RunUntil(() => tierUp.AvailableGroup.activeSelf, 100);
+            Frames.RunUntil(() => false, 1); // its buy button takes clicks from its first frame on
+            Menus.MenuScreensTests.Click(tierUp.GetComponentInChildren<StoreBuyButton>().gameObject);
+            Frames.RunUntil(() => Env.play.rules.IsUpgradePurchaised("base_set_01", "base_tier_up_1"), 100);
             Assert.Equal(sc - 100 - 300, Currencies.GetCurrencyAmount("sc"));
-            baseInfo = Env.play.GetEquippedBaseDescriptor();
+            Menus.MenuScreensTests.Click(menu.TopBoard.BackButton);
+            Menus.MenuScreensTests.Opened<LandingScreen>(menu);
+            BaseDescriptor baseInfo = Env.play.GetEquippedBaseDescriptor();
             Assert.Equal(2, baseInfo.Tier);
             Assert.Equal(2, Env.play.rules.reference.GetBaseTier(inventory));
             Assert.Equal("Stronghold", landing.BaseNameLabel.nonLocalizedText);

@@ -34,19 +34,11 @@ namespace Tests.Modes
             Menus.MenuScreensTests.StartedPastTheTutorial();
             Env.play.BuyWeapon(Store("store_weapon_rifle"), "sc", 200, false);
             ScreensManager menu = Menus.MenuScreensTests.MenuScene();
-            Click(menu.BottomBoard.StoreButton.gameObject);
-            Click(Opened<StoreCategoriesScreen>(menu).transform.Find("WeaponsPlate").gameObject);
-            var store = Opened<StoreScreen>(menu);
-            Frames.RunUntil(() => false, 1); // it selects the best weapon the player has: the rifle
-            Click(Menus.MenuJobsTests.Button(store.GetCurrentStoreScreenContent(), "UpgradeButton"));
-            var screen = Opened<UpgradesScreen>(menu);
+            var screen = Menus.MenuJobsTests.WeaponUpgradesScreen(menu); // the rifle's
             Assert.Equal("weapon_rifle", screen.GetUpgradeableItemId());
             var evolve = (TierUpgradePlate)screen.currentUpgradesView.TierUpgradePlate;
             Assert.True(evolve.LockedGroup.activeSelf);
-            Frames.RunUntil(() => !screen.IsAnimating); // its plates take taps once they are in place
-            Click(screen.GetPlateForUpgradeId("rifle_damage_1").gameObject);
-            Frames.RunUntil(() => false, 1); // the buy button of the selected upgrade takes clicks from the next frame
-            Click(screen.currentUpgradesView.UpgradeInfoPlate.GetComponentInChildren<StoreBuyButton>().gameObject);
+            Menus.MenuJobsTests.BuyOnTheUpgradesScreen(screen, "rifle_damage_1");
             Frames.RunUntil(() => evolve.AvailableGroup.activeSelf, 100);
             Frames.RunUntil(() => false, 1); // its buy button takes clicks from its first frame on
             Click(evolve.GetComponentInChildren<StoreBuyButton>().gameObject);

@@ -6,6 +6,7 @@ using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Facebook;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Plugins.ZenmetorAnalytics;
+using static Tests.Menus.MenuScreensTests;
 
 namespace Tests.Platform
 {
@@ -14,7 +15,7 @@ namespace Tests.Platform
     {
         public void Dispose()
         {
-            Started.Stop();
+            LeaveTheMenu();
         }
 
         // Events built before the analytics sender is set up wait in a queue; the status check that
@@ -41,19 +42,21 @@ namespace Tests.Platform
         [Fact]
         public void ABoughtWeaponUpgradeIsInForceAtOnce()
         {
-            Started.Program();
+            StartedPastTheTutorial();
             var reference = Env.play.reference;
             Env.play.BuyWeapon(reference.Get<StoreItemRef>("store_weapon_rifle"), "sc", 200, false);
             Env.play.BuyWeapon(reference.Get<StoreItemRef>("store_weapon_sniper"), "sc", 300, false);
             var rifle = Env.player.GetWeapon("weapon_rifle");
             Assert.Equal(20, rifle.damage_value);
+            var screen = Tests.Menus.MenuJobsTests.WeaponUpgradesScreen(MenuScene());
+            Assert.Equal("weapon_rifle", screen.GetUpgradeableItemId());
 
-            rifle.Buy(reference.Get<WeaponUpgradeRef>("rifle_damage_1"), reference.Get<StoreItemRef>("store_rifle_damage_1"), "sc", 100, false, null);
+            Tests.Menus.MenuJobsTests.BuyOnTheUpgradesScreen(screen, "rifle_damage_1");
 
             Assert.Equal(25, Env.player.GetWeapon("weapon_rifle").damage_value);
             Assert.Equal(50, Env.player.GetWeapon("weapon_sniper").damage_value);
 
-            rifle.Buy(reference.Get<WeaponUpgradeRef>("rifle_clip_1"), reference.Get<StoreItemRef>("store_rifle_clip_1"), "sc", 100, false, null);
+            Tests.Menus.MenuJobsTests.BuyOnTheUpgradesScreen(screen, "rifle_clip_1");
             Assert.Equal(30, rifle.clip_size);
             Frames.RunUntil(() => Env.play.rules.IsUpgradePurchaised("weapon_rifle", "rifle_clip_1"), 300);
             Assert.Equal(35, rifle.clip_size);
@@ -170,7 +173,7 @@ namespace Tests.Platform
         }
 
         // A local message is kept (in the player's prefs) until a menu is up, then handed to the
-        // handler of its subject, and stays until that handler reads it.
+        // handler of its subject each time the landing screen opens, until that handler reads it.
         [Fact]
         public void ALocalMessageWaitsForTheMenuAndStaysUntilItsHandlerReadsIt()
         {
@@ -183,23 +186,20 @@ namespace Tests.Platform
             Assert.Empty(handled);
             Assert.Contains("reward_1", UnityEngine.PlayerPrefs.GetString("CK3LocalMail"));
 
-            var instance = typeof(ScreensManager).GetProperty("Instance");
-            var menu = new UnityEngine.GameObject("menu");
-            instance.SetValue(null, menu.AddComponent<ScreensManager>());
-            try
+            ScreensManager menu = MenuScene(); // its landing screen shows the local mail
+            void BackToTheLandingScreen()
             {
-                Env.localMail.ShowLocalMail();
-                Env.localMail.ShowLocalMail();
-                Assert.Equal(new[] { "reward_1", "reward_1" }, handled);
-                read();
-                Env.localMail.ShowLocalMail();
-                Assert.Equal(2, handled.Count);
+                Click(menu.BottomBoard.StoreButton.gameObject);
+                Opened<StoreCategoriesScreen>(menu);
+                Click(menu.BottomBoard.HomeButton.gameObject);
+                Opened<LandingScreen>(menu);
             }
-            finally
-            {
-                instance.SetValue(null, null);
-                UnityEngine.Object.DestroyImmediate(menu);
-            }
+            Assert.Equal(new[] { "reward_1" }, handled);
+            BackToTheLandingScreen();
+            Assert.Equal(new[] { "reward_1", "reward_1" }, handled);
+            read();
+            BackToTheLandingScreen();
+            Assert.Equal(2, handled.Count);
         }
     }
 }
