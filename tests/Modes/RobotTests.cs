@@ -22,8 +22,6 @@ namespace Tests.Modes
 
         static long Amount(string currency) { return Env.play.rules.GetCurrencyRules().GetCurrencyAmount(currency); }
 
-        static void Tap(Component button) { button.gameObject.SendMessage("OnClick"); }
-
         // The store's page of a category, opened from its plate on the store tab.
         static StoreScreen OpenStore(ScreensManager menu, string plate)
         {
@@ -91,12 +89,12 @@ namespace Tests.Modes
             RobotSelectionPlate robot = screen.GetRobotSelectionPlate((InternedString)"robot_guardian");
             Assert.Equal(RobotSlotPlate.Status.Locked, locked.status);
 
-            Tap(locked.changeButton);
-            Tap(robot.equipButton);
+            Click(locked.changeButton.gameObject);
+            Click(robot.equipButton.gameObject);
             Assert.Null(inventory.GetRobotInSlot("robot_slot_2"));
             Assert.Equal(RobotSlotPlate.Status.Locked, locked.status);
-            Tap(open.changeButton);
-            Tap(robot.equipButton);
+            Click(open.changeButton.gameObject);
+            Click(robot.equipButton.gameObject);
             Assert.Equal("robot_guardian", inventory.GetRobotInSlot("robot_slot_1"));
             Assert.Equal(RobotSlotPlate.Status.Equipped, open.status);
             Assert.Equal("100", screen.currentPower.nonLocalizedText);

@@ -7,6 +7,7 @@ using Zenmetor.ContractKiller3.Facebook;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Plugins.ZenmetorAnalytics;
 using static Tests.Menus.MenuScreensTests;
+using static Tests.Menus.MenuJobsTests;
 
 namespace Tests.Platform
 {
@@ -77,18 +78,18 @@ namespace Tests.Platform
                 var button = ((LandingScreen)Tests.Menus.MenuScreensTests.MenuScene().GetCurrentScreen()).FacebookButton.gameObject;
                 Assert.True(button.activeInHierarchy);
 
-                Tests.Menus.MenuScreensTests.Click(button);
+                Click(button);
                 var dialog = Tests.Menus.MenuJobsTests.Shown<FacebookCallToActionDialog>();
-                Tap(dialog, "ActionButton");
-                Tap(Assert.Single(UnityEngine.Resources.FindObjectsOfTypeAll<StandardDialog>()), "OkGroup/ButtonOK");
+                Click(Button(dialog, "ActionButton"));
+                Click(Button(Assert.Single(UnityEngine.Resources.FindObjectsOfTypeAll<StandardDialog>()), "OkGroup/ButtonOK"));
                 Assert.Empty(UnityEngine.Resources.FindObjectsOfTypeAll<DialogWait>());
-                Tap(dialog, "CloseButton");
+                Click(Button(dialog, "CloseButton"));
                 Frames.RunUntil(() => dialog == null);
 
-                Tests.Menus.MenuScreensTests.Click(button);
+                Click(button);
                 dialog = Tests.Menus.MenuJobsTests.Shown<FacebookCallToActionDialog>();
                 UnityEngine.Application.internetReachability = UnityEngine.NetworkReachability.ReachableViaLocalAreaNetwork;
-                try { Tap(dialog, "ActionButton"); }
+                try { Click(Button(dialog, "ActionButton")); }
                 finally { UnityEngine.Application.internetReachability = UnityEngine.NetworkReachability.NotReachable; }
                 Assert.Single(UnityEngine.Resources.FindObjectsOfTypeAll<DialogWait>());
                 Frames.RunUntil(() => dialog == null && UnityEngine.Resources.FindObjectsOfTypeAll<DialogWait>().Length == 0, 30);
@@ -104,12 +105,6 @@ namespace Tests.Platform
             {
                 Tests.Menus.MenuScreensTests.LeaveTheMenu();
             }
-        }
-
-        // A tap on the dialog's button at that path.
-        static void Tap(ModalDialogContent dialog, string path)
-        {
-            dialog.transform.Find(path).gameObject.SendMessage("OnClick");
         }
 
         // The billing stand-in answers unpaid: a purchase from the bank (Env.play.PurchaseIAP) ends on
