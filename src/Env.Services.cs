@@ -221,9 +221,11 @@ public static partial class Env
 		flags.Set(EnvFlags.PlayStateLoaded);
 		flags.Set(EnvFlags.SessionStarted);
 		// The clan rules work on the play rules; a soft restart makes new ones. On a start the clan
-		// service gets them once it runs (StartGameServices); the one a restart shut down is left be.
+		// service gets them once it runs (StartGameServices); the one a restart shut down is left be,
+		// and drops the status it read for the rules before, which the new ones are filled from anew.
 		if (flags.Has(EnvFlags.GameServicesStarted))
 		{
+			clan.Reset();
 			clan.AssignPlayRules(play.rules);
 		}
 		Debug.Log("Env: game state loaded, tutorial step " + TutorialProps.CurrentStep);

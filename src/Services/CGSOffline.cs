@@ -853,7 +853,16 @@ namespace Services
                                                         Env.play.rules.gameState, 
                                                         Env.play.reference);
 
-            SetMemberAttributes(args.name, playerData, () => { onResponse.Invoke(new Cmd_joinClan.Response { status = Cmd_joinClan.Status.NO_ERROR }); });
+            // The clan joined comes with the answer, as the server gives it for a clan that anyone can join.
+            SetMemberAttributes(args.name, playerData, () => JoinedClanState(state => onResponse.Invoke(new Cmd_joinClan.Response { status = Cmd_joinClan.Status.NO_ERROR, state = state })));
+        }
+
+        // The state of the clan the player is in now, with its members, as his clan's status reads it.
+        private void JoinedClanState(Action<ClanState> onState)
+        {
+            var action = GetClanStateWithMembersAction.Create(Env.clan.API);
+            action.Complete += _ => onState(action.clanState);
+            action.Start();
         }
 
 		public override void SendCmd_kickFromClan(Cmd_kickFromClan.Request.Parameters args, System.Action<RemoveFromClanCmdResponse> onResponse)
@@ -886,7 +895,25 @@ namespace Services
 
 		public override void SendCmd_acceptClanInviteRequest(Cmd_acceptClanInviteRequest.Request.Parameters args, Action<Cmd_acceptClanInviteRequest.Response> onResponse)
 		{
-			base.SendCmd_acceptClanInviteRequest (args, onResponse);
+			// The invite is used up, and the player joins its clan as a member.
+			Env.clan.API.DeleteJoinGroupInvite(args.requestId, (DeleteJoinGroupInviteMessage deleted) =>
+				SendCmd_joinClan(new Cmd_joinClan.Request.Parameters { name = args.clanName }, joined =>
+					onResponse.Invoke(new Cmd_acceptClanInviteRequest.Response { status = Cmd_acceptClanInviteRequest.Status.Success, state = joined.state })), 1f);
+		}
+
+		public override void SendCmd_setClanAttributes(Cmd_setClanAttributes.Request.Parameters args, Action<Cmd_setClanAttributes.Response> onResponse)
+		{
+			// Kept with the offline clan, where its next status reads them.
+			var attributes = new List<GroupAttribute> { new GroupAttribute("desc", args.description), new GroupAttribute("join_type", (int)args.joinType),
+				new GroupAttribute("min_level", args.minLevel), new GroupAttribute("min_vp", args.minVP) };
+			Env.clan.API.SetGroupAttributes(Env.clan.rules.GetClanName(), "clan", attributes,
+				(SetGroupAttributesMessage message) => { onResponse.Invoke(new Cmd_setClanAttributes.Response()); }, 1f);
+		}
+
+		public override void SendCmd_setClanMessageOfTheDay(Cmd_setClanMessageOfTheDay.Request.Parameters args, Action<Cmd_setClanMessageOfTheDay.Response> onResponse)
+		{
+			Env.clan.API.SetGroupAttributes(Env.clan.rules.GetClanName(), "clan", new List<GroupAttribute> { new GroupAttribute("ann", args.ann) },
+				(SetGroupAttributesMessage message) => { onResponse.Invoke(new Cmd_setClanMessageOfTheDay.Response()); }, 1f);
 		}
 
 				

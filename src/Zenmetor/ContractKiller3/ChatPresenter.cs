@@ -1,5 +1,7 @@
 using UnityEngine;
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Zenmetor.Localization;
 
 namespace Zenmetor.ContractKiller3 {
@@ -126,6 +128,9 @@ namespace Zenmetor.ContractKiller3 {
         }
 
         public void OnClanChanged () {
+            // The clan's message of the day may have changed with it.
+            if (IsJoinedToClanChannel())
+                OnClanChannelMessageReceived();
             _chatView.OnClanChangedNotification();
         }
 
@@ -189,8 +194,15 @@ namespace Zenmetor.ContractKiller3 {
             _clanChannel.Refresh();
         }
 
+        /// <summary>
+        /// The clan's message of the day, where its leader has set one, leads its channel's messages.
+        /// </summary>
         void OnClanChannelMessageReceived () {
-            _chatView.ClanChannelView.SetMessages(_clanChannel.GetMessages());
+            string ann = Env.clan.rules.IsInClan() ? Env.clan.rules.GetClanState().ann : null;
+            IEnumerable<IChatMessage> messages = _clanChannel.GetMessages();
+            if (!string.IsNullOrEmpty(ann))
+                messages = new IChatMessage[] { ChatMessage.CreateMessageOfTheDay(ann) }.Concat(messages);
+            _chatView.ClanChannelView.SetMessages(messages);
         }
 
         void JoinGlobalChannel () {

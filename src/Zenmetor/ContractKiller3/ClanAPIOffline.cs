@@ -23,6 +23,7 @@ namespace Zenmetor.ContractKiller3
 
 		private PlayerInfo _playerInfo;
 		private List<GroupSummary> _groups;
+		private List<ReceivedGroupInvite> _invites;
 
 		public ClanAPIOffline() {
 			// The local player is created before the groups. The generated groups never contain
@@ -31,6 +32,8 @@ namespace Zenmetor.ContractKiller3
 			// This builds 5 clans of 3 members each. The static counters keep running across
 			// instances, so a second instance gets names starting at GUILD6.
 			_groups = CreateGroups(5, 3);
+			// The first two clans have invited the player.
+			_invites = _groups.Take(2).Select(g => new ReceivedGroupInvite("invite_" + g.name, g.ownerPlayerInfo, g.name, g.type, DateTime.UtcNow)).ToList();
 		}
 
 		public PlayerInfo PlayerInfo { get { return _playerInfo; } }
@@ -257,11 +260,20 @@ namespace Zenmetor.ContractKiller3
 		}
 
 		public void GetMyReceivedGroupInvites(string groupType, GetMyReceivedGroupInvitesMessage.OnResponse deleg, float? timeoutInSeconds) {
-			throw new NotSupportedException();
+			GetMyReceivedGroupInvitesMessage message = new GetMyReceivedGroupInvitesMessage(groupType) { response = new GetMyReceivedGroupInvitesResponse {
+				status = TelbetoResponseStatus.SUCCESS, receivedGroupInvites = new List<ReceivedGroupInvite>(_invites) } };
+
+			DelayedCall.ExecuteAfterSeconds(() => { deleg(message); }, SIMULATED_DELAY);
 		}
 
 		public void GetGroupsAttributes(List<GroupDescriptor> groups, GetGroupsAttributesMessage.OnResponse deleg, float? timeoutInSeconds) {
-			throw new NotSupportedException();
+			// The groups that exist, each with a copy of its attributes.
+			GetGroupsAttributesMessage message = new GetGroupsAttributesMessage(groups) { response = new GetGroupsAttributesResponse {
+				status = TelbetoResponseStatus.SUCCESS,
+				attributes = groups.Select(d => _groups.Find(g => g.name == d.groupName)).Where(g => g != null)
+					.Select(g => new GroupAttributes(new GroupDescriptor(g.name, g.type), CloneGroup(g).attributes)).ToList() } };
+
+			DelayedCall.ExecuteAfterSeconds(() => { deleg(message); }, SIMULATED_DELAY);
 		}
 
 		public void GetGroupAttributes(string groupName, string groupType, List<string> attributeNames, GetGroupAttributesMessage.OnResponse deleg, float? timeoutInSeconds) {
@@ -269,7 +281,10 @@ namespace Zenmetor.ContractKiller3
 		}
 
 		public void DeleteJoinGroupInvite(string invitiationId, DeleteJoinGroupInviteMessage.OnResponse deleg, float? timeoutInSeconds) {
-			throw new NotSupportedException();
+			_invites.RemoveAll(i => i.invitationId == invitiationId);
+			DeleteJoinGroupInviteMessage message = new DeleteJoinGroupInviteMessage(invitiationId) { response = new DeleteJoinGroupInviteResponse { status = TelbetoResponseStatus.SUCCESS } };
+
+			DelayedCall.ExecuteAfterSeconds(() => { deleg(message); }, SIMULATED_DELAY);
 		}
 
 		private void AssertThatPlayerInGroup() {
