@@ -857,11 +857,17 @@ namespace Services
             SetMemberAttributes(args.name, playerData, () => JoinedClanState(state => onResponse.Invoke(new Cmd_joinClan.Response { status = Cmd_joinClan.Status.NO_ERROR, state = state })));
         }
 
-        // The state of the clan the player is in now, with its members, as his clan's status reads it.
+        // The state of the clan the player is in now, with its members, as his clan's status reads it
+        // (on the default base map where the clan has equipped none).
         private void JoinedClanState(Action<ClanState> onState)
         {
             var action = GetClanStateWithMembersAction.Create(Env.clan.API);
-            action.Complete += _ => onState(action.clanState);
+            action.Complete += _ =>
+            {
+                if (string.IsNullOrEmpty(action.clanState.clanInventory.GetEquippedBaseMap()))
+                    ClanMapUtils.SetDefaultField(action.clanState.clanInventory, Env.play.rules.reference);
+                onState(action.clanState);
+            };
             action.Start();
         }
 

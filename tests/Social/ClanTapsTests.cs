@@ -2,6 +2,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
 using static Tests.Menus.MenuJobsTests;
 using static Tests.Menus.MenuScreensTests;
@@ -85,6 +87,139 @@ namespace Tests.Social
             Assert.Equal(offered[0], Env.clan.rules.GetClanName());
             Frames.RunUntil(() => clans.GetComponentInChildren<ClanOverviewInClanPageContent>() != null);
             Assert.Equal(Strings.GetStringFormat("LID_CLAN_WITH_NAME", offered[0]), clans.GetComponentInChildren<ClanOverviewInClanPageContent>().ClanName.nonLocalizedText);
+        }
+
+        // A player in no clan, with the level and VP the clans ask for, opens his invites from the
+        // clans screen's invites button: the two clans that have invited him are listed. The one he
+        // opens and declines is struck from the list; the other, opened and accepted, takes him in,
+        // and the list closes.
+        [Fact]
+        public void AnInviteIsDeclinedAndAnotherAccepted()
+        {
+            StartedPastTheTutorial();
+            Env.play.rules.AddExperience(100, System.DateTime.UtcNow);
+            Env.play.rules.AddPVPWinPoints(6);
+            ScreensManager menu = MenuScene();
+            var clans = ClansTab(menu);
+            ClanOverviewNotInClanPageContent page = null;
+            Frames.RunUntil(() => (page = clans.GetComponentInChildren<ClanOverviewNotInClanPageContent>()) != null && page.FindGroupObject.activeSelf);
+            string log = Logged(() =>
+            {
+                Click(Button(page, "InvitesButton"));
+                var invites = Shown<ClanRequestsDialog>();
+                JoinClanPlate[] plates = invites.UIGrid.GetComponentsInChildren<JoinClanPlate>();
+                Assert.Equal(2, plates.Length);
+                string declined = plates[1].NameLabel.nonLocalizedText, accepted = plates[0].NameLabel.nonLocalizedText;
+
+                Click(plates[1].gameObject);
+                var overview = Shown<ClanOverviewDialog>();
+                Assert.False(overview.JoinButton.gameObject.activeSelf);
+                Click(overview.DeclineButton.gameObject);
+                Frames.RunUntil(() => overview == null);
+                Frames.RunUntil(() => invites.UIGrid.GetComponentsInChildren<JoinClanPlate>().Length == 1, 5);
+                Assert.False(Env.clan.rules.IsInClan());
+                Assert.Equal(accepted, invites.UIGrid.GetComponentInChildren<JoinClanPlate>().NameLabel.nonLocalizedText);
+
+                Click(invites.UIGrid.GetComponentInChildren<JoinClanPlate>().gameObject);
+                overview = Shown<ClanOverviewDialog>();
+                Click(overview.AcceptButton.gameObject);
+                Assert.Equal(Warning(ClanUIWarningsFlow.WARNING_TYPES.YOU_SUCCESSFULLY_JOIN_TO_CLAN), Told(true));
+                Assert.True(overview == null && invites == null);
+                Assert.Equal(accepted, Env.clan.rules.GetClanName());
+                Assert.NotEqual(declined, accepted);
+            }, () => false);
+            Assert.False(log.Contains("Exception"), log);
+        }
+
+        // A member of a clan opens the clans screen with nothing failing (its overview's war log
+        // too), and its info button opens his clan's overview, whose leave button asks first: he
+        // answers yes, leaves the clan, the overview closes and the screen shows him in no clan.
+        [Fact]
+        public void AMemberOpensTheClansScreenAndLeavesHisClanFromItsOverview()
+        {
+            StartedPastTheTutorial();
+            System.Collections.Generic.IEnumerable<Zenmetor.ContractKiller3.Model.ClanState> offered = null;
+            Env.clan.GetRandomClans(10, list => offered = list, () => { });
+            Frames.RunUntil(() => offered != null);
+            Zenmetor.ContractKiller3.Game.Server.Cmd_joinClan.Response joined = null;
+            Env.clan.JoinClan(offered.First().name, response => joined = response);
+            Frames.RunUntil(() => joined != null);
+            ScreensManager menu = MenuScene();
+            ClansScreen clans = null;
+            string log = Logged(() => clans = ClansTab(menu), () => clans != null);
+            Assert.False(log.Contains("Exception"), log);
+            var page = clans.GetComponentInChildren<ClanOverviewInClanPageContent>();
+            Assert.True(page.warLog.inClanGO.activeSelf);
+
+            log = Logged(() =>
+            {
+                Click(Button(page, "InfoButton"));
+                var overview = Shown<ClanOverviewDialog>();
+                Assert.True(overview.LeaveButton.gameObject.activeSelf);
+                Click(overview.LeaveButton.gameObject);
+                var ask = Shown<StandardDialog>();
+                Click(Button(ask, "YesNoGroup/ButtonYes"));
+                Frames.RunUntil(() => overview == null);
+                Assert.True(overview == null);
+            }, () => false);
+            Assert.False(log.Contains("Exception"), log);
+            Assert.False(Env.clan.rules.IsInClan());
+            Frames.RunUntil(() => clans.GetComponentInChildren<ClanOverviewNotInClanPageContent>() != null);
+            Assert.NotNull(clans.GetComponentInChildren<ClanOverviewNotInClanPageContent>());
+        }
+
+        // A player who has made a clan opens the clans screen as its leader: the members tab lists
+        // its members, himself among them; on the manage tab he types a new description and taps
+        // the invite-only toggle, and the submit button sends both, then the message of the day
+        // button asks for the message in its dialog, whose OK sends it. The clan holds all three,
+        // and the clan chat, opened from the chat's tongue and clan tab, leads with the message.
+        [Fact]
+        public void TheLeaderSeesTheMembersAndSetsTheClansDescriptionJoinTypeAndMessageOfTheDay()
+        {
+            StartedPastTheTutorial();
+            Cmd_createClan.Status? created = null;
+            Env.clan.CreateClan("OWLS", "THE NIGHT", string.Empty, ClanState.JoinType.AnyoneCanJoin, 2, 0, s => created = s);
+            Frames.RunUntil(() => created != null);
+            ScreensManager menu = MenuScene();
+            ChatPresenter chat = menu.GetComponentInChildren<ChatPresenter>();
+            var clans = ClansTab(menu);
+            string log = Logged(() =>
+            {
+                Click(Button(clans, "Tabs/MembersTab"));
+                ClanMembersPageContent members = null;
+                Frames.RunUntil(() => (members = clans.GetComponentInChildren<ClanMembersPageContent>()) != null);
+                ClanMemberPlate[] plates = members.UIGrid.GetComponentsInChildren<ClanMemberPlate>();
+                Assert.Equal(Env.clan.rules.GetClanMembers().Count(), plates.Length);
+                Assert.True(plates.Length > 1);
+                Assert.Contains(plates, p => p.NameLabel.nonLocalizedText == Env.clan.API.PlayerInfo.nickName);
+
+                Click(Button(clans, "Tabs/LeaderTabs/ManageTab"));
+                ClanManagePageContent manage = null;
+                Frames.RunUntil(() => (manage = clans.GetComponentInChildren<ClanManagePageContent>()) != null);
+                Frames.RunUntil(() => false, 2);
+                Assert.False(manage.SubmitButton.collider.enabled);
+                manage.ClanDescriptionInput.value = "WE FLY AT NIGHT"; // as the leader types it
+                Click(manage.InviteOnly.gameObject);
+                Click(manage.SubmitButton.gameObject);
+                Frames.RunUntil(() => Object.FindObjectOfType<DialogWait>() == null);
+
+                Click(Button(manage, "MessageOfTheDayButton"));
+                var input = Shown<CommonInputDialog>();
+                input.Input.value = "MEET AT DUSK";
+                Click(Button(input, "OkButton"));
+                Frames.RunUntil(() => Env.clan.rules.GetClanState().ann == "MEET AT DUSK");
+            }, () => false);
+            Assert.False(log.Contains("Exception"), log);
+            Assert.Equal("WE FLY AT NIGHT", Env.clan.rules.GetClanState().desc);
+            Assert.Equal(ClanState.JoinType.InviteOnly, Env.clan.rules.GetClanState().join_type);
+            Assert.Equal("MEET AT DUSK", Env.clan.rules.GetClanState().ann);
+
+            Frames.RunUntil(() => chat.IsJoinedToClanChannel());
+            Click(chat.ChatView.Tongue.gameObject);
+            Click(chat.ChatView.Panel.transform.Find("ClanTab").gameObject);
+            ChatMessagePlate first = null;
+            Frames.RunUntil(() => (first = chat.ChatView.Clan.GetComponentsInChildren<ChatMessagePlate>().FirstOrDefault()) != null);
+            Assert.Equal("MEET AT DUSK", first.Text.nonLocalizedText);
         }
     }
 }

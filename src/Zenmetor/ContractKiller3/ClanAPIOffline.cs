@@ -24,6 +24,7 @@ namespace Zenmetor.ContractKiller3
 		private PlayerInfo _playerInfo;
 		private List<GroupSummary> _groups;
 		private List<ReceivedGroupInvite> _invites;
+		private Dictionary<string, List<PlayerAttribute>> _memberAttributes = new Dictionary<string, List<PlayerAttribute>>();
 
 		public ClanAPIOffline() {
 			// The local player is created before the groups. The generated groups never contain
@@ -123,9 +124,10 @@ namespace Zenmetor.ContractKiller3
 					isOpen = isGroupOpen
 				};
 
-				// The new group gets 4 generated members, and the player is set as owner but not
-				// added to members. That makes groupSize 4.
+				// The new group gets 4 generated members beside the player, its owner. That makes
+				// groupSize 5.
 				groupSummary.members = CreateGroupMembers(4);
+				groupSummary.members.Add(_playerInfo);
 				groupSummary.ownerPlayerInfo = _playerInfo;
 				groupSummary.groupSize = groupSummary.members.Count;
 				_groups.Add(groupSummary);
@@ -218,12 +220,13 @@ namespace Zenmetor.ContractKiller3
 		public void GetPaginatedGroupMemberAttributes(string groupName, string groupType, List<string> attributeNames, int pageNumber, int pageSize, GetPaginatedGroupMemberAttributesMessage.OnResponse deleg, float? timeoutInSeconds) {
 			GroupSummary groupSummary = _groups.Find(g => g.name == groupName);
 			var attributes = new List<PlayerAndAttributes>();
-			// Each player is returned as a fresh copy with empty attributes. pageNumber and
-			// pageSize are ignored, so all members come back.
+			// Each player is returned as a fresh copy with the attributes set for him, else none.
+			// pageNumber and pageSize are ignored, so all members come back.
 			foreach (PlayerInfo playerInfo in groupSummary.members) {
+				List<PlayerAttribute> set;
 				attributes.Add(new PlayerAndAttributes {
 					playerInfo = new PlayerInfo(playerInfo.playerId, playerInfo.nickName),
-					attributes = new List<PlayerAttribute>()
+					attributes = _memberAttributes.TryGetValue(playerInfo.playerId, out set) ? new List<PlayerAttribute>(set) : new List<PlayerAttribute>()
 				});
 			}
 
@@ -235,7 +238,10 @@ namespace Zenmetor.ContractKiller3
 
 		public void SetGroupMemberAttributes(string groupName, string groupType, List<string> playerIds, List<PlayerAttribute> attributes, SetGroupMemberAttributesMessage.OnResponse deleg, float? timeoutInSeconds) {
 			AssertThatPlayerInGroup();
-			// Nothing is stored. The call only answers with SUCCESS.
+			// Kept for each player, where his clan's member list reads them.
+			foreach (string playerId in playerIds) {
+				_memberAttributes[playerId] = new List<PlayerAttribute>(attributes);
+			}
 			SetGroupMemberAttributesMessage message = new SetGroupMemberAttributesMessage(groupName, groupType, playerIds, attributes) { response = new SetGroupMemberAttributesResponse { status = TelbetoResponseStatus.SUCCESS } };
 
 			DelayedCall.ExecuteAfterSeconds(() => { deleg(message); }, SIMULATED_DELAY);
@@ -294,8 +300,8 @@ namespace Zenmetor.ContractKiller3
 		}
 
 		private bool PlayerIsInSomeGroup() {
-			// Ownership and membership are checked separately because the owner of a created group
-			// is not in its members list.
+			// Ownership and membership are checked separately: a generated group's owner is one of
+			// its members, a created group's is the player.
 			bool isOwner = GetUserOwnedGroup(PlayerInfo.playerId) != null;
 			bool isMember = GetGroupWithUser(PlayerInfo.playerId) != null;
 			return isOwner || isMember;
