@@ -1071,6 +1071,12 @@ namespace Services
 		}
 
 
+		public override void SendCmd_getClanWarBatlleLog(Cmd_getClanWarBatlleLog.Request.Parameters args, Action<Cmd_getClanWarBatlleLog.Response> onResponse)
+		{
+			// The clan war never runs offline: a clan's battle log is empty.
+			LangUtils.InvokeEvent(onResponse, new Cmd_getClanWarBatlleLog.Response { status = Cmd_getClanWarBatlleLog.Status.NO_ERROR });
+		}
+
 		public override void SendCmd_lockClanBase(Action<Cmd_lockClanBase.Response> onResponse)
 		{			
 			LangUtils.InvokeEvent(onResponse, new Cmd_lockClanBase.Response ());

@@ -225,7 +225,7 @@ namespace Tests.Events
             Assert.Single(Dialogs(before));
         }
 
-        static MailMessage SeasonFinished(string id, long rank, int daysLater)
+        internal static MailMessage SeasonFinished(string id, long rank, int daysLater)
         {
             var body = new ClanWarsSeasonFinishedBody { season = "clan_season_01", rank = rank };
             return new MailMessage(id, new PlayerInfo("uid_season", "ClanWars"), null, "ClanWarsSeasonFinished",

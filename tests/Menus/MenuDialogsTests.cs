@@ -151,7 +151,8 @@ namespace Tests.Menus
             Click(info);
             var overview = Shown<ClanOverviewDialog>();
             Frames.RunUntil(() => overview.UIGrid.GetComponentsInChildren<ClanMemberPlate>().Length > 1);
-            ClanMemberPlate[] members = overview.UIGrid.GetComponentsInChildren<ClanMemberPlate>();
+            ClanMemberPlate[] members = overview.UIGrid.GetComponentsInChildren<ClanMemberPlate>()
+                .Where(p => p.NameLabel.nonLocalizedText != Env.clan.API.PlayerInfo.nickName).ToArray(); // the others than himself
 
             Click(Button(members[0], "Plate"));
             var profile = Shown<PlayerProfileDialog>();

@@ -192,14 +192,7 @@ namespace Tests.Menus
             Frames.RunUntil(() => warning == null);
             Assert.True(Env.clan.defenderRules.IsBaseInEditMode());
 
-            Click(page.membersList.GetComponentsInChildren<ClanWarsMemberInfo>().Single(p => p.state.player_info.playerId == me).gameObject);
-            Click(cell.gameObject);
-            Assert.True(cell.defenderAssigned);
-            Click(Button(page, "EditModeButtons/EditButton"));
-            Assert.NotNull(Object.FindObjectOfType<DialogWait>());
-            Frames.RunUntil(() => Object.FindObjectOfType<DialogWait>() == null);
-            Assert.Null(Object.FindObjectOfType<DialogWait>());
-            Assert.False(Env.clan.defenderRules.IsBaseInEditMode());
+            Defends(page, cell, me);
 
             Click(menu.BottomBoard.HomeButton.gameObject);
             Opened<LandingScreen>(menu);
@@ -215,9 +208,24 @@ namespace Tests.Menus
             Gameplay.MissionEndTests.Loaded();
         }
 
+        // On the base page in its edit mode, a tap on the member's own plate and one on the field's
+        // cell put him there, and the finish button sends the setup to the offline server, whose
+        // answer takes the wait dialog down.
+        internal static void Defends(ClanBaseManagementPageContent page, CellGui cell, string me)
+        {
+            Click(page.membersList.GetComponentsInChildren<ClanWarsMemberInfo>().Single(p => p.state.player_info.playerId == me).gameObject);
+            Click(cell.gameObject);
+            Assert.True(cell.defenderAssigned);
+            Click(Button(page, "EditModeButtons/EditButton"));
+            Assert.NotNull(Object.FindObjectOfType<DialogWait>());
+            Frames.RunUntil(() => Object.FindObjectOfType<DialogWait>() == null);
+            Assert.Null(Object.FindObjectOfType<DialogWait>());
+            Assert.False(Env.clan.defenderRules.IsBaseInEditMode());
+        }
+
         // The clans tab, then the clans screen's base tab once the clan's status is in: its page,
         // with a plate for each member.
-        static ClanBaseManagementPageContent BasePage(ScreensManager menu)
+        internal static ClanBaseManagementPageContent BasePage(ScreensManager menu)
         {
             Click(menu.BottomBoard.ClansButton.gameObject);
             var clans = Opened<ClansScreen>(menu);
@@ -226,6 +234,7 @@ namespace Tests.Menus
             ClanBaseManagementPageContent page = null;
             Frames.RunUntil(() => (page = clans.GetComponentInChildren<ClanBaseManagementPageContent>()) != null);
             Frames.RunUntil(() => page.membersList.transform.childCount == Env.clan.rules.state.members.Count);
+            Frames.RunUntil(() => page.editModeButtons.activeSelf); // hidden for the frame in which they go on the overlay layer
             return page;
         }
 

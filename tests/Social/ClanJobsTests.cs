@@ -66,8 +66,9 @@ namespace Tests.Social
 
         // A player in a clan opens its overview from the clans tab's info button: it shows the
         // clan's name, its level from the clan level rows, his own leave button and, once loaded,
-        // its members (the offline server gives a new clan four); its close button closes it. The
-        // contribution page prices clan xp in each currency and refuses more than the day's limit.
+        // its members (the offline server gives a new clan four beside him); its close button closes
+        // it. The contribution page prices clan xp in each currency and refuses more than the day's
+        // limit.
         [Fact]
         public void AClanMemberSeesHisClansOverviewAndWhatAContributionTakes()
         {
@@ -88,8 +89,8 @@ namespace Tests.Social
             Assert.Equal("1", overview.ClanLevel.nonLocalizedText);
             Assert.True(overview.LeaveButton.gameObject.activeSelf);
             Assert.False(overview.JoinButton.gameObject.activeSelf);
-            Assert.Equal(4, overview.UIGrid.transform.childCount);
-            Assert.Equal("4", overview.MembersCount.nonLocalizedText);
+            Assert.Equal(5, overview.UIGrid.transform.childCount);
+            Assert.Equal("5", overview.MembersCount.nonLocalizedText);
             Assert.False(overview.Loading.activeSelf);
             Menus.MenuScreensTests.Click(Menus.MenuJobsTests.Button(overview, "CloseButton"));
             Frames.RunUntil(() => overview == null);
@@ -150,7 +151,7 @@ namespace Tests.Social
 
         // The contribution's dialog shows its success or why it was refused, and a tap on its OK
         // closes it.
-        static void Closed(string why)
+        internal static void Closed(string why)
         {
             StandardDialog dialog = null;
             Frames.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<StandardDialog>()) != null && dialog.IsVisible());

@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.ClanWars.Visual;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
@@ -51,9 +52,28 @@ namespace Tests.Social
             return told;
         }
 
-        static string Warning(ClanUIWarningsFlow.WARNING_TYPES warning, string clan = "")
+        static string Warning(ClanUIWarningsFlow.WARNING_TYPES warning)
         {
-            return ClanUIWarningsFlow.GetWarningMessage(warning, clan);
+            return ClanUIWarningsFlow.GetWarningMessage(warning, string.Empty);
+        }
+
+        // The first of the clans on offer, joined as the clan screens call Env.clan: its name.
+        static string JoinedTheFirstClanOnOffer()
+        {
+            System.Collections.Generic.IEnumerable<ClanState> offered = null;
+            Env.clan.GetRandomClans(10, list => offered = list, () => { });
+            Frames.RunUntil(() => offered != null);
+            Cmd_joinClan.Response joined = null;
+            Env.clan.JoinClan(offered.First().name, response => joined = response);
+            Frames.RunUntil(() => joined != null);
+            return offered.First().name;
+        }
+
+        // The player's taps and the frames that they take, with nothing failing on their way.
+        static void Taps(System.Action taps)
+        {
+            string log = Logged(taps, () => false);
+            Assert.False(log.Contains("Exception"), log);
         }
 
         // A player in no clan searches the clans on offer by name and opens one from its plate: with
@@ -71,19 +91,22 @@ namespace Tests.Social
             Frames.RunUntil(() => page.UIGrid.GetComponentsInChildren<JoinClanPlate>().Length > 1);
             string[] offered = page.UIGrid.GetComponentsInChildren<JoinClanPlate>().Select(p => p.NameLabel.nonLocalizedText).ToArray();
 
-            var overview = Found(clans, offered[1]);
-            Click(overview.JoinButton.gameObject);
-            Assert.Equal(Warning(ClanUIWarningsFlow.WARNING_TYPES.CANT_JOIN_BY_RESTRICTION), Told(false));
-            Assert.False(Env.clan.rules.IsInClan());
-            Click(Button(overview, "CloseButton"));
-            Frames.RunUntil(() => overview == null);
+            Taps(() =>
+            {
+                var overview = Found(clans, offered[1]);
+                Click(overview.JoinButton.gameObject);
+                Assert.Equal(Warning(ClanUIWarningsFlow.WARNING_TYPES.CANT_JOIN_BY_RESTRICTION), Told(false));
+                Assert.False(Env.clan.rules.IsInClan());
+                Click(Button(overview, "CloseButton"));
+                Frames.RunUntil(() => overview == null);
 
-            Env.play.rules.AddPVPWinPoints(6); // as won duels pay them: the clans' least VP
+                Env.play.rules.AddPVPWinPoints(6); // as won duels pay them: the clans' least VP
 
-            overview = Found(clans, offered[0]);
-            Click(overview.JoinButton.gameObject);
-            Assert.Equal(Warning(ClanUIWarningsFlow.WARNING_TYPES.YOU_SUCCESSFULLY_JOIN_TO_CLAN), Told(true));
-            Assert.True(overview == null);
+                overview = Found(clans, offered[0]);
+                Click(overview.JoinButton.gameObject);
+                Assert.Equal(Warning(ClanUIWarningsFlow.WARNING_TYPES.YOU_SUCCESSFULLY_JOIN_TO_CLAN), Told(true));
+                Assert.True(overview == null);
+            });
             Assert.Equal(offered[0], Env.clan.rules.GetClanName());
             Frames.RunUntil(() => clans.GetComponentInChildren<ClanOverviewInClanPageContent>() != null);
             Assert.Equal(Strings.GetStringFormat("LID_CLAN_WITH_NAME", offered[0]), clans.GetComponentInChildren<ClanOverviewInClanPageContent>().ClanName.nonLocalizedText);
@@ -103,7 +126,7 @@ namespace Tests.Social
             var clans = ClansTab(menu);
             ClanOverviewNotInClanPageContent page = null;
             Frames.RunUntil(() => (page = clans.GetComponentInChildren<ClanOverviewNotInClanPageContent>()) != null && page.FindGroupObject.activeSelf);
-            string log = Logged(() =>
+            Taps(() =>
             {
                 Click(Button(page, "InvitesButton"));
                 var invites = Shown<ClanRequestsDialog>();
@@ -127,8 +150,7 @@ namespace Tests.Social
                 Assert.True(overview == null && invites == null);
                 Assert.Equal(accepted, Env.clan.rules.GetClanName());
                 Assert.NotEqual(declined, accepted);
-            }, () => false);
-            Assert.False(log.Contains("Exception"), log);
+            });
         }
 
         // A member of a clan opens the clans screen with nothing failing (its overview's war log
@@ -138,20 +160,14 @@ namespace Tests.Social
         public void AMemberOpensTheClansScreenAndLeavesHisClanFromItsOverview()
         {
             StartedPastTheTutorial();
-            System.Collections.Generic.IEnumerable<Zenmetor.ContractKiller3.Model.ClanState> offered = null;
-            Env.clan.GetRandomClans(10, list => offered = list, () => { });
-            Frames.RunUntil(() => offered != null);
-            Zenmetor.ContractKiller3.Game.Server.Cmd_joinClan.Response joined = null;
-            Env.clan.JoinClan(offered.First().name, response => joined = response);
-            Frames.RunUntil(() => joined != null);
+            JoinedTheFirstClanOnOffer();
             ScreensManager menu = MenuScene();
             ClansScreen clans = null;
-            string log = Logged(() => clans = ClansTab(menu), () => clans != null);
-            Assert.False(log.Contains("Exception"), log);
+            Taps(() => clans = ClansTab(menu));
             var page = clans.GetComponentInChildren<ClanOverviewInClanPageContent>();
-            Assert.True(page.warLog.inClanGO.activeSelf);
+            Assert.True(page.warLog.inClanGO.activeSelf && page.warLog.emptyBattleLogInfo.activeSelf);
 
-            log = Logged(() =>
+            Taps(() =>
             {
                 Click(Button(page, "InfoButton"));
                 var overview = Shown<ClanOverviewDialog>();
@@ -161,8 +177,7 @@ namespace Tests.Social
                 Click(Button(ask, "YesNoGroup/ButtonYes"));
                 Frames.RunUntil(() => overview == null);
                 Assert.True(overview == null);
-            }, () => false);
-            Assert.False(log.Contains("Exception"), log);
+            });
             Assert.False(Env.clan.rules.IsInClan());
             Frames.RunUntil(() => clans.GetComponentInChildren<ClanOverviewNotInClanPageContent>() != null);
             Assert.NotNull(clans.GetComponentInChildren<ClanOverviewNotInClanPageContent>());
@@ -183,7 +198,7 @@ namespace Tests.Social
             ScreensManager menu = MenuScene();
             ChatPresenter chat = menu.GetComponentInChildren<ChatPresenter>();
             var clans = ClansTab(menu);
-            string log = Logged(() =>
+            Taps(() =>
             {
                 Click(Button(clans, "Tabs/MembersTab"));
                 ClanMembersPageContent members = null;
@@ -208,8 +223,7 @@ namespace Tests.Social
                 input.Input.value = "MEET AT DUSK";
                 Click(Button(input, "OkButton"));
                 Frames.RunUntil(() => Env.clan.rules.GetClanState().ann == "MEET AT DUSK");
-            }, () => false);
-            Assert.False(log.Contains("Exception"), log);
+            });
             Assert.Equal("WE FLY AT NIGHT", Env.clan.rules.GetClanState().desc);
             Assert.Equal(ClanState.JoinType.InviteOnly, Env.clan.rules.GetClanState().join_type);
             Assert.Equal("MEET AT DUSK", Env.clan.rules.GetClanState().ann);
@@ -220,6 +234,83 @@ namespace Tests.Social
             ChatMessagePlate first = null;
             Frames.RunUntil(() => (first = chat.ChatView.Clan.GetComponentsInChildren<ChatMessagePlate>().FirstOrDefault()) != null);
             Assert.Equal("MEET AT DUSK", first.Text.nonLocalizedText);
+        }
+
+        // A member contributes on the contribution screen, opened by the clans tab's contribution
+        // button, as much as its slider goes: his contribution's level rises, and the level-up
+        // dialog, which only its next button closes, closes by it.
+        [Fact]
+        public void AContributionsLevelUpIsClosedByItsNextButton()
+        {
+            StartedPastTheTutorial();
+            Cmd_createClan.Status? created = null;
+            Env.clan.CreateClan("OWLS", "THE NIGHT", string.Empty, ClanState.JoinType.AnyoneCanJoin, 2, 0, s => created = s);
+            Frames.RunUntil(() => created != null);
+            ScreensManager menu = MenuScene();
+            var clans = ClansTab(menu);
+            Click(Button(clans.GetComponentInChildren<ClanOverviewInClanPageContent>(), "ContributionButton"));
+            var screen = Opened<ClanContributionScreen>(menu);
+            ClanContributionLevelUp levelUp = null;
+            Taps(() =>
+            {
+                screen.GetComponentInChildren<ClanContributionCurrencyPage>().currencySlider.value = 1f; // as the player drags it
+                Click(screen.contributeButton);
+                ClanJobsTests.Closed("LID_CONTRIBUTION_SUCCESSFUL");
+                levelUp = Shown<ClanContributionLevelUp>();
+                Click(Button(levelUp, "NextButton"));
+            });
+            Assert.True(levelUp == null);
+            Assert.Empty(Resources.FindObjectsOfTypeAll<ClanContributionLevelUp>().Where(d => d.Parent != null));
+        }
+
+        // The clan war season's end, announced by mail, shows the reward of the clan's place in its
+        // dialog; its claim button takes the reward off the list of those to show and closes it, and
+        // the menu shows it no more.
+        [Fact]
+        public void ASeasonsRewardIsClaimedByItsButton()
+        {
+            StartedPastTheTutorial();
+            MenuScene();
+            GameMessenger.Get<MessageMailReceived>().Send(new[] { Events.EventJobsTests.SeasonFinished("season_mail_1", 1, 0) });
+            var reward = Shown<ClanWarsSeasonRewardDialog>();
+            Taps(() =>
+            {
+                Click(Button(reward, "ClaimButton"));
+                System.Threading.Thread.Sleep(1100); // it closes once the server operations are flushed, after a real second
+            });
+            Assert.True(reward == null);
+            Env.play.TryToShowClanWarsRewardDialog();
+            Frames.RunUntil(() => false, 30);
+            Assert.False(ClanWarsSeasonRewardDialog.IsPopupShown());
+        }
+
+        // A member sets the clan's base from the clans screen's base tab, then leaves the game and
+        // comes back (offline, the session restarts): the clans screen shows him in his clan still,
+        // and its base tab his place on the base.
+        [Fact]
+        public void AfterAResumeTheClansScreenShowsTheClanAndItsBase()
+        {
+            StartedPastTheTutorial();
+            string joined = JoinedTheFirstClanOnOffer();
+            string me = Env.clan.API.PlayerInfo.playerId;
+            ScreensManager menu = MenuScene();
+            var page = BasePage(menu);
+            Click(Button(page, "EditModeButtons/EditButton"));
+            Frames.RunUntil(() => Env.clan.defenderRules.IsBaseInEditMode());
+            Defends(page, page.GetComponentsInChildren<CellGui>().Single(), me);
+            Click(menu.BottomBoard.HomeButton.gameObject);
+            Opened<LandingScreen>(menu);
+
+            Env.OnApplicationPause(true);
+            Env.OnApplicationPause(false);
+            Frames.RunUntil(() => !Env.flags.Has(EnvFlags.GameStarted), 5);
+            Frames.RunUntil(() => Env.flags.Has(EnvFlags.GameStarted));
+            menu = MenuScene(); // the menu's scene, loaded again
+            CellGui cell = null;
+            Taps(() => cell = BasePage(menu).GetComponentsInChildren<CellGui>().Single());
+            Assert.Equal(joined, Env.clan.rules.GetClanName());
+            Assert.True(cell.defenderAssigned);
+            Assert.Equal(me, Env.clan.defenderRules.GetDefender(cell.coord));
         }
     }
 }
