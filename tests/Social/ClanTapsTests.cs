@@ -185,9 +185,10 @@ namespace Tests.Social
 
         // A player who has made a clan opens the clans screen as its leader: the members tab lists
         // its members, himself among them; on the manage tab he types a new description and taps
-        // the invite-only toggle, and the submit button sends both, then the message of the day
-        // button asks for the message in its dialog, whose OK sends it. The clan holds all three,
-        // and the clan chat, opened from the chat's tongue and clan tab, leads with the message.
+        // the invite-only toggle, and the submit button sends both; its requests button finds no
+        // request to join waiting, and the message of the day button asks for the message in its
+        // dialog, whose OK sends it. The clan holds all three, and the clan chat, opened from the
+        // chat's tongue and clan tab, leads with the message.
         [Fact]
         public void TheLeaderSeesTheMembersAndSetsTheClansDescriptionJoinTypeAndMessageOfTheDay()
         {
@@ -217,6 +218,9 @@ namespace Tests.Social
                 Click(manage.InviteOnly.gameObject);
                 Click(manage.SubmitButton.gameObject);
                 Frames.RunUntil(() => Object.FindObjectOfType<DialogWait>() == null);
+
+                Click(Button(manage, "RequestsButton")); // none offline, where a join takes the player in at once
+                Assert.Equal(Warning(ClanUIWarningsFlow.WARNING_TYPES.YOU_HAVENT_REQUESTS_TO_JOIN_THE_CLAN), Told(false));
 
                 Click(Button(manage, "MessageOfTheDayButton"));
                 var input = Shown<CommonInputDialog>();

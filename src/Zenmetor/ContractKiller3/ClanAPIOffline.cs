@@ -254,7 +254,11 @@ namespace Zenmetor.ContractKiller3
 		public void RemoveGroupMembershipModifiedCallback(zenmetor.Telbeto.Telbeto.OnGroupMembershipModifiedNotification deleg) {}
 
 		public void GetReceivedJoinGroupRequests(string groupType, GetReceivedJoinGroupRequestsMessage.OnResponse deleg, float? timeoutInSeconds) {
-			throw new NotSupportedException();
+			// A join here takes the player in at once, so no clan has requests waiting.
+			GetReceivedJoinGroupRequestsMessage message = new GetReceivedJoinGroupRequestsMessage(groupType) { response = new GetReceivedJoinGroupRequestsResponse {
+				status = TelbetoResponseStatus.SUCCESS, requests = new List<ReceivedJoinGroupRequest>() } };
+
+			DelayedCall.ExecuteAfterSeconds(() => { deleg(message); }, SIMULATED_DELAY);
 		}
 
 		public void DeleteJoinGroupRequest(string requestId, DeleteJoinGroupRequestMessage.OnResponse deleg, float? timeoutInSeconds) {
