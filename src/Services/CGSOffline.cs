@@ -901,10 +901,7 @@ namespace Services
 
 		public override void SendCmd_acceptClanInviteRequest(Cmd_acceptClanInviteRequest.Request.Parameters args, Action<Cmd_acceptClanInviteRequest.Response> onResponse)
 		{
-			// The invite is used up, and the player joins its clan as a member.
-			Env.clan.API.DeleteJoinGroupInvite(args.requestId, (DeleteJoinGroupInviteMessage deleted) =>
-				SendCmd_joinClan(new Cmd_joinClan.Request.Parameters { name = args.clanName }, joined =>
-					onResponse.Invoke(new Cmd_acceptClanInviteRequest.Response { status = Cmd_acceptClanInviteRequest.Status.Success, state = joined.state })), 1f);
+			base.SendCmd_acceptClanInviteRequest (args, onResponse);
 		}
 
 		public override void SendCmd_setClanAttributes(Cmd_setClanAttributes.Request.Parameters args, Action<Cmd_setClanAttributes.Response> onResponse)

@@ -112,47 +112,6 @@ namespace Tests.Social
             Assert.Equal(Strings.GetStringFormat("LID_CLAN_WITH_NAME", offered[0]), clans.GetComponentInChildren<ClanOverviewInClanPageContent>().ClanName.nonLocalizedText);
         }
 
-        // A player in no clan, with the level and VP the clans ask for, opens his invites from the
-        // clans screen's invites button: the two clans that have invited him are listed. The one he
-        // opens and declines is struck from the list; the other, opened and accepted, takes him in,
-        // and the list closes.
-        [Fact]
-        public void AnInviteIsDeclinedAndAnotherAccepted()
-        {
-            StartedPastTheTutorial();
-            Env.play.rules.AddExperience(100, System.DateTime.UtcNow);
-            Env.play.rules.AddPVPWinPoints(6);
-            ScreensManager menu = MenuScene();
-            var clans = ClansTab(menu);
-            ClanOverviewNotInClanPageContent page = null;
-            Frames.RunUntil(() => (page = clans.GetComponentInChildren<ClanOverviewNotInClanPageContent>()) != null && page.FindGroupObject.activeSelf);
-            Taps(() =>
-            {
-                Click(Button(page, "InvitesButton"));
-                var invites = Shown<ClanRequestsDialog>();
-                JoinClanPlate[] plates = invites.UIGrid.GetComponentsInChildren<JoinClanPlate>();
-                Assert.Equal(2, plates.Length);
-                string declined = plates[1].NameLabel.nonLocalizedText, accepted = plates[0].NameLabel.nonLocalizedText;
-
-                Click(plates[1].gameObject);
-                var overview = Shown<ClanOverviewDialog>();
-                Assert.False(overview.JoinButton.gameObject.activeSelf);
-                Click(overview.DeclineButton.gameObject);
-                Frames.RunUntil(() => overview == null);
-                Frames.RunUntil(() => invites.UIGrid.GetComponentsInChildren<JoinClanPlate>().Length == 1, 5);
-                Assert.False(Env.clan.rules.IsInClan());
-                Assert.Equal(accepted, invites.UIGrid.GetComponentInChildren<JoinClanPlate>().NameLabel.nonLocalizedText);
-
-                Click(invites.UIGrid.GetComponentInChildren<JoinClanPlate>().gameObject);
-                overview = Shown<ClanOverviewDialog>();
-                Click(overview.AcceptButton.gameObject);
-                Assert.Equal(Warning(ClanUIWarningsFlow.WARNING_TYPES.YOU_SUCCESSFULLY_JOIN_TO_CLAN), Told(true));
-                Assert.True(overview == null && invites == null);
-                Assert.Equal(accepted, Env.clan.rules.GetClanName());
-                Assert.NotEqual(declined, accepted);
-            });
-        }
-
         // A member of a clan opens the clans screen with nothing failing (its overview's war log
         // too), and its info button opens his clan's overview, whose leave button asks first: he
         // answers yes, leaves the clan, the overview closes and the screen shows him in no clan.
@@ -185,9 +144,8 @@ namespace Tests.Social
 
         // A player who has made a clan opens the clans screen as its leader: the members tab lists
         // its members, himself among them; on the manage tab he types a new description and taps
-        // the invite-only toggle, and the submit button sends both; its requests button finds no
-        // request to join waiting, and the message of the day button asks for the message in its
-        // dialog, whose OK sends it. The clan holds all three, and the clan chat, opened from the
+        // the invite-only toggle, and the submit button sends both; the message of the day button
+        // asks for the message in its dialog, whose OK sends it. The clan holds all three, and the clan chat, opened from the
         // chat's tongue and clan tab, leads with the message.
         [Fact]
         public void TheLeaderSeesTheMembersAndSetsTheClansDescriptionJoinTypeAndMessageOfTheDay()
@@ -218,9 +176,6 @@ namespace Tests.Social
                 Click(manage.InviteOnly.gameObject);
                 Click(manage.SubmitButton.gameObject);
                 Frames.RunUntil(() => Object.FindObjectOfType<DialogWait>() == null);
-
-                Click(Button(manage, "RequestsButton")); // none offline, where a join takes the player in at once
-                Assert.Equal(Warning(ClanUIWarningsFlow.WARNING_TYPES.YOU_HAVENT_REQUESTS_TO_JOIN_THE_CLAN), Told(false));
 
                 Click(Button(manage, "MessageOfTheDayButton"));
                 var input = Shown<CommonInputDialog>();

@@ -23,8 +23,6 @@ namespace Zenmetor.ContractKiller3
 
 		private PlayerInfo _playerInfo;
 		private List<GroupSummary> _groups;
-		private List<ReceivedGroupInvite> _invites;
-		private Dictionary<string, List<PlayerAttribute>> _memberAttributes = new Dictionary<string, List<PlayerAttribute>>();
 
 		public ClanAPIOffline() {
 			// The local player is created before the groups. The generated groups never contain
@@ -33,8 +31,6 @@ namespace Zenmetor.ContractKiller3
 			// This builds 5 clans of 3 members each. The static counters keep running across
 			// instances, so a second instance gets names starting at GUILD6.
 			_groups = CreateGroups(5, 3);
-			// The first two clans have invited the player.
-			_invites = _groups.Take(2).Select(g => new ReceivedGroupInvite("invite_" + g.name, g.ownerPlayerInfo, g.name, g.type, DateTime.UtcNow)).ToList();
 		}
 
 		public PlayerInfo PlayerInfo { get { return _playerInfo; } }
@@ -220,13 +216,12 @@ namespace Zenmetor.ContractKiller3
 		public void GetPaginatedGroupMemberAttributes(string groupName, string groupType, List<string> attributeNames, int pageNumber, int pageSize, GetPaginatedGroupMemberAttributesMessage.OnResponse deleg, float? timeoutInSeconds) {
 			GroupSummary groupSummary = _groups.Find(g => g.name == groupName);
 			var attributes = new List<PlayerAndAttributes>();
-			// Each player is returned as a fresh copy with the attributes set for him, else none.
-			// pageNumber and pageSize are ignored, so all members come back.
+			// Each player is returned as a fresh copy with empty attributes. pageNumber and
+			// pageSize are ignored, so all members come back.
 			foreach (PlayerInfo playerInfo in groupSummary.members) {
-				List<PlayerAttribute> set;
 				attributes.Add(new PlayerAndAttributes {
 					playerInfo = new PlayerInfo(playerInfo.playerId, playerInfo.nickName),
-					attributes = _memberAttributes.TryGetValue(playerInfo.playerId, out set) ? new List<PlayerAttribute>(set) : new List<PlayerAttribute>()
+					attributes = new List<PlayerAttribute>()
 				});
 			}
 
@@ -238,10 +233,7 @@ namespace Zenmetor.ContractKiller3
 
 		public void SetGroupMemberAttributes(string groupName, string groupType, List<string> playerIds, List<PlayerAttribute> attributes, SetGroupMemberAttributesMessage.OnResponse deleg, float? timeoutInSeconds) {
 			AssertThatPlayerInGroup();
-			// Kept for each player, where his clan's member list reads them.
-			foreach (string playerId in playerIds) {
-				_memberAttributes[playerId] = new List<PlayerAttribute>(attributes);
-			}
+			// Nothing is stored. The call only answers with SUCCESS.
 			SetGroupMemberAttributesMessage message = new SetGroupMemberAttributesMessage(groupName, groupType, playerIds, attributes) { response = new SetGroupMemberAttributesResponse { status = TelbetoResponseStatus.SUCCESS } };
 
 			DelayedCall.ExecuteAfterSeconds(() => { deleg(message); }, SIMULATED_DELAY);
@@ -254,11 +246,7 @@ namespace Zenmetor.ContractKiller3
 		public void RemoveGroupMembershipModifiedCallback(zenmetor.Telbeto.Telbeto.OnGroupMembershipModifiedNotification deleg) {}
 
 		public void GetReceivedJoinGroupRequests(string groupType, GetReceivedJoinGroupRequestsMessage.OnResponse deleg, float? timeoutInSeconds) {
-			// A join here takes the player in at once, so no clan has requests waiting.
-			GetReceivedJoinGroupRequestsMessage message = new GetReceivedJoinGroupRequestsMessage(groupType) { response = new GetReceivedJoinGroupRequestsResponse {
-				status = TelbetoResponseStatus.SUCCESS, requests = new List<ReceivedJoinGroupRequest>() } };
-
-			DelayedCall.ExecuteAfterSeconds(() => { deleg(message); }, SIMULATED_DELAY);
+			throw new NotSupportedException();
 		}
 
 		public void DeleteJoinGroupRequest(string requestId, DeleteJoinGroupRequestMessage.OnResponse deleg, float? timeoutInSeconds) {
@@ -270,20 +258,11 @@ namespace Zenmetor.ContractKiller3
 		}
 
 		public void GetMyReceivedGroupInvites(string groupType, GetMyReceivedGroupInvitesMessage.OnResponse deleg, float? timeoutInSeconds) {
-			GetMyReceivedGroupInvitesMessage message = new GetMyReceivedGroupInvitesMessage(groupType) { response = new GetMyReceivedGroupInvitesResponse {
-				status = TelbetoResponseStatus.SUCCESS, receivedGroupInvites = new List<ReceivedGroupInvite>(_invites) } };
-
-			DelayedCall.ExecuteAfterSeconds(() => { deleg(message); }, SIMULATED_DELAY);
+			throw new NotSupportedException();
 		}
 
 		public void GetGroupsAttributes(List<GroupDescriptor> groups, GetGroupsAttributesMessage.OnResponse deleg, float? timeoutInSeconds) {
-			// The groups that exist, each with a copy of its attributes.
-			GetGroupsAttributesMessage message = new GetGroupsAttributesMessage(groups) { response = new GetGroupsAttributesResponse {
-				status = TelbetoResponseStatus.SUCCESS,
-				attributes = groups.Select(d => _groups.Find(g => g.name == d.groupName)).Where(g => g != null)
-					.Select(g => new GroupAttributes(new GroupDescriptor(g.name, g.type), CloneGroup(g).attributes)).ToList() } };
-
-			DelayedCall.ExecuteAfterSeconds(() => { deleg(message); }, SIMULATED_DELAY);
+			throw new NotSupportedException();
 		}
 
 		public void GetGroupAttributes(string groupName, string groupType, List<string> attributeNames, GetGroupAttributesMessage.OnResponse deleg, float? timeoutInSeconds) {
@@ -291,10 +270,7 @@ namespace Zenmetor.ContractKiller3
 		}
 
 		public void DeleteJoinGroupInvite(string invitiationId, DeleteJoinGroupInviteMessage.OnResponse deleg, float? timeoutInSeconds) {
-			_invites.RemoveAll(i => i.invitationId == invitiationId);
-			DeleteJoinGroupInviteMessage message = new DeleteJoinGroupInviteMessage(invitiationId) { response = new DeleteJoinGroupInviteResponse { status = TelbetoResponseStatus.SUCCESS } };
-
-			DelayedCall.ExecuteAfterSeconds(() => { deleg(message); }, SIMULATED_DELAY);
+			throw new NotSupportedException();
 		}
 
 		private void AssertThatPlayerInGroup() {
