@@ -65,8 +65,9 @@ namespace Tests.Modes
             Assert.Equal(600, Currencies.GetCurrencyAmount("tc"));
         }
 
-        // The base tab's traps plate opens the traps' store, which lists the traps; a trap's page
-        // shows its banner, and a tap on the other trap's plate shows that one's.
+        // The base tab's traps plate opens the traps' store, with no exception, which lists the
+        // traps; a trap's page shows its banner and its effect (the mine's a share of the health,
+        // the slow trap's the time), and a tap on the other trap's plate shows that one's.
         [Fact]
         public void TheTrapsPlateOpensTheTrapsStore()
         {
@@ -74,20 +75,24 @@ namespace Tests.Modes
             ScreensManager menu = Menus.MenuScreensTests.MenuScene();
             Menus.MenuScreensTests.Click(menu.BottomBoard.BaseButton.gameObject);
             var categories = Menus.MenuScreensTests.Opened<BaseCategoriesScreen>(menu);
-            Menus.MenuScreensTests.Click(categories.TrapsPlate.gameObject);
+            string log = Menus.MenuScreensTests.Logged(() => Menus.MenuScreensTests.Click(categories.TrapsPlate.gameObject),
+                () => menu.GetCurrentScreen() is StoreScreen && menu.IsSwitchEnabled);
+            Assert.DoesNotContain("Exception", log);
             StoreScreen store = Menus.MenuScreensTests.Opened<StoreScreen>(menu);
-            Frames.RunUntil(() => false, 2);
             Assert.Equal("traps", StoreScreen.displaySettings.categoryId);
             TrapItemPlate[] plates = store.Grid.GetComponentsInChildren<TrapItemPlate>();
             Assert.Equal(new[] { "store_trap_mine", "store_trap_slow" }, plates.Select(p => (string)p.Item.id).OrderBy(id => id));
             var page = (StoreScreenContentTrap)store.GetCurrentStoreScreenContent();
             Assert.Equal(1, page.IconContainer.childCount);
+            Assert.Equal("store_trap_mine", (string)page.ItemRef.id);
+            Assert.Equal("10%", page.EffectValueNormal.nonLocalizedText);
 
             TrapItemPlate other = plates.Single(p => p.Item.id != page.ItemRef.id);
-            Menus.MenuScreensTests.Click(other.gameObject);
-            Frames.RunUntil(() => false, 1);
+            log = Menus.MenuScreensTests.Logged(() => Menus.MenuScreensTests.Click(other.gameObject));
+            Assert.DoesNotContain("Exception", log);
             Assert.Same(other.Item, ((StoreScreenContentTrap)store.GetCurrentStoreScreenContent()).ItemRef);
             Assert.Equal(1, page.IconContainer.childCount);
+            Assert.StartsWith("5 ", page.EffectValueNormal.nonLocalizedText);
         }
 
         // The landing screen shows the base's name, its tier's. The tier-up is locked on the upgrade
