@@ -77,7 +77,7 @@ namespace Tests.Modes
             var categories = Menus.MenuScreensTests.Opened<BaseCategoriesScreen>(menu);
             string log = Menus.MenuScreensTests.Logged(() => Menus.MenuScreensTests.Click(categories.TrapsPlate.gameObject),
                 () => menu.GetCurrentScreen() is StoreScreen && menu.IsSwitchEnabled);
-            Assert.DoesNotContain("Exception", log);
+            Assert.False(log.Contains("Exception"), log);
             StoreScreen store = Menus.MenuScreensTests.Opened<StoreScreen>(menu);
             Assert.Equal("traps", StoreScreen.displaySettings.categoryId);
             TrapItemPlate[] plates = store.Grid.GetComponentsInChildren<TrapItemPlate>();
@@ -89,7 +89,7 @@ namespace Tests.Modes
 
             TrapItemPlate other = plates.Single(p => p.Item.id != page.ItemRef.id);
             log = Menus.MenuScreensTests.Logged(() => Menus.MenuScreensTests.Click(other.gameObject));
-            Assert.DoesNotContain("Exception", log);
+            Assert.False(log.Contains("Exception"), log);
             Assert.Same(other.Item, ((StoreScreenContentTrap)store.GetCurrentStoreScreenContent()).ItemRef);
             Assert.Equal(1, page.IconContainer.childCount);
             Assert.StartsWith("5 ", page.EffectValueNormal.nonLocalizedText);

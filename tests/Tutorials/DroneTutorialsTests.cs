@@ -60,7 +60,9 @@ namespace Tests.Tutorials
         // open: the base, the Drones plate, the drone's minigun slot, the equip button of a drone
         // gun and its upgrade button; its drone weapon screen ends it, and the server's completion
         // equips a drone gun and fuses two more into it; its completion dialog's OK button closes
-        // the tutorial.
+        // the tutorial. The next mission, Mission_003, played from its briefing, loads: its
+        // gameplay starts with the drone beside the player, the drone gun in its minigun slot,
+        // and the boss's death wins it.
         [Fact]
         public void TheSupportDroneMissionGivesTheDroneAndItsTutorialRunsToItsEnd()
         {
@@ -90,6 +92,28 @@ namespace Tests.Tutorials
             Assert.Equal("drone_gun", gun.Id);
             Assert.Equal(5, gun.Xp);
             Assert.Null(Env.supportDroneTutorial);
+
+            // Off the network, as the other campaign tests are: on one, the chapter overlay's Init
+            // calls back the campaign's Refresh, which calls its Init again, without end.
+            Application.internetReachability = NetworkReachability.NotReachable;
+            Click(menu.BottomBoard.CampaignButton.gameObject);
+            var campaign = Opened<PVECampaignScreen>(menu);
+            MissionNodePlate node = null;
+            Frames.RunUntil(() => !campaign.Blocker.activeSelf && (node = campaign.GetComponentsInChildren<MissionNodePlate>().FirstOrDefault(p => p.CurrentMission?.id == "Mission_003")) != null);
+            Tap(node.gameObject, () => campaign.GetComponentInChildren<CampaignScreenSidePanelBriefing>() != null);
+            Click(campaign.GetComponentInChildren<CampaignScreenSidePanelBriefing>().transform.Find("PlayButton").gameObject);
+            Gameplay.MissionEndTests.Loaded();
+            Assert.Equal("Mission_003", PrototypeGame.Mission.Ref.id);
+            PlayerController player = GameplayController.PlayerController;
+            var drone = player.ProtagonistSupportDrone;
+            Assert.True(drone.gameObject.activeInHierarchy);
+            Assert.InRange(Vector3.Distance(player.Protagonist.transform.position, drone.transform.position), 0.5f, 2f);
+            Assert.IsType<Zenmetor.ContractKiller3.SupportDrone.SupportDroneWeapon_Minigun_Player>(drone.weapons.Single());
+            Assert.Same(drone.Model.WeaponSlots[0], drone.weapons[0].transform.parent);
+            GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
+            Gameplay.MissionEndTests.Hit(Gameplay.ObjectiveSuccessTests.Enemy("drone_boss"), 1000f);
+            Gameplay.MissionEndTests.Ended<ResultPVEDialog>();
+            Assert.True(Env.play.rules.IsMissionCompleted("Mission_003"));
         }
 
         // A player past the support drone tutorial buys the parts of the tutorial's drone weapon;
