@@ -218,12 +218,17 @@ namespace Tests.Play
             PastTheSupportDroneMissionsRewards(Play("Mission_002", true));
         }
 
-        // The support drone mission's result, claimed, shows its reward dialog, whose claim button
-        // leads on to the level-up dialog.
+        // The support drone mission's result, claimed, shows its reward dialog, which lays out two
+        // plates: the drone and its three drone guns; its claim button leads on to the level-up
+        // dialog.
         internal static void PastTheSupportDroneMissionsRewards(ResultPVEDialog result)
         {
             Menus.MenuScreensTests.Click(result.ClaimButton);
             Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<MissionRewardDialog>() != null);
+            var rewards = UnityEngine.Object.FindObjectOfType<MissionRewardDialog>().Reward;
+            Assert.True(rewards.TwoItems.activeSelf);
+            var plates = rewards.GetComponentsInChildren<EventRewardConsumableItemPlate>();
+            Assert.Equal(new[] { "LID_SUPPORT_DRONE_1 X 1", "LID_DRONE_GUN X 3" }, plates.Select(p => p.Name.nonLocalizedText + " " + p.Amount.nonLocalizedText));
             Menus.MenuScreensTests.Click(UnityEngine.Object.FindObjectOfType<MissionRewardDialog>().transform.Find("ClaimButton").gameObject);
             Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelUpDialog>() != null);
         }

@@ -197,8 +197,12 @@ namespace Zenmetor.ContractKiller3.Game.Server
 		{
 			string itemId = storeItem.item.id;
 
-			gameState.Inventory.AddSupportDroneWeapon(itemId);
-			_callbackReceiver.OnAddSupportDroneWeapon(itemId);
+			// A store item of several drone weapons (a reward's, shown as one plate) gives each.
+			for (long i = 0; i < storeItem.Get_amount(); i++)
+			{
+				gameState.Inventory.AddSupportDroneWeapon(itemId);
+				_callbackReceiver.OnAddSupportDroneWeapon(itemId);
+			}
 			
 			if(withAnalytic)			
 				Env.gameAnalytics.ECO__ITEM_DRONE_WEAPON_SOURCE(storeItem, eventSource, sourceOverride);
