@@ -7,8 +7,8 @@ namespace Zenmetor.Actor
 
 	/// <summary>
 	/// Moves the player from node to node: leaves the current cover, runs through the transitional
-	/// nodes on the way, starts the arrival at the distance its curve needs and, once arrived,
-	/// makes the end node current and tells travelFinishedEvent.
+	/// nodes on the way, sends MessagePlayerArriveToNode and starts the arrival at the distance its
+	/// curve needs and, once arrived, makes the end node current and tells travelFinishedEvent.
 	/// </summary>
 	public class PlayerTravelingBehaviour : Actor.Behaviour, ITravelingBehaviour
 	{
@@ -86,6 +86,8 @@ namespace Zenmetor.Actor
 
 			_player.rootMotion.SetXZModeTrajectory(points.ToArray(), delegate(bool reached)
 			{
+				// The player is at the node: its arrival is told before the node change finishes.
+				GameMessenger.Get<MessagePlayerArriveToNode>().Send(endNode);
 				_player.nodeArrivalBehaviour.PerformNodeArrival(endNode, crouchType, crouchSide, delegate { Arrived(endNode); });
 			});
 		}
