@@ -77,7 +77,7 @@ namespace Tests.Events
         // its claim takes the menu to the VIP event screen.
         static void Claim(VIPEventRewardDialog dialog, ScreensManager menu)
         {
-            MenuScreensTests.Click(MenuJobsTests.Button(dialog, "ClaimButton"));
+            MenuScreensTests.Click(MenuJobsTests.Button(dialog, "ButtonClaim"));
             Frames.RunUntil(() => dialog == null);
             Assert.True(dialog == null);
             MenuScreensTests.Opened<VIPEventScreen>(menu);

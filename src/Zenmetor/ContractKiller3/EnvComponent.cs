@@ -39,6 +39,7 @@ namespace Zenmetor.ContractKiller3
             {
                 _instance = this;
                 CustomAndroidUtils.Init();
+                BackKeyManager.Init();
 
                 StartCoroutine(BlockedStart());
             }
@@ -71,6 +72,7 @@ namespace Zenmetor.ContractKiller3
             // Android utility updates keep running while paused. Only Env.Update stops.
             if (CustomAndroidUtils.Instance != null)
                 CustomAndroidUtils.Instance.HandleUpdates();
+            BackKeyManager.Instance.CheckBackKey();
 
             if (_isPaused) return;
             Env.Update();
