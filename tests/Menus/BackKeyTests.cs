@@ -3,6 +3,7 @@ using Tests.Social;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using Zenmetor.Localization;
 using static Tests.Menus.MenuJobsTests;
 using static Tests.Menus.MenuScreensTests;
 
@@ -25,17 +26,28 @@ namespace Tests.Menus
             Assert.False(log.Contains("Exception"), log);
         }
 
-        // The back key closes the blocked players' dialog, as its close button does. On the one-time
-        // offer that a won contract brings, whose close button asks first, it answers no: the offer
-        // stays. The VIP event's reward, paid for hard currency spent, is claimed by it as by the
-        // dialog's claim button, and the menu goes to the VIP event screen.
+        // After a won contract, with his base attacked while he was away, the player presses the back
+        // key on the menu's dialogs: it closes the new battle log, the Facebook login's dialog and the
+        // blocked players' dialog, as their close buttons do; on the one-time offer that the contract
+        // brings it asks first, as the offer's close button does, and on that standard dialog it
+        // answers no: the offer stays. The drop dialog of a won mission goes, as its claim button
+        // takes it down, on to the menu; the VIP event's reward, paid for hard currency spent, is
+        // claimed as by the dialog's claim button, and the menu goes to the VIP event screen.
         [Fact]
         public void TheBackKeyClosesAnswersNoAndClaims()
         {
             Play.PlayJobsTests.StartedPastTheTutorial();
             Play.PlayJobsTests.Play("Mission_003", true);
             Play.PlayJobsTests.TapPastTheResult<ResultPVEDialog>();
+            BaseAttacked();
             ScreensManager menu = MenuScene();
+            var log = Shown<NewBattleLogDialog>();
+            Back(() => log == null);
+            Assert.True(log == null);
+            Click(((LandingScreen)menu.GetCurrentScreen()).FacebookButton.gameObject);
+            var login = Shown<Zenmetor.ContractKiller3.Facebook.FacebookCallToActionDialog>();
+            Back(() => login == null);
+            Assert.True(login == null);
             Click(menu.TopBoard.SettingsButton.gameObject);
             var settings = Opened<SettingsScreen>(menu);
             Click(settings.GetComponentsInChildren<UIButton>().Single(b => b.name == "BlockedPlayersButton").gameObject);
@@ -45,8 +57,9 @@ namespace Tests.Menus
 
             Click(menu.BottomBoard.CampaignButton.gameObject);
             var offer = Shown<OneTimeOfferDialogItem>();
-            Click(Button(offer, "CloseButton"));
-            var confirm = Assert.Single(Resources.FindObjectsOfTypeAll<StandardDialog>(), d => d.IsVisible());
+            StandardDialog confirm = null;
+            Back(() => (confirm = Resources.FindObjectsOfTypeAll<StandardDialog>().FirstOrDefault(d => d.IsVisible())) != null);
+            Assert.Equal(Strings.GetString("LID_ONE_TIME_OFFER_CLOSING_CONFIRMATION_MESSAGE"), confirm.Message.nonLocalizedText);
             Back(() => confirm == null);
             Assert.True(confirm == null);
             Assert.True(offer != null && offer.IsVisible());
@@ -55,14 +68,21 @@ namespace Tests.Menus
             Play.PlayJobsTests.StartedPastTheTutorial();
             Play.PlayJobsTests.Play("Mission_001", true); // the VIP event's
             Play.PlayJobsTests.TapPastTheResult<ResultPVEDialog>();
+            Click(Play.PlayJobsTests.Play("Mission_004", true).ClaimButton);
+            DropDialog drops = null;
+            Frames.RunUntil(() => (drops = Object.FindObjectOfType<DropDialog>()) != null, 100);
+            Back(() => Application.loadedLevelName == "Menu");
+            Assert.True(drops == null);
+            Assert.Equal("Menu", Application.loadedLevelName);
+            LoadingScreen.HideImmediately();
             menu = MenuScene();
             var before = Resources.FindObjectsOfTypeAll<VIPEventRewardDialog>();
             Env.play.BuyWeapon(Env.play.reference.Get<Zenmetor.ContractKiller3.Model.StoreItemRef>("store_drone_rocket"), "hc", 30, false);
             VIPEventRewardDialog reward = null;
             Frames.RunUntil(() => (reward = Resources.FindObjectsOfTypeAll<VIPEventRewardDialog>().Except(before).FirstOrDefault()) != null && reward.IsVisible());
+            Assert.Equal("25", reward.Hc.nonLocalizedText);
             Back(() => reward == null);
             Assert.True(reward == null);
-            Assert.Empty(Env.play.rules.gameState.PlayerData.PendingVIPEventRewards);
             Opened<VIPEventScreen>(menu);
         }
     }

@@ -283,6 +283,14 @@ namespace Tests.Menus
             Assert.True(dialog == null);
         }
 
+        // The offline server's mail of an attack on the player's base while he was away, not read yet.
+        internal static void BaseAttacked()
+        {
+            var inbox = (System.Collections.Generic.List<zenmetor.Telbeto.MailMessage>)typeof(Services.MailOffline)
+                .GetField("Messages", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Env.mail);
+            inbox.First(m => m.subject == "Defense").isRead = false;
+        }
+
         // A player past the tutorial whose base was attacked while he was away, and whose base has
         // made an hour's supply, comes to the landing screen: the new battle log shows, and its close
         // button closes it. The landing screen's social button opens the social screen, its skin store
@@ -292,14 +300,12 @@ namespace Tests.Menus
         public void TheLandingScreensButtonsOpenTheirScreensPastTheNewBattleLog()
         {
             StartedPastTheTutorial();
-            var inbox = (System.Collections.Generic.List<zenmetor.Telbeto.MailMessage>)typeof(Services.MailOffline)
-                .GetField("Messages", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Env.mail);
-            inbox.First(m => m.subject == "Defense").isRead = false; // the offline server's mail of the attack
+            BaseAttacked();
             Env.play.rules.gameState.PlayerData.LastTimeOfCollectSupply = System.DateTime.UtcNow.AddHours(-1);
             ScreensManager menu = MenuScene();
             var landing = (LandingScreen)menu.GetCurrentScreen();
             var log = Shown<NewBattleLogDialog>();
-            Click(Button(log, "CloseButton"));
+            Click(Button(log, "Button"));
             Frames.RunUntil(() => log == null);
             Assert.True(log == null);
 

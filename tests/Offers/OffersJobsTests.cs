@@ -101,7 +101,7 @@ namespace Tests.Offers
             Assert.Equal("0", offer.Amount.nonLocalizedText);
 
             long sc = Amount("sc");
-            Click(Menus.MenuJobsTests.Button(offer, "CloseButton"));
+            Click(Menus.MenuJobsTests.Button(offer, "ButtonExit"));
             var confirm = Assert.Single(Resources.FindObjectsOfTypeAll<StandardDialog>(), d => d.IsVisible());
             Assert.Equal(Strings.GetString("LID_ONE_TIME_OFFER_CLOSING_CONFIRMATION_MESSAGE"), confirm.Message.nonLocalizedText);
             Click(Menus.MenuJobsTests.Button(confirm, "YesNoGroup/ButtonNo"));
@@ -208,7 +208,7 @@ namespace Tests.Offers
             DropDialog drops = null;
             Frames.RunUntil(() => (drops = UnityEngine.Object.FindObjectOfType<DropDialog>()) != null, 100);
             Assert.Equal(new[] { Strings.GetString("LID_MEDKIT"), Strings.GetString("LID_ENERGY_SMALL") }, Shown(drops));
-            Play.PlayJobsTests.TapOnToTheMenu<DropDialog>("CloseButton");
+            Play.PlayJobsTests.TapOnToTheMenu<DropDialog>("ButtonClaim");
         }
 
         // A duel drops the group of the PvP drop row of the player's base tier: none at tier 1, so
@@ -248,7 +248,7 @@ namespace Tests.Offers
             DropDialog drops = null;
             Frames.RunUntil(() => (drops = UnityEngine.Object.FindObjectOfType<DropDialog>()) != null, 100);
             Assert.Equal(new[] { Strings.GetString("LID_WEAPON_SNIPER"), Strings.GetString("LID_MEDKIT") }, Shown(drops));
-            Play.PlayJobsTests.TapOnToTheMenu<DropDialog>("CloseButton");
+            Play.PlayJobsTests.TapOnToTheMenu<DropDialog>("ButtonClaim");
         }
 
         // The achievement progress that the sign-in services are handed while the action runs, as

@@ -83,7 +83,7 @@ namespace Tests.Platform
                 Click(Button(dialog, "ActionButton"));
                 Click(Button(Assert.Single(UnityEngine.Resources.FindObjectsOfTypeAll<StandardDialog>()), "OkGroup/ButtonOK"));
                 Assert.Empty(UnityEngine.Resources.FindObjectsOfTypeAll<DialogWait>());
-                Click(Button(dialog, "CloseButton"));
+                Click(Button(dialog, "CloseButton/Button"));
                 Frames.RunUntil(() => dialog == null);
 
                 Click(button);

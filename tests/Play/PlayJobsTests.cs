@@ -191,7 +191,7 @@ namespace Tests.Play
             var pvp = Menus.MenuScreensTests.Opened<PVPLandingScreen>(menu);
             Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<DialogWait>() == null);
             for (ModalDialogContent popup; (popup = UnityEngine.Object.FindObjectsOfType<ModalDialogContent>().FirstOrDefault(d => d.IsVisible() && !(d is DialogWait))) != null; Frames.RunUntil(() => popup == null))
-                Menus.MenuScreensTests.Click((popup.transform.Find("CloseButton") ?? popup.transform.Find("buttons/ContinueButton")).gameObject);
+                Menus.MenuScreensTests.Click((popup.transform.Find("CloseButton") ?? popup.transform.Find("Button") ?? popup.transform.Find("buttons/ContinueButton")).gameObject);
             Menus.MenuScreensTests.Click(pvp.transform.Find("CommonPanel/FindTargetButton").gameObject);
             if (hard)
                 Menus.MenuScreensTests.Click(Menus.MenuJobsTests.Button(Menus.MenuJobsTests.Shown<PVPIsHardDialog>(), "AttackButton"));

@@ -41,15 +41,15 @@ namespace Tests.Tutorials
         }
 
         // The menu first shows the player its dialogs (the log of the base's defences, the VIP
-        // event's start, the next region's early unlock), which their close buttons close; then
-        // the tutorial starts.
+        // event's start, the next region's early unlock), which their close buttons close (the
+        // log's is named Button); then the tutorial starts.
         static void ClosedTheMenusDialogsUntil(System.Func<bool> started)
         {
             for (int frame = 0; frame < 600 && !started(); frame++)
             {
                 var dialog = Object.FindObjectOfType<ModalDialogContent>();
                 if (dialog != null)
-                    Click(dialog.transform.Find("CloseButton").gameObject);
+                    Click((dialog.transform.Find("CloseButton") ?? dialog.transform.Find("Button")).gameObject);
                 Frames.RunUntil(() => false, 1);
             }
             Assert.True(started());

@@ -146,6 +146,7 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
+        // A path that starts with '/' starts at a root object; without it, its first name may stand at any depth.
         public static GameObject Find(string name)
         {
             foreach (GameObject go in Scene.objects.ToArray())
@@ -156,7 +157,7 @@ namespace UnityEngine
                     if (go.name == name) return go;
                     continue;
                 }
-                if (go.transform.parent != null) continue;
+                if (name.StartsWith("/") && go.transform.parent != null) continue;
                 string path = name.TrimStart('/');
                 int slash = path.IndexOf('/');
                 if (go.name != (slash < 0 ? path : path.Substring(0, slash))) continue;
