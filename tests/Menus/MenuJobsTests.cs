@@ -346,7 +346,7 @@ namespace Tests.Menus
 
         // The campaign tab opens the map, a tap on a mission's node its briefing, and its play button
         // starts the mission.
-        static MissionRef PlayedFromItsBriefing(ScreensManager menu)
+        internal static MissionRef PlayedFromItsBriefing(ScreensManager menu)
         {
             Click(menu.BottomBoard.CampaignButton.gameObject);
             var campaign = Opened<PVECampaignScreen>(menu);

@@ -70,13 +70,13 @@ namespace Zenmetor.ContractKiller3
 
         /// <summary>
         /// Shows the plate over a chapter that can't be played yet: its packs aren't downloaded,
-        /// its unlock date hasn't come, or it is a promo. onDownloaded runs once the packs are up
-        /// to date.
+        /// its unlock date hasn't come, or it is a promo. onDownloaded runs once the packs become
+        /// up to date: not for a chapter that already is.
         /// </summary>
         public void Init(ChapterRef chapter, Action onDownloaded)
         {
             _chapter = chapter;
-            _onDownloaded = onDownloaded;
+            _onDownloaded = null;
             _cachedProgress = -1;
 
             if(_chapter == null)
@@ -109,6 +109,7 @@ namespace Zenmetor.ContractKiller3
             gameObject.SetActive(_locked || _promo || !downloaded);
 
             UpdateStatus(false);
+            _onDownloaded = onDownloaded;
         }
 
         void Update()
