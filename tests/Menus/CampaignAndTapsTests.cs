@@ -34,5 +34,48 @@ namespace Tests.Menus
             Assert.Same(mission, PrototypeGame.Mission.Ref);
             Assert.False(log.Contains("Exception"), log);
         }
+
+        // The campaign map's second chapter is on promo: locked until its date, it can be bought
+        // early. Past the menu's own presentation of the promo, closed by its button, a tap on the
+        // chapter's plate shows its overlay, whose early unlock button opens the early unlock dialog;
+        // with too little hard currency its buy is refused with a dialog that OK closes, and with
+        // enough it buys the chapter's unlock, and the overlay drops its early unlock button.
+        [Fact]
+        public void APromoChapterIsBoughtEarlyFromItsOverlay()
+        {
+            StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            Click(menu.BottomBoard.CampaignButton.gameObject);
+            var campaign = Opened<PVECampaignScreen>(menu);
+            ChapterSelectionPlate plate = null;
+            Frames.RunUntil(() => (plate = campaign.GetComponentsInChildren<ChapterSelectionPlate>().FirstOrDefault(p => p.NormalChapter.id == "chapter_02")) != null);
+            var presented = Shown<EarlyUnlockDialog>();
+            Click(Button(presented, "CloseButton"));
+            Frames.RunUntil(() => presented == null);
+            string log = Logged(() => Click(plate.gameObject));
+            Assert.Equal("chapter_02", (string)campaign.SelectedChapter.id);
+            Assert.True(campaign.ChapterInfoOverlayPlate.IsActive(), log);
+            var currencies = Env.play.rules.GetCurrencyRules();
+            long hc = currencies.GetCurrencyAmount("hc");
+            currencies.ConsumeCurrency("hc", hc - 10);
+            log += Logged(() => Click(Button(campaign.ChapterInfoOverlayPlate, "EarlyUnlockButton")));
+            var early = Shown<EarlyUnlockDialog>();
+            GameObject buy = early.GetComponentInChildren<StoreBuyButton>().gameObject;
+            Click(buy);
+            var refused = Shown<StandardDialog>();
+            Assert.Equal(10, currencies.GetCurrencyAmount("hc"));
+            Click(Button(refused, "OkGroup/ButtonOK"));
+            Frames.RunUntil(() => refused == null && early.IsVisible());
+            Assert.True(early.IsVisible());
+
+            currencies.AddCurrency("hc", hc - 10);
+            log += Logged(() => Click(buy), () => early == null);
+            Assert.True(early == null, log);
+            Assert.True(Env.play.rules.gameState.Inventory.HasItem("unlock_chapter_02"));
+            Assert.Equal(hc - 20, currencies.GetCurrencyAmount("hc"));
+            Assert.False(Env.play.rules.IsPromoEarlyUnlockActive(System.DateTime.UtcNow, campaign.SelectedChapter));
+            Assert.False(campaign.ChapterInfoOverlayPlate.EarlyUnlockButton.activeSelf);
+            Assert.False(log.Contains("Exception"), log);
+        }
     }
 }
