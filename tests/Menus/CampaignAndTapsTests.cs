@@ -20,6 +20,14 @@ namespace Tests.Menus
             LeaveTheMenu();
         }
 
+        // The menu presents chapter_02's promo once, in its early unlock dialog: the player closes it.
+        static void PastThePromo()
+        {
+            var presented = Shown<EarlyUnlockDialog>();
+            Click(Button(presented, "CloseButton"));
+            Frames.RunUntil(() => presented == null);
+        }
+
         // With the device on a network, the campaign tab opens the map on its chapter, already up to
         // date, and a mission is started from its briefing: its level loads.
         [Fact]
@@ -36,8 +44,7 @@ namespace Tests.Menus
         }
 
         // The campaign map's second chapter is on promo: locked until its date, it can be bought
-        // early. Past the menu's own presentation of the promo, closed by its button, a tap on the
-        // chapter's plate shows its overlay, whose early unlock button opens the early unlock dialog;
+        // early. Past the menu's presentation of the promo, a tap on the chapter's plate shows its overlay, whose early unlock button opens the early unlock dialog;
         // with too little hard currency its buy is refused with a dialog that OK closes, and with
         // enough it buys the chapter's unlock, and the overlay drops its early unlock button.
         [Fact]
@@ -45,13 +52,11 @@ namespace Tests.Menus
         {
             StartedPastTheTutorial();
             ScreensManager menu = MenuScene();
+            PastThePromo();
             Click(menu.BottomBoard.CampaignButton.gameObject);
             var campaign = Opened<PVECampaignScreen>(menu);
             ChapterSelectionPlate plate = null;
             Frames.RunUntil(() => (plate = campaign.GetComponentsInChildren<ChapterSelectionPlate>().FirstOrDefault(p => p.NormalChapter.id == "chapter_02")) != null);
-            var presented = Shown<EarlyUnlockDialog>();
-            Click(Button(presented, "CloseButton"));
-            Frames.RunUntil(() => presented == null);
             string log = Logged(() => Click(plate.gameObject));
             Assert.Equal("chapter_02", (string)campaign.SelectedChapter.id);
             Assert.True(campaign.ChapterInfoOverlayPlate.IsActive(), log);
@@ -75,6 +80,48 @@ namespace Tests.Menus
             Assert.Equal(hc - 20, currencies.GetCurrencyAmount("hc"));
             Assert.False(Env.play.rules.IsPromoEarlyUnlockActive(System.DateTime.UtcNow, campaign.SelectedChapter));
             Assert.False(campaign.ChapterInfoOverlayPlate.EarlyUnlockButton.activeSelf);
+            Assert.False(log.Contains("Exception"), log);
+        }
+
+        // The landing screen's traps information button opens the traps' information dialog, its
+        // scroll view at its top; its close button closes it.
+        [Fact]
+        public void TheTrapsInformationOpensFromTheLandingScreenAndClosesByItsButton()
+        {
+            StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            var landing = (LandingScreen)menu.GetCurrentScreen();
+            TrapsInformationDialog dialog = null;
+            PastThePromo();
+            string log = Logged(() => { Click(Button(landing, "TrapsInfoButton")); dialog = Shown<TrapsInformationDialog>(); });
+            Assert.True(dialog.ScrollView.gameObject.activeInHierarchy, log);
+            log += Logged(() => Click(Button(dialog, "CloseButton")), () => dialog == null);
+            Assert.True(dialog == null);
+            Assert.False(log.Contains("Exception"), log);
+        }
+
+        // While the support drone tutorial, which follows the support drone mission won, leads the
+        // player to the base, the landing screen's base upgrade is locked: back on the landing
+        // screen from the base, a tap on the lock plays its animation and no screen opens.
+        [Fact]
+        public void TheLockedBaseUpgradeButtonPlaysItsAnimation()
+        {
+            NoDialogsLeft();
+            Play.PlayJobsTests.PlayedToLevelTwo();
+            Play.PlayJobsTests.PastTheLevelUp();
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            ScreensManager menu = MenuScene();
+            Tutorials.DroneTutorialsTests.ClosedTheMenusDialogsUntil(() => TutorialProps.SupportDroneTutorialInProgress);
+            Click(menu.BottomBoard.BaseButton.gameObject);
+            Opened<BaseCategoriesScreen>(menu);
+            Click(menu.BottomBoard.HomeButton.gameObject);
+            var landing = Opened<LandingScreen>(menu);
+            var animation = landing.BaseUpgradeUnavailableAnimation;
+            Assert.False(animation.IsPlaying());
+
+            string log = Logged(() => Click(Button(landing, "BaseUpgradeUnavailable")), () => animation.IsPlaying());
+            Assert.True(animation.IsPlaying(), log);
+            Assert.IsType<LandingScreen>(menu.GetCurrentScreen());
             Assert.False(log.Contains("Exception"), log);
         }
     }

@@ -43,7 +43,7 @@ namespace Tests.Tutorials
         // The menu first shows the player its dialogs (the log of the base's defences, the VIP
         // event's start, the next region's early unlock), which their close buttons close; then
         // the tutorial starts.
-        static void ClosedTheMenusDialogsUntil(System.Func<bool> started)
+        internal static void ClosedTheMenusDialogsUntil(System.Func<bool> started)
         {
             for (int frame = 0; frame < 600 && !started(); frame++)
             {
