@@ -10,8 +10,8 @@ using static Tests.Menus.MenuJobsTests;
 namespace Tests.Menus
 {
     // The campaign map on a network and the taps that reach their handlers through their prefabs:
-    // the chapter overlay's early unlock, leaderboard rows, the landing screen's traps information and
-    // the base upgrade's lock.
+    // the chapter overlay's early unlock, the landing screen's traps information and the base
+    // upgrade's lock.
     public class CampaignAndTapsTests : System.IDisposable
     {
         public void Dispose()
@@ -44,9 +44,10 @@ namespace Tests.Menus
         }
 
         // The campaign map's second chapter is on promo: locked until its date, it can be bought
-        // early. Past the menu's presentation of the promo, a tap on the chapter's plate shows its overlay, whose early unlock button opens the early unlock dialog;
-        // with too little hard currency its buy is refused with a dialog that OK closes, and with
-        // enough it buys the chapter's unlock, and the overlay drops its early unlock button.
+        // early. Past the menu's presentation of the promo, a tap on the chapter's plate shows its
+        // overlay, whose early unlock button opens the early unlock dialog; with too little hard
+        // currency its buy is refused with a dialog that OK closes, and with enough it buys the
+        // chapter's unlock, and the overlay drops its early unlock button.
         [Fact]
         public void APromoChapterIsBoughtEarlyFromItsOverlay()
         {
