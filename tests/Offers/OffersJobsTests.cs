@@ -80,7 +80,7 @@ namespace Tests.Offers
             Frames.RunUntil(() => dialog == null, 100);
             Assert.True(dialog == null);
             Click(Assert.Single(Resources.FindObjectsOfTypeAll<StoryDialog>()).transform.Find("ButtonContinue").gameObject);
-            Assert.True(Rules.gameState.Inventory.HasWeapon("weapon_rifle"));
+            Assert.True(Rules.gameState.Inventory.HasWeapon("weapon_sniper"));
             Assert.Equal(hc - 20, Amount("hc"));
             Assert.Null(Env.offers.GetActiveLimitedTimeOffer());
         }
@@ -133,33 +133,34 @@ namespace Tests.Offers
             ScreensManager menu = Menus.MenuScreensTests.MenuScene();
             Click(menu.BottomBoard.CampaignButton.gameObject);
             var offer = Menus.MenuJobsTests.Shown<OneTimeOfferDialogItem>();
-            Assert.Equal(Strings.GetString("LID_WEAPON_RIFLE"), offer.Name.nonLocalizedText);
+            Assert.Equal(Strings.GetString("LID_WEAPON_CARBINE"), offer.Name.nonLocalizedText);
             Assert.True(offer.Weapon.activeSelf);
-            Assert.Equal("30", offer.Power.nonLocalizedText);
+            Assert.Equal("40", offer.Power.nonLocalizedText);
 
             var currencies = Rules.GetCurrencyRules();
             long sc = Amount("sc");
-            currencies.ConsumeCurrency("sc", sc - 199); // the rifle costs 200
+            currencies.ConsumeCurrency("sc", sc - 399); // the carbine costs 400
             Frames.RunUntil(() => false, 1); // the plate's buy button takes clicks from its first frame on
             Click(BuyButton(offer.Plate).gameObject);
             var refused = Menus.MenuJobsTests.Shown<CurrencyConversionDialog>();
             Click(refused.transform.Find("CloseButton").gameObject);
             Frames.RunUntil(() => refused == null);
-            Assert.False(Rules.gameState.Inventory.HasWeapon("weapon_rifle"));
-            Assert.Equal(199, Amount("sc"));
+            Assert.False(Rules.gameState.Inventory.HasWeapon("weapon_carbine"));
+            Assert.Equal(399, Amount("sc"));
 
             currencies.AddCurrency("sc", 1);
             Click(BuyButton(offer.Plate).gameObject);
             Frames.RunUntil(() => offer == null, 100);
             Assert.True(offer == null);
-            Assert.True(Rules.gameState.Inventory.HasWeapon("weapon_rifle"));
+            Assert.True(Rules.gameState.Inventory.HasWeapon("weapon_carbine"));
             Assert.Equal(0, Amount("sc"));
-            Assert.Contains("weapon_rifle", Rules.gameState.Inventory.GetEquippedWeaponIds());
+            Assert.Contains("weapon_carbine", Rules.gameState.Inventory.GetEquippedWeaponIds());
         }
 
         // The store shows an item pack while it holds a weapon the player lacks, and sends the
         // weapon's page to it; bought from the store (not with too little money), the pack gives
-        // each of its items, and then the store hides it.
+        // each of its items, and then the store hides it, and the other pack, which holds the same
+        // weapon.
         [Fact]
         public void AnItemPackIsShownWhileItHoldsAWeaponThePlayerLacks()
         {
@@ -170,6 +171,7 @@ namespace Tests.Offers
             string text;
             Action redirect;
             Assert.Contains(pack, Env.play.GetStoreItemsInStore(deals));
+            Assert.Contains(Ref<ItemPackRef>("pack_arsenal"), Env.play.GetStoreItemsInStore(deals));
             Assert.True(StoreScreenContent.GetRedirectInfo(sniper, out text, out redirect));
             Assert.Equal(Strings.GetString("LID_GO_TO_SPECIAL"), text);
             Assert.Equal(pack, Env.play.GetItemPackWithContent(sniper));
@@ -186,7 +188,7 @@ namespace Tests.Offers
             Assert.Equal(sc + 500, Amount("sc"));
             Assert.Equal(hc - 12, Amount("hc"));
             Assert.DoesNotContain(pack, Env.play.GetStoreItemsInStore(deals));
-            Assert.Contains(Ref<ItemPackRef>("pack_arsenal"), Env.play.GetStoreItemsInStore(deals));
+            Assert.DoesNotContain(Ref<ItemPackRef>("pack_arsenal"), Env.play.GetStoreItemsInStore(deals));
             Assert.False(StoreScreenContent.GetRedirectInfo(sniper, out text, out redirect));
         }
 
