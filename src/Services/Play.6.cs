@@ -546,6 +546,7 @@ namespace Services
 			{
 				DialogWait.HideModal();
 				LangUtils.InvokeEvent(onSucceededAction);
+				GameMessenger.Get<MessageIAPOperationFinished>().Send(iapRef.Get_product_id(), MessageIAPOperationFinished.State.COMPLETE);
 			};
 
 			// The wait modal is shown again while validation runs. Each known command type hides
@@ -588,18 +589,21 @@ namespace Services
 			{ 
 				DialogWait.HideModal();
 				OnPurchaiseCanceled(itemName, fromVgp, analyticsContext, onEndPurchaseAction);
+				GameMessenger.Get<MessageIAPOperationFinished>().Send(iapRef.Get_product_id(), MessageIAPOperationFinished.State.CANCELED);
 			};
 
 			purchase.OnDeniedByParentalControl = () =>
 			{ 
 				DialogWait.HideModal();
 				OnPurchaiseDeniedByParentalControl(itemName, fromVgp, analyticsContext, onEndPurchaseAction);
+				GameMessenger.Get<MessageIAPOperationFinished>().Send(iapRef.Get_product_id(), MessageIAPOperationFinished.State.FAILED);
 			};
 			
 			purchase.OnTransactionFailed = (errCode) =>
 			{ 
 				DialogWait.HideModal();
 				OnPurchaiseTransactionFailed(errCode, itemName, fromVgp, analyticsContext, onEndPurchaseAction);
+				GameMessenger.Get<MessageIAPOperationFinished>().Send(iapRef.Get_product_id(), MessageIAPOperationFinished.State.FAILED);
 			};
 
 			Env.netflow.ExecuteOperation(purchase);
