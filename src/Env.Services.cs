@@ -5,6 +5,7 @@ using UnityEngine;
 using Zenmetor.Plugins.AInAppPurchase;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.AOps;
 
 /// <summary>
 /// The services and the startup sequence: the startup operations (TelbeToInit, DCPUpdate) run on
@@ -131,11 +132,12 @@ public static partial class Env
 	}
 
 	/// <summary>
-	/// A changed override is applied to the loaded reference entities.
+	/// A changed override is applied to the loaded reference entities, and the screens are told
+	/// once it is.
 	/// </summary>
 	public static void OnOverrideChanged()
 	{
-		play.RefreshAllReferences();
+		play.RefreshAllReferences().Do(_ => GameMessenger.Get<MessageOverrideChanged>().Send());
 	}
 
 	public static void CheckCurrency()

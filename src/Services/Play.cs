@@ -543,6 +543,11 @@ namespace Services
 			Env.clan.ProcessPlayerVPChanged(addedVP);
 		}
 		
+		public void OnAddTrap(string itemId)
+		{
+			GameMessenger.Get<MessageTrapAdded>().Send(itemId);
+		}
+
 		public void OnAddBodySkin(string itemId)
 		{
 			GameMessenger.Get<MessageBodySkinAdded>().Send(itemId);

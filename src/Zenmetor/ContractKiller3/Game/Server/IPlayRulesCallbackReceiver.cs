@@ -11,6 +11,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 		void OnAddCountable(string itemId);
 		void OnAddWeapon(string itemId);
 		void OnAddBodySkin(string itemId);
+		void OnAddTrap(string itemId);
 		void OnSetSupportDrone(string itemId);
 		void OnAddSupportDroneWeapon(string itemId);
 		void OnEquipItem(string itemId);

@@ -515,6 +515,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 				AddTrapLevel(trapRef);
 			}
 			gameState.Inventory.AddTrap(trapRef, count);
+			_callbackReceiver.OnAddTrap((string)trapRef.id);
 		}
 
 		public void RemoveTrap(TrapRef trapRef, int count)
