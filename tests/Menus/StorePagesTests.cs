@@ -1,0 +1,150 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Tests.Social;
+using UnityEngine;
+using Xunit;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Model;
+using static Tests.Menus.MenuScreensTests;
+
+namespace Tests.Menus
+{
+    // The store's pages as the player taps through them: the mystery box between its spin and its
+    // claim, every plate's page, and the open store told of a price override and of a trap won.
+    public class StorePagesTests : IDisposable
+    {
+        public void Dispose()
+        {
+            LeaveTheMenu();
+        }
+
+        static long Amount(string currency) { return Env.play.rules.GetCurrencyRules().GetCurrencyAmount(currency); }
+
+        // The store's page of a category, opened from its plate on the store tab.
+        static StoreScreen OpenStore(ScreensManager menu, string plate)
+        {
+            Click(menu.BottomBoard.StoreButton.gameObject);
+            Click(Opened<StoreCategoriesScreen>(menu).transform.Find(plate).gameObject);
+            StoreScreen store = Opened<StoreScreen>(menu);
+            Frames.RunUntil(() => false, 2); // it selects its first plate
+            return store;
+        }
+
+        // The player taps the plate and its page comes up.
+        static StoreScreenContentAbstract Page(StoreScreen store, BaseItemPlate plate)
+        {
+            Click(plate.gameObject);
+            Frames.RunUntil(() => false, 1); // its page's buttons take clicks from the next frame
+            return store.GetCurrentStoreScreenContent();
+        }
+
+        // The robot box spun once shows only its claim button: its buy button, with its currency
+        // icon, is gone, so a tap on it spins nothing more while the player still holds a robotoken.
+        // The claim gives the box's two robots and brings the buy button back.
+        [Fact]
+        public void AMysteryBoxSpunShowsOnlyItsClaimButtonUntilItsDropsAreClaimed()
+        {
+            StartedPastTheTutorial();
+            Env.play.rules.GetCurrencyRules().AddCurrency("robotokens", 2);
+            ScreensManager menu = MenuScene();
+            StoreScreen deals = OpenStore(menu, "DealsPlate");
+            var box = (StoreScreenContentMysteryBox)Page(deals, deals.GetComponentsInChildren<MysteryBoxItemPlate>().Single(p => p.Item.id == "box_robots"));
+            GameObject buy = box.StoreBuyButtonNormal.gameObject;
+            Assert.True(buy.activeInHierarchy);
+            Assert.False(box.ClaimButton.activeSelf);
+
+            Click(buy);
+            Frames.RunUntil(() => box.ClaimButton.activeSelf, 100);
+            Assert.True(box.ClaimButton.activeSelf);
+            Assert.False(buy.activeInHierarchy);
+            Assert.True(box.StoreBuyButtonNormal.icon.gameObject.activeSelf);
+            Click(buy);
+            Frames.RunUntil(() => false, 30);
+            Assert.Equal(1, Amount("robotokens"));
+            Assert.False(buy.activeInHierarchy);
+
+            Click(box.ClaimButton);
+            Assert.Equal(2, Env.play.rules.gameState.Inventory.GetRobotCount("robot_guardian"));
+            Assert.False(box.ClaimButton.activeSelf);
+            Assert.True(buy.activeInHierarchy);
+        }
+
+        // A player who holds the support drone and its guns, as Mission_002's reward gives them,
+        // taps every plate of the store's weapons and deals: each opens its own page.
+        [Fact]
+        public void EveryStorePlateOpensItsPage()
+        {
+            StartedPastTheTutorial();
+            var reference = Env.play.reference;
+            Env.play.rules.GiveReward(Env.play.rules.GetRewardsForMission(reference.Get<MissionRef>("Mission_002"), true), DateTime.UtcNow, EventSource.Game);
+            ScreensManager menu = MenuScene();
+            foreach (string category in new[] { "WeaponsPlate", "DealsPlate" })
+            {
+                StoreScreen store = OpenStore(menu, category);
+                var tapped = new System.Collections.Generic.HashSet<string>();
+                foreach (float at in new[] { 0f, 0.5f, 1f }) // the player scrolls the list
+                {
+                    store.ScrollBar.value = at;
+                    Frames.RunUntil(() => false, 2);
+                    foreach (BaseItemPlate plate in store.Grid.GetComponentsInChildren<BaseItemPlate>().Where(p => tapped.Add(p.Item.id)))
+                        Assert.True(Page(store, plate) != null, plate.Item.id + " opens no page");
+                }
+                Assert.True(tapped.Count > 3);
+                Click(menu.BottomBoard.HomeButton.gameObject);
+                Opened<LandingScreen>(menu);
+            }
+        }
+
+        // The store is open on the sniper's page when a price override (handed by the content
+        // server) starts: the page's buy button shows the old and the new price without a reopen.
+        [Fact]
+        public void AnOpenStoreShowsTheNewPriceWhenAnOverrideStarts()
+        {
+            StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            StoreScreen store = StoreScreenTests.WeaponPage(menu, "store_weapon_sniper");
+            StoreBuyButton buy = store.GetCurrentStoreScreenContent().GetComponentInChildren<StoreBuyButton>();
+            Assert.Equal("300", buy.CurrencyAmountLabel.nonLocalizedText);
+
+            DateTime start = DateTime.UtcNow.AddSeconds(1);
+            string patch = "<?xml version=\"1.0\" encoding=\"utf-8\"?><reference_override><override><timings><timing start=\"" + start.ToString("yyyy-MM-ddTHH:mm:ss")
+                + "\" end=\"2050-01-01T00:00:00\" /></timings><records refClass=\"StoreItemRef\">"
+                + "<record id=\"store_weapon_sniper\" newMainPrice=\"250\" /></records></override></reference_override>";
+            Env.overrides.Init(new MemoryStream(Encoding.UTF8.GetBytes(patch)), Env.OnOverrideChanged);
+            System.Threading.Thread.Sleep(2500); // past its start and the service's second of slack
+            Frames.RunUntil(() => false, 3);
+            buy = store.GetCurrentStoreScreenContent().GetComponentInChildren<StoreBuyButton>();
+            Assert.Equal("250", buy.CurrencyAmountLabel.nonLocalizedText);
+            Assert.Equal("300", buy.OldCurrencyAmountLabel.nonLocalizedText);
+            Assert.True(buy.Sale.activeSelf);
+        }
+
+        // The traps' store is open, from the base's traps plate, on the slowing trap, which the player
+        // has none of. The trap is won, as the trap box's claim gives it: its page and its plate show
+        // it held at level 1 without a reopen.
+        [Fact]
+        public void AnOpenStoreShowsTheTrapsPlateWhenATrapIsWon()
+        {
+            StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            Click(menu.BottomBoard.BaseButton.gameObject);
+            Click(Opened<BaseCategoriesScreen>(menu).TrapsPlate.gameObject);
+            StoreScreen store = Opened<StoreScreen>(menu);
+            Frames.RunUntil(() => false, 2);
+            TrapItemPlate plate = store.Grid.GetComponentsInChildren<TrapItemPlate>().Single(p => p.Item.id == "store_trap_slow");
+            var page = (StoreScreenContentTrap)Page(store, plate);
+            Assert.False(page.LevelBlock.activeSelf);
+            Assert.False(plate.Level.activeSelf);
+
+            Env.play.rules.GiveRewardForMysteryBox("store_trap_slow", "box_traps");
+            Frames.RunUntil(() => false, 2);
+            Assert.True(page.LevelBlock.activeSelf);
+            Assert.Equal("1", page.LevelLabel.nonLocalizedText);
+            Assert.True(plate.Level.activeSelf);
+            Assert.Equal("1", plate.LevelLabelLocalization.nonLocalizedText);
+        }
+    }
+}
