@@ -1,11 +1,18 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Zenmetor.ContractKiller3.Model;
+
 namespace Zenmetor.IAP;
 
 /// <summary>
-/// The store of a build with no in-app purchases: products validate at once with none found,
-/// nothing can be bought, and nothing was ever bought before.
+/// The store of a build with no in-app purchases: the products asked for validate at once at the
+/// default prices of their IAP rows, nothing can be bought, and nothing was ever bought before.
 /// </summary>
 public class IAPDummy : IIAP
 {
+	private List<IIAPProduct> _validated = new List<IIAPProduct>();
+
 	public event transactionCompletedDelegate onTransactionCompleted;
 
 	public event transactionRestoredDelegate onTransactionRestored;
@@ -42,23 +49,26 @@ public class IAPDummy : IIAP
 	{
 		if (onStartedProductsValidation != null)
 			onStartedProductsValidation(products);
+		List<IAPRef> rows = Env.play.reference.GetAll<IAPRef>();
+		_validated = products.Select(id => rows.Find(iap => iap.Get_product_id() == id)).Where(iap => iap != null)
+			.Select(iap => (IIAPProduct)new Product(iap.Get_product_id(), (decimal)iap.Get_default_price())).ToList();
 		if (onProductsValidated != null)
-			onProductsValidated(false);
+			onProductsValidated(true);
 	}
 
 	public System.Collections.Generic.IEnumerable<IIAPProduct> GetValidatedProducts()
 	{
-		return new IIAPProduct[0];
+		return _validated;
 	}
 
 	public int GetValidatedProductsCount()
 	{
-		return 0;
+		return _validated.Count;
 	}
 
 	public IIAPProduct GetValidatedProduct(string productId)
 	{
-		return null;
+		return _validated.Find(p => p.productIdentifier == productId);
 	}
 
 	public void RefreshUniversalReceipt()
@@ -86,5 +96,35 @@ public class IAPDummy : IIAP
 	public bool IsEnabled()
 	{
 		return false;
+	}
+
+	/// <summary>
+	/// A product as the store lists it: its id and its price in dollars.
+	/// </summary>
+	private class Product : IIAPProduct
+	{
+		public Product(string id, decimal price)
+		{
+			productIdentifier = id;
+			this.price = price;
+		}
+
+		public string title { get { return productIdentifier; } }
+
+		public string description { get { return productIdentifier; } }
+
+		public string productIdentifier { get; private set; }
+
+		public decimal price { get; private set; }
+
+		public string priceAsString { get { return currencySymbol + price.ToString("0.00", CultureInfo.InvariantCulture); } }
+
+		public string currencySymbol { get { return "$"; } }
+
+		public string currencyCode { get { return "USD"; } }
+
+		public string localeIdentifier { get { return "en_US"; } }
+
+		public string countryCode { get { return "US"; } }
 	}
 }
