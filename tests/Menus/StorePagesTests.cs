@@ -8,6 +8,7 @@ using Xunit;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
+using Zenmetor.Localization;
 using static Tests.Menus.MenuScreensTests;
 
 namespace Tests.Menus
@@ -56,8 +57,8 @@ namespace Tests.Menus
             Assert.True(buy.activeInHierarchy);
             Assert.False(box.ClaimButton.activeSelf);
 
-            Click(buy);
-            Frames.RunUntil(() => box.ClaimButton.activeSelf, 100);
+            string log = Logged(() => Click(buy), () => box.ClaimButton.activeSelf);
+            Assert.DoesNotContain("Exception", log);
             Assert.True(box.ClaimButton.activeSelf);
             Assert.False(buy.activeInHierarchy);
             Assert.True(box.StoreBuyButtonNormal.icon.gameObject.activeSelf);
@@ -90,12 +91,46 @@ namespace Tests.Menus
                     store.ScrollBar.value = at;
                     Frames.RunUntil(() => false, 2);
                     foreach (BaseItemPlate plate in store.Grid.GetComponentsInChildren<BaseItemPlate>().Where(p => tapped.Add(p.Item.id)))
-                        Assert.True(Page(store, plate) != null, plate.Item.id + " opens no page");
+                    {
+                        StoreScreenContentAbstract page = null;
+                        string log = Logged(() => page = Page(store, plate));
+                        Assert.True(page != null, plate.Item.id + " opens no page");
+                        Assert.False(log.Contains("Exception"), plate.Item.id + "'s page:\n" + log);
+                    }
                 }
                 Assert.True(tapped.Count > 3);
                 Click(menu.BottomBoard.HomeButton.gameObject);
                 Opened<LandingScreen>(menu);
             }
+        }
+
+        // The gold sniper sells for real money: its page's buy button shows the store's price once
+        // the store's products are validated. The billing stand-in answers unpaid, so a tap ends in
+        // the failed purchase's dialog, which the player closes; the button takes a second tap, which
+        // tries the purchase again, and nothing is bought.
+        [Fact]
+        public void AFailedRealMoneyBuyLeavesItsButtonForASecondTap()
+        {
+            StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            StoreScreen store = StoreScreenTests.WeaponPage(menu, "store_weapon_sniper_gold");
+            StoreBuyButton buy = null;
+            Frames.RunUntil(() => (buy = store.GetCurrentStoreScreenContent().GetComponentInChildren<StoreBuyButton>()) != null, 100);
+            Assert.Equal("$2.99", buy.CurrencyAmountLabel.nonLocalizedText);
+            Frames.RunUntil(() => false, 30); // the store's list has settled on the page
+            string refusal = Strings.GetStringFormat("LID_FAILED_TRANSACTION_MESSAGE", Env.play.GetLocalizedName(Env.play.reference.Get<StoreItemRef>("store_weapon_sniper_gold")));
+            for (int tap = 0; tap < 2; tap++)
+            {
+                var before = Resources.FindObjectsOfTypeAll<StandardDialog>();
+                StandardDialog failed = null;
+                string log = Logged(() => Click(buy.gameObject), () => (failed = Resources.FindObjectsOfTypeAll<StandardDialog>().Except(before).FirstOrDefault()) != null);
+                Assert.DoesNotContain("Exception", log);
+                Assert.True(failed != null, "tap " + tap + " tried no purchase");
+                Assert.Equal(refusal, failed.Message.nonLocalizedText);
+                Click(MenuJobsTests.Button(failed, "OkGroup/ButtonOK"));
+                Frames.RunUntil(() => failed == null);
+            }
+            Assert.False(Env.play.rules.gameState.Inventory.HasWeapon("weapon_sniper_gold"));
         }
 
         // The store is open on the sniper's page when a price override (handed by the content
@@ -115,7 +150,7 @@ namespace Tests.Menus
                 + "<record id=\"store_weapon_sniper\" newMainPrice=\"250\" /></records></override></reference_override>";
             Env.overrides.Init(new MemoryStream(Encoding.UTF8.GetBytes(patch)), Env.OnOverrideChanged);
             System.Threading.Thread.Sleep(2500); // past its start and the service's second of slack
-            Frames.RunUntil(() => false, 3);
+            Assert.DoesNotContain("Exception", Logged(() => { }));
             buy = store.GetCurrentStoreScreenContent().GetComponentInChildren<StoreBuyButton>();
             Assert.Equal("250", buy.CurrencyAmountLabel.nonLocalizedText);
             Assert.Equal("300", buy.OldCurrencyAmountLabel.nonLocalizedText);
