@@ -24,16 +24,6 @@ namespace Tests.Menus
 
         static long Amount(string currency) { return Env.play.rules.GetCurrencyRules().GetCurrencyAmount(currency); }
 
-        // The store's page of a category, opened from its plate on the store tab.
-        static StoreScreen OpenStore(ScreensManager menu, string plate)
-        {
-            Click(menu.BottomBoard.StoreButton.gameObject);
-            Click(Opened<StoreCategoriesScreen>(menu).transform.Find(plate).gameObject);
-            StoreScreen store = Opened<StoreScreen>(menu);
-            Frames.RunUntil(() => false, 2); // it selects its first plate
-            return store;
-        }
-
         // The player taps the plate and its page comes up.
         static StoreScreenContentAbstract Page(StoreScreen store, BaseItemPlate plate)
         {
@@ -51,7 +41,7 @@ namespace Tests.Menus
             StartedPastTheTutorial();
             Env.play.rules.GetCurrencyRules().AddCurrency("robotokens", 2);
             ScreensManager menu = MenuScene();
-            StoreScreen deals = OpenStore(menu, "DealsPlate");
+            StoreScreen deals = Modes.RobotTests.OpenStore(menu, "DealsPlate");
             var box = (StoreScreenContentMysteryBox)Page(deals, deals.GetComponentsInChildren<MysteryBoxItemPlate>().Single(p => p.Item.id == "box_robots"));
             GameObject buy = box.StoreBuyButtonNormal.gameObject;
             Assert.True(buy.activeInHierarchy);
@@ -84,7 +74,7 @@ namespace Tests.Menus
             ScreensManager menu = MenuScene();
             foreach (string category in new[] { "WeaponsPlate", "DealsPlate" })
             {
-                StoreScreen store = OpenStore(menu, category);
+                StoreScreen store = Modes.RobotTests.OpenStore(menu, category);
                 var tapped = new System.Collections.Generic.HashSet<string>();
                 foreach (float at in new[] { 0f, 0.5f, 1f }) // the player scrolls the list
                 {

@@ -23,7 +23,7 @@ namespace Tests.Modes
         static long Amount(string currency) { return Env.play.rules.GetCurrencyRules().GetCurrencyAmount(currency); }
 
         // The store's page of a category, opened from its plate on the store tab.
-        static StoreScreen OpenStore(ScreensManager menu, string plate)
+        internal static StoreScreen OpenStore(ScreensManager menu, string plate)
         {
             Click(menu.BottomBoard.StoreButton.gameObject);
             Click(Opened<StoreCategoriesScreen>(menu).transform.Find(plate).gameObject);
