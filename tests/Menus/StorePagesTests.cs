@@ -134,12 +134,12 @@ namespace Tests.Menus
             StoreBuyButton buy = store.GetCurrentStoreScreenContent().GetComponentInChildren<StoreBuyButton>();
             Assert.Equal("300", buy.CurrencyAmountLabel.nonLocalizedText);
 
-            DateTime start = DateTime.UtcNow.AddSeconds(1);
+            DateTime start = DateTime.UtcNow.AddSeconds(2); // a second at least, in whole seconds
             string patch = "<?xml version=\"1.0\" encoding=\"utf-8\"?><reference_override><override><timings><timing start=\"" + start.ToString("yyyy-MM-ddTHH:mm:ss")
                 + "\" end=\"2050-01-01T00:00:00\" /></timings><records refClass=\"StoreItemRef\">"
                 + "<record id=\"store_weapon_sniper\" newMainPrice=\"250\" /></records></override></reference_override>";
             Env.overrides.Init(new MemoryStream(Encoding.UTF8.GetBytes(patch)), Env.OnOverrideChanged);
-            System.Threading.Thread.Sleep(2500); // past its start and the service's second of slack
+            System.Threading.Thread.Sleep(3500); // past its start and the service's second of slack
             Assert.DoesNotContain("Exception", Logged(() => { }));
             buy = store.GetCurrentStoreScreenContent().GetComponentInChildren<StoreBuyButton>();
             Assert.Equal("250", buy.CurrencyAmountLabel.nonLocalizedText);
@@ -148,8 +148,9 @@ namespace Tests.Menus
         }
 
         // The traps' store is open, from the base's traps plate, on the slowing trap, which the player
-        // has none of. The trap is won, as the trap box's claim gives it: its page and its plate show
-        // it held at level 1 without a reopen.
+        // has none of. The trap is won, by the rules' call that the trap box's claim makes (no tap wins
+        // a trap while the traps' store is open): its page and its plate show it held at level 1
+        // without a reopen.
         [Fact]
         public void AnOpenStoreShowsTheTrapsPlateWhenATrapIsWon()
         {
