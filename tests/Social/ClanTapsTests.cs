@@ -69,6 +69,14 @@ namespace Tests.Social
             return offered.First().name;
         }
 
+        // A clan made by the player, as the clan screens call Env.clan: he leads it.
+        static void MadeAClan()
+        {
+            Cmd_createClan.Status? created = null;
+            Env.clan.CreateClan("OWLS", "THE NIGHT", string.Empty, ClanState.JoinType.AnyoneCanJoin, 2, 0, s => created = s);
+            Frames.RunUntil(() => created != null);
+        }
+
         // The player's taps and the frames that they take, with nothing failing on their way.
         static void Taps(System.Action taps)
         {
@@ -151,9 +159,7 @@ namespace Tests.Social
         public void TheLeaderSeesTheMembersAndSetsTheClansDescriptionJoinTypeAndMessageOfTheDay()
         {
             StartedPastTheTutorial();
-            Cmd_createClan.Status? created = null;
-            Env.clan.CreateClan("OWLS", "THE NIGHT", string.Empty, ClanState.JoinType.AnyoneCanJoin, 2, 0, s => created = s);
-            Frames.RunUntil(() => created != null);
+            MadeAClan();
             ScreensManager menu = MenuScene();
             ChatPresenter chat = menu.GetComponentInChildren<ChatPresenter>();
             var clans = ClansTab(menu);
@@ -202,9 +208,7 @@ namespace Tests.Social
         public void AContributionsLevelUpIsClosedByItsNextButton()
         {
             StartedPastTheTutorial();
-            Cmd_createClan.Status? created = null;
-            Env.clan.CreateClan("OWLS", "THE NIGHT", string.Empty, ClanState.JoinType.AnyoneCanJoin, 2, 0, s => created = s);
-            Frames.RunUntil(() => created != null);
+            MadeAClan();
             ScreensManager menu = MenuScene();
             var clans = ClansTab(menu);
             Click(Button(clans.GetComponentInChildren<ClanOverviewInClanPageContent>(), "ContributionButton"));
