@@ -85,7 +85,7 @@ namespace Tests.Modes
             Frames.RunUntil(() => false, 10);
             Assert.Equal(EliteModeTutorialState.NotStarted, TutorialState);
             Click(Menus.MenuJobsTests.Button(Menus.MenuJobsTests.Shown<EarlyUnlockDialog>(), "CloseButton"));
-            Click(Menus.MenuJobsTests.Button(Menus.MenuJobsTests.Shown<LimitedTimeOfferDialog>(), "CloseButton"));
+            Click(Menus.MenuJobsTests.Button(Menus.MenuJobsTests.Shown<LimitedTimeOfferDialog>(), "ButtonOK"));
             Frames.RunUntil(() => popups.All(popup => popup == null));
             var campaign = Opened<PVECampaignScreen>(menu);
             Assert.Equal(EliteModeTutorialState.RequiredMissionsCompleted, TutorialState);

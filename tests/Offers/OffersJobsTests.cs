@@ -79,7 +79,7 @@ namespace Tests.Offers
             Menus.MenuScreensTests.Click(BuyButton(plates[1]).gameObject);
             Frames.RunUntil(() => dialog == null, 100);
             Assert.True(dialog == null);
-            Click(Assert.Single(Resources.FindObjectsOfTypeAll<StoryDialog>()).transform.Find("ButtonContinue").gameObject);
+            Click(Assert.Single(Resources.FindObjectsOfTypeAll<StoryDialog>()).transform.Find("Button").gameObject);
             Assert.True(Rules.gameState.Inventory.HasWeapon("weapon_sniper"));
             Assert.Equal(hc - 20, Amount("hc"));
             Assert.Null(Env.offers.GetActiveLimitedTimeOffer());

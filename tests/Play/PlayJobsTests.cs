@@ -69,7 +69,7 @@ namespace Tests.Play
             Zenmetor.ContractKiller3.Facebook.FacebookShareStoryDialog share = null;
             Frames.RunUntil(() => (share = UnityEngine.Object.FindObjectOfType<Zenmetor.ContractKiller3.Facebook.FacebookShareStoryDialog>()) != null);
             Assert.Equal("LID_SHARE_LEVEL_TITLE", share.Title.nonLocalizedText);
-            Menus.MenuScreensTests.Click(share.transform.Find("CancelButton").gameObject);
+            Menus.MenuScreensTests.Click(share.transform.Find("ButtonCancel").gameObject);
             Frames.RunUntil(() => Application.loadedLevelName == "Menu");
             Assert.Equal("Menu", Application.loadedLevelName);
             Assert.True(share == null);

@@ -144,7 +144,7 @@ namespace Tests.Tutorials
             Tap(Element(TutorialElements.ItemType.Drones), () => menu.GetCurrentScreen() is SupportDroneScreen);
             Tap(menu.GetCurrentScreen().GetComponentsInChildren<SupportDroneWeaponPlate>().Single(p => p.WeaponSlotRef.id == "slot_minigun").gameObject,
                 () => Object.FindObjectOfType<StoryDialog>() != null);
-            Tap(Object.FindObjectOfType<StoryDialog>().transform.Find("ButtonContinue").gameObject, () => Element(TutorialElements.ItemType.Craft)?.GetComponent<Collider>().enabled == true);
+            Tap(Object.FindObjectOfType<StoryDialog>().transform.Find("Button").gameObject, () => Element(TutorialElements.ItemType.Craft)?.GetComponent<Collider>().enabled == true);
             Tap(Element(TutorialElements.ItemType.Craft), () => Env.play.rules.gameState.DroneTutorialCompleted);
             Assert.Equal(0, Inventory.GetCountableItemCount("part_drone_gun"));
             var crafted = Inventory.GetSupportDroneWeapons().Last();
@@ -153,7 +153,7 @@ namespace Tests.Tutorials
             Frames.RunUntil(() => Element(TutorialElements.ItemType.Equip)?.GetComponent<Collider>().enabled == true);
             Tap(Element(TutorialElements.ItemType.Equip), () => Object.FindObjectOfType<StoryDialog>() != null);
             Assert.Equal(new[] { crafted.Inventory_index }, Inventory.GetEquippedSupportDroneWeaponsIndexes());
-            Tap(Object.FindObjectOfType<StoryDialog>().transform.Find("ButtonContinue").gameObject, () => !TutorialProps.DroneTutorialInProgress);
+            Tap(Object.FindObjectOfType<StoryDialog>().transform.Find("Button").gameObject, () => !TutorialProps.DroneTutorialInProgress);
             Assert.Null(Env.droneTutorial);
         }
     }

@@ -69,7 +69,7 @@ namespace Tests.Tutorials
             Frames.RunUntil(() => false, 5); // in the tutorial a node takes taps from its fifth frame on
             Tap(node.gameObject, () => Object.FindObjectOfType<StoryDialog>() != null);
             var panel = (CampaignScreenSidePanelWeaponLock)campaign.CurrentSidePanel;
-            Tap(Object.FindObjectOfType<StoryDialog>().transform.Find("ButtonContinue").gameObject, () => Object.FindObjectOfType<StoryDialog>() == null);
+            Tap(Object.FindObjectOfType<StoryDialog>().transform.Find("Button").gameObject, () => Object.FindObjectOfType<StoryDialog>() == null);
             Tap(panel.Button.gameObject, () => menu.GetCurrentScreen() is StoreScreen);
 
             Frames.RunUntil(() => Element(TutorialElements.ItemType.SCBuy)?.GetComponent<Collider>().enabled == true);
@@ -79,7 +79,7 @@ namespace Tests.Tutorials
             Frames.RunUntil(() => false, 30);
             Assert.IsType<StoreScreen>(menu.GetCurrentScreen());
             Tap(Element(TutorialElements.ItemType.SCBuy), () => Object.FindObjectOfType<StoryDialog>() != null);
-            Tap(Object.FindObjectOfType<StoryDialog>().transform.Find("ButtonContinue").gameObject, () => Object.FindObjectOfType<StoryDialog>() == null);
+            Tap(Object.FindObjectOfType<StoryDialog>().transform.Find("Button").gameObject, () => Object.FindObjectOfType<StoryDialog>() == null);
             Tap(menu.TopBoard.BackButton, () => menu.GetCurrentScreen() is PVECampaignScreen);
             Assert.Equal(TutorialData.Step.After_Mission_001_WithAssault, TutorialProps.CurrentStep);
             Assert.Contains("weapon_rifle", Env.play.rules.gameState.Inventory.GetEquippedWeaponIds());
