@@ -85,5 +85,67 @@ namespace Tests.Menus
             Assert.True(reward == null);
             Opened<VIPEventScreen>(menu);
         }
+
+        // A player past the main tutorial wins the support drone mission and continues past the
+        // level-up: the back key cancels the level's share, as its cancel button does, and the menu
+        // loads. In a new game, after a won contract, it closes the limited-time offer that the win
+        // starts (the offer stays). In another game it closes the dialog of the base's vault cap
+        // upgrade, done at once on the upgrades screen. A drone gun bought with no drone is refused
+        // its slot by the girl's dialog, which the back key answers with its second button, continue:
+        // the store stays. An item pack bought on its page in the deals brings its story dialog,
+        // which it continues past. With no dialog left, a press asks the device's exit prompt.
+        [Fact]
+        public void TheBackKeyCancelsTheShareClosesTheOfferAndContinues()
+        {
+            Play.PlayJobsTests.PlayedToLevelTwo();
+            Click(Button(Object.FindObjectOfType<LevelUpDialog>(), "ContinueButton"));
+            Zenmetor.ContractKiller3.Facebook.FacebookShareStoryDialog share = null;
+            Frames.RunUntil(() => (share = Object.FindObjectOfType<Zenmetor.ContractKiller3.Facebook.FacebookShareStoryDialog>()) != null);
+            Back(() => Application.loadedLevelName == "Menu");
+            Assert.True(share == null);
+            Assert.Equal("Menu", Application.loadedLevelName);
+
+            LeaveTheMenu();
+            Play.PlayJobsTests.StartedPastTheTutorial();
+            Play.PlayJobsTests.Play("Mission_003", true);
+            Play.PlayJobsTests.TapPastTheResult<ResultPVEDialog>();
+            ScreensManager menu = MenuScene();
+            var offer = Shown<LimitedTimeOfferDialog>();
+            Back(() => offer == null);
+            Assert.True(offer == null);
+            Assert.NotNull(Env.offers.GetActiveLimitedTimeOffer());
+
+            LeaveTheMenu(); // the elite tutorial would start on the campaign
+            StartedPastTheTutorial();
+            menu = MenuScene();
+            Click(((LandingScreen)menu.GetCurrentScreen()).BaseUpgradeButton.gameObject);
+            BuyOnTheUpgradesScreen(Opened<UpgradesScreen>(menu), "base_vault_cap_1");
+            var upgraded = Shown<UpgradeCompletedWideDialog>();
+            Back(() => upgraded == null);
+            Assert.True(upgraded == null);
+            Assert.IsType<UpgradesScreen>(menu.GetCurrentScreen());
+
+            var store = StoreScreenTests.WeaponPage(menu, "store_drone_rocket");
+            Click(store.GetCurrentStoreScreenContent().GetComponentsInChildren<StoreBuyButton>().Single(b => b.Currency == "hc").gameObject);
+            Frames.RunUntil(() => Env.play.rules.gameState.Inventory.HasSupportDroneWeaponsWithId("drone_rocket"));
+            Frames.RunUntil(() => false, 30); // the store's list is built again
+            Click(StoreScreenTests.Plate(store, "store_drone_rocket").gameObject);
+            Frames.RunUntil(() => false, 1);
+            Click(store.GetCurrentStoreScreenContent().GetComponent<StoreScreenContentSupportDroneWeapon>().EquipButton);
+            var refused = Shown<GirlStandardDialog>();
+            Back(() => refused == null);
+            Assert.True(refused == null);
+            Assert.IsType<StoreScreen>(menu.GetCurrentScreen());
+
+            var deals = Modes.RobotTests.OpenStore(menu, "DealsPlate");
+            Click(deals.Grid.GetComponentsInChildren<BaseItemPlate>().Single(p => p.Item.id == "pack_starter").gameObject);
+            Frames.RunUntil(() => false, 1);
+            Click(deals.GetCurrentStoreScreenContent().GetComponentInChildren<StoreBuyButton>().gameObject);
+            var story = Shown<StoryDialog>();
+            Back(() => story == null);
+            Assert.True(story == null);
+            Back(null); // with no dialog left it asks the device's exit prompt
+            Assert.IsType<StoreScreen>(menu.GetCurrentScreen());
+        }
     }
 }

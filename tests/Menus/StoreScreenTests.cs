@@ -120,7 +120,7 @@ namespace Tests.Menus
         }
 
         // The player scrolls the store's list to the item's plate.
-        static BaseItemPlate Plate(StoreScreen store, string id)
+        internal static BaseItemPlate Plate(StoreScreen store, string id)
         {
             BaseItemPlate plate = null;
             foreach (float at in new[] { 0f, 0.5f, 1f })

@@ -79,7 +79,14 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 
-        public static Object[] FindObjectsOfType(Type type) { return Scene.FindAll(type, false).ToArray(); }
+        // An array of the type asked for, as the engine returns it (callers cast it to that type's array).
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            List<Object> found = Scene.FindAll(type, false);
+            var array = (Object[])Array.CreateInstance(type, found.Count);
+            found.CopyTo(array);
+            return array;
+        }
 
         public static T[] FindObjectsOfType<T>() where T : Object { return Scene.FindAll(typeof(T), false).ConvertAll(o => (T)o).ToArray(); }
     }
