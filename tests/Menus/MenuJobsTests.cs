@@ -359,14 +359,14 @@ namespace Tests.Menus
             Assert.Same(mission, PrototypeGame.Mission.Ref);
         }
 
-        // The campaign tab opens the map, a tap on a mission's node its briefing, and its play button
-        // starts the mission.
-        internal static MissionRef PlayedFromItsBriefing(ScreensManager menu)
+        // The campaign tab opens the map, a tap on a mission's node (the one named, else the first)
+        // its briefing, and its play button starts the mission.
+        internal static MissionRef PlayedFromItsBriefing(ScreensManager menu, string missionId = null)
         {
             Click(menu.BottomBoard.CampaignButton.gameObject);
             var campaign = Opened<PVECampaignScreen>(menu);
             MissionNodePlate node = null;
-            Frames.RunUntil(() => (node = campaign.GetComponentsInChildren<MissionNodePlate>().FirstOrDefault(p => p.CurrentMission != null)) != null);
+            Frames.RunUntil(() => !campaign.Blocker.activeSelf && (node = campaign.GetComponentsInChildren<MissionNodePlate>().FirstOrDefault(p => p.CurrentMission != null && (missionId == null || p.CurrentMission.id == missionId))) != null);
             MissionRef mission = node.CurrentMission;
             Frames.RunUntil(() => false, 1); // a node takes taps from its first frame on
             Click(node.gameObject);

@@ -25,15 +25,7 @@ namespace Tests.Offers
         // starts it, and the mission ends from its gameplay.
         static ResultPVEDialog PlayFromTheMap(ScreensManager menu, string missionId, bool win)
         {
-            Click(menu.BottomBoard.CampaignButton.gameObject);
-            var campaign = Opened<PVECampaignScreen>(menu);
-            MissionNodePlate node = null;
-            Frames.RunUntil(() => !campaign.Blocker.activeSelf && (node = campaign.GetComponentsInChildren<MissionNodePlate>().FirstOrDefault(p => p.CurrentMission?.id == missionId)) != null);
-            Frames.RunUntil(() => false, 1); // a node takes taps from its first frame on
-            Click(node.gameObject);
-            CampaignScreenSidePanelBriefing briefing = null;
-            Frames.RunUntil(() => (briefing = campaign.GetComponentInChildren<CampaignScreenSidePanelBriefing>()) != null, 100);
-            Click(briefing.transform.Find("PlayButton").gameObject);
+            Menus.MenuJobsTests.PlayedFromItsBriefing(menu, missionId);
             Play.PlayJobsTests.EndTheLoadedLevel(win);
             Assert.Equal(missionId, (string)PrototypeGame.Mission.Ref.id);
             return Gameplay.MissionEndTests.Ended<ResultPVEDialog>();

@@ -93,15 +93,7 @@ namespace Tests.Tutorials
             Assert.Equal(5, gun.Xp);
             Assert.Null(Env.supportDroneTutorial);
 
-            // Off the network, as the other campaign tests are: on one, the chapter overlay's Init
-            // calls back the campaign's Refresh, which calls its Init again, without end.
-            Application.internetReachability = NetworkReachability.NotReachable;
-            Click(menu.BottomBoard.CampaignButton.gameObject);
-            var campaign = Opened<PVECampaignScreen>(menu);
-            MissionNodePlate node = null;
-            Frames.RunUntil(() => !campaign.Blocker.activeSelf && (node = campaign.GetComponentsInChildren<MissionNodePlate>().FirstOrDefault(p => p.CurrentMission?.id == "Mission_003")) != null);
-            Tap(node.gameObject, () => campaign.GetComponentInChildren<CampaignScreenSidePanelBriefing>() != null);
-            Click(campaign.GetComponentInChildren<CampaignScreenSidePanelBriefing>().transform.Find("PlayButton").gameObject);
+            Menus.MenuJobsTests.PlayedFromItsBriefing(menu, "Mission_003");
             Gameplay.MissionEndTests.Loaded();
             Assert.Equal("Mission_003", PrototypeGame.Mission.Ref.id);
             PlayerController player = GameplayController.PlayerController;
