@@ -33,7 +33,7 @@ namespace Tests.Events
         }
 
         // A player past the tutorial who has won the mission after which the VIP event of the rows runs.
-        static void PastTheVIPEventsMission()
+        internal static void PastTheVIPEventsMission()
         {
             StartedPastTheTutorial();
             Tests.Play.PlayJobsTests.Play("Mission_001", true);
