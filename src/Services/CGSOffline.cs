@@ -976,29 +976,43 @@ namespace Services
 		
 		public override void SendCmd_clanContributeCurrency(Cmd_clanContributeCurrency.Request.Parameters args, Action<Cmd_clanContributeCurrency.Response> onResponse)
 		{
-			SimulateDelay(1.0f, () =>
-			{
-				LangUtils.InvokeEvent(onResponse, new Cmd_clanContributeCurrency.Response
-				{
-					contributionResult = new ContributionResult
-					{
-						resultType = Env.clan.rules.GetCurrencyContributionAvailability(args.currencyType, args.cxpToGain),
-						clanXp = Env.clan.rules.GetClanXP(),
-					},
-					serverTime = DateTime.UtcNow
-				});
-				SaveOfflineGame();
-			});
+			AnswerContribution(() => Env.clan.rules.GetCurrencyContributionAvailability(args.currencyType, args.cxpToGain), result =>
+				LangUtils.InvokeEvent(onResponse, new Cmd_clanContributeCurrency.Response { contributionResult = result, serverTime = DateTime.UtcNow }));
 		}
 
 		
 		public override void SendCmd_clanContributeDroneWeapons(Cmd_clanContributeDroneWeapons.Request.Parameters args, Action<Cmd_clanContributeDroneWeapons.Response> onResponse)
 		{
+			AnswerContribution(() => Env.clan.rules.GetDroneWeaponsContributionAvailability(args.weapons), result =>
+				LangUtils.InvokeEvent(onResponse, new Cmd_clanContributeDroneWeapons.Response { contributionResult = result, serverTime = DateTime.UtcNow }));
+		}
+
+		// A contribution is answered after its delay with the clan rules' verdict and the clan's xp.
+		// Once the answer has applied one that holds, the clan's xp is kept with the offline clan,
+		// where its next status reads it.
+		private void AnswerContribution(Func<ContributionResult.ResultType> verdict, Action<ContributionResult> answer)
+		{
+			SimulateDelay(1.0f, () =>
+			{
+				var result = new ContributionResult { resultType = verdict(), clanXp = Env.clan.rules.GetClanXP() };
+				answer(result);
+				if (result.resultType == ContributionResult.ResultType.Ok)
+				{
+					Env.clan.API.SetGroupAttributes(Env.clan.rules.GetClanName(), "clan", new List<GroupAttribute> { new GroupAttribute("exp", Env.clan.rules.GetClanXP()) },
+						(SetGroupAttributesMessage message) => { }, 1f);
+				}
+				SaveOfflineGame();
+			});
 		}
 
 		
 		public override void SendCmd_contributionDailyLimitReset(Cmd_contributionDailyLimitReset.Request.Parameters args, Action<Cmd_contributionDailyLimitReset.Response> onResponse)
 		{
+			SimulateDelay(1.0f, () =>
+			{
+				LangUtils.InvokeEvent(onResponse, new Cmd_contributionDailyLimitReset.Response { success = Env.clan.rules.CanResetContributionDailyLimit(), serverTime = DateTime.UtcNow });
+				SaveOfflineGame();
+			});
 		}
 		
 		

@@ -20,7 +20,7 @@ namespace Tests.Social
         }
 
         // The clans tab, once the clan's status is in: the clans screen.
-        static ClansScreen ClansTab(ScreensManager menu)
+        internal static ClansScreen ClansTab(ScreensManager menu)
         {
             Click(menu.BottomBoard.ClansButton.gameObject);
             var clans = Opened<ClansScreen>(menu);
@@ -70,15 +70,28 @@ namespace Tests.Social
         }
 
         // A clan made by the player, as the clan screens call Env.clan: he leads it.
-        static void MadeAClan()
+        internal static void MadeAClan()
         {
             Cmd_createClan.Status? created = null;
             Env.clan.CreateClan("OWLS", "THE NIGHT", string.Empty, ClanState.JoinType.AnyoneCanJoin, 2, 0, s => created = s);
             Frames.RunUntil(() => created != null);
         }
 
+        // The player goes home and leaves the game, then comes back (offline, the session restarts):
+        // the menu's scene, loaded again.
+        internal static ScreensManager Resumed(ScreensManager menu)
+        {
+            Click(menu.BottomBoard.HomeButton.gameObject);
+            Opened<LandingScreen>(menu);
+            Env.OnApplicationPause(true);
+            Env.OnApplicationPause(false);
+            Frames.RunUntil(() => !Env.flags.Has(EnvFlags.GameStarted), 5);
+            Frames.RunUntil(() => Env.flags.Has(EnvFlags.GameStarted));
+            return MenuScene();
+        }
+
         // The player's taps and the frames that they take, with nothing failing on their way.
-        static void Taps(System.Action taps)
+        internal static void Taps(System.Action taps)
         {
             string log = Logged(taps, () => false);
             Assert.False(log.Contains("Exception"), log);
@@ -261,14 +274,7 @@ namespace Tests.Social
             Click(Button(page, "EditModeButtons/EditButton"));
             Frames.RunUntil(() => Env.clan.defenderRules.IsBaseInEditMode());
             Defends(page, page.GetComponentsInChildren<CellGui>().Single(), me);
-            Click(menu.BottomBoard.HomeButton.gameObject);
-            Opened<LandingScreen>(menu);
-
-            Env.OnApplicationPause(true);
-            Env.OnApplicationPause(false);
-            Frames.RunUntil(() => !Env.flags.Has(EnvFlags.GameStarted), 5);
-            Frames.RunUntil(() => Env.flags.Has(EnvFlags.GameStarted));
-            menu = MenuScene(); // the menu's scene, loaded again
+            menu = Resumed(menu);
             CellGui cell = null;
             Taps(() => cell = BasePage(menu).GetComponentsInChildren<CellGui>().Single());
             Assert.Equal(joined, Env.clan.rules.GetClanName());
