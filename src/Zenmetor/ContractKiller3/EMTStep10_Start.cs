@@ -30,6 +30,7 @@ namespace Zenmetor.ContractKiller3
 			// Activate chapter selection panel
 			_campaignScreen = ScreensManager.Instance.GetCurrentScreen() as PVECampaignScreen;
 			_campaignScreen.ChapterSelectionPanel.ModeSwitcher.Activate(true);
+			_campaignScreen.ChapterSelectionPanel.Refresh();
 		}
 
 
