@@ -53,7 +53,8 @@ namespace Tests.Modes
             Assert.Equal(EliteModeTutorialState.NotStarted, TutorialState);
         }
 
-        // The campaign screen's chapter once the map has laid it out, and the mode switcher's tap.
+        // The campaign screen's chapter once the map has laid it out, and the mode switcher's tap
+        // (it shows).
         static ChapterRef Chapter(PVECampaignScreen campaign)
         {
             Frames.RunUntil(() => campaign.IsChapterAvailable && !campaign.IsReorganizing, 100);
@@ -62,7 +63,38 @@ namespace Tests.Modes
 
         static void Switch(PVECampaignScreen campaign)
         {
+            Assert.True(campaign.ChapterSelectionPanel.ModeSwitcher.gameObject.activeInHierarchy);
             Click(campaign.ChapterSelectionPanel.ModeSwitcher.toggleCollider.gameObject);
+        }
+
+        // With the tutorial's arrow at the switcher, its tap turns the map to the elite chapter, and
+        // the fight button that the tutorial then points at shows the intro mission's briefing, whose
+        // fight button plays it. Won, the tutorial shows the switcher again on the map, whose tap
+        // turns it back to the campaign's chapter.
+        internal static PVECampaignScreen IntroMissionPlayedFromTheSwitcherAndBack(ScreensManager menu, PVECampaignScreen campaign)
+        {
+            var play = menu.BottomBoard.PlayButton.GetComponent<Collider>();
+            Switch(campaign);
+            Frames.RunUntil(() => play.enabled, 100); // the tutorial's arrow is at the fight button
+            Assert.Equal("Elite_Chapter_1", Chapter(campaign).id);
+            Click(menu.BottomBoard.PlayButton);
+            Frames.RunUntil(() => campaign.GetComponentInChildren<CampaignScreenSidePanelBriefing>() != null, 100);
+            Click(menu.BottomBoard.PlayButton);
+            PlayJobsTests.EndTheLoadedLevel(true);
+            Assert.Equal("IntroEMT", PrototypeGame.Mission.Ref.id);
+            Gameplay.MissionEndTests.Ended<ResultPVEDialog>();
+            PlayJobsTests.TapPastTheResult<ResultPVEDialog>();
+            Assert.Equal(EliteModeTutorialState.IntroMissionCompleted, TutorialState);
+
+            menu = MenuScene();
+            campaign = Opened<PVECampaignScreen>(menu);
+            play = menu.BottomBoard.PlayButton.GetComponent<Collider>();
+            Frames.RunUntil(() => !play.enabled && campaign.IsChapterAvailable, 100);
+            Switch(campaign);
+            Assert.Equal("chapter_01", Chapter(campaign).id);
+            Frames.RunUntil(() => TutorialState == EliteModeTutorialState.IntroductionShown, 10);
+            Assert.Equal(EliteModeTutorialState.IntroductionShown, TutorialState);
+            return campaign;
         }
 
         // The elite tutorial starts on the menu once the mission it waits for is won: not while the
@@ -96,26 +128,7 @@ namespace Tests.Modes
             Click(menu.BottomBoard.PlayButton);
             Frames.RunUntil(() => false, 10);
             Assert.Null(campaign.GetComponentInChildren<CampaignScreenSidePanelBriefing>());
-            Switch(campaign);
-            Frames.RunUntil(() => play.enabled, 100); // the tutorial's arrow is at the fight button
-            Assert.Equal("Elite_Chapter_1", Chapter(campaign).id);
-            Click(menu.BottomBoard.PlayButton);
-            Frames.RunUntil(() => campaign.GetComponentInChildren<CampaignScreenSidePanelBriefing>() != null, 100);
-            Click(menu.BottomBoard.PlayButton);
-            PlayJobsTests.EndTheLoadedLevel(true);
-            Assert.Equal("IntroEMT", PrototypeGame.Mission.Ref.id);
-            Gameplay.MissionEndTests.Ended<ResultPVEDialog>();
-            PlayJobsTests.TapPastTheResult<ResultPVEDialog>();
-            Assert.Equal(EliteModeTutorialState.IntroMissionCompleted, TutorialState);
-
-            menu = MenuScene();
-            campaign = Opened<PVECampaignScreen>(menu);
-            play = menu.BottomBoard.PlayButton.GetComponent<Collider>();
-            Frames.RunUntil(() => !play.enabled && campaign.IsChapterAvailable, 100);
-            Switch(campaign);
-            Assert.Equal("chapter_01", Chapter(campaign).id);
-            Frames.RunUntil(() => TutorialState == EliteModeTutorialState.IntroductionShown, 10);
-            Assert.Equal(EliteModeTutorialState.IntroductionShown, TutorialState);
+            campaign = IntroMissionPlayedFromTheSwitcherAndBack(menu, campaign);
             Switch(campaign);
             Assert.Equal("Elite_Chapter_1", Chapter(campaign).id);
             MissionNodePlate first = null;

@@ -6,6 +6,7 @@ using Xunit;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
 using static Tests.Menus.MenuScreensTests;
+using static Tests.Tutorials.DroneTutorialsTests;
 
 namespace Tests.Tutorials
 {
@@ -20,81 +21,111 @@ namespace Tests.Tutorials
 
         static EliteModeTutorialState TutorialState { get { return Env.play.rules.gameState.EliteModeTutorialState; } }
 
-        // A player past the support drone tutorial, on a network, plays Mission_003 from the map.
-        static ScreensManager WonMission003FromTheMap()
+        // The player taps the button at that path of the dialog that shows.
+        static void TapOn<T>(string button) where T : ModalDialogContent
         {
-            NoDialogsLeft();
-            Play.PlayJobsTests.PlayedToLevelTwo();
-            Play.PlayJobsTests.PastTheLevelUp();
-            Env.play.CompleteSupportDroneTutorial();
-            Frames.RunUntil(() => Env.play.rules.gameState.SupportDroneTutorialCompleted);
-            ((Services.CGSOffline)Env.cgs).SaveOfflineGame();
-            Started.Program(newGame: false);
-            LoadingScreen.HideImmediately();
-            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            Click(Menus.MenuJobsTests.Button(Menus.MenuJobsTests.Shown<T>(), button));
+        }
+
+        // Mission_003 won from the map brings the player back to the map on chapter_01; its popups
+        // closed, the elite tutorial starts there: the mode switcher shows and leads to the intro
+        // mission, played from the fight button that the tutorial points at, and back. Then the map
+        // takes taps again: the next mission's node shows its briefing.
+        [Fact]
+        public void AfterMission003WonFromTheMapTheSwitcherLeadsToTheIntroMissionAndBack()
+        {
+            PastTheSupportDroneTutorial();
+            OnANetwork();
             Menus.MenuJobsTests.PlayedFromItsBriefing(MenuScene(), "Mission_003");
             Play.PlayJobsTests.EndTheLoadedLevel(true);
             Gameplay.MissionEndTests.Ended<ResultPVEDialog>();
             Play.PlayJobsTests.TapPastTheResult<ResultPVEDialog>();
-            return MenuScene();
-        }
-
-        // The campaign screen's chapter once the map has laid it out.
-        static ChapterRef Chapter(PVECampaignScreen campaign)
-        {
-            Frames.RunUntil(() => campaign.IsChapterAvailable && !campaign.IsReorganizing, 100);
-            return campaign.SelectedChapter;
-        }
-
-        // The player taps the mode switcher, which shows.
-        static void Switch(PVECampaignScreen campaign)
-        {
-            var switcher = campaign.ChapterSelectionPanel.ModeSwitcher;
-            Assert.True(switcher.gameObject.activeInHierarchy);
-            Click(switcher.toggleCollider.gameObject);
-        }
-
-        // Mission_003 won from the map brings the player back to the map on chapter_01, and its
-        // popups closed, the elite tutorial starts there: the mode switcher shows, and its tap turns
-        // the map to the elite chapter; the fight button that the tutorial points at shows the intro
-        // mission's briefing, whose fight button plays it. Won, the tutorial has the switcher tapped
-        // back to the campaign's chapter, and the map takes taps again: a node shows its briefing.
-        [Fact]
-        public void AfterMission003WonFromTheMapTheSwitcherLeadsToTheIntroMissionAndBack()
-        {
-            ScreensManager menu = WonMission003FromTheMap();
+            ScreensManager menu = MenuScene();
             var campaign = Opened<PVECampaignScreen>(menu);
-            Assert.Equal("chapter_01", Chapter(campaign).id);
+            Assert.Equal("chapter_01", campaign.SelectedChapter.id);
             Assert.Equal(EliteModeTutorialState.NotStarted, TutorialState);
-            Click(Menus.MenuJobsTests.Button(Menus.MenuJobsTests.Shown<VIPEventStartedDialog>(), "CloseButton"));
-            Click(Menus.MenuJobsTests.Button(Menus.MenuJobsTests.Shown<EarlyUnlockDialog>(), "CloseButton"));
+            TapOn<VIPEventStartedDialog>("CloseButton");
+            TapOn<EarlyUnlockDialog>("CloseButton");
             var play = menu.BottomBoard.PlayButton.GetComponent<Collider>();
             Frames.RunUntil(() => TutorialState == EliteModeTutorialState.RequiredMissionsCompleted && !play.enabled && campaign.IsChapterAvailable, 100);
             Assert.False(play.enabled); // the tutorial's arrow is at the switcher
-            Switch(campaign);
-            Frames.RunUntil(() => play.enabled, 100); // the tutorial's arrow is at the fight button
-            Assert.Equal("Elite_Chapter_1", Chapter(campaign).id);
-            Click(menu.BottomBoard.PlayButton);
-            Frames.RunUntil(() => campaign.GetComponentInChildren<CampaignScreenSidePanelBriefing>() != null, 100);
-            Click(menu.BottomBoard.PlayButton);
-            Play.PlayJobsTests.EndTheLoadedLevel(true);
-            Assert.Equal("IntroEMT", PrototypeGame.Mission.Ref.id);
-            Gameplay.MissionEndTests.Ended<ResultPVEDialog>();
-            Play.PlayJobsTests.TapPastTheResult<ResultPVEDialog>();
+            campaign = Modes.EliteModeTests.IntroMissionPlayedFromTheSwitcherAndBack(menu, campaign);
 
-            menu = MenuScene();
-            campaign = Opened<PVECampaignScreen>(menu);
-            Frames.RunUntil(() => !menu.BottomBoard.PlayButton.GetComponent<Collider>().enabled && campaign.IsChapterAvailable, 100);
-            Switch(campaign);
-            Assert.Equal("chapter_01", Chapter(campaign).id);
-            Frames.RunUntil(() => TutorialState == EliteModeTutorialState.IntroductionShown, 10);
-            Assert.Equal(EliteModeTutorialState.IntroductionShown, TutorialState);
             MissionNodePlate next = null;
             Frames.RunUntil(() => (next = campaign.GetComponentsInChildren<MissionNodePlate>().FirstOrDefault(p => p.CurrentMission?.id == "Mission_004")) != null);
             Frames.RunUntil(() => false, 1); // a node takes taps from its first frame on
             string log = Logged(() => Click(next.gameObject), () => campaign.GetComponentInChildren<CampaignScreenSidePanelBriefing>() != null);
             Assert.NotNull(campaign.GetComponentInChildren<CampaignScreenSidePanelBriefing>());
             Assert.DoesNotContain("Exception", log);
+        }
+
+        // A player past the elite tutorial's introduction, who holds the rifle, wins Mission_003 and
+        // Mission_004, the chapter's last mission, and starts again.
+        static ScreensManager PastChapter01sLastMission()
+        {
+            PastTheSupportDroneTutorial();
+            Env.play.BuyWeapon(Env.play.reference.Get<StoreItemRef>("store_weapon_rifle"), "sc", 200, false);
+            Env.play.SetEliteModeTutorialState(EliteModeTutorialState.IntroMissionCompleted);
+            Env.play.SetEliteModeTutorialState(EliteModeTutorialState.IntroductionShown);
+            Play.PlayJobsTests.Play("Mission_003", true);
+            Play.PlayJobsTests.TapPastTheResult<ResultPVEDialog>();
+            Click(Play.PlayJobsTests.Play("Mission_004", true).ClaimButton);
+            Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<DropDialog>() != null, 100);
+            Play.PlayJobsTests.TapOnToTheMenu<DropDialog>("ButtonClaim");
+            ((Services.CGSOffline)Env.cgs).SaveOfflineGame();
+            Started.Program(newGame: false);
+            LoadingScreen.HideImmediately();
+            OnANetwork();
+            ScreensManager menu = MenuScene();
+            TapOn<Zenmetor.ContractKiller3.Facebook.NewWeaponDialog>("buttons/ContinueButton");
+            return menu;
+        }
+
+        // Past Mission_004 the chapter's boss shows on the map, where it is played from its node and
+        // won, which completes chapter_01. Back on the map the elite tutorial goes on to the rifle's
+        // evolution: its dialogs, the upgrades screen, the tier plate, the help dialog (the back
+        // button takes no tap before its button) and the back button; on the map, its dialog closed,
+        // the fight button that it points at starts 1EMT, which is won.
+        [Fact]
+        public void TheChaptersBossIsPlayedFromItsNodeAndThe1EMTStartsFromTheFightButton()
+        {
+            ScreensManager menu = PastChapter01sLastMission();
+            Menus.MenuJobsTests.PlayedFromItsBriefing(menu, "Mission_boss_01");
+            Play.PlayJobsTests.EndTheLoadedLevel(true);
+            Assert.Equal("Mission_boss_01", PrototypeGame.Mission.Ref.id);
+            Gameplay.MissionEndTests.Ended<ResultPVEDialog>();
+            Play.PlayJobsTests.TapPastTheResult<ResultPVEDialog>();
+            Assert.True(Env.play.IsChapterCompleted(Env.play.reference.Get<ChapterRef>("chapter_01")));
+
+            menu = MenuScene();
+            TapOn<VIPEventStartedDialog>("CloseButton");
+            TapOn<EarlyUnlockDialog>("CloseButton");
+            TapOn<LimitedTimeOfferDialog>("ButtonOK");
+            string log = Logged(() =>
+            {
+                TapOn<StoryDialog>("Button");
+                Frames.RunUntil(() => menu.GetCurrentScreen() is UpgradesScreen && menu.IsSwitchEnabled);
+                TapOn<StoryDialog>("Button");
+                var screen = (UpgradesScreen)menu.GetCurrentScreen();
+                Frames.RunUntil(() => false, 1);
+                Click(screen.currentUpgradesView.TierUpgradePlate.GetComponentInChildren<StoreBuyButton>().gameObject);
+                Menus.MenuJobsTests.Shown<HelpDialog>();
+                Click(menu.TopBoard.BackButton);
+                Frames.RunUntil(() => false, 10);
+                Assert.Same(screen, menu.GetCurrentScreen());
+                TapOn<HelpDialog>("Button");
+                Click(menu.TopBoard.BackButton);
+                Frames.RunUntil(() => menu.GetCurrentScreen() is PVECampaignScreen && UnityEngine.Object.FindObjectOfType<StoryDialog>() != null);
+                TapOn<StoryDialog>("Button");
+            }, () => menu.BottomBoard.PlayButton.GetComponent<Collider>().enabled);
+            Assert.Equal(EliteModeTutorialState.WeaponEvolutionComplete, TutorialState);
+            Assert.True(Env.play.rules.IsWeaponEvolved("weapon_rifle"));
+            Assert.DoesNotMatch("(?m)^Exception:", log); // the analytics log a boss id that has no number as handled
+            Click(menu.BottomBoard.PlayButton);
+            Play.PlayJobsTests.EndTheLoadedLevel(true);
+            Assert.Equal("1EMT", PrototypeGame.Mission.Ref.id);
+            Gameplay.MissionEndTests.Ended<ResultPVEDialog>();
+            Assert.True(Env.play.rules.IsMissionCompleted("1EMT"));
         }
     }
 }

@@ -32,11 +32,12 @@ namespace Zenmetor.ContractKiller3.Model
         public static List<float> GetListOfFloat(this IReference reference, string id) { return Get<List<float>>(reference, id); }
 
         /// <summary>
-        /// A common value that the reference lacks reads as default(T).
+        /// A common value that the reference lacks reads as default(T). It is read anew as T: the
+        /// reference keeps one typed value an id, which another caller may read as another type.
         /// </summary>
         private static T Get<T>(IReference reference, string id)
         {
-            return reference.GetCommonValue<T>((InternedString) id).Get();
+            return new CommonValue<T>((InternedString) id, reference, default(T)).Get();
         }
 
         private static T GetOrDefault<T>(IReference reference, string id, T defaultValue)
