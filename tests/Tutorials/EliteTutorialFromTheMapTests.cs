@@ -1,0 +1,131 @@
+using System;
+using System.Linq;
+using Tests.Social;
+using UnityEngine;
+using Xunit;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Model;
+using static Tests.Menus.MenuScreensTests;
+using static Tests.Tutorials.DroneTutorialsTests;
+
+namespace Tests.Tutorials
+{
+    // The elite tutorial for a player who plays the campaign from the map.
+    public class EliteTutorialFromTheMapTests : IDisposable
+    {
+        public void Dispose()
+        {
+            Application.internetReachability = NetworkReachability.NotReachable;
+            LeaveTheMenu();
+        }
+
+        static EliteModeTutorialState TutorialState { get { return Env.play.rules.gameState.EliteModeTutorialState; } }
+
+        // The player taps the button at that path of the dialog that shows.
+        static void TapOn<T>(string button) where T : ModalDialogContent
+        {
+            Click(Menus.MenuJobsTests.Button(Menus.MenuJobsTests.Shown<T>(), button));
+        }
+
+        // Mission_003 won from the map brings the player back to the map on chapter_01; its popups
+        // closed, the elite tutorial starts there: the mode switcher shows and leads to the intro
+        // mission, played from the fight button that the tutorial points at, and back. Then the map
+        // takes taps again: the next mission's node shows its briefing.
+        [Fact]
+        public void AfterMission003WonFromTheMapTheSwitcherLeadsToTheIntroMissionAndBack()
+        {
+            PastTheSupportDroneTutorial();
+            OnANetwork();
+            Menus.MenuJobsTests.PlayedFromItsBriefing(MenuScene(), "Mission_003");
+            Play.PlayJobsTests.EndTheLoadedLevel(true);
+            Gameplay.MissionEndTests.Ended<ResultPVEDialog>();
+            Play.PlayJobsTests.TapPastTheResult<ResultPVEDialog>();
+            ScreensManager menu = MenuScene();
+            var campaign = Opened<PVECampaignScreen>(menu);
+            Assert.Equal("chapter_01", campaign.SelectedChapter.id);
+            Assert.Equal(EliteModeTutorialState.NotStarted, TutorialState);
+            TapOn<VIPEventStartedDialog>("CloseButton");
+            TapOn<EarlyUnlockDialog>("CloseButton");
+            var play = menu.BottomBoard.PlayButton.GetComponent<Collider>();
+            Frames.RunUntil(() => TutorialState == EliteModeTutorialState.RequiredMissionsCompleted && !play.enabled && campaign.IsChapterAvailable, 100);
+            Assert.False(play.enabled); // the tutorial's arrow is at the switcher
+            campaign = Modes.EliteModeTests.IntroMissionPlayedFromTheSwitcherAndBack(menu, campaign);
+
+            MissionNodePlate next = null;
+            Frames.RunUntil(() => (next = campaign.GetComponentsInChildren<MissionNodePlate>().FirstOrDefault(p => p.CurrentMission?.id == "Mission_004")) != null);
+            Frames.RunUntil(() => false, 1); // a node takes taps from its first frame on
+            string log = Logged(() => Click(next.gameObject), () => campaign.GetComponentInChildren<CampaignScreenSidePanelBriefing>() != null);
+            Assert.NotNull(campaign.GetComponentInChildren<CampaignScreenSidePanelBriefing>());
+            Assert.DoesNotContain("Exception", log);
+        }
+
+        // A player past the elite tutorial's introduction, who holds the rifle, wins Mission_003 and
+        // Mission_004, the chapter's last mission, and starts again.
+        static ScreensManager PastChapter01sLastMission()
+        {
+            PastTheSupportDroneTutorial();
+            Env.play.BuyWeapon(Env.play.reference.Get<StoreItemRef>("store_weapon_rifle"), "sc", 200, false);
+            Env.play.SetEliteModeTutorialState(EliteModeTutorialState.IntroMissionCompleted);
+            Env.play.SetEliteModeTutorialState(EliteModeTutorialState.IntroductionShown);
+            Play.PlayJobsTests.Play("Mission_003", true);
+            Play.PlayJobsTests.TapPastTheResult<ResultPVEDialog>();
+            Click(Play.PlayJobsTests.Play("Mission_004", true).ClaimButton);
+            Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<DropDialog>() != null, 100);
+            Play.PlayJobsTests.TapOnToTheMenu<DropDialog>("ButtonClaim");
+            ((Services.CGSOffline)Env.cgs).SaveOfflineGame();
+            Started.Program(newGame: false);
+            LoadingScreen.HideImmediately();
+            OnANetwork();
+            ScreensManager menu = MenuScene();
+            TapOn<Zenmetor.ContractKiller3.Facebook.NewWeaponDialog>("buttons/ContinueButton");
+            return menu;
+        }
+
+        // Past Mission_004 the chapter's boss shows on the map, where it is played from its node and
+        // won, which completes chapter_01. Back on the map the elite tutorial goes on to the rifle's
+        // evolution: its dialogs, the upgrades screen, the tier plate, the help dialog (the back
+        // button takes no tap before its button) and the back button; on the map, its dialog closed,
+        // the fight button that it points at starts 1EMT, which is won.
+        [Fact]
+        public void TheChaptersBossIsPlayedFromItsNodeAndThe1EMTStartsFromTheFightButton()
+        {
+            ScreensManager menu = PastChapter01sLastMission();
+            Menus.MenuJobsTests.PlayedFromItsBriefing(menu, "Mission_boss_01");
+            Play.PlayJobsTests.EndTheLoadedLevel(true);
+            Assert.Equal("Mission_boss_01", PrototypeGame.Mission.Ref.id);
+            Gameplay.MissionEndTests.Ended<ResultPVEDialog>();
+            Play.PlayJobsTests.TapPastTheResult<ResultPVEDialog>();
+            Assert.True(Env.play.IsChapterCompleted(Env.play.reference.Get<ChapterRef>("chapter_01")));
+
+            menu = MenuScene();
+            TapOn<VIPEventStartedDialog>("CloseButton");
+            TapOn<EarlyUnlockDialog>("CloseButton");
+            TapOn<LimitedTimeOfferDialog>("ButtonOK");
+            string log = Logged(() =>
+            {
+                TapOn<StoryDialog>("Button");
+                Frames.RunUntil(() => menu.GetCurrentScreen() is UpgradesScreen && menu.IsSwitchEnabled);
+                TapOn<StoryDialog>("Button");
+                var screen = (UpgradesScreen)menu.GetCurrentScreen();
+                Frames.RunUntil(() => false, 1);
+                Click(screen.currentUpgradesView.TierUpgradePlate.GetComponentInChildren<StoreBuyButton>().gameObject);
+                Menus.MenuJobsTests.Shown<HelpDialog>();
+                Click(menu.TopBoard.BackButton);
+                Frames.RunUntil(() => false, 10);
+                Assert.Same(screen, menu.GetCurrentScreen());
+                TapOn<HelpDialog>("Button");
+                Click(menu.TopBoard.BackButton);
+                Frames.RunUntil(() => menu.GetCurrentScreen() is PVECampaignScreen && UnityEngine.Object.FindObjectOfType<StoryDialog>() != null);
+                TapOn<StoryDialog>("Button");
+            }, () => menu.BottomBoard.PlayButton.GetComponent<Collider>().enabled);
+            Assert.Equal(EliteModeTutorialState.WeaponEvolutionComplete, TutorialState);
+            Assert.True(Env.play.rules.IsWeaponEvolved("weapon_rifle"));
+            Assert.DoesNotMatch("(?m)^Exception:", log); // the analytics log a boss id that has no number as handled
+            Click(menu.BottomBoard.PlayButton);
+            Play.PlayJobsTests.EndTheLoadedLevel(true);
+            Assert.Equal("1EMT", PrototypeGame.Mission.Ref.id);
+            Gameplay.MissionEndTests.Ended<ResultPVEDialog>();
+            Assert.True(Env.play.rules.IsMissionCompleted("1EMT"));
+        }
+    }
+}
