@@ -68,8 +68,8 @@ public static partial class Env
 	}
 
 	/// <summary>
-	/// Offline builds run on the offline proxy: device time, embedded reference data (SkipDCP) and
-	/// CGSOffline's local game state.
+	/// Offline builds run on the offline proxy: device time, embedded reference data (SkipDCP),
+	/// CGSOffline's local game state, and no pack to download (SkipDLC): the bundles' assets ship with the build.
 	/// </summary>
 	public static void Startup()
 	{
@@ -86,7 +86,7 @@ public static partial class Env
 		{
 			flags.Set(EnvFlags.SkipTutorial);
 		}
-		if (!props.UseAssetBundles)
+		if (!props.Online || !props.UseAssetBundles)
 		{
 			flags.Set(EnvFlags.SkipDLC);
 		}

@@ -183,7 +183,7 @@ namespace DLC
         public IFunc<GameObject> LoadAndInstantiate(InternedString packId, string assetPath)
         {
             var result = new Zenmetor.ContractKiller3.PackagesExtensions.AOps.FutureFunc<GameObject>();
-            if (!Env.props.UseAssetBundles)
+            if (!Env.props.UseAssetBundles || InternedString.IsNullOrEmpty(packId))
             {
                 // Delay is used to simulate download and unpack assetbundles. We need imitate it without ifs.
                 var wait = new Zenmetor.ContractKiller3.AOps.WaitForSecondsOperation(UnityEngine.Random.Range(1.0f, 3.0f));

@@ -77,8 +77,8 @@ namespace Zenmetor.ContractKiller3
 
 		public static AssetBundlePack.Status GetPacksStatus(IEnumerable<InternedString> packIds)
 		{
-			// An empty or null pack list counts as ready.
-			if (!Env.props.UseAssetBundles || packIds == null || !packIds.Any()) 
+			// A null pack list, or one of no pack id, counts as ready.
+			if (!Env.props.UseAssetBundles || packIds == null || !packIds.Any(p => !InternedString.IsNullOrEmpty(p))) 
 			{
 				return AssetBundlePack.Status.UpToDate;
 			}
