@@ -20,7 +20,7 @@ namespace Tests.Tutorials
 
         // A tutorial takes the player longer in the menu than the game waits on a device with no
         // network before it asks for a restart: the device is on one.
-        static void OnANetwork()
+        internal static void OnANetwork()
         {
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         }
@@ -108,14 +108,9 @@ namespace Tests.Tutorials
             Assert.True(Env.play.rules.IsMissionCompleted("Mission_003"));
         }
 
-        // A player past the support drone tutorial buys the parts of the tutorial's drone weapon;
-        // in the menu the drone tutorial starts and leads the player by taps: the base, the Drones
-        // plate and the drone's minigun slot; the store selects the drone gun, whose craft the
-        // story dialog introduces and the craft button starts: the server crafts it from the parts
-        // as the tutorial completes, the store shows it and its equip button equips it, and the
-        // story dialog that follows, closed, ends the tutorial.
-        [Fact]
-        public void TheDroneTutorialCraftsAndEquipsItsDroneWeapon()
+        // A player who won the support drone mission and is past its tutorial (whose completion
+        // equips a drone gun) starts the game again.
+        internal static void PastTheSupportDroneTutorial()
         {
             NoDialogsLeft();
             Play.PlayJobsTests.PlayedToLevelTwo();
@@ -125,6 +120,18 @@ namespace Tests.Tutorials
             ((CGSOffline)Env.cgs).SaveOfflineGame();
             Started.Program(newGame: false);
             LoadingScreen.HideImmediately();
+        }
+
+        // A player past the support drone tutorial buys the parts of the tutorial's drone weapon;
+        // in the menu the drone tutorial starts and leads the player by taps: the base, the Drones
+        // plate and the drone's minigun slot; the store selects the drone gun, whose craft the
+        // story dialog introduces and the craft button starts: the server crafts it from the parts
+        // as the tutorial completes, the store shows it and its equip button equips it, and the
+        // story dialog that follows, closed, ends the tutorial.
+        [Fact]
+        public void TheDroneTutorialCraftsAndEquipsItsDroneWeapon()
+        {
+            PastTheSupportDroneTutorial();
             var equipped = Env.play.rules.GetEquippedSupportDroneWeaponsData().Single();
             for (int i = 0; i < 3; i++)
                 Env.play.BuyCountable(Env.play.reference.Get<Zenmetor.ContractKiller3.Model.StoreItemRef>("store_part_drone_gun"), "hc", 5, false);
