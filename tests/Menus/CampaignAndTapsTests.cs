@@ -4,6 +4,7 @@ using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
+using Zenmetor.Localization;
 using static Tests.Menus.MenuScreensTests;
 using static Tests.Menus.MenuJobsTests;
 
@@ -84,8 +85,9 @@ namespace Tests.Menus
             Assert.False(log.Contains("Exception"), log);
         }
 
-        // The landing screen's traps information button opens the traps' information dialog, its
-        // scroll view at its top; its close button closes it.
+        // The landing screen's traps information button opens the traps' information dialog, whose
+        // scroll view lists the traps (each one's picture from the traps' atlas, and its name); its
+        // close button closes it.
         [Fact]
         public void TheTrapsInformationOpensFromTheLandingScreenAndClosesByItsButton()
         {
@@ -96,6 +98,11 @@ namespace Tests.Menus
             PastThePromo();
             string log = Logged(() => { Click(Button(landing, "TrapsInfoButton")); dialog = Shown<TrapsInformationDialog>(); });
             Assert.True(dialog.ScrollView.gameObject.activeInHierarchy, log);
+            var content = dialog.ScrollView.GetComponentInChildren<TrapsInformationDialogContent>();
+            Assert.True(content != null, log);
+            Assert.Equal(new[] { Strings.GetString("LID_TRAP_MINE"), Strings.GetString("LID_TRAP_SLOW") },
+                content.GetComponentsInChildren<UILabel>().Select(label => label.text));
+            Assert.All(content.GetComponentsInChildren<UISprite>(), trap => Assert.NotNull(trap.atlas));
             log += Logged(() => Click(Button(dialog, "CloseButton")), () => dialog == null);
             Assert.True(dialog == null);
             Assert.False(log.Contains("Exception"), log);

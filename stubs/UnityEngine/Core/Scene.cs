@@ -237,9 +237,16 @@ namespace UnityEngine
             }
             Type type = value.GetType();
             if (type.Assembly == typeof(object).Assembly || !type.IsDefined(typeof(SerializableAttribute), false)) return value;
-            object instance = Activator.CreateInstance(type, true);
+            object instance = New(type);
             CopyFields(value, instance, map);
             return instance;
+        }
+
+        // A serialized value: a class with no parameterless constructor is made without one, as the engine makes it.
+        internal static object New(Type type)
+        {
+            return type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
         }
 
         internal static void DestroyLater(Object obj, float t)
