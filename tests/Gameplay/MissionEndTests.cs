@@ -37,8 +37,9 @@ namespace Tests.Gameplay
 
         // The engine's scenes are not written: each level the load asks for is noted, and the loader's
         // scene holds its LevelLoader; with rooms, the navigation scene holds the room's pivot and the
-        // room's scene the room, whose start node leads to its first cover.
-        internal static void ScenesHold(bool rooms)
+        // room's scene the room, whose start node leads to its first cover, and what else the test
+        // puts in it.
+        internal static void ScenesHold(bool rooms, Action<Room> holds = null)
         {
             scenes.Clear();
             sceneLoader.SetValue(null, (Action<string>)(name =>
@@ -59,6 +60,7 @@ namespace Tests.Gameplay
                     cover.Type = PlayerNode.NodeType.Other;
                     start.transform.parent = cover.transform.parent = room.transform;
                     UnitNode.Connect(start, cover);
+                    holds?.Invoke(room);
                 }
             }));
         }
@@ -66,9 +68,9 @@ namespace Tests.Gameplay
         static long Amount(string currency) { return Env.play.rules.GetCurrencyRules().GetCurrencyAmount(currency); }
 
         // The level that the mission's or duel's start asked for loads into its gameplay, which starts.
-        internal static void Loaded()
+        internal static void Loaded(Action<Room> roomHolds = null)
         {
-            ScenesHold(rooms: true);
+            ScenesHold(rooms: true, roomHolds);
             Frames.RunUntil(() => GameplayController.isGameplayActive, 600);
             Assert.True(GameplayController.isGameplayActive);
             Assert.Equal(new[] { "LevelLoader", "navmesh_01", "room_01", "HUD" }, scenes.GetRange(scenes.Count - 4, 4));

@@ -21,12 +21,14 @@ namespace Tests.Tutorials
         // A player past the support drone tutorial taps the base, the Drones plate and the drone's
         // rocket launcher slot: the store lists the rocket launcher and shows its page, whose buy
         // button buys it and equips it. Mission_003, played from its briefing, loads with the drone
-        // and both its weapons; the launcher fires its rocket at the boss, and the boss's death wins.
+        // and both its weapons; the launcher fires at the enemy drone that the room's script brings,
+        // and the boss's death wins.
         [Fact]
         public void TheRocketLauncherBoughtFromItsSlotFiresInAMission()
         {
             PastTheSupportDroneTutorial();
-            OnANetwork();
+            OnANetwork(); // where the store page reads the launcher's pack status
+
             ScreensManager menu = MenuScene();
             ClosedTheMenusDialogsUntil(() => menu.GetCurrentScreen() is LandingScreen && Object.FindObjectOfType<ModalDialogContent>() == null);
 
@@ -43,24 +45,19 @@ namespace Tests.Tutorials
                 () => Env.play.rules.GetEquippedSupportDroneWeaponsData().Count == 2);
             Assert.Equal(new[] { "drone_gun", "drone_rocket" }, Env.play.rules.GetEquippedSupportDroneWeaponsData().Select(w => (string)w.Id).OrderBy(id => id));
 
-            // The drone's weapons are made in the level's load, which the launcher's rocket stopped
-            // (the HUD's contextual tutorials, whose scene is not written, throw as in any mission).
-            log = Logged(() => { Menus.MenuJobsTests.PlayedFromItsBriefing(menu, "Mission_003"); Gameplay.MissionEndTests.Loaded(); });
+            // The drone's weapons are made in the level's load, where the launcher warms up its
+            // rocket (the HUD's contextual tutorials, whose scene is not written, throw as in any mission).
+            log = Logged(() => { Menus.MenuJobsTests.PlayedFromItsBriefing(menu, "Mission_003"); Gameplay.MissionEndTests.Loaded(Gameplay.EnemyRocketTests.RocketDroneScripted); });
             Assert.DoesNotContain("ThrowableObject", log);
             var drone = GameplayController.PlayerController.ProtagonistSupportDrone;
             Assert.Equal(2, drone.weapons.Count);
             var launcher = drone.weapons.OfType<SupportDroneWeapon_RocketLauncher_Player>().Single();
             Assert.Same(drone.Model.WeaponSlots[1], launcher.transform.parent);
+            // The room's script brings an enemy drone as the player comes in; the launcher fires at it.
             GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
-            // The room's wave brings the boss in front of the drone, alerted, as its unit controller places a unit.
+            Frames.RunUntil(() => launcher.ammo < launcher.ammoCapacity, 600);
+            Assert.True(launcher.ammo < launcher.ammoCapacity);
             var boss = Gameplay.ObjectiveSuccessTests.Enemy("drone_boss");
-            boss.transform.position = drone.transform.position + drone.transform.forward * 10f;
-            Room room = GameplayController.PlayerController.Protagonist.roomBehaviour.CurrentRoom;
-            room.UnitController.Units.Add(boss);
-            typeof(Zenmetor.Actor.Actor).GetProperty("isActive").SetValue(boss, true); // its activation needs the model that its prefab holds
-            GameMessenger.Get<MessageUnitBorn>().Send(boss, true);
-            Frames.RunUntil(() => Object.FindObjectOfType<LawRocketObject>() != null, 600);
-            Assert.NotNull(Object.FindObjectOfType<LawRocketObject>());
             Gameplay.MissionEndTests.Hit(boss, 1000f);
             Gameplay.MissionEndTests.Ended<ResultPVEDialog>();
             Assert.True(Env.play.rules.IsMissionCompleted("Mission_003"));

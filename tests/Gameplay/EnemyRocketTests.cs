@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using Tests.Social;
+using UnityEngine;
+using Xunit;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Drone;
+using static Tests.Menus.MenuScreensTests;
+
+namespace Tests.Gameplay
+{
+    // An enemy's rocket launcher in a level.
+    public class EnemyRocketTests : System.IDisposable
+    {
+        public void Dispose()
+        {
+            Started.Stop();
+        }
+
+        // The room's scripts as its scene holds them: on the room's activation its start action
+        // spawns a rocket drone on the room's drone node, and a second after the player has come in
+        // a sequence alerts the drone on that node.
+        internal static void RocketDroneScripted(Room room)
+        {
+            var node = new GameObject("drone_node").AddComponent<EnemySpawnNode>();
+            node.EnemyClassesList = "drone_rocket";
+            node.transform.parent = room.transform;
+            node.transform.position = new Vector3(0, 3, 15);
+            var scripts = new GameObject("scripts").AddComponent<SS.Environment>();
+            scripts.transform.parent = room.transform;
+            var spawn = new GameObject("spawn").AddComponent<SS.Action_SpawnEnemiesByTypeOnNodes>();
+            spawn.SpawnRecords.Add(new SS.Action_SpawnEnemiesByType.EnemySpawnRecord { EnemyClass = "drone_rocket", Count = 1 });
+            spawn.SpawnNodes.Add(node);
+            spawn.transform.parent = scripts.transform;
+            var alert = new GameObject("alert").AddComponent<SS.Sequence>();
+            alert.transform.parent = scripts.transform;
+            var later = new GameObject("later").AddComponent<SS.Condition_TimeElapsedInRoom>();
+            later.Seconds = 1;
+            later.transform.parent = alert.transform;
+            var wake = new GameObject("wake").AddComponent<SS.Action_AlertDrone>();
+            wake.Node = node;
+            wake.transform.parent = alert.transform;
+        }
+
+        // Mission_003 started as the campaign's fight button starts it: as the player comes into
+        // the room, its script brings its rocket drone and alerts it; the drone aims at the player
+        // and fires its rocket.
+        [Fact]
+        public void AnEnemyRocketDroneFiresAtThePlayer()
+        {
+            Play.PlayJobsTests.StartedPastTheTutorial();
+            PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<Zenmetor.ContractKiller3.Model.MissionRef>("Mission_003"));
+            var rockets = new List<ThrowableObject>();
+            string log = Logged(() =>
+            {
+                PrototypeGame.Start();
+                MissionEndTests.Loaded(RocketDroneScripted);
+                GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
+                Frames.RunUntil(() => (Object.FindObjectOfType<Drone>()?.WasAlerted ?? false) && Object.FindObjectOfType<LawRocketObject>() != null, 300);
+            });
+            var drone = Object.FindObjectOfType<Drone>();
+            Assert.True(drone != null && drone.WasAlerted, log);
+            Assert.IsType<DroneWeapon_RPG>(drone.Weapon);
+            Assert.NotNull(Object.FindObjectOfType<LawRocketObject>());
+            Assert.DoesNotContain("ThrowableObject", log);
+        }
+    }
+}
