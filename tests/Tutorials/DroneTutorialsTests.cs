@@ -108,8 +108,8 @@ namespace Tests.Tutorials
             Assert.True(Env.play.rules.IsMissionCompleted("Mission_003"));
         }
 
-        // A player at level two, whose support drone tutorial the server completes, starts the game
-        // again.
+        // A player who won the support drone mission and is past its tutorial (whose completion
+        // equips a drone gun) starts the game again.
         internal static void PastTheSupportDroneTutorial()
         {
             NoDialogsLeft();
