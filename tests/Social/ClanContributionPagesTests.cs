@@ -5,6 +5,7 @@ using Zenmetor.ContractKiller3.Game.Server;
 using static Tests.Menus.MenuJobsTests;
 using static Tests.Menus.MenuScreensTests;
 using static Tests.Social.ClanTapsTests;
+using static Tests.Social.ClanJobsTests;
 
 namespace Tests.Social
 {
@@ -33,8 +34,6 @@ namespace Tests.Social
             if (levelUp)
                 Click(Button(Shown<ClanContributionLevelUp>(), "NextButton"));
         }
-
-        static long Amount(string currency) { return Env.play.rules.GetCurrencyRules().GetCurrencyAmount(currency); }
 
         // A member contributes 100 clan xp, which takes his clan to its second level, and leaves the
         // game and comes back (offline, the session restarts and the clan is read anew): the clans

@@ -161,7 +161,7 @@ namespace Tests.Social
             Frames.RunUntil(() => dialog == null);
         }
 
-        static long Amount(string currency) { return Env.play.rules.GetCurrencyRules().GetCurrencyAmount(currency); }
+        internal static long Amount(string currency) { return Env.play.rules.GetCurrencyRules().GetCurrencyAmount(currency); }
 
         static (IEnumerable<ClanState> clans, long total) Search(string name, int pageIndex)
         {
