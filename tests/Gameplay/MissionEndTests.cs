@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using Tests.Social;
 using UnityEngine;
@@ -20,6 +21,9 @@ namespace Tests.Gameplay
 
         static readonly List<string> scenes = new List<string>();
 
+        // Whether the HUD's scene holds the tutorial's layer of the HUD for the test; else it is empty.
+        internal static bool HUDHoldsItsTutorialLayer;
+
         public void Dispose()
         {
             Started.Stop();
@@ -30,6 +34,7 @@ namespace Tests.Gameplay
         internal static void ScenesLeft()
         {
             sceneLoader.SetValue(null, null);
+            HUDHoldsItsTutorialLayer = false;
             LoadingScreen.HideImmediately();
             foreach (LevelLoader loader in Resources.FindObjectsOfTypeAll<LevelLoader>())
                 UnityEngine.Object.DestroyImmediate(loader.gameObject);
@@ -46,6 +51,7 @@ namespace Tests.Gameplay
             {
                 scenes.Add(name);
                 if (name == "LevelLoader") new GameObject(name).AddComponent<LevelLoader>();
+                if (name == "HUD" && HUDHoldsItsTutorialLayer) HUDSceneHolds();
                 if (!rooms) return;
                 if (name == "navmesh_01")
                 {
@@ -63,6 +69,16 @@ namespace Tests.Gameplay
                     holds?.Invoke(room);
                 }
             }));
+        }
+
+        // The HUD's scene holds its camera and the tutorial's layer of the HUD (its message, arrow
+        // and focus, and the medkit, zoom and sticky grenade buttons that the contextual tutorials
+        // point at), read from HUDScene.json as the engine reads a prefab.
+        static void HUDSceneHolds()
+        {
+            byte[] json = File.ReadAllBytes(Path.Combine(Application.rootFolder, "tests", "Gameplay", "HUDScene.json"));
+            UnityEngine.Object.Instantiate((GameObject)typeof(Resources).GetMethod("ReadScriptableObject", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { json, typeof(GameObject) }));
         }
 
         static long Amount(string currency) { return Env.play.rules.GetCurrencyRules().GetCurrencyAmount(currency); }

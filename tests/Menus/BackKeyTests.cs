@@ -68,7 +68,7 @@ namespace Tests.Menus
             Play.PlayJobsTests.StartedPastTheTutorial();
             Play.PlayJobsTests.Play("Mission_001", true); // the VIP event's
             Play.PlayJobsTests.TapPastTheResult<ResultPVEDialog>();
-            Click(Play.PlayJobsTests.Play("Mission_004", true).ClaimButton);
+            Click(Play.PlayJobsTests.Play("Mission_004", true, hint: true).ClaimButton);
             DropDialog drops = null;
             Frames.RunUntil(() => (drops = Object.FindObjectOfType<DropDialog>()) != null, 100);
             Back(() => Application.loadedLevelName == "Menu");

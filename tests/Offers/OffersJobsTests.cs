@@ -204,7 +204,7 @@ namespace Tests.Offers
         public void AWonMissionDropsAnItemOfEachSubGroupOfItsDropGroup()
         {
             Play.PlayJobsTests.StartedPastTheTutorial();
-            Menus.MenuScreensTests.Click(Play.PlayJobsTests.Play("Mission_004", true).ClaimButton);
+            Menus.MenuScreensTests.Click(Play.PlayJobsTests.Play("Mission_004", true, hint: true).ClaimButton);
             Assert.Equal(3, Rules.gameState.Inventory.GetCountableItemCount("medkit"));
             Assert.Equal(1, Rules.gameState.Inventory.GetCountableItemCount("energy_small"));
             DropDialog drops = null;

@@ -28,23 +28,31 @@ namespace Tests.Play
         static T Ref<T>(string id) where T : EntityRef { return Env.play.reference.Get<T>(id); }
 
         // The level that the fight's start asked for loads into its gameplay, and the fight ends from
-        // it: the boss is killed, or the player.
-        internal static void EndTheLoadedLevel(bool win)
+        // it: the boss is killed, or the player. In a contextual tutorial's mission (hint) the HUD's
+        // scene holds the tutorial's layer, and the tutorial's intro that the start shows is tapped past.
+        internal static void EndTheLoadedLevel(bool win, bool hint = false)
         {
+            MissionEndTests.HUDHoldsItsTutorialLayer |= hint;
             MissionEndTests.Loaded();
             // The room's scene holds a checkpoint at its start node, which puts the player (and the
             // support drone beside it) in the room.
             GameMessenger.Get<MessageCheckPointTriggered>().Send();
+            if (hint)
+            {
+                StoryDialog intro = null;
+                Frames.RunUntil(() => (intro = UnityEngine.Object.FindObjectOfType<StoryDialog>()) != null && intro.IsVisible());
+                Menus.MenuScreensTests.Click(intro.transform.Find("Button").gameObject);
+            }
             if (win) MissionEndTests.Hit(ObjectiveSuccessTests.Enemy("drone_boss"), 1000f);
             else MissionEndTests.Hit(GameplayController.PlayerController.Protagonist, 100000f, ObjectiveSuccessTests.Enemy("drone_minion"));
         }
 
         // A campaign mission is played as the briefing's fight button starts it.
-        internal static ResultPVEDialog Play(string missionId, bool win)
+        internal static ResultPVEDialog Play(string missionId, bool win, bool hint = false)
         {
             PrototypeGame.Mission = MissionDescriptor.CreatePVE(Ref<MissionRef>(missionId));
             PrototypeGame.Start();
-            EndTheLoadedLevel(win);
+            EndTheLoadedLevel(win, hint);
             return MissionEndTests.Ended<ResultPVEDialog>();
         }
 

@@ -69,7 +69,7 @@ namespace Tests.Tutorials
             Env.play.SetEliteModeTutorialState(EliteModeTutorialState.IntroductionShown);
             Play.PlayJobsTests.Play("Mission_003", true);
             Play.PlayJobsTests.TapPastTheResult<ResultPVEDialog>();
-            Click(Play.PlayJobsTests.Play("Mission_004", true).ClaimButton);
+            Click(Play.PlayJobsTests.Play("Mission_004", true, hint: true).ClaimButton);
             Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<DropDialog>() != null, 100);
             Play.PlayJobsTests.TapOnToTheMenu<DropDialog>("ButtonClaim");
             ((Services.CGSOffline)Env.cgs).SaveOfflineGame();
@@ -91,7 +91,7 @@ namespace Tests.Tutorials
         {
             ScreensManager menu = PastChapter01sLastMission();
             Menus.MenuJobsTests.PlayedFromItsBriefing(menu, "Mission_boss_01");
-            Play.PlayJobsTests.EndTheLoadedLevel(true);
+            Play.PlayJobsTests.EndTheLoadedLevel(true, hint: true);
             Assert.Equal("Mission_boss_01", PrototypeGame.Mission.Ref.id);
             Gameplay.MissionEndTests.Ended<ResultPVEDialog>();
             Play.PlayJobsTests.TapPastTheResult<ResultPVEDialog>();

@@ -87,6 +87,7 @@ namespace Zenmetor.ContractKiller3
 				: PrototypeGame.Mission.Ref.objective.ToLocalizedStringStartMessage();
 			message.lifeTime = GUIMessage.DEFAULT_FADE_TIME;
 			message.priority = 1;
+			message.isActual = () => true;
 			GameMessenger.Get<MessageShowHUDMessage>().Send(message);
 		}
 
