@@ -126,6 +126,18 @@ namespace Tests.Tutorials
             Assert.Equal("1EMT", PrototypeGame.Mission.Ref.id);
             Gameplay.MissionEndTests.Ended<ResultPVEDialog>();
             Assert.True(Env.play.rules.IsMissionCompleted("1EMT"));
+            Play.PlayJobsTests.TapPastTheResult<ResultPVEDialog>();
+            menu = MenuScene();
+            CampaignScreenSidePanelWeaponLock locked = null;
+            log = Logged(() =>
+            {
+                Frames.RunUntil(() => (locked = Opened<PVECampaignScreen>(menu).CurrentSidePanel as CampaignScreenSidePanelWeaponLock) != null
+                    && locked.Button.GetComponent<Collider>().enabled);
+                Click(locked.Button.gameObject);
+            }, () => menu.GetCurrentScreen() is UpgradesScreen && menu.IsSwitchEnabled);
+            Assert.IsType<UpgradesScreen>(menu.GetCurrentScreen());
+            Assert.Equal(EliteModeTutorialState.Completed, TutorialState);
+            Assert.DoesNotMatch("(?m)^Exception:", log);
         }
     }
 }
