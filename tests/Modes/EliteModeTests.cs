@@ -55,13 +55,13 @@ namespace Tests.Modes
 
         // The campaign screen's chapter once the map has laid it out, and the mode switcher's tap
         // (it shows).
-        static ChapterRef Chapter(PVECampaignScreen campaign)
+        internal static ChapterRef Chapter(PVECampaignScreen campaign)
         {
             Frames.RunUntil(() => campaign.IsChapterAvailable && !campaign.IsReorganizing, 100);
             return campaign.SelectedChapter;
         }
 
-        static void Switch(PVECampaignScreen campaign)
+        internal static void Switch(PVECampaignScreen campaign)
         {
             Assert.True(campaign.ChapterSelectionPanel.ModeSwitcher.gameObject.activeInHierarchy);
             Click(campaign.ChapterSelectionPanel.ModeSwitcher.toggleCollider.gameObject);

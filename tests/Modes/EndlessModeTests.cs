@@ -26,7 +26,7 @@ namespace Tests.Modes
 
         // The campaign screen on the menu, once its map is laid out and takes taps; the player closes
         // the popups that it puts up as it opens (the offers that the won mission brings).
-        static PVECampaignScreen Campaign(ScreensManager menu)
+        internal static PVECampaignScreen Campaign(ScreensManager menu)
         {
             PVECampaignScreen campaign = null;
             Frames.RunUntil(() => (campaign = menu.GetCurrentScreen() as PVECampaignScreen) != null && menu.IsSwitchEnabled
@@ -37,7 +37,7 @@ namespace Tests.Modes
         }
 
         // The bottom board's play button.
-        static void PlayTapped()
+        internal static void PlayTapped()
         {
             ScreensManager.Instance.BottomBoard.PlayButton.SendMessage("OnClick");
         }

@@ -197,6 +197,7 @@ namespace Tests.Play
             Rules.gameState.nicknameChanged = true;
             Menus.MenuScreensTests.Click(menu.BottomBoard.PVPButton.gameObject);
             var pvp = Menus.MenuScreensTests.Opened<PVPLandingScreen>(menu);
+            Frames.RunUntil(() => false, 1); // its panels are set up on its first frame
             Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<DialogWait>() == null);
             for (ModalDialogContent popup; (popup = UnityEngine.Object.FindObjectsOfType<ModalDialogContent>().FirstOrDefault(d => d.IsVisible() && !(d is DialogWait))) != null; Frames.RunUntil(() => popup == null))
                 Menus.MenuScreensTests.Click((popup.transform.Find("CloseButton") ?? popup.transform.Find("Button") ?? popup.transform.Find("buttons/ContinueButton")).gameObject);

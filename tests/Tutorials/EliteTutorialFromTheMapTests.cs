@@ -27,12 +27,10 @@ namespace Tests.Tutorials
             Click(Menus.MenuJobsTests.Button(Menus.MenuJobsTests.Shown<T>(), button));
         }
 
-        // Mission_003 won from the map brings the player back to the map on chapter_01; its popups
-        // closed, the elite tutorial starts there: the mode switcher shows and leads to the intro
-        // mission, played from the fight button that the tutorial points at, and back. Then the map
-        // takes taps again: the next mission's node shows its briefing.
-        [Fact]
-        public void AfterMission003WonFromTheMapTheSwitcherLeadsToTheIntroMissionAndBack()
+        // The player past the support drone tutorial wins Mission_003 from the map and follows the
+        // elite tutorial that starts there: the switcher, the intro mission and back (the map, on
+        // chapter_01, is the one its last switch shows).
+        internal static PVECampaignScreen IntroMissionPlayedAfterMission003WonFromTheMap()
         {
             PastTheSupportDroneTutorial();
             OnANetwork();
@@ -49,7 +47,17 @@ namespace Tests.Tutorials
             var play = menu.BottomBoard.PlayButton.GetComponent<Collider>();
             Frames.RunUntil(() => TutorialState == EliteModeTutorialState.RequiredMissionsCompleted && !play.enabled && campaign.IsChapterAvailable, 100);
             Assert.False(play.enabled); // the tutorial's arrow is at the switcher
-            campaign = Modes.EliteModeTests.IntroMissionPlayedFromTheSwitcherAndBack(menu, campaign);
+            return Modes.EliteModeTests.IntroMissionPlayedFromTheSwitcherAndBack(menu, campaign);
+        }
+
+        // Mission_003 won from the map brings the player back to the map on chapter_01; its popups
+        // closed, the elite tutorial starts there: the mode switcher shows and leads to the intro
+        // mission, played from the fight button that the tutorial points at, and back. Then the map
+        // takes taps again: the next mission's node shows its briefing.
+        [Fact]
+        public void AfterMission003WonFromTheMapTheSwitcherLeadsToTheIntroMissionAndBack()
+        {
+            var campaign = IntroMissionPlayedAfterMission003WonFromTheMap();
 
             MissionNodePlate next = null;
             Frames.RunUntil(() => (next = campaign.GetComponentsInChildren<MissionNodePlate>().FirstOrDefault(p => p.CurrentMission?.id == "Mission_004")) != null);
