@@ -906,17 +906,20 @@ namespace Services
 
 		public override void SendCmd_setClanAttributes(Cmd_setClanAttributes.Request.Parameters args, Action<Cmd_setClanAttributes.Response> onResponse)
 		{
-			// Kept with the offline clan, where its next status reads them.
 			var attributes = new List<GroupAttribute> { new GroupAttribute("desc", args.description), new GroupAttribute("join_type", (int)args.joinType),
 				new GroupAttribute("min_level", args.minLevel), new GroupAttribute("min_vp", args.minVP) };
-			Env.clan.API.SetGroupAttributes(Env.clan.rules.GetClanName(), "clan", attributes,
-				(SetGroupAttributesMessage message) => { onResponse.Invoke(new Cmd_setClanAttributes.Response()); }, 1f);
+			KeepWithClan(attributes, () => onResponse.Invoke(new Cmd_setClanAttributes.Response()));
 		}
 
 		public override void SendCmd_setClanMessageOfTheDay(Cmd_setClanMessageOfTheDay.Request.Parameters args, Action<Cmd_setClanMessageOfTheDay.Response> onResponse)
 		{
-			Env.clan.API.SetGroupAttributes(Env.clan.rules.GetClanName(), "clan", new List<GroupAttribute> { new GroupAttribute("ann", args.ann) },
-				(SetGroupAttributesMessage message) => { onResponse.Invoke(new Cmd_setClanMessageOfTheDay.Response()); }, 1f);
+			KeepWithClan(new List<GroupAttribute> { new GroupAttribute("ann", args.ann) }, () => onResponse.Invoke(new Cmd_setClanMessageOfTheDay.Response()));
+		}
+
+		// The offline clan keeps these as its attributes, where its next status reads them; then onKept runs.
+		private void KeepWithClan(List<GroupAttribute> attributes, Action onKept)
+		{
+			Env.clan.API.SetGroupAttributes(Env.clan.rules.GetClanName(), "clan", attributes, (SetGroupAttributesMessage message) => onKept(), 1f);
 		}
 
 				
@@ -998,8 +1001,7 @@ namespace Services
 				answer(result);
 				if (result.resultType == ContributionResult.ResultType.Ok)
 				{
-					Env.clan.API.SetGroupAttributes(Env.clan.rules.GetClanName(), "clan", new List<GroupAttribute> { new GroupAttribute("exp", Env.clan.rules.GetClanXP()) },
-						(SetGroupAttributesMessage message) => { }, 1f);
+					KeepWithClan(new List<GroupAttribute> { new GroupAttribute("exp", Env.clan.rules.GetClanXP()) }, () => { });
 				}
 				SaveOfflineGame();
 			});
@@ -1105,8 +1107,7 @@ namespace Services
 				return;
 			}
 			var attributes = new List<GroupAttribute> { new GroupAttribute("equippedClanBaseMap", req.clanMapId), new GroupAttribute(req.clanMapId, new Dictionary<string, string>(req.defendersSetup)) };
-			Env.clan.API.SetGroupAttributes(Env.clan.rules.GetClanName(), "clan", attributes,
-				(SetGroupAttributesMessage message) => { onResponse.Invoke(new Cmd_updateClanBaseSetup.Response { errorCode = errorCode }); }, 1f);
+			KeepWithClan(attributes, () => onResponse.Invoke(new Cmd_updateClanBaseSetup.Response { errorCode = errorCode }));
 		}
 
 		
