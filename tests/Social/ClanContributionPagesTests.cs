@@ -114,5 +114,40 @@ namespace Tests.Social
             Assert.True(Env.clan.rules.IsDailyLimitReached());
             Assert.True(screen.DailyLimitPage.gameObject.activeSelf);
         }
+
+        // What a level bar shows: the clan's level on the plate of its level, on the next level's plate
+        // the clan's xp past its level's and how much more the next level takes, and how far the bar
+        // reaches.
+        static (string level, string xp, string toNextLevel, int width) LevelBar(ClanXPBar bar)
+        {
+            Frames.RunUntil(() => bar.levelPlatesParent.childCount > 0); // the plates, laid out as the bar starts
+            var shown = bar.levelPlatesParent.GetComponentsInChildren<ClanLevelPlateState>();
+            var current = shown.Single(plate => plate.state == ClanLevelPlate.State.Current);
+            var next = shown.Single(plate => plate.state == ClanLevelPlate.State.Next);
+            return (current.levelValue.nonLocalizedText, next.currentXp.nonLocalizedText, next.xpToNextLevel.nonLocalizedText, bar.xpBar.width);
+        }
+
+        // A leader's new clan, on the clans tab's overview and on the contribution screen that it
+        // opens: the level bar shows level 1 and 0 of the 100 clan xp that level 2 takes, the bar at
+        // its first plate. He contributes 50: the screen shows 50 of 100, the bar halfway to the next
+        // plate. He contributes 150 more, to the day's limit, which takes the clan to level 2: back on
+        // the clans tab, the overview shows level 2 and 100 of the 900 more that level 3 takes.
+        [Fact]
+        public void TheLevelBarShowsTheClansLevelAndXp()
+        {
+            StartedPastTheTutorial();
+            MadeAClan();
+            ScreensManager menu = MenuScene();
+            Taps(() =>
+            {
+                Assert.Equal(("1", "0", "/ 100", 100), LevelBar(ClansTab(menu).GetComponentInChildren<ClanOverviewInClanPageContent>().clanXPBar));
+                var screen = ContributionScreen(menu);
+                Assert.Equal(("1", "0", "/ 100", 100), LevelBar(screen.levelingBar));
+                ContributedCurrency(screen, 0.25f, false);
+                Assert.Equal(("1", "50", "/ 100", 300), LevelBar(screen.levelingBar));
+                ContributedCurrency(screen, 1f, true);
+                Assert.Equal(("2", "100", "/ 900", 144), LevelBar(ClansTab(menu).GetComponentInChildren<ClanOverviewInClanPageContent>().clanXPBar));
+            });
+        }
     }
 }
