@@ -97,6 +97,12 @@ namespace Tests.Tutorials
         [Fact]
         public void TheChaptersBossIsPlayedFromItsNodeAndThe1EMTStartsFromTheFightButton()
         {
+            TheTutorialPlayedTo2EMTsWeaponLock();
+        }
+
+        // The upgrades screen that 2EMT's weapon lock opens at the tutorial's end.
+        static UpgradesScreen TheTutorialPlayedTo2EMTsWeaponLock()
+        {
             ScreensManager menu = PastChapter01sLastMission();
             Menus.MenuJobsTests.PlayedFromItsBriefing(menu, "Mission_boss_01");
             Play.PlayJobsTests.EndTheLoadedLevel(true, hint: true);
@@ -146,6 +152,49 @@ namespace Tests.Tutorials
             Assert.IsType<UpgradesScreen>(menu.GetCurrentScreen());
             Assert.Equal(EliteModeTutorialState.Completed, TutorialState);
             Assert.DoesNotMatch("(?m)^Exception:", log);
+            return (UpgradesScreen)menu.GetCurrentScreen();
+        }
+
+        // Past the tutorial, the player buys the rifle's upgrade that 2EMT's lock asks for on the
+        // upgrades screen that the lock opened, goes back to the elite map and wins 2EMT from its
+        // node. The elite chapter's boss then takes its place there: played from its node, it is
+        // won after some seconds of its fight, which completes the elite chapter, and the chapter's
+        // plate on the map shows it completed.
+        [Fact]
+        public void TheEliteBossPlayedFromItsNodeAfter2EMTCompletesTheEliteChapter()
+        {
+            var upgrades = TheTutorialPlayedTo2EMTsWeaponLock();
+            Menus.MenuJobsTests.BuyOnTheUpgradesScreen(upgrades, "rifle_damage_2");
+            Frames.RunUntil(() => Env.play.rules.gameState.Inventory.HasUpgrade("weapon_rifle", "rifle_damage_2"), 100);
+            ScreensManager menu = MenuScene();
+            Click(menu.TopBoard.BackButton);
+            Menus.MenuJobsTests.PlayedFromItsBriefing(menu, "2EMT");
+            Play.PlayJobsTests.EndTheLoadedLevel(true);
+            Gameplay.MissionEndTests.Ended<ResultPVEDialog>();
+            Play.PlayJobsTests.TapPastTheResult<ResultPVEDialog>();
+            var elite = Env.play.reference.Get<ChapterRef>("Elite_Chapter_1");
+            Assert.False(Env.play.IsChapterCompleted(elite));
+
+            string log = Logged(() =>
+            {
+                Menus.MenuJobsTests.PlayedFromItsBriefing(MenuScene(), "Mission_boss_elite_01");
+                Gameplay.MissionEndTests.Loaded();
+                GameMessenger.Get<MessageCheckPointTriggered>().Send();
+                Frames.RunUntil(() => false, 5 * 30); // the player takes aim for five seconds
+                Assert.True(GameplayController.isGameplayActive);
+                Assert.Equal("Mission_boss_elite_01", PrototypeGame.Mission.Ref.id);
+                Gameplay.MissionEndTests.Hit(Gameplay.ObjectiveSuccessTests.Enemy("drone_boss"), 1000f);
+                Gameplay.MissionEndTests.Ended<ResultPVEDialog>();
+            });
+            Assert.DoesNotMatch("(?m)^Exception:", log);
+            Play.PlayJobsTests.TapPastTheResult<ResultPVEDialog>();
+            Assert.True(Env.play.IsChapterCompleted(elite));
+            menu = MenuScene();
+            Click(menu.BottomBoard.CampaignButton.gameObject);
+            var campaign = Opened<PVECampaignScreen>(menu);
+            ChapterSelectionPlate plate = null;
+            Frames.RunUntil(() => (plate = campaign.GetComponentsInChildren<ChapterSelectionPlate>().FirstOrDefault(p => p.EliteChapter == elite)) != null);
+            Assert.Equal("LID_CHAPTER_ELITE_COMPLETED", plate.StatusLabel.nonLocalizedText);
         }
     }
 }
