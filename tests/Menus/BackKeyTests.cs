@@ -32,7 +32,8 @@ namespace Tests.Menus
         // brings it asks first, as the offer's close button does, and on that standard dialog it
         // answers no: the offer stays. The drop dialog of a won mission goes, as its claim button
         // takes it down, on to the menu; the VIP event's reward, paid for hard currency spent, is
-        // claimed as by the dialog's claim button, and the menu goes to the VIP event screen.
+        // claimed as by the dialog's claim button, and the menu goes to the VIP event screen, where
+        // it closes the event's details, opened by the screen's details button, as their button does.
         [Fact]
         public void TheBackKeyClosesAnswersNoAndClaims()
         {
@@ -83,7 +84,12 @@ namespace Tests.Menus
             Assert.Equal("25", reward.Hc.nonLocalizedText);
             Back(() => reward == null);
             Assert.True(reward == null);
-            Opened<VIPEventScreen>(menu);
+            var screen = Opened<VIPEventScreen>(menu);
+            Click(Button(screen, "DetailsButton"));
+            var details = Shown<VIPEventDetailsDialog>();
+            Back(() => details == null);
+            Assert.True(details == null);
+            Assert.Same(screen, menu.GetCurrentScreen());
         }
 
         // A player past the main tutorial wins the support drone mission and continues past the

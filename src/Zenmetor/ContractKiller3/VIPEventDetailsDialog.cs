@@ -13,5 +13,15 @@ namespace Zenmetor.ContractKiller3
 			dialog.Init();
 			return dialog;
 		}
+
+		void Update()
+		{
+			// The back key sets Env.isVIPText: the dialog closes, as its button does, and clears it.
+			if (Env.isVIPText)
+			{
+				Destroy();
+				Env.isVIPText = false;
+			}
+		}
 	}
 }
