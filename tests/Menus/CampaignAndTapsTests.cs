@@ -44,6 +44,41 @@ namespace Tests.Menus
             Assert.False(log.Contains("Exception"), log);
         }
 
+        // A player past the elite tutorial wins Mission_003, and the landing screen's endless button
+        // opens the map on the endless pin's side panel. A second later he taps Mission_004's node,
+        // and a second after that the endless pin again: 3 s later the pin's panel, the one the pool
+        // hands back, is still shown, and the bottom board's play offers its tickets. Then
+        // Mission_001's node, Mission_004's and Mission_001's again: 3 s later its briefing is shown
+        // and its play button starts it.
+        [Fact]
+        public void ASidePanelShownAgainStaysOnTheMap()
+        {
+            StartedPastTheTutorial();
+            Env.play.SetEliteModeTutorialState(EliteModeTutorialState.Completed);
+            Modes.EndlessModeTests.Win("Mission_003");
+            ScreensManager menu = MenuScene();
+            Click(((LandingScreen)menu.GetCurrentScreen()).EndlessModeButton.gameObject);
+            var campaign = Modes.EndlessModeTests.Campaign(menu);
+            var nodes = campaign.GetComponentsInChildren<MissionNodePlate>();
+            GameObject Node(System.Func<MissionRef, bool> mission) => nodes.Single(p => mission(p.CurrentMission)).gameObject;
+            GameObject pin = Node(m => m.mission_type == MissionType.endless), a = Node(m => m.id == "Mission_001"), b = Node(m => m.id == "Mission_004");
+            CampaignScreenSidePanel Shown3sAfter(params GameObject[] taps)
+            {
+                string log = Logged(() => { foreach (var node in taps) { Frames.RunUntil(() => false, 30); Click(node); } Frames.RunUntil(() => false, 55); });
+                Assert.False(log.Contains("Exception"), log);
+                Assert.True(campaign.CurrentSidePanel != null && campaign.CurrentSidePanel.gameObject.activeInHierarchy);
+                return campaign.CurrentSidePanel;
+            }
+            var endless = (CampaignScreenSidePanelEndlessMode)Shown3sAfter(b, pin);
+            Modes.EndlessModeTests.PlayTapped();
+            Assert.True(endless.ticketGroup.activeSelf);
+
+            var briefing = (CampaignScreenSidePanelBriefing)Shown3sAfter(a, b, a);
+            Click(briefing.transform.Find("PlayButton").gameObject);
+            Frames.RunUntil(() => Application.loadedLevelName == "LevelLoader");
+            Assert.Equal("Mission_001", PrototypeGame.Mission.Ref.id);
+        }
+
         // The campaign map's second chapter is on promo: locked until its date, it can be bought
         // early. Past the menu's presentation of the promo, a tap on the chapter's plate shows its
         // overlay, whose early unlock button opens the early unlock dialog; with too little hard

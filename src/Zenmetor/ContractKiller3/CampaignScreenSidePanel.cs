@@ -79,6 +79,8 @@ namespace Zenmetor.ContractKiller3
                                     Interpolators.EasingType.CircularOut)
                         .ForcePlay(delegate() 
                         {
+                            // The pooled panel's next show replays this move: it must not remove it again.
+                            _animationMove.SetOnFinish(null);
                             Remove();
                         });
             _animationAlpha.Setup(_animationAlpha.panel.alpha,
