@@ -41,27 +41,31 @@ namespace Tests.Gameplay
             wake.transform.parent = alert.transform;
         }
 
-        // Mission_003 started as the campaign's fight button starts it: as the player comes into
-        // the room, its script brings its rocket drone and alerts it; the drone aims at the player
-        // and fires its rocket.
+        // Mission_003 started as the campaign's fight button starts it, by a player who has had the
+        // rocketeer's lesson (its contextual tutorial, which freezes the fight at the first aim until
+        // the player changes cover): as the player comes into the room, its script brings its rocket
+        // drone and alerts it; over the next seconds the drone aims at the player and fires its
+        // rocket, again and again, with nothing thrown.
         [Fact]
         public void AnEnemyRocketDroneFiresAtThePlayer()
         {
             Play.PlayJobsTests.StartedPastTheTutorial();
+            PlayerPrefs.SetInt(typeof(ContextualTutorialStep_Rocketeer).FullName, 1);
+            MissionEndTests.HUDHoldsItsTutorialLayer = true;
             PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<Zenmetor.ContractKiller3.Model.MissionRef>("Mission_003"));
-            var rockets = new List<ThrowableObject>();
+            var rockets = new HashSet<LawRocketObject>();
             string log = Logged(() =>
             {
                 PrototypeGame.Start();
                 MissionEndTests.Loaded(RocketDroneScripted);
                 GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
-                Frames.RunUntil(() => (Object.FindObjectOfType<Drone>()?.WasAlerted ?? false) && Object.FindObjectOfType<LawRocketObject>() != null, 300);
+                Frames.RunUntil(() => { rockets.UnionWith(Object.FindObjectsOfType<LawRocketObject>()); return rockets.Count >= 2; }, 300);
             });
             var drone = Object.FindObjectOfType<Drone>();
             Assert.True(drone != null && drone.WasAlerted, log);
             Assert.IsType<DroneWeapon_RPG>(drone.Weapon);
-            Assert.NotNull(Object.FindObjectOfType<LawRocketObject>());
-            Assert.DoesNotContain("ThrowableObject", log);
+            Assert.True(rockets.Count >= 2, rockets.Count + " rocket(s)\n" + log);
+            Assert.DoesNotContain("Exception", log);
         }
     }
 }

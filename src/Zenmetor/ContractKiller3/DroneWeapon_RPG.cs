@@ -17,6 +17,7 @@ namespace Zenmetor.ContractKiller3
 
         private const string _projectilePrefab = "Assets/AssetBundles/Throwables/EnemyRPGranade.prefab";
         private const string _explosionSoundId = "exx_1";
+        private const string _firingDummyName = "fire";
 
         /* consts_end */
 
@@ -56,6 +57,7 @@ namespace Zenmetor.ContractKiller3
             _damage = new DamageDescription(sentryGunRef.damage_value, 1, 0, 1, sentryGunRef.damage_through_cover, sentryGunRef.is_stun);
             _reducedDamage = new DamageDescription(sentryGunRef.damage_reduced, 1, 0, 1, sentryGunRef.damage_reduced);
             _ammoProvider = new AmmoDurableProvider(int.MaxValue, true);
+            _firingDummy = FindDummyInTransform(transform, _firingDummyName);
             
             // The projectile prefab is loaded once at Init, so the first shot does not have to
             // load it.
