@@ -71,9 +71,9 @@ namespace Tests.Gameplay
             }));
         }
 
-        // The HUD's scene holds its camera and the tutorial's layer of the HUD (its message, arrow
-        // and focus, and the medkit, zoom and sticky grenade buttons that the contextual tutorials
-        // point at), read from HUDScene.json as the engine reads a prefab.
+        // The HUD's scene holds its camera, the mission timer's label and the tutorial's layer of the
+        // HUD (its message, arrow and focus, and the medkit, zoom and sticky grenade buttons that the
+        // contextual tutorials point at), read from HUDScene.json as the engine reads a prefab.
         static void HUDSceneHolds()
         {
             byte[] json = File.ReadAllBytes(Path.Combine(Application.rootFolder, "tests", "Gameplay", "HUDScene.json"));

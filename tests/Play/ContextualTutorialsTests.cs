@@ -46,7 +46,7 @@ namespace Tests.Play
 
         // The won mission's result and its drops are claimed, and the menu loads: the HUD goes, and
         // with it the tutorials that ran on it.
-        static void OnToTheMenu(ResultPVEDialog won)
+        internal static void OnToTheMenu(ResultPVEDialog won)
         {
             MenuScreensTests.Click(won.ClaimButton);
             Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<DropDialog>() != null, 100);

@@ -28,9 +28,10 @@ namespace Tests.Play
         static T Ref<T>(string id) where T : EntityRef { return Env.play.reference.Get<T>(id); }
 
         // The level that the fight's start asked for loads into its gameplay, and the fight ends from
-        // it: the boss is killed, or the player. In a contextual tutorial's mission (hint) the HUD's
-        // scene holds the tutorial's layer, and the tutorial's intro that the start shows is tapped past.
-        internal static void EndTheLoadedLevel(bool win, bool hint = false)
+        // it after the seconds the player takes over it: the boss is killed, or the player. In a
+        // contextual tutorial's mission (hint) the HUD's scene holds the tutorial's layer, and the
+        // tutorial's intro that the start shows is tapped past.
+        internal static void EndTheLoadedLevel(bool win, bool hint = false, int seconds = 2)
         {
             MissionEndTests.HUDHoldsItsTutorialLayer |= hint;
             MissionEndTests.Loaded();
@@ -43,16 +44,17 @@ namespace Tests.Play
                 Frames.RunUntil(() => (intro = UnityEngine.Object.FindObjectOfType<StoryDialog>()) != null && intro.IsVisible());
                 Menus.MenuScreensTests.Click(intro.transform.Find("Button").gameObject);
             }
+            Frames.RunUntil(() => false, seconds * 30);
             if (win) MissionEndTests.Hit(ObjectiveSuccessTests.Enemy("drone_boss"), 1000f);
             else MissionEndTests.Hit(GameplayController.PlayerController.Protagonist, 100000f, ObjectiveSuccessTests.Enemy("drone_minion"));
         }
 
         // A campaign mission is played as the briefing's fight button starts it.
-        internal static ResultPVEDialog Play(string missionId, bool win, bool hint = false)
+        internal static ResultPVEDialog Play(string missionId, bool win, bool hint = false, int seconds = 2)
         {
             PrototypeGame.Mission = MissionDescriptor.CreatePVE(Ref<MissionRef>(missionId));
             PrototypeGame.Start();
-            EndTheLoadedLevel(win, hint);
+            EndTheLoadedLevel(win, hint, seconds);
             return MissionEndTests.Ended<ResultPVEDialog>();
         }
 

@@ -103,6 +103,7 @@ namespace Tests.Tutorials
             Assert.IsType<Zenmetor.ContractKiller3.SupportDrone.SupportDroneWeapon_Minigun_Player>(drone.weapons.Single());
             Assert.Same(drone.Model.WeaponSlots[0], drone.weapons[0].transform.parent);
             GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
+            Frames.RunUntil(() => false, 2 * 30); // the player fights for a few seconds
             Gameplay.MissionEndTests.Hit(Gameplay.ObjectiveSuccessTests.Enemy("drone_boss"), 1000f);
             Gameplay.MissionEndTests.Ended<ResultPVEDialog>();
             Assert.True(Env.play.rules.IsMissionCompleted("Mission_003"));
