@@ -38,6 +38,9 @@ namespace Tests
         public static void Stop()
         {
             Gameplay.MissionEndTests.ScenesLeft();
+            // The stopped program's contextual tutorials end their steps' sequences, which run on a coroutine
+            // host that outlives it, as its HUD's end ends them.
+            Env.contextualTutorial?.OnTutorialHUDDestroyed();
             // The net flow's operations and the flush that the stopped program waits on (to load a mission's level) end with it.
             Env.netflow?.Restart();
             foreach (EnvComponent env in Resources.FindObjectsOfTypeAll<EnvComponent>())
