@@ -47,6 +47,7 @@ namespace Tests.Modes
                 MissionEndTests.Loaded();
                 Assert.Equal("Mission_endless", PrototypeGame.Mission.Ref.id);
                 GameMessenger.Get<MessageCheckPointTriggered>().Send();
+                Frames.RunUntil(() => false, 2 * 30); // the run's first seconds
                 MissionEndTests.Hit(GameplayController.PlayerController.Protagonist, 100000f, ObjectiveSuccessTests.Enemy("drone_minion"));
                 Frames.RunUntil(() => Resources.FindObjectsOfTypeAll<ResultCheckpointDialog>().Any());
                 PlayJobsTests.TapOnToTheMenu<ResultCheckpointDialog>("NextButton");
