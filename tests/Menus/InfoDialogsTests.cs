@@ -18,7 +18,7 @@ namespace Tests.Menus
         }
 
         // The tap, and the frames after it until the condition holds: nothing fails on its way.
-        static void Tap(GameObject button, System.Func<bool> until)
+        internal static void Tap(GameObject button, System.Func<bool> until)
         {
             string log = Logged(() => Click(button), until);
             Assert.False(log.Contains("Exception"), log);

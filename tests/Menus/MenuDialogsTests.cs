@@ -28,6 +28,27 @@ namespace Tests.Menus
             Frames.RunUntil(() => Object.FindObjectOfType<DialogWait>() == null);
         }
 
+        // A player who has made a clan opens its overview by the clans tab's info button: the plates
+        // of its members other than himself.
+        internal static ClanMemberPlate[] OtherMembersInTheClansOverview(out ClanOverviewDialog overview)
+        {
+            StartedPastTheTutorial();
+            Zenmetor.ContractKiller3.Game.Server.Cmd_createClan.Status? created = null;
+            Env.clan.CreateClan("OWLS", "", "", ClanState.JoinType.AnyoneCanJoin, 1, 0, status => created = status);
+            Frames.RunUntil(() => created != null);
+            ScreensManager menu = MenuScene();
+            Click(menu.BottomBoard.ClansButton.gameObject);
+            Opened<ClansScreen>(menu);
+            GameObject info = null;
+            Frames.RunUntil(() => (info = GameObject.Find("InfoButton")) != null);
+            Click(info);
+            var shown = Shown<ClanOverviewDialog>();
+            Frames.RunUntil(() => shown.UIGrid.GetComponentsInChildren<ClanMemberPlate>().Length > 1);
+            overview = shown;
+            return shown.UIGrid.GetComponentsInChildren<ClanMemberPlate>()
+                .Where(p => p.NameLabel.nonLocalizedText != Env.clan.API.PlayerInfo.nickName).ToArray();
+        }
+
         // A level-1 player with a rifle and a sniper rifle that he has not equipped taps the PvP
         // screen's find button: the duel is hard for his health at both ranges, and the dialog
         // that says so is cancelled, which lets him find again. Its attack button then asks him to
@@ -139,21 +160,7 @@ namespace Tests.Menus
         [Fact]
         public void AClanMembersProfileOpensFromTheClansOverview()
         {
-            StartedPastTheTutorial();
-            Zenmetor.ContractKiller3.Game.Server.Cmd_createClan.Status? created = null;
-            Env.clan.CreateClan("OWLS", "", "", ClanState.JoinType.AnyoneCanJoin, 1, 0, status => created = status);
-            Frames.RunUntil(() => created != null);
-            ScreensManager menu = MenuScene();
-            Click(menu.BottomBoard.ClansButton.gameObject);
-            Opened<ClansScreen>(menu);
-            GameObject info = null;
-            Frames.RunUntil(() => (info = GameObject.Find("InfoButton")) != null);
-            Click(info);
-            var overview = Shown<ClanOverviewDialog>();
-            Frames.RunUntil(() => overview.UIGrid.GetComponentsInChildren<ClanMemberPlate>().Length > 1);
-            ClanMemberPlate[] members = overview.UIGrid.GetComponentsInChildren<ClanMemberPlate>()
-                .Where(p => p.NameLabel.nonLocalizedText != Env.clan.API.PlayerInfo.nickName).ToArray(); // the others than himself
-
+            ClanMemberPlate[] members = OtherMembersInTheClansOverview(out ClanOverviewDialog overview);
             Click(Button(members[0], "Plate"));
             var profile = Shown<PlayerProfileDialog>();
             Frames.RunUntil(() => false, 30);
