@@ -121,6 +121,10 @@ namespace Services {public class IAPs : Service
         AInAppPurchase.StoreItemsReceived += new EventHandler<StoreItemsReceivedEventArgs>(this.OnStoreItemsReceived);
         IAPs._iap.onProductsValidated -= new productsValidatedDelegate(this.Handle_IAPProductsValidationResult);
         IAPs._iap.onProductsValidated += new productsValidatedDelegate(this.Handle_IAPProductsValidationResult);
+        IAPs._iap.onFinishedRestoring -= new System.Action(this.Handle_IAPRestoreFinished);
+        IAPs._iap.onFinishedRestoring += new System.Action(this.Handle_IAPRestoreFinished);
+        IAPs._iap.onFinishedRestoringWithError -= new finishedRestoringWithErrorDelegate(this.Handle_IAPRestoreFailed);
+        IAPs._iap.onFinishedRestoringWithError += new finishedRestoringWithErrorDelegate(this.Handle_IAPRestoreFailed);
         AIAP_Wrapper.Instance.QueryStoreItems();
         this.ValidateProducts();
     }
@@ -954,16 +958,32 @@ namespace Services {public class IAPs : Service
     }
     
     /// <summary>
-    /// Does nothing unless the session is OPENED. The stored callbacks are replaced on every call.
+    /// Opens the session first unless it is OPENED; a failed opening reports a failed restore. The
+    /// stored callbacks are replaced on every call.
     /// </summary>
     public void RestoreDurable(System.Action onFinish, System.Action<int> onFinishWithError)
     {
+        this._onRestoreFinished = onFinish;
+        this._onRestoreFailed = onFinishWithError;
+        System.Action restore = () => IAPs._iap.RestoreCompletedTransactions(Env.ids.telbetoIDHash);
         if (this.iapsState == IAPs.IAPsState.OPENED)
         {
-            this._onRestoreFinished = onFinish;
-            this._onRestoreFailed = onFinishWithError;
-            IAPs._iap.RestoreCompletedTransactions(Env.ids.telbetoIDHash);
+            restore();
         }
+        else
+        {
+            this.BeginIAPs(restore, () => this.Handle_IAPRestoreFailed(string.Empty, 0));
+        }
+    }
+
+    private void Handle_IAPRestoreFinished()
+    {
+        LangUtils.InvokeEvent(this._onRestoreFinished);
+    }
+
+    private void Handle_IAPRestoreFailed(string errMsg, int errCode)
+    {
+        LangUtils.InvokeEvent(this._onRestoreFailed, errCode);
     }
 }
 
