@@ -1,0 +1,90 @@
+using System.Linq;
+using Tests.Social;
+using Xunit;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Model;
+using static Tests.Menus.MenuScreensTests;
+using static Tests.Menus.MenuJobsTests;
+
+namespace Tests.Menus
+{
+    // Each weapon's upgrades screen, by taps, and the stats tabs of the store's weapon page.
+    public class WeaponUpgradesTests : System.IDisposable
+    {
+        public void Dispose()
+        {
+            LeaveTheMenu();
+        }
+
+        static StoreItemRef Store(string id) { return Env.play.reference.Get<StoreItemRef>(id); }
+
+        // The upgrades screen opened by the button's tap, with nothing thrown.
+        static UpgradesScreen OpenedBy(ScreensManager menu, UnityEngine.GameObject button, string weaponId)
+        {
+            UpgradesScreen screen = null;
+            string log = Logged(() => Click(button), () => (screen = menu.GetCurrentScreen() as UpgradesScreen) != null && menu.IsSwitchEnabled);
+            Assert.False(log.Contains("Exception"), log);
+            Assert.Equal(weaponId, screen.GetUpgradeableItemId());
+            return screen;
+        }
+
+        // The upgrades screen of the starter weapon of that type, opened by its landing plate's
+        // upgrade button; its upgrade bought there for its store row's price, and the back button
+        // back to the landing.
+        static void BoughtFromItsLandingPlate(WeaponType type, string weaponId, string upgradeId, System.Action<UpgradesScreen> before = null)
+        {
+            StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            var plate = (WeaponPlate)((LandingScreen)menu.GetCurrentScreen()).WeaponPanel.GetPlateForType(type);
+            var screen = OpenedBy(menu, plate.UpgradeButton, weaponId);
+            before?.Invoke(screen);
+            var currencies = Env.play.rules.GetCurrencyRules();
+            long sc = currencies.GetCurrencyAmount("sc");
+            string log = Logged(() => BuyOnTheUpgradesScreen(screen, upgradeId), () => Env.play.rules.IsUpgradePurchaised(weaponId, upgradeId));
+            Assert.True(Env.play.rules.IsUpgradePurchaised(weaponId, upgradeId));
+            Assert.Equal(sc - Store("store_" + upgradeId).mainPrice, currencies.GetCurrencyAmount("sc"));
+            log += Logged(() => Click(menu.TopBoard.BackButton), () => menu.GetCurrentScreen() is LandingScreen && menu.IsSwitchEnabled);
+            Assert.IsType<LandingScreen>(menu.GetCurrentScreen());
+            Assert.False(log.Contains("Exception"), log);
+        }
+
+        // The starter assault's upgrade, first tapped with too little soft currency: the offer to
+        // pay the lack in hard currency is closed, and nothing is bought or paid.
+        [Fact]
+        public void TheStarterAssaultsUpgradeIsBoughtFromItsLandingPlate()
+        {
+            BoughtFromItsLandingPlate(WeaponType.Assault, "weapon_assault_starter", "assault_starter_damage_1", screen =>
+            {
+                var currencies = Env.play.rules.GetCurrencyRules();
+                long sc = currencies.GetCurrencyAmount("sc");
+                currencies.ConsumeCurrency("sc", sc - 50);
+                BuyOnTheUpgradesScreen(screen, "assault_starter_damage_1");
+                var offer = Shown<CurrencyConversionDialog>();
+                Click(Button(offer, "CloseButton"));
+                Frames.RunUntil(() => offer == null);
+                Assert.False(Env.play.rules.IsUpgradePurchaised("weapon_assault_starter", "assault_starter_damage_1"));
+                Assert.Equal(50, currencies.GetCurrencyAmount("sc"));
+                currencies.AddCurrency("sc", sc - 50);
+            });
+        }
+
+        [Fact]
+        public void TheStarterSnipersUpgradeIsBoughtFromItsLandingPlate()
+        {
+            BoughtFromItsLandingPlate(WeaponType.Sniper, "weapon_sniper_starter", "sniper_starter_damage_1");
+        }
+
+        // A bought carbine's upgrades screen opens from its store page.
+        [Fact]
+        public void TheCarbinesUpgradesOpenFromItsStorePage()
+        {
+            StartedPastTheTutorial();
+            Env.play.BuyWeapon(Store("store_weapon_carbine"), "sc", 400, false);
+            ScreensManager menu = MenuScene();
+            var store = StoreScreenTests.WeaponPage(menu, "store_weapon_carbine");
+            var screen = OpenedBy(menu, Button(store.GetCurrentStoreScreenContent(), "UpgradeButton"), "weapon_carbine");
+            Frames.RunUntil(() => !screen.IsAnimating);
+            Assert.NotNull(screen.GetPlateForUpgradeId("carbine_damage_1"));
+        }
+    }
+}
