@@ -86,5 +86,28 @@ namespace Tests.Menus
             Frames.RunUntil(() => !screen.IsAnimating);
             Assert.NotNull(screen.GetPlateForUpgradeId("carbine_damage_1"));
         }
+
+        // An evolved rifle's store page shows its stats tabs: Elite shows its stats against robots'
+        // shields, Regular its damage, fire rate, clip and reload again.
+        [Fact]
+        public void TheWeaponPagesTabsShowTheEliteAndRegularStats()
+        {
+            StartedPastTheTutorial();
+            Env.play.BuyWeapon(Store("store_weapon_rifle"), "sc", 200, false);
+            foreach (string upgrade in new[] { "rifle_damage_1", "rifle_evolution_1", "rifle_damage_2" }) // the last gives it evolve power
+                Env.play.BuyWeaponUpgrade(Env.play.reference.Get<PlayerWeaponRef>("weapon_rifle"), Env.play.reference.Get<WeaponUpgradeRef>(upgrade),
+                    Store("store_" + upgrade), "sc", Store("store_" + upgrade).mainPrice, false, null);
+            Frames.RunUntil(() => Env.play.rules.IsUpgradePurchaised("weapon_rifle", "rifle_damage_2"));
+            var page = (StoreScreenContentWeapon)StoreScreenTests.WeaponPage(MenuScene(), "store_weapon_rifle").GetCurrentStoreScreenContent();
+            string log = Logged(() => Click(Button(page.TabControl, "Elite")));
+            Assert.Equal(new[] { UpgradeType.weapon_parameter_robot_shield_damage, UpgradeType.weapon_parameter_robot_shield_critical_chance,
+                UpgradeType.weapon_parameter_robot_shield_critical_damage, UpgradeType.weapon_parameter_robot_shield_distortion }, page.Parameters.Select(p => p.Type));
+            log += Logged(() => Click(Button(page.TabControl, "Regular")));
+            Assert.Equal("weapon_parameter_damage=" + Env.player.GetWeapon("weapon_rifle").damage_value
+                + " weapon_parameter_fire_rate=5 weapon_parameter_clip_size=30 weapon_parameter_reload_time=2",
+                string.Join(" ", page.Parameters.Select(p => p.Type + "=" + p.Value.nonLocalizedText)));
+            Assert.Same(page.TabControl.Items[0], page.TabControl.SelectedItem); // the Regular tab, which the page opens on next
+            Assert.False(log.Contains("Exception"), log);
+        }
     }
 }
