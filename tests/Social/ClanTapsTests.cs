@@ -58,7 +58,7 @@ namespace Tests.Social
         }
 
         // The first of the clans on offer, joined as the clan screens call Env.clan: its name.
-        static string JoinedTheFirstClanOnOffer()
+        internal static string JoinedTheFirstClanOnOffer()
         {
             System.Collections.Generic.IEnumerable<ClanState> offered = null;
             Env.clan.GetRandomClans(10, list => offered = list, () => { });

@@ -266,7 +266,16 @@ namespace Zenmetor.ContractKiller3
 		}
 
 		public void GetGroupAttributes(string groupName, string groupType, List<string> attributeNames, GetGroupAttributesMessage.OnResponse deleg, float? timeoutInSeconds) {
-			throw new NotSupportedException();
+			// The group's kept attributes of the names asked for, from a clone, so that changes the
+			// caller makes never reach _groups. A name never set is left out.
+			GroupSummary clonedGroup = CloneGroup(_groups.Find(g => g.name == groupName));
+
+			GetGroupAttributesMessage message = new GetGroupAttributesMessage(groupName, groupType, attributeNames) { response = new GetGroupAttributesResponse {
+				status = TelbetoResponseStatus.SUCCESS,
+				attributes = clonedGroup.attributes.FindAll(a => attributeNames.Contains(a.name))
+			} };
+
+			DelayedCall.ExecuteAfterSeconds(() => { deleg(message); }, SIMULATED_DELAY);
 		}
 
 		public void DeleteJoinGroupInvite(string invitiationId, DeleteJoinGroupInviteMessage.OnResponse deleg, float? timeoutInSeconds) {

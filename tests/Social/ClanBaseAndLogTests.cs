@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.ClanWars.Visual;
+using static Tests.Menus.MenuJobsTests;
+using static Tests.Menus.MenuScreensTests;
+using static Tests.Social.ClanTapsTests;
+
+namespace Tests.Social
+{
+    // The clan base setup's discard, the personal contribution's details and the clan war log's way
+    // to the clans, by taps.
+    public class ClanBaseAndLogTests : System.IDisposable
+    {
+        public void Dispose()
+        {
+            LeaveTheMenu();
+        }
+
+        // A member of a clan opens its base page and takes the base's edit with the edit button, and
+        // puts himself on the field's cell; meanwhile the offline server keeps a clan mate's setup
+        // with the mate on that cell, as his save would. The discard button reads the clan's base back
+        // from the server: the cell holds the mate, and the edit is freed.
+        [Fact]
+        public void TheClanBaseSetupsDiscardRestoresTheSavedSetup()
+        {
+            StartedPastTheTutorial();
+            string clan = JoinedTheFirstClanOnOffer();
+            string me = Env.clan.API.PlayerInfo.playerId;
+            ScreensManager menu = MenuScene();
+            var page = BasePage(menu);
+            CellGui cell = page.GetComponentsInChildren<CellGui>().Single();
+            Taps(() =>
+            {
+                Click(Button(page, "EditModeButtons/EditButton"));
+                Frames.RunUntil(() => Env.clan.defenderRules.IsBaseInEditMode());
+                Click(page.membersList.GetComponentsInChildren<ClanWarsMemberInfo>().Single(p => p.state.player_info.playerId == me).gameObject);
+                Click(cell.gameObject);
+                Assert.Equal(me, Env.clan.defenderRules.GetDefender(cell.coord));
+
+                var inventory = Env.clan.rules.state.clanInventory;
+                string mate = Env.clan.rules.state.members.First(m => m.player_info.playerId != me).player_info.playerId;
+                var saved = inventory.GetMapDefendersSetup().ToDictionary(d => d.Key, d => mate);
+                Env.clan.API.SetGroupAttributes(clan, "clan", new List<zenmetor.Telbeto.GroupAttribute> { new zenmetor.Telbeto.GroupAttribute("equippedClanBaseMap", inventory.GetEquippedBaseMap()),
+                    new zenmetor.Telbeto.GroupAttribute(inventory.GetMapDefendersSetupAttribute(), saved) }, _ => { }, 1f);
+
+                Click(Button(page, "EditModeButtons/DiscardButton"));
+                Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<DialogWait>() == null);
+                Assert.Equal(mate, Env.clan.defenderRules.GetDefender(cell.coord));
+                Assert.False(Env.clan.defenderRules.IsBaseInEditMode());
+                Assert.Equal(string.Empty, Env.clan.rules.state.baseLockerPlayerId);
+                Assert.False(page.discardButton.activeSelf);
+            });
+        }
+    }
+}
