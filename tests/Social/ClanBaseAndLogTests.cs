@@ -20,8 +20,9 @@ namespace Tests.Social
 
         // A member of a clan opens its base page and takes the base's edit with the edit button, and
         // puts himself on the field's cell; meanwhile the offline server keeps a clan mate's setup
-        // with the mate on that cell, as his save would. The discard button reads the clan's base back
-        // from the server: the cell holds the mate, and the edit is freed.
+        // with the mate on that cell, as his save would (the field's one cell lets no tap change a
+        // saved setup). The discard button reads the clan's base back from the server: the cell holds
+        // the mate, and the edit is freed.
         [Fact]
         public void TheClanBaseSetupsDiscardRestoresTheSavedSetup()
         {
@@ -51,6 +52,59 @@ namespace Tests.Social
                 Assert.False(Env.clan.defenderRules.IsBaseInEditMode());
                 Assert.Equal(string.Empty, Env.clan.rules.state.baseLockerPlayerId);
                 Assert.False(page.discardButton.activeSelf);
+            });
+        }
+
+        // A clan's member opens the contribution screen from the clans tab: its personal contribution
+        // details button opens the personal contribution dialog on the first level, whose next button
+        // steps up to the last level and is hidden there, and whose prev button steps back down to
+        // the first, where it is hidden; the close button closes it.
+        [Fact]
+        public void TheContributionDetailsStepThroughThePersonalLevels()
+        {
+            StartedPastTheTutorial();
+            MadeAClan();
+            ScreensManager menu = MenuScene();
+            Taps(() =>
+            {
+                Click(Button(ClansTab(menu).GetComponentInChildren<ClanOverviewInClanPageContent>(), "ContributionButton"));
+                Click(Button(Opened<ClanContributionScreen>(menu), "PersonalContribution/DetailsButton"));
+                var dialog = Shown<PersonalContributionInfoDialog>();
+                string Level() => dialog.infoPlate.levelLabel.nonLocalizedText;
+                Assert.Equal("1", Level());
+                Assert.False(dialog.prevButton.activeSelf);
+                foreach (string level in new[] { "2", "3" })
+                {
+                    Click(Button(dialog, "NextButton"));
+                    Assert.Equal(level, Level());
+                }
+                Assert.False(dialog.nextButton.activeSelf);
+                foreach (string level in new[] { "2", "1" })
+                {
+                    Click(Button(dialog, "PrevButton"));
+                    Assert.Equal(level, Level());
+                }
+                Assert.False(dialog.prevButton.activeSelf);
+                Click(Button(dialog, "CloseButton"));
+                Frames.RunUntil(() => dialog == null);
+                Assert.True(dialog == null);
+            });
+        }
+
+        // A player in no clan opens the social screen's clan war log by its tab: it shows its part for
+        // a player in no clan, whose button takes him to the clans screen.
+        [Fact]
+        public void TheClanWarLogTakesAPlayerInNoClanToTheClans()
+        {
+            StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            Taps(() =>
+            {
+                Click(((LandingScreen)menu.GetCurrentScreen()).SocialButton.gameObject);
+                var social = Opened<SocialScreen>(menu);
+                Click(Button(social, "Tabs/ClanWarLogTab"));
+                Click(Button(social, "Pages/ClanWarLog/NotInClan/GoToClanButton"));
+                Opened<ClansScreen>(menu);
             });
         }
     }
