@@ -1,0 +1,105 @@
+using System.Linq;
+using Tests.Gameplay;
+using Tests.Social;
+using UnityEngine;
+using Xunit;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Model;
+using static Tests.Menus.MenuJobsTests;
+using static Tests.Menus.MenuScreensTests;
+
+namespace Tests.Play
+{
+    // What a duel pays and leaves behind on the started program: an all-in duel's pay, the battle
+    // log that the landing screen opens on new mail, and a won duel's brag and share.
+    public class DuelResultTests : System.IDisposable
+    {
+        public void Dispose()
+        {
+            LeaveTheMenu();
+        }
+
+        static PlayRules Rules { get { return Env.play.rules; } }
+        static long Xp() { return Rules.GetPlayerExpNew(Rules.GetPlayerLevel(), Rules.GetPlayerLevelPercent()); }
+        static long Tc() { return Rules.GetCurrencyRules().GetCurrencyAmount("tc"); }
+
+        // The duel that the matchup screen's button starts is fought and won; the xp and tc it pays.
+        static (long, long) Won(PVPMatchupScreen matchup, string button)
+        {
+            long xp = Xp(), tc = Tc();
+            Click(Button(matchup, button));
+            PlayJobsTests.EndTheLoadedLevel(true);
+            MissionEndTests.Ended<ResultPVPDialog>();
+            return (Xp() - xp, Tc() - tc);
+        }
+
+        // A duel won with one energy bar pays 10 xp and 20 tc. With the four bars left the matchup
+        // screen's all-in button is refused by the energy dialog, closed by its OK button; once an
+        // energy item fills the fifth bar, the all-in duel takes all five and its win pays twice as
+        // much, by the all_in_pvp_reward_multiplier row.
+        [Fact]
+        public void AnAllInDuelWonPaysItsXpAndTcTimesTheMultiplier()
+        {
+            StartedPastTheTutorial();
+            MissionEndTests.HUDHoldsItsTutorialLayer = true; // the HUD that the medkit tutorial shows on
+            string log = Logged(() =>
+            {
+                Assert.Equal((10L, 20L), Won(PlayJobsTests.FindOpponent(MenuScene(), true), "AttackButton"));
+                PlayJobsTests.TapPastTheResult<ResultPVPDialog>();
+
+                ScreensManager menu = MenuScene();
+                PVPMatchupScreen matchup = PlayJobsTests.FindOpponent(menu, true);
+                Click(Button(matchup, "AllInButton"));
+                var energy = Shown<EnergyDialog>();
+                Click(Button(energy, "OKButton"));
+                Frames.RunUntil(() => energy == null);
+                Assert.Same(matchup, menu.GetCurrentScreen());
+                Assert.Equal(4, Rules.GetEnergy());
+
+                Env.play.BuyCountable(Env.play.reference.Get<StoreItemRef>("store_one_energy_recharger"), "hc", 5, false);
+                Env.play.ConsumeEnergyItem(CountableItemType.one_energy_recharger);
+                Assert.Equal((20L, 40L), Won(matchup, "AllInButton"));
+                Assert.Equal(0, Rules.GetEnergy());
+                PlayJobsTests.TapPastTheResult<ResultPVPDialog>();
+            });
+            Assert.False(System.Text.RegularExpressions.Regex.IsMatch(log, "(?m)^Exception:"), log);
+        }
+
+        // The names on the battle log's plates of that kind, as its grid lists them.
+        static string[] Listed<T>(NewBattleLogDialog log) where T : BaseLogPlate
+        {
+            Frames.RunUntil(() => false, 1); // the plates of the page left are gone at the frame's end
+            return log.UIGrid.GetComponentsInChildren<BaseLogPlate>().Select(p => (p is T ? "" : "!") + p.Name.nonLocalizedText).OrderBy(n => n).ToArray();
+        }
+
+        // The offline inbox brings four defences and four challenge defences, none read yet: the
+        // landing screen opens the new battle log on them, which lists the defences, under its tabs;
+        // its challenge tab lists the challenge defences, its battle tab the defences again, and its
+        // button closes it.
+        [Fact]
+        public void TheNewBattleLogListsTheInboxsBattlesAndItsTabsSwitchToTheChallenges()
+        {
+            StartedPastTheTutorial();
+            var inbox = (System.Collections.Generic.List<zenmetor.Telbeto.MailMessage>)typeof(Services.MailOffline)
+                .GetField("Messages", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Env.mail);
+            inbox.FindAll(m => m.subject == "Defense" || m.subject == "Challenge_Defender").ForEach(m => m.isRead = false);
+            string log = Logged(() =>
+            {
+                MenuScene();
+                var battles = Shown<NewBattleLogDialog>();
+                Assert.True(battles.Tabs.activeSelf);
+                string[] defences = { "Kasha", "Masha", "Pasha", "Sasha" };
+                Assert.Equal(defences, Listed<DefenseLogPlate>(battles));
+                Click(Button(battles, "Tabs/ChallengeLogTab"));
+                Assert.Equal(new[] { "Kakasha", "Mamasha", "Papasha", "Sasasha" }, Listed<ChallengeDefenseLogPlate>(battles));
+                Click(Button(battles, "Tabs/BattleLogTab"));
+                Assert.Equal(defences, Listed<DefenseLogPlate>(battles));
+                Click(Button(battles, "Button"));
+                Frames.RunUntil(() => battles == null);
+                Assert.True(battles == null);
+            });
+            Assert.False(System.Text.RegularExpressions.Regex.IsMatch(log, "(?m)^Exception:"), log);
+        }
+    }
+}
