@@ -111,6 +111,7 @@ namespace Tests.Events
             EndTheLoadedLevel(true);
             Gameplay.MissionEndTests.Ended<ResultPVPDialog>();
             MenuScreensTests.Click(Object.FindObjectOfType<ResultPVPDialog>().ClaimButton);
+            CancelTheShare();
             Frames.RunUntil(() => LoadingScreen.Present, 60);
         }
 

@@ -6,6 +6,7 @@ using Xunit;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
+using Zenmetor.Localization;
 using static Tests.Menus.MenuJobsTests;
 using static Tests.Menus.MenuScreensTests;
 
@@ -23,6 +24,11 @@ namespace Tests.Play
         static PlayRules Rules { get { return Env.play.rules; } }
         static long Xp() { return Rules.GetPlayerExpNew(Rules.GetPlayerLevel(), Rules.GetPlayerLevelPercent()); }
         static long Tc() { return Rules.GetCurrencyRules().GetCurrencyAmount("tc"); }
+
+        static void NothingThrown(string log)
+        {
+            Assert.False(System.Text.RegularExpressions.Regex.IsMatch(log, "(?m)^Exception:"), log);
+        }
 
         // The duel that the matchup screen's button starts is fought and won; the xp and tc it pays.
         static (long, long) Won(PVPMatchupScreen matchup, string button)
@@ -63,7 +69,7 @@ namespace Tests.Play
                 Assert.Equal(0, Rules.GetEnergy());
                 PlayJobsTests.TapPastTheResult<ResultPVPDialog>();
             });
-            Assert.False(System.Text.RegularExpressions.Regex.IsMatch(log, "(?m)^Exception:"), log);
+            NothingThrown(log);
         }
 
         // The names on the battle log's plates of that kind, as its grid lists them.
@@ -99,7 +105,69 @@ namespace Tests.Play
                 Frames.RunUntil(() => battles == null);
                 Assert.True(battles == null);
             });
-            Assert.False(System.Text.RegularExpressions.Regex.IsMatch(log, "(?m)^Exception:"), log);
+            NothingThrown(log);
+        }
+
+        // A duel found from the PvP screen and started by the matchup screen's attack button, won.
+        static ResultPVPDialog WonADuel()
+        {
+            PlayJobsTests.Attack(PlayJobsTests.FindOpponent(MenuScene(), true));
+            PlayJobsTests.EndTheLoadedLevel(true);
+            var result = MissionEndTests.Ended<ResultPVPDialog>();
+            Frames.RunUntil(() => false, 1); // its first frame, which starts it, before the player's taps
+            return result;
+        }
+
+        // The result's claim button, tapped, and the menu loaded; whether the win's share was offered.
+        static bool Claimed(ResultPVPDialog result)
+        {
+            Click(result.ClaimButton);
+            bool shared = PlayJobsTests.CancelTheShare();
+            Frames.RunUntil(() => Application.loadedLevelName == "Menu");
+            Assert.Equal("Menu", Application.loadedLevelName);
+            LoadingScreen.HideImmediately();
+            return shared;
+        }
+
+        // A won duel's result holds the brag field and the share toggle. The player taps the field,
+        // which offers a word, types his brag over it, and turns the share off and on again: the claim
+        // sends the brag as a defense brag mail to the offline server (the brag's duel is spent, the
+        // text kept for the next), and the win's share is offered. After the next duel won, the field
+        // shows that brag; emptied, it is not sent, and with the share turned off none is offered.
+        [Fact]
+        public void AWonDuelsBragIsSentUnlessEmptyAndItsShareIsTurnedOffAndOn()
+        {
+            StartedPastTheTutorial();
+            MissionEndTests.HUDHoldsItsTutorialLayer = true;
+            string log = Logged(() =>
+            {
+                ResultPVPDialog result = WonADuel();
+                UIInput field = Button(result, "BragInput/Input").GetComponent<UIInput>();
+                Click(field.gameObject);
+                Assert.Equal(Strings.GetString("LID_NOTHING"), field.value);
+                field.value = "Too slow";
+                GameObject share = Button(result, "ShareToFacebook");
+                Click(share);
+                Assert.False(Env.fb.userSharePreference);
+                Click(share);
+                Assert.True(Env.fb.userSharePreference);
+                Assert.False(Rules.gameState.BragData.IsEmpty());
+                Assert.True(Claimed(result));
+                Assert.True(Rules.gameState.BragData.IsEmpty());
+                Assert.Equal("Too slow", PlayerPrefs.GetString("BragMessage"));
+
+                result = WonADuel();
+                field = Button(result, "BragInput/Input").GetComponent<UIInput>();
+                Assert.Equal("Too slow", field.value);
+                Click(field.gameObject);
+                field.value = "";
+                Click(Button(result, "ShareToFacebook"));
+                Assert.False(Env.fb.userSharePreference);
+                Assert.False(Claimed(result));
+                Assert.False(Rules.gameState.BragData.IsEmpty());
+                Assert.Equal("Too slow", PlayerPrefs.GetString("BragMessage"));
+            });
+            NothingThrown(log);
         }
     }
 }

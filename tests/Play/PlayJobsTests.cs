@@ -64,6 +64,7 @@ namespace Tests.Play
         internal static void TapOnToTheMenu<T>(string button) where T : ModalDialogContent
         {
             Menus.MenuScreensTests.Click(Menus.MenuJobsTests.Button(UnityEngine.Object.FindObjectOfType<T>(), button));
+            CancelTheShare();
             Frames.RunUntil(() => Application.loadedLevelName == "Menu");
             Assert.Equal("Menu", Application.loadedLevelName);
             Assert.True(LoadingScreen.Present);
@@ -84,6 +85,17 @@ namespace Tests.Play
             Assert.Equal("Menu", Application.loadedLevelName);
             Assert.True(share == null);
             LoadingScreen.HideImmediately();
+        }
+
+        // A won duel's result, tapped past, offers the win's share (the player's share preference
+        // is on until he turns it off): the player cancels it, and the gameplay loads the menu.
+        // Whether it was offered.
+        internal static bool CancelTheShare()
+        {
+            Zenmetor.ContractKiller3.Facebook.FacebookShareStoryDialog share = null;
+            Frames.RunUntil(() => Application.loadedLevelName == "Menu" || (share = UnityEngine.Object.FindObjectOfType<Zenmetor.ContractKiller3.Facebook.FacebookShareStoryDialog>()) != null);
+            if (share != null) Menus.MenuScreensTests.Click(share.transform.Find("ButtonCancel").gameObject);
+            return share != null;
         }
 
         internal static void TapPastTheResult<T>() where T : ModalDialogContent
