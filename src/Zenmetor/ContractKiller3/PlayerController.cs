@@ -516,7 +516,7 @@ public class PlayerController : MonoBehaviour, ICameraDataProvider, MessageCheck
 		if (PrototypeGame.Mission.Ref.objective != ObjectiveType.StealthSneak) {
 			string sdId = Env.play.rules.gameState.Inventory.GetSupportDrone().Id;
 			if (sdId != null && sdId.Length > 0) {
-				ProtagonistSupportDrone = SupportDrone.SupportDrone.Create(SupportDrone.SupportDrone.Type.PLAYER_DRONE, Protagonist, new SupportDroneData64(sdId), Env.play.rules.GetEquippedSupportDroneWeaponsData());
+				ProtagonistSupportDrone = SupportDrone.SupportDrone.Create(SupportDrone.SupportDrone.Type.PLAYER_DRONE, Protagonist, new SupportDroneData64(Env.play.rules.gameState.Inventory.GetSupportDrone()), Env.play.rules.GetEquippedSupportDroneWeaponsData());
 				GameMessenger.Get<UnitSpawnedMessage>().Send(UnitSpawnedMessage.Type.PlayerDrone, ProtagonistSupportDrone);
 				ProtagonistSupportDrone.Activate();
 			}
