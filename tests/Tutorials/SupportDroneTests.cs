@@ -9,7 +9,7 @@ using static Tests.Tutorials.DroneTutorialsTests;
 
 namespace Tests.Tutorials
 {
-    // The support drone's own screen: its stats, its help and its fuse.
+    // The support drone's screen (its health, its help, its fuse) and the drone gun's parts.
     public class SupportDroneTests : System.IDisposable
     {
         public void Dispose()
@@ -18,21 +18,14 @@ namespace Tests.Tutorials
             LeaveTheMenu();
         }
 
-        static SupportDroneScreen DroneScreen(ScreensManager menu)
-        {
-            ClosedTheMenusDialogsUntil(() => menu.GetCurrentScreen() is LandingScreen && Object.FindObjectOfType<ModalDialogContent>() == null);
-            Tap(menu.BottomBoard.BaseButton.gameObject, () => menu.GetCurrentScreen() is BaseCategoriesScreen);
-            Tap(Element(TutorialElements.ItemType.Drones), () => menu.GetCurrentScreen() is SupportDroneScreen && menu.IsSwitchEnabled);
-            return (SupportDroneScreen)menu.GetCurrentScreen();
-        }
-
         // A player past the support drone tutorial, holding two drone gun parts, opens the drone's
         // screen from the base's Drones plate: it shows level 1's 100 hit points against level 2's
         // 150 on its bar; its info button opens the drone's help, which its button closes. Its fuse
-        // button opens the fuse screen, where the parts' plate is tapped twice (50 xp each), and the
-        // fuse screen's fuse button takes them back to the drone screen, which shows level 2's
-        // health to come; its sc button pays for the fuse, which plays and raises the drone to
-        // level 2. Mission_003, played from its briefing, starts with the drone at 150 hit points.
+        // button opens the fuse screen, where the parts' plate, tapped three times, takes the two
+        // parts held (50 xp each); the fuse screen's fuse button takes them back to the drone
+        // screen, which shows level 2's health to come; its sc button pays for the fuse, which
+        // plays and raises the drone to level 2. Mission_003, played from its briefing, starts with
+        // the drone at level 2's 150 hit points.
         [Fact]
         public void TheDroneScreenShowsItsHealthAndHelpAndItsFuseRaisesTheDronesLevel()
         {
@@ -41,8 +34,10 @@ namespace Tests.Tutorials
                 Env.play.BuyCountable(Env.play.reference.Get<StoreItemRef>("store_part_drone_gun"), "hc", 5, false);
             OnANetwork();
             ScreensManager menu = MenuScene();
-            SupportDroneScreen screen = null;
-            string log = Logged(() => screen = DroneScreen(menu));
+            ClosedTheMenusDialogsUntil(() => menu.GetCurrentScreen() is LandingScreen && Object.FindObjectOfType<ModalDialogContent>() == null);
+            Tap(menu.BottomBoard.BaseButton.gameObject, () => menu.GetCurrentScreen() is BaseCategoriesScreen);
+            string log = Logged(() => Click(Element(TutorialElements.ItemType.Drones)), () => menu.GetCurrentScreen() is SupportDroneScreen && menu.IsSwitchEnabled);
+            var screen = (SupportDroneScreen)menu.GetCurrentScreen();
             Assert.Equal("100", screen.HealthLabel.nonLocalizedText);
             Assert.Equal(100f / 150f, screen.HealthProgressBar.value1, 3);
 
@@ -56,9 +51,11 @@ namespace Tests.Tutorials
             var fuse = Assert.IsType<FuseItemsScreen>(menu.GetCurrentScreen());
             var plate = fuse.Plates.Single();
             Assert.Equal("part_drone_gun", (string)plate.FuseItem.id);
-            Click(plate.gameObject);
-            Click(plate.gameObject);
+            for (int i = 0; i < 3; i++) // the third tap, past the two parts held, adds none
+                Click(plate.gameObject);
             Assert.Equal(2, plate.FuseItem.count);
+            Frames.RunUntil(() => fuse.TotalXpLabel.nonLocalizedText == "100", 30); // the total counts up
+            Assert.Equal("100", fuse.TotalXpLabel.nonLocalizedText);
             log += Logged(() => Click(fuse.transform.Find("FuseButton").gameObject), () => menu.GetCurrentScreen() is SupportDroneScreen && menu.IsSwitchEnabled);
             screen = (SupportDroneScreen)menu.GetCurrentScreen();
             Assert.Equal("150", screen.HealthLabel.nonLocalizedText);
@@ -77,6 +74,52 @@ namespace Tests.Tutorials
             var drone = GameplayController.PlayerController.ProtagonistSupportDrone;
             Assert.Equal(150f, drone.destructible.totalHP);
             Assert.Equal(150f, drone.destructible.hp);
+        }
+
+        // A player past the main tutorial, who holds no drone gun, taps the store's weapons and
+        // the drone gun's plate: its page offers no craft without its parts but a redirect to where
+        // they are won, the deals' drone parts box, whose page its tap opens. A player past the
+        // support drone tutorial spins that box from the deals for its hc, and its claim gives the
+        // three parts; in the menu the drone tutorial starts and leads to the drone gun's page,
+        // whose craft button crafts it from them.
+        [Fact]
+        public void DroneGunPartsWonFromTheBoxThatItsPageLeadsToAreCraftedFromItsPage()
+        {
+            Menus.MenuScreensTests.StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            StoreScreen store = Modes.RobotTests.OpenStore(menu, "WeaponsPlate");
+            Click(store.GetComponentsInChildren<BaseItemPlate>().Single(p => p.Item.id == "store_drone_gun").gameObject);
+            Frames.RunUntil(() => false, 1); // its page's buttons take clicks from the next frame
+            var page = Assert.IsType<StoreScreenContentSupportDroneWeapon>(store.GetCurrentStoreScreenContent());
+            Assert.False(page.CraftButton.GetComponent<Collider>().enabled);
+            Assert.Equal("LID_GO_TO_MYSTERY", page.RedirectButtonLabel.nonLocalizedText);
+            string log = Logged(() => Click(page.RedirectButton), () => store.GetCurrentStoreScreenContent() is StoreScreenContentMysteryBox);
+            Assert.Equal("box_drone_parts", ((StoreScreenContentMysteryBox)store.GetCurrentStoreScreenContent()).ItemRef.id);
+            LeaveTheMenu();
+
+            PastTheSupportDroneTutorial();
+            OnANetwork();
+            menu = MenuScene();
+            ClosedTheMenusDialogsUntil(() => menu.GetCurrentScreen() is LandingScreen && Object.FindObjectOfType<ModalDialogContent>() == null);
+            StoreScreen deals = Modes.RobotTests.OpenStore(menu, "DealsPlate");
+            Click(deals.GetComponentsInChildren<MysteryBoxItemPlate>().Single(p => p.Item.id == "box_drone_parts").gameObject);
+            Frames.RunUntil(() => false, 1);
+            var box = (StoreScreenContentMysteryBox)deals.GetCurrentStoreScreenContent();
+            log += Logged(() => Click(box.StoreBuyButtonNormal.gameObject), () => box.ClaimButton.activeSelf);
+            Click(box.ClaimButton);
+            Assert.Equal(3, Env.play.rules.gameState.Inventory.GetCountableItemCount("part_drone_gun"));
+            Assert.DoesNotContain("Exception", log);
+
+            Frames.RunUntil(() => TutorialProps.DroneTutorialInProgress);
+            Tap(menu.BottomBoard.BaseButton.gameObject, () => menu.GetCurrentScreen() is BaseCategoriesScreen);
+            Tap(Element(TutorialElements.ItemType.Drones), () => menu.GetCurrentScreen() is SupportDroneScreen);
+            Tap(menu.GetCurrentScreen().GetComponentsInChildren<SupportDroneWeaponPlate>().Single(p => p.WeaponSlotRef.id == "slot_minigun").gameObject,
+                () => Object.FindObjectOfType<StoryDialog>() != null);
+            Tap(Object.FindObjectOfType<StoryDialog>().transform.Find("Button").gameObject, () => Element(TutorialElements.ItemType.Craft)?.GetComponent<Collider>().enabled == true);
+            int guns = Env.play.rules.gameState.Inventory.GetSupportDroneWeapons().Count;
+            Tap(Element(TutorialElements.ItemType.Craft), () => Env.play.rules.gameState.DroneTutorialCompleted);
+            Assert.Equal(0, Env.play.rules.gameState.Inventory.GetCountableItemCount("part_drone_gun"));
+            Assert.Equal(guns + 1, Env.play.rules.gameState.Inventory.GetSupportDroneWeapons().Count);
         }
     }
 }
