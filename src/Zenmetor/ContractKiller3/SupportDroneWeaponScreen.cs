@@ -336,7 +336,7 @@ namespace Zenmetor.ContractKiller3
 
             SupportDroneWeaponLevelRef endUpgradableLevel = Env.play.rules.GetUpgradableLevelForXP<SupportDroneWeaponLevelRef>(_weapon, startXP + xpInitial);
 
-            SupportDroneWeaponLevelRef nextUpgradableLevel = Env.play.rules.GetUpgradableLevelNext<SupportDroneWeaponLevelRef>(endUpgradableLevel);
+            SupportDroneWeaponLevelRef nextUpgradableLevel = Env.play.rules.GetUpgradableLevelNext<SupportDroneWeaponLevelRef>(endUpgradableLevel) ?? endUpgradableLevel;
 
             // minLevel is the level just below endUpgradableLevel, found by asking for its XP
             // requirement minus one. The stat fractions below are measured from it.
@@ -378,7 +378,7 @@ namespace Zenmetor.ContractKiller3
                 // "fuse".
                 AudioSystem.PostEvent((currency == "fuse" ? AudioEvents.DoFuseAudio : AudioEvents.DrFuseAudio), this.gameObject);
                 UITweener xTween = TweenPosition.Begin(Blocker, 1.0f, endPosition).GetComponent<UITweener>();
-                while (xTween != null)
+                while (xTween.enabled) // a tween that has played is disabled, not destroyed
                     yield return null;
             }
 
@@ -424,7 +424,7 @@ namespace Zenmetor.ContractKiller3
                 UITwoValuesSlider xpAnimSlider = fuseAnim.transform.Find("Slider_Xp").GetComponent<UITwoValuesSlider>();
 
                 // On an upgrade the XP bar is scaled to the next level's full requirement.
-                // nextUpgradableLevel can be null at max level, so it is dereferenced here.
+                // At max level, which has no next level, the end level stands for it.
                 frac = (float)startExtraXp / (float)nextUpgradableLevel.xp_req;
                 xpAnimSlider.value1 = frac;
                 xpAnimSlider.value2 = 0f;

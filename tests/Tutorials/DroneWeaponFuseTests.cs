@@ -1,0 +1,124 @@
+using System.Linq;
+using Tests.Social;
+using UnityEngine;
+using Xunit;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Model;
+using Zenmetor.ContractKiller3.SupportDrone;
+using static Tests.Menus.MenuScreensTests;
+using static Tests.Tutorials.DroneTutorialsTests;
+
+namespace Tests.Tutorials
+{
+    // Drone weapons bought in the store and fused into one another on their screens.
+    public class DroneWeaponFuseTests : System.IDisposable
+    {
+        public void Dispose()
+        {
+            Application.internetReachability = NetworkReachability.NotReachable;
+            LeaveTheMenu();
+        }
+
+        static Zenmetor.ContractKiller3.Game.Server.CurrencyRules Currencies { get { return Env.play.rules.GetCurrencyRules(); } }
+
+        // A player with no drone gun opens its page in the weapons store: its hc buy button, with
+        // too little hc, is refused by a dialog that OK closes; with enough, it buys the gun for
+        // its 40 hc.
+        [Fact]
+        public void ADroneGunIsBoughtOnItsStorePage()
+        {
+            StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            var inventory = Env.play.rules.gameState.Inventory;
+            long hc = Currencies.GetCurrencyAmount("hc");
+            Currencies.ConsumeCurrency("hc", hc - 10);
+            var store = Menus.StoreScreenTests.WeaponPage(menu, "store_drone_gun_hc");
+            GameObject buy = store.GetCurrentStoreScreenContent().GetComponentsInChildren<StoreBuyButton>().Single(b => b.Currency == "hc").gameObject;
+            string log = Logged(() => Click(buy), () => Object.FindObjectOfType<StandardDialog>() != null);
+            var refused = Object.FindObjectOfType<StandardDialog>();
+            Assert.True(refused != null, log);
+            Assert.Equal(10, Currencies.GetCurrencyAmount("hc"));
+            Click(refused.transform.Find("OkGroup/ButtonOK").gameObject);
+            Frames.RunUntil(() => refused == null);
+            Assert.False(inventory.HasSupportDroneWeaponsWithId("drone_gun"));
+
+            Currencies.AddCurrency("hc", hc - 10);
+            log += Logged(() => Click(buy), () => inventory.HasSupportDroneWeaponsWithId("drone_gun"));
+            Assert.Equal(1, inventory.GetSupportDroneWeapons().Single().Count);
+            Assert.Equal(hc - 40, Currencies.GetCurrencyAmount("hc"));
+            Assert.False(log.Contains("Exception"), log);
+        }
+
+        // A player past the support drone tutorial, holding the rocket launcher, taps the base, the
+        // Drones plate, the launcher's slot and its page's upgrade button; on the launcher's screen
+        // the fuse button opens the fuse screen, which, with nothing to fuse, shows where drone
+        // weapons are won (the campaign and PvP), and back. With a spare drone gun bought, the fuse
+        // screen's plus on the gun picks it, its fuse button takes it back to the launcher's
+        // screen, and the sc buy button fuses it for the price it shows: the
+        // animation plays to its end with numbers on its sliders, the gun is gone and the launcher
+        // has the gun's fusion value (5) in xp, level 2, whose rockets fly every 0.5 s: some 11 in
+        // six seconds of Mission_003, twice its level 1's.
+        [Fact]
+        public void TheLauncherIsFusedWithASpareDroneGunOnItsScreen()
+        {
+            PastTheSupportDroneTutorial();
+            OnANetwork();
+            var inventory = Env.play.rules.gameState.Inventory;
+            ScreensManager menu = MenuScene();
+            ClosedTheMenusDialogsUntil(() => menu.GetCurrentScreen() is LandingScreen && Object.FindObjectOfType<ModalDialogContent>() == null);
+            Env.play.BuyWeapon(Env.play.reference.Get<StoreItemRef>("store_drone_rocket_launcher"), "hc", 30, false);
+            var launcherData = inventory.GetSupportDroneWeapons().Single(w => w.Id == "drone_rocket");
+            Env.play.EquipItem("drone_rocket", launcherData.Inventory_index);
+
+            Tap(menu.BottomBoard.BaseButton.gameObject, () => menu.GetCurrentScreen() is BaseCategoriesScreen);
+            Tap(Element(TutorialElements.ItemType.Drones), () => menu.GetCurrentScreen() is SupportDroneScreen);
+            Tap(menu.GetCurrentScreen().GetComponentsInChildren<SupportDroneWeaponPlate>().Single(p => p.WeaponSlotRef.id == "slot_rocket_launcher").gameObject,
+                () => menu.GetCurrentScreen() is StoreScreen && menu.IsSwitchEnabled && ((StoreScreen)menu.GetCurrentScreen()).GetCurrentStoreScreenContent() != null);
+            var page = (StoreScreenContentSupportDroneWeapon)((StoreScreen)menu.GetCurrentScreen()).GetCurrentStoreScreenContent();
+            string log = Logged(() => Click(page.UpgradeButton), () => menu.GetCurrentScreen() is SupportDroneWeaponScreen && menu.IsSwitchEnabled);
+            var screen = Assert.IsType<SupportDroneWeaponScreen>(menu.GetCurrentScreen());
+            log += Logged(() => Click(screen.FuseButton.gameObject), () => menu.GetCurrentScreen() is FuseItemsScreen && menu.IsSwitchEnabled);
+            var fuse = Assert.IsType<FuseItemsScreen>(menu.GetCurrentScreen());
+            Assert.True(fuse.NothingAvailable.activeSelf && fuse.CampaignBlock.activeSelf && fuse.PVPBlock.activeSelf, log);
+            log += Logged(() => Click(menu.TopBoard.BackButton), () => menu.GetCurrentScreen() is SupportDroneWeaponScreen && menu.IsSwitchEnabled);
+            Env.play.BuyWeapon(Env.play.reference.Get<StoreItemRef>("store_drone_gun_hc"), "hc", 40, false);
+            var spare = inventory.GetSupportDroneWeapons().Single(w => w.Id == "drone_gun" && w.Xp == 0);
+            screen = (SupportDroneWeaponScreen)menu.GetCurrentScreen();
+            log += Logged(() => Click(screen.FuseButton.gameObject), () => menu.GetCurrentScreen() is FuseItemsScreen && menu.IsSwitchEnabled);
+            fuse = (FuseItemsScreen)menu.GetCurrentScreen();
+            var plate = fuse.Plates.Single(p => p.FuseItem.inventoryIndex == spare.Inventory_index);
+            Click(plate.ButtonPlus);
+            Assert.Equal(1, plate.FuseItem.count);
+            log += Logged(() => Click(fuse.transform.Find("FuseButton").gameObject), () => menu.GetCurrentScreen() is SupportDroneWeaponScreen && menu.IsSwitchEnabled);
+            screen = Assert.IsType<SupportDroneWeaponScreen>(menu.GetCurrentScreen());
+            long sc = Currencies.GetCurrencyAmount("sc"), price = long.Parse(screen.BuyButtonTCLabel.nonLocalizedText);
+            Click(screen.BuyButtonTC.gameObject);
+            Assert.True(screen.IsAnimating);
+            var sliders = new UITwoValuesSlider[0];
+            log += Logged(() => Frames.RunUntil(() => (sliders = Object.FindObjectsOfType<UITwoValuesSlider>().Where(s => s.transform.parent.name.StartsWith("FuseDroneWeaponLevelUpAnimation")).ToArray()).Length == 3, 600));
+            Assert.Equal(3, sliders.Length);
+            log += Logged(() => Frames.RunUntil(() => !screen.IsAnimating, 600));
+            Assert.False(screen.IsAnimating, log);
+            Assert.All(sliders, s => Assert.False(float.IsNaN(s.value1) || float.IsNaN(s.value2), s.name));
+            Assert.False(log.Contains("Exception"), log);
+            Assert.DoesNotContain(inventory.GetSupportDroneWeapons(), w => w.Inventory_index == spare.Inventory_index);
+            Assert.Equal(5, inventory.GetSupportDroneWeaponXp(launcherData.Inventory_index));
+            Assert.Equal(sc - price, Currencies.GetCurrencyAmount("sc"));
+
+            Menus.MenuJobsTests.PlayedFromItsBriefing(menu, "Mission_003");
+            Gameplay.MissionEndTests.Loaded(Gameplay.EnemyRocketTests.RocketDroneScripted);
+            var launcher = GameplayController.PlayerController.ProtagonistSupportDrone.weapons.OfType<SupportDroneWeapon_RocketLauncher_Player>().Single();
+            long rockets = 0;
+            log = Logged(() =>
+            {
+                GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
+                Frames.RunUntil(() => launcher.ammo < launcher.ammoCapacity, 600);
+                long before = launcher.ammoCapacity - launcher.ammo;
+                Frames.RunUntil(() => false, 6 * 30);
+                rockets = launcher.ammoCapacity - launcher.ammo - before;
+            });
+            Assert.InRange(rockets, 10, 12);
+            Assert.True(!log.Contains("SupportDrone"), log);
+        }
+    }
+}
