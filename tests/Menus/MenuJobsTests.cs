@@ -163,9 +163,10 @@ namespace Tests.Menus
 
         // A clan member opens the clans screen's base tab: its edit button takes the base's lock, and
         // its finish button applies the setup. An empty base is refused in a warning dialog, whose OK
-        // closes it; a tap on his own plate and one on the field's cell put him there, and the finish
-        // button sends the setup to the offline server, whose answer takes the wait dialog down. The
-        // clan's status, read anew, holds him on that cell and its description still, and a mission
+        // closes it; taps on his own plate and on the field's first cell put him there (and a clan
+        // mate on the second), and the finish button sends the setup to the offline server, whose
+        // answer takes the wait dialog down. The clan's status, read anew, holds him on that cell
+        // and its description still, and a mission
         // started from its briefing then loads.
         [Fact]
         public void AClanMemberSetsTheClanBaseAndThenAMissionLoads()
@@ -180,7 +181,7 @@ namespace Tests.Menus
             string me = Env.clan.API.PlayerInfo.playerId;
             ScreensManager menu = MenuScene();
             var page = BasePage(menu);
-            CellGui cell = page.GetComponentsInChildren<CellGui>().Single();
+            CellGui cell = page.GetComponentsInChildren<CellGui>().First();
             Assert.False(cell.defenderAssigned);
 
             Click(Button(page, "EditModeButtons/EditButton"));
@@ -192,14 +193,14 @@ namespace Tests.Menus
             Frames.RunUntil(() => warning == null);
             Assert.True(Env.clan.defenderRules.IsBaseInEditMode());
 
-            Defends(page, cell, me);
+            Defends(page, me);
 
             Click(menu.BottomBoard.HomeButton.gameObject);
             Opened<LandingScreen>(menu);
             bool updated = false;
             Env.clan.ForceUpdateStatus(() => updated = true, () => { });
             Frames.RunUntil(() => updated);
-            cell = BasePage(menu).GetComponentsInChildren<CellGui>().Single();
+            cell = BasePage(menu).GetComponentsInChildren<CellGui>().First();
             Assert.True(cell.defenderAssigned);
             Assert.Equal(me, Env.clan.defenderRules.GetDefender(cell.coord));
             Assert.Equal(offered.First().desc, Env.clan.rules.state.desc);
@@ -209,18 +210,25 @@ namespace Tests.Menus
         }
 
         // On the base page in its edit mode, a tap on the member's own plate and one on the field's
-        // cell put him there, and the finish button sends the setup to the offline server, whose
-        // answer takes the wait dialog down.
-        internal static void Defends(ClanBaseManagementPageContent page, CellGui cell, string me)
+        // first cell put him there, and taps on a clan mate's plate and on the second cell put the
+        // mate there; the finish button sends the setup to the offline server, whose answer takes
+        // the wait dialog down. The mate's id.
+        internal static string Defends(ClanBaseManagementPageContent page, string me)
         {
-            Click(page.membersList.GetComponentsInChildren<ClanWarsMemberInfo>().Single(p => p.state.player_info.playerId == me).gameObject);
-            Click(cell.gameObject);
-            Assert.True(cell.defenderAssigned);
+            string mate = Env.clan.rules.state.members.First(m => m.player_info.playerId != me).player_info.playerId;
+            CellGui[] cells = page.GetComponentsInChildren<CellGui>();
+            foreach (var (member, cell) in new[] { me, mate }.Zip(cells))
+            {
+                Click(page.membersList.GetComponentsInChildren<ClanWarsMemberInfo>().Single(p => p.state.player_info.playerId == member).gameObject);
+                Click(cell.gameObject);
+                Assert.Equal(member, Env.clan.defenderRules.GetDefender(cell.coord));
+            }
             Click(Button(page, "EditModeButtons/EditButton"));
             Assert.NotNull(Object.FindObjectOfType<DialogWait>());
             Frames.RunUntil(() => Object.FindObjectOfType<DialogWait>() == null);
             Assert.Null(Object.FindObjectOfType<DialogWait>());
             Assert.False(Env.clan.defenderRules.IsBaseInEditMode());
+            return mate;
         }
 
         // The clans tab, then the clans screen's base tab once the clan's status is in: its page,

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 using Zenmetor.ContractKiller3;
@@ -18,37 +17,34 @@ namespace Tests.Social
             LeaveTheMenu();
         }
 
-        // A member of a clan opens its base page and takes the base's edit with the edit button, and
-        // puts himself on the field's cell; meanwhile the offline server keeps a clan mate's setup
-        // with the mate on that cell, as his save would (the field's one cell lets no tap change a
-        // saved setup). The discard button reads the clan's base back from the server: the cell holds
-        // the mate, and the edit is freed.
+        // A member of a clan opens its base page, takes the base's edit with the edit button, puts
+        // himself and a clan mate on the field's two cells by taps and saves with the finish button.
+        // He takes the edit again and swaps the two by taps on their cells; the discard button reads
+        // the clan's base back from the server: the saved setup is on the cells, and the edit is freed.
         [Fact]
         public void TheClanBaseSetupsDiscardRestoresTheSavedSetup()
         {
             StartedPastTheTutorial();
-            string clan = JoinedTheFirstClanOnOffer();
+            JoinedTheFirstClanOnOffer();
             string me = Env.clan.API.PlayerInfo.playerId;
             ScreensManager menu = MenuScene();
             var page = BasePage(menu);
-            CellGui cell = page.GetComponentsInChildren<CellGui>().Single();
+            CellGui[] cells = page.GetComponentsInChildren<CellGui>();
+            string[] Defenders() => cells.Select(c => Env.clan.defenderRules.GetDefender(c.coord)).ToArray();
             Taps(() =>
             {
                 Click(Button(page, "EditModeButtons/EditButton"));
                 Frames.RunUntil(() => Env.clan.defenderRules.IsBaseInEditMode());
-                Click(page.membersList.GetComponentsInChildren<ClanWarsMemberInfo>().Single(p => p.state.player_info.playerId == me).gameObject);
-                Click(cell.gameObject);
-                Assert.Equal(me, Env.clan.defenderRules.GetDefender(cell.coord));
-
-                var inventory = Env.clan.rules.state.clanInventory;
-                string mate = Env.clan.rules.state.members.First(m => m.player_info.playerId != me).player_info.playerId;
-                var saved = inventory.GetMapDefendersSetup().ToDictionary(d => d.Key, d => mate);
-                Env.clan.API.SetGroupAttributes(clan, "clan", new List<zenmetor.Telbeto.GroupAttribute> { new zenmetor.Telbeto.GroupAttribute("equippedClanBaseMap", inventory.GetEquippedBaseMap()),
-                    new zenmetor.Telbeto.GroupAttribute(inventory.GetMapDefendersSetupAttribute(), saved) }, _ => { }, 1f);
+                string mate = Defends(page, me);
+                Click(Button(page, "EditModeButtons/EditButton"));
+                Frames.RunUntil(() => Env.clan.defenderRules.IsBaseInEditMode());
+                Click(cells[0].gameObject);
+                Click(cells[1].gameObject);
+                Assert.Equal(new[] { mate, me }, Defenders());
 
                 Click(Button(page, "EditModeButtons/DiscardButton"));
                 Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<DialogWait>() == null);
-                Assert.Equal(mate, Env.clan.defenderRules.GetDefender(cell.coord));
+                Assert.Equal(new[] { me, mate }, Defenders());
                 Assert.False(Env.clan.defenderRules.IsBaseInEditMode());
                 Assert.Equal(string.Empty, Env.clan.rules.state.baseLockerPlayerId);
                 Assert.False(page.discardButton.activeSelf);

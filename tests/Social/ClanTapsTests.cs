@@ -273,10 +273,10 @@ namespace Tests.Social
             var page = BasePage(menu);
             Click(Button(page, "EditModeButtons/EditButton"));
             Frames.RunUntil(() => Env.clan.defenderRules.IsBaseInEditMode());
-            Defends(page, page.GetComponentsInChildren<CellGui>().Single(), me);
+            Defends(page, me);
             menu = Resumed(menu);
             CellGui cell = null;
-            Taps(() => cell = BasePage(menu).GetComponentsInChildren<CellGui>().Single());
+            Taps(() => cell = BasePage(menu).GetComponentsInChildren<CellGui>().First());
             Assert.Equal(joined, Env.clan.rules.GetClanName());
             Assert.True(cell.defenderAssigned);
             Assert.Equal(me, Env.clan.defenderRules.GetDefender(cell.coord));
