@@ -48,6 +48,14 @@ namespace Tests.Menus
             return (T)menu.GetCurrentScreen();
         }
 
+        // The screen that a tap on the button opens, once switching is released, with nothing failing on its way.
+        internal static T OpenedBy<T>(ScreensManager menu, GameObject button) where T : BaseScreen
+        {
+            string log = Logged(() => Click(button), () => menu.GetCurrentScreen() is T && menu.IsSwitchEnabled);
+            Assert.False(log.Contains("Exception"), log);
+            return Opened<T>(menu);
+        }
+
         // The menu scene's root object as the scene holds it (scenes are not written): ScreensManager
         // with its boards and the chat view, read from MenuScene.json as the engine reads a prefab.
         internal static ScreensManager MenuScene()

@@ -23,11 +23,6 @@ namespace Tests.Menus
             return Opened<SettingsScreen>(menu);
         }
 
-        static GameObject ButtonOf(SettingsScreen settings, string name)
-        {
-            return settings.GetComponentsInChildren<UIButton>().Single(b => b.name == name).gameObject;
-        }
-
         // What's New shows on the settings with its badge while the player has not read it; its
         // button opens the dialog with the content that the whats_new_dialog_path row names, and
         // clears the badge; the dialog's close button closes it.
@@ -39,7 +34,7 @@ namespace Tests.Menus
             Assert.True(settings.WhatsNewButton.activeSelf);
             Assert.True(settings.WhatsNewBadge.activeSelf);
 
-            string log = Logged(() => Click(ButtonOf(settings, "WhatsNewButton")));
+            string log = Logged(() => Click(settings.WhatsNewButton));
             Assert.DoesNotContain("Exception", log);
             var dialog = Shown<WhatsNewDialog>();
             Assert.NotNull(dialog.transform.Find("Content/WhatsNewDialogContent(Clone)"));
@@ -64,12 +59,7 @@ namespace Tests.Menus
             StoreBuyButton buy = null;
             Frames.RunUntil(() => (buy = store.GetCurrentStoreScreenContent().GetComponentInChildren<StoreBuyButton>()) != null, 100);
             Frames.RunUntil(() => false, 30); // the store's list has settled on the page
-            var before = Resources.FindObjectsOfTypeAll<StandardDialog>();
-            StandardDialog failed = null;
-            Click(buy.gameObject);
-            Frames.RunUntil(() => (failed = Resources.FindObjectsOfTypeAll<StandardDialog>().Except(before).FirstOrDefault()) != null, 300);
-            Click(Button(failed, "OkGroup/ButtonOK"));
-            Frames.RunUntil(() => failed == null);
+            Answered(buy.gameObject); // the unpaid billing's refusal
             Click(menu.BottomBoard.HomeButton.gameObject); // the settings button is the landing screen's
             Opened<LandingScreen>(menu);
 
@@ -80,16 +70,23 @@ namespace Tests.Menus
         // The restore button tapped: the store's answer shows, and its OK closes it.
         static void Restore(SettingsScreen settings)
         {
-            var before = Resources.FindObjectsOfTypeAll<StandardDialog>();
-            StandardDialog answer = null;
-            string log = Logged(() => Click(ButtonOf(settings, "ButtonDurableIaps")),
-                () => (answer = Resources.FindObjectsOfTypeAll<StandardDialog>().Except(before).FirstOrDefault()) != null);
+            string log = Logged(() => Assert.Equal(Strings.GetString("LID_RESTORE_IAP_MESSAGE"), Answered(Button(settings, "ButtonDurableIaps"))));
             Assert.DoesNotContain("Exception", log);
-            Assert.True(answer != null, "the restore answered nothing");
-            Assert.Equal(Strings.GetString("LID_RESTORE_IAP_MESSAGE"), answer.Message.nonLocalizedText);
-            Click(Button(answer, "OkGroup/ButtonOK"));
-            Frames.RunUntil(() => answer == null);
-            Assert.True(answer == null);
+        }
+
+        // The tap on the button brings up a new standard dialog: its message, once its OK has closed it.
+        static string Answered(GameObject button)
+        {
+            var before = Resources.FindObjectsOfTypeAll<StandardDialog>();
+            StandardDialog shown = null;
+            Click(button);
+            Frames.RunUntil(() => (shown = Resources.FindObjectsOfTypeAll<StandardDialog>().Except(before).FirstOrDefault()) != null, 300);
+            Assert.True(shown != null, "the tap answered nothing");
+            string message = shown.Message.nonLocalizedText;
+            Click(Button(shown, "OkGroup/ButtonOK"));
+            Frames.RunUntil(() => shown == null);
+            Assert.True(shown == null);
+            return message;
         }
     }
 }

@@ -18,12 +18,10 @@ namespace Tests.Menus
 
         static StoreItemRef Store(string id) { return Env.play.reference.Get<StoreItemRef>(id); }
 
-        // The upgrades screen opened by the button's tap, with nothing thrown.
+        // The weapon's upgrades screen opened by the button's tap, with nothing thrown.
         static UpgradesScreen OpenedBy(ScreensManager menu, UnityEngine.GameObject button, string weaponId)
         {
-            UpgradesScreen screen = null;
-            string log = Logged(() => Click(button), () => (screen = menu.GetCurrentScreen() as UpgradesScreen) != null && menu.IsSwitchEnabled);
-            Assert.False(log.Contains("Exception"), log);
+            UpgradesScreen screen = MenuScreensTests.OpenedBy<UpgradesScreen>(menu, button);
             Assert.Equal(weaponId, screen.GetUpgradeableItemId());
             return screen;
         }

@@ -118,17 +118,6 @@ namespace Tests.Play
             return result;
         }
 
-        // The result's claim button, tapped, and the menu loaded; whether the win's share was offered.
-        static bool Claimed(ResultPVPDialog result)
-        {
-            Click(result.ClaimButton);
-            bool shared = PlayJobsTests.CancelTheShare();
-            Frames.RunUntil(() => Application.loadedLevelName == "Menu");
-            Assert.Equal("Menu", Application.loadedLevelName);
-            LoadingScreen.HideImmediately();
-            return shared;
-        }
-
         // A won duel's result holds the brag field and the share toggle. The player taps the field,
         // which offers a word, types his brag over it, and turns the share off and on again: the claim
         // sends the brag as a defense brag mail to the offline server (the brag's duel is spent, the
@@ -152,7 +141,7 @@ namespace Tests.Play
                 Click(share);
                 Assert.True(Env.fb.userSharePreference);
                 Assert.False(Rules.gameState.BragData.IsEmpty());
-                Assert.True(Claimed(result));
+                Assert.True(PlayJobsTests.TapPastTheResult<ResultPVPDialog>());
                 Assert.True(Rules.gameState.BragData.IsEmpty());
                 Assert.Equal("Too slow", PlayerPrefs.GetString("BragMessage"));
 
@@ -163,7 +152,7 @@ namespace Tests.Play
                 field.value = "";
                 Click(Button(result, "ShareToFacebook"));
                 Assert.False(Env.fb.userSharePreference);
-                Assert.False(Claimed(result));
+                Assert.False(PlayJobsTests.TapPastTheResult<ResultPVPDialog>());
                 Assert.False(Rules.gameState.BragData.IsEmpty());
                 Assert.Equal("Too slow", PlayerPrefs.GetString("BragMessage"));
             });

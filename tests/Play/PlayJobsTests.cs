@@ -60,16 +60,17 @@ namespace Tests.Play
 
         // The player taps on past the last dialog of the mission's end, on its button at that path:
         // it puts up the loading screen and the gameplay loads the menu, whose screens take the
-        // loading screen down.
-        internal static void TapOnToTheMenu<T>(string button) where T : ModalDialogContent
+        // loading screen down. Whether a won duel's share was offered on the way.
+        internal static bool TapOnToTheMenu<T>(string button) where T : ModalDialogContent
         {
             Menus.MenuScreensTests.Click(Menus.MenuJobsTests.Button(UnityEngine.Object.FindObjectOfType<T>(), button));
-            CancelTheShare();
+            bool shared = CancelTheShare();
             Frames.RunUntil(() => Application.loadedLevelName == "Menu");
             Assert.Equal("Menu", Application.loadedLevelName);
             Assert.True(LoadingScreen.Present);
             Assert.Null(UnityEngine.Object.FindObjectOfType<T>());
             LoadingScreen.HideImmediately();
+            return shared;
         }
 
         // The player continues past the level-up dialog, which then offers the new level's share; the
@@ -98,9 +99,9 @@ namespace Tests.Play
             return share != null;
         }
 
-        internal static void TapPastTheResult<T>() where T : ModalDialogContent
+        internal static bool TapPastTheResult<T>() where T : ModalDialogContent
         {
-            TapOnToTheMenu<T>("ClaimButton");
+            return TapOnToTheMenu<T>("ClaimButton");
         }
 
         // A player past the main tutorial: its last step is set and the game saved, and the program

@@ -30,11 +30,7 @@ namespace Tests.Tutorials
         [Fact]
         public void TheRocketLauncherBoughtFromItsSlotFiresInAMission()
         {
-            PastTheSupportDroneTutorial();
-            OnANetwork(); // where the store page reads the launcher's pack status
-
-            ScreensManager menu = MenuScene();
-            ClosedTheMenusDialogsUntil(() => menu.GetCurrentScreen() is LandingScreen && Object.FindObjectOfType<ModalDialogContent>() == null);
+            ScreensManager menu = InTheMenuPastTheSupportDroneTutorial();
 
             Tap(menu.BottomBoard.BaseButton.gameObject, () => menu.GetCurrentScreen() is BaseCategoriesScreen);
             Tap(Element(TutorialElements.ItemType.Drones), () => menu.GetCurrentScreen() is SupportDroneScreen);

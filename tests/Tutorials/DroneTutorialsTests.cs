@@ -123,6 +123,17 @@ namespace Tests.Tutorials
             LoadingScreen.HideImmediately();
         }
 
+        // That player, on a network (where the store's pages read their packs' status), in the menu
+        // on its landing screen, its dialogs closed.
+        internal static ScreensManager InTheMenuPastTheSupportDroneTutorial()
+        {
+            PastTheSupportDroneTutorial();
+            OnANetwork();
+            ScreensManager menu = MenuScene();
+            ClosedTheMenusDialogsUntil(() => menu.GetCurrentScreen() is LandingScreen && Object.FindObjectOfType<ModalDialogContent>() == null);
+            return menu;
+        }
+
         // A player past the support drone tutorial buys the parts of the tutorial's drone weapon;
         // in the menu the drone tutorial starts and leads the player by taps: the base, the Drones
         // plate and the drone's minigun slot; the store selects the drone gun, whose craft the

@@ -61,11 +61,8 @@ namespace Tests.Tutorials
         [Fact]
         public void TheLauncherIsFusedWithASpareDroneGunOnItsScreen()
         {
-            PastTheSupportDroneTutorial();
-            OnANetwork();
+            ScreensManager menu = InTheMenuPastTheSupportDroneTutorial();
             var inventory = Env.play.rules.gameState.Inventory;
-            ScreensManager menu = MenuScene();
-            ClosedTheMenusDialogsUntil(() => menu.GetCurrentScreen() is LandingScreen && Object.FindObjectOfType<ModalDialogContent>() == null);
             Env.play.BuyWeapon(Env.play.reference.Get<StoreItemRef>("store_drone_rocket_launcher"), "hc", 30, false);
             var launcherData = inventory.GetSupportDroneWeapons().Single(w => w.Id == "drone_rocket");
             Env.play.EquipItem("drone_rocket", launcherData.Inventory_index);
@@ -75,27 +72,22 @@ namespace Tests.Tutorials
             Tap(menu.GetCurrentScreen().GetComponentsInChildren<SupportDroneWeaponPlate>().Single(p => p.WeaponSlotRef.id == "slot_rocket_launcher").gameObject,
                 () => menu.GetCurrentScreen() is StoreScreen && menu.IsSwitchEnabled && ((StoreScreen)menu.GetCurrentScreen()).GetCurrentStoreScreenContent() != null);
             var page = (StoreScreenContentSupportDroneWeapon)((StoreScreen)menu.GetCurrentScreen()).GetCurrentStoreScreenContent();
-            string log = Logged(() => Click(page.UpgradeButton), () => menu.GetCurrentScreen() is SupportDroneWeaponScreen && menu.IsSwitchEnabled);
-            var screen = Assert.IsType<SupportDroneWeaponScreen>(menu.GetCurrentScreen());
-            log += Logged(() => Click(screen.FuseButton.gameObject), () => menu.GetCurrentScreen() is FuseItemsScreen && menu.IsSwitchEnabled);
-            var fuse = Assert.IsType<FuseItemsScreen>(menu.GetCurrentScreen());
-            Assert.True(fuse.NothingAvailable.activeSelf && fuse.CampaignBlock.activeSelf && fuse.PVPBlock.activeSelf, log);
-            log += Logged(() => Click(menu.TopBoard.BackButton), () => menu.GetCurrentScreen() is SupportDroneWeaponScreen && menu.IsSwitchEnabled);
+            var screen = OpenedBy<SupportDroneWeaponScreen>(menu, page.UpgradeButton);
+            var fuse = OpenedBy<FuseItemsScreen>(menu, screen.FuseButton.gameObject);
+            Assert.True(fuse.NothingAvailable.activeSelf && fuse.CampaignBlock.activeSelf && fuse.PVPBlock.activeSelf);
+            screen = OpenedBy<SupportDroneWeaponScreen>(menu, menu.TopBoard.BackButton);
             Env.play.BuyWeapon(Env.play.reference.Get<StoreItemRef>("store_drone_gun_hc"), "hc", 40, false);
             var spare = inventory.GetSupportDroneWeapons().Single(w => w.Id == "drone_gun" && w.Xp == 0);
-            screen = (SupportDroneWeaponScreen)menu.GetCurrentScreen();
-            log += Logged(() => Click(screen.FuseButton.gameObject), () => menu.GetCurrentScreen() is FuseItemsScreen && menu.IsSwitchEnabled);
-            fuse = (FuseItemsScreen)menu.GetCurrentScreen();
+            fuse = OpenedBy<FuseItemsScreen>(menu, screen.FuseButton.gameObject);
             var plate = fuse.Plates.Single(p => p.FuseItem.inventoryIndex == spare.Inventory_index);
             Click(plate.ButtonPlus);
             Assert.Equal(1, plate.FuseItem.count);
-            log += Logged(() => Click(fuse.transform.Find("FuseButton").gameObject), () => menu.GetCurrentScreen() is SupportDroneWeaponScreen && menu.IsSwitchEnabled);
-            screen = Assert.IsType<SupportDroneWeaponScreen>(menu.GetCurrentScreen());
+            screen = OpenedBy<SupportDroneWeaponScreen>(menu, fuse.transform.Find("FuseButton").gameObject);
             long sc = Currencies.GetCurrencyAmount("sc"), price = long.Parse(screen.BuyButtonTCLabel.nonLocalizedText);
             Click(screen.BuyButtonTC.gameObject);
             Assert.True(screen.IsAnimating);
             var sliders = new UITwoValuesSlider[0];
-            log += Logged(() => Frames.RunUntil(() => (sliders = Object.FindObjectsOfType<UITwoValuesSlider>().Where(s => s.transform.parent.name.StartsWith("FuseDroneWeaponLevelUpAnimation")).ToArray()).Length == 3, 600));
+            string log = Logged(() => Frames.RunUntil(() => (sliders = Object.FindObjectsOfType<UITwoValuesSlider>().Where(s => s.transform.parent.name.StartsWith("FuseDroneWeaponLevelUpAnimation")).ToArray()).Length == 3, 600));
             Assert.Equal(3, sliders.Length);
             log += Logged(() => Frames.RunUntil(() => !screen.IsAnimating, 600));
             Assert.False(screen.IsAnimating, log);

@@ -29,15 +29,11 @@ namespace Tests.Tutorials
         [Fact]
         public void TheDroneScreenShowsItsHealthAndHelpAndItsFuseRaisesTheDronesLevel()
         {
-            PastTheSupportDroneTutorial();
+            ScreensManager menu = InTheMenuPastTheSupportDroneTutorial();
             for (int i = 0; i < 2; i++)
                 Env.play.BuyCountable(Env.play.reference.Get<StoreItemRef>("store_part_drone_gun"), "hc", 5, false);
-            OnANetwork();
-            ScreensManager menu = MenuScene();
-            ClosedTheMenusDialogsUntil(() => menu.GetCurrentScreen() is LandingScreen && Object.FindObjectOfType<ModalDialogContent>() == null);
             Tap(menu.BottomBoard.BaseButton.gameObject, () => menu.GetCurrentScreen() is BaseCategoriesScreen);
-            string log = Logged(() => Click(Element(TutorialElements.ItemType.Drones)), () => menu.GetCurrentScreen() is SupportDroneScreen && menu.IsSwitchEnabled);
-            var screen = (SupportDroneScreen)menu.GetCurrentScreen();
+            var screen = OpenedBy<SupportDroneScreen>(menu, Element(TutorialElements.ItemType.Drones));
             Assert.Equal("100", screen.HealthLabel.nonLocalizedText);
             Assert.Equal(100f / 150f, screen.HealthProgressBar.value1, 3);
 
@@ -47,8 +43,7 @@ namespace Tests.Tutorials
             Assert.NotNull(help.ScrollView.transform.Find("SupportDroneHelpContent(Clone)"));
             Tap(help.transform.Find("Button").gameObject, () => Object.FindObjectOfType<HelpDialog>() == null);
 
-            log += Logged(() => Click(screen.FuseButton.gameObject), () => menu.GetCurrentScreen() is FuseItemsScreen && menu.IsSwitchEnabled);
-            var fuse = Assert.IsType<FuseItemsScreen>(menu.GetCurrentScreen());
+            var fuse = OpenedBy<FuseItemsScreen>(menu, screen.FuseButton.gameObject);
             var plate = fuse.Plates.Single();
             Assert.Equal("part_drone_gun", (string)plate.FuseItem.id);
             for (int i = 0; i < 3; i++) // the third tap, past the two parts held, adds none
@@ -56,11 +51,10 @@ namespace Tests.Tutorials
             Assert.Equal(2, plate.FuseItem.count);
             Frames.RunUntil(() => fuse.TotalXpLabel.nonLocalizedText == "100", 30); // the total counts up
             Assert.Equal("100", fuse.TotalXpLabel.nonLocalizedText);
-            log += Logged(() => Click(fuse.transform.Find("FuseButton").gameObject), () => menu.GetCurrentScreen() is SupportDroneScreen && menu.IsSwitchEnabled);
-            screen = (SupportDroneScreen)menu.GetCurrentScreen();
+            screen = OpenedBy<SupportDroneScreen>(menu, fuse.transform.Find("FuseButton").gameObject);
             Assert.Equal("150", screen.HealthLabel.nonLocalizedText);
             long sc = Env.play.rules.gameState.Inventory.GetCurrencyAmount("sc");
-            log += Logged(() => Click(screen.BuyButtonTC.gameObject), () => Env.play.rules.gameState.Inventory.GetSupportDrone().Xp == 100 && menu.IsSwitchEnabled);
+            string log = Logged(() => Click(screen.BuyButtonTC.gameObject), () => Env.play.rules.gameState.Inventory.GetSupportDrone().Xp == 100 && menu.IsSwitchEnabled);
             Assert.Equal(100, Env.play.rules.gameState.Inventory.GetSupportDrone().Xp);
             Assert.Equal(sc - 1, Env.play.rules.gameState.Inventory.GetCurrencyAmount("sc"));
             Assert.Equal(0, Env.play.rules.gameState.Inventory.GetCountableItemCount("part_drone_gun"));
@@ -97,10 +91,7 @@ namespace Tests.Tutorials
             Assert.Equal("box_drone_parts", ((StoreScreenContentMysteryBox)store.GetCurrentStoreScreenContent()).ItemRef.id);
             LeaveTheMenu();
 
-            PastTheSupportDroneTutorial();
-            OnANetwork();
-            menu = MenuScene();
-            ClosedTheMenusDialogsUntil(() => menu.GetCurrentScreen() is LandingScreen && Object.FindObjectOfType<ModalDialogContent>() == null);
+            menu = InTheMenuPastTheSupportDroneTutorial();
             StoreScreen deals = Modes.RobotTests.OpenStore(menu, "DealsPlate");
             Click(deals.GetComponentsInChildren<MysteryBoxItemPlate>().Single(p => p.Item.id == "box_drone_parts").gameObject);
             Frames.RunUntil(() => false, 1);
