@@ -70,29 +70,30 @@ namespace Tests.Tutorials
             Assert.Equal(150f, drone.destructible.hp);
         }
 
-        // A player past the main tutorial, who holds no drone gun, taps the store's weapons and
-        // the drone gun's plate: its page offers no craft without its parts but a redirect to where
-        // they are won, the deals' drone parts box, whose page its tap opens. A player past the
-        // support drone tutorial spins that box from the deals for its hc, and its claim gives the
+        // A player past the main tutorial, who has not won Mission_002 and has no support drone,
+        // is not offered the drone parts box: the deals list the traps' box but not it, and the
+        // drone gun's page, which wants its parts, leads to no box. A player past Mission_002 and
+        // the support drone tutorial spins it from the deals for its hc, and its claim gives the
         // three parts; in the menu the drone tutorial starts and leads to the drone gun's page,
         // whose craft button crafts it from them.
         [Fact]
-        public void DroneGunPartsWonFromTheBoxThatItsPageLeadsToAreCraftedFromItsPage()
+        public void TheDroneGunPartsBoxIsOfferedPastMission002AndItsPartsAreCraftedFromTheGunsPage()
         {
             Menus.MenuScreensTests.StartedPastTheTutorial();
             ScreensManager menu = MenuScene();
+            StoreScreen deals = Modes.RobotTests.OpenStore(menu, "DealsPlate");
+            var boxes = deals.GetComponentsInChildren<MysteryBoxItemPlate>().Select(p => (string)p.Item.id).ToList();
+            Assert.Contains("box_traps", boxes);
+            Assert.DoesNotContain("box_drone_parts", boxes);
             StoreScreen store = Modes.RobotTests.OpenStore(menu, "WeaponsPlate");
-            Click(store.GetComponentsInChildren<BaseItemPlate>().Single(p => p.Item.id == "store_drone_gun").gameObject);
-            Frames.RunUntil(() => false, 1); // its page's buttons take clicks from the next frame
+            string log = Logged(() => Click(store.GetComponentsInChildren<BaseItemPlate>().Single(p => p.Item.id == "store_drone_gun").gameObject));
             var page = Assert.IsType<StoreScreenContentSupportDroneWeapon>(store.GetCurrentStoreScreenContent());
             Assert.False(page.CraftButton.GetComponent<Collider>().enabled);
-            Assert.Equal("LID_GO_TO_MYSTERY", page.RedirectButtonLabel.nonLocalizedText);
-            string log = Logged(() => Click(page.RedirectButton), () => store.GetCurrentStoreScreenContent() is StoreScreenContentMysteryBox);
-            Assert.Equal("box_drone_parts", ((StoreScreenContentMysteryBox)store.GetCurrentStoreScreenContent()).ItemRef.id);
+            Assert.False(page.RedirectButton.activeSelf);
             LeaveTheMenu();
 
             menu = InTheMenuPastTheSupportDroneTutorial();
-            StoreScreen deals = Modes.RobotTests.OpenStore(menu, "DealsPlate");
+            deals = Modes.RobotTests.OpenStore(menu, "DealsPlate");
             Click(deals.GetComponentsInChildren<MysteryBoxItemPlate>().Single(p => p.Item.id == "box_drone_parts").gameObject);
             Frames.RunUntil(() => false, 1);
             var box = (StoreScreenContentMysteryBox)deals.GetCurrentStoreScreenContent();
