@@ -82,7 +82,7 @@ namespace Tests.Tutorials
             var plate = fuse.Plates.Single(p => p.FuseItem.inventoryIndex == spare.Inventory_index);
             Click(plate.ButtonPlus);
             Assert.Equal(1, plate.FuseItem.count);
-            screen = OpenedBy<SupportDroneWeaponScreen>(menu, fuse.transform.Find("FuseButton").gameObject);
+            screen = OpenedBy<SupportDroneWeaponScreen>(menu, fuse.transform.Find("BottomBlock/FuseButton").gameObject);
             long sc = Currencies.GetCurrencyAmount("sc"), price = long.Parse(screen.BuyButtonTCLabel.nonLocalizedText);
             Click(screen.BuyButtonTC.gameObject);
             Assert.True(screen.IsAnimating);

@@ -51,7 +51,7 @@ namespace Tests.Tutorials
             Assert.Equal(2, plate.FuseItem.count);
             Frames.RunUntil(() => fuse.TotalXpLabel.nonLocalizedText == "100", 30); // the total counts up
             Assert.Equal("100", fuse.TotalXpLabel.nonLocalizedText);
-            screen = OpenedBy<SupportDroneScreen>(menu, fuse.transform.Find("FuseButton").gameObject);
+            screen = OpenedBy<SupportDroneScreen>(menu, fuse.transform.Find("BottomBlock/FuseButton").gameObject);
             Assert.Equal("150", screen.HealthLabel.nonLocalizedText);
             long sc = Env.play.rules.gameState.Inventory.GetCurrencyAmount("sc");
             string log = Logged(() => Click(screen.BuyButtonTC.gameObject), () => Env.play.rules.gameState.Inventory.GetSupportDrone().Xp == 100 && menu.IsSwitchEnabled);
