@@ -85,21 +85,36 @@ namespace Tests.Menus
             Assert.NotNull(screen.GetPlateForUpgradeId("carbine_damage_1"));
         }
 
-        // An evolved rifle's store page shows its stats tabs: Elite shows its stats against robots'
-        // shields, Regular its damage, fire rate, clip and reload again.
+        // The rifle's robot shield stats, from its row (basic 10, evolved 30) and its template's
+        // (10% critical chance, 1.5 critical damage, 15% distortion): before its evolution its page
+        // has no stats tabs and its shots hand the basic damage to a robot's shield; evolved by taps
+        // on its upgrades screen, the result dialog shows the new values, and with the evolve power
+        // of rifle_damage_2 its page's Elite tab shows them, its Regular tab its damage, fire rate,
+        // clip and reload again.
         [Fact]
         public void TheWeaponPagesTabsShowTheEliteAndRegularStats()
         {
             StartedPastTheTutorial();
             Env.play.BuyWeapon(Store("store_weapon_rifle"), "sc", 200, false);
-            foreach (string upgrade in new[] { "rifle_damage_1", "rifle_evolution_1", "rifle_damage_2" }) // the last gives it evolve power
-                Env.play.BuyWeaponUpgrade(Env.play.reference.Get<PlayerWeaponRef>("weapon_rifle"), Env.play.reference.Get<WeaponUpgradeRef>(upgrade),
-                    Store("store_" + upgrade), "sc", Store("store_" + upgrade).mainPrice, false, null);
-            Frames.RunUntil(() => Env.play.rules.IsUpgradePurchaised("weapon_rifle", "rifle_damage_2"));
-            var page = (StoreScreenContentWeapon)StoreScreenTests.WeaponPage(MenuScene(), "store_weapon_rifle").GetCurrentStoreScreenContent();
-            string log = Logged(() => Click(Button(page.TabControl, "Elite")));
-            Assert.Equal(new[] { UpgradeType.weapon_parameter_robot_shield_damage, UpgradeType.weapon_parameter_robot_shield_critical_chance,
-                UpgradeType.weapon_parameter_robot_shield_critical_damage, UpgradeType.weapon_parameter_robot_shield_distortion }, page.Parameters.Select(p => p.Type));
+            ScreensManager menu = MenuScene();
+            var store = StoreScreenTests.WeaponPage(menu, "store_weapon_rifle");
+            var page = (StoreScreenContentWeapon)store.GetCurrentStoreScreenContent();
+            Assert.False(page.TabControl.gameObject.activeInHierarchy);
+            Assert.Equal(10, Env.player.GetWeapon("weapon_rifle").robot_shield_damage);
+            var screen = OpenedBy(menu, Button(page, "UpgradeButton"), "weapon_rifle");
+            EvolutionResultDialog result = null;
+            string log = Logged(() => result = Tests.Modes.EliteModeTests.Evolved(screen));
+            Assert.Equal("30 10% 1.5 -15%", string.Join(" ", new[] { result.NewRobotShieldDamageValue, result.NewRobotShieldCritChanceValue,
+                result.NewRobotShieldCritDamageValue, result.NewRobotShieldDistortionValue }.Select(l => l.nonLocalizedText)));
+            log += Logged(() => Click(Button(result, "CloseButton")), () => result == null);
+            log += Logged(() => BuyOnTheUpgradesScreen(screen, "rifle_damage_2"), () => Env.play.rules.IsUpgradePurchaised("weapon_rifle", "rifle_damage_2"));
+            Assert.True(Env.play.rules.IsUpgradePurchaised("weapon_rifle", "rifle_damage_2"));
+            log += Logged(() => Click(menu.TopBoard.BackButton), () => menu.GetCurrentScreen() is StoreScreen && menu.IsSwitchEnabled);
+            page = (StoreScreenContentWeapon)store.GetCurrentStoreScreenContent();
+            log += Logged(() => Click(Button(page.TabControl, "Elite")));
+            Assert.Equal("weapon_parameter_robot_shield_damage=30 weapon_parameter_robot_shield_critical_chance=10% "
+                + "weapon_parameter_robot_shield_critical_damage=1.5 weapon_parameter_robot_shield_distortion=-15%",
+                string.Join(" ", page.Parameters.Select(p => p.Type + "=" + p.Value.nonLocalizedText)));
             log += Logged(() => Click(Button(page.TabControl, "Regular")));
             Assert.Equal("weapon_parameter_damage=" + Env.player.GetWeapon("weapon_rifle").damage_value
                 + " weapon_parameter_fire_rate=5 weapon_parameter_clip_size=30 weapon_parameter_reload_time=2",

@@ -36,6 +36,19 @@ namespace Tests.Modes
             ScreensManager menu = Menus.MenuScreensTests.MenuScene();
             var screen = Menus.MenuJobsTests.WeaponUpgradesScreen(menu); // the rifle's
             Assert.Equal("weapon_rifle", screen.GetUpgradeableItemId());
+            EvolutionResultDialog result = Evolved(screen);
+            Click(Menus.MenuJobsTests.Button(result, "CloseButton"));
+            Frames.RunUntil(() => result == null);
+            Assert.True(result == null);
+            Assert.Equal(2, InventoryUtils.GetWeaponEvolutionTier(Env.play.reference, Rules.gameState.Inventory.GetUpgrades("weapon_rifle")));
+            Assert.Equal(1000 - 100 - 200 - 100 - 300, Rules.GetCurrencyRules().GetCurrencyAmount("sc"));
+            Assert.Equal(EliteModeTutorialState.NotStarted, TutorialState);
+        }
+
+        // The rifle's evolution on its upgrades screen: locked until rifle_damage_1 is bought there
+        // by its plate's buy button, then tapped on its evolve plate's; its result dialog shows.
+        internal static EvolutionResultDialog Evolved(UpgradesScreen screen)
+        {
             var evolve = (TierUpgradePlate)screen.currentUpgradesView.TierUpgradePlate;
             Assert.True(evolve.LockedGroup.activeSelf);
             Menus.MenuJobsTests.BuyOnTheUpgradesScreen(screen, "rifle_damage_1");
@@ -45,12 +58,7 @@ namespace Tests.Modes
             EvolutionResultDialog result = null;
             Frames.RunUntil(() => (result = UnityEngine.Object.FindObjectOfType<EvolutionResultDialog>()) != null, 100);
             Assert.True(Rules.IsWeaponEvolved("weapon_rifle"));
-            Click(Menus.MenuJobsTests.Button(result, "CloseButton"));
-            Frames.RunUntil(() => result == null);
-            Assert.True(result == null);
-            Assert.Equal(2, InventoryUtils.GetWeaponEvolutionTier(Env.play.reference, Rules.gameState.Inventory.GetUpgrades("weapon_rifle")));
-            Assert.Equal(1000 - 100 - 200 - 100 - 300, Rules.GetCurrencyRules().GetCurrencyAmount("sc"));
-            Assert.Equal(EliteModeTutorialState.NotStarted, TutorialState);
+            return result;
         }
 
         // The campaign screen's chapter once the map has laid it out, and the mode switcher's tap
