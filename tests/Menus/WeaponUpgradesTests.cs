@@ -85,6 +85,28 @@ namespace Tests.Menus
             Assert.NotNull(screen.GetPlateForUpgradeId("carbine_damage_1"));
         }
 
+        // The evolved rifle's second damage upgrade, bought on its upgrades screen, takes the first's
+        // place: its store page shows the second's damage, and tier 1, shown by the previous tier
+        // button, shows the first bought; a tap on its plate offers no buy.
+        [Fact]
+        public void TheEvolvedRiflesSecondDamageUpgradeKeepsTheFirstBought()
+        {
+            var screen = Modes.EliteModeTests.EvolvedOnItsUpgradesScreen();
+            ScreensManager menu = ScreensManager.Instance;
+            string log = Logged(() => BuyOnTheUpgradesScreen(screen, "rifle_damage_2"), () => Env.play.rules.gameState.Inventory.HasUpgrade("weapon_rifle", "rifle_damage_2"));
+            log += Logged(() => Click(screen.currentUpgradesView.PrevTierButton.gameObject), () => !screen.IsAnimating);
+            Assert.Equal(1, screen.GetVisibleTier());
+            Assert.Equal(TreeNodePlateState.EARNED, screen.GetPlateForUpgradeId("rifle_damage_1").State);
+            var buy = screen.currentUpgradesView.UpgradeInfoPlate.GetComponent<UIPanel>(); // its buy buttons' panel
+            log += Logged(() => Click(screen.GetPlateForUpgradeId("rifle_damage_1").gameObject), () => buy.alpha == 0);
+            Assert.Equal(0f, buy.alpha);
+            log += Logged(() => Click(menu.TopBoard.BackButton), () => menu.GetCurrentScreen() is StoreScreen && menu.IsSwitchEnabled);
+            var page = (StoreScreenContentWeapon)((StoreScreen)menu.GetCurrentScreen()).GetCurrentStoreScreenContent();
+            log += Logged(() => Click(Button(page.TabControl, "Regular")));
+            Assert.Equal("30", page.Parameters[0].Value.nonLocalizedText);
+            Assert.False(log.Contains("Exception"), log);
+        }
+
         // An evolved rifle's store page shows its stats tabs: Elite shows its stats against robots'
         // shields, Regular its damage, fire rate, clip and reload again.
         [Fact]

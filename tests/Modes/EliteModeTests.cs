@@ -31,6 +31,14 @@ namespace Tests.Modes
         [Fact]
         public void AWeaponIsEvolvedOnItsUpgradesScreen()
         {
+            EvolvedOnItsUpgradesScreen();
+            Assert.Equal(1000 - 100 - 200 - 100 - 300, Rules.GetCurrencyRules().GetCurrencyAmount("sc"));
+            Assert.Equal(EliteModeTutorialState.NotStarted, TutorialState);
+        }
+
+        // The rifle's upgrades screen, after its evolution there.
+        internal static UpgradesScreen EvolvedOnItsUpgradesScreen()
+        {
             Menus.MenuScreensTests.StartedPastTheTutorial();
             Env.play.BuyWeapon(Store("store_weapon_rifle"), "sc", 200, false);
             ScreensManager menu = Menus.MenuScreensTests.MenuScene();
@@ -49,8 +57,7 @@ namespace Tests.Modes
             Frames.RunUntil(() => result == null);
             Assert.True(result == null);
             Assert.Equal(2, InventoryUtils.GetWeaponEvolutionTier(Env.play.reference, Rules.gameState.Inventory.GetUpgrades("weapon_rifle")));
-            Assert.Equal(1000 - 100 - 200 - 100 - 300, Rules.GetCurrencyRules().GetCurrencyAmount("sc"));
-            Assert.Equal(EliteModeTutorialState.NotStarted, TutorialState);
+            return screen;
         }
 
         // The campaign screen's chapter once the map has laid it out, and the mode switcher's tap
