@@ -90,7 +90,9 @@ namespace Tests.Menus
         // has no stats tabs and its shots hand the basic damage to a robot's shield; evolved by taps
         // on its upgrades screen, the result dialog shows the new values, and with the evolve power
         // of rifle_damage_2 its page's Elite tab shows them, its Regular tab its damage, fire rate,
-        // clip and reload again.
+        // clip and reload again. rifle_damage_2 takes rifle_damage_1's place (its row stands one level
+        // deeper): the Regular tab shows its damage, and tier 1 shows rifle_damage_1 bought, its plate
+        // offering no buy.
         [Fact]
         public void TheWeaponPagesTabsShowTheEliteAndRegularStats()
         {
@@ -109,6 +111,12 @@ namespace Tests.Menus
             log += Logged(() => Click(Button(result, "CloseButton")), () => result == null);
             log += Logged(() => BuyOnTheUpgradesScreen(screen, "rifle_damage_2"), () => Env.play.rules.IsUpgradePurchaised("weapon_rifle", "rifle_damage_2"));
             Assert.True(Env.play.rules.IsUpgradePurchaised("weapon_rifle", "rifle_damage_2"));
+            log += Logged(() => Click(screen.currentUpgradesView.PrevTierButton.gameObject), () => !screen.IsAnimating);
+            Assert.Equal(1, screen.GetVisibleTier());
+            Assert.Equal(TreeNodePlateState.EARNED, screen.GetPlateForUpgradeId("rifle_damage_1").State);
+            var buy = screen.currentUpgradesView.UpgradeInfoPlate.GetComponent<UIPanel>(); // its buy buttons' panel
+            log += Logged(() => Click(screen.GetPlateForUpgradeId("rifle_damage_1").gameObject), () => buy.alpha == 0);
+            Assert.Equal(0f, buy.alpha);
             log += Logged(() => Click(menu.TopBoard.BackButton), () => menu.GetCurrentScreen() is StoreScreen && menu.IsSwitchEnabled);
             page = (StoreScreenContentWeapon)store.GetCurrentStoreScreenContent();
             log += Logged(() => Click(Button(page.TabControl, "Elite")));
@@ -116,7 +124,7 @@ namespace Tests.Menus
                 + "weapon_parameter_robot_shield_critical_damage=1.5 weapon_parameter_robot_shield_distortion=-15%",
                 string.Join(" ", page.Parameters.Select(p => p.Type + "=" + p.Value.nonLocalizedText)));
             log += Logged(() => Click(Button(page.TabControl, "Regular")));
-            Assert.Equal("weapon_parameter_damage=" + Env.player.GetWeapon("weapon_rifle").damage_value
+            Assert.Equal("weapon_parameter_damage=30"
                 + " weapon_parameter_fire_rate=5 weapon_parameter_clip_size=30 weapon_parameter_reload_time=2",
                 string.Join(" ", page.Parameters.Select(p => p.Type + "=" + p.Value.nonLocalizedText)));
             Assert.Same(page.TabControl.Items[0], page.TabControl.SelectedItem); // the Regular tab, which the page opens on next
