@@ -54,6 +54,9 @@ namespace Tests
             Scene.Unload();
             Time.timeScale = 1; // as a new run's: a fight that ended froze the game's clock
             PVECampaignScreen.LastTimeSidePanelWasShown = false; // as a new run's: the campaign map opens without a side panel
+            // and on the current chapter, with no mission remembered as selected in another test's run
+            typeof(PVECampaignScreen).GetField("_lastSelectedMissionId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            ((System.Collections.IDictionary)typeof(PVECampaignScreen).GetField("_lastSelectedMissionInChapter", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         }
     }
 }
