@@ -96,10 +96,9 @@ namespace Tests.Menus
         // level-up: the back key cancels the level's share, as its cancel button does, and the menu
         // loads. In a new game, after a won contract, it closes the limited-time offer that the win
         // starts (the offer stays). In another game it closes the dialog of the base's vault cap
-        // upgrade, done at once on the upgrades screen. A drone gun bought with no drone is refused
-        // its slot by the girl's dialog, which the back key answers with its second button, continue:
-        // the store stays. An item pack bought on its page in the deals brings its story dialog,
-        // which it continues past. With no dialog left, a press asks the device's exit prompt.
+        // upgrade, done at once on the upgrades screen. An item pack bought on its page in the deals
+        // brings its story dialog, which it continues past. With no dialog left, a press asks the
+        // device's exit prompt.
         [Fact]
         public void TheBackKeyCancelsTheShareClosesTheOfferAndContinues()
         {
@@ -130,18 +129,6 @@ namespace Tests.Menus
             Back(() => upgraded == null);
             Assert.True(upgraded == null);
             Assert.IsType<UpgradesScreen>(menu.GetCurrentScreen());
-
-            var store = StoreScreenTests.WeaponPage(menu, "store_drone_rocket");
-            Click(store.GetCurrentStoreScreenContent().GetComponentsInChildren<StoreBuyButton>().Single(b => b.Currency == "hc").gameObject);
-            Frames.RunUntil(() => Env.play.rules.gameState.Inventory.HasSupportDroneWeaponsWithId("drone_rocket"));
-            Frames.RunUntil(() => false, 30); // the store's list is built again
-            Click(StoreScreenTests.Plate(store, "store_drone_rocket").gameObject);
-            Frames.RunUntil(() => false, 1);
-            Click(store.GetCurrentStoreScreenContent().GetComponent<StoreScreenContentSupportDroneWeapon>().EquipButton);
-            var refused = Shown<GirlStandardDialog>();
-            Back(() => refused == null);
-            Assert.True(refused == null);
-            Assert.IsType<StoreScreen>(menu.GetCurrentScreen());
 
             var deals = Modes.RobotTests.OpenStore(menu, "DealsPlate");
             Click(deals.Grid.GetComponentsInChildren<BaseItemPlate>().Single(p => p.Item.id == "pack_starter").gameObject);

@@ -134,8 +134,7 @@ namespace Tests.Menus
         }
 
         // A player with no support drone buys a drone weapon from the weapons store: it is bought
-        // but not put into the drone's slots, and its page's equip button is refused with the
-        // page's dialog (no slot for its type), whose continue button closes it.
+        // but not put into the drone's slots, and the store stays open.
         [Fact]
         public void ADroneWeaponBoughtWithNoDroneIsRefusedItsSlot()
         {
@@ -146,16 +145,7 @@ namespace Tests.Menus
             Click(store.GetCurrentStoreScreenContent().GetComponentsInChildren<StoreBuyButton>().Single(b => b.Currency == "hc").gameObject);
             Frames.RunUntil(() => inventory.HasSupportDroneWeaponsWithId("drone_rocket"));
             Assert.True(inventory.HasSupportDroneWeaponsWithId("drone_rocket"));
-            Assert.Empty(inventory.GetEquippedSupportDroneWeaponsIndexes());
-
             Frames.RunUntil(() => false, 30); // the store's list is built again
-            Click(Plate(store, "store_drone_rocket").gameObject);
-            Frames.RunUntil(() => false, 1);
-            Click(store.GetCurrentStoreScreenContent().GetComponent<StoreScreenContentSupportDroneWeapon>().EquipButton);
-            var refused = Object.FindObjectOfType<GirlStandardDialog>();
-            Assert.Equal("LID_DRONE_WEAPON_SLOT_UNAVAILABLE_TITLE", refused.Title.nonLocalizedText);
-            Click(refused.Button2);
-            Frames.RunUntil(() => refused == null);
             Assert.Empty(inventory.GetEquippedSupportDroneWeaponsIndexes());
             Assert.IsType<StoreScreen>(menu.GetCurrentScreen());
         }

@@ -21,17 +21,15 @@ namespace Tests.Tutorials
 
         static Zenmetor.ContractKiller3.Game.Server.CurrencyRules Currencies { get { return Env.play.rules.GetCurrencyRules(); } }
 
-        // A player with no drone gun opens its page in the weapons store: its hc buy button, with
-        // too little hc, is refused by a dialog that OK closes; with enough, it buys the gun for
-        // its 40 hc.
-        [Fact]
-        public void ADroneGunIsBoughtOnItsStorePage()
+        // The drone gun's page in the weapons store: its hc buy button, with too little hc, is
+        // refused by a dialog that OK closes; with 40 hc, it buys one more gun for its 40 hc, and
+        // the page still sells the next one.
+        static void BoughtOnItsPage(ScreensManager menu)
         {
-            StartedPastTheTutorial();
-            ScreensManager menu = MenuScene();
             var inventory = Env.play.rules.gameState.Inventory;
-            long hc = Currencies.GetCurrencyAmount("hc");
-            Currencies.ConsumeCurrency("hc", hc - 10);
+            System.Func<long> guns = () => inventory.GetSupportDroneWeapons().Where(w => w.Id == "drone_gun").Sum(w => w.Count);
+            long held = guns();
+            Currencies.ConsumeCurrency("hc", Currencies.GetCurrencyAmount("hc") - 10);
             var store = Menus.StoreScreenTests.WeaponPage(menu, "store_drone_gun_hc");
             GameObject buy = store.GetCurrentStoreScreenContent().GetComponentsInChildren<StoreBuyButton>().Single(b => b.Currency == "hc").gameObject;
             string log = Logged(() => Click(buy), () => Object.FindObjectOfType<StandardDialog>() != null);
@@ -40,24 +38,36 @@ namespace Tests.Tutorials
             Assert.Equal(10, Currencies.GetCurrencyAmount("hc"));
             Click(refused.transform.Find("OkGroup/ButtonOK").gameObject);
             Frames.RunUntil(() => refused == null);
-            Assert.False(inventory.HasSupportDroneWeaponsWithId("drone_gun"));
+            Assert.Equal(held, guns());
 
-            Currencies.AddCurrency("hc", hc - 10);
-            log += Logged(() => Click(buy), () => inventory.HasSupportDroneWeaponsWithId("drone_gun"));
-            Assert.Equal(1, inventory.GetSupportDroneWeapons().Single().Count);
-            Assert.Equal(hc - 40, Currencies.GetCurrencyAmount("hc"));
+            Currencies.AddCurrency("hc", 30);
+            log += Logged(() => Click(buy), () => guns() == held + 1);
+            Assert.True(guns() == held + 1, log);
+            Assert.Equal(0, Currencies.GetCurrencyAmount("hc"));
+            Assert.True(buy.activeInHierarchy, log);
             Assert.False(log.Contains("Exception"), log);
         }
 
+        // A player with no drone gun buys one on its page, which then still sells a second.
+        [Fact]
+        public void ADroneGunIsBoughtOnItsStorePage()
+        {
+            StartedPastTheTutorial();
+            BoughtOnItsPage(MenuScene());
+            Assert.Equal(1, Env.play.rules.gameState.Inventory.GetSupportDroneWeapons().Single().Count);
+        }
+
         // A player past the support drone tutorial, holding the rocket launcher, taps the base, the
-        // Drones plate, the launcher's slot and its page's upgrade button; on the launcher's screen
-        // the fuse button opens the fuse screen, which, with nothing to fuse, shows where drone
-        // weapons are won (the campaign and PvP), and back. With a spare drone gun bought, the fuse
-        // screen's plus on the gun picks it, its fuse button takes it back to the launcher's
-        // screen, and the sc buy button fuses it for the price it shows: the
-        // animation plays to its end with numbers on its sliders, the gun is gone and the launcher
-        // has the gun's fusion value (5) in xp, level 2, whose rockets fly every 0.5 s: some 11 in
-        // six seconds of Mission_003, twice its level 1's.
+        // Drones plate, the launcher's slot, where its page shows it equipped, and its upgrade
+        // button; on the launcher's screen the fuse button opens the fuse screen, which, with
+        // nothing to fuse, shows where drone weapons are won (the campaign and PvP). He buys a
+        // second drone gun on its page, which equips it; on the minigun slot the held gun's own
+        // page (index 0) shows its equip and upgrade buttons, and its equip takes it back. On the
+        // launcher's screen again, the fuse screen's plus on the bought gun picks it, its fuse
+        // button takes it back to the launcher's screen, and the sc buy button fuses it for the
+        // price it shows: the animation plays to its end with numbers on its sliders, the gun is
+        // gone and the launcher has the gun's fusion value (5) in xp, level 2, whose rockets fly
+        // every 0.5 s: some 11 in six seconds of Mission_003, twice its level 1's.
         [Fact]
         public void TheLauncherIsFusedWithASpareDroneGunOnItsScreen()
         {
@@ -67,22 +77,36 @@ namespace Tests.Tutorials
             var launcherData = inventory.GetSupportDroneWeapons().Single(w => w.Id == "drone_rocket");
             Env.play.EquipItem("drone_rocket", launcherData.Inventory_index);
 
-            Tap(menu.BottomBoard.BaseButton.gameObject, () => menu.GetCurrentScreen() is BaseCategoriesScreen);
-            Tap(Element(TutorialElements.ItemType.Drones), () => menu.GetCurrentScreen() is SupportDroneScreen);
-            Tap(menu.GetCurrentScreen().GetComponentsInChildren<SupportDroneWeaponPlate>().Single(p => p.WeaponSlotRef.id == "slot_rocket_launcher").gameObject,
-                () => menu.GetCurrentScreen() is StoreScreen && menu.IsSwitchEnabled && ((StoreScreen)menu.GetCurrentScreen()).GetCurrentStoreScreenContent() != null);
-            var page = (StoreScreenContentSupportDroneWeapon)((StoreScreen)menu.GetCurrentScreen()).GetCurrentStoreScreenContent();
-            var screen = OpenedBy<SupportDroneWeaponScreen>(menu, page.UpgradeButton);
+            System.Func<string, StoreScreenContentSupportDroneWeapon> slotsPage = slot =>
+            {
+                Tap(menu.BottomBoard.BaseButton.gameObject, () => menu.GetCurrentScreen() is BaseCategoriesScreen);
+                Tap(Element(TutorialElements.ItemType.Drones), () => menu.GetCurrentScreen() is SupportDroneScreen);
+                Tap(menu.GetCurrentScreen().GetComponentsInChildren<SupportDroneWeaponPlate>().Single(p => p.WeaponSlotRef.id == slot).gameObject,
+                    () => menu.GetCurrentScreen() is StoreScreen && menu.IsSwitchEnabled && ((StoreScreen)menu.GetCurrentScreen()).GetCurrentStoreScreenContent() != null);
+                var page = (StoreScreenContentSupportDroneWeapon)((StoreScreen)menu.GetCurrentScreen()).GetCurrentStoreScreenContent();
+                Assert.True(page.EquippedPlate.activeSelf && page.UpgradeButton.activeSelf && !page.GetComponentsInChildren<StoreBuyButton>().Any(), slot);
+                return page;
+            };
+            var screen = OpenedBy<SupportDroneWeaponScreen>(menu, slotsPage("slot_rocket_launcher").UpgradeButton);
             var fuse = OpenedBy<FuseItemsScreen>(menu, screen.FuseButton.gameObject);
             Assert.True(fuse.NothingAvailable.activeSelf && fuse.CampaignBlock.activeSelf && fuse.PVPBlock.activeSelf);
-            screen = OpenedBy<SupportDroneWeaponScreen>(menu, menu.TopBoard.BackButton);
-            Env.play.BuyWeapon(Env.play.reference.Get<StoreItemRef>("store_drone_gun_hc"), "hc", 40, false);
+            BoughtOnItsPage(menu);
             var spare = inventory.GetSupportDroneWeapons().Single(w => w.Id == "drone_gun" && w.Xp == 0);
+            Assert.True(inventory.IsSupportDroneWeaponEquipped(spare.Inventory_index));
+            slotsPage("slot_minigun");
+            var store = (StoreScreen)menu.GetCurrentScreen();
+            Click(store.GetComponentsInChildren<BaseItemPlate>().Single(p => ((string)p.Item.id).EndsWith("_inventory_index_0")).gameObject);
+            Frames.RunUntil(() => false, 1);
+            var held = (StoreScreenContentSupportDroneWeapon)store.GetCurrentStoreScreenContent();
+            Assert.True(held.EquipButton.activeSelf && held.UpgradeButton.activeSelf && !held.EquippedPlate.activeSelf && !held.GetComponentsInChildren<StoreBuyButton>().Any());
+            Tap(held.EquipButton, () => inventory.IsSupportDroneWeaponEquipped(0) && !inventory.IsSupportDroneWeaponEquipped(spare.Inventory_index));
+
+            screen = OpenedBy<SupportDroneWeaponScreen>(menu, slotsPage("slot_rocket_launcher").UpgradeButton);
             fuse = OpenedBy<FuseItemsScreen>(menu, screen.FuseButton.gameObject);
             var plate = fuse.Plates.Single(p => p.FuseItem.inventoryIndex == spare.Inventory_index);
             Click(plate.ButtonPlus);
             Assert.Equal(1, plate.FuseItem.count);
-            screen = OpenedBy<SupportDroneWeaponScreen>(menu, fuse.transform.Find("FuseButton").gameObject);
+            screen = OpenedBy<SupportDroneWeaponScreen>(menu, fuse.GetComponentsInChildren<UIButton>(true).Single(b => b.name == "FuseButton").gameObject);
             long sc = Currencies.GetCurrencyAmount("sc"), price = long.Parse(screen.BuyButtonTCLabel.nonLocalizedText);
             Click(screen.BuyButtonTC.gameObject);
             Assert.True(screen.IsAnimating);
