@@ -19,15 +19,11 @@ namespace Tests.Tutorials
             LeaveTheMenu();
         }
 
-        // The rocket launcher's fuse screen, opened by taps: the base, the Drones plate, the
-        // launcher's slot, its store page's upgrade button and its screen's fuse button.
+        // The rocket launcher's fuse screen, opened by taps: its slot's page's upgrade button and its
+        // screen's fuse button.
         internal static FuseItemsScreen LaunchersFuseScreen(ScreensManager menu)
         {
-            Tap(menu.BottomBoard.BaseButton.gameObject, () => menu.GetCurrentScreen() is BaseCategoriesScreen);
-            Tap(Element(TutorialElements.ItemType.Drones), () => menu.GetCurrentScreen() is SupportDroneScreen);
-            Tap(menu.GetCurrentScreen().GetComponentsInChildren<SupportDroneWeaponPlate>().Single(p => p.WeaponSlotRef.id == "slot_rocket_launcher").gameObject,
-                () => menu.GetCurrentScreen() is StoreScreen && menu.IsSwitchEnabled && ((StoreScreen)menu.GetCurrentScreen()).GetCurrentStoreScreenContent() != null);
-            var page = (StoreScreenContentSupportDroneWeapon)((StoreScreen)menu.GetCurrentScreen()).GetCurrentStoreScreenContent();
+            var page = DroneWeaponFuseTests.SlotsPage(menu, "slot_rocket_launcher");
             return OpenedBy<FuseItemsScreen>(menu, OpenedBy<SupportDroneWeaponScreen>(menu, page.UpgradeButton).FuseButton.gameObject);
         }
 
@@ -39,10 +35,10 @@ namespace Tests.Tutorials
         // A player past the support drone tutorial holds the launcher and no spare drone weapon: the
         // launcher's fuse screen shows the buttons of its redirects (PVE, PVP), the campaign's and
         // PvP's, not the mystery box's, and no fuse button. The campaign's opens the map on the
-        // player's latest chapter (chapter_02, open past Mission_002), PvP's the PvP screen. With a spare drone gun held, the fuse screen shows
-        // its fuse button and no redirect.
+        // player's latest chapter (chapter_02, open past Mission_002), PvP's the PvP screen. (With a
+        // drone gun to fuse: DroneWeaponFuseTests.)
         [Fact]
-        public void TheLaunchersFuseScreenShowsItsRedirectsButtonsAndItsFuseButtonOnlyWithSomethingToFuse()
+        public void TheLaunchersFuseScreenShowsItsRedirectsButtonsAndNoFuseButtonWithNothingToFuse()
         {
             ScreensManager menu = InTheMenuPastTheSupportDroneTutorial();
             Env.play.BuyWeapon(Env.play.reference.Get<StoreItemRef>("store_drone_rocket_launcher"), "hc", 30, false);
@@ -55,11 +51,6 @@ namespace Tests.Tutorials
             Frames.RunUntil(() => campaign.SelectedChapter != null);
             Assert.Equal("chapter_02", (string)campaign.SelectedChapter.id);
             OpenedBy<PVPLandingScreen>(menu, Button(LaunchersFuseScreen(menu), "PVPBlock/PVPButton"));
-
-            Env.play.BuyWeapon(Env.play.reference.Get<StoreItemRef>("store_drone_gun_hc"), "hc", 40, false);
-            fuse = LaunchersFuseScreen(menu);
-            Button(fuse, "BottomBlock/FuseButton");
-            Assert.True(Hidden(fuse, "CampaignBlock/CampaignButton", "PVPBlock/PVPButton", "MBoxBlock/MysteryBoxButton"));
         }
     }
 }
