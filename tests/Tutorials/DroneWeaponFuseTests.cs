@@ -5,12 +5,14 @@ using Xunit;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.SupportDrone;
+using static Tests.Menus.MenuJobsTests;
 using static Tests.Menus.MenuScreensTests;
 using static Tests.Tutorials.DroneTutorialsTests;
 
 namespace Tests.Tutorials
 {
-    // Drone weapons bought in the store and fused into one another on their screens.
+    // Drone weapons bought in the store and fused into one another on their screens, and the fuse
+    // screen's buttons, shown and hidden with their blocks.
     public class DroneWeaponFuseTests : System.IDisposable
     {
         public void Dispose()
@@ -50,7 +52,7 @@ namespace Tests.Tutorials
 
         // The store page of a drone weapon slot's weapon, opened by taps on the base, the Drones plate
         // and the slot's plate: it shows the weapon equipped, its upgrade button and no buy.
-        internal static StoreScreenContentSupportDroneWeapon SlotsPage(ScreensManager menu, string slot)
+        static StoreScreenContentSupportDroneWeapon SlotsPage(ScreensManager menu, string slot)
         {
             Tap(menu.BottomBoard.BaseButton.gameObject, () => menu.GetCurrentScreen() is BaseCategoriesScreen);
             Tap(Element(TutorialElements.ItemType.Drones), () => menu.GetCurrentScreen() is SupportDroneScreen);
@@ -68,6 +70,40 @@ namespace Tests.Tutorials
             StartedPastTheTutorial();
             BoughtOnItsPage(MenuScene());
             Assert.Equal(1, Env.play.rules.gameState.Inventory.GetSupportDroneWeapons().Single().Count);
+        }
+
+        // The rocket launcher's fuse screen, opened by taps: its slot's page's upgrade button and its
+        // screen's fuse button.
+        static FuseItemsScreen LaunchersFuseScreen(ScreensManager menu)
+        {
+            var page = SlotsPage(menu, "slot_rocket_launcher");
+            return OpenedBy<FuseItemsScreen>(menu, OpenedBy<SupportDroneWeaponScreen>(menu, page.UpgradeButton).FuseButton.gameObject);
+        }
+
+        static bool Hidden(FuseItemsScreen fuse, params string[] paths)
+        {
+            return paths.All(path => !fuse.transform.Find(path).gameObject.activeInHierarchy);
+        }
+
+        // A player past the support drone tutorial holds the launcher and no spare drone weapon: the
+        // launcher's fuse screen shows the buttons of its redirects (PVE, PVP), the campaign's and
+        // PvP's, not the mystery box's, and no fuse button. The campaign's opens the map on the
+        // player's latest chapter (chapter_02, open past Mission_002), PvP's the PvP screen. (With a
+        // drone gun to fuse: the next test.)
+        [Fact]
+        public void TheLaunchersFuseScreenShowsItsRedirectsButtonsAndNoFuseButtonWithNothingToFuse()
+        {
+            ScreensManager menu = InTheMenuPastTheSupportDroneTutorial();
+            Env.play.BuyWeapon(Env.play.reference.Get<StoreItemRef>("store_drone_rocket_launcher"), "hc", 30, false);
+            Env.play.EquipItem("drone_rocket", Env.play.rules.gameState.Inventory.GetSupportDroneWeapons().Single(w => w.Id == "drone_rocket").Inventory_index);
+
+            var fuse = LaunchersFuseScreen(menu);
+            Assert.True(Hidden(fuse, "MBoxBlock/MysteryBoxButton", "BottomBlock/FuseButton"));
+            Button(fuse, "PVPBlock/PVPButton");
+            var campaign = OpenedBy<PVECampaignScreen>(menu, Button(fuse, "CampaignBlock/CampaignButton"));
+            Frames.RunUntil(() => campaign.SelectedChapter != null);
+            Assert.Equal("chapter_02", (string)campaign.SelectedChapter.id);
+            OpenedBy<PVPLandingScreen>(menu, Button(LaunchersFuseScreen(menu), "PVPBlock/PVPButton"));
         }
 
         // A player past the support drone tutorial, holding the rocket launcher (its VIP reward
@@ -101,7 +137,7 @@ namespace Tests.Tutorials
             Assert.True(held.EquipButton.activeSelf && held.UpgradeButton.activeSelf && !held.EquippedPlate.activeSelf && !held.GetComponentsInChildren<StoreBuyButton>().Any());
             Tap(held.EquipButton, () => inventory.IsSupportDroneWeaponEquipped(0) && !inventory.IsSupportDroneWeaponEquipped(spare.Inventory_index));
 
-            var fuse = FuseScreenBlocksTests.LaunchersFuseScreen(menu);
+            var fuse = LaunchersFuseScreen(menu);
             Assert.False(fuse.CampaignBlock.activeSelf || fuse.PVPBlock.activeSelf || fuse.MBoxBlock.activeSelf);
             var plate = fuse.Plates.Single(p => p.FuseItem.inventoryIndex == spare.Inventory_index);
             Click(plate.ButtonPlus);
