@@ -134,6 +134,24 @@ namespace Tests.Tutorials
             return menu;
         }
 
+        // The base's Drones plate, then a weapon slot's plate on the drone's screen, each tapped until
+        // what it opens shows.
+        internal static void TappedToTheSlot(ScreensManager menu, string slot, System.Func<bool> until)
+        {
+            Tap(menu.BottomBoard.BaseButton.gameObject, () => menu.GetCurrentScreen() is BaseCategoriesScreen);
+            Tap(Element(TutorialElements.ItemType.Drones), () => menu.GetCurrentScreen() is SupportDroneScreen);
+            Tap(menu.GetCurrentScreen().GetComponentsInChildren<SupportDroneWeaponPlate>().Single(p => p.WeaponSlotRef.id == slot).gameObject, until);
+        }
+
+        // The drone tutorial's taps to its craft: the minigun slot, the story dialog that introduces
+        // the craft, and the craft button, which the server answers as the tutorial completes.
+        internal static void CraftedInTheDroneTutorial(ScreensManager menu)
+        {
+            TappedToTheSlot(menu, "slot_minigun", () => Object.FindObjectOfType<StoryDialog>() != null);
+            Tap(Object.FindObjectOfType<StoryDialog>().transform.Find("Button").gameObject, () => Element(TutorialElements.ItemType.Craft)?.GetComponent<Collider>().enabled == true);
+            Tap(Element(TutorialElements.ItemType.Craft), () => Env.play.rules.gameState.DroneTutorialCompleted);
+        }
+
         // A player past the support drone tutorial buys the parts of the tutorial's drone weapon;
         // in the menu the drone tutorial starts and leads the player by taps: the base, the Drones
         // plate and the drone's minigun slot; the store selects the drone gun, whose craft the
@@ -151,12 +169,7 @@ namespace Tests.Tutorials
             ScreensManager menu = MenuScene();
             ClosedTheMenusDialogsUntil(() => TutorialProps.DroneTutorialInProgress);
 
-            Tap(menu.BottomBoard.BaseButton.gameObject, () => menu.GetCurrentScreen() is BaseCategoriesScreen);
-            Tap(Element(TutorialElements.ItemType.Drones), () => menu.GetCurrentScreen() is SupportDroneScreen);
-            Tap(menu.GetCurrentScreen().GetComponentsInChildren<SupportDroneWeaponPlate>().Single(p => p.WeaponSlotRef.id == "slot_minigun").gameObject,
-                () => Object.FindObjectOfType<StoryDialog>() != null);
-            Tap(Object.FindObjectOfType<StoryDialog>().transform.Find("Button").gameObject, () => Element(TutorialElements.ItemType.Craft)?.GetComponent<Collider>().enabled == true);
-            Tap(Element(TutorialElements.ItemType.Craft), () => Env.play.rules.gameState.DroneTutorialCompleted);
+            CraftedInTheDroneTutorial(menu);
             Assert.Equal(0, Inventory.GetCountableItemCount("part_drone_gun"));
             var crafted = Inventory.GetSupportDroneWeapons().Last();
             Assert.NotEqual(equipped.Inventory_index, crafted.Inventory_index);

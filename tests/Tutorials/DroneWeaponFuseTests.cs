@@ -54,10 +54,7 @@ namespace Tests.Tutorials
         // and the slot's plate: it shows the weapon equipped, its upgrade button and no buy.
         static StoreScreenContentSupportDroneWeapon SlotsPage(ScreensManager menu, string slot)
         {
-            Tap(menu.BottomBoard.BaseButton.gameObject, () => menu.GetCurrentScreen() is BaseCategoriesScreen);
-            Tap(Element(TutorialElements.ItemType.Drones), () => menu.GetCurrentScreen() is SupportDroneScreen);
-            Tap(menu.GetCurrentScreen().GetComponentsInChildren<SupportDroneWeaponPlate>().Single(p => p.WeaponSlotRef.id == slot).gameObject,
-                () => menu.GetCurrentScreen() is StoreScreen && menu.IsSwitchEnabled && ((StoreScreen)menu.GetCurrentScreen()).GetCurrentStoreScreenContent() != null);
+            TappedToTheSlot(menu, slot, () => menu.GetCurrentScreen() is StoreScreen && menu.IsSwitchEnabled && ((StoreScreen)menu.GetCurrentScreen()).GetCurrentStoreScreenContent() != null);
             var page = (StoreScreenContentSupportDroneWeapon)((StoreScreen)menu.GetCurrentScreen()).GetCurrentStoreScreenContent();
             Assert.True(page.EquippedPlate.activeSelf && page.UpgradeButton.activeSelf && !page.GetComponentsInChildren<StoreBuyButton>().Any(), slot);
             return page;

@@ -103,13 +103,8 @@ namespace Tests.Tutorials
             Assert.DoesNotContain("Exception", log);
 
             Frames.RunUntil(() => TutorialProps.DroneTutorialInProgress);
-            Tap(menu.BottomBoard.BaseButton.gameObject, () => menu.GetCurrentScreen() is BaseCategoriesScreen);
-            Tap(Element(TutorialElements.ItemType.Drones), () => menu.GetCurrentScreen() is SupportDroneScreen);
-            Tap(menu.GetCurrentScreen().GetComponentsInChildren<SupportDroneWeaponPlate>().Single(p => p.WeaponSlotRef.id == "slot_minigun").gameObject,
-                () => Object.FindObjectOfType<StoryDialog>() != null);
-            Tap(Object.FindObjectOfType<StoryDialog>().transform.Find("Button").gameObject, () => Element(TutorialElements.ItemType.Craft)?.GetComponent<Collider>().enabled == true);
             int guns = Env.play.rules.gameState.Inventory.GetSupportDroneWeapons().Count;
-            Tap(Element(TutorialElements.ItemType.Craft), () => Env.play.rules.gameState.DroneTutorialCompleted);
+            CraftedInTheDroneTutorial(menu);
             Assert.Equal(0, Env.play.rules.gameState.Inventory.GetCountableItemCount("part_drone_gun"));
             Assert.Equal(guns + 1, Env.play.rules.gameState.Inventory.GetSupportDroneWeapons().Count);
         }
