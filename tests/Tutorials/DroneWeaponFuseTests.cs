@@ -103,6 +103,27 @@ namespace Tests.Tutorials
             OpenedBy<PVPLandingScreen>(menu, Button(LaunchersFuseScreen(menu), "PVPBlock/PVPButton"));
         }
 
+        // A player past Mission_002 and the support drone tutorial, holding no drone gun parts, opens
+        // the drone's fuse screen by taps (the base, the Drones plate, the drone's fuse button): with
+        // nothing to fuse, it shows the mystery box button beside the campaign's and PvP's, as the
+        // drone's redirects name the deals, and its tap opens the deals on the drone parts' box.
+        [Fact]
+        public void TheDronesFuseScreenWithNoPartsOpensTheDronePartsBoxFromItsMysteryBoxButton()
+        {
+            ScreensManager menu = InTheMenuPastTheSupportDroneTutorial();
+            Tap(menu.BottomBoard.BaseButton.gameObject, () => menu.GetCurrentScreen() is BaseCategoriesScreen);
+            var drone = OpenedBy<SupportDroneScreen>(menu, Element(TutorialElements.ItemType.Drones));
+            var fuse = OpenedBy<FuseItemsScreen>(menu, drone.FuseButton.gameObject);
+            Assert.True(Hidden(fuse, "BottomBlock/FuseButton"));
+            Button(fuse, "CampaignBlock/CampaignButton");
+            Button(fuse, "PVPBlock/PVPButton");
+            var deals = OpenedBy<StoreScreen>(menu, Button(fuse, "MBoxBlock/MysteryBoxButton"));
+            string log = Logged(() => Frames.RunUntil(() => false, 1)); // it selects the box's plate
+            var box = Assert.IsType<StoreScreenContentMysteryBox>(deals.GetCurrentStoreScreenContent());
+            Assert.Equal("box_drone_parts", (string)box.ItemRef.id);
+            Assert.False(log.Contains("Exception"), log);
+        }
+
         // A player past the support drone tutorial, holding the rocket launcher (its VIP reward
         // claimed), buys a second drone gun on its page, which equips it; on the minigun slot the
         // held gun's own page (index 0) shows its equip and upgrade buttons, and its equip takes it
