@@ -69,6 +69,42 @@ namespace Tests.Tutorials
             Assert.Equal(1, Env.play.rules.gameState.Inventory.GetSupportDroneWeapons().Single().Count);
         }
 
+        // A player past the support drone tutorial, whose gun (index 0, equipped) is at level 2 as
+        // after a fuse, and who holds the launcher, equipped: the store's drone rows sell their own
+        // level 1. Each row's plate, clicked in the weapons store, shows no Equipped or owned badge,
+        // level 1 and power 10, and its page power 10, its level 1's damage and cooldown, no count
+        // or xp and no equip; then a second gun is bought on store_drone_gun_hc's page.
+        [Fact]
+        public void TheStoresDroneRowsShowTheirOwnLevelOneToAHolderOfDroneWeapons()
+        {
+            ScreensManager menu = InTheMenuPastTheSupportDroneTutorial();
+            var inventory = Env.play.rules.gameState.Inventory;
+            inventory.SetSupportDroneWeaponXp(0, 5);
+            Env.play.BuyWeapon(Env.play.reference.Get<StoreItemRef>("store_drone_rocket_launcher"), "hc", 30, false);
+            var reward = Menus.MenuJobsTests.Shown<VIPEventRewardDialog>();
+            Tap(Menus.MenuJobsTests.Button(reward, "ButtonClaim"), () => reward == null);
+            Env.play.EquipItem("drone_rocket", inventory.GetSupportDroneWeapons().Single(w => w.Id == "drone_rocket").Inventory_index);
+            Assert.True(inventory.IsSupportDroneWeaponEquipped(0) && inventory.GetSupportDroneWeaponXp(0) == 5);
+
+            string log = Logged(() =>
+            {
+                var store = Menus.StoreScreenTests.WeaponPage(menu, "store_drone_gun");
+                foreach (var (row, damage, cooldown) in new[] { ("store_drone_gun", "10", "0.2"), ("store_drone_gun_hc", "10", "0.2"), ("store_drone_rocket", "30", "1") })
+                {
+                    var plate = (WeaponItemPlate)Menus.StoreScreenTests.Plate(store, row);
+                    Click(plate.gameObject);
+                    Frames.RunUntil(() => false, 1);
+                    Assert.False(plate.Equipped.activeSelf || plate.Owned.activeSelf, row);
+                    Assert.Equal(("1", "10"), (plate.LevelLabelLocalization.nonLocalizedText, plate.PowerLabelLocalization.nonLocalizedText));
+                    var page = (StoreScreenContentSupportDroneWeapon)store.GetCurrentStoreScreenContent();
+                    Assert.Equal((row, "10", damage, cooldown), ((string)page.ItemRef.id, page.PowerLabelLocalization.nonLocalizedText, page.DamageLabel.nonLocalizedText, page.CooldownLabel.nonLocalizedText));
+                    Assert.False(page.SupportDroneWeaponXp.transform.parent.gameObject.activeSelf || page.EquippedPlate.activeSelf || page.EquipButton.activeSelf, row);
+                }
+            });
+            Assert.False(log.Contains("Exception"), log);
+            BoughtOnItsPage(menu);
+        }
+
         // The rocket launcher's fuse screen, opened by taps: its slot's page's upgrade button and its
         // screen's fuse button.
         static FuseItemsScreen LaunchersFuseScreen(ScreensManager menu)

@@ -524,9 +524,7 @@ namespace Zenmetor.ContractKiller3
         {
             string itemId = (string)storeItem.item.id;
             InventoryData inv = Env.play.rules.gameState.Inventory;
-            // A drone weapon's store row sells it; only its inventory copies (ids not in the reference) are held.
-            bool itemLoaded = inv.HasItem(itemId, storeItem.inventoryIndex)
-                && !(storeItem.item is SupportDroneWeaponRef && Env.play.reference.Find<StoreItemRef>(storeItem.id) != null);
+            bool itemLoaded = inv.HasItem(itemId, storeItem.inventoryIndex);
             bool equipped = itemLoaded && inv.IsItemEquipped(itemId, storeItem.inventoryIndex);
             bool canBeCrafted = Env.store.CanBeCrafted(storeItem);
             bool canCraftNow = canBeCrafted && Env.store.IsEnoughIngredients(storeItem.craftRecipe);

@@ -57,10 +57,10 @@ namespace Zenmetor.ContractKiller3.Model
         [LocalizableField] public string lid_craft_badge_text;
 
         /// <summary>
-        /// Index of the inventory copy this entry stands for (support-drone weapons); 0 for ordinary
-        /// store entries.
+        /// Index of the inventory copy this entry stands for (support-drone weapons); -1 for ordinary
+        /// store entries, which stand for no copy.
         /// </summary>
-        public int inventoryIndex;
+        public int inventoryIndex = -1;
 
         public EntityRef item;
         public CategoryRef category;
