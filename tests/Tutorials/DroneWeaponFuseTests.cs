@@ -103,6 +103,58 @@ namespace Tests.Tutorials
             OpenedBy<PVPLandingScreen>(menu, Button(LaunchersFuseScreen(menu), "PVPBlock/PVPButton"));
         }
 
+        // A player past the support drone tutorial, in the menu, who bought the rocket launcher with
+        // hc: its 30 hc pass the VIP event's first goal, whose reward dialog its claim button closes.
+        static ScreensManager InTheMenuHoldingTheLauncher()
+        {
+            ScreensManager menu = InTheMenuPastTheSupportDroneTutorial();
+            Env.play.BuyWeapon(Env.play.reference.Get<StoreItemRef>("store_drone_rocket_launcher"), "hc", 30, false);
+            var reward = Menus.MenuJobsTests.Shown<VIPEventRewardDialog>();
+            Tap(Menus.MenuJobsTests.Button(reward, "ButtonClaim"), () => reward == null);
+            return menu;
+        }
+
+        // The page of a held drone weapon, opened from its slot's store list by a tap on the plate of
+        // its inventory copy (index), which shows the weapon's own level.
+        static StoreScreenContentSupportDroneWeapon CopysPage(ScreensManager menu, string slot, int index, string level)
+        {
+            System.Func<StoreItemPlate> plate = () => menu.GetCurrentScreen().GetComponentsInChildren<StoreItemPlate>().SingleOrDefault(p => ((string)p.Item.id).EndsWith("_inventory_index_" + index));
+            TappedToTheSlot(menu, slot, () => menu.GetCurrentScreen() is StoreScreen && menu.IsSwitchEnabled && plate() != null);
+            Assert.Equal(level, plate().LevelLabelLocalization.nonLocalizedText);
+            string log = Logged(() => Click(plate().gameObject));
+            Assert.False(log.Contains("Exception"), log);
+            return (StoreScreenContentSupportDroneWeapon)((StoreScreen)menu.GetCurrentScreen()).GetCurrentStoreScreenContent();
+        }
+
+        // A held drone weapon's page's values: power, damage, cooldown, count and xp.
+        static string[] Values(StoreScreenContentSupportDroneWeapon page)
+        {
+            return new[] { page.PowerLabelLocalization, page.DamageLabel, page.CooldownLabel, page.SupportDroneWeaponCount, page.SupportDroneWeaponXp }.Select(l => l.nonLocalizedText).ToArray();
+        }
+
+        // A player past the support drone tutorial holds its drone gun (index 0, xp 5: level 2,
+        // equipped) and buys the rocket launcher (index 1, level 1). From the drone's slots, each held
+        // weapon's plate and page show its own level and values: the gun's on the minigun slot level
+        // 2, power 20, damage 20, cooldown 0.1, one held, xp 5, equipped; the launcher's on the
+        // launcher's slot level 1, power 10, damage 30, cooldown 1, one held, xp 0 and its equip
+        // button, whose tap equips the launcher, the gun still equipped.
+        [Fact]
+        public void EachHeldDroneWeaponsPageFromItsSlotShowsItsOwnValuesAndEquipState()
+        {
+            ScreensManager menu = InTheMenuHoldingTheLauncher();
+            var inventory = Env.play.rules.gameState.Inventory;
+            var gun = CopysPage(menu, "slot_minigun", 0, "2");
+            Assert.Equal(new[] { "20", "20", "0.1", "1", "5" }, Values(gun));
+            Assert.True(gun.EquippedPlate.activeSelf && !gun.EquipButton.activeSelf);
+
+            var launcher = CopysPage(menu, "slot_rocket_launcher", 1, "1");
+            Assert.Equal(new[] { "10", "30", "1", "1", "0" }, Values(launcher));
+            Assert.True(launcher.EquipButton.activeSelf && !launcher.EquippedPlate.activeSelf);
+            string log = Logged(() => Click(launcher.EquipButton), () => inventory.IsSupportDroneWeaponEquipped(1));
+            Assert.True(inventory.IsSupportDroneWeaponEquipped(1) && inventory.IsSupportDroneWeaponEquipped(0) && launcher.EquippedPlate.activeSelf && !launcher.EquipButton.activeSelf, log);
+            Assert.False(log.Contains("Exception"), log);
+        }
+
         // A player past the support drone tutorial, holding the rocket launcher (its VIP reward
         // claimed), buys a second drone gun on its page, which equips it; on the minigun slot the
         // held gun's own page (index 0) shows its equip and upgrade buttons, and its equip takes it
@@ -115,11 +167,8 @@ namespace Tests.Tutorials
         [Fact]
         public void TheLauncherIsFusedWithASpareDroneGunOnItsScreen()
         {
-            ScreensManager menu = InTheMenuPastTheSupportDroneTutorial();
+            ScreensManager menu = InTheMenuHoldingTheLauncher();
             var inventory = Env.play.rules.gameState.Inventory;
-            Env.play.BuyWeapon(Env.play.reference.Get<StoreItemRef>("store_drone_rocket_launcher"), "hc", 30, false);
-            var reward = Menus.MenuJobsTests.Shown<VIPEventRewardDialog>(); // its 30 hc pass the VIP event's first goal
-            Tap(Menus.MenuJobsTests.Button(reward, "ButtonClaim"), () => reward == null);
             var launcherData = inventory.GetSupportDroneWeapons().Single(w => w.Id == "drone_rocket");
             Env.play.EquipItem("drone_rocket", launcherData.Inventory_index);
 
