@@ -168,6 +168,17 @@ namespace Tests.Events
             MenuScreensTests.Click(Object.FindObjectOfType<ResultPVEDialog>().ClaimButton);
         }
 
+        // A free invasion found and started, as the PvP screen and the invasion screen call it.
+        internal static void InvasionStarted()
+        {
+            bool found = false;
+            var earlier = PrototypeGame.Mission; // an earlier test's
+            Env.play.invasion.FindFreeInvasion(() => found = true);
+            Frames.RunUntil(() => found);
+            Env.play.invasion.StartInvasionMission(false);
+            Frames.RunUntil(() => PrototypeGame.Mission != earlier && PrototypeGame.Mission.IsInvasionMission);
+        }
+
         // The PvP event's invasion bot is fought as the PvP screen and the invasion screen call it: a
         // free invasion is refused until one is found, the found one takes energy, and the won fight
         // pays the bot's reward and the event points of a win, which pass both score goals; a paid one
@@ -180,11 +191,7 @@ namespace Tests.Events
             var invasion = Env.play.invasion;
             var before = Dialogs<PVPEventRewardDialog>();
             Assert.Equal(CanStartInvasionStatus.NoFreeInvasions, invasion.CanStartInvasionMission(false));
-            bool found = false;
-            invasion.FindFreeInvasion(() => found = true);
-            Frames.RunUntil(() => found);
-            invasion.StartInvasionMission(false);
-            Frames.RunUntil(() => PrototypeGame.Mission != null && PrototypeGame.Mission.IsInvasionMission);
+            InvasionStarted();
             Assert.Equal("Invasion_001", Rules.gameState.ActiveInvasionMissionID);
             Assert.Equal(5 - 1, Rules.gameState.PlayerData.EnergyBars);
 

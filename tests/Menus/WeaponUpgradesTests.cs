@@ -3,12 +3,14 @@ using Tests.Social;
 using Xunit;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
+using Zenmetor.Destructible;
 using static Tests.Menus.MenuScreensTests;
 using static Tests.Menus.MenuJobsTests;
 
 namespace Tests.Menus
 {
-    // Each weapon's upgrades screen, by taps, and the stats tabs of the store's weapon page.
+    // Each weapon's upgrades screen, by taps, the stats tabs of the store's weapon page, and the
+    // evolved rifle's robot shield distortion in a fight.
     public class WeaponUpgradesTests : System.IDisposable
     {
         public void Dispose()
@@ -129,6 +131,54 @@ namespace Tests.Menus
                 string.Join(" ", page.Parameters.Select(p => p.Type + "=" + p.Value.nonLocalizedText)));
             Assert.Same(page.TabControl.Items[0], page.TabControl.SelectedItem); // the Regular tab, which the page opens on next
             Assert.False(log.Contains("Exception"), log);
+        }
+
+        // The evolved rifle's distortion (template_rifle's 15, -15% on its page) slows a robot
+        // shield's recovery in the fight. An invasion's robot guard has its robot's shield
+        // (guard_guardian_1: back 3 s after a hit, 10 a second); its unit's weapon and behaviour
+        // prefabs are not written, so the fight's drone holds it. Hit by the player's evolved rifle,
+        // it recovers at 10 * (1 - 0.15 * robot_shield_distortion_coef_n 0.5); hit next by his
+        // sniper, not evolved, at 10 again.
+        [Fact]
+        public void TheEvolvedRiflesDistortionSlowsARobotShieldsRecovery()
+        {
+            StartedPastTheTutorial();
+            Env.play.BuyWeapon(Store("store_weapon_rifle"), "sc", 200, false);
+            EvolutionResultDialog result = Tests.Modes.EliteModeTests.Evolved(WeaponUpgradesScreen(MenuScene()));
+            Click(Button(result, "CloseButton"));
+            Events.EventJobsTests.InvasionStarted();
+            Gameplay.MissionEndTests.HUDHoldsItsTutorialLayer = true; // its contextual tutorials' buttons
+            Gameplay.MissionEndTests.Loaded();
+            GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
+            var guardRef = Env.play.reference.Get<GuardRef>("guard_guardian_1");
+            var shield = PrototypeGame.Mission.GetGuardInitialData(guardRef, (GuardTemplateRef)guardRef.template_ref, false);
+            var guard = Gameplay.ObjectiveSuccessTests.Enemy("drone_minion");
+            guard.destructible.InitRobotShield(shield.RobotShieldCapacity, shield.RobotShieldRecoveryDelaySec, shield.RobotShieldRecoveryBaseN);
+            var player = GameplayController.PlayerController;
+            float rifle = 0, sniper = 0;
+            string log = Logged(() =>
+            {
+                rifle = RecoveryAfterTheHit(player.WeaponController.CurrentWeapon, guard.destructible);
+                GameMessenger.Get<MessageInput>().Send(MessageInput.Type.SwitchWeapon, true); // the HUD's swap button
+                Frames.RunUntil(() => player.WeaponController.CurrentWeapon.type == WeaponType.Sniper);
+                sniper = RecoveryAfterTheHit(player.WeaponController.CurrentWeapon, guard.destructible);
+            });
+            Assert.Equal(10f * (1f - 0.15f * 0.5f), rifle, 2);
+            Assert.Equal(10f, sniper, 2);
+            Assert.False(log.Contains("Exception"), log);
+        }
+
+        // The robot shield's recovery a second, over half a second past its delay (3 s), after the
+        // weapon's hit on its body (raycasts hit nothing here, so the hit is handed on as the shot's
+        // raycast hands it on). Frames are 1/30 s.
+        static float RecoveryAfterTheHit(PlayerWeapon weapon, Destructible shield)
+        {
+            typeof(Weapon).GetMethod("Damage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(weapon, new object[] { shield, 10f, shield.transform.position });
+            Frames.RunUntil(() => false, 100);
+            float points = shield.RobotShieldCur;
+            Frames.RunUntil(() => false, 15);
+            return (shield.RobotShieldCur - points) * 2f;
         }
     }
 }

@@ -77,6 +77,7 @@ namespace Zenmetor.Destructible
 		bool _invulnerable;
 		float _robotShieldRecoveryDelay;
 		float _robotShieldRecoveryBaseN;
+		float _robotShieldDistortion;
 		float _robotShieldLastHitTime;
 
 		IWeapon _deathWeapon;
@@ -124,7 +125,7 @@ namespace Zenmetor.Destructible
 
 		/// <summary>
 		/// The robot shield recovers baseN points a second once recoveryDelaySec have passed since
-		/// its last hit.
+		/// its last hit, slowed by that hit's distortion.
 		/// </summary>
 		public void InitRobotShield(float capacity, float recoveryDelaySec, float recoveryBaseN)
 		{
@@ -156,7 +157,9 @@ namespace Zenmetor.Destructible
 
 		/// <summary>
 		/// While the robot shield holds, it takes the hit (the weapon's shield damage, or the whole
-		/// damage for a weapon without one) and only the bleed-through share goes on.
+		/// damage for a weapon without one) and only the bleed-through share goes on. It keeps the
+		/// hit's distortion (a percent, as the weapon page shows it), clamped to the common maximum;
+		/// a hit without one puts it back to 0.
 		/// </summary>
 		protected float ApplyRobotShield(DamageDescription damage, float actualDamage)
 		{
@@ -166,6 +169,8 @@ namespace Zenmetor.Destructible
 			var desc = damage.robot_shield_desc;
 			float shieldDamage = desc != null ? desc.damage : actualDamage;
 			float passed = desc != null ? actualDamage * Mathf.Clamp01(desc.bleedThrough) : 0f;
+			_robotShieldDistortion = desc != null && desc.distortion > 0f
+				? Mathf.Min(desc.distortion / 100f, Env.play.playConsts.robotShieldMaxDistortion) : 0f;
 			float before = RobotShieldCur;
 			RobotShieldCur = Mathf.Max(0f, RobotShieldCur - shieldDamage);
 			_robotShieldLastHitTime = Time.time;
@@ -277,8 +282,11 @@ namespace Zenmetor.Destructible
 			if (Time.time - _robotShieldLastHitTime < _robotShieldRecoveryDelay)
 				return;
 
+			float speed = _robotShieldRecoveryBaseN;
+			if (_robotShieldDistortion > 0f)
+				speed *= 1f - _robotShieldDistortion * Env.play.playConsts.robotShieldDistortionCoefN;
 			float before = RobotShieldCur;
-			RobotShieldCur = Mathf.Min(RobotShieldMax, RobotShieldCur + _robotShieldRecoveryBaseN * Time.deltaTime);
+			RobotShieldCur = Mathf.Min(RobotShieldMax, RobotShieldCur + speed * Time.deltaTime);
 			if (receiveShieldDamageEvent != null && before != RobotShieldCur)
 				receiveShieldDamageEvent(RobotShieldCur - before);
 		}
