@@ -21,16 +21,7 @@ namespace Tests.Gameplay
         // a sequence alerts the drone on that node.
         internal static void RocketDroneScripted(Room room)
         {
-            var node = new GameObject("drone_node").AddComponent<EnemySpawnNode>();
-            node.EnemyClassesList = "drone_rocket";
-            node.transform.parent = room.transform;
-            node.transform.position = new Vector3(0, 3, 15);
-            var scripts = new GameObject("scripts").AddComponent<SS.Environment>();
-            scripts.transform.parent = room.transform;
-            var spawn = new GameObject("spawn").AddComponent<SS.Action_SpawnEnemiesByTypeOnNodes>();
-            spawn.SpawnRecords.Add(new SS.Action_SpawnEnemiesByType.EnemySpawnRecord { EnemyClass = "drone_rocket", Count = 1 });
-            spawn.SpawnNodes.Add(node);
-            spawn.transform.parent = scripts.transform;
+            var scripts = SpawnsOnActivation(room, "drone_rocket", out EnemySpawnNode node);
             var alert = new GameObject("alert").AddComponent<SS.Sequence>();
             alert.transform.parent = scripts.transform;
             var later = new GameObject("later").AddComponent<SS.Condition_TimeElapsedInRoom>();
@@ -39,6 +30,23 @@ namespace Tests.Gameplay
             var wake = new GameObject("wake").AddComponent<SS.Action_AlertDrone>();
             wake.Node = node;
             wake.transform.parent = alert.transform;
+        }
+
+        // The room's scripts, whose start action spawns one unit of the class on the room's node for
+        // that class, as the room's activation performs it.
+        internal static SS.Environment SpawnsOnActivation(Room room, string enemyClass, out EnemySpawnNode node)
+        {
+            node = new GameObject(enemyClass + "_node").AddComponent<EnemySpawnNode>();
+            node.EnemyClassesList = enemyClass;
+            node.transform.parent = room.transform;
+            node.transform.position = new Vector3(0, 3, 15);
+            var scripts = new GameObject("scripts").AddComponent<SS.Environment>();
+            scripts.transform.parent = room.transform;
+            var spawn = new GameObject("spawn").AddComponent<SS.Action_SpawnEnemiesByTypeOnNodes>();
+            spawn.SpawnRecords.Add(new SS.Action_SpawnEnemiesByType.EnemySpawnRecord { EnemyClass = enemyClass, Count = 1 });
+            spawn.SpawnNodes.Add(node);
+            spawn.transform.parent = scripts.transform;
+            return scripts;
         }
 
         // Mission_003 started as the campaign's fight button starts it, by a player who has had the

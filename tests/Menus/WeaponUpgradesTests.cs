@@ -134,11 +134,10 @@ namespace Tests.Menus
         }
 
         // The evolved rifle's distortion (template_rifle's 15, -15% on its page) slows a robot
-        // shield's recovery in the fight. An invasion's robot guard has its robot's shield
-        // (guard_guardian_1: back 3 s after a hit, 10 a second); its unit's weapon and behaviour
-        // prefabs are not written, so the fight's drone holds it. Hit by the player's evolved rifle,
-        // it recovers at 10 * (1 - 0.15 * robot_shield_distortion_coef_n 0.5); hit next by his
-        // sniper, not evolved, at 10 again.
+        // shield's recovery in the fight. The invasion's room brings its robot guard
+        // (guard_guardian_1), which has its robot's shield (back 3 s after a hit, 10 a second). Hit
+        // by the player's evolved rifle, it recovers at 10 * (1 - 0.15 *
+        // robot_shield_distortion_coef_n 0.5); hit next by his sniper, not evolved, at 10 again.
         [Fact]
         public void TheEvolvedRiflesDistortionSlowsARobotShieldsRecovery()
         {
@@ -148,21 +147,20 @@ namespace Tests.Menus
             Click(Button(result, "CloseButton"));
             Events.EventJobsTests.InvasionStarted();
             Gameplay.MissionEndTests.HUDHoldsItsTutorialLayer = true; // its contextual tutorials' buttons
-            Gameplay.MissionEndTests.Loaded();
-            GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
-            var guardRef = Env.play.reference.Get<GuardRef>("guard_guardian_1");
-            var shield = PrototypeGame.Mission.GetGuardInitialData(guardRef, (GuardTemplateRef)guardRef.template_ref, false);
-            var guard = Gameplay.ObjectiveSuccessTests.Enemy("drone_minion");
-            guard.destructible.InitRobotShield(shield.RobotShieldCapacity, shield.RobotShieldRecoveryDelaySec, shield.RobotShieldRecoveryBaseN);
-            var player = GameplayController.PlayerController;
+            BaseAIUnit guard = null;
             float rifle = 0, sniper = 0;
             string log = Logged(() =>
             {
+                Gameplay.MissionEndTests.Loaded(room => Gameplay.EnemyRocketTests.SpawnsOnActivation(room, "robot", out _));
+                GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
+                Frames.RunUntil(() => (guard = UnityEngine.Object.FindObjectOfType<BaseAIUnit>()) != null);
+                var player = GameplayController.PlayerController;
                 rifle = RecoveryAfterTheHit(player.WeaponController.CurrentWeapon, guard.destructible);
                 GameMessenger.Get<MessageInput>().Send(MessageInput.Type.SwitchWeapon, true); // the HUD's swap button
                 Frames.RunUntil(() => player.WeaponController.CurrentWeapon.type == WeaponType.Sniper);
                 sniper = RecoveryAfterTheHit(player.WeaponController.CurrentWeapon, guard.destructible);
             });
+            Assert.Equal("guard_guardian_1", (string)guard.GetConfigRef().id);
             Assert.Equal(10f * (1f - 0.15f * 0.5f), rifle, 2);
             Assert.Equal(10f, sniper, 2);
             Assert.False(log.Contains("Exception"), log);
