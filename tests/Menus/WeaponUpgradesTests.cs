@@ -171,8 +171,7 @@ namespace Tests.Menus
         // raycast hands it on). Frames are 1/30 s.
         static float RecoveryAfterTheHit(PlayerWeapon weapon, Destructible shield)
         {
-            typeof(Weapon).GetMethod("Damage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .Invoke(weapon, new object[] { shield, 10f, shield.transform.position });
+            Play.WeaponDamageTests.Shot(weapon, shield, 10f, shield.transform.position);
             Frames.RunUntil(() => false, 100);
             float points = shield.RobotShieldCur;
             Frames.RunUntil(() => false, 15);

@@ -31,14 +31,20 @@ namespace Tests.Play
             new GameObject("camera").AddComponent<Camera>().tag = "MainCamera";
             var boss = ObjectiveSuccessTests.Enemy("drone_boss");
             Hitable body = boss.gameObject.AddComponent<Hitable>();
-            MethodInfo hit = typeof(PlayerWeapon).GetMethod("Damage", BindingFlags.NonPublic | BindingFlags.Instance);
 
-            hit.Invoke(sniper, new object[] { body, 10f, Vector3.zero });
+            Shot(sniper, body, 10f, Vector3.zero);
             Assert.Equal(50f, boss.destructible.hp);
             Assert.True(boss.destructible.enabled);
-            hit.Invoke(sniper, new object[] { body, 10f, Vector3.zero });
+            Shot(sniper, body, 10f, Vector3.zero);
             Assert.Equal(0f, boss.destructible.hp);
             Assert.False(boss.destructible.enabled);
+        }
+
+        // A shot's hit on a body, handed on as the shot's raycast hands it on (raycasts hit nothing
+        // here): the weapon's own damage call, with the distance and the hit point.
+        internal static void Shot(Weapon weapon, Hitable body, float distance, Vector3 point)
+        {
+            typeof(Weapon).GetMethod("Damage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(weapon, new object[] { body, distance, point });
         }
     }
 }

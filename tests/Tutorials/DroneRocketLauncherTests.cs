@@ -73,8 +73,7 @@ namespace Tests.Tutorials
             // short of him, within its blast (2 m).
             var enemy = Object.FindObjectOfType<Zenmetor.ContractKiller3.Drone.Drone>();
             Assert.Equal(100f, enemy.destructible.hp);
-            typeof(Weapon).GetMethod("Damage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .Invoke(gun, new object[] { enemy.GetComponentInChildren<Zenmetor.Destructible.Hitable>(), 10f, enemy.aimPoint });
+            Play.WeaponDamageTests.Shot(gun, enemy.GetComponentInChildren<Zenmetor.Destructible.Hitable>(), 10f, enemy.aimPoint);
             Assert.Equal(80f, enemy.destructible.hp);
             var rocket = Object.FindObjectsOfType<LawRocketObject>().OrderBy(r => Vector3.Distance(r.transform.position, launcher.transform.position)).First();
             rocket.transform.position = enemy.aimPoint + (launcher.transform.position - enemy.aimPoint).normalized; // a metre short, in its blast
