@@ -134,36 +134,89 @@ namespace Tests.Menus
         }
 
         // The evolved rifle's distortion (template_rifle's 15, -15% on its page) slows a robot
-        // shield's recovery in the fight. The invasion's room brings its robot guard
-        // (guard_guardian_1), which has its robot's shield (back 3 s after a hit, 10 a second). Hit
-        // by the player's evolved rifle, it recovers at 10 * (1 - 0.15 *
-        // robot_shield_distortion_coef_n 0.5); hit next by his sniper, not evolved, at 10 again.
+        // shield's recovery in the fight with the invasion's robot guard. Hit by the player's
+        // evolved rifle, it recovers at 10 * (1 - 0.15 * robot_shield_distortion_coef_n 0.5); hit
+        // next by his sniper, not evolved, at 10 again.
         [Fact]
         public void TheEvolvedRiflesDistortionSlowsARobotShieldsRecovery()
         {
-            StartedPastTheTutorial();
-            Env.play.BuyWeapon(Store("store_weapon_rifle"), "sc", 200, false);
-            EvolutionResultDialog result = Tests.Modes.EliteModeTests.Evolved(WeaponUpgradesScreen(MenuScene()));
-            Click(Button(result, "CloseButton"));
-            Events.EventJobsTests.InvasionStarted();
-            Gameplay.MissionEndTests.HUDHoldsItsTutorialLayer = true; // its contextual tutorials' buttons
-            BaseAIUnit guard = null;
             float rifle = 0, sniper = 0;
-            string log = Logged(() =>
+            string log = FoughtTheInvasionsGuard((player, guard) =>
             {
-                Gameplay.MissionEndTests.Loaded(room => Gameplay.EnemyRocketTests.SpawnsOnActivation(room, "robot", out _));
-                GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
-                Frames.RunUntil(() => (guard = UnityEngine.Object.FindObjectOfType<BaseAIUnit>()) != null);
-                var player = GameplayController.PlayerController;
                 rifle = RecoveryAfterTheHit(player.WeaponController.CurrentWeapon, guard.destructible);
                 GameMessenger.Get<MessageInput>().Send(MessageInput.Type.SwitchWeapon, true); // the HUD's swap button
                 Frames.RunUntil(() => player.WeaponController.CurrentWeapon.type == WeaponType.Sniper);
                 sniper = RecoveryAfterTheHit(player.WeaponController.CurrentWeapon, guard.destructible);
             });
-            Assert.Equal("guard_guardian_1", (string)guard.GetConfigRef().id);
             Assert.Equal(10f * (1f - 0.15f * 0.5f), rifle, 2);
             Assert.Equal(10f, sniper, 2);
             Assert.False(log.Contains("Exception"), log);
+        }
+
+        // The evolved rifle's own shots (25 damage with rifle_damage_1, 30 to a robot shield, 10%
+        // bleeding through it), five a second, at the invasion's robot guard (500 hp, shield 40)
+        // break its shield and kill it within one clip (30): it dies as the game's units do, back
+        // in the mission's pool. While its shield holds (at first, and again as it comes back 3 s
+        // after the hit that broke it), a hit takes the bleed-through share of the rifle's damage
+        // times template_rifle's human_multiplier (1) off its hp; once it is down, that whole damage.
+        [Fact]
+        public void TheEvolvedRiflesShotsBreakARobotGuardsShieldAndKillIt()
+        {
+            var hits = new System.Collections.Generic.List<(float shield, float hp, float drop)>();
+            BaseAIUnit unit = null;
+            Destructible body = null;
+            PlayerWeaponDescriptor rifle = null;
+            string log = FoughtTheInvasionsGuard((player, guard) =>
+            {
+                unit = guard;
+                body = guard.destructible;
+                rifle = Env.player.GetWeapon("weapon_rifle");
+                PlayerWeapon weapon = player.WeaponController.CurrentWeapon;
+                for (int shot = 0; shot < rifle.clip_size && !body.isDestructed; shot++)
+                {
+                    float shield = body.RobotShieldCur, hp = body.hp;
+                    Play.WeaponDamageTests.Shot(weapon, body, 10f, body.transform.position);
+                    hits.Add((shield, hp, hp - body.hp));
+                    Frames.RunUntil(() => false, 6); // a fifth of a second, as its page's fire rate (5) reads
+                }
+            });
+            Assert.Equal(0f, body.hp);
+            Assert.True(body.isDestructed);
+            Assert.False(unit.isActive || unit.gameObject.activeSelf); // back in the mission's pool
+            float damage = rifle.damage_value * rifle.human_multiplier;
+            Assert.Equal("25 0.1", damage + " " + rifle.robot_shield_bleed_through);
+            Assert.Contains(hits, hit => hit.shield > 0f);
+            Assert.Contains(hits, hit => hit.shield == 0f);
+            foreach (var hit in hits)
+                Assert.Equal(System.Math.Min(hit.hp, hit.shield > 0f ? damage * rifle.robot_shield_bleed_through : damage), hit.drop, 3);
+            Assert.False(log.Contains("Exception"), log);
+        }
+
+        // The rifle bought on its store page (which equips it) and evolved by taps, the free invasion
+        // started and its room's script spawning its robot guard (guard_guardian_1), which has its
+        // robot's shield (back 3 s after a hit, 10 a second); the fight with the player's weapons is
+        // logged.
+        static string FoughtTheInvasionsGuard(System.Action<PlayerController, BaseAIUnit> fight)
+        {
+            StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            var store = StoreScreenTests.WeaponPage(menu, "store_weapon_rifle");
+            Click(store.GetCurrentStoreScreenContent().GetComponentInChildren<StoreBuyButton>().gameObject); // bought and equipped
+            Frames.RunUntil(() => Env.play.rules.IsWeaponEquipped("weapon_rifle"));
+            var upgrades = OpenedBy(menu, Button(store.GetCurrentStoreScreenContent(), "UpgradeButton"), "weapon_rifle");
+            Click(Button(Tests.Modes.EliteModeTests.Evolved(upgrades), "CloseButton"));
+            Events.EventJobsTests.InvasionStarted();
+            Gameplay.MissionEndTests.HUDHoldsItsTutorialLayer = true; // its contextual tutorials' buttons
+            BaseAIUnit guard = null;
+            string log = Logged(() =>
+            {
+                Gameplay.MissionEndTests.Loaded(room => Gameplay.EnemyRocketTests.SpawnsOnActivation(room, "robot", out _));
+                GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
+                Frames.RunUntil(() => (guard = UnityEngine.Object.FindObjectOfType<BaseAIUnit>()) != null);
+                fight(GameplayController.PlayerController, guard);
+            });
+            Assert.Equal("guard_guardian_1", (string)guard.GetConfigRef().id);
+            return log;
         }
 
         // The robot shield's recovery a second, over half a second past its delay (3 s), after the
