@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Tests.Gameplay;
 using Tests.Social;
@@ -42,43 +43,22 @@ namespace Tests.Play
         }
 
         // A player's rifle and sniper (his equipped starters, of template_rifle and template_sniper)
-        // in Mission_003, started as the campaign's fight button starts it: the room's script brings
-        // a robot guard (an AI unit; no robot shield outside an invasion) and a rocket drone (a
-        // machine, which it alerts a second later), and the room holds a barrel (an explosive) as
-        // its scene holds it. A hit of each weapon on each takes the weapon's damage (the rifle's 15,
-        // the sniper's 30) times its template's human, turrets or explosives multiplier (1 each),
-        // with nothing thrown.
+        // hit the robot guard, the rocket drone and the barrel of Mission_003: a hit of each weapon
+        // on each takes the weapon's damage (the rifle's 15, the sniper's 30) times its template's
+        // human, turrets or explosives multiplier (1 each), with nothing thrown.
         [Fact]
         public void EachTemplatesHitTakesItsDamageTimesItsMultiplierForTheKindOfBody()
         {
             PlayJobsTests.StartedPastTheTutorial();
-            PlayerPrefs.SetInt(typeof(ContextualTutorialStep_Rocketeer).FullName, 1); // he has had the rocketeer's lesson
-            MissionEndTests.HUDHoldsItsTutorialLayer = true; // its contextual tutorials' buttons
-            PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_003"));
-            Destructible barrel = null;
             var losses = new List<string>();
-            string log = Menus.MenuScreensTests.Logged(() =>
+            string log = FoughtInMission_003((guard, drone, barrel) =>
             {
-                PrototypeGame.Start();
-                MissionEndTests.Loaded(room =>
-                {
-                    EnemyRocketTests.SpawnsOnActivation(room, "robot", out _);
-                    EnemyRocketTests.RocketDroneScripted(room);
-                    var explosive = new GameObject("barrel");
-                    explosive.transform.parent = room.transform;
-                    barrel = explosive.AddComponent<ExplosiveDestructible>();
-                    explosive.AddComponent<ExplosiveActor>().Type = "Barrel";
-                });
-                GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
-                BaseAIUnit guard = null;
-                Zenmetor.ContractKiller3.Drone.Drone drone = null;
-                Frames.RunUntil(() => (guard = Object.FindObjectOfType<BaseAIUnit>()) != null && (drone = Object.FindObjectOfType<Zenmetor.ContractKiller3.Drone.Drone>()) != null && drone.WasAlerted, 60);
                 var weapons = GameplayController.PlayerController.WeaponController;
                 foreach (var type in new[] { WeaponType.Assault, WeaponType.Sniper })
                 {
                     if (weapons.CurrentWeapon.type != type) GameMessenger.Get<MessageInput>().Send(MessageInput.Type.SwitchWeapon, true); // the HUD's swap button
                     Frames.RunUntil(() => weapons.CurrentWeapon.type == type);
-                    foreach (var body in new[] { guard.destructible, drone.GetComponentInChildren<Hitable>(), barrel })
+                    foreach (var body in new[] { guard.destructible, drone.GetComponentInChildren<Hitable>(), barrel.destructible })
                     {
                         float hp = body.destructible.hp;
                         Shot(weapons.CurrentWeapon, body, 10f, body.transform.position);
@@ -89,6 +69,77 @@ namespace Tests.Play
             Assert.Equal(new[] { "Assault AIDestructible 15", "Assault MechanicalDestructible 15", "Assault ExplosiveDestructible 15",
                 "Sniper AIDestructible 30", "Sniper MechanicalDestructible 30", "Sniper ExplosiveDestructible 30" }, losses);
             Assert.False(log.Contains("Exception"), log);
+        }
+
+        // The LAW, which the player's weapon controller adds to every loadout, fires a rocket of the
+        // player's law_rocket stock (one, given as the rocket tutorial gives it) from its scope: the
+        // HUD's rocket button, then fire. No rocket flies here: the rocket that left the launcher
+        // strikes a metre short of Mission_003's guard (500 health), drone (100) and barrel (100),
+        // and its blast (the law_rocket row: damage 100, radius 5) takes 100 x its human multiplier
+        // (1) from the guard, 100 x its turrets multiplier from the drone and 100 x its explosives
+        // multiplier from the barrel; the stock is spent, and nothing is thrown.
+        [Fact]
+        public void TheLawsRocketHurtsAnAIUnitAMachineAndAnExplosiveByItsMultipliers()
+        {
+            PlayJobsTests.StartedPastTheTutorial();
+            Env.play.rules.gameState.Inventory.AddCountableItem(CountableItemType.law_rocket, 1);
+            BaseAIUnit guard = null;
+            Zenmetor.ContractKiller3.Drone.Drone drone = null;
+            ExplosiveActor barrel = null;
+            string log = FoughtInMission_003((g, d, b) =>
+            {
+                guard = g; drone = d; barrel = b;
+                Frames.RunUntil(() => false, 30);
+                var weapons = GameplayController.PlayerController.WeaponController;
+                GameMessenger.Get<MessageInput>().Send(MessageInput.Type.UseLawRocket, true); // the HUD's rocket button
+                Frames.RunUntil(() => weapons.CurrentWeapon.type == WeaponType.LawRocketLauncher);
+                GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, true);
+                Frames.RunUntil(() => weapons.GetCurrentWeaponAmmo() == 0);
+                GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, false);
+                Frames.RunUntil(() => false, 10);
+                var camera = GameplayController.PlayerController.PlayerCameraController.Camera.transform.position;
+                var rocket = Object.FindObjectsOfType<LawRocketObject>().OrderBy(r => Vector3.Distance(r.transform.position, camera)).First();
+                rocket.transform.position = guard.transform.position + (rocket.transform.position - guard.transform.position).normalized; // a metre short, in its blast
+                rocket.gameObject.SendMessage("OnCollisionEnter", new Collision());
+                Frames.RunUntil(() => false, 30);
+            });
+            Assert.IsType<AIDestructible>(guard.destructible);
+            Assert.Equal(500f - 100f * 1, guard.destructible.hp);
+            Assert.IsType<MechanicalDestructible>(drone.destructible);
+            Assert.Equal(100f - 100f * 1, drone.destructible.hp);
+            Assert.Equal(100f - 100f * 1, barrel.destructible.hp);
+            Assert.Equal(0, Env.play.rules.GetAmount(CountableItemType.law_rocket));
+            Assert.False(log.Contains("Exception"), log);
+        }
+
+        // Mission_003, started as the campaign's fight button starts it, by a player who has had the
+        // rocketeer's lesson: the room's script brings a robot guard (an AI unit; no robot shield
+        // outside an invasion) and a rocket drone (a machine, which it alerts a second later), and
+        // the room's scene holds a barrel (an explosive) beside the units' nodes; the fight with
+        // them is logged.
+        static string FoughtInMission_003(System.Action<BaseAIUnit, Zenmetor.ContractKiller3.Drone.Drone, ExplosiveActor> fight)
+        {
+            PlayerPrefs.SetInt(typeof(ContextualTutorialStep_Rocketeer).FullName, 1);
+            MissionEndTests.HUDHoldsItsTutorialLayer = true; // its contextual tutorials' buttons
+            PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_003"));
+            return Menus.MenuScreensTests.Logged(() =>
+            {
+                PrototypeGame.Start();
+                ExplosiveActor barrel = null;
+                MissionEndTests.Loaded(room =>
+                {
+                    EnemyRocketTests.SpawnsOnActivation(room, "robot", out _);
+                    EnemyRocketTests.RocketDroneScripted(room);
+                    barrel = new GameObject("barrel", typeof(ExplosiveDestructible), typeof(ExplosiveActor)).GetComponent<ExplosiveActor>();
+                    barrel.transform.parent = room.transform;
+                    barrel.transform.position = new Vector3(1, 3, 15);
+                });
+                GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
+                BaseAIUnit guard = null;
+                Zenmetor.ContractKiller3.Drone.Drone drone = null;
+                Frames.RunUntil(() => (guard = Object.FindObjectOfType<BaseAIUnit>()) != null && (drone = Object.FindObjectOfType<Zenmetor.ContractKiller3.Drone.Drone>()) != null && drone.WasAlerted, 60);
+                fight(guard, drone, barrel);
+            });
         }
 
         // A shot's hit on a body, handed on as the shot's raycast hands it on (raycasts hit nothing
