@@ -19,6 +19,7 @@ namespace Tests.Events
     {
         public void Dispose()
         {
+            Application.internetReachability = NetworkReachability.NotReachable;
             Started.Stop();
         }
 
@@ -143,6 +144,9 @@ namespace Tests.Events
         {
             MenuScreensTests.NoDialogsLeft();
             StartedPastTheTutorial();
+            // The player is on a network: offline, the menu's no-connection dialog would come up
+            // every 30 s, three fights in.
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             long hc = Amount("hc"), sc = Amount("sc");
             var before = Dialogs<PVPEventRewardDialog>();
             WinADuel();

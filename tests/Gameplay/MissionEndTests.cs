@@ -103,6 +103,19 @@ namespace Tests.Gameplay
             return GameplayController.PlayerController.Protagonist;
         }
 
+        // The player's fight: the equipped weapon shoots the unit until it dies, a shot every half
+        // second. Raycasts hit nothing here, so each shot's hit on the unit's body (its destructible,
+        // itself a part that a shot hits) is handed to the weapon's own damage call.
+        internal static void ShotDead(Unit unit)
+        {
+            var weapon = GameplayController.PlayerController.WeaponController.CurrentWeapon;
+            for (int shots = 0; unit.destructible.hp > 0f && shots < 50; shots++)
+            {
+                Frames.RunUntil(() => false, 15);
+                Play.WeaponDamageTests.Shot(weapon, unit.destructible, 10f, unit.transform.position);
+            }
+        }
+
         // A shot (from a weapon its holder owns) hits a unit, in cover or not.
         internal static void Hit(Component unit, float damage, Unit shooter = null)
         {
@@ -141,26 +154,46 @@ namespace Tests.Gameplay
             Assert.False(GameplayController.Present);
         }
 
-        // The mission's boss is killed: a minion's death does not end it, the player's shot at the
-        // boss wins it; the bullet camera follows the shot, the boss dies as it arrives, the win's
-        // sequence plays to its end, and the win's reward is paid (a duel goes the same way, tests/Play).
+        // A player past the tutorial starts the first mission and fights it: seconds pass, then the
+        // equipped weapon's shots kill a minion, whose death does not end the mission, and the boss,
+        // whose death wins it; each hit takes the weapon's damage off (times its template's
+        // multiplier, 1, for a machine). The bullet camera follows the closing shot, the boss dies
+        // as it arrives, the win's sequence plays to its end, the win's reward is paid and the
+        // mission is completed, with nothing thrown (a duel is won the same way, tests/Play).
         [Fact]
-        public void KillingTheBossWinsTheMission()
+        public void TheEquippedWeaponsShotsKillTheEnemiesAndWinTheMission()
         {
-            MissionStarted();
-            Hit(ObjectiveSuccessTests.Enemy("drone_minion"), 1000f);
-            Frames.RunUntil(() => false, 30);
-            Assert.True(GameplayController.isGameplayActive);
-            var boss = ObjectiveSuccessTests.Enemy("drone_boss");
-            var weapon = GameplayController.PlayerController.WeaponController.CurrentWeapon;
-            boss.destructible.ReceiveDamage(weapon, new DamageDescription(1000f, 1, 1, 1, 1000f), boss.gameObject.AddComponent<Hitable>());
-            var win = Plays(typeof(BulletCamera), typeof(EndSequence));
-            Assert.True(boss.destructible.enabled);
+            Zenmetor.ContractKiller3.Drone.Drone boss = null;
+            List<FinalSequence.CompleteStatus> win = null;
+            Play.PlayJobsTests.StartedPastTheTutorial();
+            HUDHoldsItsTutorialLayer = true; // the medkit's contextual tutorial reads it as the mission starts
+            string log = Menus.MenuScreensTests.Logged(() =>
+            {
+                PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_001"));
+                PrototypeGame.Start();
+                Loaded();
+                GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
+                Frames.RunUntil(() => false, 60);
+                var minion = ObjectiveSuccessTests.Enemy("drone_minion");
+                var weapon = GameplayController.PlayerController.WeaponController.CurrentWeapon;
+                Play.WeaponDamageTests.Shot(weapon, minion.destructible, 10f, minion.transform.position);
+                Assert.Equal(100f - weapon.singleBulletDamage, minion.destructible.hp);
+                ShotDead(minion);
+                Assert.False(minion.destructible.enabled);
+                Frames.RunUntil(() => false, 30);
+                Assert.True(GameplayController.isGameplayActive);
+                boss = ObjectiveSuccessTests.Enemy("drone_boss");
+                ShotDead(boss);
+                win = Plays(typeof(BulletCamera), typeof(EndSequence));
+                Assert.True(boss.destructible.enabled);
+                Ended<ResultPVEDialog>();
+            });
+            Assert.DoesNotContain("Exception", log);
             TappedPast<ResultPVEDialog>();
             Assert.Equal(new[] { FinalSequence.CompleteStatus.Complete, FinalSequence.CompleteStatus.Complete }, win);
             Assert.False(boss.destructible.enabled);
             Assert.Equal(1000 + 100, Amount("sc"));
-            Assert.True(Env.play.rules.IsMissionCompleted("Mission_003"));
+            Assert.True(Env.play.rules.IsMissionCompleted("Mission_001"));
         }
 
         // The player is shot: a wound does not end the mission, death loses it, its fail sequence

@@ -31,22 +31,23 @@ namespace Tests.Gameplay
             return root.AddComponent<ObjectiveController>();
         }
 
-        // A unit as its prefab holds it: the targetable part the scene sets, and a body.
-        static T Placed<T>(string name) where T : Unit
+        // A unit as its prefab holds it: the targetable part the scene sets, and its body (a drone's
+        // is a machine's).
+        static T Placed<T, TBody>(string name) where T : Unit where TBody : Destructible
         {
             var body = new GameObject(name);
             body.SetActive(false);
             var unit = body.AddComponent<T>();
             typeof(Unit).GetField("_targetableBehaviour", BindingFlags.NonPublic | BindingFlags.Instance)
                 .SetValue(unit, new TargetableBehaviour());
-            body.AddComponent<Destructible>();
+            body.AddComponent<TBody>();
             body.SetActive(true);
             return unit;
         }
 
         internal static Zenmetor.ContractKiller3.Drone.Drone Enemy(string unitId)
         {
-            var drone = Placed<Zenmetor.ContractKiller3.Drone.Drone>(unitId);
+            var drone = Placed<Zenmetor.ContractKiller3.Drone.Drone, MechanicalDestructible>(unitId);
             drone.InitByRef(Env.play.reference.Get<DroneRef>(unitId), false);
             return drone;
         }
@@ -125,7 +126,7 @@ namespace Tests.Gameplay
         {
             var players = new GameObject("players").AddComponent<PlayerController>();
             players.enabled = false;
-            var player = Placed<PlayerUnit>("player");
+            var player = Placed<PlayerUnit, Destructible>("player");
             typeof(PlayerController).GetProperty("Protagonist").SetValue(players, player);
             typeof(GameplayController).GetField("_playerController", BindingFlags.NonPublic | BindingFlags.Instance)
                 .SetValue(gameplay.GetComponent<GameplayController>(), players);

@@ -28,7 +28,7 @@ namespace Tests.Play
         static T Ref<T>(string id) where T : EntityRef { return Env.play.reference.Get<T>(id); }
 
         // The level that the fight's start asked for loads into its gameplay, and the fight ends from
-        // it after the seconds the player takes over it: the boss is killed, or the player. In a
+        // it after the seconds the player takes over it: the boss is shot dead, or the player. In a
         // contextual tutorial's mission (hint) the HUD's scene holds the tutorial's layer, and the
         // tutorial's intro that the start shows is tapped past.
         internal static void EndTheLoadedLevel(bool win, bool hint = false, int seconds = 2)
@@ -45,7 +45,7 @@ namespace Tests.Play
                 Menus.MenuScreensTests.Click(intro.transform.Find("Button").gameObject);
             }
             Frames.RunUntil(() => false, seconds * 30);
-            if (win) MissionEndTests.Hit(ObjectiveSuccessTests.Enemy("drone_boss"), 1000f);
+            if (win) MissionEndTests.ShotDead(ObjectiveSuccessTests.Enemy("drone_boss"));
             else MissionEndTests.Hit(GameplayController.PlayerController.Protagonist, 100000f, ObjectiveSuccessTests.Enemy("drone_minion"));
         }
 
@@ -260,7 +260,7 @@ namespace Tests.Play
         // At level 2 duels are searched for from the PvP screen at that level's prices, the second
         // search in a row (the matchup screen's find button) dearer; the matchup screen's attack
         // button plays each found duel on its own mission, with the duel's bosses, and it is won:
-        // the duel's win sequence plays to its end, it pays its victory points and its result shows
+        // the bullet camera follows the closing shot, the duel's win sequence plays to its end, it pays its victory points and its result shows
         // its plates, the second duel won in a row its win streak too. A duel takes an energy bar, which an energy item gives back.
         [Fact]
         public void DuelsAreFoundAtLevelTwoAndWonInARowOnTheirOwnMissions()
@@ -292,9 +292,9 @@ namespace Tests.Play
                 EndTheLoadedLevel(true);
                 Assert.True(PrototypeGame.Mission.IsPVP);
                 Assert.Equal(new[] { "sniper_boss_pvp", "assault_boss_pvp" }, PrototypeGame.Mission.pvpBossData.boss_minds);
-                var win = MissionEndTests.Plays(typeof(PVPWinInRoomSequence));
+                var win = MissionEndTests.Plays(typeof(BulletCamera), typeof(PVPWinInRoomSequence));
                 ResultPVPDialog result = MissionEndTests.Ended<ResultPVPDialog>();
-                Assert.Equal(new[] { FinalSequence.CompleteStatus.Complete }, win);
+                Assert.Equal(new[] { FinalSequence.CompleteStatus.Complete, FinalSequence.CompleteStatus.Complete }, win);
                 Assert.Equal(10 * won, Rules.gameState.pvpWinPoints);
                 Assert.Equal(2 + won, result.RewardPlatePositions.FindAll(plate => plate.childCount > 0).Count);
                 TapPastTheResult<ResultPVPDialog>();
