@@ -157,9 +157,11 @@ namespace Tests.Tutorials
 
         // Past the tutorial, the player buys the rifle's upgrade that 2EMT's lock asks for on the
         // upgrades screen that the lock opened, goes back to the elite map and wins 2EMT from its
-        // node. The elite chapter's boss then takes its place there: played from its node, it is
-        // won after some seconds of its fight, which completes the elite chapter, and the chapter's
-        // plate on the map shows it completed.
+        // node. The elite chapter's boss then takes its place there: played from its node, its
+        // room's spawn of the class boss brings the mission's boss mind (guard_boss_1), whom the
+        // equipped weapon's shots kill after some seconds of the fight; the bullet camera follows
+        // the closing shot and the win's sequence plays, which completes the elite chapter and pays
+        // the win's reward, and the chapter's plate on the map shows it completed.
         [Fact]
         public void TheEliteBossPlayedFromItsNodeAfter2EMTCompletesTheEliteChapter()
         {
@@ -175,19 +177,28 @@ namespace Tests.Tutorials
             var elite = Env.play.reference.Get<ChapterRef>("Elite_Chapter_1");
             Assert.False(Env.play.IsChapterCompleted(elite));
 
+            long sc = Env.play.rules.GetCurrencyRules().GetCurrencyAmount("sc");
+            BaseAIUnit boss = null;
+            System.Collections.Generic.List<FinalSequence.CompleteStatus> win = null;
             string log = Logged(() =>
             {
                 Menus.MenuJobsTests.PlayedFromItsBriefing(MenuScene(), "Mission_boss_elite_01");
-                Gameplay.MissionEndTests.Loaded();
+                Gameplay.MissionEndTests.Loaded(room => Gameplay.EnemyRocketTests.SpawnsOnActivation(room, "boss", out _));
                 GameMessenger.Get<MessageCheckPointTriggered>().Send();
                 Frames.RunUntil(() => false, 5 * 30); // the player takes aim for five seconds
                 Assert.True(GameplayController.isGameplayActive);
                 Assert.Equal("Mission_boss_elite_01", PrototypeGame.Mission.Ref.id);
-                Gameplay.MissionEndTests.Hit(Gameplay.ObjectiveSuccessTests.Enemy("drone_boss"), 1000f);
+                boss = UnityEngine.Object.FindObjectOfType<BaseAIUnit>();
+                Gameplay.MissionEndTests.ShotDead(boss);
+                win = Gameplay.MissionEndTests.Plays(typeof(BulletCamera), typeof(EndSequence));
                 Gameplay.MissionEndTests.Ended<ResultPVEDialog>();
             });
             Assert.DoesNotMatch("(?m)^Exception:", log);
+            Assert.Equal("guard_boss_1", (string)boss.GetConfigRef().id);
+            Assert.True(boss.destructible.hp <= 0f);
             Play.PlayJobsTests.TapPastTheResult<ResultPVEDialog>();
+            Assert.Equal(new[] { FinalSequence.CompleteStatus.Complete, FinalSequence.CompleteStatus.Complete }, win);
+            Assert.Equal(sc + 100, Env.play.rules.GetCurrencyRules().GetCurrencyAmount("sc"));
             Assert.True(Env.play.IsChapterCompleted(elite));
             menu = MenuScene();
             Click(menu.BottomBoard.CampaignButton.gameObject);
