@@ -104,16 +104,18 @@ namespace Tests.Gameplay
         }
 
         // The player's fight: the equipped weapon shoots the unit until it dies, a shot every half
-        // second. Raycasts hit nothing here, so each shot's hit on the unit's body (its destructible,
-        // itself a part that a shot hits) is handed to the weapon's own damage call.
+        // second, at least one (a duel's boss is born with the offline opponent's health, 0). Raycasts
+        // hit nothing here, so each shot's hit on the unit's body (its destructible, itself a part
+        // that a shot hits) is handed to the weapon's own damage call.
         internal static void ShotDead(Unit unit)
         {
             var weapon = GameplayController.PlayerController.WeaponController.CurrentWeapon;
-            for (int shots = 0; unit.destructible.hp > 0f && shots < 50; shots++)
+            int shots = 0;
+            do
             {
                 Frames.RunUntil(() => false, 15);
                 Play.WeaponDamageTests.Shot(weapon, unit.destructible, 10f, unit.transform.position);
-            }
+            } while (unit.destructible.hp > 0f && ++shots < 50);
         }
 
         // A shot (from a weapon its holder owns) hits a unit, in cover or not.
