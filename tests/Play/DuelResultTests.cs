@@ -13,7 +13,8 @@ using static Tests.Menus.MenuScreensTests;
 namespace Tests.Play
 {
     // What a duel pays and leaves behind on the started program: an all-in duel's pay, the battle
-    // log that the landing screen opens on new mail, and a won duel's brag and share.
+    // log that the landing screen opens on new mail, and a won duel's brag and share; and the duel
+    // won against the boss that its room's script brings.
     public class DuelResultTests : System.IDisposable
     {
         public void Dispose()
@@ -157,6 +158,45 @@ namespace Tests.Play
                 Assert.Equal("Too slow", PlayerPrefs.GetString("BragMessage"));
             });
             NothingThrown(log);
+        }
+
+        // A duel found and attacked from the PvP tab: as the player comes into the room, its script
+        // spawns the duel's boss, of the opponent's two minds (sniper_boss_pvp, assault_boss_pvp), each
+        // with its gun (a shot every 0.5 s by its template's fire_rate 120, clip 10, damage 10), and
+        // with the opponent's support drone (Support_drone_1 at level 2, 150 hp) and its drone gun
+        // (SD_MG_Common_1) beside it. Seconds pass; the equipped weapon's shots kill the boss (its
+        // health the offline opponent's player_health, 0), the bullet camera and the duel's win
+        // sequence play to their end, and the win pays its victory points.
+        [Fact]
+        public void TheDuelIsWonAgainstTheBossItsRoomSpawns()
+        {
+            StartedPastTheTutorial();
+            MissionEndTests.HUDHoldsItsTutorialLayer = true;
+            BaseAIUnit boss = null;
+            System.Collections.Generic.List<FinalSequence.CompleteStatus> win = null;
+            string log = Logged(() =>
+            {
+                PlayJobsTests.Attack(PlayJobsTests.FindOpponent(MenuScene(), true));
+                MissionEndTests.Loaded(room => EnemyRocketTests.SpawnsOnActivation(room, "sniper_boss_pvp", out _));
+                GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
+                Frames.RunUntil(() => false, 60);
+                boss = Object.FindObjectOfType<BaseAIUnit>();
+                Assert.Equal("sniper_boss_pvp", (string)boss.GetConfigRef().id);
+                Assert.True(boss.isSchizophreniaAvailable);
+                var guns = Resources.FindObjectsOfTypeAll<AIWeapon>().Where(gun => gun.owner == boss);
+                Assert.Equal(new[] { "0.5 10 10", "0.5 10 10" }, guns.Select(gun => gun.shotInterval + " " + gun.CurrentDamage + " " + gun.ammoCapacity));
+                var drone = Object.FindObjectOfType<Zenmetor.ContractKiller3.SupportDrone.SupportDrone>();
+                Assert.Same(boss, drone.owner);
+                Assert.Equal(150f, drone.destructible.hp);
+                Assert.NotNull(drone.GetComponentInChildren<Zenmetor.ContractKiller3.SupportDrone.SupportDroneWeapon_Minigun_Enemy>());
+                MissionEndTests.ShotDead(boss);
+                win = MissionEndTests.Plays(typeof(BulletCamera), typeof(PVPWinInRoomSequence));
+                MissionEndTests.Ended<ResultPVPDialog>();
+            });
+            NothingThrown(log);
+            Assert.Equal(new[] { FinalSequence.CompleteStatus.Complete, FinalSequence.CompleteStatus.Complete }, win);
+            Assert.True(boss.destructible.isDestructed);
+            Assert.Equal(10, Rules.gameState.pvpWinPoints);
         }
     }
 }
