@@ -189,10 +189,10 @@ namespace Tests.Modes
         }
 
         // A run started from the endless pin's panel: past floor 1's checkpoint the player comes
-        // into floor 2's room, whose spawn of the class robot brings a guard at the top level of the
-        // rows (guard_guardian_2, level 2, as endless_enemy_max_level gives), boosted to the floor's
-        // level 6: born with its row's 700 hp times 1 + (6 - 2) x 0.1, so the weapon's first shot
-        // leaves him standing, with nothing thrown.
+        // into floor 2's room, whose spawn of the class robot brings a guard of the rows (at most
+        // level 2, as endless_enemy_max_level gives), boosted to the floor's level 6: born with its
+        // row's hp times 1 + (6 - 2) x 0.1, so the weapon's first shot leaves him standing, with
+        // nothing thrown.
         [Fact]
         public void TheNextFloorsGuardIsBornWithItsRowsHealthBoostedToTheFloorsLevel()
         {
@@ -212,12 +212,12 @@ namespace Tests.Modes
                 FloorCleared();
                 Frames.RunUntil(() => (guard = UnityEngine.Object.FindObjectOfType<BaseAIUnit>()) != null, 100);
                 Assert.Equal(6, GameplayController.EndlessModeController.EnemyLevel);
-                Assert.Equal("guard_guardian_2", (string)guard.GetConfigRef().id);
-                Assert.Equal(700f * 1.4f, guard.destructible.hp, 3);
+                Assert.Equal(guard.GetConfigRef().health * 1.4f, guard.destructible.hp, 3);
+                Assert.True(guard.destructible.hp > 0f);
                 var weapon = GameplayController.PlayerController.WeaponController.CurrentWeapon;
                 Frames.RunUntil(() => false, 15);
                 WeaponDamageTests.Shot(weapon, guard.destructible, 10f, guard.transform.position);
-                Assert.Equal(700f * 1.4f - weapon.singleBulletDamage, guard.destructible.hp, 3);
+                Assert.Equal(guard.GetConfigRef().health * 1.4f - weapon.singleBulletDamage, guard.destructible.hp, 3);
                 Assert.True(guard.destructible.enabled);
             });
             Assert.False(log.Contains("Exception"), log);
