@@ -22,14 +22,21 @@ namespace Tests.Gameplay
         internal static void RocketDroneScripted(Room room)
         {
             var scripts = SpawnsOnActivation(room, "drone_rocket", out EnemySpawnNode node);
+            ASecondIn<SS.Action_AlertDrone>(scripts).Node = node;
+        }
+
+        // A sequence of the room's scripts that performs its action (of the kind given, set by the
+        // caller) a second after the player has come in.
+        internal static T ASecondIn<T>(SS.Environment scripts) where T : SS.Action
+        {
             var alert = new GameObject("alert").AddComponent<SS.Sequence>();
             alert.transform.parent = scripts.transform;
             var later = new GameObject("later").AddComponent<SS.Condition_TimeElapsedInRoom>();
             later.Seconds = 1;
             later.transform.parent = alert.transform;
-            var wake = new GameObject("wake").AddComponent<SS.Action_AlertDrone>();
-            wake.Node = node;
+            var wake = new GameObject("wake").AddComponent<T>();
             wake.transform.parent = alert.transform;
+            return wake;
         }
 
         // The room's scripts, whose start action spawns one unit of the class on the room's node for

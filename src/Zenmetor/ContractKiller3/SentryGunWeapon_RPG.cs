@@ -44,6 +44,7 @@ namespace Zenmetor.ContractKiller3
 			_damage = new DamageDescription(initialData.Damage, 1, 0, 1, initialData.DamageThroughCover, templateRef.is_stun, false, null);
 			_reducedDamage = new DamageDescription(initialData.DamageReduced, 1, 0, 1, initialData.DamageReduced, false, false, null);
 			_ammoProvider = new AmmoDurableProvider(int.MaxValue, true);
+			_firingDummy = FindDummyInTransform(transform, "fire");
 
 			_explosionEffect = Zenmetor.SoundManager.SoundManager.Instance.GetEffect(_explosionSoundId);
 
