@@ -31,7 +31,7 @@ namespace Tests.Menus
         // The upgrades screen of the starter weapon of that type, opened by its landing plate's
         // upgrade button; its upgrade bought there for its store row's price, and the back button
         // back to the landing.
-        static void BoughtFromItsLandingPlate(WeaponType type, string weaponId, string upgradeId, System.Action<UpgradesScreen> before = null)
+        internal static void BoughtFromItsLandingPlate(WeaponType type, string weaponId, string upgradeId, System.Action<UpgradesScreen> before = null)
         {
             StartedPastTheTutorial();
             ScreensManager menu = MenuScene();
@@ -196,7 +196,7 @@ namespace Tests.Menus
         // started and its room's script spawning its robot guard (guard_guardian_1), which has its
         // robot's shield (back 3 s after a hit, 10 a second); the fight with the player's weapons is
         // logged.
-        static string FoughtTheInvasionsGuard(System.Action<PlayerController, BaseAIUnit> fight)
+        internal static string FoughtTheInvasionsGuard(System.Action<PlayerController, BaseAIUnit> fight)
         {
             StartedPastTheTutorial();
             ScreensManager menu = MenuScene();

@@ -257,6 +257,7 @@ namespace Zenmetor.ContractKiller3
 			isReloading = false;
 			if (_ammoProvider != null)
 				_ammoProvider.Reload();
+			GameMessenger.Get<MessageAmmoChanged>().Send(this, ammo, ammoCapacity);
 		}
 	}
 }
