@@ -127,7 +127,7 @@ namespace Tests.Menus
                 string.Join(" ", page.Parameters.Select(p => p.Type + "=" + p.Value.nonLocalizedText)));
             log += Logged(() => Click(Button(page.TabControl, "Regular")));
             Assert.Equal("weapon_parameter_damage=30"
-                + " weapon_parameter_fire_rate=5 weapon_parameter_clip_size=30 weapon_parameter_reload_time=2",
+                + " weapon_parameter_fire_rate=300 weapon_parameter_clip_size=30 weapon_parameter_reload_time=2",
                 string.Join(" ", page.Parameters.Select(p => p.Type + "=" + p.Value.nonLocalizedText)));
             Assert.Same(page.TabControl.Items[0], page.TabControl.SelectedItem); // the Regular tab, which the page opens on next
             Assert.False(log.Contains("Exception"), log);
@@ -177,7 +177,7 @@ namespace Tests.Menus
                     float shield = body.RobotShieldCur, hp = body.hp;
                     Play.WeaponDamageTests.Shot(weapon, body, 10f, body.transform.position);
                     hits.Add((shield, hp, hp - body.hp));
-                    Frames.RunUntil(() => false, 6); // a fifth of a second, as its page's fire rate (5) reads
+                    Frames.RunUntil(() => false, 6); // a fifth of a second, as its fire rate (300 rounds a minute) reads
                 }
             });
             Assert.Equal(0f, body.hp);

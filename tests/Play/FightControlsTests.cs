@@ -28,10 +28,10 @@ namespace Tests.Play
             var times = new List<float>();
             long ammo = weapon.ammo;
             if (tapFrames == 0) GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, true);
-            for (int frame = 0; frame < frames && !body.destructible.isDestructed; frame++)
+            for (int frame = 0; frame < frames && !body.destructible.isDestructed && weapon.ammo > 0; frame++)
             {
                 if (tapFrames > 0 && frame % tapFrames == 0) GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, true);
-                if (tapFrames > 0 && frame % tapFrames == 1) GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, false);
+                if (tapFrames > 0 && frame % tapFrames == 5) GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, false);
                 Frames.RunUntil(() => false, 1);
                 if (weapon.ammo < ammo)
                 {
@@ -64,6 +64,66 @@ namespace Tests.Play
             foreach (var (before, after) in shots.Zip(shots.Skip(1)))
                 Assert.InRange(after - before, 0.2f, 0.2f + 1f / 30f + 0.001f);
             Assert.False(log.Contains("Exception"), log);
+        }
+
+        // The starter assault with rifle_reload_1 (bought on its upgrades screen from its landing
+        // plate: 0.1 s off template_rifle's 2 s reload) and the starter sniper (template_sniper has a
+        // scope, 60 rounds a minute) in Mission_003, with the HUD's zoom button and ammo: the zoom
+        // button is hidden for the assault, whose reload button with a full clip does nothing; its
+        // clip emptied by the held fire button, the reload takes 1.9 s, and the HUD's ammo shows the
+        // full clip once it ends. Swapped to the sniper, the zoom button shows; it takes the player
+        // into the scope, where the tapped fire button shoots a round a second at most, until the
+        // robot guard dies. Nothing is thrown.
+        [Fact]
+        public void TheZoomButtonShowsForTheSnipersScopeAndTheHUDShowsTheReloadedClip()
+        {
+            Menus.WeaponUpgradesTests.BoughtFromItsLandingPlate(WeaponType.Assault, "weapon_assault_starter", "rifle_reload_1");
+            var states = new List<string>();
+            List<float> sniperShots = null;
+            float reload = 0;
+            BaseAIUnit unit = null;
+            string log = WeaponDamageTests.FoughtInMission_003((guard, drone, barrel) =>
+            {
+                unit = guard;
+                var weapons = GameplayController.PlayerController.WeaponController;
+                GameObject zoom = Resources.FindObjectsOfTypeAll<ZoomButtonController>().Single().gameObject;
+                UILabel ammo = Resources.FindObjectsOfTypeAll<AmmoIndicator>().Single().Label.label;
+                PlayerWeapon weapon = weapons.CurrentWeapon;
+                states.Add(weapon.type + " zoom " + zoom.activeSelf + " " + ammo.text);
+                Input(MessageInput.Type.Reload);
+                Frames.RunUntil(() => false, 10);
+                states.Add("reload " + weapon.isReloading + " " + ammo.text + " " + State().GetType().Name);
+                Shots(weapon, guard.destructible, 300);
+                Frames.RunUntil(() => weapon.isReloading);
+                states.Add(ammo.text);
+                float start = Time.time;
+                Frames.RunUntil(() => !weapon.isReloading);
+                reload = Time.time - start;
+                states.Add(ammo.text);
+                Input(MessageInput.Type.SwitchWeapon);
+                Frames.RunUntil(() => weapons.CurrentWeapon.type == WeaponType.Sniper && State() is PlayerStateThirdPerson);
+                weapon = weapons.CurrentWeapon;
+                states.Add(weapon.type + " zoom " + zoom.activeSelf + " " + ammo.text);
+                Input(MessageInput.Type.ZoomingSwitch);
+                Frames.RunUntil(() => State() is PlayerStateInScope);
+                states.Add(State().GetType().Name);
+                sniperShots = Shots(weapon, guard.destructible, 300, 20);
+            });
+            Assert.Equal(new[] { "Assault zoom False 30/30", "reload False 30/30 PlayerStateThirdPerson", "0/30", "30/30",
+                "Sniper zoom True 5/5", "PlayerStateInScope" }, states);
+            Assert.InRange(reload, 1.9f, 1.9f + 1f / 30f + 0.001f);
+            Assert.True(unit.destructible.isDestructed);
+            Assert.InRange(sniperShots.Count, 2, 5);
+            foreach (var (before, after) in sniperShots.Zip(sniperShots.Skip(1)))
+                Assert.True(after - before >= 1f);
+            Assert.False(log.Contains("Exception"), log);
+        }
+
+        // A HUD button's tap: pressed, then let go.
+        static void Input(MessageInput.Type button)
+        {
+            GameMessenger.Get<MessageInput>().Send(button, true);
+            GameMessenger.Get<MessageInput>().Send(button, false);
         }
     }
 }
