@@ -22,7 +22,7 @@ namespace Tests.Play
 
         // The times of the shots that the player's own shooting made (the clip going down) while the
         // frames ran; each shot's hit on the body is handed to the weapon's damage call, as raycasts
-        // hit nothing here. The fire button is held, or tapped every tapFrames frames.
+        // hit nothing here. The fire button is held, or tapped (held 5 frames) every tapFrames frames.
         static List<float> Shots(PlayerWeapon weapon, Zenmetor.Destructible.Hitable body, int frames, int tapFrames = 0)
         {
             var times = new List<float>();
@@ -57,7 +57,6 @@ namespace Tests.Play
             {
                 unit = guard;
                 shots = Shots(player.WeaponController.CurrentWeapon, guard.destructible, 300);
-                Assert.True(GameplayController.isGameplayActive || guard.destructible.isDestructed);
             });
             Assert.True(unit.destructible.isDestructed);
             Assert.InRange(shots.Count, 20, 30);
