@@ -31,7 +31,7 @@ namespace Tests.Menus
         // The upgrades screen of the starter weapon of that type, opened by its landing plate's
         // upgrade button; its upgrade bought there for its store row's price, and the back button
         // back to the landing.
-        static void BoughtFromItsLandingPlate(WeaponType type, string weaponId, string upgradeId, System.Action<UpgradesScreen> before = null)
+        internal static void BoughtFromItsLandingPlate(WeaponType type, string weaponId, string upgradeId, System.Action<UpgradesScreen> before = null)
         {
             StartedPastTheTutorial();
             ScreensManager menu = MenuScene();
@@ -127,7 +127,7 @@ namespace Tests.Menus
                 string.Join(" ", page.Parameters.Select(p => p.Type + "=" + p.Value.nonLocalizedText)));
             log += Logged(() => Click(Button(page.TabControl, "Regular")));
             Assert.Equal("weapon_parameter_damage=30"
-                + " weapon_parameter_fire_rate=5 weapon_parameter_clip_size=30 weapon_parameter_reload_time=2",
+                + " weapon_parameter_fire_rate=300 weapon_parameter_clip_size=30 weapon_parameter_reload_time=2",
                 string.Join(" ", page.Parameters.Select(p => p.Type + "=" + p.Value.nonLocalizedText)));
             Assert.Same(page.TabControl.Items[0], page.TabControl.SelectedItem); // the Regular tab, which the page opens on next
             Assert.False(log.Contains("Exception"), log);
@@ -177,7 +177,7 @@ namespace Tests.Menus
                     float shield = body.RobotShieldCur, hp = body.hp;
                     Play.WeaponDamageTests.Shot(weapon, body, 10f, body.transform.position);
                     hits.Add((shield, hp, hp - body.hp));
-                    Frames.RunUntil(() => false, 6); // a fifth of a second, as its page's fire rate (5) reads
+                    Frames.RunUntil(() => false, 6); // a fifth of a second, as its fire rate (300 rounds a minute) reads
                 }
             });
             Assert.Equal(0f, body.hp);
@@ -196,7 +196,7 @@ namespace Tests.Menus
         // started and its room's script spawning its robot guard (guard_guardian_1), which has its
         // robot's shield (back 3 s after a hit, 10 a second); the fight with the player's weapons is
         // logged.
-        static string FoughtTheInvasionsGuard(System.Action<PlayerController, BaseAIUnit> fight)
+        internal static string FoughtTheInvasionsGuard(System.Action<PlayerController, BaseAIUnit> fight)
         {
             StartedPastTheTutorial();
             ScreensManager menu = MenuScene();
