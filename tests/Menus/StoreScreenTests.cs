@@ -149,5 +149,57 @@ namespace Tests.Menus
             Assert.Empty(inventory.GetEquippedSupportDroneWeaponsIndexes());
             Assert.IsType<StoreScreen>(menu.GetCurrentScreen());
         }
+
+        // The store tab opens the store's categories, their equipment plate the equipment store, and a
+        // tap on one of its tabs (KnivesTab, GrenadesTab, RocketsTab, MedkitsTab) shows that category's
+        // plates: the store item's one.
+        internal static BigItemPlate EquipmentPlate(ScreensManager menu, string tab, string storeItemId)
+        {
+            if (!(menu.GetCurrentScreen() is EquipmentStoreScreen))
+            {
+                Click(menu.BottomBoard.StoreButton.gameObject);
+                Click(Opened<StoreCategoriesScreen>(menu).EquipmentPlate.gameObject);
+            }
+            var store = Opened<EquipmentStoreScreen>(menu);
+            Click(store.CategoriesControl.transform.Find(tab).gameObject);
+            BigItemPlate plate = null;
+            Frames.RunUntil(() => (plate = store.ItemsCenterer.GetComponentsInChildren<BigItemPlate>().SingleOrDefault(p => p.Item.id == storeItemId)) != null);
+            Assert.True(plate != null, storeItemId + " is not on " + tab);
+            Frames.RunUntil(() => false, 1); // its buy button takes clicks from the next frame
+            return plate;
+        }
+
+        // The equipment store sells the throwables and the medkit on their tabs: a LAW rocket bought by
+        // its plate's buy button on the rockets tab, then three medkits on the medkits tab. With too
+        // little sc the medkit's buy offers to pay the lack in hc; the player closes that dialog and
+        // nothing is bought, and the button takes the next tap.
+        [Fact]
+        public void TheEquipmentStoreSellsARocketAndMedkitsOnTheirTabs()
+        {
+            StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            var inventory = Env.play.rules.gameState.Inventory;
+            var currencies = Env.play.rules.GetCurrencyRules();
+            long sc = inventory.GetCurrencyAmount("sc");
+            string log = Logged(() => Click(EquipmentPlate(menu, "RocketsTab", "store_law_rocket").GetComponentInChildren<StoreBuyButton>().gameObject));
+            Assert.DoesNotContain("Exception", log);
+            Assert.Equal(1, inventory.GetCountableItemCount("law_rocket"));
+            Assert.Equal(sc - 100, inventory.GetCurrencyAmount("sc"));
+
+            StoreBuyButton buy = EquipmentPlate(menu, "MedkitsTab", "store_medkit").GetComponentInChildren<StoreBuyButton>();
+            currencies.ConsumeCurrency("sc", sc - 100 - 49);
+            Click(buy.gameObject);
+            var refused = Object.FindObjectOfType<CurrencyConversionDialog>();
+            Click(refused.transform.Find("CloseButton").gameObject);
+            Frames.RunUntil(() => refused == null);
+            Assert.Equal(0, inventory.GetCountableItemCount("medkit"));
+            Assert.Equal(49, inventory.GetCurrencyAmount("sc"));
+
+            currencies.AddCurrency("sc", 1);
+            log = Logged(() => Click(buy.gameObject));
+            Assert.DoesNotContain("Exception", log);
+            Assert.Equal(3, inventory.GetCountableItemCount("medkit"));
+            Assert.Equal(0, inventory.GetCurrencyAmount("sc"));
+        }
     }
 }

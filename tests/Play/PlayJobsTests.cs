@@ -339,15 +339,20 @@ namespace Tests.Play
             Env.play.EquipItem("armor_light");
             Assert.Equal("armor_light", Inventory.GetEquippedArmor().Id);
 
-            List<KeyValuePair<string, Action>> rewards = null;
-            Env.play.BuyAndOpenMysteryBox(Store("box_traps"), "hc", 10, false, won => rewards = won);
-            Frames.RunUntil(() => rewards != null, 100);
-            rewards.ForEach(reward => reward.Value());
             var trap = Ref<TrapRef>("trap_slow");
-            Assert.Equal(2, Inventory.GetTrapCount(trap));
+            for (int box = 0; box < 10 && Inventory.GetTrapCount(trap) < 2; box++) // its two traps are drawn from the slowing trap and the mine
+            {
+                Rules.GetCurrencyRules().AddCurrency("hc", 10);
+                List<KeyValuePair<string, Action>> rewards = null;
+                Env.play.BuyAndOpenMysteryBox(Store("box_traps"), "hc", 10, false, won => rewards = won);
+                Frames.RunUntil(() => rewards != null, 100);
+                rewards.ForEach(reward => reward.Value());
+            }
+            int held = Inventory.GetTrapCount(trap);
+            Assert.True(held >= 2);
             Env.play.EvolveTrap(Store("store_trap_slow"), "sc", 100, false);
             Assert.Equal(2, Env.play.GetTrapLevel("trap_slow"));
-            Assert.Equal(0, Inventory.GetTrapCount(trap));
+            Assert.Equal(held - 2, Inventory.GetTrapCount(trap));
         }
 
         // A weapon and the base are upgraded from their upgrade screens; both upgrades have no
