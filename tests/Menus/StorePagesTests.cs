@@ -172,5 +172,58 @@ namespace Tests.Menus
             Assert.True(plate.Level.activeSelf);
             Assert.Equal("1", plate.LevelLabelLocalization.nonLocalizedText);
         }
+
+        // The traps' store, from the base's traps plate, on the mine's page.
+        static StoreScreenContentTrap MinePage(ScreensManager menu)
+        {
+            Click(menu.BottomBoard.BaseButton.gameObject);
+            Click(Opened<BaseCategoriesScreen>(menu).TrapsPlate.gameObject);
+            StoreScreen store = Opened<StoreScreen>(menu);
+            Frames.RunUntil(() => false, 2);
+            var page = (StoreScreenContentTrap)Page(store, store.Grid.GetComponentsInChildren<TrapItemPlate>().Single(p => p.Item.id == "store_trap_mine"));
+            Assert.Same(Env.play.reference.Get<StoreItemRef>("store_trap_mine"), page.ItemRef);
+            return page;
+        }
+
+        // A trap is not sold, only won and evolved: the mine's page shows no buy button to a player
+        // who holds none. The traps box on the deals draws the slowing trap or the mine for each of
+        // its two traps; the player, who bought hard currency, spins it by its buy button and claims
+        // its traps until he holds two mines. The mine's page then shows its evolve, whose buy button
+        // takes its sc and raises the mine to level 2 with the two mines.
+        [Fact]
+        public void AMineWonFromTheTrapsBoxIsEvolvedOnItsPage()
+        {
+            StartedPastTheTutorial();
+            ScreensManager menu = MenuScene();
+            var mine = Env.play.reference.Get<TrapRef>("trap_mine");
+            Assert.Null(MinePage(menu).BuyButtonsRoot.GetComponentInChildren<StoreBuyButton>());
+
+            Env.play.rules.GetCurrencyRules().AddCurrency("hc", 150);
+            Click(menu.BottomBoard.HomeButton.gameObject);
+            Opened<LandingScreen>(menu);
+            StoreScreen deals = Modes.RobotTests.OpenStore(menu, "DealsPlate");
+            var box = (StoreScreenContentMysteryBox)Page(deals, deals.GetComponentsInChildren<MysteryBoxItemPlate>().Single(p => p.Item.id == "box_traps"));
+            string log = Logged(() =>
+            {
+                for (int spin = 0; spin < 15 && Env.play.rules.GetTrapCount(mine) < 2; spin++)
+                {
+                    Modes.RobotTests.Spin(box);
+                    Click(box.ClaimButton);
+                    Frames.RunUntil(() => false, 1);
+                }
+            });
+            Assert.DoesNotContain("Exception", log);
+            int mines = Env.play.rules.GetTrapCount(mine);
+            Assert.True(mines >= 2);
+            Assert.Equal(1, Env.play.GetTrapLevel("trap_mine"));
+
+            long sc = Amount("sc");
+            StoreScreenContentTrap page = MinePage(menu);
+            Click(page.BuyButtonsRoot.GetComponentInChildren<StoreBuyButton>().gameObject);
+            Frames.RunUntil(() => Env.play.GetTrapLevel("trap_mine") == 2, 100);
+            Assert.Equal(2, Env.play.GetTrapLevel("trap_mine"));
+            Assert.Equal(mines - 2, Env.play.rules.GetTrapCount(mine));
+            Assert.Equal(sc - 100, Amount("sc"));
+        }
     }
 }

@@ -50,7 +50,7 @@ namespace Tests.Modes
             return screen;
         }
 
-        static void Spin(StoreScreenContentMysteryBox box)
+        internal static void Spin(StoreScreenContentMysteryBox box)
         {
             Click(box.StoreBuyButtonNormal.gameObject);
             Frames.RunUntil(() => box.ClaimButton.activeSelf, 100);

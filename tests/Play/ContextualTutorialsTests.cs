@@ -44,6 +44,42 @@ namespace Tests.Play
             OnToTheMenu(won);
         }
 
+        // A player past the tutorial fights Mission_001, with no medkit. Seconds pass, and the minion's
+        // shots wound him to half his health: no medkit comes. Wounded on below the
+        // tutorial_medkit_low_health share (0.3), the medkit tutorial gives him its medkit, tells him
+        // to heal and points at the HUD's medkit button, with nothing thrown.
+        [Fact]
+        public void TheMedkitTutorialGivesItsMedkitAtLowHealth()
+        {
+            PlayJobsTests.StartedPastTheTutorial();
+            MissionEndTests.HUDHoldsItsTutorialLayer = true;
+            var inventory = Env.play.rules.gameState.Inventory;
+            string log = MenuScreensTests.Logged(() =>
+            {
+                PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<Zenmetor.ContractKiller3.Model.MissionRef>("Mission_001"));
+                PrototypeGame.Start();
+                MissionEndTests.Loaded();
+                GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
+                Frames.RunUntil(() => false, 60);
+                var player = GameplayController.PlayerController.Protagonist.destructible;
+                var minion = ObjectiveSuccessTests.Enemy("drone_minion");
+                MissionEndTests.Hit(player, player.maxHP / 2, minion);
+                Frames.RunUntil(() => false, 30);
+                Assert.Equal(0, inventory.GetCountableItemCount("medkit"));
+                Assert.Null(Env.contextualTutorial.GetActiveTutorial());
+
+                MissionEndTests.Hit(player, player.hp - player.maxHP / 4, minion);
+                Frames.RunUntil(() => inventory.GetCountableItemCount("medkit") > 0, 30);
+            });
+            Assert.DoesNotMatch("(?m)^Exception:", log);
+            Assert.Equal(1, inventory.GetCountableItemCount("medkit"));
+            Assert.IsType<ContextualTutorialStep_Medkit>(Env.contextualTutorial.GetActiveTutorial());
+            LabelLocalization message = UnityEngine.Object.FindObjectOfType<TutorialHUD>().Message.Label;
+            Frames.RunUntil(() => message.nonLocalizedText == "LID_USE_MEDKIT_TO_HEAL_YOUR_SELF"); // after the mission's objective
+            Assert.Equal("LID_USE_MEDKIT_TO_HEAL_YOUR_SELF", message.nonLocalizedText);
+            Assert.True(GameplayController.isGameplayActive);
+        }
+
         // The won mission's result and its drops are claimed, and the menu loads: the HUD goes, and
         // with it the tutorials that ran on it.
         internal static void OnToTheMenu(ResultPVEDialog won)
