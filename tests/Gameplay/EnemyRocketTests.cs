@@ -21,7 +21,13 @@ namespace Tests.Gameplay
         // a sequence alerts the drone on that node.
         internal static void RocketDroneScripted(Room room)
         {
-            var scripts = SpawnsOnActivation(room, "drone_rocket", out EnemySpawnNode node);
+            DroneScripted(room, "drone_rocket");
+        }
+
+        // So with a drone of the class.
+        internal static void DroneScripted(Room room, string enemyClass)
+        {
+            var scripts = SpawnsOnActivation(room, enemyClass, out EnemySpawnNode node);
             var alert = new GameObject("alert").AddComponent<SS.Sequence>();
             alert.transform.parent = scripts.transform;
             var later = new GameObject("later").AddComponent<SS.Condition_TimeElapsedInRoom>();

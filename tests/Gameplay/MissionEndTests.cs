@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Tests.Social;
 using UnityEngine;
@@ -84,12 +85,28 @@ namespace Tests.Gameplay
         static long Amount(string currency) { return Env.play.rules.GetCurrencyRules().GetCurrencyAmount(currency); }
 
         // The level that the mission's or duel's start asked for loads into its gameplay, which starts.
+        // Unless the test puts its own, the room's scripts bring a drone minion and the drone boss
+        // and alert them a second after the player has come in (in a duel, whose drone is the
+        // opponent's, they bring none).
         internal static void Loaded(Action<Room> roomHolds = null)
         {
-            ScenesHold(rooms: true, roomHolds);
+            ScenesHold(rooms: true, roomHolds ?? DronesScripted);
             Frames.RunUntil(() => GameplayController.isGameplayActive, 600);
             Assert.True(GameplayController.isGameplayActive);
             Assert.Equal(new[] { "LevelLoader", "navmesh_01", "room_01", "HUD" }, scenes.GetRange(scenes.Count - 4, 4));
+        }
+
+        // The room's scripts bring its drones, and the room holds a node for each to fly to.
+        internal static void DronesScripted(Room room)
+        {
+            EnemyRocketTests.DroneScripted(room, "drone");
+            EnemyRocketTests.DroneScripted(room, "drone_boss");
+            foreach (float x in new[] { -3f, 3f })
+            {
+                var node = new GameObject("drone_node").AddComponent<EnemyDroneNode>();
+                node.transform.parent = room.transform;
+                node.transform.position = new Vector3(x, 2, 3);
+            }
         }
 
         // A player past the tutorial starts the repeatable mission as the campaign's fight button
@@ -154,9 +171,12 @@ namespace Tests.Gameplay
             Assert.False(GameplayController.Present);
         }
 
-        // A player past the tutorial starts the first mission and fights it: seconds pass, then the
-        // equipped weapon's shots kill a minion, whose death does not end the mission, and the boss,
-        // whose death wins it; each hit takes the weapon's damage off (times its template's
+        // A player past the tutorial starts the first mission and fights it: its room's spawn brings
+        // a drone minion and the boss, which, alerted a second after the player has come in, fly to
+        // their nodes and fire at him at their row's rate. In cover, where the level puts him, their
+        // shots take nothing off while the equipped weapon's shots kill the minion, whose death does
+        // not end the mission; out of it (the HUD's zoom button's scope) each takes its row's damage
+        // (5) off, until his shots kill the boss, whose death wins it; each hit takes the weapon's damage off (times its template's
         // multiplier, 1, for a machine). The bullet camera follows the closing shot, the boss dies
         // as it arrives, the win's sequence plays to its end, the win's reward is paid and the
         // mission is completed, with nothing thrown (a duel is won the same way, tests/Play).
@@ -173,7 +193,13 @@ namespace Tests.Gameplay
                 PrototypeGame.Start();
                 Loaded();
                 GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
-                Frames.RunUntil(() => false, 60);
+                Frames.RunUntil(() => false, 5 * 30);
+                PlayerUnit player = GameplayController.PlayerController.Protagonist;
+                var drones = UnityEngine.Object.FindObjectsOfType<Zenmetor.ContractKiller3.Drone.Drone>();
+                Assert.Equal(new[] { "drone_boss", "drone_minion" }, drones.Select(drone => (string)drone.droneRef.id).OrderBy(id => id));
+                Assert.All(drones, drone => Assert.True(drone.WasAlerted && int.MaxValue - drone.Weapon.ammo >= 2));
+                Assert.True(player.IsCovering);
+                Assert.Equal(player.destructible.maxHP, player.destructible.hp);
                 var minion = ObjectiveSuccessTests.Enemy("drone_minion");
                 var weapon = GameplayController.PlayerController.WeaponController.CurrentWeapon;
                 Play.WeaponDamageTests.Shot(weapon, minion.destructible, 10f, minion.transform.position);
@@ -182,6 +208,12 @@ namespace Tests.Gameplay
                 Assert.False(minion.destructible.enabled);
                 Frames.RunUntil(() => false, 30);
                 Assert.True(GameplayController.isGameplayActive);
+                Assert.Equal(player.destructible.maxHP, player.destructible.hp);
+                GameMessenger.Get<MessageInput>().Send(MessageInput.Type.ZoomingSwitch); // the HUD's zoom button
+                Frames.RunUntil(() => false, 30);
+                Assert.False(player.IsCovering);
+                Assert.InRange(player.destructible.maxHP - player.destructible.hp, 5, 50);
+                Assert.Equal(0f, (player.destructible.maxHP - player.destructible.hp) % 5);
                 boss = ObjectiveSuccessTests.Enemy("drone_boss");
                 ShotDead(boss);
                 win = Plays(typeof(BulletCamera), typeof(EndSequence));

@@ -45,8 +45,13 @@ namespace Tests.Gameplay
             return unit;
         }
 
+        // The drone of the ref that the room's spawn brought, or, where none came (no level, or a
+        // duel), one as its prefab holds it.
         internal static Zenmetor.ContractKiller3.Drone.Drone Enemy(string unitId)
         {
+            foreach (var spawned in UnityEngine.Object.FindObjectsOfType<Zenmetor.ContractKiller3.Drone.Drone>())
+                if (spawned.droneRef.id == unitId && spawned.roomBehaviour.CurrentRoom != null && spawned.destructible.hp > 0f)
+                    return spawned;
             var drone = Placed<Zenmetor.ContractKiller3.Drone.Drone, MechanicalDestructible>(unitId);
             drone.InitByRef(Env.play.reference.Get<DroneRef>(unitId), false);
             return drone;

@@ -150,9 +150,9 @@ namespace Tests.Menus
         public void TheLockedBaseUpgradeButtonPlaysItsAnimation()
         {
             NoDialogsLeft();
+            Tutorials.DroneTutorialsTests.OnANetwork(); // offline, the no-connection dialog would come up, two fights in
             Play.PlayJobsTests.PlayedToLevelTwo();
             Play.PlayJobsTests.PastTheLevelUp();
-            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             ScreensManager menu = MenuScene();
             Tutorials.DroneTutorialsTests.ClosedTheMenusDialogsUntil(() => TutorialProps.SupportDroneTutorialInProgress);
             Click(menu.BottomBoard.BaseButton.gameObject);

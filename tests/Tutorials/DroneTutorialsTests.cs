@@ -67,10 +67,10 @@ namespace Tests.Tutorials
         public void TheSupportDroneMissionGivesTheDroneAndItsTutorialRunsToItsEnd()
         {
             NoDialogsLeft();
+            OnANetwork(); // offline, the no-connection dialog would come up, two fights in
             Play.PlayJobsTests.PlayedToLevelTwo();
             Play.PlayJobsTests.PastTheLevelUp();
             Assert.True(Inventory.HasSupportDrone("Support_drone_1"));
-            OnANetwork();
             ScreensManager menu = MenuScene();
             ClosedTheMenusDialogsUntil(() => TutorialProps.SupportDroneTutorialInProgress);
 
