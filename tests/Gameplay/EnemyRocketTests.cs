@@ -24,7 +24,7 @@ namespace Tests.Gameplay
             DroneScripted(room, "drone_rocket");
         }
 
-        // So with a drone of the class.
+        // The same scripts with a drone of the class.
         internal static void DroneScripted(Room room, string enemyClass)
         {
             var scripts = SpawnsOnActivation(room, enemyClass, out EnemySpawnNode node);

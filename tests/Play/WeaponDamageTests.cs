@@ -71,6 +71,41 @@ namespace Tests.Play
             Assert.False(log.Contains("Exception"), log);
         }
 
+        // Mission_003's robot guard, brought by the room's script, holds the gun its rows give
+        // (guard_robot_template: 120 shots a minute, a clip of 10; guard_guardian_1: 10 damage, 2
+        // through cover). Its shooting sequence waits for its model's animator, which the engine
+        // stand-in never readies, so its shots are made as the sequence makes them, at the player
+        // (a round spent each), and their hit on his body handed on as the shot's raycast hands it
+        // on (to his body, which its collider makes a target): in cover, where the level puts the
+        // player, it takes 2 off, out of it (the HUD's zoom button's scope) 10.
+        [Fact]
+        public void TheRobotGuardsHitTakesItsDamageInTheOpenAndItsCoverDamageInCover()
+        {
+            PlayJobsTests.StartedPastTheTutorial();
+            AIWeapon gun = null;
+            var losses = new List<float>();
+            string log = FoughtInMission_003((guard, drone, barrel) =>
+            {
+                gun = guard.weapon;
+                var player = GameplayController.PlayerController.Protagonist;
+                var hit = new RaycastHit { collider = player.GetComponent<Collider>(), distance = 10f, point = player.transform.position };
+                foreach (bool covering in new[] { true, false })
+                {
+                    if (!covering) GameMessenger.Get<MessageInput>().Send(MessageInput.Type.ZoomingSwitch); // the HUD's zoom button
+                    Frames.RunUntil(() => player.IsCovering == covering, 30);
+                    Assert.Equal(covering, player.IsCovering);
+                    float hp = player.destructible.hp;
+                    gun.MakeShotToTarget(player.transform.position, 1f);
+                    typeof(AmmoWeapon).GetMethod("DamageAffected", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(gun, new object[] { new[] { hit } });
+                    losses.Add(hp - player.destructible.hp);
+                }
+            });
+            Assert.Equal(0.5f, gun.shotInterval);
+            Assert.Equal(10L - 2, gun.ammo);
+            Assert.Equal(new[] { 2f, 10f }, losses);
+            Assert.False(log.Contains("Exception"), log);
+        }
+
         // The LAW, which the player's weapon controller adds to every loadout, fires a rocket of the
         // player's law_rocket stock (one, given as the rocket tutorial gives it) from its scope: the
         // HUD's rocket button, then fire. No rocket flies here: the rocket that left the launcher
