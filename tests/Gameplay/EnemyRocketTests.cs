@@ -21,7 +21,13 @@ namespace Tests.Gameplay
         // a sequence alerts the drone on that node.
         internal static void RocketDroneScripted(Room room)
         {
-            var scripts = SpawnsOnActivation(room, "drone_rocket", out EnemySpawnNode node);
+            DroneScripted(room, "drone_rocket");
+        }
+
+        // The same scripts with a drone of the class.
+        internal static void DroneScripted(Room room, string enemyClass)
+        {
+            var scripts = SpawnsOnActivation(room, enemyClass, out EnemySpawnNode node);
             ASecondIn<SS.Action_AlertDrone>(scripts).Node = node;
         }
 

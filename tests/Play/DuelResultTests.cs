@@ -177,7 +177,7 @@ namespace Tests.Play
             string log = Logged(() =>
             {
                 PlayJobsTests.Attack(PlayJobsTests.FindOpponent(MenuScene(), true));
-                MissionEndTests.Loaded(room => EnemyRocketTests.SpawnsOnActivation(room, "sniper_boss_pvp", out _));
+                MissionEndTests.Loaded();
                 GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
                 Frames.RunUntil(() => false, 60);
                 boss = Object.FindObjectOfType<BaseAIUnit>();

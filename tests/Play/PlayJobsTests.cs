@@ -45,8 +45,10 @@ namespace Tests.Play
                 Menus.MenuScreensTests.Click(intro.transform.Find("Button").gameObject);
             }
             Frames.RunUntil(() => false, seconds * 30);
-            if (win) MissionEndTests.ShotDead(ObjectiveSuccessTests.Enemy("drone_boss"));
-            else MissionEndTests.Hit(GameplayController.PlayerController.Protagonist, 100000f, ObjectiveSuccessTests.Enemy("drone_minion"));
+            var boss = UnityEngine.Object.FindObjectOfType<BaseAIUnit>(); // a duel's or a boss mission's
+            Unit enemy = boss != null ? boss : ObjectiveSuccessTests.Enemy(win ? "drone_boss" : "drone_minion");
+            if (win) MissionEndTests.ShotDead(enemy);
+            else MissionEndTests.Hit(GameplayController.PlayerController.Protagonist, 100000f, enemy);
         }
 
         // A campaign mission is played as the briefing's fight button starts it.

@@ -183,7 +183,7 @@ namespace Tests.Tutorials
             string log = Logged(() =>
             {
                 Menus.MenuJobsTests.PlayedFromItsBriefing(MenuScene(), "Mission_boss_elite_01");
-                Gameplay.MissionEndTests.Loaded(room => Gameplay.EnemyRocketTests.SpawnsOnActivation(room, "boss", out _));
+                Gameplay.MissionEndTests.Loaded();
                 GameMessenger.Get<MessageCheckPointTriggered>().Send();
                 Frames.RunUntil(() => false, 5 * 30); // the player takes aim for five seconds
                 Assert.True(GameplayController.isGameplayActive);
