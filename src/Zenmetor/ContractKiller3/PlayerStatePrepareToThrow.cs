@@ -54,8 +54,15 @@ namespace Zenmetor.ContractKiller3
 			StartUsing();
 		}
 
+		protected override void OnUpdate()
+		{
+			base.OnUpdate();
+			OfferTargets(_prepareComplete);
+		}
+
 		protected override void OnExit()
 		{
+			OfferTargets(false);
 			GameMessenger.UnsubscribeFromAll(this);
 			base.OnExit();
 		}
@@ -156,8 +163,23 @@ namespace Zenmetor.ContractKiller3
 			// Cleared before StartUsing so that a type change blocks throwing until the new item
 			// is ready.
 			_prepareComplete = false;
+			OfferTargets(false);
 			GetPlayerController().ConsumableWeaponController.StartUsing(_throwableType, onPrepareComplete);
 			UpdateHUD(_throwableType);
+		}
+
+		/// <summary>
+		/// Offers the throwable in the hand on the plates of the room's units it can hit, whose tap
+		/// throws it, or takes the offer back.
+		/// </summary>
+		private void OfferTargets(bool offer)
+		{
+			PlayerUnit player = GetPlayerController() != null ? GetPlayerController().Protagonist : null;
+			ThrowableWeapon weapon = player != null ? GetPlayerController().ConsumableWeaponController.GetCurrentWeapon() : null;
+			if (weapon == null || player.roomBehaviour.CurrentRoom == null)
+				return;
+			foreach (Unit unit in player.roomBehaviour.CurrentRoom.UnitController.GetAllActiveUnits())
+				weapon.SendMessageUnitPlatePart(offer && weapon.CanBeAttacked(unit), unit);
 		}
 
 		private void UpdateHUD(Zenmetor.ContractKiller3.Model.CountableItemType throwableType)

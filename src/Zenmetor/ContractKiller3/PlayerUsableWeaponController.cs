@@ -68,6 +68,7 @@ namespace Zenmetor.ContractKiller3
 			// The hand is empty after the throw; the next use takes a new one out.
 			_current = null;
 			weapon.Throw(direction, target, onComplete);
+			GameplayController.ConsumeItem(weapon.Id);
 		}
 
 		/// <summary>
