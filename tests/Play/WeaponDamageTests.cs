@@ -117,7 +117,7 @@ namespace Tests.Play
         // outside an invasion) and a rocket drone (a machine, which it alerts a second later), and
         // the room's scene holds a barrel (an explosive) beside the units' nodes; the fight with
         // them is logged.
-        static string FoughtInMission_003(System.Action<BaseAIUnit, Zenmetor.ContractKiller3.Drone.Drone, ExplosiveActor> fight)
+        internal static string FoughtInMission_003(System.Action<BaseAIUnit, Zenmetor.ContractKiller3.Drone.Drone, ExplosiveActor> fight)
         {
             PlayerPrefs.SetInt(typeof(ContextualTutorialStep_Rocketeer).FullName, 1);
             MissionEndTests.HUDHoldsItsTutorialLayer = true; // its contextual tutorials' buttons
