@@ -75,20 +75,24 @@ namespace Tests.Play
             return GameObject.Find(button).GetComponentInChildren<LabelLocalization>();
         }
 
-        // In Mission_003, a player holding two frag grenades and a knife (given as the inventory
-        // gives them) presses the EMP grenade's button, holding none: nothing is taken out. The frag
-        // grenade's button takes one out, offered on the robot guard and the rocket drone; thrown at
-        // the guard by its plate's tap, it lands by him (nothing flies here: it is placed a metre
-        // short and its collision sent), and its blast (the frag_grenade row: damage 100, radius 5)
-        // takes 100 x each multiplier (1) from the guard, the drone and the barrel; one is spent,
-        // as the HUD's count shows, and the offer is taken back. The knife is offered on the guard
-        // alone (the drone is a machine), flies to him and takes its 100; nothing is thrown.
+        // A player buys a frag grenade and a knife by the buy buttons of their plates on the
+        // equipment store's grenades and knives tabs. In Mission_003 he presses the EMP grenade's
+        // button, holding none: nothing is taken out. The frag grenade's button takes it out,
+        // offered on the robot guard and the rocket drone; thrown at the guard by its plate's tap, it
+        // lands by him (nothing flies here: it is placed a metre short and its collision sent), and
+        // its blast (the frag_grenade row: damage 100, radius 5) takes 100 x each multiplier (1) from
+        // the guard, the drone and the barrel; it is spent, as the HUD's count shows (1 -> 0), and
+        // the offer is taken back. The knife is offered on the guard alone (the drone is a machine),
+        // flies to him and takes its 100; nothing is thrown.
         [Fact]
-        public void AFragGrenadeAndAKnifeAreOfferedOnTheUnitsTheyCanHitThrownByATapAndSpent()
+        public void AFragGrenadeAndAKnifeBoughtOnTheirTabsAreOfferedOnTheUnitsTheyCanHitThrownByATapAndSpent()
         {
-            PlayJobsTests.StartedPastTheTutorial();
-            Env.play.rules.gameState.Inventory.AddCountableItem(CountableItemType.frag_grenade, 2);
-            Env.play.rules.gameState.Inventory.AddCountableItem(CountableItemType.knife, 1);
+            Menus.MenuScreensTests.StartedPastTheTutorial();
+            ScreensManager menu = Menus.MenuScreensTests.MenuScene();
+            Menus.MenuScreensTests.Click(Menus.StoreScreenTests.EquipmentPlate(menu, "GrenadesTab", "store_frag_grenade").GetComponentInChildren<StoreBuyButton>().gameObject);
+            Menus.MenuScreensTests.Click(Menus.StoreScreenTests.EquipmentPlate(menu, "KnivesTab", "store_knife").GetComponentInChildren<StoreBuyButton>().gameObject);
+            Assert.Equal(1, Env.play.rules.GetAmount(CountableItemType.frag_grenade));
+            Assert.Equal(1, Env.play.rules.GetAmount(CountableItemType.knife));
             BaseAIUnit guard = null;
             Zenmetor.ContractKiller3.Drone.Drone drone = null;
             ExplosiveActor barrel = null;
@@ -120,11 +124,11 @@ namespace Tests.Play
                 ThrownAt(guard);
                 Frames.RunUntil(() => Object.FindObjectOfType<KnifeThrowableObject>() == null, 60);
             });
-            Assert.Equal("2", countBefore);
+            Assert.Equal("1", countBefore);
             Assert.Equal(new DestructibleActor[] { guard, drone }, fragOffered);
             Assert.Equal(new[] { 500f - 100f * 1, 100f - 100f * 1, 100f - 100f * 1 }, afterTheGrenade);
-            Assert.Equal(1, Env.play.rules.GetAmount(CountableItemType.frag_grenade));
-            Assert.Equal("1", count.nonLocalizedText);
+            Assert.Equal(0, Env.play.rules.GetAmount(CountableItemType.frag_grenade));
+            Assert.Equal("0", count.nonLocalizedText);
             Assert.Empty(plates.Offering(UnitPlate.PlateType.FragGenade));
             Assert.Equal(new DestructibleActor[] { guard }, knifeOffered);
             Assert.Equal(400f - 100f * 1, guard.destructible.hp);
@@ -133,12 +137,12 @@ namespace Tests.Play
         }
 
         // Mission_boss_01, the grenade tutorial's mission, started as the briefing's fight button
-        // starts it, its room's script bringing a robot guard: past the tutorial's intro, the
-        // tutorial gives its sticky grenade (0 -> 1 on the HUD's sticky button). Taken out by its
-        // button, it is in the hand, and a tap on the guard before it is ready throws nothing; ready,
-        // it is offered on the guard and thrown by his plate's tap: it flies to him, sticks, and 2 s later takes its
-        // 100 from him. It is spent (the HUD's count 0), and the tutorial ends, with nothing thrown in a
-        // frame.
+        // starts it, its room's script bringing its boss (guard_boss_1, 100 hp): past the tutorial's
+        // intro, the tutorial gives its sticky grenade (0 -> 1 on the HUD's sticky button). Taken
+        // out by its button, it is in the hand, and a tap on the boss before it is ready throws
+        // nothing; ready, it is offered on the boss and thrown by his plate's tap: it flies to him,
+        // sticks, and 2 s later takes its 100 from him, which wins the mission. It is spent (the
+        // HUD's count 0), and the tutorial ends, with nothing thrown in a frame.
         [Fact]
         public void TheGrenadeTutorialEndsAfterItsStickyGrenadesThrow()
         {
@@ -146,20 +150,20 @@ namespace Tests.Play
             MissionEndTests.HUDHoldsItsTutorialLayer = true;
             PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_boss_01"));
             ContextualTutorialStep tutorial = null;
-            BaseAIUnit guard = null;
+            BaseAIUnit boss = null;
             LabelLocalization count = null;
             string given = null;
             DestructibleActor[] offered = null;
             string log = Menus.MenuScreensTests.Logged(() =>
             {
                 PrototypeGame.Start();
-                MissionEndTests.Loaded(room => EnemyRocketTests.SpawnsOnActivation(room, "robot", out _));
+                MissionEndTests.Loaded(room => EnemyRocketTests.SpawnsOnActivation(room, "boss", out _));
                 GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
                 GameMessenger.Get<MessageUnitPlatePart>().Subscribe(plates);
                 StoryDialog intro = null;
                 Frames.RunUntil(() => (intro = Object.FindObjectOfType<StoryDialog>()) != null && intro.IsVisible());
                 Menus.MenuScreensTests.Click(intro.transform.Find("Button").gameObject);
-                Frames.RunUntil(() => (guard = Object.FindObjectOfType<BaseAIUnit>()) != null && Env.play.rules.GetAmount(CountableItemType.sticky_grenade) == 1, 60);
+                Frames.RunUntil(() => (boss = Object.FindObjectOfType<BaseAIUnit>()) != null && Env.play.rules.GetAmount(CountableItemType.sticky_grenade) == 1, 60);
                 tutorial = Env.contextualTutorial.GetActiveTutorial();
                 count = HUDCount("StickyButton");
                 given = count.nonLocalizedText;
@@ -167,19 +171,21 @@ namespace Tests.Play
                 GameMessenger.Get<MessageInput>().Send(MessageInput.Type.UseStickyGrenade, true);
                 Frames.RunUntil(() => false, 15);
                 ClipRaises("take_throwable");
-                GameMessenger.Get<MessageUsableWeaponPressed>().Send(guard);
+                GameMessenger.Get<MessageUsableWeaponPressed>().Send(boss);
                 Frames.RunUntil(() => false, 15);
                 Assert.NotNull(Object.FindObjectOfType<StickyGrenadeThrowableObject>().transform.parent); // still in the hand
                 Assert.Equal(1, Env.play.rules.GetAmount(CountableItemType.sticky_grenade));
                 ClipRaises("throwable_ready");
                 offered = plates.Offering(UnitPlate.PlateType.StickyGrenade);
-                ThrownAt(guard);
-                Frames.RunUntil(() => guard.destructible.hp < 500f, 4 * 30);
+                ThrownAt(boss);
+                MissionEndTests.Ended<ResultPVEDialog>();
             });
             Assert.IsType<ContextualTutorialStep_Grenade>(tutorial);
             Assert.Equal("1", given);
-            Assert.Equal(new DestructibleActor[] { guard }, offered);
-            Assert.Equal(500f - 100f * 1, guard.destructible.hp);
+            Assert.Equal(new DestructibleActor[] { boss }, offered);
+            Assert.Equal("guard_boss_1", (string)boss.GetConfigRef().id);
+            Assert.Equal(0f, boss.destructible.hp);
+            Assert.True(Env.play.rules.IsMissionCompleted("Mission_boss_01"));
             Assert.Equal(0, Env.play.rules.GetAmount(CountableItemType.sticky_grenade));
             Assert.Equal("0", count.nonLocalizedText);
             Assert.False(tutorial.isTutorialActive);
