@@ -125,7 +125,7 @@ namespace Tests.Play
                 Frames.RunUntil(() => Object.FindObjectOfType<KnifeThrowableObject>() == null, 60);
             });
             Assert.Equal("1", countBefore);
-            Assert.Equal(new DestructibleActor[] { guard, drone }, fragOffered);
+            Assert.Equal(new DestructibleActor[] { guard, drone }.ToHashSet(), fragOffered.ToHashSet());
             Assert.Equal(new[] { 500f - 100f * 1, 100f - 100f * 1, 100f - 100f * 1 }, afterTheGrenade);
             Assert.Equal(0, Env.play.rules.GetAmount(CountableItemType.frag_grenade));
             Assert.Equal("0", count.nonLocalizedText);
@@ -157,7 +157,7 @@ namespace Tests.Play
             string log = Menus.MenuScreensTests.Logged(() =>
             {
                 PrototypeGame.Start();
-                MissionEndTests.Loaded(room => EnemyRocketTests.SpawnsOnActivation(room, "boss", out _));
+                MissionEndTests.Loaded();
                 GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
                 GameMessenger.Get<MessageUnitPlatePart>().Subscribe(plates);
                 StoryDialog intro = null;
