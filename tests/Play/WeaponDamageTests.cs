@@ -77,7 +77,8 @@ namespace Tests.Play
         // stand-in never readies, so its shots are made as the sequence makes them, at the player
         // (a round spent each), and their hit on his body handed on as the shot's raycast hands it
         // on (to his body, which its collider makes a target): in cover, where the level puts the
-        // player, it takes 2 off, out of it (the HUD's zoom button's scope) 10.
+        // player, it takes 2 off, out of it (the HUD's Crouch button stands him up) 10, and back in
+        // cover (the Crouch button again) 2 again.
         [Fact]
         public void TheRobotGuardsHitTakesItsDamageInTheOpenAndItsCoverDamageInCover()
         {
@@ -89,10 +90,10 @@ namespace Tests.Play
                 gun = guard.weapon;
                 var player = GameplayController.PlayerController.Protagonist;
                 var hit = new RaycastHit { collider = player.GetComponent<Collider>(), distance = 10f, point = player.transform.position };
-                foreach (bool covering in new[] { true, false })
+                foreach (bool covering in new[] { true, false, true })
                 {
-                    if (!covering) GameMessenger.Get<MessageInput>().Send(MessageInput.Type.ZoomingSwitch); // the HUD's zoom button
-                    Frames.RunUntil(() => player.IsCovering == covering, 30);
+                    if (covering != player.IsCovering) GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Crouch); // the HUD's Crouch button
+                    Frames.RunUntil(() => player.IsCovering == covering && !GameplayController.PlayerController.PlayerInTransitionState(), 60);
                     Assert.Equal(covering, player.IsCovering);
                     float hp = player.destructible.hp;
                     gun.MakeShotToTarget(player.transform.position, 1f);
@@ -101,8 +102,8 @@ namespace Tests.Play
                 }
             });
             Assert.Equal(0.5f, gun.shotInterval);
-            Assert.Equal(10L - 2, gun.ammo);
-            Assert.Equal(new[] { 2f, 10f }, losses);
+            Assert.Equal(10L - 3, gun.ammo);
+            Assert.Equal(new[] { 2f, 10f, 2f }, losses);
             Assert.False(log.Contains("Exception"), log);
         }
 

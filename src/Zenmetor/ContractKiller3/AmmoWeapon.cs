@@ -225,7 +225,7 @@ namespace Zenmetor.ContractKiller3
 				if (hitable == null || hitable.destructible == null)
 					continue;
 
-				float baseDamage = _damage.damage;
+				float baseDamage = _damage.damage, baseCoverDamage = _damage.cover_damage;
 				_damage.damage = baseDamage * _shotDamageMultiplier * _globalDamageMultiplier;
 				try
 				{
@@ -234,6 +234,7 @@ namespace Zenmetor.ContractKiller3
 				finally
 				{
 					_damage.damage = baseDamage;
+					_damage.cover_damage = baseCoverDamage;
 				}
 			}
 		}
