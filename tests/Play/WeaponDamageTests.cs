@@ -73,12 +73,8 @@ namespace Tests.Play
 
         // Mission_003's robot guard, brought by the room's script, holds the gun its rows give
         // (guard_robot_template: 120 shots a minute, a clip of 10; guard_guardian_1: 10 damage, 2
-        // through cover). Its shooting sequence waits for its model's animator, which the engine
-        // stand-in never readies, so its shots are made as the sequence makes them, at the player
-        // (a round spent each), and their hit on his body handed on as the shot's raycast hands it
-        // on (to his body, which its collider makes a target): in cover, where the level puts the
-        // player, it takes 2 off, out of it (the HUD's Crouch button stands him up) 10, and back in
-        // cover (the Crouch button again) 2 again.
+        // through cover): in cover, where the level puts the player, its hit takes 2 off, out of it
+        // 10, and back in cover 2 again.
         [Fact]
         public void TheRobotGuardsHitTakesItsDamageInTheOpenAndItsCoverDamageInCover()
         {
@@ -88,23 +84,61 @@ namespace Tests.Play
             string log = FoughtInMission_003((guard, drone, barrel) =>
             {
                 gun = guard.weapon;
-                var player = GameplayController.PlayerController.Protagonist;
-                var hit = new RaycastHit { collider = player.GetComponent<Collider>(), distance = 10f, point = player.transform.position };
-                foreach (bool covering in new[] { true, false, true })
-                {
-                    if (covering != player.IsCovering) GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Crouch); // the HUD's Crouch button
-                    Frames.RunUntil(() => player.IsCovering == covering && !GameplayController.PlayerController.PlayerInTransitionState(), 60);
-                    Assert.Equal(covering, player.IsCovering);
-                    float hp = player.destructible.hp;
-                    gun.MakeShotToTarget(player.transform.position, 1f);
-                    typeof(AmmoWeapon).GetMethod("DamageAffected", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(gun, new object[] { new[] { hit } });
-                    losses.Add(hp - player.destructible.hp);
-                }
+                losses = ShotInCoverInTheOpenAndInCover(gun);
             });
             Assert.Equal(0.5f, gun.shotInterval);
             Assert.Equal(10L - 3, gun.ammo);
             Assert.Equal(new[] { 2f, 10f, 2f }, losses);
             Assert.False(log.Contains("Exception"), log);
+        }
+
+        // Mission_boss_elite_01, the elite chapter's boss mission, played as the briefing's fight
+        // button starts it: the room's spawn brings its boss (guard_boss_1), whose gun takes its
+        // row's elite damage off the player, 2 in cover, 10 in the open, 2 in cover again.
+        [Fact]
+        public void TheEliteBossesHitTakesItsEliteDamageInTheOpenAndItsEliteCoverDamageInCover()
+        {
+            PlayJobsTests.StartedPastTheTutorial();
+            MissionEndTests.HUDHoldsItsTutorialLayer = true; // its contextual tutorials' buttons
+            PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_boss_elite_01"));
+            BaseAIUnit boss = null;
+            var losses = new List<float>();
+            string log = Menus.MenuScreensTests.Logged(() =>
+            {
+                PrototypeGame.Start();
+                MissionEndTests.Loaded();
+                GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
+                Frames.RunUntil(() => (boss = Object.FindObjectOfType<BaseAIUnit>()) != null, 60);
+                losses = ShotInCoverInTheOpenAndInCover(boss.weapon);
+            });
+            Assert.True(PrototypeGame.Mission.IsElite);
+            Assert.Equal("guard_boss_1", (string)boss.GetConfigRef().id);
+            Assert.Equal(new[] { 2f, 10f, 2f }, losses);
+            Assert.DoesNotMatch("(?m)^Exception:", log); // analytics logs a handled one: the mission's id holds no number
+        }
+
+        // An enemy's gun shoots the player in cover, where the level puts him, out of it (the HUD's
+        // Crouch button stands him up) and back in cover (the Crouch button again); what each hit
+        // took off. Its shooting sequence waits for its model's animator, which the engine stand-in
+        // never readies, so its shots are made as the sequence makes them, at the player (a round
+        // spent each), and their hit on his body handed on as the shot's raycast hands it on (to his
+        // body, which its collider makes a target).
+        static List<float> ShotInCoverInTheOpenAndInCover(AIWeapon gun)
+        {
+            var losses = new List<float>();
+            var player = GameplayController.PlayerController.Protagonist;
+            var hit = new RaycastHit { collider = player.GetComponent<Collider>(), distance = 10f, point = player.transform.position };
+            foreach (bool covering in new[] { true, false, true })
+            {
+                if (covering != player.IsCovering) GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Crouch); // the HUD's Crouch button
+                Frames.RunUntil(() => player.IsCovering == covering && !GameplayController.PlayerController.PlayerInTransitionState(), 60);
+                Assert.Equal(covering, player.IsCovering);
+                float hp = player.destructible.hp;
+                gun.MakeShotToTarget(player.transform.position, 1f);
+                typeof(AmmoWeapon).GetMethod("DamageAffected", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(gun, new object[] { new[] { hit } });
+                losses.Add(hp - player.destructible.hp);
+            }
+            return losses;
         }
 
         // The LAW, which the player's weapon controller adds to every loadout, fires a rocket of the
