@@ -1,10 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Tests.Social;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
+using Zenmetor.SoundManager;
 using static Tests.Menus.MenuScreensTests;
 
 namespace Tests.Play
@@ -116,6 +118,65 @@ namespace Tests.Play
             foreach (var (before, after) in sniperShots.Zip(sniperShots.Skip(1)))
                 Assert.True(after - before >= 1f);
             Assert.False(log.Contains("Exception"), log);
+        }
+
+        // The starter sniper's scope in Mission_003, opened by the HUD's zoom button: its reload
+        // button with a full clip leaves the player in the scope; after a shot it reloads the clip of 5
+        // and takes him back to third person, and the crouch button takes him there too, each time in cover again with the
+        // sit-down sound (played through the player's own sounds), where the robot guard's shot
+        // (guard_guardian_1: 10 damage, 2 through cover), made as its gun makes it and its hit on his
+        // body handed on, takes 2. Nothing is thrown.
+        [Fact]
+        public void TheScopesReloadGoesBackIntoCover()
+        {
+            PlayJobsTests.StartedPastTheTutorial();
+            var states = new List<string>();
+            string log = WeaponDamageTests.FoughtInMission_003((guard, drone, barrel) =>
+            {
+                var player = GameplayController.PlayerController;
+                var sitDown = new PlayedSound();
+                var sounds = typeof(PlayerController).GetField("_sounds", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(player);
+                var instances = (Dictionary<PlayerSounds.Sound, ISoundEffectInstance>)typeof(PlayerSounds).GetField("_instances", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sounds);
+                instances[PlayerSounds.Sound.SitDown] = sitDown;
+                var body = player.Protagonist;
+                var hit = new RaycastHit { collider = body.GetComponent<Collider>(), distance = 10f, point = body.transform.position };
+                Input(MessageInput.Type.SwitchWeapon);
+                Frames.RunUntil(() => player.WeaponController.CurrentWeapon.type == WeaponType.Sniper && State() is PlayerStateThirdPerson);
+                foreach (var button in new[] { MessageInput.Type.Reload, MessageInput.Type.Crouch })
+                {
+                    Input(MessageInput.Type.ZoomingSwitch);
+                    Frames.RunUntil(() => State() is PlayerStateInScope);
+                    int played = sitDown.plays;
+                    Input(button);
+                    Frames.RunUntil(() => false, 10);
+                    if (button == MessageInput.Type.Reload)
+                    {
+                        states.Add("full clip " + State().GetType().Name);
+                        Input(MessageInput.Type.Fire);
+                        Frames.RunUntil(() => State() is PlayerStateInScope && player.WeaponController.CurrentWeapon.ammo == 4);
+                        Input(button);
+                    }
+                    Frames.RunUntil(() => State() is PlayerStateThirdPerson, 150);
+                    Frames.RunUntil(() => false, 10);
+                    float hp = body.destructible.hp;
+                    guard.weapon.MakeShotToTarget(body.transform.position, 1f);
+                    typeof(AmmoWeapon).GetMethod("DamageAffected", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(guard.weapon, new object[] { new[] { hit } });
+                    states.Add(button + " " + State().GetType().Name + " " + player.WeaponController.CurrentWeapon.ammo + "/5 covering " + body.IsCovering + " sat down " + (sitDown.plays - played) + " took " + (hp - body.destructible.hp));
+                }
+            });
+            Assert.Equal(new[] { "full clip PlayerStateInScope", "Reload PlayerStateThirdPerson 5/5 covering True sat down 1 took 2",
+                "Crouch PlayerStateThirdPerson 5/5 covering True sat down 1 took 2" }, states);
+            Assert.False(log.Contains("Exception"), log);
+        }
+
+        // A sound of the player's that counts its plays.
+        class PlayedSound : ISoundEffectInstance
+        {
+            public int plays;
+            public Vector3 position { get; set; }
+            public void Play() { plays++; }
+            public void Stop() { }
+            public void Dispose() { }
         }
 
         // A HUD button's tap: pressed, then let go.

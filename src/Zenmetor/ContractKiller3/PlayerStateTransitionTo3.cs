@@ -60,12 +60,12 @@ namespace Zenmetor.ContractKiller3
 		}
 
 		/// <summary>
-		/// Start and FirstToThirdPlayerHideInCover trigger the same actions. If both fire in one
-		/// transition, the sit-down sound plays twice.
+		/// The scope's and the first person's way back (ScopeToThirdPlayerAppearance and
+		/// FirstToThirdPlayerHideInCover) trigger the same actions.
 		/// </summary>
 		public void OnViewTransitionAnimationEvent(ViewTransitionEvents animationEvent)
 		{
-			if (animationEvent == ViewTransitionEvents.Start)
+			if (animationEvent == ViewTransitionEvents.ScopeToThirdPlayerAppearance)
 			{
 				GetPlayerController().HideInCover(true);
 				GetPlayerController().PlaySound(PlayerSounds.Sound.SitDown);

@@ -145,7 +145,7 @@ namespace Zenmetor.ContractKiller3
 		/// </summary>
 		public void OnViewTransitionAnimationEvent(ViewTransitionEvents animationEvent)
 		{
-			if (animationEvent == ViewTransitionEvents.Start)
+			if (animationEvent == ViewTransitionEvents.ScopeToThirdPlayerAppearance)
 			{
 				_transitionComplete = true;
 			}

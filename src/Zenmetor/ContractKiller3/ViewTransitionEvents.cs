@@ -12,7 +12,6 @@ namespace Zenmetor.ContractKiller3
 		ScopeToThirdPlayerAppearance,
 		ThirdToScopePlayerDisappearance,
 		ThirdToFirstPlayerUnhideInCover,
-		FirstToThirdPlayerHideInCover,
-		Start
+		FirstToThirdPlayerHideInCover
 	}
 }
