@@ -139,7 +139,6 @@ namespace Tests.Play
                 var instances = (Dictionary<PlayerSounds.Sound, ISoundEffectInstance>)typeof(PlayerSounds).GetField("_instances", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sounds);
                 instances[PlayerSounds.Sound.SitDown] = sitDown;
                 var body = player.Protagonist;
-                var hit = new RaycastHit { collider = body.GetComponent<Collider>(), distance = 10f, point = body.transform.position };
                 Input(MessageInput.Type.SwitchWeapon);
                 Frames.RunUntil(() => player.WeaponController.CurrentWeapon.type == WeaponType.Sniper && State() is PlayerStateThirdPerson);
                 foreach (var button in new[] { MessageInput.Type.Reload, MessageInput.Type.Crouch })
@@ -158,10 +157,8 @@ namespace Tests.Play
                     }
                     Frames.RunUntil(() => State() is PlayerStateThirdPerson, 150);
                     Frames.RunUntil(() => false, 10);
-                    float hp = body.destructible.hp;
-                    guard.weapon.MakeShotToTarget(body.transform.position, 1f);
-                    typeof(AmmoWeapon).GetMethod("DamageAffected", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(guard.weapon, new object[] { new[] { hit } });
-                    states.Add(button + " " + State().GetType().Name + " " + player.WeaponController.CurrentWeapon.ammo + "/5 covering " + body.IsCovering + " sat down " + (sitDown.plays - played) + " took " + (hp - body.destructible.hp));
+                    float took = WeaponDamageTests.ShotAtThePlayer(guard.weapon);
+                    states.Add(button + " " + State().GetType().Name + " " + player.WeaponController.CurrentWeapon.ammo + "/5 covering " + body.IsCovering + " sat down " + (sitDown.plays - played) + " took " + took);
                 }
             });
             Assert.Equal(new[] { "full clip PlayerStateInScope", "Reload PlayerStateThirdPerson 5/5 covering True sat down 1 took 2",

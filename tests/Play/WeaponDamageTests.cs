@@ -127,18 +127,26 @@ namespace Tests.Play
         {
             var losses = new List<float>();
             var player = GameplayController.PlayerController.Protagonist;
-            var hit = new RaycastHit { collider = player.GetComponent<Collider>(), distance = 10f, point = player.transform.position };
             foreach (bool covering in new[] { true, false, true })
             {
                 if (covering != player.IsCovering) GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Crouch); // the HUD's Crouch button
                 Frames.RunUntil(() => player.IsCovering == covering && !GameplayController.PlayerController.PlayerInTransitionState(), 60);
                 Assert.Equal(covering, player.IsCovering);
-                float hp = player.destructible.hp;
-                gun.MakeShotToTarget(player.transform.position, 1f);
-                typeof(AmmoWeapon).GetMethod("DamageAffected", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(gun, new object[] { new[] { hit } });
-                losses.Add(hp - player.destructible.hp);
+                losses.Add(ShotAtThePlayer(gun));
             }
             return losses;
+        }
+
+        // An enemy gun's shot at the player, made as its shooting sequence makes it, and its hit on his
+        // body handed on; what it took off.
+        internal static float ShotAtThePlayer(AIWeapon gun)
+        {
+            var player = GameplayController.PlayerController.Protagonist;
+            var hit = new RaycastHit { collider = player.GetComponent<Collider>(), distance = 10f, point = player.transform.position };
+            float hp = player.destructible.hp;
+            gun.MakeShotToTarget(player.transform.position, 1f);
+            typeof(AmmoWeapon).GetMethod("DamageAffected", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(gun, new object[] { new[] { hit } });
+            return hp - player.destructible.hp;
         }
 
         // The LAW, which the player's weapon controller adds to every loadout, fires a rocket of the
