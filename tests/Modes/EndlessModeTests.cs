@@ -188,13 +188,10 @@ namespace Tests.Modes
             DieAndLeave(run);
         }
 
-        // A run started from the endless pin's panel: past floor 1's checkpoint the player comes
-        // into floor 2's room, whose spawn of the class robot brings a guard of the rows (at most
-        // level 2, as endless_enemy_max_level gives), boosted to the floor's level 6: born with its
-        // row's hp times 1 + (6 - 2) x 0.1, so the weapon's first shot leaves him standing, with
-        // nothing thrown.
-        [Fact]
-        public void TheNextFloorsGuardIsBornWithItsRowsHealthBoostedToTheFloorsLevel()
+        // A run started from the endless pin's panel, whose room's spawn brings a unit of the class
+        // on each floor: past floor 1's checkpoint the player comes into floor 2's room, at the
+        // floor's level 6, where the unit once born is looked at; nothing is thrown on the way.
+        static void OnTheSecondFloor<T>(string enemyClass, Action<T> born) where T : Unit
         {
             MenuScreensTests.StartedPastTheTutorial();
             Win("Mission_003");
@@ -203,15 +200,28 @@ namespace Tests.Modes
             Campaign(menu);
             PlayTapped();
             Gameplay.MissionEndTests.HUDHoldsItsTutorialLayer = true; // its contextual tutorials' buttons
-            BaseAIUnit guard = null;
+            T unit = null;
             string log = MenuScreensTests.Logged(() =>
             {
                 PlayTapped();
-                Gameplay.MissionEndTests.Loaded(room => Gameplay.EnemyRocketTests.SpawnsOnActivation(room, "robot", out _));
+                Gameplay.MissionEndTests.Loaded(room => Gameplay.EnemyRocketTests.SpawnsOnActivation(room, enemyClass, out _));
                 Assert.Equal(1, GameplayController.EndlessModeController.Floor);
                 FloorCleared();
-                Frames.RunUntil(() => (guard = UnityEngine.Object.FindObjectOfType<BaseAIUnit>()) != null, 100);
+                Frames.RunUntil(() => (unit = UnityEngine.Object.FindObjectOfType<T>()) != null, 100);
                 Assert.Equal(6, GameplayController.EndlessModeController.EnemyLevel);
+                born(unit);
+            });
+            Assert.False(log.Contains("Exception"), log);
+        }
+
+        // Floor 2's spawn of the class robot brings a guard of the rows (at most level 2, as
+        // endless_enemy_max_level gives), boosted to the floor's level 6: born with its row's hp
+        // times 1 + (6 - 2) x 0.1, so the weapon's first shot leaves him standing.
+        [Fact]
+        public void TheNextFloorsGuardIsBornWithItsRowsHealthBoostedToTheFloorsLevel()
+        {
+            OnTheSecondFloor<BaseAIUnit>("robot", guard =>
+            {
                 Assert.Equal(guard.GetConfigRef().health * 1.4f, guard.destructible.hp, 3);
                 Assert.True(guard.destructible.hp > 0f);
                 var weapon = GameplayController.PlayerController.WeaponController.CurrentWeapon;
@@ -220,7 +230,37 @@ namespace Tests.Modes
                 Assert.Equal(guard.GetConfigRef().health * 1.4f - weapon.singleBulletDamage, guard.destructible.hp, 3);
                 Assert.True(guard.destructible.enabled);
             });
-            Assert.False(log.Contains("Exception"), log);
+        }
+
+        // Floor 2's spawn of the class drone_rocket brings the rocket drone, boosted the same way:
+        // born with its row's health times 1.4, not its prefab's.
+        [Fact]
+        public void TheNextFloorsDroneIsBornWithItsRowsHealthBoostedToTheFloorsLevel()
+        {
+            OnTheSecondFloor<Zenmetor.ContractKiller3.Drone.Drone>("drone_rocket", drone =>
+            {
+                Assert.Equal("drone_rocketeer", drone.GetConfigRef().id);
+                Assert.Equal(drone.GetConfigRef().health * 1.4f, drone.destructible.hp, 3);
+            });
+        }
+
+        // An elite mission's drone takes its row's elite health: the drone minion that the room's
+        // spawn brings into the first elite mission as the player comes in is born with its
+        // health_elite, not dead.
+        [Fact]
+        public void AnEliteMissionsDroneIsBornWithItsRowsEliteHealth()
+        {
+            Play.PlayJobsTests.StartedPastTheTutorial();
+            Gameplay.MissionEndTests.HUDHoldsItsTutorialLayer = true; // its contextual tutorials' buttons
+            PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("1EMT"));
+            PrototypeGame.Start();
+            Gameplay.MissionEndTests.Loaded();
+            GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
+            Frames.RunUntil(() => UnityEngine.Object.FindObjectOfType<Zenmetor.ContractKiller3.Drone.Drone>() != null, 100);
+            var drone = Enemy("drone_minion");
+            Assert.True(drone.IsElite && drone.roomBehaviour.CurrentRoom != null);
+            Assert.Equal(drone.GetConfigRef().health_elite, drone.destructible.hp);
+            Assert.True(drone.destructible.hp > 0f);
         }
     }
 }

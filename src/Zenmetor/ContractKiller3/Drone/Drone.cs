@@ -53,6 +53,9 @@ namespace Zenmetor.ContractKiller3.Drone
 		{
 			_droneRef = unitRef as DroneRef;
 			base.InitByRef(_droneRef, elite);
+			// Health comes from the row before InitMetadata's factor, and Reset makes it take effect.
+			destructible.totalHP = elite ? _droneRef.health_elite : _droneRef.health;
+			destructible.Reset();
 
 			if (Weapon != null)
 			{
@@ -60,6 +63,17 @@ namespace Zenmetor.ContractKiller3.Drone
 				Weapon.owner = this;
 			}
 			_soundModel = new DroneSoundModel(_droneRef);
+		}
+
+		public override void InitMetadata(UnitMetaData meta)
+		{
+			base.InitMetadata(meta);
+			if (_meta == null)
+			{
+				return;
+			}
+			destructible.totalHP *= meta.HealthFactor;
+			destructible.Reset();
 		}
 
 		public override bool IsCountedForFrontlinePopulation
