@@ -147,6 +147,45 @@ namespace Tests.Play
             Assert.False(log.Contains("Exception"), log);
         }
 
+        // The LAW's scope, opened by the HUD's rocket button in third person at the crouching cover
+        // where Mission_003 puts the player, stands him up to fire and lets him back into cover:
+        // holding two rockets, the rocket button after a shot takes him back to third person; holding
+        // the last one, the scope goes back by itself a second after its rocket lands (placed where
+        // it lands, its collision sent), and nothing is thrown.
+        [Fact]
+        public void TheLawsScopeIsLeftAfterItsRocketLands()
+        {
+            PlayJobsTests.StartedPastTheTutorial();
+            Env.play.rules.gameState.Inventory.AddCountableItem(CountableItemType.law_rocket, 2);
+            var seen = new List<string>();
+            string log = FoughtInMission_003((guard, drone, barrel) =>
+            {
+                var player = GameplayController.PlayerController;
+                System.Func<string> state = () => player.GetComponent<PlayerStateMachine>().State.GetType().Name + (player.Protagonist.IsCovering ? " in cover" : "");
+                Frames.RunUntil(() => false, 30);
+                foreach (bool last in new[] { false, true })
+                {
+                    GameMessenger.Get<MessageInput>().Send(MessageInput.Type.UseLawRocket, true); // the HUD's rocket button
+                    Frames.RunUntil(() => player.WeaponController.CurrentWeapon.type == WeaponType.LawRocketLauncher);
+                    long ammo = player.WeaponController.GetCurrentWeaponAmmo();
+                    GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, true);
+                    Frames.RunUntil(() => player.WeaponController.GetCurrentWeaponAmmo() < ammo);
+                    GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, false);
+                    Frames.RunUntil(() => false, 10);
+                    seen.Add(state()); // the rocket fired, before it lands
+                    var rocket = Object.FindObjectsOfType<LawRocketObject>().OrderBy(r => Vector3.Distance(r.transform.position, player.PlayerCameraController.Camera.transform.position)).First();
+                    rocket.transform.position = guard.transform.position + Vector3.back; // where it lands
+                    rocket.gameObject.SendMessage("OnCollisionEnter", new Collision());
+                    if (!last) GameMessenger.Get<MessageInput>().Send(MessageInput.Type.UseLawRocket, true);
+                    Frames.RunUntil(() => player.GetComponent<PlayerStateMachine>().State is PlayerStateThirdPerson, 60);
+                    seen.Add(state());
+                }
+            });
+            Assert.Equal(new[] { "PlayerStateInLawRocketScope", "PlayerStateThirdPerson in cover", "PlayerStateInLawRocketScope", "PlayerStateThirdPerson in cover" }, seen);
+            Assert.Equal(0, Env.play.rules.GetAmount(CountableItemType.law_rocket));
+            Assert.False(log.Contains("Exception"), log);
+        }
+
         // Mission_003, started as the campaign's fight button starts it, by a player who has had the
         // rocketeer's lesson: the room's script brings a robot guard (an AI unit; no robot shield
         // outside an invasion) and a rocket drone (a machine, which it alerts a second later), and

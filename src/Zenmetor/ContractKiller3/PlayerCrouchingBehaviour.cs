@@ -10,12 +10,15 @@ namespace Zenmetor.ContractKiller3
 	{
 		private ITravelingBehaviour _traveling;
 
+		/// <summary>
+		/// At a standing node, or stood up at his shooting position (the LAW's scope stands him up).
+		/// </summary>
 		public bool IsStandOnShooting
 		{
 			get
 			{
 				var node = CurrentNode;
-				return node != null && node.IsStandingNode;
+				return node != null && node.IsStandingNode || ((ICharacterAnimation)actor).animationBehaviour.BaseLayerAction == PlayerStateInLawRocketScope.FIRE_POSITION_ACTION_ID;
 			}
 		}
 

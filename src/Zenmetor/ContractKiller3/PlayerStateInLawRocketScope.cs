@@ -37,7 +37,7 @@ namespace Zenmetor.ContractKiller3
     /// already under way, so later exit requests are ignored.
     /// </summary>
     private System.Type[] _actionsForExit;
-    private const int FIRE_POSITION_ACTION_ID = 500;
+    public const int FIRE_POSITION_ACTION_ID = 500;
 
     protected override void OnEnter(PlayerState prevState)
     {
