@@ -178,14 +178,28 @@ namespace Tests.Gameplay
             Assert.False(GameplayController.Present);
         }
 
+        // The first mission started by a player past the tutorial, its room holding what the test
+        // puts there (else the room's scripts bring its drones): 5 s pass after he comes into the room.
+        static PlayerUnit FoughtInMission_001(Action<Room> roomHolds = null)
+        {
+            HUDHoldsItsTutorialLayer = true; // the medkit's contextual tutorial reads it as the mission starts
+            PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_001"));
+            PrototypeGame.Start();
+            Loaded(roomHolds);
+            GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
+            Frames.RunUntil(() => false, 5 * 30);
+            return GameplayController.PlayerController.Protagonist;
+        }
+
         // A player past the tutorial starts the first mission and fights it: its room's spawn brings
         // a drone minion and the boss, which, alerted a second after the player has come in, fly to
         // their nodes and fire at him at their row's rate. In cover, where the level puts him, their
         // shots take nothing off while the equipped weapon's shots kill the minion, whose death does
-        // not end the mission; out of it (the HUD's zoom button's scope) each takes its row's damage
+        // not end the mission (it fires no more and its drone node is free again); out of it (the HUD's
+        // zoom button's scope) each of the boss's shots takes its row's damage
         // (5) off, until his shots kill the boss, whose death wins it; each hit takes the weapon's damage off (times its template's
         // multiplier, 1, for a machine). The bullet camera follows the closing shot, the boss dies
-        // as it arrives, the win's sequence plays to its end, the win's reward is paid and the
+        // as it arrives, the win's sequence plays to its end, taking nothing from the player, the win's reward is paid and the
         // mission is completed, with nothing thrown (a duel is won the same way, tests/Play).
         [Fact]
         public void TheEquippedWeaponsShotsKillTheEnemiesAndWinTheMission()
@@ -193,15 +207,9 @@ namespace Tests.Gameplay
             Zenmetor.ContractKiller3.Drone.Drone boss = null;
             List<FinalSequence.CompleteStatus> win = null;
             Play.PlayJobsTests.StartedPastTheTutorial();
-            HUDHoldsItsTutorialLayer = true; // the medkit's contextual tutorial reads it as the mission starts
             string log = Menus.MenuScreensTests.Logged(() =>
             {
-                PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_001"));
-                PrototypeGame.Start();
-                Loaded();
-                GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
-                Frames.RunUntil(() => false, 5 * 30);
-                PlayerUnit player = GameplayController.PlayerController.Protagonist;
+                PlayerUnit player = FoughtInMission_001();
                 var drones = UnityEngine.Object.FindObjectsOfType<Zenmetor.ContractKiller3.Drone.Drone>();
                 Assert.Equal(new[] { "drone_boss", "drone_minion" }, drones.Select(drone => (string)drone.droneRef.id).OrderBy(id => id));
                 Assert.All(drones, drone => Assert.True(drone.WasAlerted && int.MaxValue - drone.Weapon.ammo >= 2));
@@ -213,19 +221,27 @@ namespace Tests.Gameplay
                 Assert.Equal(100f - weapon.singleBulletDamage, minion.destructible.hp);
                 ShotDead(minion);
                 Assert.False(minion.destructible.enabled);
+                long minionsRounds = minion.Weapon.ammo;
                 Frames.RunUntil(() => false, 30);
                 Assert.True(GameplayController.isGameplayActive);
                 Assert.Equal(player.destructible.maxHP, player.destructible.hp);
-                GameMessenger.Get<MessageInput>().Send(MessageInput.Type.ZoomingSwitch); // the HUD's zoom button
-                Frames.RunUntil(() => false, 30);
-                Assert.False(player.IsCovering);
-                Assert.InRange(player.destructible.maxHP - player.destructible.hp, 5, 50);
-                Assert.Equal(0f, (player.destructible.maxHP - player.destructible.hp) % 5);
                 boss = ObjectiveSuccessTests.Enemy("drone_boss");
+                GameMessenger.Get<MessageInput>().Send(MessageInput.Type.ZoomingSwitch); // the HUD's zoom button
+                Frames.RunUntil(() => !player.IsCovering, 30);
+                long bossRounds = boss.Weapon.ammo;
+                float hp = player.destructible.hp;
+                Frames.RunUntil(() => false, 60);
+                Assert.False(player.IsCovering);
+                Assert.Equal(minionsRounds, minion.Weapon.ammo);
+                Assert.InRange(bossRounds - boss.Weapon.ammo, 2, 6);
+                Assert.Equal(5f * (bossRounds - boss.Weapon.ammo), hp - player.destructible.hp);
+                Assert.Single(UnityEngine.Object.FindObjectsOfType<EnemyDroneNode>(), node => node.IsOccupied);
                 ShotDead(boss);
+                hp = player.destructible.hp;
                 win = Plays(typeof(BulletCamera), typeof(EndSequence));
                 Assert.True(boss.destructible.enabled);
                 Ended<ResultPVEDialog>();
+                Assert.Equal(hp, player.destructible.hp);
             });
             Assert.DoesNotContain("Exception", log);
             TappedPast<ResultPVEDialog>();
@@ -233,6 +249,50 @@ namespace Tests.Gameplay
             Assert.False(boss.destructible.enabled);
             Assert.Equal(1000 + 100, Amount("sc"));
             Assert.True(Env.play.rules.IsMissionCompleted("Mission_001"));
+        }
+
+        // The boss shot dead first, by a player out of cover, wins the mission: the minion that
+        // still stands only idles from the win's start, and the win's final sequences take nothing
+        // from the player.
+        [Fact]
+        public void TheWinsFinalSequencesTakeNothingFromThePlayer()
+        {
+            Play.PlayJobsTests.StartedPastTheTutorial();
+            PlayerUnit player = null;
+            float hp = 0f;
+            string log = Menus.MenuScreensTests.Logged(() =>
+            {
+                player = FoughtInMission_001();
+                GameMessenger.Get<MessageInput>().Send(MessageInput.Type.ZoomingSwitch); // the HUD's zoom button
+                ShotDead(ObjectiveSuccessTests.Enemy("drone_boss"));
+                hp = player.destructible.hp;
+                Ended<ResultPVEDialog>();
+            });
+            Assert.False(player.IsCovering);
+            Assert.InRange(hp, 1f, player.destructible.maxHP - 5f);
+            Assert.Equal(hp, player.destructible.hp);
+            Assert.DoesNotContain("Exception", log);
+        }
+
+        // With one drone node in the room, the minion takes it as they wake; the boss, woken with every
+        // drone node taken, waits and tries again on each later frame, nothing thrown, and takes the
+        // node once the minion is shot dead.
+        [Fact]
+        public void ADroneWokenWithEveryDroneNodeTakenTakesOneOnceItIsFree()
+        {
+            Play.PlayJobsTests.StartedPastTheTutorial();
+            Zenmetor.ContractKiller3.Drone.Drone minion = null, boss = null;
+            string log = Menus.MenuScreensTests.Logged(() =>
+            {
+                FoughtInMission_001(room => { EnemiesScripted(room); UnityEngine.Object.DestroyImmediate(room.GetComponentInChildren<EnemyDroneNode>().gameObject); });
+                minion = ObjectiveSuccessTests.Enemy("drone_minion");
+                boss = ObjectiveSuccessTests.Enemy("drone_boss");
+                Assert.True(boss.WasAlerted && minion.CurrentNode is EnemyDroneNode && !(boss.CurrentNode is EnemyDroneNode));
+                ShotDead(minion);
+                Frames.RunUntil(() => boss.CurrentNode is EnemyDroneNode, 3 * 30);
+            });
+            Assert.True(boss.CurrentNode is EnemyDroneNode, log);
+            Assert.DoesNotContain("Exception", log);
         }
 
         // The player is shot: a wound does not end the mission, death loses it, its fail sequence

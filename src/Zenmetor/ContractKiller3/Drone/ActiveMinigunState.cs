@@ -105,6 +105,7 @@ namespace Zenmetor.ContractKiller3.Drone
             {
                 // With no free node, the coroutine starts again; after shooting has begun it waits
                 // a relocation interval first, but before that it retries on the next frame.
+                yield return null;
                 _me.runner.StartCoroutine(MovingCoroutine());
             }
         }

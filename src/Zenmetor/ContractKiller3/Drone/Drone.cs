@@ -137,6 +137,9 @@ namespace Zenmetor.ContractKiller3.Drone
 			if (_stateMachine != null)
 			{
 				_stateMachine.TriggerEvent(DroneEvents.Killed.Instance);
+				// Deactivated and hidden as the pool expects, which stops its states' coroutines and
+				// frees its node.
+				Zenmetor.ContractKiller3.Level.Instance.UnitsPool.ReturnUnit(this);
 			}
 			base.Destruct(weapon, damage, hitable);
 
@@ -159,6 +162,8 @@ namespace Zenmetor.ContractKiller3.Drone
 			if (GameplayController.ObjectiveController.Objective.Result != ObjectiveResult.None && _stateMachine != null)
 			{
 				_stateMachine.TriggerEvent(DroneEvents.FinalSequenceState.Instance);
+				// Only idles from then on: its active state's loops end.
+				StopAllCoroutines();
 			}
 		}
 
