@@ -168,15 +168,7 @@ namespace Tests.Play
             {
                 guard = g; drone = d; barrel = b;
                 Frames.RunUntil(() => false, 30);
-                var weapons = GameplayController.PlayerController.WeaponController;
-                GameMessenger.Get<MessageInput>().Send(MessageInput.Type.UseLawRocket, true); // the HUD's rocket button
-                Frames.RunUntil(() => weapons.CurrentWeapon.type == WeaponType.LawRocketLauncher);
-                GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, true);
-                Frames.RunUntil(() => weapons.GetCurrentWeaponAmmo() == 0);
-                GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, false);
-                Frames.RunUntil(() => false, 10);
-                var camera = GameplayController.PlayerController.PlayerCameraController.Camera.transform.position;
-                var rocket = Object.FindObjectsOfType<LawRocketObject>().OrderBy(r => Vector3.Distance(r.transform.position, camera)).First();
+                var rocket = FiredALawRocket();
                 rocket.transform.position = guard.transform.position + (rocket.transform.position - guard.transform.position).normalized; // a metre short, in its blast
                 rocket.gameObject.SendMessage("OnCollisionEnter", new Collision());
                 Frames.RunUntil(() => false, 30);
@@ -208,15 +200,8 @@ namespace Tests.Play
                 Frames.RunUntil(() => false, 30);
                 foreach (bool last in new[] { false, true })
                 {
-                    GameMessenger.Get<MessageInput>().Send(MessageInput.Type.UseLawRocket, true); // the HUD's rocket button
-                    Frames.RunUntil(() => player.WeaponController.CurrentWeapon.type == WeaponType.LawRocketLauncher);
-                    long ammo = player.WeaponController.GetCurrentWeaponAmmo();
-                    GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, true);
-                    Frames.RunUntil(() => player.WeaponController.GetCurrentWeaponAmmo() < ammo);
-                    GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, false);
-                    Frames.RunUntil(() => false, 10);
+                    var rocket = FiredALawRocket();
                     seen.Add(state()); // the rocket fired, before it lands
-                    var rocket = Object.FindObjectsOfType<LawRocketObject>().OrderBy(r => Vector3.Distance(r.transform.position, player.PlayerCameraController.Camera.transform.position)).First();
                     rocket.transform.position = guard.transform.position + Vector3.back; // where it lands
                     rocket.gameObject.SendMessage("OnCollisionEnter", new Collision());
                     if (!last) GameMessenger.Get<MessageInput>().Send(MessageInput.Type.UseLawRocket, true);
@@ -227,6 +212,22 @@ namespace Tests.Play
             Assert.Equal(new[] { "PlayerStateInLawRocketScope", "PlayerStateThirdPerson in cover", "PlayerStateInLawRocketScope", "PlayerStateThirdPerson in cover" }, seen);
             Assert.Equal(0, Env.play.rules.GetAmount(CountableItemType.law_rocket));
             Assert.False(log.Contains("Exception"), log);
+        }
+
+        // A rocket fired from the LAW's scope, opened by the HUD's rocket button, by a tap on fire: the
+        // rocket that left the launcher, a third of a second later (no rocket flies here).
+        static LawRocketObject FiredALawRocket()
+        {
+            var weapons = GameplayController.PlayerController.WeaponController;
+            GameMessenger.Get<MessageInput>().Send(MessageInput.Type.UseLawRocket, true); // the HUD's rocket button
+            Frames.RunUntil(() => weapons.CurrentWeapon.type == WeaponType.LawRocketLauncher);
+            long ammo = weapons.GetCurrentWeaponAmmo();
+            GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, true);
+            Frames.RunUntil(() => weapons.GetCurrentWeaponAmmo() < ammo);
+            GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, false);
+            Frames.RunUntil(() => false, 10);
+            var camera = GameplayController.PlayerController.PlayerCameraController.Camera.transform.position;
+            return Object.FindObjectsOfType<LawRocketObject>().OrderBy(r => Vector3.Distance(r.transform.position, camera)).First();
         }
 
         // Mission_003, started as the campaign's fight button starts it, by a player who has had the
