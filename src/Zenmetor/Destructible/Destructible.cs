@@ -282,9 +282,7 @@ namespace Zenmetor.Destructible
 			if (Time.time - _robotShieldLastHitTime < _robotShieldRecoveryDelay)
 				return;
 
-			float speed = _robotShieldRecoveryBaseN;
-			if (_robotShieldDistortion > 0f)
-				speed *= 1f - _robotShieldDistortion * Env.play.playConsts.robotShieldDistortionCoefN;
+			float speed = _robotShieldRecoveryBaseN * (1f - _robotShieldDistortion * Env.play.playConsts.robotShieldDistortionCoefN);
 			float before = RobotShieldCur;
 			RobotShieldCur = Mathf.Min(RobotShieldMax, RobotShieldCur + speed * Time.deltaTime);
 			if (receiveShieldDamageEvent != null && before != RobotShieldCur)
