@@ -55,6 +55,9 @@ public class ActionAny : GameAction {
             Finish();
         }
         foreach (GameAction action in actions) {
+            if (actionState != ActionState.Started) {
+                break;
+            }
             action.OnFinish += ActionDone;
             action.Start();
         }
