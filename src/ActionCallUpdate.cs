@@ -40,6 +40,11 @@ public class ActionCallUpdate : GameAction {
     public override void Resume() {
         base.Resume();
         _run = true;
+        if (actionState == ActionState.Started) {
+            _coroutine.StopCoroutine(_updateCoroutine);
+            _updateCoroutine = HandleUpdate();
+            _coroutine.StartCoroutine(_updateCoroutine);
+        }
     }
 
     public override void Start() {
