@@ -36,6 +36,7 @@ public class ActionLoop : GameAction {
             // without end.
             var wait = new ActionWait1Frame();
             wait.OnFinish += delegate(GameAction obj) { StartAction(); };
+            _childAction = wait;
             wait.Start();
         }
     }
