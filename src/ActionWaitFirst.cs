@@ -61,12 +61,17 @@ public class ActionWaitFirst : GameAction
     public override void Start()
     {
         base.Start();
+        actionsDone = 0;
         if (actions.Count == 0)
         {
             Finish();
         }
         foreach (GameAction action in actions)
         {
+            if (actionsDone > 0)
+            {
+                break;
+            }
             action.OnFinish += ActionDone;
             action.Start();
         }
@@ -114,6 +119,7 @@ public class ActionWaitFirst : GameAction
                 act.Terminate();
             }
         }
+        actionsDone++;
         Finish();
     }
 }
