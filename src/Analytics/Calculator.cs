@@ -414,7 +414,8 @@ namespace Analytics
 			{
 				// The result is saved only when the running mission is the last played one, or
 				// when a special mission is flagged.
-				if ((InternedString)Env.play.rules.gameState.LastPlayedMissionID == Zenmetor.ContractKiller3.PrototypeGame.Mission.Ref.id ||
+				if ((Zenmetor.ContractKiller3.PrototypeGame.Mission.Ref != null &&
+					(InternedString)Env.play.rules.gameState.LastPlayedMissionID == Zenmetor.ContractKiller3.PrototypeGame.Mission.Ref.id) ||
 					IsSpecialMission())
 				   SetStringPlayerRefValue(LAST_PLAYED_MISSION_RESULT, result.ToString());
 			}
@@ -483,7 +484,7 @@ namespace Analytics
 			PlayerPrefs.SetFloat(PLAYER_HEALTH_IN_MISSION, health);
 			
 			if (healthDecrease > 0)
-				IncreasePlayerRefValue(PLAYER_HEALTH_DECREASE_IN_ROOM, healthDecrease);
+				IncreasePlayerRefValue(PLAYER_HEALTH_DECREASE_IN_ROOM, Mathf.RoundToInt(healthDecrease));
 		}
 		
 		public static string PlayerRoomHealth()
