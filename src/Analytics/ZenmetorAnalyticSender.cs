@@ -133,9 +133,9 @@ namespace Analytics
 			properties["AWS_UNAUTH_ROLE_ARN"] = _unauthRoleArn;
 			properties["AWS_REGION"] = _region;
 			properties["GEOLOCATION_LOOKUP_URL"] = _geolocationURL;
-			// The locally built property map is replaced by the result of BuildProperties, which
-			// receives only the arguments passed here.
-			properties = XPlatformZenmetorAnalyticsFactoryUtil.BuildProperties(
+			// Entries from BuildProperties, which receives only the arguments passed here, are
+			// added to the locally built property map where it has no value for that key.
+			IDictionary<string, object> built = XPlatformZenmetorAnalyticsFactoryUtil.BuildProperties(
 				AJavaTools.Properties.GetProperties(),
 				playerId,
 				AndroidQualitySettings.Quality.Tier,
@@ -144,6 +144,9 @@ namespace Analytics
 				AJavaTools.DeviceInfo.GetAdvertisingOptOutFlag(),
 				AJavaTools.DeviceInfo.IsDeviceRooted()
 				);
+			foreach (KeyValuePair<string, object> p in built)
+				if (!properties.ContainsKey(p.Key))
+					properties[p.Key] = p.Value;
 			_analytic = new ZenmetorAnalyticsFactory().CreateZenmetorAnalytics(Singleton.Instance.gameObject, properties);
 		}
 
@@ -193,14 +196,14 @@ namespace Analytics
 		public void SetTelbeToUserId(string userId)
 		{
 			// User ids set before initialization finishes are ignored, not queued.
-			if (!_initializationWasFinished) return;
+			if (!_initializationWasFinished || _analytic == null) return;
 			_analytic.SetUserIdentifier(userId);
 		}
 
 		public void TrackRevenue(
 			int level, int priceInUSCents, string productId, string missionId, string missionType, string tier, int HCBalance, int SCBalance, int secondsInGame, Dictionary<string, string> userData)
 		{
-			if (!_enabled)
+			if (!_enabled || _analytic == null)
 				return;
 			// Cents converted to dollars in decimal, e.g. 499 becomes 4.99.
 			_analytic.LogInAppPurchaseInUsd((decimal)priceInUSCents / 100, productId, missionId, missionType, tier, HCBalance, SCBalance, secondsInGame, ConvertData(userData));
@@ -213,7 +216,7 @@ namespace Analytics
 
 		public void LogEvent(string st1, string st2, string st3, string name, int? value, int? level, Dictionary<string, string> data)
 		{
-			if (!_enabled)
+			if (!_enabled || _analytic == null)
 				return;
 			// Missing value or level is sent as 0.
 			_analytic.LogEvent(
