@@ -178,11 +178,11 @@ public static class AttributeValueReader
 
 
     /// <summary>
-    /// Commas become dots before parsing, so "1,5" is read as 1.5, but parsing still uses the
-    /// current culture. Null or empty gives 0.
+    /// Commas become dots before parsing, so "1,5" is read as 1.5, and parsing uses the
+    /// invariant culture. Null or empty gives 0.
     /// </summary>
-    private static double ParseDouble(string s) => (!string.IsNullOrEmpty(s) ? double.Parse(s.Replace(",", ".")) : 0);
-    private static float ParseFloat(string s) => (!string.IsNullOrEmpty(s) ? float.Parse(s.Replace(",", ".")) : 0);
+    private static double ParseDouble(string s) => (!string.IsNullOrEmpty(s) ? double.Parse(s.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture) : 0);
+    private static float ParseFloat(string s) => (!string.IsNullOrEmpty(s) ? float.Parse(s.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture) : 0);
     private static int ParseInt32(string s) => (!string.IsNullOrEmpty(s) ? int.Parse(s) : 0);
     private static long ParseInt64(string s) => (!string.IsNullOrEmpty(s) ? long.Parse(s) : 0);
 
