@@ -97,9 +97,12 @@ namespace DLC
             }
             // Takes the text after the last '_' in the reference URL, up to the next '/'. With
             // "x_c7/ref", config becomes "c7" and the tag "c c7". If there is no '/' after the
-            // last '_', Remove throws.
+            // last '_', the whole text after it is used.
             var config = Env.ids.abTestingReferenceURL.Substring(Env.ids.abTestingReferenceURL.LastIndexOf('_') + 1);
-            config = config.Remove(config.IndexOf('/'));
+            if (config.IndexOf('/') >= 0)
+            {
+                config = config.Remove(config.IndexOf('/'));
+            }
             if (config != null)
             {
                 Env.configTag = "c " + config;
@@ -371,6 +374,7 @@ namespace DLC
 
                             Logger.ErrorFormat("Pack '{0}' failed to load: {1}", pack.id, e);
                             OnBundlePackOperationFailed(e);
+                            NotifyPackLoaded(pack.id);
                         }
                     }
                 };
