@@ -39,7 +39,7 @@ public class FollowTransform : MonoBehaviour
             {
                 Vector3 screenPosition = targetCamera.WorldToScreenPoint(target.position);
                 // The widget camera is looked up lazily from the widget's layer and cached.
-                if (widgetCamera == null) widgetCamera = NGUITools.FindCameraForLayer(_widget.gameObject.layer);
+                if (widgetCamera == null) widgetCamera = NGUITools.FindCameraForLayer(gameObject.layer);
 
                 float widgetZ = _tr.position.z;
                 Vector3 worldPosition = widgetCamera.ScreenToWorldPoint(screenPosition);
