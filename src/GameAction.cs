@@ -111,7 +111,7 @@ public abstract class GameAction
     /// </summary>
     public virtual void Reset()
     {
-        Terminate();
+        TerminateIfRunning();
         foreach (GameAction a in _childActions)
         {
             a.Reset();
