@@ -17,11 +17,15 @@ public class PostProcessConfiguration : MonoBehaviour
 
     bool _settingsChanged = true;
 
+    int _changeCount;
+
+    int _sharedChangeCount;
+
     internal bool SettingsChanged
     {
         // A change on the shared configuration also counts, so every configuration that uses it
         // rebuilds.
-        get { return _settingsChanged || (null != SharedConfiguration && SharedConfiguration._settingsChanged); }
+        get { return _settingsChanged || (null != SharedConfiguration && SharedConfiguration._changeCount != _sharedChangeCount); }
     }
 
     internal void Init()
@@ -34,10 +38,10 @@ public class PostProcessConfiguration : MonoBehaviour
         if (null != SharedConfiguration)
         {
             // The local components are added first. A shared settings component for a type already
-            // set locally makes Add throw instead of overriding it.
+            // set locally is skipped, so the local one overrides it.
             AddSettingsFromComponents(SharedConfiguration.gameObject);
 
-            SharedConfiguration._settingsChanged = false;
+            _sharedChangeCount = SharedConfiguration._changeCount;
         }
 
         _settingsChanged = false;
@@ -48,20 +52,23 @@ public class PostProcessConfiguration : MonoBehaviour
         PostEffectSettings[] arrSetts = go.GetComponents<PostEffectSettings>();
         for (int i = 0; i < arrSetts.GetLength(0); i++)
         {
-            // Two settings components that return the same effect type throw an ArgumentException
-            // here.
-            _currentSettings.Add(arrSetts[i].GetPostEffectType(), arrSetts[i]);
+            // A shared settings component for a type already present is skipped; otherwise a
+            // duplicate effect type throws an ArgumentException here.
+            if (go == gameObject || !_currentSettings.ContainsKey(arrSetts[i].GetPostEffectType()))
+                _currentSettings.Add(arrSetts[i].GetPostEffectType(), arrSetts[i]);
         }
     }
 
     internal void AddSettings(PostEffectSettings sett)
     {
         _settingsChanged = true;
+        _changeCount++;
     }
 
     internal void RemoveSettings(PostEffectSettings sett)
     {
         _settingsChanged = true;
+        _changeCount++;
     }
 
     internal PostEffectSettings GetSettings(Type type)
