@@ -59,6 +59,7 @@ public class PostProcessProgram
             }
 
             //Destroy all effects, we need to remap all effect to new PostProcessConfiguration
+            _renderTextureManager.DestroyAllRenderTextures();
             CollectEffects(config);
 
 			CollectPasses(config, false, false);
