@@ -112,7 +112,10 @@ public class RagdollTweaker : MonoBehaviour {
     public void ConsequentImpact(Vector3 hitdir, BodyPart? hitBodyPart, float forceMultiplier) {
         // Later hits on a body that is already down push at one third strength.
         forceMultiplier *= 0.33f;
-        ImpactImpl(hitdir, Vector3.zero, hitBodyPart, forceMultiplier);
+        var bone = FindBone(hitBodyPart.GetValueOrDefault(BodyPart.Pelvis));
+        if (bone != null) {
+            ImpactImpl(hitdir, bone.transform.position, hitBodyPart, forceMultiplier);
+        }
     }
 
     /// <summary>
