@@ -389,9 +389,9 @@ public class RootMotionBehaviour : MonoBehaviour, IRootMotion
 	public void SetYModeTrajectory()
 	{
 		_modeY = RootMotionModeY.ByTrajectory;
-		if(rigidbody != null)
+		if(controlledRigidbody != null)
 		{
-			rigidbody.isKinematic = true;
+			controlledRigidbody.isKinematic = true;
 		}
 	}
 
@@ -505,7 +505,7 @@ public class RootMotionBehaviour : MonoBehaviour, IRootMotion
 				var dot = Vector3.Dot(_animator.deltaPosition, direction);
 				// Only do this when we are moving in the right direction
 				if(dot > -0.1f)
-					_lengthTraveled += _animator.deltaPosition.magnitude * Time.timeScale;
+					_lengthTraveled += dot * Time.timeScale;
 			}
 			else
 				_lengthTraveled += _animator.deltaPosition.magnitude * Time.timeScale;
