@@ -12,8 +12,11 @@ namespace SS
 		public override void Perform()
 		{
 			SentryGun sentryGunOnNode = Action_AlertSentryGun.GetSentryGunOnNode(this.Node);
-			// No null check here, unlike the drone action, so a missing sentry gun throws.
-			sentryGunOnNode.WakeUp();
+			// Null check here, like the drone action, so a missing sentry gun is skipped.
+			if (sentryGunOnNode != null)
+			{
+				sentryGunOnNode.WakeUp();
+			}
 		}
 		private static SentryGun GetSentryGunOnNode(EnemySpawnNode node)
 		{
