@@ -237,7 +237,10 @@ namespace SS
 			_classesCache.Clear();
 			_classesCache = null;
 
-			_enemiesTypesCache.Clear();
+			if (_enemiesTypesCache != null)
+			{
+				_enemiesTypesCache.Clear();
+			}
 			_enemiesTypesCache = null;
 		}
 	}
