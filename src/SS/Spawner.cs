@@ -154,6 +154,8 @@ namespace SS
             foreach (string unitId in unitIds)
             {
                 EnemySpawnNode node = FindSpawnNode(unitId, nodes);
+                if (node == null)
+                    continue;
                 _spawns.Add(new SpawnRecord(unitId, node, SpawnFunction));
                 nodes.Remove(node);
             }
@@ -170,8 +172,8 @@ namespace SS
                 // Picks a random node among the matching ones.
                 return acceptableNodes.ElementAt(UnityEngine.Random.Range(0, acceptableNodes.Count));
             }
-            // With no matching node the record still holds null; SpawnRecord's constructor then
-            // fails reading its delay.
+            // With no matching node it returns null, and the caller skips that unit without
+            // creating a record.
             return null;
         }
 

@@ -63,5 +63,30 @@ namespace Tests.Gameplay
             Assert.All(guns, gun => Assert.Equal(PrototypeGame.Mission.GetEnemyLevel(UpgradableType.sentry_gun), gun.Level));
             Assert.DoesNotContain("Exception", log);
         }
+
+        // A room's script that asks for two sentry guns where one node takes them spawns the one
+        // that fits, and its alert of a node holding no sentry gun passes, with nothing thrown.
+        [Fact]
+        public void AScriptAskingMoreSentryGunsThanNodesSpawnsWhatFitsAndAnEmptyNodesAlertPasses()
+        {
+            Play.PlayJobsTests.StartedPastTheTutorial();
+            Events.EventJobsTests.InvasionStarted();
+            MissionEndTests.HUDHoldsItsTutorialLayer = true;
+            string log = Logged(() =>
+            {
+                MissionEndTests.Loaded(room =>
+                {
+                    var scripts = EnemyRocketTests.SpawnsOnActivation(room, "sentry_gun", out EnemySpawnNode node);
+                    scripts.GetComponentInChildren<SS.Action_SpawnEnemiesByTypeOnNodes>().SpawnRecords[0].Count = 2;
+                    var empty = new GameObject("empty_node").AddComponent<EnemySpawnNode>();
+                    empty.transform.parent = room.transform;
+                    EnemyRocketTests.ASecondIn<SS.Action_AlertSentryGun>(scripts).Node = empty;
+                });
+                GameMessenger.Get<MessageCheckPointTriggered>().Send(); // the room's checkpoint at its start node
+                Frames.RunUntil(() => false, 60);
+            });
+            Assert.Single(Object.FindObjectsOfType<SentryGun>());
+            Assert.DoesNotContain("Exception", log);
+        }
     }
 }
