@@ -110,6 +110,8 @@ namespace Services
 
         public override void Start()
         {
+            base.Start();
+
             Attempt();
         }
 
@@ -156,14 +158,14 @@ namespace Services
 
         public override void Terminate()
         {
-            base.Terminate();
-
             // The sequence exists only once Start has run, so it is only terminated while the
             // action is started.
             if (actionState == ActionState.Started)
             {
                 operationSequence.Terminate();
             }
+
+            base.Terminate();
         }
 
         protected override void Release()
