@@ -490,6 +490,7 @@ namespace Services
                     if (_getMembers == null || _getMembers.actionState != ActionState.Started)
                     {
                         _getMembers = new GetClanMembersAction(rules.state == null ? null : rules.state.name);
+                        _getMembers.OnFinish += _ => { if (_getMembers.clanState != null) OnGetClanMembersActionComplete(); };
                         needStart = true;
                     }
                     // onComplete is moved onto the members fetch and cleared here. The empty
