@@ -36,6 +36,7 @@ namespace Services
         }
 
         private Action onVerObsolete;
+        private Action onVerDeprecated;
         private Action<OperationErrorCode> onConfigsDonwloadFail;
         private Action<Exception, OperationErrorCode, CC.CheckReport.FileInfo[]> onDCPFail;
         private Action<Result> onDCPSuccess;
@@ -54,6 +55,7 @@ namespace Services
             Action<Exception, OperationErrorCode, CC.CheckReport.FileInfo[]> onDCPFail, IOperationStatus progressIndicator)
         {
             this.onVerObsolete = onVerObsolete;
+            this.onVerDeprecated = onVerDeprecated;
             this.onConfigsDonwloadFail = onConfigsDonwloadFail;
             this.onDCPFail = onDCPFail;
             this.onDCPSuccess = onDCPSuccess;
@@ -175,7 +177,7 @@ namespace Services
 
         /// <summary>
         /// Obsolete and deprecated builds are handled the same way: the pipeline stops and
-        /// onVerObsolete fires.
+        /// onVerObsolete or onVerDeprecated fires.
         /// </summary>
         private void Handle_ObsoleteForcedUpdate(DCP.ForcedUpdateResolver resolver)
         {
@@ -187,15 +189,14 @@ namespace Services
         }
 
         /// <summary>
-        /// onVerDeprecated from the constructor is never stored, so the deprecated case also goes
-        /// to onVerObsolete.
+        /// The deprecated case goes to onVerDeprecated from the constructor.
         /// </summary>
         private void Handle_DeprecatedForcedUpdate(DCP.ForcedUpdateResolver resolver)
         {
             Screen.sleepTimeout = SleepTimeout.SystemSetting;
             resolver.StopPipeline();
             _errorCode = OperationErrorCode.INVALID_VERSION;
-            LangUtils.InvokeEvent(onVerObsolete);
+            LangUtils.InvokeEvent(onVerDeprecated);
             Finish();
         }
 

@@ -98,6 +98,7 @@ namespace Services
         private const string Local_config = "Local.config";
 
         private Action onVerObsolete;
+        private Action onVerDeprecated;
         private Action<OperationErrorCode> onConfigsDonwloadFail;
         private Action<Exception, OperationErrorCode, CC.CheckReport.FileInfo[]> onDCPFail;
         private Action<Result> onDCPSuccess;
@@ -115,6 +116,7 @@ namespace Services
             Action<Exception, OperationErrorCode, CC.CheckReport.FileInfo[]> onDCPFail, IOperationStatus progressIndicator)
         {
             this.onVerObsolete = onVerObsolete;
+            this.onVerDeprecated = onVerDeprecated;
             this.onConfigsDonwloadFail = onConfigsDonwloadFail;
             this.onDCPFail = onDCPFail;
             this.onDCPSuccess = onDCPSuccess;
@@ -275,15 +277,14 @@ namespace Services
         }
 
         /// <summary>
-        /// onVerDeprecated from the constructor is never stored, so the deprecated case also goes
-        /// to onVerObsolete.
+        /// The deprecated case goes to onVerDeprecated from the constructor.
         /// </summary>
         private void Handle_DeprecatedForcedUpdate(DCP.ForcedUpdateResolver resolver)
         {
             Screen.sleepTimeout = SleepTimeout.SystemSetting;
             resolver.StopPipeline();
             _errorCode = OperationErrorCode.INVALID_VERSION;
-            LangUtils.InvokeEvent(onVerObsolete);
+            LangUtils.InvokeEvent(onVerDeprecated);
             Finish();
         }
 
