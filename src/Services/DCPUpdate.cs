@@ -159,9 +159,12 @@ namespace Services
             while (refreshReferenceOp.isFinished == false) {
                 yield return null;
             }
-            // A failed refresh ends the coroutine without finishing, so only the outer timeout or
-            // a terminate ends the operation.
+            // A failed refresh ends the operation with a config error.
             if (refreshReferenceOp.exception != null) {
+                Crittercism.LogHandledException(refreshReferenceOp.exception);
+                error.failCode = OperationFailCode.DCPConfigsFailed;
+                error.errCode = OperationErrorCode.ERROR_ON_DECODE_REFERENCE_CONFIGS;
+                FinishWithError();
                 yield break;
             }
             Env.play.FinalizeReferenceLoading();
