@@ -554,9 +554,10 @@ namespace Services
                 {
                     ad_guid = context.storeItemRef == null ? string.Empty : Calculator.GetCVAOfferGUID(context.storeItemRef.id)
                 };
-            // The offer GUID is cleared under itemId, but it was read under storeItemRef.id. Each
+            // The offer GUID is cleared under the same storeItemRef.id it was read from. Each
             // key is used once.
-            Calculator.SetCVAOfferGUID(context.itemId, string.Empty);
+            if (context.storeItemRef != null)
+                Calculator.SetCVAOfferGUID(context.storeItemRef.id, string.Empty);
             if (!string.IsNullOrEmpty(adContext.ad_guid))
             {
                 context.sourceName = "VIDEOADS";
