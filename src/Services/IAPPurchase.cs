@@ -277,7 +277,8 @@ namespace Services
         private void FinishWithError()
         {
             Env.iaps.EndIAPs();
-            TerminateOperation();
+            if (operationSequence != null) { operationSequence.Terminate(); }
+            if (timeoutSequence != null) { timeoutSequence.Terminate(); }
             status.Reset(Operation.Status.EXECUTING);
             status.Reset(Operation.Status.SOLVING_PROBLEM);
             status.Set(Operation.Status.FAILED);
