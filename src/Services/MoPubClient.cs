@@ -356,9 +356,11 @@ namespace Services
 				return false;
 			}
 
-			// With the default of 3, a fourth ad on the same day is refused until HandleAdShow
-			// resets the daily counter.
-			if (_config.adsPerDayCount <= _state.adsShownThisDay)
+			// With the default of 3, a fourth ad on the same day is refused until a new day
+			// begins, using the same day test as HandleAdShow.
+			DateTime nowForDay = Env.serverTime.UnreliableNow;
+			bool isNewDay = (nowForDay - _state.lastTimeShown).TotalDays > 1.0 || (nowForDay - _state.firstAdThisDay).TotalDays > 1.0 || nowForDay.Day != _state.firstAdThisDay.Day;
+			if (!isNewDay && _config.adsPerDayCount <= _state.adsShownThisDay)
 			{
 				return false;
 			}
