@@ -318,6 +318,8 @@ namespace Services
                     if (error.localizedMessage == false) {
                         message = Zenmetor.Localization.Strings.GetParticularString("Dialog message for network error",
                                 "FAILED TO SYNCHRONIZE WITH SERVER");
+                    } else {
+                        message = error.message;
                     }
                     dialogType = ErrorDialogType.Restart;
                 }
