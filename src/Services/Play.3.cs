@@ -521,13 +521,13 @@ namespace Services
 		}
 
 		/// <summary>
-		/// Uses the category-badge check rather than the store-badge text, so an item is picked
-		/// here only when it carries category badge text.
+		/// Uses the store-badge check, so an item is picked
+		/// here only when it carries store badge text.
 		/// </summary>
 		public StoreItemRef GetStoreItemWithStoreBadgeInCategory(CategoryRef category)
 		{
 			return GetStoreItemWithBadgeInCategory(category.id, delegate(StoreItemRef si) {
-				return this.IsWithCategoryBadge(si.item, si.item, si);
+				return this.IsWithStoreBadge(si.item, si.item, si);
 			});
 		}
 
