@@ -313,7 +313,7 @@ namespace Services
 			{
 				// On resume the baseline is moved to the current real time, so the paused interval
 				// is never added to play time.
-				_lastRealtimeSinceStartup = Env.realTime.SinceStartup;
+				_lastRealtimeSinceStartup = Time.realtimeSinceStartup;
 			}
 		}
 	}
