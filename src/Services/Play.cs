@@ -270,7 +270,7 @@ namespace Services
 			{
 				//subscriptions are being handled in AddPurchaisedIAP while updating GameState with new subscription
 			}
-			else if(!(storeItem.item is CurrencyRef))
+			else if(storeItem == null || !(storeItem.item is CurrencyRef))
 			{
 				// When the IAP reward overrides with a pack, analytics report the pack instead of
 				// the store item.
