@@ -351,9 +351,10 @@ namespace Services
             using (data)
             {
                 MD5 md5 = new MD5CryptoServiceProvider();
-                // Hashing reads the stream to its end; the header check and parser that follow
-                // read it after that.
+                // Hashing reads the stream to its end, so it is rewound before the header check
+                // and parser that follow.
                 byte[] hash = md5.ComputeHash(data);
+                data.Seek(0, SeekOrigin.Begin);
                 string hashString = HashBytesToString(hash);
 
                 // Parsing is skipped when the file content hasn't changed since the last parse.
@@ -387,6 +388,7 @@ namespace Services
             {
                 MD5 md5 = new MD5CryptoServiceProvider();
                 byte[] hash = md5.ComputeHash(data);
+                data.Seek(0, SeekOrigin.Begin);
                 string hashString = HashBytesToString(hash);
 
                 if (hashString != _alertEvents.md5)
