@@ -77,9 +77,9 @@ namespace Services
         public override void Update()
         {
             base.Update();
-            // Frame delta rounded to whole milliseconds, so small errors add up over time.
-            int milliseconds = Mathf.RoundToInt(Env.realTime.Delta * 1000f);
-            _utcNow = _utcNow.Add(new TimeSpan(0, 0, 0, 0, milliseconds));
+            // Frame delta applied at tick precision.
+            long ticks = (long)Math.Round((double)Env.realTime.Delta * TimeSpan.TicksPerSecond);
+            _utcNow = _utcNow.AddTicks(ticks);
         }
     }
 }
