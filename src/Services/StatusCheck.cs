@@ -55,6 +55,10 @@ namespace Services
 				if ( actionState == ActionState.Started)
 				{
 					error.failCode = OperationFailCode.OperationTimeout;
+					if ( this.operationSequence != null )
+					{
+						this.operationSequence.Terminate();
+					}
 					FinishWithSucceed();
 				}
 			});
