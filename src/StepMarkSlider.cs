@@ -51,10 +51,10 @@ public class StepMarkSlider : UISlider
 	{
 		base.OnStart();
 
-		UIWidget widget = stepMark.GetComponent<UIWidget>();
+		UIWidget widget = stepMark != null ? stepMark.GetComponent<UIWidget>() : null;
 		_markHasWidget = widget != null;
 
-		_markScale = stepMark.localScale;
+		_markScale = stepMark != null ? stepMark.localScale : Vector3.one;
 		_markWidgetDimentions = !_markHasWidget ? Vector2.zero : new Vector2(widget.width, widget.height);
 
 		_hasStarted = true;
