@@ -70,5 +70,7 @@ public static class SysInfoLogger
 		foreach (Resolution resolution in Screen.resolutions){
 			resolutions += "[" + resolution.width + "x" + resolution.height + "@" + resolution.refreshRate + "]"; 
 		}
+		Debug.Log(sysInfo);
+		Debug.Log(resolutions);
     }
 }
