@@ -66,7 +66,7 @@ public class UIExperienceBar : MonoBehaviour
 	UIWidget ThumbInternal
 	{
 		// Falls back to the background width when no thumb is set.
-		get { return Thumb ?? Background; }
+		get { return Thumb ? Thumb : Background; }
 	}
 
 	void UpdateBasicPart()
