@@ -76,7 +76,7 @@ public class UIScrollPinchZoom : MonoBehaviour {
         targetScale.z = Mathf.Clamp(targetScale.x, zoomMinMaxConstraints.x, zoomMinMaxConstraints.y);
 
         Vector3 upperLeftCorner = _scroll.panel.worldCorners[1];
-        Vector3 bottomLeftCorner = _scroll.panel.worldCorners[3];
+        Vector3 bottomLeftCorner = _scroll.panel.worldCorners[0];
         Vector3 leftCenterPos = upperLeftCorner + (bottomLeftCorner - upperLeftCorner) * 0.5f;
 
         // Remembered in the target's local space before scaling, so its world position after
