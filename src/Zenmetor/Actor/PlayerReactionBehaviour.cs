@@ -174,14 +174,15 @@ namespace Zenmetor.Actor
 
         public void OnMissileStartedFlight(object missile, Ray ray, bool massive)
         {
-            if(!IsNearExplosion())
+            bool wasNear = IsNearExplosion();
+            // Threats are recorded even when panic was already active, so IsNearExplosion keeps
+            // seeing every missile in flight.
+            _rocketsThreats.Add(missile, ray);
+            if(!wasNear && IsNearExplosion())
             {
                 SetPlayerOnFireLine();
                 ActivateExplosionPanic();
             }
-            // Threats are recorded even when panic was already active, so IsNearExplosion keeps
-            // seeing every missile in flight.
-            _rocketsThreats.Add(missile, ray);
         }
 
         public void OnMissileFinishedFlight(object missile, bool massive)
