@@ -65,7 +65,8 @@ namespace Zenmetor.ContractKiller3.AI.Humanoid
 				}
 				else if (!IsAnimationPlaying(_layer, _stateTagHash))
 				{
-					// Fires on every tick after the state is left, not only once.
+					// Fires once after the state is left.
+					_playingAnimation = false;
 					_onComplete();
 				}
 			}
@@ -92,8 +93,7 @@ namespace Zenmetor.ContractKiller3.AI.Humanoid
 	}
 
 	/// <summary>
-	/// All empty descriptions are equal, but the hash is per instance, so they do not group in hash
-	/// sets.
+	/// All empty descriptions are equal and share one hash, so they group in hash sets.
 	/// </summary>
 	public class EmptyIdleActionDesc : IEquatable<IIdleActionDesc>, IIdleActionDesc
 	{
@@ -109,7 +109,7 @@ namespace Zenmetor.ContractKiller3.AI.Humanoid
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return 0;
 		}
 	}
 
@@ -143,9 +143,8 @@ namespace Zenmetor.ContractKiller3.AI.Humanoid
 
 		public override int GetHashCode()
 		{
-			// Hash is per instance although equality is by id, so equal descriptions may land in
-			// different hash buckets.
-			return base.GetHashCode();
+			// Hash is by id, matching equality.
+			return IdleActionId.GetHashCode();
 		}
 	}
 
