@@ -286,14 +286,14 @@ namespace Zenmetor.ContractKiller3.AI.Humanoid
             parameters.targeter = CalibratedTargeter( targeter );
             parameters.grip = _weaponGrip;
             // On arrival the end pose becomes the new base, then shooting resumes standing with
-            // the same calibrated targeter, so onArrival becomes the next ready callback.
+            // the same raw targeter (ToShooting calibrates it), so onArrival becomes the next ready callback.
             parameters.onArrival = delegate
             {
                 _basePosition = _rootMotion.position;
                 _baseDirection = _rootMotion.direction;       
          
                 // no onMotionEnded
-                ToShooting( ShootingPoses.OpenSpaceStanding, parameters.targeter, onArrival );
+                ToShooting( ShootingPoses.OpenSpaceStanding, targeter, onArrival );
             };
 
             SetMode( _motionShootingMode, parameters );
