@@ -115,7 +115,10 @@ namespace Zenmetor.ContractKiller3
             if (_currentAmbient != null)
             {
                 _currentAmbient.Stop();
+                _currentAmbient = null;
             }
+
+            _currentSoundID = string.Empty;
 
             if(_ambientSoundsForRooms != null)
             {
