@@ -74,7 +74,7 @@ namespace Zenmetor.ContractKiller3
         {
             // Durability is based on the stored data, so damage kept from earlier survives a new
             // Armor instance.
-            return _maxDurability - this._data.SufferedDamage;
+            return this._data == null ? 0 : _maxDurability - this._data.SufferedDamage;
         }
 
         public float GetSufferedDamage()
