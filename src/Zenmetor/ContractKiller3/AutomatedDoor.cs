@@ -170,6 +170,8 @@ namespace Zenmetor.ContractKiller3
                 {
                     for (int i = 0; i < _currentAnimations.Length; i++)
                     {
+                        // Each leaf clip gets its own layer so playing one does not stop the other.
+                        _anim[_currentAnimations[i]].layer = i;
                         _anim.Play (_currentAnimations[i]);
                     }
                 }

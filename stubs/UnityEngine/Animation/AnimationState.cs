@@ -13,6 +13,7 @@ namespace UnityEngine
         public string name { get; set; }
         public AnimationClip clip { get; private set; }
         public bool enabled { get; set; }
+        public int layer { get; set; }
         public float speed { get; set; } = 1F;
         public float time { get; set; }
         public float length { get { return clip != null ? clip.length : 0F; } }
