@@ -103,9 +103,9 @@ namespace Zenmetor.ContractKiller3
 				else
 				{
 					var timerLeft = _timerFinishTime-utcNow;
-					// Only Hours is shown, not TotalHours, so a remaining time of a day or more
-					// drops the whole days: 1 day 02:00:00 displays as 02:00:00.
-					TimerLabel.nonLocalizedText = string.Format("{0:D2}:{1:D2}:{2:D2}", timerLeft.Hours, timerLeft.Minutes, timerLeft.Seconds);
+					// TotalHours is shown, so a remaining time of a day or more keeps the whole
+					// days in the hours: 1 day 02:00:00 displays as 26:00:00.
+					TimerLabel.nonLocalizedText = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)timerLeft.TotalHours, timerLeft.Minutes, timerLeft.Seconds);
 				}
 			}
 		}
