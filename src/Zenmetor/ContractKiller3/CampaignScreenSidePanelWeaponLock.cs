@@ -182,7 +182,7 @@ namespace Zenmetor.ContractKiller3
             _recommendedItem = null;
             // A store recommendation is only looked for when upgrades can't reach the required
             // power.
-            if(!hasEnoughPower)
+            if(!hasEnoughPower && _category != null)
                 _recommendedItem = StoreUtils.FindRecommendedWeaponForMission(_mission, _category.id);
 
             if (hasEnoughPower)
@@ -250,7 +250,7 @@ namespace Zenmetor.ContractKiller3
 
             // Either failure, too little power or a disallowed tier, leads to a store
             // recommendation.
-            if(hasEnoughPower == false || isTierAllowed == false)
+            if((hasEnoughPower == false || isTierAllowed == false) && _category != null)
                 _recommendedItem = StoreUtils.FindRecommendedWeaponForMission(_mission, _category.id);
 
             if (isTierAllowed && hasEnoughPower)
