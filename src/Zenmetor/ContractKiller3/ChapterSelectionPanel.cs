@@ -326,8 +326,11 @@ namespace Zenmetor.ContractKiller3
 
             LangUtils.InvokeEvent(_onSelectionChanged, chapter);
 
-            _autoScroll.ScrollTo(button.transform);
-            ScrollView.UpdateScrollbars(true);
+            if (button != null)
+            {
+                _autoScroll.ScrollTo(button.transform);
+                ScrollView.UpdateScrollbars(true);
+            }
         }
 
         private void OnModeChanged(ChapterMode newMode)
