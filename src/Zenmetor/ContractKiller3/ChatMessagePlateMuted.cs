@@ -44,7 +44,7 @@ namespace Zenmetor.ContractKiller3 {
             // A cached message shows the local player's own nickname and level instead of the
             // sender's.
             Name.nonLocalizedText = !cached ? message.GetNickname() : Env.play.rules.gameState.nickname;
-			Level.nonLocalizedText = Zenmetor.Localization.Strings.GetStringFormat("LID_PLAYER_LEVEL_SHORT", (!cached ? message.GetLevel() : Env.play.rules.GetPlayerLevel().ToString()));
+			Level.nonLocalizedText = Zenmetor.Localization.Strings.GetStringFormat("LID_PLAYER_LEVEL_SHORT", (!cached ? message.GetLevel().ToString() : Env.play.rules.GetPlayerLevel().ToString()));
             _playerInfo = new zenmetor.Telbeto.PlayerInfo(message.GetPlayerId(), message.GetNickname());
 
             DragScrollView.scrollView = scrollView;
