@@ -130,6 +130,8 @@ namespace Zenmetor.ContractKiller3
                 return;
             }
 
+            _gotoStep = INVALID;
+
             // by default disable animation 
             fieldController.freeOnDragFinish = false;
 
