@@ -92,6 +92,7 @@ namespace Zenmetor.ContractKiller3
                 switch (Env.dlc.dlc.GetPackStatus(_packIdToLoad))
                 {
                     case AssetBundlePack.Status.UpToDate:
+                    case AssetBundlePack.Status.NotFound:
                         break;
                     case AssetBundlePack.Status.Loading:
                         return;
