@@ -52,7 +52,8 @@ namespace Zenmetor.ContractKiller3
 
         void OnHideFinish()
         {
-            gameObject.SetActive(false);
+            if (!here)
+                gameObject.SetActive(false);
             // Rewinds the fade for the next hide.
             fadeOut.SetFirstFrame();
         }
