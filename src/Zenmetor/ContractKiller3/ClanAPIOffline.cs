@@ -173,9 +173,9 @@ namespace Zenmetor.ContractKiller3
 		}
 
 		public void RemovePlayerFromGroup(string groupName, string groupType, string playerId, RemovePlayerFromGroupMessage.OnResponse deleg, float? timeoutInSeconds) {
-			// The group is found by playerId as owner, not by groupName. A player who owns nothing
+			// The group is found by groupName. An unknown groupName
 			// gives null here.
-			GroupSummary groupSummary = GetUserOwnedGroup(playerId);
+			GroupSummary groupSummary = _groups.Find(g => g.name == groupName);
 			PlayerInfo playerInfo = groupSummary.members.Find(m => m.playerId == playerId);
 
 			RemovePlayerFromGroupMessage message = new RemovePlayerFromGroupMessage(groupName, groupType, playerId) { response = new RemovePlayerFromGroupResponse { status = TelbetoResponseStatus.SUCCESS } };
