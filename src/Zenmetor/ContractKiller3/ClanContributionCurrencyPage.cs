@@ -153,9 +153,11 @@ namespace Zenmetor.ContractKiller3
 
             _currentMax = Env.clan.rules.GetCurrentContributionDailyLimit();
             currencySlider.markedSteps = (int)_currentMax;
-            // Contributed today over the daily limit, kept within 0 to 1; a limit of zero gives
-            // NaN before the clamp.
-            currencySlider.minValue = Mathf.Clamp01(Mathf.Max(0, Env.clan.rules.GetContributedToday()) / (float)_currentMax);
+            // Contributed today over the daily limit, kept within 0 to 1; a limit of zero counts
+            // as fully used.
+            currencySlider.minValue = _currentMax > 0
+                ? Mathf.Clamp01(Mathf.Max(0, Env.clan.rules.GetContributedToday()) / (float)_currentMax)
+                : 1f;
             currencySlider.value = 0;
             currencySlider.ForceUpdate();
             HandleSliderChanged();
