@@ -276,7 +276,7 @@ namespace Zenmetor.ContractKiller3
                     if (c == UIGrid.gameObject)
                         c = ScrollView.transform.GetChild(1).gameObject;
 
-                    Destroy(c);
+                    DestroyImmediate(c);
                 }
 
                 // Scroll to top.
