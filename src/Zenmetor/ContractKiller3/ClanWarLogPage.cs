@@ -72,11 +72,11 @@ namespace Zenmetor.ContractKiller3
 		{
             _getWarLogsInProgress = false;
 
-            // On failure the page is redrawn and the same page is fetched again. A persistent
-            // failure therefore keeps retrying.
+            // On failure the loading plate is hidden and no new request is sent. The page is
+            // fetched again the next time the page is enabled.
             if (!success)
             {
-                UpdatePage();
+                loadingPlate.SetActive(false);
 
                 return;
             }
