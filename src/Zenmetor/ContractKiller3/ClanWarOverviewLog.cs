@@ -60,6 +60,12 @@ namespace Zenmetor.ContractKiller3
             // again.
             _getWarLogsInProgress = false;
 
+            if (!success || entries == null) {
+                loadingPlate.SetActive(false);
+                emptyBattleLogInfo.SetActive(false);
+                return;
+            }
+
             var scrollView = GetComponent<UIScrollView>();
 
             foreach (var entry in entries) {
