@@ -189,6 +189,7 @@ namespace Zenmetor.ContractKiller3.ClanWars.Visual
 
                 if(!UpdateDirtyCells())
                 {
+                    Env.clan.warRules.pushReceived += OnPushReceived;
                     Env.clan.warRules.OutOfSync();
                     return;
                 }
