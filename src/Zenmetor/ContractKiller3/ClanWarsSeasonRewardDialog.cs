@@ -37,7 +37,7 @@ namespace Zenmetor.ContractKiller3
             // last.
             _placeReward = rewardRef;
             string message = Zenmetor.Localization.Strings.GetStringFormat("LID_CLANWARS_SEASON_REWARD_MESSAGE", rank);
-            var popup = Create(items, message, onClaimTapped);
+            var popup = Create(items, message, isFirst ? onClaimTapped : null);
             string titleLid = "LID_CLANWARS_SEASON_REWARD_TITLE";
             popup.Title.nonLocalizedText = Zenmetor.Localization.Strings.GetString(titleLid);
         }
