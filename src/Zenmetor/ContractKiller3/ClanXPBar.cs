@@ -126,6 +126,7 @@ namespace Zenmetor.ContractKiller3
         {
             if (additionalXp == 0 || _gotMaxLevel)
             {
+                _additionalXp = 0;
                 indicator.SetActive(false);
                 additionalXPBar.gameObject.SetActive(false);
                 return;
