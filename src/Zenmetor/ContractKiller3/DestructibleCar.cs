@@ -221,14 +221,17 @@ namespace Zenmetor.ContractKiller3
             // pairs also cover the wheel segment colliders. They are switched back off right
             // after.
             EnableAllRigidbodies();
+
+            foreach (var wheel in wheels)
+            {
+                EnableConvexColliders(wheel);
+            }
+
             DisableLocalCollisions();
 
             foreach (var wheel in wheels)
             {
-                if (EnableConvexColliders(wheel))
-                {
-                    DisableConvexColliders(wheel);
-                }
+                DisableConvexColliders(wheel);
             }
 
             // Int overload, so the value is 10 or 11. Update uses it as the angular frequency of
@@ -278,11 +281,6 @@ namespace Zenmetor.ContractKiller3
                 }
             }
 
-            if (emergencyLights)
-            {
-                Destroy(emergencyLights.gameObject);
-                emergencyLights = null;
-            }
         }
 
         /// <summary>
@@ -414,9 +412,10 @@ namespace Zenmetor.ContractKiller3
                 Destroy(fixedJoint);
             }
 
-            // FindChildTransform's result is dereferenced before the fallback check below.
-            GameObject explosionFX = Utils.FindChildTransform(
-                gameObject.transform, "FxExplosion").gameObject;
+            // FindChildTransform's result is checked before use, with a fallback below.
+            var explosionFXTransform = Utils.FindChildTransform(
+                gameObject.transform, "FxExplosion");
+            GameObject explosionFX = explosionFXTransform != null ? explosionFXTransform.gameObject : null;
 
             if (!explosionFX)
             {
@@ -512,6 +511,12 @@ namespace Zenmetor.ContractKiller3
                 _iAlarmSound.Dispose();
                 _iAlarmSound = null;
             }
+
+            if (emergencyLights)
+            {
+                Destroy(emergencyLights.gameObject);
+                emergencyLights = null;
+            }
         }
 
         private void OnAfterExplosion()
@@ -544,8 +549,9 @@ namespace Zenmetor.ContractKiller3
         {
             if (fxEngineSmokePrefab)
             {
-                var objFxES = Utils.FindChildTransform(
-                    gameObject.transform, "FxEngineSmoke").gameObject;
+                var objFxESTransform = Utils.FindChildTransform(
+                    gameObject.transform, "FxEngineSmoke");
+                var objFxES = objFxESTransform != null ? objFxESTransform.gameObject : null;
                 if (objFxES)
                 {
                     var objEngineSmoke = Instantiate(fxEngineSmokePrefab,
