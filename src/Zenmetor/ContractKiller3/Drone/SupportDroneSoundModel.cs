@@ -98,8 +98,8 @@ namespace Zenmetor.ContractKiller3.Drone
 			_shootHealgunSoundId = droneRef.shoot_heal_gun_sound_id;
 			_deathSoundId = droneRef.death_sound_id;
 
-			// When no sound manager exists every effect field stays null, and every Play, Stop and
-			// Dispose here would then throw.
+			// When no sound manager exists every effect field stays null, and every Play and Stop
+			// here would then throw.
 			if (SoundManager.SoundManager.Instance != null)
 			{
 				_idleEffectInstance = SoundManager.SoundManager.Instance.GetEffectInstance (_idleSoundId);
@@ -118,6 +118,8 @@ namespace Zenmetor.ContractKiller3.Drone
 		{
 			// Stop the looping instances before disposing them so nothing is left playing.
 			_currentPlayingEffect = null;
+			if (_idleEffectInstance == null)
+				return;
 			_idleEffectInstance.Stop ();
 			_moveEffectInstance.Stop ();
 			_deathSoundEffectInstance.Stop ();
