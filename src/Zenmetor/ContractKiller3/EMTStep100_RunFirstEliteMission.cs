@@ -69,6 +69,11 @@ namespace Zenmetor.ContractKiller3
 			{
 				// Selecting the right chapter raises the event again, which passes this check on
 				// the next call.
+				if (!_subscribed)
+				{
+					_subscribed = true;
+					_screen.onChapterMissionsAvailable += OnChapterMissionsAvailable;
+				}
 				_screen.SelectChapter(_consts.firstRealMission.chapter_ref);
 				return;
 			}
