@@ -60,6 +60,11 @@ namespace Zenmetor.ContractKiller3
 			if (chapter != _consts.secondRealMission.chapter_ref)
 			{
 				// Redirects to the mission's chapter; the event fires again once it loads.
+				if (!_subscribed)
+				{
+					_subscribed = true;
+					_screen.onChapterMissionsAvailable += OnChapterMissionsAvailable;
+				}
 				_screen.SelectChapter(_consts.secondRealMission.chapter_ref);
 				return;
 			}
