@@ -57,6 +57,12 @@ namespace Zenmetor.ContractKiller3
 		{
 			if (chapter != _consts.introMission.chapter_ref)
 			{
+				if (!_subscribed)
+				{
+					_screen.onChapterMissionsAvailable += OnChapterMissionsAvailable;
+					_subscribed = true;
+					DisableAll(false);
+				}
 				_screen.SelectChapter(_consts.introMission.chapter_ref);
 				return;
 			}
