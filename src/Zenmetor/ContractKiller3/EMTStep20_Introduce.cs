@@ -50,6 +50,11 @@ namespace Zenmetor.ContractKiller3
 			// Forces the introduction chapter; the event fires again once it is selected.
 			if (chapter != _consts.introductionChapter)
 			{
+				if (!_subscribed)
+				{
+					_campaignScreen.onChapterMissionsAvailable += OnChapterMissionsAvailable;
+					_subscribed = true;
+				}
 				_campaignScreen.SelectChapter(_consts.introductionChapter);
 				return;
 			}

@@ -52,6 +52,11 @@ namespace Zenmetor.ContractKiller3
 			if (chapter != _consts.introMission.chapter_ref)
 			{
 				// Redirects to the intro chapter; the event fires again once it loads.
+				if (!_subscribed)
+				{
+					_screen.onChapterMissionsAvailable += OnChapterMissionsAvailable;
+					_subscribed = true;
+				}
 				_screen.SelectChapter(_consts.introMission.chapter_ref);
 				return;
 			}
