@@ -65,6 +65,7 @@ namespace Zenmetor.ContractKiller3
 			base.OnFinish();
 			hud.Message.Hide();
 			hud.Arrow.Hide();
+			TutorialColliders.Restore(_savedColliders);
 		}
 
 
