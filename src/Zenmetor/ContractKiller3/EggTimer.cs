@@ -117,16 +117,18 @@ namespace Zenmetor.ContractKiller3
 			}
 
 			/// <summary>
-			/// Fires the callback only if running, then always resets. A paused timer is just
+			/// Always resets, then fires the callback only if it was running. A paused timer is just
 			/// turned off without firing.
 			/// </summary>
 			public void CompleteNow()
 			{
-				if (isRunning)
-				{
-					onComplete();
-				}
+				var wasRunning = isRunning;
+				var callback = onComplete;
 				TurnOff();
+				if (wasRunning)
+				{
+					callback();
+				}
 			}
 		}
 	}
