@@ -107,6 +107,10 @@ namespace Zenmetor.ContractKiller3
 
 		private void OnScreenOpened(BaseScreen screen)
 		{
+			if (!(screen is T))
+			{
+				return;
+			}
 			_screenOpened = true;
 			OnScreenStarted();
 		}
