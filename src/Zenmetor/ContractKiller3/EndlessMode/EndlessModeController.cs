@@ -56,21 +56,21 @@ namespace Zenmetor.ContractKiller3.EndlessMode {
 				
 				long previosTopScoreForFloor;
 				Env.play.rules.gameState.endlessModeHiScorePerFloor.TryGetValue(_floor, out previosTopScoreForFloor);
-				// Resuming from a ticket seeds the score with the stored top score for that floor;
-				// this call may already send the first matching reward.
-				AddScore(previosTopScoreForFloor);
 
 				// Play continues on the floor after the saved checkpoint.
 				_floor += 1;
 				
 				// Calculate next reward index based on score
 				for (int i = 0; i < _rewards.Count; i++) {
-					if (_rewards[i].score <= _score) {
+					if (_rewards[i].score <= previosTopScoreForFloor) {
 						_nextRewardIndex = i + 1;
 					} else {
 						break;
 					}
 				}				
+				// Resuming from a ticket seeds the score with the stored top score for that floor;
+				// rewards that score already meets were skipped above.
+				AddScore(previosTopScoreForFloor);
 			}
 		}
 		
