@@ -24,6 +24,7 @@ public class EndlessModeRewardsPage : MonoBehaviour
 	private IEnumerable<ScoreRewardRef> _chaseRewards;
 
 	private List<EndlessModeReward> _commonRewards;
+	private Coroutine _fillRoutine;
 
 	#region Class EndlessModeReward
 	private class EndlessModeReward
@@ -44,7 +45,7 @@ public class EndlessModeRewardsPage : MonoBehaviour
 
 	private void Start()
 	{
-		StartCoroutine(Fill());
+		_fillRoutine = StartCoroutine(Fill());
 	}
 
 	public void Init(IEnumerable<ScoreRewardRef> rewards, IEnumerable<ScoreRewardRef> chaseRewards)
@@ -65,13 +66,16 @@ public class EndlessModeRewardsPage : MonoBehaviour
 
 	private void Refresh()
 	{
-		if (_commonRewards != null) {
+		if (_commonRewards != null || _fillRoutine != null) {
 			// A plate count that differs from the reward count means a fill is partial or stale,
 			// so the grid is rebuilt. When it matches, only the checkmarks are updated.
-			if (_commonRewards.Count != _uiGridTr.childCount) {
+			if (_commonRewards == null || _commonRewards.Count != _uiGridTr.childCount) {
+				if (_fillRoutine != null) {
+					StopCoroutine(_fillRoutine);
+				}
 				_uiGridTr.DestroyChildren();
 				_commonRewards = null;
-				StartCoroutine(Fill());
+				_fillRoutine = StartCoroutine(Fill());
 			} else {
 				foreach (Transform rewardTr in _uiGridTr) {
 					EndlessModeScoreRewardsPlate plate = rewardTr.GetComponent<EndlessModeScoreRewardsPlate>();
