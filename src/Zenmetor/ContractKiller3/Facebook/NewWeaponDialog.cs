@@ -139,8 +139,8 @@ public class NewWeaponDialog : ModalDialogContent {
             } catch (Exception) {
                 Destroy(icon);
             }
-        } else {
-            // Each call without a ready pack creates another indicator; the previous one is
+        } else if (_loadingIndicator == null) {
+            // The first call without a ready pack creates the indicator; it is
             // removed only when the icon is shown.
             _loadingIndicator = UIElement.CreateNGUI<UIElement>(LOADING_INDICATOR_PREFAB, loadingIndicator);
             _loadingIndicator.transform.SetLocalScale(1.2f);
