@@ -42,9 +42,10 @@ namespace Zenmetor.ContractKiller3
 
         public void OnGetFreeItemsClicked()
         {
-            List<string> mysteryBoxIds = Env.play.reference.Get<MysteryBoxFreeSpinRef>(Env.play.rules.GetFreeItemsCVAOffer().rewardItemId).mystery_box_id;
+            var offer = Env.play.rules.GetFreeItemsCVAOffer();
+            List<string> mysteryBoxIds = offer != null ? Env.play.reference.Get<MysteryBoxFreeSpinRef>(offer.rewardItemId).mystery_box_id : null;
             // May return null. In that case the store opens without preselecting a box.
-            MysteryBoxRef box_to_show = Env.play.rules.GetAvailableMysteryBox(mysteryBoxIds); //try to select default box
+            MysteryBoxRef box_to_show = offer != null ? Env.play.rules.GetAvailableMysteryBox(mysteryBoxIds) : null; //try to select default box
             var mgr = Utils.FindObjectOfType<ScreensManager>();
             // The first callback sets the default category before the store screen shows. The
             // second selects the box after the store updates.
