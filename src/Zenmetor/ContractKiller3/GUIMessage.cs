@@ -36,6 +36,7 @@ namespace Zenmetor.ContractKiller3
 		Action _onFinishedMessage;
 		Vector3 _initialPosition;
 		bool _useShiftOnNextShow;
+		bool _hiding;
         
         Message _currentMessage;
         List<Message> _messages;
@@ -129,7 +130,7 @@ namespace Zenmetor.ContractKiller3
 				}
 			}
 
-            if (_currentMessage != null && !_currentMessage.isActual())
+            if (_currentMessage != null && !_hiding && !_currentMessage.isActual())
             {
                 Hide();
             }
@@ -231,10 +232,10 @@ namespace Zenmetor.ContractKiller3
             if (_messages.Count > 0)
             {
                 nextMessage = _messages[0];
-                // Picks the lowest priority value. On ties, the earliest queued entry wins.
+                // Picks the highest priority value. On ties, the earliest queued entry wins.
                 for (int i = 1; i < _messages.Count; ++i)
                 {
-                    if (nextMessage.priority > _messages[i].priority)
+                    if (nextMessage.priority < _messages[i].priority)
                     {
                         nextMessage = _messages[i];
                     }
@@ -259,6 +260,7 @@ namespace Zenmetor.ContractKiller3
         void StartShowSequence(Message message)
         {
             _currentMessage = message;
+            _hiding = false;
 
             AssignTextToLabel(Label, _currentMessage.message);
 
@@ -278,6 +280,7 @@ namespace Zenmetor.ContractKiller3
 
         void StartHideSequence()
         {
+            _hiding = true;
             _anim.Setup(_widget.alpha, 0f, 0f, 0.3f, Interpolators.EasingType.Linear);
             _anim.Play(OnHideAnimationCompleted);
         }
