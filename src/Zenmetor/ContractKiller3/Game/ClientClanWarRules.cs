@@ -179,7 +179,7 @@ namespace Zenmetor.ContractKiller3.Game
 			var curTime = Env.serverTime.UtcNow;
 			// An empty currentPlayerId is passed to the base FinishFight, and that call runs the
 			// override, which also re-checks whether the war still has turns.
-			base.FinishFight(string.Empty, attackerPlayerId, win, curTime);
+			FinishFight(string.Empty, attackerPlayerId, win, curTime);
 			// Victory points and currency are credited only when the attacker is the local member.
 			if (curMemberId == attackerPlayerId)
 			{
@@ -226,6 +226,8 @@ namespace Zenmetor.ContractKiller3.Game
 			if (!handler.success)
 			{
 				ShowOutOfSyncErr("This cell is attacked by another player");
+				Env.flags.Reset(EnvFlags.GameplayRunning);
+				DialogWait.HideModal();
 				return;
 			}
 
@@ -836,9 +838,8 @@ namespace Zenmetor.ContractKiller3.Game
             // clan attributes are not stored on cgs side, so they are fetched from telbeto
             bool needSyncClanWarBattleLog = Env.play.reference.GetBoolOrDefault("need_sync_data_for_clan_war_battle_log", true);
 
-            // When syncing is off, the callback fires here with the raw entries, yet execution
-            // still falls through to the lookup below. If any entry has an enemy clan id,
-            // onLogReceived is invoked a second time once the names arrive.
+            // When syncing is off, the callback fires here with the raw entries and the lookup
+            // below is skipped.
             if (!needSyncClanWarBattleLog)
             {
                 SetClanWarBattleLog(entries, page);
@@ -854,6 +855,7 @@ namespace Zenmetor.ContractKiller3.Game
                 }
 
                 LangUtils.InvokeEvent(onLogReceived, _clanWarBattleLog[page], true, pages);
+                return;
             }
 
             // create helper map
