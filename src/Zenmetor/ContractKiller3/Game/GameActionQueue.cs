@@ -89,12 +89,13 @@ namespace Zenmetor.ContractKiller3.Game
             {
                 _actions.RemoveAt(0);
             }
+            var next = currentAction;
             // The callback runs after removal, so it sees the next action as current.
             if (actionCompleted != null)
             {
                 actionCompleted(prev);
             }
-            if (_actions.Count > 0)
+            if (next != null && next == currentAction)
             {
                 StartCurrentAction();
             }
