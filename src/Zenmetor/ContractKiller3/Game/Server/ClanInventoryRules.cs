@@ -309,7 +309,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
                 }
             }
 
-            return hasEnoughIngredients;
+            return !hasEnoughIngredients;
         }
            
         public bool IsEnoughIngredientsForRecipe(CraftRecipeRef recipe)
