@@ -599,8 +599,8 @@ namespace Zenmetor.ContractKiller3.Game.Server
 			ClanWarSeasonRef clanWarSeasonRef = _reference.Find<ClanWarSeasonRef>(seasonName);
 			
 			float trophyCoeffA = clanWarSeasonRef == null ? 0f : clanWarSeasonRef.initialTrophiesCoeffA;
-			// This reads coefficient A again for B, so the linear term uses A's value.
-			float trophyCoeffB = clanWarSeasonRef == null ? 0f : clanWarSeasonRef.initialTrophiesCoeffA;
+			// This reads coefficient B for the linear term.
+			float trophyCoeffB = clanWarSeasonRef == null ? 0f : clanWarSeasonRef.initialTrophiesCoeffB;
 			float trophyCoeffC = clanWarSeasonRef == null ? 1000f : clanWarSeasonRef.initialTrophiesCoeffC;
 			int membersCount = GetState().members_count;
 			// Example: A=1, B=1, C=1000 with 10 members gives 100+10+1000 = 1110.
