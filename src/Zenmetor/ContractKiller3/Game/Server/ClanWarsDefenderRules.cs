@@ -69,6 +69,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
         public virtual void UpdateClanBaseSetup(Dictionary<string, string> defendersSetup)
         {
             _clanState.clanInventory.SetMapDefendersSetup(defendersSetup);
+            _totalBridgesTaken = -1;
         }
 
         protected bool SameDefenderCellFilter(Coord coord, Dictionary<string, string> setup, string defenderId)
@@ -216,19 +217,19 @@ namespace Zenmetor.ContractKiller3.Game.Server
             {
                 if (cellRef.type == CellType.Empty)
                 {
-                    return true;
+                    return false;
                 }
 
                 string defender;
                 if (!defendersSetup.TryGetValue(cellRef.ToCoord().ToString(), out defender) || string.IsNullOrEmpty(defender))
                 {
                     error = ClanWarRules.ErrorCode.NOT_DEFENDED_CELLS_FOUND;
-                    // Returning false here appears to stop the walk at the first undefended
+                    // Returning true here stops the walk at the first undefended
                     // non-empty cell.
-                    return false;
+                    return true;
                 }
 
-                return true;
+                return false;
             });
 
             return error;
@@ -302,9 +303,8 @@ namespace Zenmetor.ContractKiller3.Game.Server
 
         public int GetBridgesTaken()
         {
-            // -1 means "not computed". SetDefender resets it after every change, but
-            // UpdateClanBaseSetup replaces the whole setup without resetting it, so the cached
-            // total can go stale until the next SetDefender.
+            // -1 means "not computed". SetDefender resets it after every change, and
+            // UpdateClanBaseSetup resets it when it replaces the whole setup.
             if (_totalBridgesTaken == -1)
             {
                 _totalBridgesTaken = CalculateBridgesOnMap();
