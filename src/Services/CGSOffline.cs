@@ -1173,7 +1173,7 @@ namespace Services
 			if (!string.IsNullOrEmpty(args.ticketID))
 			{
 				ticket = Env.play.rules.reference.Get<TicketRef>(args.ticketID);
-				scoreFrom = Env.play.rules.gameState.endlessModeHiScorePerFloor[ticket.floor];
+				Env.play.rules.gameState.endlessModeHiScorePerFloor.TryGetValue(ticket.floor, out scoreFrom);
 			}
 			var rewardIndex = UnityEngine.Random.Range(0, 1000);
             LangUtils.InvokeEvent(onResponse, new StartEndlessMissionCmdResponse

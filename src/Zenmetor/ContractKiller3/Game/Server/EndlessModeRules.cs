@@ -154,7 +154,8 @@ namespace Zenmetor.ContractKiller3.Game.Server
         TicketRef ticket = _playRules.reference.Get<TicketRef>(ticketID);
         BuyTicket(ticket);
 
-        long ticketHiScore = _playRules.gameState.endlessModeHiScorePerFloor[ticket.floor];
+        long ticketHiScore;
+        _playRules.gameState.endlessModeHiScorePerFloor.TryGetValue(ticket.floor, out ticketHiScore);
 
         CheckPoint(ticketHiScore, ticket.floor, rewards, now, false, endlessModeRewardIndex);
       }
@@ -232,6 +233,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
     }
 
     public int GetMaxScoreValidationValueForFloor(int floor) {
+      floor = Math.Min(consts.maxFloorConfigured, floor);
       EndlessFloorScoringRef floorRef = null;
       if (!consts.scoringCache.TryGetValue(floor, out floorRef)) {
         return 0;
