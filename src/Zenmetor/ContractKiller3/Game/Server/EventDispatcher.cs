@@ -34,9 +34,9 @@ namespace Zenmetor.ContractKiller3.Game.Server
 
         public void Dispatch(T arg)
         {
-            // Adding or removing a listener from inside a callback changes the list mid-loop and
-            // makes foreach throw.
-            foreach (Listener listener in _listeners)
+            // Adding or removing a listener from inside a callback changes the list, so the loop
+            // runs over a copy taken before the first call.
+            foreach (Listener listener in _listeners.ToArray())
             {
                 listener(arg);
             }
