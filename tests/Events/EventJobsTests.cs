@@ -162,6 +162,13 @@ namespace Tests.Events
             Assert.Equal(3, Rules.gameState.Inventory.GetCountableItemCount("medkit"));
             Assert.Equal(1, Rules.gameState.Inventory.GetCountableItemCount("energy_small"));
             ClaimTheEventRewards(before);
+
+            // The event's free invasion, found and started on the global free start, keeps the
+            // wins that count toward the next free one.
+            InvasionStarted();
+            Assert.Equal(3, Rules.gameState.pvpDuringInvasionCount);
+            Fight(false);
+            Frames.RunUntil(() => Application.loadedLevelName == "Menu" && LoadingScreen.Present);
         }
 
         // The invasion's gameplay ends the fight, and its result is tapped past.

@@ -48,7 +48,6 @@ namespace Zenmetor.ContractKiller3.Game.Server
             // count.
             if (CanPlayGlobalFreeInvasionMission())
             {
-                TryToStartWDForResetGlobalFreeInvasion(botRef, now);
                 granted = true;
             }
             else if (CanPlayFreeInvasionMission(botRef))
