@@ -474,12 +474,10 @@ namespace Zenmetor.ContractKiller3.Game.Server
 		public long AddCurrency( string currency, long value )
 		{
 			long amount = GetCurrencyAmount( currency );
-			// The sum is cast to ulong before Math.Min so that a positive overflow, which wraps to
-			// a negative long, becomes a huge unsigned value and is clamped to Int64.MaxValue.
-			// Example: MaxValue + 1 wraps negative, reads as 2^63 unsigned, and yields MaxValue. A
-			// negative result from a negative value or a negative balance also reads as huge
-			// unsigned and becomes MaxValue, not a smaller balance.
-			amount = (long) Math.Min( (ulong) (amount + value), Int64.MaxValue );
+			// A positive overflow, which wraps to a negative long, is clamped to Int64.MaxValue.
+			// Example: MaxValue + 1 wraps negative and yields MaxValue. A negative value lowers
+			// the balance, and a negative result is kept as it is.
+			amount = ( value > 0 && amount + value < amount ) ? Int64.MaxValue : amount + value;
 			_currencies[ currency ] = amount;
 			return amount;
 		}
