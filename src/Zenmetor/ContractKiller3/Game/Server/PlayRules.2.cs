@@ -40,7 +40,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 					// Only the first ingredient of each recipe is counted, and PartsLowLimit and
 					// PartsHighLimit are read at the same index i as CraftWeaponRecipe.
 					var itemCount = _storeRules.GetCountableItemCount(highLimitPart.ingredients[0].craftPartId);
-					if (itemCount < basePack.PartsLowLimit[i] && itemCount > basePack.PartsHighLimit[i])
+					if (itemCount >= basePack.PartsLowLimit[i] && itemCount <= basePack.PartsHighLimit[i])
 						partsMatch = true;
 				}
 			}
