@@ -423,9 +423,11 @@ namespace Zenmetor.ContractKiller3.Game.Server
             foreach (var upgrade in upgradesRef)
             {
                 if (upgrade.tier != tier) continue;
-                // Each owned upgrade is priced together with its parent chain. Owned parents are
-                // also in the list, so parents are counted again for each owned child.
-                existingUpgradesPrice += GetFullPriceForWeaponUpgrade(weapon, upgradeAllCurrency, upgrade, upgrade.parameter_id, tier);
+                // Each owned upgrade is priced on its own. Owned parents are also in the list, so
+                // every owned upgrade is counted once.
+                var ownedWeaponUpgrade = upgrade as WeaponUpgradeRef;
+                if (ownedWeaponUpgrade == null) continue;
+                existingUpgradesPrice += GetPrice(GetStoreItemForWeaponUpgrade(weapon, ownedWeaponUpgrade), upgradeAllCurrency);
             }
 
             // The price of the upgrade-all item is reduced by the scaled price of upgrades the
@@ -538,13 +540,13 @@ namespace Zenmetor.ContractKiller3.Game.Server
             if (timeDiff * generationSpeed <= 1)
                 return gameState.PlayerData.SupplyCountNew; //not enough time passed to generate at least 1 point
 
-            double supplyCount = gameState.PlayerData.SupplyCountNew + timeDiff * generationSpeed;
+            double supplyCount = gameState.PlayerData.SupplyCountNew + Math.Floor(timeDiff * generationSpeed);
             // The stored amount is clamped to the supply cap, but the collect time still advances,
             // so time spent at the cap generates nothing later.
             gameState.PlayerData.SupplyCountNew = Math.Min(supplyCount, supplyCap);
             // Keeps the fractional leftover of a partial generation period by moving the collect
             // time back by the remainder. Example: at 0.001 per ms one point takes 1000 ms; after
-            // 2500 ms, 2.5 is added and the time is set 500 ms before now.
+            // 2500 ms, 2 is added and the time is set 500 ms before now.
             gameState.PlayerData.LastTimeOfCollectSupply = current.AddMilliseconds(Math.Round(-(timeDiff % (1 / generationSpeed))));
 
             return gameState.PlayerData.SupplyCountNew;
@@ -616,9 +618,9 @@ namespace Zenmetor.ContractKiller3.Game.Server
                 _callbackReceiver.OnEquipItem(id);
 
                 // Compare previos power with new power and call callback if changed
-                long newPower = InventoryUtils.GetPower<PlayerWeaponRef>(reference, weaponRef, gameState.Inventory);
-                // The power before the change is the total attack power, and the power after it is
-                // the new weapon's own power, so the callback fires whenever these two differ.
+                long newPower = InventoryUtils.GetWeaponAttackPower(reference, gameState.Inventory);
+                // The power before and after the change are both the total attack power, so the
+                // callback fires only when the total actually changed.
                 if (newPower != currentPower)
                 {
                     _callbackReceiver.OnAttackPowerChanged(newPower);
