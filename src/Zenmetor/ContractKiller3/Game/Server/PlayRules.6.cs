@@ -19,6 +19,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 			gameState.videoRewardBonusPercent = 0;
 			// Reset to zero before summing, otherwise each call would stack the same bonus again
 			// on top of the previous total.
+			var previousMaxEnergyBonus = gameState.maxEnergyBonus;
 			gameState.maxEnergyBonus = 0;
 			gameState.instantUpgrades = 0;
 			gameState.endlessMode = 0;
@@ -101,11 +102,11 @@ namespace Zenmetor.ContractKiller3.Game.Server
 			// includes the new bonus.
 			bool isFull = GetEnergy() == GetBasicMaxEnergy();
 			bool isMoreThanMax = GetEnergy() > GetMaxEnergy();
-			// A player who was full at the base cap now has room under the raised cap, so the
-			// regeneration timer restarts from refreshTime rather than from an older time. For
-			// example, with a base of 10 and a bonus of 5, a player at 10 starts refilling toward
-			// 15 from now.
-			if (isFull && gameState.maxEnergyBonus > 0)
+			// A player who was full at the base cap, with no bonus active before, now has room
+			// under the raised cap, so the regeneration timer restarts from refreshTime rather
+			// than from an older time. For example, with a base of 10 and a bonus of 5, a player
+			// at 10 starts refilling toward 15 from now.
+			if (isFull && gameState.maxEnergyBonus > 0 && previousMaxEnergyBonus == 0)
 			{
 				gameState.PlayerData.LastEnergyWaistOrRestore = refreshTime;
 			}
