@@ -294,7 +294,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
       var level = _inventory.GetRobotLevel( robotId );
       RobotRef robotRef = _reference.Get<RobotRef>( robotId );
       RobotEvolveRef evolveRef = GetEvolveRef( robotRef, level );
-      if( level > robotRef.maxLevel )
+      if( level >= robotRef.maxLevel )
       {
         return false;
       }
@@ -310,6 +310,10 @@ namespace Zenmetor.ContractKiller3.Game.Server
       StoreItemRef storeItem = _playRules.GetStoreItemOf( evolveRef.id );
 
       bool canEvolve = _playRules.CanBuyItem( storeItem.id, storeItem.item.id, storeItem.item.id, currency, price, true, now, _playRules.GetCoeffsByTier() );
+      if ( !canEvolve || !CanBeEvolved( robotId ) )
+      {
+        return;
+      }
       long priceOf = PlayRules.GetPrice( storeItem, currency );
 
       TierCoefficientsRef coeffsRef = _playRules.GetCoeffsByTier();
