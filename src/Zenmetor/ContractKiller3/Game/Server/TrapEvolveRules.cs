@@ -103,11 +103,11 @@ namespace Zenmetor.ContractKiller3.Game.Server
 
       EvolveRef evolveRef = _playRules.GetEvolveRef( itemExpected );
 
-      // Paying in the main price currency is matched against the secondary price, and any other
-      // currency against the main price.
+      // Paying in the main price currency is matched against the main price, and any other
+      // currency against the secondary price.
       long priceEv = evolveRef.GetMainPriceCurrency() == currency
-        ? evolveRef.GetSecondaryPrice()
-        : evolveRef.GetMainPrice();
+        ? evolveRef.GetMainPrice()
+        : evolveRef.GetSecondaryPrice();
 
       if (priceEv != price)
       {
