@@ -114,9 +114,20 @@ namespace Zenmetor.ContractKiller3
 		private void SetupAngryEffect(BaseAIUnit bUnit, AbilityRef abilityRef, bool enabled)
 		{
 			List<Unit> units = null;
+			var key = (object)bUnit ?? this;
+			List<Unit> boosted = null;
 			try
 			{
-                if (bUnit == null)
+                if (!enabled)
+                {
+                    // Only the units boosted by the matching enable call are restored.
+                    List<List<Unit>> pending;
+                    if (!_angryBoostedUnits.TryGetValue(key, out pending)) return;
+                    units = pending[0];
+                    pending.RemoveAt(0);
+                    if (pending.Count == 0) _angryBoostedUnits.Remove(key);
+                }
+                else if (bUnit == null)
                 {
                     units = GameplayController.PlayerController.Protagonist.roomBehaviour.CurrentRoom.UnitController.Units;
                 }
@@ -128,6 +139,15 @@ namespace Zenmetor.ContractKiller3
 			catch
 			{
 				return;
+			}
+
+			if (enabled)
+			{
+				boosted = new List<Unit>();
+				List<List<Unit>> pending;
+				if (!_angryBoostedUnits.TryGetValue(key, out pending))
+					_angryBoostedUnits[key] = pending = new List<List<Unit>>();
+				pending.Add(boosted);
 			}
 
 			foreach (var unit in units)
@@ -144,6 +164,7 @@ namespace Zenmetor.ContractKiller3
 					_messageAlert.Send(fUnit);
 					_messageAttention.Send(fUnit, AttentionType.Angry, true);
 					mult = GetAngryFriendsDamageMultiplier(abilityRef);
+					boosted.Add(fUnit);
 				}
 				else
 				{
@@ -265,6 +286,7 @@ namespace Zenmetor.ContractKiller3
 		private const float MIN_HEAL_DELTA = 0.1f;
 
 		private UnityEngine.GameObject _angryFriendsCachedEffect;
+		private readonly Dictionary<object, List<List<Unit>>> _angryBoostedUnits = new Dictionary<object, List<List<Unit>>>();
 		private UnityEngine.ParticleSystem _droneDisabledCachedEffect;
 		private UnityEngine.ParticleSystem _droneDisableShotCachedEffect;
 		private Dictionary<BaseAIUnit, IOperation> _unitsWithActiveHealEffect;
