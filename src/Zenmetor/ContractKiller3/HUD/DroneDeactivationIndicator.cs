@@ -56,8 +56,9 @@ public class DroneDeactivationIndicator : MonoBehaviour,
     /// </summary>
     private void ApplyEffect(float disableTime) {
         this.gameObject.SetActive(true);
-        _wait = new WaitForSecondsOperation(disableTime, gameObject);
-        _wait.finished += () => { this.gameObject.SetActive(false); };
+        var wait = new WaitForSecondsOperation(disableTime, gameObject);
+        _wait = wait;
+        _wait.finished += () => { if (_wait == wait) this.gameObject.SetActive(false); };
     }
 }
 }
