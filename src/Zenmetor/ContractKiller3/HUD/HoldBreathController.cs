@@ -99,7 +99,7 @@ namespace Zenmetor.ContractKiller3.HUD
             // cooldown starts.
             if (_active_timer <= 0)
             {
-                Lock();
+                UpdateAmount(0);
 
                 _consuming = false;
 
