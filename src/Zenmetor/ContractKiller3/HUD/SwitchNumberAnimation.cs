@@ -71,7 +71,8 @@ namespace Zenmetor.ContractKiller3.HUD
       EnsureEnoughAnimations (digits.Count);
       var changedDigits = GetChangedDigits (oldDigits, digits);
       foreach (var i in changedDigits)
-        _animations[i].SetText(digits[i].ToString());
+        if (i < digits.Count)
+          _animations[i].SetText(digits[i].ToString());
 
       _currentValue = number;
     }
