@@ -10,6 +10,7 @@ namespace Zenmetor.ContractKiller3.HUD
 	{
 		private ActionButtonPlatePart _activePart;
 		private ActionButtonPlatePart _nextPart;
+		private bool _hidingActivePart;
 
 		private void Update()
 		{
@@ -34,9 +35,13 @@ namespace Zenmetor.ContractKiller3.HUD
 		public void ShowPart(ActionButtonPlatePart part)
 		{
 			// A repeat request for the active or queued part is ignored, so a pending switch is
-			// not restarted.
+			// not restarted; an active part that is hiding is queued to be shown again.
 			if (_activePart == part || _nextPart == part)
 			{
+				if (_activePart == part && _hidingActivePart)
+				{
+					_nextPart = part;
+				}
 				return;
 			}
 
@@ -67,11 +72,13 @@ namespace Zenmetor.ContractKiller3.HUD
 
 		private void ShowActivePart()
 		{
+			_hidingActivePart = false;
 			_activePart.SetVisibility(true);
 		}
 
 		private void HideActivePart()
 		{
+			_hidingActivePart = true;
 			_activePart.SetVisibility(false);
 		}
 	}
