@@ -37,7 +37,6 @@ namespace Zenmetor.ContractKiller3.HUD
 
 			// Assumes the host implements IActorWithName; a host without it makes actorWithName
 			// null.
-			var unit = plate.Host as Unit;
 			IActorWithName actorWithName = plate.Host as IActorWithName;
 			string nameString = Strings.GetString(actorWithName.NameLid);
 
@@ -50,9 +49,9 @@ namespace Zenmetor.ContractKiller3.HUD
 				{
 					level = 1;
 				}
-				// Passes the host cast to Unit, which is null for a host that has a level but is
-				// not a Unit.
-				InitPartsElements(unit, Zenmetor.Localization.Strings.GetStringFormat("LID_UNIT_DESCRIPTION", nameString, level));
+				// Passes the host itself, so a host that has a level but is not a Unit still
+				// reaches the bars.
+				InitPartsElements(plate.Host, Zenmetor.Localization.Strings.GetStringFormat("LID_UNIT_DESCRIPTION", nameString, level));
 			}
 			else
 			{
