@@ -93,7 +93,8 @@ namespace Zenmetor.ContractKiller3
       {
         // Dividing by timeScale counts real time, so the message hides on time even in slow
         // motion.
-        _activeTime -= Time.deltaTime / Time.timeScale;
+        if (Time.timeScale > float.Epsilon)
+        { _activeTime -= Time.deltaTime / Time.timeScale; }
         if (_activeTime <= 0)
         { Hide(); }
       }
