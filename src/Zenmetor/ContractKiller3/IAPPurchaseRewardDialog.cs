@@ -181,6 +181,11 @@ namespace Zenmetor.ContractKiller3
                 plate = Utils.LoadAndInstantiate(CurrencyPlatePrefabPath);
             }
 
+            if (plate == null)
+            {
+                return;
+            }
+
             Utils.PlaceUnderAndApplyLayer(plate, Grid.transform);
 
             IAPPurchaseRewardPlate rewardPlate = plate.GetComponent<IAPPurchaseRewardPlate>();
