@@ -123,10 +123,10 @@ namespace Zenmetor.ContractKiller3
         // The collect-all prompt shows only while the boss is still hidden, not when it is found
         // but blocked by requirements.
         CollectAll.SetActive(!bossFound);
-        BossFoundUnavailable.SetActive(true);
+        BossFoundUnavailable.SetActive(bossFound);
         IntelBarsContainer.SetActive(true);
-        intelInfo = Strings.GetString("LID_BOSS_FOUND");
-        newState = State.Unavailable;
+        intelInfo = bossFound ? Strings.GetString("LID_BOSS_FOUND") : string.Empty;
+        newState = bossFound ? State.Unavailable : State.NotFound;
       }
       
       // Animating only on a real text change keeps a repeat Init from replaying the text effect.
