@@ -460,6 +460,7 @@ namespace Zenmetor.ContractKiller3
                 return;
             }
 
+            int plateIndex = 0;
             for (int i = 0; i < _allEntries.Count; ++i)
             {
                 RankedLeaderboardEntry entry = _allEntries[i];
@@ -485,9 +486,9 @@ namespace Zenmetor.ContractKiller3
                     LeaderboardPlate instance = CreateLeaderboardPlate(entry, isPlayerEntry);
                     instance.gameObject.MarkParentAsChanged();
                 }
-                else if (i < _plates.Count)
+                else if (plateIndex < _plates.Count)
                 {
-                    LeaderboardPlate instance = _plates[i];
+                    LeaderboardPlate instance = _plates[plateIndex++];
                     InitLeaderboardPlate(instance, entry, _scrollView, isPlayerEntry, theme);
                 }
             }
