@@ -273,10 +273,9 @@ namespace Zenmetor.ContractKiller3
 					return;
 				}
 
-				// OrderBy returns a new sequence that is discarded here, so allSpawnActions keeps
-				// its room-by-room order and Find below takes the first matching action in that
-				// order.
-				allSpawnActions.OrderBy(s => s.GetSpawnNodes()[0].Frontline);
+				// allSpawnActions is ordered by the frontline of each action's first spawn node,
+				// and Find below takes the first matching action in that order.
+				allSpawnActions = allSpawnActions.OrderBy(s => s.GetSpawnNodes()[0].Frontline).ToList();
 
 				List<DefensiveUnitRef> defensiveUnits = new List<DefensiveUnitRef>();
 
@@ -347,8 +346,8 @@ namespace Zenmetor.ContractKiller3
 			}
 
 			List<DefensiveUnitRef> defensiveUnits = overrideUnits.ConvertAll(u => Env.play.reference.Get<DefensiveUnitRef>(u));
-			// As with the sort in AddSpecialUnits, this OrderBy result is discarded, so units are
-			// processed in the order they were converted.
+			// This OrderBy result is discarded, so units are processed in the order they were
+			// converted.
 			defensiveUnits.OrderBy(e => allEnemiesClasses.Count(c => (InternedString)c == PrototypeGame.Mission.GetTemplateRef(e).enemyClass));
 
 			foreach(DefensiveUnitRef defUnit in defensiveUnits)
