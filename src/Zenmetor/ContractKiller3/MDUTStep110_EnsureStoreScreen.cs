@@ -42,7 +42,8 @@ namespace Zenmetor.ContractKiller3
             }
 
             // If no robotoken box is listed, itemToFocus is still null at this point.
-            _screen.SelectStoreItem(itemToFocus.id);
+            if (itemToFocus != null)
+                _screen.SelectStoreItem(itemToFocus.id);
         }
     }
 }
