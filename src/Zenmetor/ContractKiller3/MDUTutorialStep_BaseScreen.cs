@@ -48,6 +48,7 @@ namespace Zenmetor.ContractKiller3
         // Default behavior when a screen is opened
         void OnScreenOpened (BaseScreen screen)
         {
+            if (!(screen is T)) return;
             _screenOpened = true;
             _screen = screen as T;
             OnScreenStarted();
