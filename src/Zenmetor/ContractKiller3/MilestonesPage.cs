@@ -54,12 +54,12 @@ namespace Zenmetor.ContractKiller3
 			_uiGrid.transform.DestroyChildren();
 			
 			// Plates are created from the highest score down to the lowest, so after Sort the grid
-			// lists the top reward first; index 0 is the lowest score and is the one flagged
+			// lists the top reward first; the last index is the top score and is the one flagged
 			// grand.
 			for (int i = _rewards.Count - 1; i >= 0; i--)
 			{
 				var reward = _rewards[i];
-				bool grand = i == 0;
+				bool grand = i == _rewards.Count - 1;
 				CreateRewardsPlate(reward, grand, pointsEarned);
 			}
 			
@@ -129,11 +129,10 @@ namespace Zenmetor.ContractKiller3
 				break;
 			}
 
-			// With ascending scores, lower is the highest reward reached and upper is the highest
-			// score overall above the points. That is the nearest one above only when a single
-			// reward is above, otherwise the last in the list.
+			// With ascending scores, lower is the highest reward reached and upper is the nearest
+			// reward above the points.
 			var lower = _rewards.FindLast(g => g.score <= pointsEarned);
-			var upper = _rewards.FindLast(g => g.score > pointsEarned);
+			var upper = _rewards.Find(g => g.score > pointsEarned);
 			var value = 1.0f;
 			
 			if (upper != null)
