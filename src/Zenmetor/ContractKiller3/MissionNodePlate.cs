@@ -279,12 +279,13 @@ namespace Zenmetor.ContractKiller3
             StackLabel.nonLocalizedText = textFrom;
             _animations.Add(gameObject.AddComponent<UIAnimationScaleAbsolute>()
                 .Setup(currentScale, 0.2f, 0, 0.5f, EasingType.BounceInOut)
-                .SetLoopParameters(isLooped: true)
+                .SetLoopParameters(isLooped: false)
                 .Play());
             _animations.Add(gameObject.AddComponent<UIAnimationEvents>()
                 .AddEvent(1f,(()=>StackLabel.nonLocalizedText = textTo))
                 .Setup(0, 0.3f, EasingType.Linear)
                 .Play());
+            _animations.GetLongest().SetOnFinish(() => transform.localScale = Vector3.one * currentScale);
         }
 
         private void PlayShow()
@@ -494,9 +495,9 @@ namespace Zenmetor.ContractKiller3
             {
                 TimerLabel.gameObject.SetActive(true);
                 var timeLeft = endDate - now;
-                // Only hours, minutes and seconds are shown, so any whole days are left off the
-                // display: 1 day 2h 3m 4s reads 02:03:04.
-                TimerLabel.nonLocalizedText = string.Format("{0:D2}:{1:D2}:{2:D2}", timeLeft.Hours, timeLeft.Minutes, timeLeft.Seconds);
+                // TotalHours is shown, so any whole days are kept in the hours: 1 day 2h 3m 4s
+                // reads 26:03:04.
+                TimerLabel.nonLocalizedText = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)timeLeft.TotalHours, timeLeft.Minutes, timeLeft.Seconds);
             }
         }
 
