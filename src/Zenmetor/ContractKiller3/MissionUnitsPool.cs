@@ -143,7 +143,11 @@ namespace Zenmetor.ContractKiller3
 						
 			_cacheMisses++;
 			
-			// On a miss, _units must already exist, because it is only created in CacheUnits.
+			// On a miss, _units is created here if CacheUnits has not run yet.
+			if (_units == null)
+			{
+				_units = new Dictionary<string, List<CachedUnit>>(4);
+			}
 			List<CachedUnit> cachedUnitsUpd = null;
 			if(!_units.TryGetValue(id, out cachedUnitsUpd)) 
 			{
