@@ -130,8 +130,8 @@ namespace Zenmetor.ContractKiller3.Model
             }
 
             // compare map's values
-            if (trapLevels == null && other.trapLevels != null) {
-                return true;
+            if (trapLevels == null || other.trapLevels == null) {
+                return trapLevels != other.trapLevels;
             }
             else if (trapLevels.Count != other.trapLevels.Count) {
                 return true;
