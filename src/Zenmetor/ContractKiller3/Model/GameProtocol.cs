@@ -406,7 +406,10 @@ namespace Zenmetor.ContractKiller3.Model
 				{
 					Zenmetor.StringInterning.InternedString id = this.reward_ids[i];
 					PVPEventRewardRef item = ireference.Find<PVPEventRewardRef>(id);
-					this.rewards.Add(item);
+					if (item != null)
+					{
+						this.rewards.Add(item);
+					}
 				}
 			}
 			// Regular rewards use the same order as brackets: higher score first, and zero-score
@@ -418,7 +421,10 @@ namespace Zenmetor.ContractKiller3.Model
 				{
 					Zenmetor.StringInterning.InternedString id2 = this.clan_reward_ids[j];
 					PVPEventRewardRef item2 = ireference.Find<PVPEventRewardRef>(id2);
-					this.clanRewards.Add(item2);
+					if (item2 != null)
+					{
+						this.clanRewards.Add(item2);
+					}
 				}
 			}
 			// Clan rewards are ordered purely by ascending place_from.
