@@ -283,8 +283,8 @@ public class PlayerController : MonoBehaviour, ICameraDataProvider, MessageCheck
 		// raises no travel event.
 		TravelingToNodeFinished(Protagonist.travelingBehaviour.CurrentNode);
 
-		_timeToSpecialIdleMin = float.Parse(PlayerRef.GetString(Env.play.reference, "player_idle_special_time_min"));
-		_timeToSpecialIdleMax = float.Parse(PlayerRef.GetString(Env.play.reference, "player_idle_special_time_max"));
+		_timeToSpecialIdleMin = float.Parse(PlayerRef.GetString(Env.play.reference, "player_idle_special_time_min"), System.Globalization.CultureInfo.InvariantCulture);
+		_timeToSpecialIdleMax = float.Parse(PlayerRef.GetString(Env.play.reference, "player_idle_special_time_max"), System.Globalization.CultureInfo.InvariantCulture);
 		yield return YieldWaiters.WaitForEndOfFrame;
 
 		CreateAndInitStateMachine();
@@ -490,8 +490,8 @@ public class PlayerController : MonoBehaviour, ICameraDataProvider, MessageCheck
 		} else {
 			player.destructible.totalHP = Env.play.GetEquippedBaseDescriptor().player_health;
 			player.destructible.Reset();
-			(player.destructible as PlayerDestructible).damage_multiplier_on_side_run = float.Parse(PlayerRef.GetString(Env.play.reference, "damage_multiplier_on_side_run"));
-			(player.destructible as PlayerDestructible).damage_multiplier_on_forward_run = float.Parse(PlayerRef.GetString(Env.play.reference, "damage_multiplier_on_forward_run"));
+			(player.destructible as PlayerDestructible).damage_multiplier_on_side_run = float.Parse(PlayerRef.GetString(Env.play.reference, "damage_multiplier_on_side_run"), System.Globalization.CultureInfo.InvariantCulture);
+			(player.destructible as PlayerDestructible).damage_multiplier_on_forward_run = float.Parse(PlayerRef.GetString(Env.play.reference, "damage_multiplier_on_forward_run"), System.Globalization.CultureInfo.InvariantCulture);
 		}
 	}
 

@@ -32,7 +32,7 @@ namespace Zenmetor.ContractKiller3.Model
             for (int i = 0; i < bosses.Length; i++)
             {
                 BossLevelSettings set;
-                float[] set_p = bosses[i].Split(',').Select(s => float.Parse(s)).ToArray();
+                float[] set_p = bosses[i].Split(',').Select(s => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
                 // Entries with fewer than three numbers are skipped; numbers past the third are
                 // ignored.
                 if (set_p.Length >= 3)

@@ -22,7 +22,7 @@ namespace Zenmetor.ContractKiller3.Model
             var strValuesPerLevel = RefUtils.HumanListToArray(values_per_tier);
 
             // Each entry must parse as a float or caching throws.
-            _valuesPerTierList = strValuesPerLevel.Select(s => float.Parse(s)).ToList<float>();
+            _valuesPerTierList = strValuesPerLevel.Select(s => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture)).ToList<float>();
         }
 
         public float GetValueForTier(int tier)

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Zenmetor.ContractKiller3.Model
 {
@@ -40,7 +41,7 @@ namespace Zenmetor.ContractKiller3.Model
 
                 // A repeated name throws from Dictionary.Add, and caching twice also throws since
                 // the dictionaries are not cleared.
-                mShaderFloatParametersAndValues.Add(parts[0], float.Parse(parts[1]));
+                mShaderFloatParametersAndValues.Add(parts[0], float.Parse(parts[1], CultureInfo.InvariantCulture));
             }
 
             // Same format for the sm list.
@@ -50,7 +51,7 @@ namespace Zenmetor.ContractKiller3.Model
 
                 string[] parts = param.Split("|".ToCharArray());
 
-                smShaderFloatParametersAndValues.Add(parts[0], float.Parse(parts[1]));
+                smShaderFloatParametersAndValues.Add(parts[0], float.Parse(parts[1], CultureInfo.InvariantCulture));
             }
 
             // Same format for the si list.
@@ -60,7 +61,7 @@ namespace Zenmetor.ContractKiller3.Model
 
                 string[] parts = param.Split("|".ToCharArray());
 
-                siShaderFloatParametersAndValues.Add(parts[0], float.Parse(parts[1]));
+                siShaderFloatParametersAndValues.Add(parts[0], float.Parse(parts[1], CultureInfo.InvariantCulture));
             }
         }
     }
