@@ -118,9 +118,10 @@ namespace Zenmetor.ContractKiller3
             string param = missionRef.objective_parameter;
 
             NeedCalculatePrice = IsPrice( param );
-            // Without a '$' parameter the count target stays 0, so the first destroyed objective
-            // explosive already meets the goal.
-            ObjectsTotalCount = NeedCalculatePrice ? ParcePrice( param ) : 0;
+            // Without a '$' parameter the count target is the parameter read as a plain number.
+            int count;
+            int.TryParse( param, out count );
+            ObjectsTotalCount = NeedCalculatePrice ? ParcePrice( param ) : count;
 
             _availableExplosions = new System.Collections.Generic.List<string>();
 
