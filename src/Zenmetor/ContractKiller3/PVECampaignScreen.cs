@@ -471,11 +471,11 @@ namespace Zenmetor.ContractKiller3
 			if (_selectedChapter == null) return;
 
 			List<MissionRef> missionsInCurrenChapter = null;
-			// If the chapter has no entry, missionsInCurrenChapter stays null and the Cast call
-			// below throws.
+			// If the chapter has no entry, an empty list is used so no plates are created.
 			if (!_missionsByChapter.TryGetValue(_selectedChapter.id, out missionsInCurrenChapter)) 
 			{
 				// asset "ChapterRef/" + item.id + ".asset" does not exist...
+				missionsInCurrenChapter = new List<MissionRef>();
 			}
 
 			CreatePlates(missionsInCurrenChapter.Cast<TreeNodeRef>());
