@@ -242,6 +242,7 @@ namespace Zenmetor.ContractKiller3
       () =>
       {
         DialogWait.HideModal();
+        Env.netflow.EnableAutoResolver();
         Env.gameAnalytics.PROG__MATCH_MAKING_FAIL(Analytics.Calculator.FindOpponentFailReason.NOT_ENOUGH_MONEY);
         _allButtonsBlocked = false;
         return;
