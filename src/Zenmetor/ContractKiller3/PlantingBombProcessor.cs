@@ -168,6 +168,7 @@ namespace Zenmetor.ContractKiller3
 
         public void OnBombPlanted()
         {
+            base.StopCoroutine("DecreasePlantingBombProgress");
             this._state = Zenmetor.ContractKiller3.PlantingBombProcessor.PlantingStates.Finish;
             this.bombGlow.animation.enabled = false;
             // Speed is set so the remaining clip plays out in finishTime seconds, e.g. 0.6 left of
