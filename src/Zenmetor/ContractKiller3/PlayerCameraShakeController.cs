@@ -88,6 +88,12 @@ namespace Zenmetor.ContractKiller3
             shakeCenter.localRotation = Quaternion.identity;
             handsShakeCenter.localRotation = _normalHandsRotation;
             cameraController.Camera.fieldOfView = _normalFOV;
+            _lastRollDelta = 0f;
+            _lastXDelta = 0f;
+            _lastYDelta = 0f;
+            _lastZDelta = 0f;
+            _lastFOVDelta = 0f;
+            _lastHandsXRotationDelta = 0f;
         }
 
         void Update()
