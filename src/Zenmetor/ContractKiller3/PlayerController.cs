@@ -86,7 +86,7 @@ public class PlayerController : MonoBehaviour, ICameraDataProvider, MessageCheck
 			// Every full cycle of rooms, the whole level, the player and the drone are moved so
 			// the next room sits at the origin. This keeps world coordinates from growing without
 			// bound in endless mode.
-			if (_visitedRoomsCount > 1 && _visitedRoomsCount % Level.Instance.Rooms.Count == 0) {
+			if (nextRoom != null && _visitedRoomsCount > 1 && _visitedRoomsCount % Level.Instance.Rooms.Count == 0) {
 				// The shift is the negated local position of the next room. For example, (0, 0,
 				// 300) gives (0, 0, -300).
 				Vector3 shiftVector = Vector3.down * nextRoom.transform.localPosition.y;
