@@ -42,7 +42,8 @@ namespace Zenmetor.ContractKiller3
 
         protected override void OnDestroy()
         {
-            _operation.Cancel();
+            if(_operation != null)
+                _operation.Cancel();
             GameMessenger.Get<MessageInput>().Unsubscribe(this);
             
             base.OnDestroy();
