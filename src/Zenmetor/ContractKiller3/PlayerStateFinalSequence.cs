@@ -52,8 +52,9 @@ namespace Zenmetor.ContractKiller3
             bool isOneShotFMV = false;
             // A null list, a first entry that is a bullet camera or bomb sequence, a missing
             // objective, or a non-victory result all skip the delay and start at once. An empty
-            // non-null list would throw when index 0 is read.
+            // list also starts at once.
             if (finalSequences == null 
+                || finalSequences.Count == 0
                 || finalSequences[0] is BulletCamera
                 || (finalSequences[0] is BombObjectiveSequence)
                 || GameplayController.ObjectiveController.Objective == null
