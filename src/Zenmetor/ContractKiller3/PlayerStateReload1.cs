@@ -21,9 +21,8 @@ namespace Zenmetor.ContractKiller3
 			float num = 1.7f;
 			float num2 = ((!((object)prevState is PlayerStateTransitionTo1)) ? 0f : num);
 			float reloadTime = GetPlayerController().WeaponController.CurrentWeapon.reloadTime - num2;
-			// The weapon is marked finished before the wait starts, so only the timer gates
+			// The weapon is marked finished when the wait ends, and the timer gates
 			// leaving this state.
-			GetPlayerController().WeaponController.CurrentWeapon.FinishReloading();
 			// The wait is tied to the protagonist object.
 			_operation = new Zenmetor.ContractKiller3.AOps.WaitForSecondsOperation(reloadTime, ((UnityEngine.Component)GetPlayerController().Protagonist).gameObject);
 			_operation.finished += OnReloadFinished;
@@ -41,7 +40,10 @@ namespace Zenmetor.ContractKiller3
 
 		protected override void OnDestroy()
 		{
-			_operation.Cancel();
+			if (_operation != null)
+			{
+				_operation.Cancel();
+			}
 			GameMessenger.Get<MessageInput>().Unsubscribe(this);
 			base.OnDestroy();
 		}
@@ -53,6 +55,7 @@ namespace Zenmetor.ContractKiller3
 
 		private void OnReloadFinished()
 		{
+			GetPlayerController().WeaponController.CurrentWeapon.FinishReloading();
 			_reloadFinished = true;
 		}
 
