@@ -15,6 +15,7 @@ namespace Zenmetor.ContractKiller3
 	{
 		Zenmetor.CharacterActor.AnimationBehaviour _animationBeh;
 		float _lastAnimatorSpeed;
+		bool _animatorSpeedPushed;
 		private PlayerNode _targetNode;
 		private Action _endAction = null;
 
@@ -56,11 +57,13 @@ namespace Zenmetor.ContractKiller3
 			// Firing is stopped before running starts.
 			GetPlayerController().WeaponController.Fire(false);
 			_animationBeh = GetPlayerController().Protagonist.animationBehaviour;
+			_animatorSpeedPushed = false;
 			// When the end_fast_motion parameter fires before the state may switch, the animator
 			// speed is pushed to 0 to freeze the pose. OnExit pops it.
 			GetPlayerController().Protagonist.animationBehaviour.AddParameterWatch(END_FAST_MOTION_PARAMETER_ID, () => {
 				if (!IsStateReadyToSwitch()) {
 					_animationBeh.PushAnimatorSpeed(0);
+					_animatorSpeedPushed = true;
 				}
 			} );
 			GetPlayerController().HideInCover(true);
@@ -85,9 +88,12 @@ namespace Zenmetor.ContractKiller3
 				_endAction();
 			}
 			_endAction = null;
-			// Pops unconditionally, so OnEnter must have run and set _animationBeh before any
-			// exit.
-			_animationBeh.PopAnimatorSpeed();
+			// Pops only when the end-fast-motion watch pushed a speed during this transition.
+			if (_animatorSpeedPushed)
+			{
+				_animationBeh.PopAnimatorSpeed();
+				_animatorSpeedPushed = false;
+			}
 
 			GameMessenger.Get<MessageViewTransitionAnimationEvent>().Unsubscribe(this);
 			GameMessenger.Get<MessageStartWeaponDisappearance>().Unsubscribe(this);
