@@ -102,8 +102,7 @@ public class PlayerUnit : CharacterUnit {
 	}
 
 	/// <summary>
-	/// The behaviours are set to null here, so an OnDestroy after Deactivate would call Cleanup on
-	/// null.
+	/// The behaviours are set to null here, so OnDestroy skips the ones already cleaned up.
 	/// </summary>
 	public override void Deactivate(){
 		_throwingBehaviour.Cleanup();
@@ -118,13 +117,13 @@ public class PlayerUnit : CharacterUnit {
 	}
 	
 	protected override void OnDestroy(){
-		_throwingBehaviour.Cleanup();
+		if (_throwingBehaviour != null) _throwingBehaviour.Cleanup();
 		_throwingBehaviour = null;
-		_nodeArrivalBehaviour.Cleanup();
+		if (_nodeArrivalBehaviour != null) _nodeArrivalBehaviour.Cleanup();
 		_nodeArrivalBehaviour = null;
-		_leaveNodeBehaviour.Cleanup();
+		if (_leaveNodeBehaviour != null) _leaveNodeBehaviour.Cleanup();
 		_leaveNodeBehaviour = null;
-		_reactionBehaviour.Cleanup();
+		if (_reactionBehaviour != null) _reactionBehaviour.Cleanup();
 		_reactionBehaviour = null;
 		base.OnDestroy();
 	}
