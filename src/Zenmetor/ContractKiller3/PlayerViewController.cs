@@ -148,7 +148,7 @@ namespace Zenmetor.ContractKiller3
                             targetTransition = _thirdPersonToScopedViewTransition;
                             break;
                     }
-                    transitionDirection = TransitionDirection.Forward;
+                    transitionDirection = newView == ViewType.ThirdPerson ? TransitionDirection.Backward : TransitionDirection.Forward;
                     break;
 
                 case ViewType.FirstPerson:
