@@ -48,6 +48,9 @@ namespace Zenmetor.ContractKiller3
 		public Action ShotOccured;
 		public Action<bool> SetShooting;
 
+		private Action _scopeShotHandler;
+		private Action<bool> _scopeShootingHandler;
+
 		private float _shellCaseDelay = 0.5f;
 
 		protected float _lastUpdateTime = 0;
@@ -182,6 +185,11 @@ namespace Zenmetor.ContractKiller3
 			}
 			HudScope.SetActive(false);
 
+			ShotOccured -= _scopeShotHandler;
+			SetShooting -= _scopeShootingHandler;
+			_scopeShotHandler = null;
+			_scopeShootingHandler = null;
+
 			ShootingScopeBehaviour scopeShooting = HudScope.GetComponent<ShootingScopeBehaviour>();
 			if (scopeShooting != null)
 			{
@@ -191,11 +199,13 @@ namespace Zenmetor.ContractKiller3
 				float startScopeDelay = Mathf.Max(descriptor.delay_before_start_shooting, descriptor.charges_per_second <= 0 ? 0 : descriptor.max_charges / descriptor.charges_per_second);
 				scopeShooting.Init(descriptor.fire_type, fireRate, startScopeDelay);
 				// These handlers read zoomMode when they are invoked, not when they are added.
-				ShotOccured += () => { scopeShooting.ShotOccured(zoomMode); };
-				SetShooting += (isShooting) =>
+				_scopeShotHandler = () => { scopeShooting.ShotOccured(zoomMode); };
+				_scopeShootingHandler = (isShooting) =>
 				{
 					scopeShooting.SetShooting(isShooting, zoomMode);
 				};
+				ShotOccured += _scopeShotHandler;
+				SetShooting += _scopeShootingHandler;
 			}
 			have_scope = descriptor.have_scope;
 			break_scope_on_shot = descriptor.break_scope_on_shot;
