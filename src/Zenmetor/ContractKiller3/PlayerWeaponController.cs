@@ -70,6 +70,7 @@ namespace Zenmetor.ContractKiller3
         public void Cleanup()
         {
             UnsubscribeFromMessages();
+            UnsubscribeReloadEvent();
 
             CurrentWeapon = null;
             _player = null;
