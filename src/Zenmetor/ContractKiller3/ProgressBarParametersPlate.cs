@@ -47,7 +47,7 @@ namespace Zenmetor.ContractKiller3 {
             }
             int parametersAmount = _infoProvider.GetParametersCount();
             _parameters = _parameters ?? new List<ProgressBarParameter>(parametersAmount);
-            _parameters.Capacity = parametersAmount;
+            _parameters.Capacity = Mathf.Max(parametersAmount, _parameters.Count);
 
             // The loop runs to the larger of the new count and the pool size, so it both creates
             // missing rows and hides extra ones. Rows are only appended when i reaches the pool
