@@ -118,7 +118,7 @@ namespace Zenmetor.ContractKiller3
             where T : EntityRef
         {
             Type t = typeof (T);
-            if (t != _selectedType)
+            if (t != _selectedType || this._selectedTypeDict != this.GetRefDict<T>())
             {
                 this._selectedType = t;
                 this._selectedTypeDict = this.GetRefDict<T>();
