@@ -504,8 +504,6 @@ namespace Zenmetor.ContractKiller3
 					StoreItemRef droppedWeaponPart = _droppedWeaponParts[0];
 					_droppedWeaponParts.Remove(droppedWeaponPart);
 
-					CraftPartRewardDialog.Create(droppedWeaponPart, _droppedWeaponParts.Count == 0, ShowWeaponPartsDropIfNeeded);
-
 					// Copies the loop index so each closure tests its own position; the last part
 					// is flagged via count - 1.
 					int currentIndex = i;
