@@ -66,6 +66,7 @@ namespace Zenmetor.ContractKiller3
 
         [ContextMenu("Refresh")]
         public void Refresh() {
+            status = _model.IsRobotSelected(_robotId) ? Status.Selected : Status.Default;
             colors.ApplyColor(0, (int)status, 0, true);
             power.nonLocalizedText = _model.GetRobotPower(_robotId).ToShortString();
             stars.SetCount(_model.GetRobotTier(_robotId));
