@@ -40,6 +40,13 @@ namespace Zenmetor.ContractKiller3
 
         }
 
+        void OnDestroy() {
+            if (_model != null) {
+                _model.slotSelected -= OnSlotSelected;
+                _model.slotUpdated -= OnSlotUpdated;
+            }
+        }
+
         public void Equip() {
             _model.Change(_slotId);
         }
