@@ -79,6 +79,12 @@ namespace Zenmetor.ContractKiller3
             // branch.
             SetStatus(Status.Default);
         }
+        void OnDestroy() {
+            if (_model != null) {
+                _model.slotUpdated -= OnSlotUpdated;
+                _model.slotSelected -= OnSlotSelected;
+            }
+        }
         /// <summary>
         /// Swaps event subscriptions from any old model to the new one, so repeated Init calls
         /// never double-handle events.
