@@ -227,7 +227,7 @@ namespace Zenmetor.ContractKiller3
             }
 
             // And, finally, reposition grid
-            slotsGrid.Reposition();
+            availableRobotsGrid.Reposition();
             // The scroll view's bounds are recalculated before resetting, so the position reflects
             // the newly activated plates.
             NGUITools.MarkParentAsChanged(scrollView.gameObject);
