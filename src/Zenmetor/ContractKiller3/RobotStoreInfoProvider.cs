@@ -135,14 +135,13 @@ namespace Zenmetor.ContractKiller3
             }
 
             float diff = GetParameterValue(_nxtGuardRef, index) - GetParameterValue(_curEvolveRef.guardRef, index);
-            // Changes too small to show are hidden; because of this check the "-" branch below is
-            // never reached.
-            if (diff < float.Epsilon)
+            // Changes too small to show are hidden; decreases are shown with a "-" sign.
+            if (Mathf.Abs(diff) < float.Epsilon)
             {
                 return string.Empty;
             }
             
-            return string.Format("{0}{1}", diff > 0 ? "+" : "-", UIUtil.ToShortString(diff));
+            return string.Format("{0}{1}", diff > 0 ? "+" : "-", UIUtil.ToShortString(Mathf.Abs(diff)));
         }
 
         public string GetRedirectText()
