@@ -21,6 +21,7 @@ public class ScrollElementsController : MonoBehaviour {
 		
 		while(_elements.Count > amount) {
 			
+			_elements.First().transform.parent = null;
 			Destroy( _elements.First().gameObject );
 			_elements.RemoveAt(0);
 		}
