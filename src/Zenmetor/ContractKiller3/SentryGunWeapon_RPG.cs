@@ -61,7 +61,7 @@ namespace Zenmetor.ContractKiller3
 			Vector3 dir = target - firingPosition;
 			// The speed is chosen so every rocket takes _flightTime to reach the point. A target
 			// 30 units away gives 30 / 1.0 = 30 units/s.
-			MakeShotWithVelocity(dir, dir.magnitude / _flightTime);
+			MakeShotWithVelocity(dir, dir.magnitude / _flightTime, damageMultiplier);
 		}
 
 		public override void MakeForwardShot(float damageMultiplier)
@@ -71,10 +71,10 @@ namespace Zenmetor.ContractKiller3
 
 		public override void MakeShot(Vector3 dir, float damageMultiplier)
 		{
-			MakeShotWithVelocity(dir, _projectileVelocity);
+			MakeShotWithVelocity(dir, _projectileVelocity, damageMultiplier);
 		}
 
-		private void MakeShotWithVelocity(Vector3 dir, float velocity)
+		private void MakeShotWithVelocity(Vector3 dir, float velocity, float damageMultiplier)
 		{
 			// The player is read again on each shot, and ProjectileCollided measures against this
 			// latest value.
@@ -84,7 +84,7 @@ namespace Zenmetor.ContractKiller3
 				muzzleEffect.Play(visualPosition, dir.normalized, 1);
 
 			ThrowableObject obj = ThrowableObject.Create(_projectilePrefab);
-			obj.ReachedDestinationEvent += ProjectileCollided;
+			obj.ReachedDestinationEvent += t => ProjectileCollided(t, damageMultiplier);
 			// The projectile is attached and then detached, so it starts at the firing dummy's
 			// pose in world space.
 			obj.AttachTo(_firingDummy, Vector3.zero, Quaternion.identity);
@@ -93,7 +93,7 @@ namespace Zenmetor.ContractKiller3
 			GameMessenger.Get<MessageMissileStartedFlight>().Send(obj, new Ray(_firingDummy.position, dir), false);
 		}
 
-		private void ProjectileCollided(ThrowableObject throwable)
+		private void ProjectileCollided(ThrowableObject throwable, float damageMultiplier)
 		{
 			_explosionEffect.Play(throwable.transform.position);
 
@@ -107,7 +107,7 @@ namespace Zenmetor.ContractKiller3
 
 				_targetDestructible.ReceiveDamage(this,
 					new ExplosiveDamageDescription(
-						_damage.damage, 
+						_damage.damage * damageMultiplier, 
 						_damage.human_multiplier, _damage.turrets_multiplier, _damage.explosives_multiplier, _damage.cover_damage,
 						false,
 						throwable.transform.position,
@@ -118,7 +118,7 @@ namespace Zenmetor.ContractKiller3
 			{
 				_targetDestructible.ReceiveDamage(this,
 					new ExplosiveDamageDescription(
-						_reducedDamage.damage, 
+						_reducedDamage.damage * damageMultiplier, 
 						_reducedDamage.human_multiplier, _reducedDamage.turrets_multiplier, _reducedDamage.explosives_multiplier, _reducedDamage.cover_damage,
 						false,
 						throwable.transform.position,
