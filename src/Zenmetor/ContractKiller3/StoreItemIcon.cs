@@ -52,9 +52,10 @@ namespace Zenmetor.ContractKiller3
 		{
 			_storeItem = null;
 			CreateIcon(path);
-			// A direct path has no pack to wait for, so the callback fires at once and polling
-			// stays off.
-			LangUtils.InvokeEvent(onIconAvailable, Icon.gameObject);
+			// A direct path has no pack to wait for, so the callback fires at once when the icon
+			// loads and polling stays off.
+			if (Icon != null)
+				LangUtils.InvokeEvent(onIconAvailable, Icon.gameObject);
 			enabled = false;	
 		}
 
