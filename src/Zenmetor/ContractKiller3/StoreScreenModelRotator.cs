@@ -109,14 +109,14 @@ namespace Zenmetor.ContractKiller3
 			}
 			// The turning part's children are moved out before the loaded object is destroyed at
 			// the end; anything left under it is destroyed with it.
-			foreach (Transform current in this.GetRotationPivot(gameObject))
+			foreach (Transform current in StoreScreenModelRotator.GetChildren(this.GetRotationPivot(gameObject)))
 			{
 				Utils.PlaceUnder(current.gameObject, this.RotationPivot);
 			}
 			Transform transform = gameObject.transform.FindChild("StaticPivot");
 			if (transform != null)
 			{
-				foreach (Transform current2 in transform)
+				foreach (Transform current2 in StoreScreenModelRotator.GetChildren(transform))
 				{
 					Utils.PlaceUnder(current2.gameObject, this.StaticPivot);
 				}
@@ -133,6 +133,16 @@ namespace Zenmetor.ContractKiller3
 		{
 			this.RotationPivot.DestroyChildren();
 			this.StaticPivot.DestroyChildren();
+		}
+
+		private static Transform[] GetChildren(Transform parent)
+		{
+			Transform[] children = new Transform[parent.childCount];
+			for (int i = 0; i < children.Length; i++)
+			{
+				children[i] = parent.GetChild(i);
+			}
+			return children;
 		}
 
 		private void OnPress(bool isPressed)
