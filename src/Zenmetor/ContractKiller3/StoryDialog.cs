@@ -47,15 +47,15 @@ namespace Zenmetor.ContractKiller3
 
         private void Init(StoryDialogRef dialogRef)
         {
-            Init(Strings.GetString(dialogRef.lid_title), 
-                Strings.GetString(dialogRef.lid_text));
+            Init(dialogRef.lid_title, 
+                dialogRef.lid_text);
         }
 
         private void Init(string title, string text)
         {
             base.Init();
 
-            // Title and text are passed through Strings.GetString again, so the Create(title,
+            // Title and text are passed through Strings.GetString, so the Create(title,
             // text) overload expects lids.
             Title.nonLocalizedText = Strings.GetString(title);
             Text.nonLocalizedText = Strings.GetString(text);
