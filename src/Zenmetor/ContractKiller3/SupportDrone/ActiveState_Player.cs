@@ -77,9 +77,9 @@ namespace Zenmetor.ContractKiller3.SupportDrone
                 }
             });
 
-            // With no clustered units, falls back to the minigun ordering; this throws if the list
-            // was emptied by filtering.
-            if (result == null)
+            // With no clustered units, falls back to the minigun ordering; an empty list yields no
+            // target.
+            if (result == null && units.Count > 0)
             {
                 units.Sort(new MinigunComparer());
                 result = units[0];
@@ -99,7 +99,12 @@ namespace Zenmetor.ContractKiller3.SupportDrone
 
             units.Sort(new MinigunComparer());
 
-            // Throws on an empty list, such as when filtering removed every unit.
+            // An empty list, such as when filtering removed every unit, yields no target.
+            if (units.Count == 0)
+            {
+                return null;
+            }
+
             Unit target = units[0];
 
             // The best candidate is in cover only when every unit is, so the minigun holds fire.
@@ -211,8 +216,8 @@ namespace Zenmetor.ContractKiller3.SupportDrone
                     
                     if (!_me.model.IsTrackingTarget()) { _me.model.LockTarget(_rocketLauncherTarget); }
                     
-                    // Throws if FindRocketLauncherTarget returned null.
-                    if (isDroneLooksInTargetDirection(wep, _rocketLauncherTarget.transform.position))
+                    // Skips shooting if FindRocketLauncherTarget returned null.
+                    if (_rocketLauncherTarget != null && isDroneLooksInTargetDirection(wep, _rocketLauncherTarget.transform.position))
                     {
                         GameMessenger.Get<MessageSupportDroneWeaponShooting>().Send(wep);
                         Vector3 unPos = _rocketLauncherTarget.aimPoint;
