@@ -175,6 +175,11 @@ namespace Zenmetor.ContractKiller3.SupportDrone
 			        // A weapon type that is missing from the model's slot list gives an index of
 			        // -1.
 			        int weaponSlotIndex = Model.WeaponTypes.FindIndex(wepType => wepType == weaponRef.weapon_type);
+			        if (weaponSlotIndex < 0)
+			        {
+			            Destroy(weaponModel);
+			            continue;
+			        }
 			        Utils.PlaceUnderAndApplyLayer(weaponModel, Model.WeaponSlots[weaponSlotIndex]);
 			        ISupportDroneWeapon droneWeapon = weaponModel.GetComponent<ISupportDroneWeapon>();
 			        droneWeapon.Init(weaponRef, weaponLevelRef);
@@ -213,12 +218,12 @@ namespace Zenmetor.ContractKiller3.SupportDrone
         }
 
         /// <summary>
-        /// Deactivate runs only if a state machine exists, so destroying a drone that was never
-        /// activated does not touch _soundModel teardown.
+        /// Deactivate runs only if a state machine exists or the drone is stopped, so destroying a
+        /// drone that was never activated does not touch _soundModel teardown.
         /// </summary>
         protected override void OnDestroy()
         {
-            if (_stateMachine != null)
+            if (_stateMachine != null || _isStopped)
             {
                 Deactivate();
             }
@@ -358,10 +363,6 @@ namespace Zenmetor.ContractKiller3.SupportDrone
         private void OnDestructed(Actor.DestructibleActor actor, IWeapon weapon, DamageDescription damage, Hitable hitable)
         {
             
-        	// Destruction is announced as a unit death, so other drones' OnUnitDied also runs for
-        	// this drone.
-        	GameMessenger.Get<MessageUnitDied>().Send(this, weapon, hitable);
-
             if(!_isStopped)
             {
                 if (_stateMachine is SupportDroneStateMachine_Enemy)
@@ -371,6 +372,10 @@ namespace Zenmetor.ContractKiller3.SupportDrone
                     roomBehaviour.CurrentRoom.UnitController.Units.Remove(this);
                 }
             }
+
+        	// Destruction is announced as a unit death, so other drones' OnUnitDied also runs for
+        	// this drone.
+        	GameMessenger.Get<MessageUnitDied>().Send(this, weapon, hitable);
 
         }
         
