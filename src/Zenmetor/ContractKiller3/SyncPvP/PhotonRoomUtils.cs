@@ -45,7 +45,7 @@ namespace Zenmetor.ContractKiller3.SyncPvP
             var hash = new Hashtable();
             hash.Add(propertyName, propertyValue);
 
-            SetCustomProperties(hash);
+            SetCustomProperties(hash, expected);
         }
 
         public static void SetCustomProperties(Hashtable properties, Hashtable expected = null)
