@@ -1040,7 +1040,13 @@ namespace Zenmetor.ContractKiller3.SyncPvP
 						_fsmContext.operation.ToOp().Finish();
 					}
 				})
-				.On<EventPhotonPlayerDisconnected>(() => _fsmContext.operation.Interrupt(new AnotherPlayerDisconnectedPhotonSyncPvPException()));
+				.On<EventPhotonPlayerDisconnected>(() =>
+				{
+					if (_fsmContext.operation != null)
+					{
+						_fsmContext.operation.Interrupt(new AnotherPlayerDisconnectedPhotonSyncPvPException());
+					}
+				});
 
 			loadingFsm
 				.On<EventPhotonPlayerDisconnected>(() => opponentConnected = false)
@@ -1181,7 +1187,7 @@ namespace Zenmetor.ContractKiller3.SyncPvP
 
 		private System.Collections.IEnumerator WaitForAllSpawned(int playerId, int opponentId)
 		{
-			while (!CheckPropertyOnAll(REMOTE_SYNCED) && CheckLocationSync(playerId) && CheckLocationSync(opponentId))
+			while (!(CheckPropertyOnAll(REMOTE_SYNCED) && CheckLocationSync(playerId) && CheckLocationSync(opponentId)))
 			{
 				yield return null;
 			}
