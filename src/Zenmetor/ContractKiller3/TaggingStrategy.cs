@@ -105,12 +105,12 @@ namespace Zenmetor.ContractKiller3
 		}
 
 		/// <summary>
-		/// Untags only actors this strategy still qualifies, so a dying actor that has stopped
-		/// qualifying gets no Untag call from here.
+		/// Untags only actors this strategy currently holds in _targets, whether or not they
+		/// still qualify.
 		/// </summary>
 		protected void UntagAndRemove(DestructibleActor actor)
 		{
-			if (!ShouldBeTargetted(actor))
+			if (!_targets.Contains(actor))
             {
                 return;
             }
