@@ -29,7 +29,7 @@ namespace Zenmetor.ContractKiller3
 		{
 			// Parented directly without resetting the local transform, so the prefab's own offsets
 			// are kept.
-			transform.parent = scrollView.transform;
+			transform.SetParent(scrollView.transform, false);
 			LabelLocalization[] labels = GetComponentsInChildren<LabelLocalization>(true);
 			foreach (LabelLocalization label in labels)
 			{
