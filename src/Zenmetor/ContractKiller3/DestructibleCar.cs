@@ -280,7 +280,6 @@ namespace Zenmetor.ContractKiller3
                     }
                 }
             }
-
         }
 
         /// <summary>
