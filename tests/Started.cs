@@ -45,6 +45,10 @@ namespace Tests
             Env.netflow?.Restart();
             foreach (EnvComponent env in Resources.FindObjectsOfTypeAll<EnvComponent>())
                 UnityEngine.Object.DestroyImmediate(env.gameObject);
+            // The modal dialogs it left up (a fight's result) go with it: they live through level loads,
+            // and another test's wait for its own dialog would find them.
+            foreach (Singleton singleton in Resources.FindObjectsOfTypeAll<Singleton>())
+                UnityEngine.Object.DestroyImmediate(singleton.gameObject);
             // A loading screen that the stopped program left up would load its level in another test's frames;
             // it goes at once, as no frame of this program ends to destroy it.
             foreach (LoadingScreen loading in Resources.FindObjectsOfTypeAll<LoadingScreen>())
