@@ -28,7 +28,6 @@ namespace Tests.Menus
             if (ScreensManager.Instance != null)
                 ScreensManager.Instance.OnLoadLevel();
             UIElement.manager.ClearCache(true); // the screens it keeps for a next visit hold this start's reference rows
-            UnityEngine.Object.DestroyImmediate(Singleton.Instance.gameObject);
             Started.Stop();
         }
 

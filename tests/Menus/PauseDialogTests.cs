@@ -16,7 +16,6 @@ namespace Tests.Menus
         public void Dispose()
         {
             UnityEngine.Object.DestroyImmediate(hud);
-            UnityEngine.Object.DestroyImmediate(Singleton.Instance.gameObject); // it holds this mission's dialogs
             Started.Stop();
         }
 
