@@ -36,8 +36,8 @@ namespace Zenmetor.ContractKiller3
             {
                 // The locked sprite keeps its own size difference from the main sprite, so both
                 // stretch by the same amount.
-                width2 = LockedSprite.width;
-                LockedSprite.width = width - width2 + LockedSprite.width;
+                int lockedDiff = LockedSprite.width - width2;
+                LockedSprite.width = width + lockedDiff;
             }
         }
 
