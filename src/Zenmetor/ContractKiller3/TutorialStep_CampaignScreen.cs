@@ -32,9 +32,9 @@ namespace Zenmetor.ContractKiller3
 			if(!_screenFullyInitialized && ScreensManager.Instance != null)
 			{
 				PVECampaignScreen screen = ScreensManager.Instance.GetCurrentScreen() as PVECampaignScreen;
-				// Assumes the current screen is a PVECampaignScreen; any other screen makes this
-				// cast return null.
-				if( !screen.IsReorganizing )
+				// Any screen other than a PVECampaignScreen makes this cast return null, in which
+				// case we keep waiting.
+				if( screen != null && !screen.IsReorganizing )
 				{
 					OnScreenFullyInitialized();
 					_screenFullyInitialized = true;
