@@ -88,8 +88,9 @@ namespace Zenmetor.ContractKiller3
 			}
 			else if (_currentStep.NeedToSkipToTheNextChapter())
 			{
-				// Skipping a chapter calls Finish but not Cleanup, unlike normal completion.
+				// Skipping a chapter calls Finish and Cleanup, like normal completion.
 				_currentStep.Finish();
+				_currentStep.Cleanup();
 
 				_currentStep = _stepsList.NextChapter();
 				TryToStartStep();
