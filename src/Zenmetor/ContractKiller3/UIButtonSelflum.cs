@@ -47,6 +47,7 @@ namespace Zenmetor.ContractKiller3
 				// Runs after the AddComponent above, so GetComponent may return the component just
 				// added rather than an existing one.
 				_conflictedAnimation = target.gameObject.GetComponent<UIAnimationShaderSelflum>();
+				if (_conflictedAnimation == _animation) _conflictedAnimation = null;
 			}
 		}
 	}
