@@ -157,6 +157,7 @@ namespace Zenmetor.ContractKiller3
 				parent.DetachElement(this);
 			}
 			
+			_hidden = false;
 			if (isActivated)
 			{
 				// OnDeactivate is sent while the object is still active, then deactivation hides
