@@ -194,11 +194,15 @@ namespace Zenmetor.ContractKiller3
         #region MessageClearAfterCutscene.ISubscriber
 
         /// <summary>
-        /// Subscribed in Start even before strategies exist, so this would hit a null list if sent
-        /// before gameplay loads.
+        /// Subscribed in Start even before strategies exist, so it is ignored if sent before
+        /// gameplay loads.
         /// </summary>
         public void OnClearAfterCutscene()
         {
+            if (_strategies == null)
+            {
+                return;
+            }
             ForEachStrategy(s => s.OnClearAfterCutscene());
         }
 
