@@ -661,11 +661,11 @@ namespace Zenmetor.ContractKiller3
                 case DateTimeKind.Utc:
                     return (long) (time - unixEpoch).TotalSeconds;
                 case DateTimeKind.Local:
-                    return (long) (time - unixEpoch.ToLocalTime()).TotalSeconds;
+                    return (long) (time.ToUniversalTime() - unixEpoch).TotalSeconds;
             }
 
             // Unspecified kinds are treated as local time.
-            return (long) (time - unixEpoch.ToLocalTime()).TotalSeconds;
+            return (long) (time.ToUniversalTime() - unixEpoch).TotalSeconds;
         }
 
         public static Vector2 AdaptSizePreservingAspect(Vector2 size, float maxWidth, float maxHeight)
