@@ -30,7 +30,7 @@ namespace Zenmetor.ContractKiller3
         public void OnCurrencyAmountChanged(string currency, long amount)
         {
             // Only changes to the VIP event currency affect spending, goals or plates.
-            if (currency == Env.play.rules.GetCurrencyRules().GetVIPEventCurrency())
+            if (base.gameObject.activeInHierarchy && currency == Env.play.rules.GetCurrencyRules().GetVIPEventCurrency())
             {
                 this.Reopen();
             }
@@ -50,14 +50,17 @@ namespace Zenmetor.ContractKiller3
 
         public void OnOverrideChanged()
         {
-            this.Reopen();
+            if (base.gameObject.activeInHierarchy)
+            {
+                this.Reopen();
+            }
         }
 
         public void OnWatchdogItemAdded(string itemId)
         {
             // Only watchdog items that resolve to a VIP event trigger a refresh; other items are
             // ignored.
-            if (((IReference) Env.play.reference).Find<EntityRef>((InternedString) itemId) is VIPEventRef)
+            if (base.gameObject.activeInHierarchy && ((IReference) Env.play.reference).Find<EntityRef>((InternedString) itemId) is VIPEventRef)
             {
                 this.Reopen();
             }
@@ -65,7 +68,7 @@ namespace Zenmetor.ContractKiller3
 
         public void OnWatchdogItemExpired(string itemId)
         {
-            if (((IReference) Env.play.reference).Find<EntityRef>((InternedString) itemId) is VIPEventRef)
+            if (base.gameObject.activeInHierarchy && ((IReference) Env.play.reference).Find<EntityRef>((InternedString) itemId) is VIPEventRef)
             {
                 this.Reopen();
             }
@@ -102,8 +105,8 @@ namespace Zenmetor.ContractKiller3
         {
             this.Grid.Reposition();
             this.ScrollView.verticalScrollBar.value = 0f;
-            // Subscribing in Start rather than on activation means events keep refreshing the
-            // screen while it is inactive.
+            // Subscribing in Start rather than on activation means events keep arriving while the
+            // screen is inactive; the handlers ignore them until OnActivate refreshes it.
             GameMessenger.Get<MessageOverrideChanged>().Subscribe(this);
             GameMessenger.Get<MessageWatchdogItemExpired>().Subscribe(this);
             GameMessenger.Get<MessageWatchdogItemAdded>().Subscribe(this);
