@@ -64,14 +64,17 @@ namespace Zenmetor.ContractKiller3
             }
 
             // Points outside the pure angle may still lie inside the widened edges. The tests use
-            // dir in world axes, not relative to the facing.
+            // dir relative to the facing.
             if (cos < _visibleHalfAngleCos)
             {
-                if (_accessoryAngleTan * (dir.x - _visibleBaseWidth) > dir.z)
+                Vector3 facing = forward.normalized;
+                float localX = facing.z * dir.x - facing.x * dir.z;
+                float localZ = facing.x * dir.x + facing.z * dir.z;
+                if (_accessoryAngleTan * (localX - _visibleBaseWidth) > localZ)
                 {
                     return false;
                 }
-                if (-_accessoryAngleTan * (dir.x + _visibleBaseWidth) > dir.z)
+                if (-_accessoryAngleTan * (localX + _visibleBaseWidth) > localZ)
                 {
                     return false;
                 }
