@@ -6,6 +6,8 @@ namespace Zenmetor.ContractKiller3
     public class WeaponChargePiece : ProgressDot<UIWidget> 
     {
         private int _maxWidth = 0;
+        private int _markedWidth = 0;
+        private int _unmarkedWidth = 0;
 
         /// <summary>
         /// Scales both widgets in proportion so the wider one ends up at width. Example: widths 40
@@ -13,15 +15,19 @@ namespace Zenmetor.ContractKiller3
         /// </summary>
         public void SetWidth(int width)
         {
-            // The widest original width is cached once; later calls scale from the current widths
-            // against it.
+            // The original widths and the widest of them are cached once; every call scales the
+            // original widths against it.
             if(_maxWidth == 0)
+            {
                 _maxWidth = Mathf.Max(Marked.width, Unmarked.width);
+                _markedWidth = Marked.width;
+                _unmarkedWidth = Unmarked.width;
+            }
 
             // Integer math: multiplying before dividing keeps precision, and any remainder is
             // truncated.
-            Marked.width   = Marked.width   * width / _maxWidth;
-            Unmarked.width = Unmarked.width * width / _maxWidth;
+            Marked.width   = _markedWidth   * width / _maxWidth;
+            Unmarked.width = _unmarkedWidth * width / _maxWidth;
         }
     }
 }
