@@ -30,6 +30,7 @@ namespace Zenmetor.Facebook.Tests
 		// Use this for initialization
 		protected virtual void Start ()
 		{
+			UnsubscribeFromTelbeToEvents();
 			SubscribeToTelbeToEvents();
 		}
 
