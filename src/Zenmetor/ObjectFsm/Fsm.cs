@@ -341,7 +341,7 @@ namespace Zenmetor.ObjectFsm
                 throw new FsmNotInStateException();
 
             // With a queue, dispatch is deferred to it; the not-in-state check happens now, but
-            // the state may change before the queued action runs.
+            // the state may change before the queued action runs; a machine exited by then drops it.
             if (_actionQueue != null)
                 _actionQueue.Execute(() => DispatchImpl(evt));
             else
@@ -375,6 +375,8 @@ namespace Zenmetor.ObjectFsm
         private void DispatchImpl<TEvt>(TEvt evt)
         {
             Delegate handler;
+            if (_stateEntry == null)
+                return;
             // State handlers have priority; the any-state handler runs only when the current state
             // has no handler for this event type.
             if (!_stateEntry.Dispatch(evt) && _anyStateChart.TryGetValue(typeof(TEvt), out handler))
