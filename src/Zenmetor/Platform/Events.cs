@@ -22,6 +22,8 @@ namespace Zenmetor.Platform
                 pc.externalEvent = pauseStatus => onApplicationSuspend(pauseStatus);
 				// Keeps the catcher alive across scene loads.
 				UnityEngine.Object.DontDestroyOnLoad(go);
+			} else {
+				catcher.externalEvent = pauseStatus => onApplicationSuspend(pauseStatus);
 			}
 		}
 

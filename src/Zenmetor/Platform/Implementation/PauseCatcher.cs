@@ -9,8 +9,8 @@ namespace Zenmetor.Platform.Implementation
 
 		void OnApplicationPause(bool pauseStatus)
 		{
-            // Throws if externalEvent was never assigned; Events assigns it only on the catcher it
-            // creates.
+            // Throws if externalEvent was never assigned; Events assigns it on the catcher that it
+            // finds or creates.
             externalEvent.Invoke(pauseStatus);
 		}
 	}
