@@ -213,6 +213,15 @@ namespace Zenmetor.Platform
                 {
                     info.state = DownloadState.Completed;
                     info.error = e.Message;                
+                    try
+                    {
+                        info.fileStream.Close();
+                        File.Delete(info.filePath + "." + info.id + ".tmp");
+                        info.netStream.Close();
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
             }
 
