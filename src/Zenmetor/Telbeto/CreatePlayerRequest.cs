@@ -100,11 +100,11 @@ public class CreatePlayerRequest : AbstractTelbetoMessage {
     // Object Serialization
 
     public override string ToString() {
-        // The password is printed as-is, like every other field.
+        // The password is masked; every other field is printed as-is.
         string str = 
                 "CreatePlayerRequest: \n" + 
                 "  loginId: " + loginId + "\n" + 
-                "  password: " + password + "\n" + 
+                "  password: " + (password == null ? "null" : "********") + "\n" + 
                 "  gameId: " + gameId + "\n" + 
                 "  platform: " + platform + "\n" + 
                 "  store: " + store + "\n" + 
