@@ -34,13 +34,15 @@ namespace zenmetor.Telbeto
 
 
 	/// <summary>
-	/// playersAndAttributes is not null-checked here, so ToString throws a NullReferenceException
+	/// ToString lists no players and attributes
 	/// when the list was never set.
 	/// </summary>
 	public override string ToString() {
 		string strPlayersAndAttributes = string.Empty;
+		if (playersAndAttributes != null) {
 		foreach(PlayerAndAttributes playerAndAttr in playersAndAttributes) {
 		    strPlayersAndAttributes += playerAndAttr + "\n";
+		}
 		}
 		string result = "GetGroupMemberAttributesForPlayersResponse: " + 
 		    "\n  groupName: " + groupName + 
