@@ -61,8 +61,8 @@ namespace zenmetor.Telbeto
 
 	public override string ToString() {
 		string strPlayersAndAttributes = string.Empty;
-		// Not null-checked, so ToString throws a NullReferenceException when playersAndAttributes
-		// was never set.
+		// Skipped when playersAndAttributes was never set.
+		if (playersAndAttributes != null)
 		foreach(PlayerAndAttributes playerAndAttr in playersAndAttributes) {
 		   strPlayersAndAttributes += playerAndAttr + "\n";
 		}
