@@ -851,7 +851,7 @@ namespace zenmetor.Telbeto
                     }
 
 					// If we're authenticated - the delegates are triggered once the authorized state is reached in Update()
-					if(wasAuthenticated == true)
+					if(wasAuthenticated == true && state != ClientState.Authorized)
 						return;	
 				}
 				else if (message is ServiceAttached)
