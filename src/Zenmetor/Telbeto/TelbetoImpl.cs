@@ -590,8 +590,8 @@ namespace zenmetor.Telbeto
 
         void OnConnectedForUpdateEmailPassword(bool success)
         {
-            // This clears the GetCurrentUTCTime handler.
-            TelbetoClient.Instance.OnConnectedForGetCurrentUTCTime = null;
+            // This clears the UpdateEmailPassword handler.
+            TelbetoClient.Instance.OnConnectedForUpdateEmailPassword = null;
 
             if (success)
             {
