@@ -166,8 +166,10 @@ namespace Zenmetor.UIAnimation
         {
             if (isPlaying)
                 return;
-            // Stopping every animation first resets them, though node states are not reset here.
+            // Stopping every animation first resets them; node states are reset as well.
             Stop();
+            foreach (Node node in nodes.Values)
+                node.Reset();
             isPlaying = true;
         }
 
