@@ -35,6 +35,8 @@ namespace Zenmetor.UIAnimation
         protected override void OnPlay()
         {
 			_settingCurrent = manager.CurrentConfiguration.GetSettings(GetEffectType());
+		    if (_settingCurrent == null)
+		        return;
 		    _backup = new GameObject("_PostEffectBackup");
 		    _settingBackup = _backup.AddComponent(_settingCurrent.GetType()) as PostEffectSettings;
 		    _settingCurrent.Clone(_settingBackup);
@@ -43,6 +45,8 @@ namespace Zenmetor.UIAnimation
 		
         protected override void OnStop()
         {
+            if (_settingCurrent == null)
+                return;
             _settingBackup.Clone(_settingCurrent);
 		    Destroy(_backup);
         }
