@@ -21,7 +21,7 @@ namespace Zenmetor.UIAnimation
             _materials.Clear();
             var renderers = GetComponentsInChildren<Renderer>(true);
             for (int i = 0, count = renderers.Length; i < count; ++i)
-                _materials.Add(renderers[i].material);
+                _materials.UnionWith(renderers[i].materials);
         }
 
         protected override void OnUpdate(float factor)
