@@ -60,15 +60,21 @@ namespace Services
 				Save(true);
 			}
 
+			// A new day has begun when more than a day has passed since the last show or since
+			// the first ad of the day, or when the day of month differs. A show at 23:50 followed
+			// by one at 00:10 therefore starts a new day.
+			public bool IsNewDay(DateTime now)
+			{
+				TimeSpan diff = now - lastTimeShown;
+				return diff.TotalDays > 1.0 || ((now - firstAdThisDay).TotalDays > 1.0 || now.Day != firstAdThisDay.Day);
+			}
+
 			public void HandleAdShow()
 			{
 				DateTime now = Env.serverTime.UnreliableNow;
-				TimeSpan diff = now - lastTimeShown;
 
-				// The daily counter resets when more than a day has passed since the last show or
-				// since the first ad of the day, or when the day of month differs. A show at 23:50
-				// followed by one at 00:10 therefore starts a new day.
-				if (diff.TotalDays > 1.0 || ((now - firstAdThisDay).TotalDays > 1.0 || now.Day != firstAdThisDay.Day))
+				// The daily counter resets when a new day has begun.
+				if (IsNewDay(now))
 				{
 					firstAdThisDay = now;
 					adsShownThisDay = 0;
@@ -357,10 +363,8 @@ namespace Services
 			}
 
 			// With the default of 3, a fourth ad on the same day is refused until a new day
-			// begins, using the same day test as HandleAdShow.
-			DateTime nowForDay = Env.serverTime.UnreliableNow;
-			bool isNewDay = (nowForDay - _state.lastTimeShown).TotalDays > 1.0 || (nowForDay - _state.firstAdThisDay).TotalDays > 1.0 || nowForDay.Day != _state.firstAdThisDay.Day;
-			if (!isNewDay && _config.adsPerDayCount <= _state.adsShownThisDay)
+			// begins, by the same day test as HandleAdShow.
+			if (!_state.IsNewDay(Env.serverTime.UnreliableNow) && _config.adsPerDayCount <= _state.adsShownThisDay)
 			{
 				return false;
 			}
