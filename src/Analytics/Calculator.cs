@@ -1254,14 +1254,14 @@ namespace Analytics
 		{
 			// The "none" seed with value 0 means enemies whose total is 0 or less are never
 			// reported.
-			var list = new KeyValuePair<string, float>("none", 0f);
+			var mostDamaged = new KeyValuePair<string, float>("none", 0f);
 			foreach (var item in _damageDonePerEnemyInMission)
 			{
-				if(list.Value < item.Value)
-					list = item;
+				if(mostDamaged.Value < item.Value)
+					mostDamaged = item;
 			}
 
-			var result = list.Key + "_" + ((int)list.Value).ToString();
+			var result = mostDamaged.Key + "_" + ((int)mostDamaged.Value).ToString();
 			return result;
 		}
 
