@@ -17,7 +17,7 @@ public class WidgetsCenterer : MonoBehaviour
 		if (Horizontal || Vertical)
 		{
 			UIWidget[] componentsInChildren = GetComponentsInChildren<UIWidget>(true);
-			Vector4 vector = Vector4.zero;
+			Vector4 bounds = Vector4.zero;
 			UIWidget[] array = componentsInChildren;
 			foreach (UIWidget widget in array)
 			{
@@ -26,38 +26,38 @@ public class WidgetsCenterer : MonoBehaviour
 					Vector4 widgetBorder = GetWidgetBorder(widget);
 					// An all-zero vector counts as "nothing collected yet", so a first widget
 					// whose sides are all exactly zero is treated the same way.
-					if (vector == Vector4.zero)
+					if (bounds == Vector4.zero)
 					{
-						vector = widgetBorder;
+						bounds = widgetBorder;
 					}
 					else
 					{
 						// x is the left edge and z the right edge; y is the top and w the bottom,
 						// so the union takes min, max, max and min.
-						vector.x = Mathf.Min(vector.x, widgetBorder.x);
-						vector.y = Mathf.Max(vector.y, widgetBorder.y);
-						vector.z = Mathf.Max(vector.z, widgetBorder.z);
-						vector.w = Mathf.Min(vector.w, widgetBorder.w);
+						bounds.x = Mathf.Min(bounds.x, widgetBorder.x);
+						bounds.y = Mathf.Max(bounds.y, widgetBorder.y);
+						bounds.z = Mathf.Max(bounds.z, widgetBorder.z);
+						bounds.w = Mathf.Min(bounds.w, widgetBorder.w);
 					}
 				}
 			}
-			Vector3 zero = Vector3.zero;
+			Vector3 offset = Vector3.zero;
 			if (Horizontal)
 			{
 				// Example: left -100 and right 300 give a midpoint of 100, so children move by
 				// -100 on x.
-				zero.x = 0f - (vector.x + vector.z) / 2f;
+				offset.x = 0f - (bounds.x + bounds.z) / 2f;
 			}
 			if (Vertical)
 			{
-				zero.y = 0f - (vector.y + vector.w) / 2f;
+				offset.y = 0f - (bounds.y + bounds.w) / 2f;
 			}
 			// Only direct children move, although bounds were gathered from all descendants.
-			foreach (Transform item in base.transform)
+			foreach (Transform child in base.transform)
 			{
-				Vector3 localPosition = item.localPosition;
-				localPosition += zero;
-				item.localPosition = localPosition;
+				Vector3 localPosition = child.localPosition;
+				localPosition += offset;
+				child.localPosition = localPosition;
 			}
 		}
 	}
