@@ -34,12 +34,12 @@ namespace SS
 		{
 			// A single name is picked per call, and only animations that hold a clip of that name
 			// play it.
-			string random = this.AnimationNames.GetRandom<string>();
+			string animationName = this.AnimationNames.GetRandom<string>();
 			foreach (Animation current in this._animations)
 			{
-				if (current.GetClip(random) != null)
+				if (current.GetClip(animationName) != null)
 				{
-					current.Play(random);
+					current.Play(animationName);
 				}
 			}
 		}
