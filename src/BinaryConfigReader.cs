@@ -311,12 +311,12 @@ public static class BinaryConfigReader
         /// </summary>
         private static object ReadEnumList(BinaryReader reader, Type enumType)
         {
-            var str = ReadList(reader) as List<string>;
-            if (str == null || str.Count == 0)
+            var items = ReadList(reader) as List<string>;
+            if (items == null || items.Count == 0)
                 return null;
 
             var list = AttributeValueReader.CreateList(enumType);
-            foreach (var v in str)
+            foreach (var v in items)
             {
                 list.Add(EnumParseCache.Parse(enumType, v));
             }
@@ -325,12 +325,12 @@ public static class BinaryConfigReader
         
         private static object ReadTypedList(BinaryReader reader, Type listSubType, Func<string, object> parser)
         {
-            var str = ReadList(reader) as List<string>;
-            if (str == null || str.Count == 0)
+            var items = ReadList(reader) as List<string>;
+            if (items == null || items.Count == 0)
                 return null;
 
             var list = AttributeValueReader.CreateList(listSubType);
-            foreach (var v in str)
+            foreach (var v in items)
             {
                 list.Add(parser(v));
             }
