@@ -18,8 +18,7 @@ public class WidgetsCenterer : MonoBehaviour
 		{
 			UIWidget[] componentsInChildren = GetComponentsInChildren<UIWidget>(true);
 			Vector4 bounds = Vector4.zero;
-			UIWidget[] array = componentsInChildren;
-			foreach (UIWidget widget in array)
+			foreach (UIWidget widget in componentsInChildren)
 			{
 				if (WithInactive || widget.gameObject.activeInHierarchy)
 				{

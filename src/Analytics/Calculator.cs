@@ -275,8 +275,6 @@ namespace Analytics
 				// If no free invasion then remember # of wins
 				else if (mainDefaultInvasionRef != null)
 				{
-					int temp = Env.play.rules.gameState.pvpDuringInvasionCount;
-					int temp1 = Env.play.invasion.GetPVPWinsCountForFreeInvasion(mainDefaultInvasionRef);
 					PlayerPrefs.SetInt(VICTORIES_BEFORE_FREE_INVASION,
 						Env.play.invasion.GetPVPWinsCountForFreeInvasion(mainDefaultInvasionRef));
 				}
@@ -643,8 +641,7 @@ namespace Analytics
 			// The id is a two-digit chapter, a four-digit mission number and the mission type, for
 			// example "03_0012_story". If the number cannot be parsed, the failure is logged and 0
 			// is used.
-			string missionID = mission.chapter_ref.order.ToString("00") + "_" + missionNumber.ToString("0000") + "_" + mission.mission_type.ToString();
-			return missionID;
+			return mission.chapter_ref.order.ToString("00") + "_" + missionNumber.ToString("0000") + "_" + mission.mission_type.ToString();
 		}
 		
 		public static bool IsLastPlayedMissionChallenge()
@@ -1261,8 +1258,7 @@ namespace Analytics
 					mostDamaged = item;
 			}
 
-			var result = mostDamaged.Key + "_" + ((int)mostDamaged.Value).ToString();
-			return result;
+			return mostDamaged.Key + "_" + ((int)mostDamaged.Value).ToString();
 		}
 
 		/// <summary>
