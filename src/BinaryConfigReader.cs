@@ -303,7 +303,7 @@ public static class BinaryConfigReader
         private static object ReadList(BinaryReader reader)
         {
             var str = reader.ReadString();
-            return !string.IsNullOrEmpty(str) ? new List<string>((string[])str.Split(_binaryListSplitter)) : emptyList;
+            return !string.IsNullOrEmpty(str) ? new List<string>(str.Split(_binaryListSplitter)) : emptyList;
         }
 
         /// <summary>

@@ -705,7 +705,7 @@ namespace Analytics
 			
 			// The stored text comes from ObjectiveResult.ToString() in OnObjectiveResult.
 			// Enum.Parse throws on a name it does not know.
-			ObjectiveResult objectiveResult = (ObjectiveResult)(int)System.Enum.Parse(typeof(ObjectiveResult), result);
+			ObjectiveResult objectiveResult = (ObjectiveResult)System.Enum.Parse(typeof(ObjectiveResult), result);
 			
 			if (Zenmetor.ContractKiller3.ObjectiveController.IsVictory(objectiveResult))
 				return string.Empty;
@@ -725,7 +725,7 @@ namespace Analytics
 			if (string.IsNullOrEmpty(result))
 				return string.Empty;
 			
-			ObjectiveResult objectiveResult = (ObjectiveResult)(int)System.Enum.Parse(typeof(ObjectiveResult), result);
+			ObjectiveResult objectiveResult = (ObjectiveResult)System.Enum.Parse(typeof(ObjectiveResult), result);
 			
 			if (Zenmetor.ContractKiller3.ObjectiveController.IsVictory(objectiveResult))
 				return "COMPLETED";
@@ -745,7 +745,7 @@ namespace Analytics
 			if (string.IsNullOrEmpty(result))
 				return false;
 			
-			ObjectiveResult objectiveResult = (ObjectiveResult)(int)System.Enum.Parse(typeof(ObjectiveResult), result);
+			ObjectiveResult objectiveResult = (ObjectiveResult)System.Enum.Parse(typeof(ObjectiveResult), result);
 			
 			if (Zenmetor.ContractKiller3.ObjectiveController.IsVictory(objectiveResult))
 				return true;
