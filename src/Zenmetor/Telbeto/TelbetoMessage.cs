@@ -111,8 +111,7 @@ namespace zenmetor.Telbeto
 		/// </summary>
 		private void CheckTimer()
 		{
-			object obj = this._mutex;
-			lock (obj)
+			lock (this._mutex)
 			{
 				// A reply or cancel that came first wins; a late timer does nothing.
 				if (!this.complete)
@@ -148,8 +147,7 @@ namespace zenmetor.Telbeto
 
 		public void Send()
 		{
-			object obj = this._mutex;
-			lock (obj)
+			lock (this._mutex)
 			{
 				TelbetoClient.Instance.LogMessage("Sending " + this.request.ToString(), LogLevel.LOG_LEVEL_INFO, 0);
 				if (this.ValidateRequest())
@@ -216,8 +214,7 @@ namespace zenmetor.Telbeto
 		public void Cancel()
 		{
 			TelbetoClient.Instance.LogMessage("Request cancelled.", LogLevel.LOG_LEVEL_INFO, 0);
-			object obj = this._mutex;
-			lock (obj)
+			lock (this._mutex)
 			{
 				if (!this.complete)
 				{
@@ -246,8 +243,7 @@ namespace zenmetor.Telbeto
 		/// </summary>
 		protected void OnTelbetoResponse(object o)
 		{
-			object obj = this._mutex;
-			lock (obj)
+			lock (this._mutex)
 			{
 				if (!this.complete)
 				{
