@@ -247,13 +247,13 @@ namespace zenmetor.Telbeto
 			{
 				if (!this.complete)
 				{
-					this.response = (Response)((object)o);
+					this.response = (Response)o;
 					// A reply with another passthrough is logged and dropped; the request keeps
 					// waiting, with response left null.
 					if (this.transaction != this.response.passthrough)
 					{
 						TelbetoClient.Instance.LogMessage("Received Response - passthrough doesn't match: " + this.response.ToString(), LogLevel.LOG_LEVEL_WARN, 0);
-						this.response = ((Response)((object)null));
+						this.response = null;
 					}
 					else
 					{
