@@ -22,7 +22,7 @@ namespace zenmetor.Telbeto
 			this.onResponse = deleg;
 			// Uses the 35 second document timeout, not the 7.5 second default that base Send would
 			// keep.
-			base.Send(35f);
+			base.Send(DEFAULT_DOCUMENT_TIMEOUT);
 		}
 
 		public void Send(GetDocumentByIdMessage.OnResponse deleg, float timeout)

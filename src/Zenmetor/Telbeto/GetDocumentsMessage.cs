@@ -23,7 +23,7 @@ namespace zenmetor.Telbeto
 		{
 			this.onResponse = deleg;
 			// Document requests default to the 35 second timeout instead of 7.5 seconds.
-			base.Send(35f);
+			base.Send(DEFAULT_DOCUMENT_TIMEOUT);
 		}
 
 		public void Send(GetDocumentsMessage.OnResponse deleg, float timeout)

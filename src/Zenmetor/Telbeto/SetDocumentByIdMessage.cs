@@ -23,7 +23,7 @@ namespace zenmetor.Telbeto
 		{
 			this.onResponse = deleg;
 			// Same 35 second document timeout as the other document calls.
-			base.Send(35f);
+			base.Send(DEFAULT_DOCUMENT_TIMEOUT);
 		}
 
 		public void Send(SetDocumentByIdMessage.OnResponse deleg, float timeout)

@@ -23,7 +23,7 @@ namespace zenmetor.Telbeto
 		{
 			this.onResponse = deleg;
 			// Uses the longer 35 second document timeout by default.
-			base.Send(35f);
+			base.Send(DEFAULT_DOCUMENT_TIMEOUT);
 		}
 
 		public void Send(SetDocumentMessage.OnResponse deleg, float timeout)

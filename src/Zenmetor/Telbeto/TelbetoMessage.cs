@@ -92,7 +92,7 @@ namespace zenmetor.Telbeto
 		public TelbetoMessage()
 		{
 			this.transaction = Guid.NewGuid().ToString();
-			this.timeout = 7.5f;
+			this.timeout = DEFAULT_TIMEOUT;
 			this._mutex = new object();
 			// Creates a response up front so error paths can fill it in even when no reply
 			// arrives.
