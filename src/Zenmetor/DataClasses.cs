@@ -116,7 +116,7 @@ namespace zenmetor
                     this.email = email;
                     this.password = Common.EncodeMD5(password);
                     this.gameId = gameId;
-                    protocolVersion = 1;
+                    protocolVersion = Config.protocolVersion;
                     clientSdkVersion = "2.34";
                     passthrough = null;
             }
@@ -127,7 +127,7 @@ namespace zenmetor
                     this.email = email;
                     this.password = Common.EncodeMD5(password);
                     this.gameId = gameId;
-                    this.protocolVersion = 1;
+                    this.protocolVersion = Config.protocolVersion;
                     this.clientSdkVersion = "2.34";
                     this.passthrough = passthrough;
             }
@@ -191,7 +191,7 @@ namespace zenmetor
                     this.clientId = clientId;
                     this.clientSecret = clientSecret;
                     this.gameId = gameId;
-                    protocolVersion = 1;
+                    protocolVersion = Config.protocolVersion;
                     clientSdkVersion = "2.34";
                     passthrough = null;
             }
@@ -203,7 +203,7 @@ namespace zenmetor
                     this.clientId = clientId;
                     this.clientSecret = clientSecret;
                     this.gameId = gameId;
-                    this.protocolVersion = 1;
+                    this.protocolVersion = Config.protocolVersion;
                     this.clientSdkVersion = "2.34";
                     this.passthrough = passthrough;
             }
@@ -664,7 +664,7 @@ namespace zenmetor
                     this.oldPassword = Common.EncodeMD5(oldPassword);
                     this.newPassword = Common.EncodeMD5(newPassword);
                     this.gameId = gameId;
-                    protocolVersion = 1;
+                    protocolVersion = Config.protocolVersion;
                     clientSdkVersion = "2.34";
                     passthrough = null;
             }
@@ -675,7 +675,7 @@ namespace zenmetor
                     this.oldPassword = Common.EncodeMD5(oldPassword);
                     this.newPassword = Common.EncodeMD5(newPassword);
                     this.gameId = gameId;
-                    this.protocolVersion = 1;
+                    this.protocolVersion = Config.protocolVersion;
                     this.clientSdkVersion = "2.34";
                     this.passthrough = passthrough;
             }

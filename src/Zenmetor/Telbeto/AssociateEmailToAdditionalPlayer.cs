@@ -14,7 +14,7 @@ namespace zenmetor.Telbeto
 			this.gameId = gameId;
 			this.platform = platform;
 			this.store = store;
-			this.protocolVersion = 1;
+			this.protocolVersion = Config.protocolVersion;
 			this.clientSdkVersion = "2.34";
 			this.passthrough = null;
         }
@@ -27,7 +27,7 @@ namespace zenmetor.Telbeto
 			this.gameId = gameId;
 			this.platform = platform;
 			this.store = store;
-			this.protocolVersion = 1;
+			this.protocolVersion = Config.protocolVersion;
 			this.clientSdkVersion = "2.34";
 			this.passthrough = passthrough;
         }

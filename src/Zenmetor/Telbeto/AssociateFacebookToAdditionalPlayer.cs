@@ -15,7 +15,7 @@ namespace zenmetor.Telbeto
 			this.gameId = gameId;
 			this.platform = platform;
 			this.store = store;
-			this.protocolVersion = 1;
+			this.protocolVersion = Config.protocolVersion;
 			this.clientSdkVersion = "2.34";
 			this.passthrough = null;
         }
@@ -26,7 +26,7 @@ namespace zenmetor.Telbeto
 			this.gameId = gameId;
 			this.platform = platform;
 			this.store = store;
-			this.protocolVersion = 1;
+			this.protocolVersion = Config.protocolVersion;
 			this.clientSdkVersion = "2.34";
 			this.passthrough = passthrough;
         }

@@ -18,7 +18,7 @@ public class AuthenticateFacebookPlayerRequest : AbstractTelbetoMessage {
         this.store = store;
         // Both constructors set the same protocolVersion and clientSdkVersion, so a change to
         // either value has to be made in both.
-        this.protocolVersion = 1;
+        this.protocolVersion = Config.protocolVersion;
         this.clientSdkVersion = "2.34";
         passthrough = null;
     }
@@ -33,7 +33,7 @@ public class AuthenticateFacebookPlayerRequest : AbstractTelbetoMessage {
         this.gameId = gameId;
         this.platform = platform;
         this.store = store;
-        this.protocolVersion = 1;
+        this.protocolVersion = Config.protocolVersion;
         this.clientSdkVersion = "2.34";
         this.passthrough = passthrough;
     }

@@ -13,7 +13,7 @@ public class AuthenticatePlayerRequest : AbstractTelbetoMessage {
         this.gameId = gameId;
         this.platform = platform;
         this.store = store;
-        this.protocolVersion = 1;
+        this.protocolVersion = Config.protocolVersion;
         this.clientSdkVersion = "2.34";
         passthrough = null;
     }
@@ -26,7 +26,7 @@ public class AuthenticatePlayerRequest : AbstractTelbetoMessage {
         this.gameId = gameId;
         this.platform = platform;
         this.store = store;
-        this.protocolVersion = 1;
+        this.protocolVersion = Config.protocolVersion;
         this.clientSdkVersion = "2.34";
         this.passthrough = passthrough;
     }

@@ -11,7 +11,7 @@ public class AuthenticateSessionRequest : AbstractTelbetoMessage {
         this.loginId = loginId;
         this.sessionId = sessionId;
         this.gameId = gameId;
-        this.protocolVersion = 1;
+        this.protocolVersion = Config.protocolVersion;
         this.clientSdkVersion = "2.34";
         passthrough = null;
     }
@@ -23,7 +23,7 @@ public class AuthenticateSessionRequest : AbstractTelbetoMessage {
         this.loginId = loginId;
         this.sessionId = sessionId;
         this.gameId = gameId;
-        this.protocolVersion = 1;
+        this.protocolVersion = Config.protocolVersion;
         this.clientSdkVersion = "2.34";
         this.passthrough = passthrough;
     }

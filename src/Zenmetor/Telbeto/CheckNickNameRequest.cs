@@ -10,7 +10,7 @@ public class CheckNickNameRequest : AbstractTelbetoMessage {
     public CheckNickNameRequest (String nickName, String gameId) {
         this.nickName = nickName;
         this.gameId = gameId;
-        this.protocolVersion = 1;
+        this.protocolVersion = Config.protocolVersion;
         this.clientSdkVersion = "2.34";
         passthrough = null;
     }
@@ -20,7 +20,7 @@ public class CheckNickNameRequest : AbstractTelbetoMessage {
     public CheckNickNameRequest (String nickName, String gameId, String passthrough) {
         this.nickName = nickName;
         this.gameId = gameId;
-        this.protocolVersion = 1;
+        this.protocolVersion = Config.protocolVersion;
         this.clientSdkVersion = "2.34";
         this.passthrough = passthrough;
     }

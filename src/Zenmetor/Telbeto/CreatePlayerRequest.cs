@@ -14,7 +14,7 @@ public class CreatePlayerRequest : AbstractTelbetoMessage {
         this.gameId = gameId;
         this.platform = platform;
         this.store = store;
-        this.protocolVersion = 1;
+        this.protocolVersion = Config.protocolVersion;
         this.clientSdkVersion = "2.34";
         passthrough = null;
     }
@@ -28,7 +28,7 @@ public class CreatePlayerRequest : AbstractTelbetoMessage {
         this.gameId = gameId;
         this.platform = platform;
         this.store = store;
-        this.protocolVersion = 1;
+        this.protocolVersion = Config.protocolVersion;
         this.clientSdkVersion = "2.34";
         this.passthrough = passthrough;
     }

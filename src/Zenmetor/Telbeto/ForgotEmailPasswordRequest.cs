@@ -10,7 +10,7 @@ public class ForgotEmailPasswordRequest : AbstractTelbetoMessage {
     public ForgotEmailPasswordRequest (String email, String gameId) {
         this.email = email;
         this.gameId = gameId;
-        this.protocolVersion = 1;
+        this.protocolVersion = Config.protocolVersion;
         this.clientSdkVersion = "2.34";
         this.languageCode = null;
         passthrough = null;
@@ -21,7 +21,7 @@ public class ForgotEmailPasswordRequest : AbstractTelbetoMessage {
     public ForgotEmailPasswordRequest (String email, String gameId, String languageCode) {
         this.email = email;
         this.gameId = gameId;
-        this.protocolVersion = 1;
+        this.protocolVersion = Config.protocolVersion;
         this.clientSdkVersion = "2.34";
         this.languageCode = languageCode;
         passthrough = null;
