@@ -117,7 +117,7 @@ namespace zenmetor
                     this.password = Common.EncodeMD5(password);
                     this.gameId = gameId;
                     protocolVersion = Config.protocolVersion;
-                    clientSdkVersion = "2.34";
+                    clientSdkVersion = Config.clientSdkVersion;
                     passthrough = null;
             }
 
@@ -128,7 +128,7 @@ namespace zenmetor
                     this.password = Common.EncodeMD5(password);
                     this.gameId = gameId;
                     this.protocolVersion = Config.protocolVersion;
-                    this.clientSdkVersion = "2.34";
+                    this.clientSdkVersion = Config.clientSdkVersion;
                     this.passthrough = passthrough;
             }
 
@@ -192,7 +192,7 @@ namespace zenmetor
                     this.clientSecret = clientSecret;
                     this.gameId = gameId;
                     protocolVersion = Config.protocolVersion;
-                    clientSdkVersion = "2.34";
+                    clientSdkVersion = Config.clientSdkVersion;
                     passthrough = null;
             }
 
@@ -204,7 +204,7 @@ namespace zenmetor
                     this.clientSecret = clientSecret;
                     this.gameId = gameId;
                     this.protocolVersion = Config.protocolVersion;
-                    this.clientSdkVersion = "2.34";
+                    this.clientSdkVersion = Config.clientSdkVersion;
                     this.passthrough = passthrough;
             }
 
@@ -665,7 +665,7 @@ namespace zenmetor
                     this.newPassword = Common.EncodeMD5(newPassword);
                     this.gameId = gameId;
                     protocolVersion = Config.protocolVersion;
-                    clientSdkVersion = "2.34";
+                    clientSdkVersion = Config.clientSdkVersion;
                     passthrough = null;
             }
 
@@ -676,7 +676,7 @@ namespace zenmetor
                     this.newPassword = Common.EncodeMD5(newPassword);
                     this.gameId = gameId;
                     this.protocolVersion = Config.protocolVersion;
-                    this.clientSdkVersion = "2.34";
+                    this.clientSdkVersion = Config.clientSdkVersion;
                     this.passthrough = passthrough;
             }
 

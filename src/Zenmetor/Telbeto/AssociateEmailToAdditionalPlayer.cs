@@ -15,7 +15,7 @@ namespace zenmetor.Telbeto
 			this.platform = platform;
 			this.store = store;
 			this.protocolVersion = Config.protocolVersion;
-			this.clientSdkVersion = "2.34";
+			this.clientSdkVersion = Config.clientSdkVersion;
 			this.passthrough = null;
         }
         public AssociateEmailToAdditionalPlayerRequest(string loginId, string email, string password, string gameId, PlatformType platform, string store, string passthrough)
@@ -28,7 +28,7 @@ namespace zenmetor.Telbeto
 			this.platform = platform;
 			this.store = store;
 			this.protocolVersion = Config.protocolVersion;
-			this.clientSdkVersion = "2.34";
+			this.clientSdkVersion = Config.clientSdkVersion;
 			this.passthrough = passthrough;
         }
 

@@ -16,7 +16,7 @@ namespace zenmetor.Telbeto
 			this.platform = platform;
 			this.store = store;
 			this.protocolVersion = Config.protocolVersion;
-			this.clientSdkVersion = "2.34";
+			this.clientSdkVersion = Config.clientSdkVersion;
 			this.passthrough = null;
         }
         public AssociateFacebookToAdditionalPlayerRequest(string loginId, string email, string password, string gameId, PlatformType platform, string store, string passthrough)
@@ -27,7 +27,7 @@ namespace zenmetor.Telbeto
 			this.platform = platform;
 			this.store = store;
 			this.protocolVersion = Config.protocolVersion;
-			this.clientSdkVersion = "2.34";
+			this.clientSdkVersion = Config.clientSdkVersion;
 			this.passthrough = passthrough;
         }
 

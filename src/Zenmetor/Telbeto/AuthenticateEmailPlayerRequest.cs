@@ -13,7 +13,7 @@ namespace zenmetor.Telbeto
 			this.platform = platform;
 			this.store = store;
 			this.protocolVersion = Config.protocolVersion;
-			this.clientSdkVersion = "2.34";
+			this.clientSdkVersion = Config.clientSdkVersion;
 			this.passthrough = null;
         }
         public AuthenticateEmailPlayerRequest(string loginId, string email, string password, string gameId, PlatformType platform, string store, string passthrough)
@@ -26,7 +26,7 @@ namespace zenmetor.Telbeto
 			this.platform = platform;
 			this.store = store;
 			this.protocolVersion = Config.protocolVersion;
-			this.clientSdkVersion = "2.34";
+			this.clientSdkVersion = Config.clientSdkVersion;
 			this.passthrough = passthrough;
         }
 

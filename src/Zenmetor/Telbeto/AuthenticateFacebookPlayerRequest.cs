@@ -19,7 +19,7 @@ public class AuthenticateFacebookPlayerRequest : AbstractTelbetoMessage {
         // Both constructors set the same protocolVersion and clientSdkVersion, so a change to
         // either value has to be made in both.
         this.protocolVersion = Config.protocolVersion;
-        this.clientSdkVersion = "2.34";
+        this.clientSdkVersion = Config.clientSdkVersion;
         passthrough = null;
     }
     /// <summary>
@@ -34,7 +34,7 @@ public class AuthenticateFacebookPlayerRequest : AbstractTelbetoMessage {
         this.platform = platform;
         this.store = store;
         this.protocolVersion = Config.protocolVersion;
-        this.clientSdkVersion = "2.34";
+        this.clientSdkVersion = Config.clientSdkVersion;
         this.passthrough = passthrough;
     }
 

@@ -14,7 +14,7 @@ public class AuthenticatePlayerRequest : AbstractTelbetoMessage {
         this.platform = platform;
         this.store = store;
         this.protocolVersion = Config.protocolVersion;
-        this.clientSdkVersion = "2.34";
+        this.clientSdkVersion = Config.clientSdkVersion;
         passthrough = null;
     }
     /// <summary>
@@ -27,7 +27,7 @@ public class AuthenticatePlayerRequest : AbstractTelbetoMessage {
         this.platform = platform;
         this.store = store;
         this.protocolVersion = Config.protocolVersion;
-        this.clientSdkVersion = "2.34";
+        this.clientSdkVersion = Config.clientSdkVersion;
         this.passthrough = passthrough;
     }
 

@@ -12,7 +12,7 @@ public class AuthenticateSessionRequest : AbstractTelbetoMessage {
         this.sessionId = sessionId;
         this.gameId = gameId;
         this.protocolVersion = Config.protocolVersion;
-        this.clientSdkVersion = "2.34";
+        this.clientSdkVersion = Config.clientSdkVersion;
         passthrough = null;
     }
     /// <summary>
@@ -24,7 +24,7 @@ public class AuthenticateSessionRequest : AbstractTelbetoMessage {
         this.sessionId = sessionId;
         this.gameId = gameId;
         this.protocolVersion = Config.protocolVersion;
-        this.clientSdkVersion = "2.34";
+        this.clientSdkVersion = Config.clientSdkVersion;
         this.passthrough = passthrough;
     }
 

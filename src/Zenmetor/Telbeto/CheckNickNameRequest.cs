@@ -11,7 +11,7 @@ public class CheckNickNameRequest : AbstractTelbetoMessage {
         this.nickName = nickName;
         this.gameId = gameId;
         this.protocolVersion = Config.protocolVersion;
-        this.clientSdkVersion = "2.34";
+        this.clientSdkVersion = Config.clientSdkVersion;
         passthrough = null;
     }
     /// <summary>
@@ -21,7 +21,7 @@ public class CheckNickNameRequest : AbstractTelbetoMessage {
         this.nickName = nickName;
         this.gameId = gameId;
         this.protocolVersion = Config.protocolVersion;
-        this.clientSdkVersion = "2.34";
+        this.clientSdkVersion = Config.clientSdkVersion;
         this.passthrough = passthrough;
     }
 

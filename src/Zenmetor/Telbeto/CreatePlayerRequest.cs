@@ -15,7 +15,7 @@ public class CreatePlayerRequest : AbstractTelbetoMessage {
         this.platform = platform;
         this.store = store;
         this.protocolVersion = Config.protocolVersion;
-        this.clientSdkVersion = "2.34";
+        this.clientSdkVersion = Config.clientSdkVersion;
         passthrough = null;
     }
     /// <summary>
@@ -29,7 +29,7 @@ public class CreatePlayerRequest : AbstractTelbetoMessage {
         this.platform = platform;
         this.store = store;
         this.protocolVersion = Config.protocolVersion;
-        this.clientSdkVersion = "2.34";
+        this.clientSdkVersion = Config.clientSdkVersion;
         this.passthrough = passthrough;
     }
 

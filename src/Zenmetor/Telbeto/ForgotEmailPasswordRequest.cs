@@ -11,7 +11,7 @@ public class ForgotEmailPasswordRequest : AbstractTelbetoMessage {
         this.email = email;
         this.gameId = gameId;
         this.protocolVersion = Config.protocolVersion;
-        this.clientSdkVersion = "2.34";
+        this.clientSdkVersion = Config.clientSdkVersion;
         this.languageCode = null;
         passthrough = null;
     }
@@ -22,7 +22,7 @@ public class ForgotEmailPasswordRequest : AbstractTelbetoMessage {
         this.email = email;
         this.gameId = gameId;
         this.protocolVersion = Config.protocolVersion;
-        this.clientSdkVersion = "2.34";
+        this.clientSdkVersion = Config.clientSdkVersion;
         this.languageCode = languageCode;
         passthrough = null;
     }

@@ -643,7 +643,7 @@ namespace zenmetor.Telbeto
 					state = ClientState.Connected;
 					
 					// Send a public key request for a new session at protocol v2
-					GetPublicKeyRequest pkr = new GetPublicKeyRequest("2.34");
+					GetPublicKeyRequest pkr = new GetPublicKeyRequest(Config.clientSdkVersion);
 					Send(pkr);
 				}
 			}
@@ -915,7 +915,7 @@ namespace zenmetor.Telbeto
 						string encryptedKey = Encryption.EncryptRSA(publicKey, sessionKey);
 						
 						// Send a new session request for protocol v2, providing the encrypted session key
-						NewSessionRequest nsr = new NewSessionRequest("2.34", encryptedKey);
+						NewSessionRequest nsr = new NewSessionRequest(Config.clientSdkVersion, encryptedKey);
 						Send(nsr);
 					}
 					else
