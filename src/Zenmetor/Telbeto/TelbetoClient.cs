@@ -440,9 +440,9 @@ namespace zenmetor.Telbeto
 				}
 				else
 				{
-					HashSet<OnMessageDelegate> item = new HashSet<OnMessageDelegate>();
-					item.Add(function);
-					callbacks[type] = item;
+					HashSet<OnMessageDelegate> items = new HashSet<OnMessageDelegate>();
+					items.Add(function);
+					callbacks[type] = items;
 				}
 			}
 			catch (Exception ex)
@@ -481,10 +481,10 @@ namespace zenmetor.Telbeto
 			{
 				LogMessage("[TelbetoClient] Unsubscribed from Message: " + type, LogLevel.LOG_LEVEL_DEBUG, LOGID_SDK);
 				
-				HashSet<OnMessageDelegate> item;
-				if (callbacks.TryGetValue(type, out item))
+				HashSet<OnMessageDelegate> items;
+				if (callbacks.TryGetValue(type, out items))
 				{
-					item.Remove(function);
+					items.Remove(function);
 				}
 			}
 			catch (Exception ex)
