@@ -206,7 +206,7 @@ namespace Zenmetor.UIAnimation
             destroyOnFinish = false;
             // Cleared first so the Stop below does not fire the previous callback, then the new
             // one is installed.
-            SetOnFinish((Action)null);
+            SetOnFinish(null);
             Stop();
             SetOnFinish(onFinish);
             Play();
@@ -235,7 +235,7 @@ namespace Zenmetor.UIAnimation
         public UIAnimation ForcePlayBackwards(Action onFinish)
         {
             destroyOnFinish = false;
-            SetOnFinish((Action)null);
+            SetOnFinish(null);
             Stop();
             SetOnFinish(onFinish);
             PlayBackwards();
@@ -410,7 +410,7 @@ namespace Zenmetor.UIAnimation
                             onAfterStart();
                     }
                     _time += deltaTime;
-                    if (looped && loopsCount != 0 && _time > (double)duration)
+                    if (looped && loopsCount != 0 && _time > duration)
                     {
                         // On wrap, the after-start delay is re-armed minus the overshoot, so each
                         // loop repeats that delay.
@@ -424,7 +424,7 @@ namespace Zenmetor.UIAnimation
                 }
                 // Reached also on frames that did not advance, so a finished but unticked
                 // animation still stops here.
-                if (!(_time > (double)duration))
+                if (!(_time > duration))
                     return;
                 StopImpl();
                 if (onComplete == null)

@@ -60,7 +60,7 @@ namespace Zenmetor.UIAnimation
         {
             if (nodes.ContainsKey(node.id))
             {
-                Debug.LogError((object)string.Format("Node id: {0} already exists", (object)node.id));
+                Debug.LogError(string.Format("Node id: {0} already exists", node.id));
                 // Duplicate ids are rejected and the existing node is returned; afterNodes is then
                 // ignored.
                 return nodes[node.id];
@@ -69,13 +69,13 @@ namespace Zenmetor.UIAnimation
             {
                 for (int index = 0; index < afterNodes.Length; ++index)
                 {
-                    Node parentNode = (Node)null;
+                    Node parentNode = null;
                     string afterNode = afterNodes[index];
                     if (afterNode != null)
                     {
                         nodes.TryGetValue(afterNode, out parentNode);
                         if (parentNode == null)
-                            Debug.LogWarning((object)("Wrong node id: " + afterNode));
+                            Debug.LogWarning("Wrong node id: " + afterNode);
                     }
                     // Null and unknown parents are stored as null entries, which Update treats as
                     // already completed.
@@ -95,22 +95,22 @@ namespace Zenmetor.UIAnimation
 
         public Node AddNode(string id, string[] afterNodes, params UIAnimation[] animations)
         {
-            return AddNode(id, 0.0f, (Action<string>)null, afterNodes, animations);
+            return AddNode(id, 0.0f, null, afterNodes, animations);
         }
 
         public Node AddNode(string id, string afterNode, params UIAnimation[] animations)
         {
-            return AddNode(id, 0.0f, (Action<string>)null, afterNode, animations);
+            return AddNode(id, 0.0f, null, afterNode, animations);
         }
 
         public Node AddNode(string id, float delay, string[] afterNodes, params UIAnimation[] animations)
         {
-            return AddNode(id, delay, (Action<string>)null, afterNodes, animations);
+            return AddNode(id, delay, null, afterNodes, animations);
         }
 
         public Node AddNode(string id, float delay, string afterNode, params UIAnimation[] animations)
         {
-            return AddNode(id, delay, (Action<string>)null, afterNode, animations);
+            return AddNode(id, delay, null, afterNode, animations);
         }
 
         public Node AddNode(string id, float delay, Action<string> onNodeComplete, string afterNode, params UIAnimation[] animations)
@@ -134,12 +134,12 @@ namespace Zenmetor.UIAnimation
 
         public Node AddNextNode(string id, params UIAnimation[] animations)
         {
-            return AddNextNode(id, 0.0f, (Action<string>)null, animations);
+            return AddNextNode(id, 0.0f, null, animations);
         }
 
         public Node AddNextNode(string id, float delay, params UIAnimation[] animations)
         {
-            return AddNextNode(id, delay, (Action<string>)null, animations);
+            return AddNextNode(id, delay, null, animations);
         }
 
         public Node AddNextNode(string id, float delay, Action<string> onNodeComplete, params UIAnimation[] animations)
@@ -157,7 +157,7 @@ namespace Zenmetor.UIAnimation
             using (Dictionary<string, Node>.Enumerator enumerator = nodes.GetEnumerator())
             {
                 while (enumerator.MoveNext())
-                    Array.ForEach(enumerator.Current.Value.animations, (Action<Zenmetor.UIAnimation.UIAnimation>)(a => a.Stop()));
+                    Array.ForEach(enumerator.Current.Value.animations, a => a.Stop());
             }
             isPlaying = false;
         }

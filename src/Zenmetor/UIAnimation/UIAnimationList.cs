@@ -20,7 +20,7 @@ namespace Zenmetor.UIAnimation
             for (int index = 0; index < Count; ++index)
             {
                 // Unity's bool conversion skips destroyed components as well as null entries.
-                if ((bool)this[index])
+                if (this[index])
                     this[index].Play();
             }
         }
@@ -29,7 +29,7 @@ namespace Zenmetor.UIAnimation
         {
             for (int index = 0; index < Count; ++index)
             {
-                if ((bool)this[index])
+                if (this[index])
                     this[index].ForcePlay();
             }
         }
@@ -38,7 +38,7 @@ namespace Zenmetor.UIAnimation
         {
             for (int index = 0; index < Count; ++index)
             {
-                if ((bool)this[index])
+                if (this[index])
                     this[index].Stop();
             }
         }
@@ -47,7 +47,7 @@ namespace Zenmetor.UIAnimation
         {
             for (int index = 0; index < Count; ++index)
             {
-                if ((bool)this[index])
+                if (this[index])
                     this[index].Pause();
             }
         }
@@ -56,7 +56,7 @@ namespace Zenmetor.UIAnimation
         {
             for (int index = 0; index < Count; ++index)
             {
-                if ((bool)this[index])
+                if (this[index])
                     this[index].Resume();
             }
         }
@@ -65,7 +65,7 @@ namespace Zenmetor.UIAnimation
         {
             for (int index = 0; index < Count; ++index)
             {
-                if ((bool)this[index])
+                if (this[index])
                     UnityEngine.Object.Destroy(this[index]);
             }
         }
@@ -74,7 +74,7 @@ namespace Zenmetor.UIAnimation
         {
             for (int index = 0; index < Count; ++index)
             {
-                if ((bool)this[index])
+                if (this[index])
                     this[index].SetupSpeed(speed);
             }
         }
@@ -99,7 +99,7 @@ namespace Zenmetor.UIAnimation
                 Zenmetor.UIAnimation.UIAnimation candidate = this[index];
                 // The first live entry is taken unconditionally, even if looped; later ones
                 // replace it only if they are not looped and are longer.
-                if ((bool)candidate && (!longest || !candidate.looped && candidate.totalDuration > (double)longest.totalDuration))
+                if (candidate && (!longest || !candidate.looped && candidate.totalDuration > longest.totalDuration))
                     longest = candidate;
             }
             return longest;
@@ -107,7 +107,7 @@ namespace Zenmetor.UIAnimation
 
         public void PopulateFrom(GameObject gameObject)
         {
-            PopulateFrom(gameObject, false, (Func<Zenmetor.UIAnimation.UIAnimation, bool>)null);
+            PopulateFrom(gameObject, false, null);
         }
 
         public void PopulateFrom(GameObject gameObject, bool childs, Func<Zenmetor.UIAnimation.UIAnimation, bool> filter)
@@ -123,7 +123,7 @@ namespace Zenmetor.UIAnimation
 
         public bool IsPlaying()
         {
-            return IsPlaying((Func<Zenmetor.UIAnimation.UIAnimation, bool>)null);
+            return IsPlaying(null);
         }
 
         public bool IsPlaying(Func<Zenmetor.UIAnimation.UIAnimation, bool> match)
@@ -134,7 +134,7 @@ namespace Zenmetor.UIAnimation
                 {
                     Zenmetor.UIAnimation.UIAnimation current = enumerator.Current;
                     // Animations on inactive objects never count as playing.
-                    if ((bool)current && current.gameObject.activeInHierarchy && (match == null || match(current)) && current.isPlaying)
+                    if (current && current.gameObject.activeInHierarchy && (match == null || match(current)) && current.isPlaying)
                         return true;
                 }
             }

@@ -25,7 +25,7 @@ namespace Zenmetor.UIAnimation
                 if (animation.id == id)
                     return animation;
             }
-            return (Zenmetor.UIAnimation.UIAnimation)null;
+            return null;
         }
 
         public static void GetAllUIAnimationsById(this MonoBehaviour component, string id, Action<Zenmetor.UIAnimation.UIAnimation> action)
@@ -67,7 +67,7 @@ namespace Zenmetor.UIAnimation
             {
                 // Rebuilding through a set removes the off keyword and avoids duplicating the on
                 // keyword.
-                HashSet<string> stringSet = new HashSet<string>((IEnumerable<string>)m.shaderKeywords);
+                HashSet<string> stringSet = new HashSet<string>(m.shaderKeywords);
                 stringSet.Remove(turnOffKeyword);
                 stringSet.Add(turnOnKeyword);
                 m.shaderKeywords = stringSet.ToArray<string>();
@@ -75,7 +75,7 @@ namespace Zenmetor.UIAnimation
             catch (Exception ex)
             {
                 // Any failure is logged and swallowed, leaving the material unchanged.
-                ADebug.LogError("DDD: UIAnimationUtil.ToggleKeyword error -> " + (object)ex);
+                ADebug.LogError("DDD: UIAnimationUtil.ToggleKeyword error -> " + ex);
             }
         }
     }
