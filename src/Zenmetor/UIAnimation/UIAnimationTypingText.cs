@@ -89,8 +89,7 @@ namespace Zenmetor.UIAnimation
 							_readyText += _text.Substring(_readyText.Length, len);
 						}
 					}
-					string text = _readyText;
-					_label.text = text;
+					_label.text = _readyText;
 				}
 			}
 		}
