@@ -546,7 +546,7 @@ namespace Zenmetor.Facebook.Tests
                 new PlayerAttribute()
                 {
                     name = attribute,
-                    value = (int)1,
+                    value = 1,
                 }
             }, OnResponse);
         }
