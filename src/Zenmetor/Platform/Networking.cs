@@ -234,9 +234,9 @@ namespace Zenmetor.Platform
                 // All downloads
                 if (url == null && path == null)
                 {
-                    uint[] array = new uint[_files.Keys.Count];
-                    _files.Keys.CopyTo(array, 0);
-                    return array;
+                    uint[] allIds = new uint[_files.Keys.Count];
+                    _files.Keys.CopyTo(allIds, 0);
+                    return allIds;
                 }
                 List<uint> ids = new List<uint>();
                 foreach (KeyValuePair<uint, DownloadInfo> pair in _files)
