@@ -144,24 +144,24 @@ namespace Zenmetor.DynamicContentPipeline
 
 				// Platforms that are not listed get an empty string, and Concat then leaves a
 				// double slash in the URL.
-				string d = string.Empty;
+				string directory = string.Empty;
 				switch(Application.platform)
 				{
 					case RuntimePlatform.Android:
-					    d = "android";
+					    directory = "android";
 					    break;
 					case RuntimePlatform.IPhonePlayer:
-				    	d = "ios";
+				    	directory = "ios";
 						break;
 					case RuntimePlatform.OSXPlayer:
-					    d = "mac";
+					    directory = "mac";
 					    break;
 					case RuntimePlatform.WindowsPlayer:
-					    d = "win";
+					    directory = "win";
 					    break;
 				}
 
-				return d;
+				return directory;
 			}
 			set
 			{
