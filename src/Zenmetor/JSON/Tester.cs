@@ -139,11 +139,11 @@ namespace Zenmetor.JSON
             list.Add(container);
             obj.Add("listOfObjects", list);
 
-            var list2 = new List<bool>();
-            list2.Add(true);
-            list2.Add(false);
-            list2.Add(true);
-            obj.Add("listOfBools", list2);
+            var listOfBools = new List<bool>();
+            listOfBools.Add(true);
+            listOfBools.Add(false);
+            listOfBools.Add(true);
+            obj.Add("listOfBools", listOfBools);
 
             // FIRST: data -> JSON -> data;            
             string json0 = JSONCodec.Encode(obj, useBest: false);
