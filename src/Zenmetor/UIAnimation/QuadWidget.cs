@@ -20,12 +20,12 @@ namespace Zenmetor.UIAnimation
 
         private void Start()
         {
-            Vector3 one = Vector3.one;
+            Vector3 scale = Vector3.one;
             // Scaled to the widget's pixel size once at start; later widget resizes are not
             // followed.
-            one.y = Widget.height;
-            one.x = Widget.width;
-            transform.localScale = one;
+            scale.y = Widget.height;
+            scale.x = Widget.width;
+            transform.localScale = scale;
         }
 
         private void Update()
