@@ -294,10 +294,10 @@ namespace Zenmetor.ContractKiller3.Model
 			for (int i = 0; i < this.reward_ids.Count; i++)
 			{
 				Zenmetor.StringInterning.InternedString id = this.reward_ids[i];
-				PVPEventRewardRef pVPEventRewardRef = ireference.Find<PVPEventRewardRef>(id);
-				if (pVPEventRewardRef != null)
+				PVPEventRewardRef reward = ireference.Find<PVPEventRewardRef>(id);
+				if (reward != null)
 				{
-					this.rewards.Add(pVPEventRewardRef);
+					this.rewards.Add(reward);
 				}
 			}
 			// Ordering puts higher scores first. Among rewards that both have score 0, the lower
@@ -405,10 +405,10 @@ namespace Zenmetor.ContractKiller3.Model
 				for (int i = 0; i < this.reward_ids.Count; i++)
 				{
 					Zenmetor.StringInterning.InternedString id = this.reward_ids[i];
-					PVPEventRewardRef item = ireference.Find<PVPEventRewardRef>(id);
-					if (item != null)
+					PVPEventRewardRef reward = ireference.Find<PVPEventRewardRef>(id);
+					if (reward != null)
 					{
-						this.rewards.Add(item);
+						this.rewards.Add(reward);
 					}
 				}
 			}
@@ -419,11 +419,11 @@ namespace Zenmetor.ContractKiller3.Model
 			{
 				for (int j = 0; j < this.clan_reward_ids.Count; j++)
 				{
-					Zenmetor.StringInterning.InternedString id2 = this.clan_reward_ids[j];
-					PVPEventRewardRef item2 = ireference.Find<PVPEventRewardRef>(id2);
-					if (item2 != null)
+					Zenmetor.StringInterning.InternedString clanRewardId = this.clan_reward_ids[j];
+					PVPEventRewardRef clanReward = ireference.Find<PVPEventRewardRef>(clanRewardId);
+					if (clanReward != null)
 					{
-						this.clanRewards.Add(item2);
+						this.clanRewards.Add(clanReward);
 					}
 				}
 			}
@@ -813,28 +813,27 @@ namespace Zenmetor.ContractKiller3.Model
 			{
 				if (this.weapon_upgrades != null)
 				{
-					string[] array = this.weapon_upgrades.Split(new char[]
+					string[] pairs = this.weapon_upgrades.Split(new char[]
 					{
 						';'
 					}, System.StringSplitOptions.RemoveEmptyEntries);
-					string[] array2 = array;
-					for (int i = 0; i < array2.Length; i++)
+					for (int i = 0; i < pairs.Length; i++)
 					{
-						string text = array2[i];
+						string pair = pairs[i];
 						// Text after a second comma is ignored. A pair with no comma throws, which
 						// stops the loop, and pairs that were already added stay in the
 						// dictionary.
-						string[] array3 = text.Split(new char[]
+						string[] weaponAndUpgrade = pair.Split(new char[]
 						{
 							','
 						});
-						System.Collections.Generic.List<string> list;
-						if (!this._weaponUpgrades.TryGetValue(array3[0], out list))
+						System.Collections.Generic.List<string> upgrades;
+						if (!this._weaponUpgrades.TryGetValue(weaponAndUpgrade[0], out upgrades))
 						{
-							list = new System.Collections.Generic.List<string>();
-							this._weaponUpgrades.Add(array3[0], list);
+							upgrades = new System.Collections.Generic.List<string>();
+							this._weaponUpgrades.Add(weaponAndUpgrade[0], upgrades);
 						}
-						list.Add(array3[1]);
+						upgrades.Add(weaponAndUpgrade[1]);
 					}
 				}
 			}
@@ -854,21 +853,20 @@ namespace Zenmetor.ContractKiller3.Model
 			{
 				if (this.consumables != null)
 				{
-					string[] array = this.consumables.Split(new char[]
+					string[] entries = this.consumables.Split(new char[]
 					{
 						','
 					}, System.StringSplitOptions.RemoveEmptyEntries);
-					string[] array2 = array;
-					for (int i = 0; i < array2.Length; i++)
+					for (int i = 0; i < entries.Length; i++)
 					{
-						string text = array2[i];
-						string[] array3 = text.Split(new char[]
+						string entry = entries[i];
+						string[] nameAndCount = entry.Split(new char[]
 						{
 							'='
 						});
 						// Add throws on a repeated name and int.Parse throws on a non-number.
 						// Either one stops parsing, and entries added before it remain.
-						this._consumables.Add(array3[0], int.Parse(array3[1]));
+						this._consumables.Add(nameAndCount[0], int.Parse(nameAndCount[1]));
 					}
 				}
 			}
@@ -1095,11 +1093,11 @@ namespace Zenmetor.ContractKiller3.Model
 		/// </summary>
 		public static string[] GetList(IReference reference, string param)
 		{
-			string @string = Zenmetor.ContractKiller3.Model.PlayerRef.GetString(reference, param);
+			string paramValue = Zenmetor.ContractKiller3.Model.PlayerRef.GetString(reference, param);
 			string[] result = null;
 			try
 			{
-				result = @string.Split(new char[]
+				result = paramValue.Split(new char[]
 				{
 					','
 				});
@@ -1115,11 +1113,11 @@ namespace Zenmetor.ContractKiller3.Model
 		/// </summary>
 		public static int GetInt(IReference reference, string param)
 		{
-			string @string = Zenmetor.ContractKiller3.Model.PlayerRef.GetString(reference, param);
+			string paramValue = Zenmetor.ContractKiller3.Model.PlayerRef.GetString(reference, param);
 			int result = 0;
 			try
 			{
-				result = int.Parse(@string);
+				result = int.Parse(paramValue);
 			}
 			catch (System.Exception)
 			{
@@ -1160,11 +1158,11 @@ namespace Zenmetor.ContractKiller3.Model
 			{
 				this.store_items = new System.Collections.Generic.List<StoreItemRef>();
 				System.Collections.Generic.Dictionary<Zenmetor.StringInterning.InternedString, EntityRef> refDict = reference.GetRefDict<StoreItemRef>();
-				foreach (Zenmetor.StringInterning.InternedString current in this.store_item_ids)
+				foreach (Zenmetor.StringInterning.InternedString storeItemId in this.store_item_ids)
 				{
 					// The dictionary indexer throws KeyNotFoundException for an id that has no
 					// StoreItemRef.
-					EntityRef entityRef = refDict[current];
+					EntityRef entityRef = refDict[storeItemId];
 					this.store_items.Add((StoreItemRef)entityRef);
 				}
 			}
