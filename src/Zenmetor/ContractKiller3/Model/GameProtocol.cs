@@ -431,13 +431,11 @@ namespace Zenmetor.ContractKiller3.Model
 			this.clanRewards.Sort(new System.Comparison<PVPEventRewardRef>(PVPEventRef.CompareByPlace));
 			if (!Zenmetor.StringInterning.InternedString.IsNullOrEmpty(this.facebook_win_story_id))
 			{
-				FacebookShareRef facebookShareRef = ireference.Find<FacebookShareRef>(this.facebook_win_story_id);
-				this.facebookWinStory = facebookShareRef;
+				this.facebookWinStory = ireference.Find<FacebookShareRef>(this.facebook_win_story_id);
 			}
 			if (!Zenmetor.StringInterning.InternedString.IsNullOrEmpty(this.facebook_win_streak_story_id))
 			{
-				FacebookShareRef facebookShareRef2 = ireference.Find<FacebookShareRef>(this.facebook_win_streak_story_id);
-				this.facebookWinStreakStory = facebookShareRef2;
+				this.facebookWinStreakStory = ireference.Find<FacebookShareRef>(this.facebook_win_streak_story_id);
 			}
 			if (!Zenmetor.StringInterning.InternedString.IsNullOrEmpty(this.invasion_bot_id))
 			{
@@ -564,8 +562,7 @@ namespace Zenmetor.ContractKiller3.Model
 			// Resolves each listed id in order.
 			for (int i = 0; i < this.rewardsList.Count; i++)
 			{
-				ScoreRewardRef scoreRewardRef = iReference.Get<ScoreRewardRef>((Zenmetor.StringInterning.InternedString)this.rewardsList[i]);
-				this.rewards.Add(scoreRewardRef);
+				this.rewards.Add(iReference.Get<ScoreRewardRef>((Zenmetor.StringInterning.InternedString)this.rewardsList[i]));
 			}
 			// The rewards end up in ascending score order, so index 0 holds the lowest score
 			// threshold.
@@ -1083,8 +1080,7 @@ namespace Zenmetor.ContractKiller3.Model
 
 		public static string GetString(IReference reference, string param)
 		{
-			Zenmetor.ContractKiller3.Model.PlayerRef playerRef = reference.Get<Zenmetor.ContractKiller3.Model.PlayerRef>((Zenmetor.StringInterning.InternedString)param);
-			return playerRef.value;
+			return reference.Get<Zenmetor.ContractKiller3.Model.PlayerRef>((Zenmetor.StringInterning.InternedString)param).value;
 		}
 
 		/// <summary>
@@ -1162,8 +1158,7 @@ namespace Zenmetor.ContractKiller3.Model
 				{
 					// The dictionary indexer throws KeyNotFoundException for an id that has no
 					// StoreItemRef.
-					EntityRef entityRef = refDict[storeItemId];
-					this.store_items.Add((StoreItemRef)entityRef);
+					this.store_items.Add((StoreItemRef)refDict[storeItemId]);
 				}
 			}
 			else
