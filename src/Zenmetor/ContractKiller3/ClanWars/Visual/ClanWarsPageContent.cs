@@ -159,7 +159,7 @@ namespace Zenmetor.ContractKiller3.ClanWars.Visual
 
 		private void RefreshTime()
 		{
-			((Component)timeLabel).gameObject.SetActive(_warRules.GetWar() != null);
+			timeLabel.gameObject.SetActive(_warRules.GetWar() != null);
 			if (_warRules.GetWar() != null)
 			{
 				DateTime utcNow = Env.serverTime.UtcNow;
@@ -402,7 +402,7 @@ namespace Zenmetor.ContractKiller3.ClanWars.Visual
 				UpdateNextWarTimer(seasonEngaged);
 				return;
 			}
-			SetGameObjectActive(((Component)nextEventTimer).gameObject, active: false);
+			SetGameObjectActive(nextEventTimer.gameObject, active: false);
 			eventComingSoonMessage.nonLocalizedText = Strings.GetString("LID_LACK_MEMBER_FOR_WAR_START");
 		}
 
@@ -414,7 +414,7 @@ namespace Zenmetor.ContractKiller3.ClanWars.Visual
 			yield return null;
 			UpdateClanMembersList();
 			yield return null;
-			UIUtil.ImmediatelyCreateDrawCalls(((Component)membersListScroll).gameObject, true);
+			UIUtil.ImmediatelyCreateDrawCalls(membersListScroll.gameObject, true);
 		}
 
 		private void SetGameObjectActive(GameObject go, bool active)
@@ -460,7 +460,7 @@ namespace Zenmetor.ContractKiller3.ClanWars.Visual
 			}
 			// -1 means no slot starts before the season ends: the timer is hidden and the
 			// new-season message is shown.
-			SetGameObjectActive(((Component)nextEventTimer).gameObject, slotIndex != -1);
+			SetGameObjectActive(nextEventTimer.gameObject, slotIndex != -1);
 			if (slotIndex == -1)
 			{
 				eventComingSoonMessage.nonLocalizedText = Strings.GetString("LID_NEXT_WAR_WILL_START_WITH_NEW_SEASON");
