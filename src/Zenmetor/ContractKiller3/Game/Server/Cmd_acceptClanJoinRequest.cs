@@ -24,8 +24,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 		{
 			// The namespace prefix passed to the codec must match the namespace of these nested
 			// types, or decoding of the Response and its members will fail.
-			var result = Zenmetor.JSON.JSONCodec.Decode<Response>(response, "Zenmetor.ContractKiller3.Game.Server.");
-			return result;
+			return Zenmetor.JSON.JSONCodec.Decode<Response>(response, "Zenmetor.ContractKiller3.Game.Server.");
 		}
 
 		protected override void HandleResponse()					{ if (OnResponse != null) OnResponse((Response)response); }

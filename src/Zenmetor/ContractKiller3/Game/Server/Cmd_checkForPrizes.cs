@@ -24,8 +24,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 
 		protected override object BuildResponse(string response)
 		{
-			var result = Zenmetor.JSON.JSONCodec.Decode<Response>(response, "Zenmetor.ContractKiller3.Game.Server.");
-			return result;
+			return Zenmetor.JSON.JSONCodec.Decode<Response>(response, "Zenmetor.ContractKiller3.Game.Server.");
 		}
 
 		protected override void HandleResponse()
