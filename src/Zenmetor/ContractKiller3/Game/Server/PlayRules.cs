@@ -752,20 +752,17 @@ namespace Zenmetor.ContractKiller3.Game.Server
         double GetBaseUpgradesValue(UpgradeType type, UpgradesData upgrades)
         {
             int baseTier = InventoryUtils.GetBaseTier(reference, upgrades);
-            double param = InventoryUtils.GetBaseParameter(reference, type, baseTier, upgrades);
-            return param;
+            return InventoryUtils.GetBaseParameter(reference, type, baseTier, upgrades);
         }
 
         int GetAILevel(UpgradesData upgrades)
         {
-            int result = (int)GetBaseUpgradesValue(UpgradeType.base_parameter_ai_level, upgrades);
-            return result;
+            return (int)GetBaseUpgradesValue(UpgradeType.base_parameter_ai_level, upgrades);
         }
 
         int GetSentryGunLevel(UpgradesData upgrades)
         {
-            int result = (int)GetBaseUpgradesValue(UpgradeType.base_parameter_sentry_gun_level, upgrades);
-            return result;
+            return (int)GetBaseUpgradesValue(UpgradeType.base_parameter_sentry_gun_level, upgrades);
         }
 
         int GetPlayerHealth(UpgradesData upgrades, PlayerLevelRef playerLevelRef)

@@ -198,8 +198,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
         return null;
       }
 
-      var robotRef = _reference.Get<RobotRef>( robotId );
-      return robotRef;
+      return _reference.Get<RobotRef>( robotId );
     }
 
     /// <summary>

@@ -121,8 +121,7 @@ namespace Zenmetor.ContractKiller3.StateMachine.States
       // Assumes the current node is an EnemyFiringNode with at least one pose; a different node
       // type or an empty array throws here.
       var allPoses = ( me.placingBehaviour.CurrentNode as EnemyFiringNode ).ShootingPosesSupported;
-      ShootingPoses result = allPoses[ UnityEngine.Random.Range( 0, allPoses.Length ) ];
-      return result;
+      return allPoses[ UnityEngine.Random.Range( 0, allPoses.Length ) ];
     }
   }
 }
