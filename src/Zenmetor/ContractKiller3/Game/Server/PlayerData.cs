@@ -16,8 +16,8 @@ namespace Zenmetor.ContractKiller3.Game.Server
         public string CurrentBracketEventBracketName;
         public string CurrentBracketEventBracketRefId;
 
-        public string LastFinishedEventName; // PVP-14480
-        public int APInLastFinishedEvent; // PVP-14480
+        public string LastFinishedEventName;
+        public int APInLastFinishedEvent;
 
         public long CurrentVIPEventHCSpent64;
         /// <summary>
