@@ -481,7 +481,7 @@ namespace Zenmetor.ContractKiller3.Model
                 // 200 with 150 experience give 50 * 1e9 / 100 = 500000000, plus 1.
                 long exp = experience - levelRefs[prevLevelIndex - 1].level_experience;
                 // Done in long because experience times a billion overflows int.
-                exp = exp * 1000000000;
+                exp = exp * PlayRules.ExpPercentPrecisionCoeff;
                 exp = exp / (levelRefs[nextLevelIndex - 1].level_experience - levelRefs[prevLevelIndex - 1].level_experience);
                 // The + 1 keeps levelPart above 0 even at exact level start.
                 levelPart = (int)exp + 1;
