@@ -291,7 +291,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 				}
 
 				// Add throws if a cell is reached twice, but the traversed check prevents that.
-				result.Add(neighbourCoords[i], (i + 3) % 6);
+				result.Add(neighbourCoords[i], (i + 3) % HexagonalFieldWalker<T>.NEIGHBOURS_COUNT);
 				LinkBridges(neighbourCoords[i], traversedCoords, availableCells, result, walker);
 			}
 		}
