@@ -131,7 +131,7 @@ namespace Zenmetor.ContractKiller3.Facebook
 
 		private void DestroyFBDialog()
 		{
-			if ((bool)_facebookDialog)
+			if (_facebookDialog)
 			{
 				_facebookDialog.Destroy();
 			}

@@ -56,7 +56,7 @@ public class NewWeaponDialog : ModalDialogContent {
             dlg.logo.SetActive(false);
             dlg._onComplete = onComplete;
             dlg._story = story;
-            dlg._packId = (string)storeItem.Get_icon_pack_id();
+            dlg._packId = storeItem.Get_icon_pack_id();
             dlg._iconDownloaded = false;
 
             dlg.weaponTitle.nonLocalizedText = Strings.GetString(weapon.lid);

@@ -616,7 +616,7 @@ namespace Zenmetor.ContractKiller3.ClanWars.Visual
 
             UpdateEditUI(animated);
 
-            GameMessenger.Get<ClanWarsBaseManagementMessage>().Send(ClanWarsBaseManagementMessage.Type.ViewModeChanged, "mode", (object) _viewMode);
+            GameMessenger.Get<ClanWarsBaseManagementMessage>().Send(ClanWarsBaseManagementMessage.Type.ViewModeChanged, "mode", _viewMode);
         }
 
         void UpdateBridgesCounter()

@@ -39,7 +39,7 @@ namespace Zenmetor.ContractKiller3.ClanWars.Visual
 			cellSize.y = cellSize.x / ratio;
 
 			var koeff = orientation != HexFieldOrientation.OddLower ? 1 : -1;
-			var offset = col > 0 && col % 2 != 0 ? (float)(0.5f * koeff) : 0;
+			var offset = col > 0 && col % 2 != 0 ? 0.5f * koeff : 0;
 
 			return new Vector3(cellSize.x * 0.75f * (col), cellSize.y * offset + cellSize.y * -1 * (row));
 		}

@@ -149,7 +149,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 
         public string GetInvasionMissionStartCurrency(Zenmetor.ContractKiller3.Model.InvasionBotRef botRef)
         {
-            return (string)botRef.find_currency;
+            return botRef.find_currency;
         }
 
         public Zenmetor.StringInterning.InternedString FindMissionForInvasionBot(Zenmetor.StringInterning.InternedString botID)

@@ -129,7 +129,7 @@ namespace Zenmetor.ContractKiller3.StateMachine.States
             var cmd = _shootingProgram.Count > 0 ? _shootingProgram[cmd_index] : 0f;
             // The damage of one full hit is split evenly over the damaging shots. For example, 4
             // hits each deal 0.25, and with no hits it is 0.
-            var damagePortion = hitsCount <= 0 ? 0 : 1f / (float)hitsCount;
+            var damagePortion = hitsCount <= 0 ? 0 : 1f / hitsCount;
             while (cmd_index < _shootingProgram.Count)
             {
                 shootingModel.StartFiring(me.weapon.shotInterval,
