@@ -22,7 +22,7 @@ namespace Zenmetor.ContractKiller3.Facebook
 			if (Env.fb.sharingAllowed && story != null)
 			{
 				_story = story;
-				_prefab = Utils.LoadAndInstantiate("GUI/Menu/Prefabs/Facebook/FacebookShareButton");
+				_prefab = Utils.LoadAndInstantiate(PREFAB);
 				_button = _prefab.GetComponentInChildren<UIButton>();
 				Utils.PlaceUnder(_prefab, base.transform);
 				_clickDelegate = new EventDelegate(OnClick);
