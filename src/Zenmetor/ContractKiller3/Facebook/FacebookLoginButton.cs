@@ -169,8 +169,8 @@ namespace Zenmetor.ContractKiller3.Facebook
 
 		private void UpdateStatus()
 		{
-			bool flag = Env.fb != null && Env.fb.loginAllowed;
-			if (flag)
+			bool loginAllowed = Env.fb != null && Env.fb.loginAllowed;
+			if (loginAllowed)
 			{
 				// The attention icon shows while either the login or the invite feature has not
 				// yet been used.
@@ -180,7 +180,7 @@ namespace Zenmetor.ContractKiller3.Facebook
 			}
 			// Runs after the icon updates. When login is disallowed the whole button is
 			// deactivated.
-			base.gameObject.SetActive(flag);
+			base.gameObject.SetActive(loginAllowed);
 		}
 
 		private void UpdateColor()

@@ -348,11 +348,11 @@ namespace Zenmetor.ContractKiller3.ClanWars.Visual
 			}
 			foreach (ClanWarsFight fight in Env.clan.warRules.GetFightsAt(cell.ToCoord()))
 			{
-				ClanWarsMemberInfo value = null;
-				_memberInfoByPlayerId.TryGetValue(fight.attackerPlayerId, out value);
-				if (value != null)
+				ClanWarsMemberInfo memberInfo = null;
+				_memberInfoByPlayerId.TryGetValue(fight.attackerPlayerId, out memberInfo);
+				if (memberInfo != null)
 				{
-					value.UpdateView();
+					memberInfo.UpdateView();
 				}
 			}
 		}

@@ -954,8 +954,8 @@ namespace Zenmetor.ContractKiller3.Game.Server
 					{
 						// A coord stays stored only while every cell of the defender is won. Any
 						// unwon cell sets it to null.
-						var defender = defendersDefeatCheck.ContainsKey(cell.defender.playerId);
-						if (!defender)
+						var defenderSeen = defendersDefeatCheck.ContainsKey(cell.defender.playerId);
+						if (!defenderSeen)
 						{
 							defendersDefeatCheck.Add(cell.defender.playerId, !isCellDefeat ? null : CellUtils.ToCoord(cell));
 						}
