@@ -83,10 +83,10 @@ namespace Zenmetor.ContractKiller3.Game.Server
 					return pvpEventRef.invasionBotRef;
 				}
 
-				PVPEventRef pvpEventRef2 = Env.leaderboards.GetCurrentEventRef<PVPEventRef>(EventType.PVPBracketEvent);
-				if (pvpEventRef2 != null && pvpEventRef2.invasionBotRef != null)
+				PVPEventRef bracketEventRef = Env.leaderboards.GetCurrentEventRef<PVPEventRef>(EventType.PVPBracketEvent);
+				if (bracketEventRef != null && bracketEventRef.invasionBotRef != null)
 				{
-					return pvpEventRef2.invasionBotRef;
+					return bracketEventRef.invasionBotRef;
 				}
 
 				return null;
