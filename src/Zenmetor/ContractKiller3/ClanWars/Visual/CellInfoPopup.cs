@@ -322,11 +322,11 @@ namespace Zenmetor.ContractKiller3.ClanWars.Visual
 		{
 			// The attack button shows whenever the condition passes; the timer shows only when it
 			// fails and the cell is attackable, so both are never on together.
-			var b = _attackButtonCondition != null && _attackButtonCondition();
-			var showButton = !b && _cellCanBeAttacked;
-			attackButton.SetActive(b);
-			timerBlock.SetActive(showButton);
-			if (showButton)
+			var canAttack = _attackButtonCondition != null && _attackButtonCondition();
+			var showTimer = !canAttack && _cellCanBeAttacked;
+			attackButton.SetActive(canAttack);
+			timerBlock.SetActive(showTimer);
+			if (showTimer)
 			{
 				var timeSpan = Env.clan.warRules.GetTimeTillNextAttack(Env.clan.rules.GetCurrentMember().player_info.playerId, Env.serverTime.UtcNow);
 				timerLabel.nonLocalizedText = timeSpan.ToStringStyle1();

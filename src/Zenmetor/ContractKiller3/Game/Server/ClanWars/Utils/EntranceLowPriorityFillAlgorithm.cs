@@ -20,19 +20,19 @@ namespace Zenmetor.ContractKiller3.Game.Server.ClanWars.Utils
 				walker.SetCurrentCoord(b);
 				var cellB = walker.currentCell;
 
-				int maxSteps;
-				int r;
+				int stepsOrder;
+				int rowOrder;
 				
 				// Negating the comparison makes the order descending by steps to the entrance.
-				maxSteps = -cellA.minStepsToEntr.CompareTo(cellB.minStepsToEntr);
-				if (maxSteps != 0)
+				stepsOrder = -cellA.minStepsToEntr.CompareTo(cellB.minStepsToEntr);
+				if (stepsOrder != 0)
 				{
-					return maxSteps; 
+					return stepsOrder; 
 				}
-				r = cellA.row.CompareTo(cellB.row);
-				if (r != 0)
+				rowOrder = cellA.row.CompareTo(cellB.row);
+				if (rowOrder != 0)
 				{
-					return r;
+					return rowOrder;
 				}
 				return cellA.col.CompareTo(cellB.col);
 			});
