@@ -98,9 +98,9 @@ namespace Zenmetor.ContractKiller3.Game
 		public List<ClanWarsFight> GetFightsAt(Coord coord)
 		{
 			List<ClanWarsFight> foundFights = new List<ClanWarsFight>();
-			foreach (KeyValuePair<string, ClanWarsFightsLog> item in GetState().warFightsLog)
+			foreach (KeyValuePair<string, ClanWarsFightsLog> fightsLog in GetState().warFightsLog)
 			{
-				foreach (ClanWarsFight fight in item.Value.fights)
+				foreach (ClanWarsFight fight in fightsLog.Value.fights)
 				{
 					if (fight.coord.Equals(coord))
 						foundFights.Add(fight);
@@ -112,9 +112,9 @@ namespace Zenmetor.ContractKiller3.Game
 
 		public ClanWarsFight GetActiveFightByCoord(Coord coord)
 		{
-			foreach (KeyValuePair<string, ClanWarsFightsLog> item in GetState().warFightsLog)
+			foreach (KeyValuePair<string, ClanWarsFightsLog> fightsLog in GetState().warFightsLog)
 			{
-				foreach (ClanWarsFight fight in item.Value.fights)
+				foreach (ClanWarsFight fight in fightsLog.Value.fights)
 				{
 					if (fight.coord.Equals(coord) && !fight.finished)
 						return fight;
@@ -554,9 +554,9 @@ namespace Zenmetor.ContractKiller3.Game
 
 		private void ClearAllTimers()
 		{
-			foreach (KeyValuePair<Coord, WaitForServerTimeAction> item in _updateTimers)
+			foreach (KeyValuePair<Coord, WaitForServerTimeAction> timer in _updateTimers)
 			{
-				item.Value.Terminate();
+				timer.Value.Terminate();
 			}
 
 			_updateTimers.Clear();
