@@ -146,8 +146,8 @@ namespace Services
 					// taken once.
 					if (list.Find((AchievementEvent v) => v._type == storedEvent._type) == null)
 					{
-						int num = _storedEvents.FindAll((AchievementEvent v) => v._type == storedEvent._type).Count;
-						list.Add(new AchievementEvent(storedEvent._type, num.ToString()));
+						int count = _storedEvents.FindAll((AchievementEvent v) => v._type == storedEvent._type).Count;
+						list.Add(new AchievementEvent(storedEvent._type, count.ToString()));
 					}
 				}
 				else
@@ -229,8 +229,8 @@ namespace Services
 			if (progress != null)
 			{
 				// Percentages are capped at 100 before reporting.
-				float num = Mathf.Min(progress.GetPercentage(achievementRef.parameter), 100f);
-				SendAchievementProgress(achievementRef, num);
+				float percentage = Mathf.Min(progress.GetPercentage(achievementRef.parameter), 100f);
+				SendAchievementProgress(achievementRef, percentage);
 			}
 		}
 
