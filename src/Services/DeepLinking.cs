@@ -414,32 +414,32 @@ namespace Services
 
 		public static bool GetLinkFromUrl(string url, out string screen, out string select)
 		{
-			bool flag = true;
+			bool found = true;
 			System.Collections.Generic.Dictionary<string, string> requestParametersFromULR = DeepLinking.GetRequestParametersFromULR(url);
 			// Both lookups always run, so both out values are assigned even when the first fails.
-			flag &= requestParametersFromULR.TryGetValue("screen", out screen);
-			return flag & requestParametersFromULR.TryGetValue("select", out select);
+			found &= requestParametersFromULR.TryGetValue("screen", out screen);
+			return found & requestParametersFromULR.TryGetValue("select", out select);
 		}
 
 		public static System.Collections.Generic.Dictionary<string, string> GetRequestParametersFromULR(string url)
 		{
-			System.Collections.Generic.Dictionary<string, string> dictionary = new System.Collections.Generic.Dictionary<string, string>();
-			string[] array = url.Split(new char[]
+			System.Collections.Generic.Dictionary<string, string> parameters = new System.Collections.Generic.Dictionary<string, string>();
+			string[] parts = url.Split(new char[]
 			{
 				'?',
 				'&'
 			});
-			for (int i = 1; i < array.Length; i++)
+			for (int i = 1; i < parts.Length; i++)
 			{
-				string[] array2 = array[i].Split(new char[]
+				string[] keyValue = parts[i].Split(new char[]
 				{
 					'='
 				});
 				// A later duplicate key overwrites an earlier one. A key with no '=' maps to an
 				// empty string, and for "a=b=c" only "b" is kept.
-				dictionary[array2[0]] = array2.Length > 1 ? array2[1] : string.Empty;
+				parameters[keyValue[0]] = keyValue.Length > 1 ? keyValue[1] : string.Empty;
 			}
-			return dictionary;
+			return parameters;
 		}
 	}
 }
