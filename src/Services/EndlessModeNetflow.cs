@@ -75,24 +75,24 @@ namespace Services
 			// If the floor advanced, the delta is folded into the checkpoint score temporarily so
 			// the high score and the analytics below see the final total. The values are restored
 			// afterwards because CheckPoint applies the delta itself.
-			int num = this._playRules.gameState.endlessModeFloorFromLastCheckpoint;
-			if (currentFloor != num)
+			int checkpointFloor = this._playRules.gameState.endlessModeFloorFromLastCheckpoint;
+			if (currentFloor != checkpointFloor)
 			{
 				this._playRules.gameState.endlessModeScoreFromLastCheckpoint += scoreFromLastCheckpoint;
 				this._playRules.gameState.endlessModeFloorFromLastCheckpoint = currentFloor;
 			}
-			long num2 = this._playRules.gameState.endlessModeScoreFromLastCheckpoint;
-			if (num2 > this._playRules.gameState.endlessModeHiScore)
+			long finalScore = this._playRules.gameState.endlessModeScoreFromLastCheckpoint;
+			if (finalScore > this._playRules.gameState.endlessModeHiScore)
 			{
-				this._playRules.gameState.endlessModeHiScore = num2;
+				this._playRules.gameState.endlessModeHiScore = finalScore;
 			}
 			Env.gameAnalytics.PROG__MISSION_ENDED(false, false);
 			Analytics.Calculator.SetPlayerPVPReward(null);
 			PrototypeGame.Mission = null;
-			if (currentFloor != num)
+			if (currentFloor != checkpointFloor)
 			{
 				this._playRules.gameState.endlessModeScoreFromLastCheckpoint -= scoreFromLastCheckpoint;
-				this._playRules.gameState.endlessModeFloorFromLastCheckpoint = num;
+				this._playRules.gameState.endlessModeFloorFromLastCheckpoint = checkpointFloor;
 			}
 			// The false flag marks this as the final sync rather than a mid-run checkpoint.
 			this._endlessModeRules.CheckPoint(scoreFromLastCheckpoint, currentFloor, response.rewards, response.serverTime, false, response.endlessModeRewardIndex);
