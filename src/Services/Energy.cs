@@ -90,12 +90,12 @@ namespace Services
 		{
 			// Clamped at 0 once the restore time has passed. A message is sent only when the value
 			// changes.
-			int num = (int)(this.energyRestoreTime - Env.serverTime.UtcNow).TotalSeconds;
-			num = Mathf.Max(0, num);
-			if (num != this._secondsLeftBeforeRestoring)
+			int secondsLeft = (int)(this.energyRestoreTime - Env.serverTime.UtcNow).TotalSeconds;
+			secondsLeft = Mathf.Max(0, secondsLeft);
+			if (secondsLeft != this._secondsLeftBeforeRestoring)
 			{
-				this._secondsLeftBeforeRestoring = num;
-				GameMessenger.Get<MessageEnergyRestoreTimeRemaining>().Send(num);
+				this._secondsLeftBeforeRestoring = secondsLeft;
+				GameMessenger.Get<MessageEnergyRestoreTimeRemaining>().Send(secondsLeft);
 			}
 		}
 
