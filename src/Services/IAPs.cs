@@ -338,11 +338,11 @@ namespace Services {public class IAPs : Service
         {
             string key = null;
             key = product_id.ToLower();
-            decimal num;
-            if (this._currencyRecievedItemsPriceValues.TryGetValue(key, out num))
+            decimal priceValue;
+            if (this._currencyRecievedItemsPriceValues.TryGetValue(key, out priceValue))
             {
-                Debug.Log("DDD: item.price " + num);
-                return (double)num;
+                Debug.Log("DDD: item.price " + priceValue);
+                return (double)priceValue;
             }
         }
         Debug.Log("DDD: wrong product_id " + product_id);
@@ -359,11 +359,11 @@ namespace Services {public class IAPs : Service
         {
             string key = null;
             key = product_id.ToLower();
-            string text;
-            if (this._currencyItemsRecieved.TryGetValue(key, out text))
+            string currencyCode;
+            if (this._currencyItemsRecieved.TryGetValue(key, out currencyCode))
             {
-                Debug.Log("DDD: item.currency code " + text);
-                return text;
+                Debug.Log("DDD: item.currency code " + currencyCode);
+                return currencyCode;
             }
         }
         Debug.Log("DDD: wrong product_id " + product_id);
@@ -637,16 +637,16 @@ namespace Services {public class IAPs : Service
     /// </summary>
     public string GetPriceOfIAP(IAPRef iapRef)
     {
-        string text = null;
+        string price = null;
         Dictionary<string, string> itemsRecieved = this.ItemsRecieved;
         if (itemsRecieved != null)
         {
-            itemsRecieved.TryGetValue(iapRef.product_id.ToLower(), out text);
+            itemsRecieved.TryGetValue(iapRef.product_id.ToLower(), out price);
         }
-        if (text != null)
+        if (price != null)
         {
             Debug.Log("DDD: item.price " + iapRef.product_id);
-            return text;
+            return price;
         }
         Debug.Log("DDD: default.price " + iapRef.product_id);
         return "$" + iapRef.Get_default_price();
