@@ -84,9 +84,9 @@ namespace Services
 		/// </summary>
 		public bool NeedHcConfirmDialog(string currency)
 		{
-			bool flag = currency == this.rules.GetCurrencyRules().GetHCCurrency().id;
-			flag = (flag && RefUtils.GetBoolOrDefault(Env.play.reference, "hc_confirm_enabled", false));
-			return flag && this.GetHcConfirm();
+			bool needDialog = currency == this.rules.GetCurrencyRules().GetHCCurrency().id;
+			needDialog = (needDialog && RefUtils.GetBoolOrDefault(Env.play.reference, "hc_confirm_enabled", false));
+			return needDialog && this.GetHcConfirm();
 		}
 		public void TryToBuy(StoreItemRef sItem, string currency, long price, bool askForConversion, Action<StoreItemRef, string, long, bool> buy, Action onFail, bool findingOpponent = false)
 		{
@@ -196,15 +196,15 @@ namespace Services
 			{
 				this.CacheStoreItems();
 			}
-			object obj;
-			this._storeItemByItemId.TryGetValue(id, out obj);
-			if (obj == null)
+			object cached;
+			this._storeItemByItemId.TryGetValue(id, out cached);
+			if (cached == null)
 			{
 				return null;
 			}
 			// The cache holds either a single StoreItemRef or a List<StoreItemRef> per item id;
 			// when several store entries sell the same item, the first one in the list wins.
-			return (!(obj is StoreItemRef)) ? ((List<StoreItemRef>)obj)[0] : ((StoreItemRef)obj);
+			return (!(cached is StoreItemRef)) ? ((List<StoreItemRef>)cached)[0] : ((StoreItemRef)cached);
 		}
 		public List<StoreItemRef> GetStoreItemsFor(InternedString id)
 		{
@@ -214,15 +214,15 @@ namespace Services
 			}
 			// Unlike GetStoreItemFor, this indexer throws KeyNotFoundException for an id with no
 			// store entry instead of returning null.
-			object obj = this._storeItemByItemId[id];
-			if (obj is StoreItemRef)
+			object cached = this._storeItemByItemId[id];
+			if (cached is StoreItemRef)
 			{
 				return new List<StoreItemRef>
 				{
-					(StoreItemRef)obj
+					(StoreItemRef)cached
 				};
 			}
-			return (List<StoreItemRef>)obj;
+			return (List<StoreItemRef>)cached;
 		}
 		public List<StoreItemRef> GetStoreItemsInCategoryFor(EntityRef entityRef, InternedString category_id)
 		{
@@ -238,13 +238,13 @@ namespace Services
 		{
 			// Suffered damage is floored before subtraction. For example, durability 10 with 3.7
 			// damage leaves 7 hits. An armor that is not owned reports its full durability.
-			int num = armorRef.durability;
+			int remainingHits = armorRef.durability;
 			ArmorData armor = this.rules.gameState.Inventory.GetArmor(armorRef.id);
 			if (armor != null)
 			{
-				num -= Mathf.FloorToInt(armor.SufferedDamage);
+				remainingHits -= Mathf.FloorToInt(armor.SufferedDamage);
 			}
-			return num;
+			return remainingHits;
 		}
 		public int GetLevelExp(int level)
 		{
@@ -262,16 +262,16 @@ namespace Services
 			int playerLevel = this.rules.GetPlayerLevel();
 			int playerExpNew = this.rules.GetPlayerExpNew(playerLevel, this.rules.GetPlayerLevelPercent());
 			int levelExp = this.GetLevelExp(playerLevel);
-			int levelExp2 = this.GetLevelExp(playerLevel + 1);
+			int nextLevelExp = this.GetLevelExp(playerLevel + 1);
 			// When there is no next level the bar is shown as full, which also avoids a division
 			// by a non-positive span.
-			if (levelExp2 == 0)
+			if (nextLevelExp == 0)
 			{
 				return 1f;
 			}
 			// This is progress within the current level. For example, level thresholds of 1000 and
 			// 1500 with 1200 experience give 0.4.
-			return (float)(playerExpNew - levelExp) / (float)(levelExp2 - levelExp);
+			return (float)(playerExpNew - levelExp) / (float)(nextLevelExp - levelExp);
 		}
 		public int CompareItemsByOrder(StoreItemRef item1, StoreItemRef item2)
 		{
@@ -279,9 +279,9 @@ namespace Services
 		}
 		public int CompareIAPsByItemOrder(IAPRef iap1, IAPRef iap2)
 		{
-			StoreItemRef item = Env.play.reference.Get<StoreItemRef>(iap1.Get_store_item_id());
-			StoreItemRef item2 = Env.play.reference.Get<StoreItemRef>(iap2.Get_store_item_id());
-			return this.CompareItemsByOrder(item, item2);
+			StoreItemRef storeItem1 = Env.play.reference.Get<StoreItemRef>(iap1.Get_store_item_id());
+			StoreItemRef storeItem2 = Env.play.reference.Get<StoreItemRef>(iap2.Get_store_item_id());
+			return this.CompareItemsByOrder(storeItem1, storeItem2);
 		}
 		public void BuyArmor(StoreItemRef item, string currency, long price, bool withConversion)
 		{
@@ -300,32 +300,32 @@ namespace Services
 		}
 		public bool GetCallToClanPermission()
 		{
-			bool flag = true;
+			bool enabled = true;
 			ClanMemberState.Rank rank = ClanMemberState.Rank.ClanLeader;
 			// Format is "enabled;MinimumRank", with a default of "true;ClanLeader". An unparsable
 			// first field counts as enabled, and a rank name not in the enum makes Enum.Parse
 			// throw.
-			string stringOrDefault = RefUtils.GetStringOrDefault(Env.play.rules.reference, "push_notification_rules", "true;ClanLeader");
-			string[] array = stringOrDefault.Split(new char[]
+			string pushNotificationRules = RefUtils.GetStringOrDefault(Env.play.rules.reference, "push_notification_rules", "true;ClanLeader");
+			string[] ruleParts = pushNotificationRules.Split(new char[]
 			{
 				';'
 			}, StringSplitOptions.RemoveEmptyEntries);
-			if (array != null && array.Length > 0 && !string.IsNullOrEmpty(array[0]))
+			if (ruleParts != null && ruleParts.Length > 0 && !string.IsNullOrEmpty(ruleParts[0]))
 			{
-				if (bool.TryParse(array[0], out flag))
+				if (bool.TryParse(ruleParts[0], out enabled))
 				{
-					if (flag && array.Length >= 2 && !string.IsNullOrEmpty(array[1]))
+					if (enabled && ruleParts.Length >= 2 && !string.IsNullOrEmpty(ruleParts[1]))
 					{
-						rank = (ClanMemberState.Rank)Enum.Parse(typeof(ClanMemberState.Rank), array[1]);
+						rank = (ClanMemberState.Rank)Enum.Parse(typeof(ClanMemberState.Rank), ruleParts[1]);
 					}
 				}
 				else
 				{
-					flag = true;
+					enabled = true;
 				}
 			}
 			// Without clan state the player is treated as not in a clan and has no permission.
-			if (flag && Env.clan.rules.state != null)
+			if (enabled && Env.clan.rules.state != null)
 			{
 				ClanMemberState currentMember = Env.clan.rules.GetCurrentMember();
 				// Ranks are compared by enum value, so any rank at or above the configured one
@@ -424,8 +424,8 @@ namespace Services
 		}
 		public PlayerWeaponEffectRef GetEvolvedWeaponEffect()
 		{
-			InternedString internedString = this._evolvedWeaponEffect.Get();
-			return (!InternedString.IsNullOrEmpty(internedString)) ? this.reference.Find<PlayerWeaponEffectRef>(internedString) : null;
+			InternedString effectId = this._evolvedWeaponEffect.Get();
+			return (!InternedString.IsNullOrEmpty(effectId)) ? this.reference.Find<PlayerWeaponEffectRef>(effectId) : null;
 		}
 		public void BuyBodySkin(StoreItemRef store, string currency, long price, bool withConversion)
 		{
@@ -538,21 +538,21 @@ namespace Services
 		}
 		public bool IsShortRangePVPHardForYou()
 		{
-			float num = this.GetMaxTierFromWeapons(WeaponType.Assault);
+			float assaultTier = this.GetMaxTierFromWeapons(WeaponType.Assault);
 			// Heavy weapons are scaled by a matchmaking multiplier before being compared with
 			// assault weapons, and the larger value is used as the tier.
-			float num2 = this.GetMaxTierFromWeapons(WeaponType.Heavy) * this.rules.consts.heavyMMMultiplayer;
-			return this.IsPVPTierHardForYou(Mathf.Max(num, num2));
+			float heavyTier = this.GetMaxTierFromWeapons(WeaponType.Heavy) * this.rules.consts.heavyMMMultiplayer;
+			return this.IsPVPTierHardForYou(Mathf.Max(assaultTier, heavyTier));
 		}
 		public bool IsLongRangePVPHardForYou()
 		{
-			float num = this.GetMaxTierFromWeapons(WeaponType.Sniper);
-			float num2 = this.GetMaxTierFromWeapons(WeaponType.Energy) * this.rules.consts.energyMMMultiplayer;
-			return this.IsPVPTierHardForYou(Mathf.Max(num, num2));
+			float sniperTier = this.GetMaxTierFromWeapons(WeaponType.Sniper);
+			float energyTier = this.GetMaxTierFromWeapons(WeaponType.Energy) * this.rules.consts.energyMMMultiplayer;
+			return this.IsPVPTierHardForYou(Mathf.Max(sniperTier, energyTier));
 		}
 		private float GetMaxTierFromWeapons(WeaponType wType)
 		{
-			float num = 0f;
+			float maxTier = 0f;
 			List<PlayerWeaponRef> listWeaponsOfType = InventoryUtils.GetListWeaponsOfType(this.reference, this.rules.gameState.Inventory, wType);
 			using (List<PlayerWeaponRef>.Enumerator enumerator = listWeaponsOfType.GetEnumerator())
 			{
@@ -561,13 +561,13 @@ namespace Services
 					PlayerWeaponRef current = enumerator.Current;
 					// Star ratings act as the weapon tier; with no weapons of the type the tier is
 					// 0.
-					if (current.stars > num)
+					if (current.stars > maxTier)
 					{
-						num = current.stars;
+						maxTier = current.stars;
 					}
 				}
 			}
-			return num;
+			return maxTier;
 		}
 		public bool IsPVPTierHardForYou(float tier)
 		{
