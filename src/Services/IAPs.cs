@@ -336,8 +336,7 @@ namespace Services {public class IAPs : Service
     {
         if (this._currencyRecievedItemsPriceValues.Count > 0)
         {
-            string key = null;
-            key = product_id.ToLower();
+            string key = product_id.ToLower();
             decimal priceValue;
             if (this._currencyRecievedItemsPriceValues.TryGetValue(key, out priceValue))
             {
@@ -357,8 +356,7 @@ namespace Services {public class IAPs : Service
     {
         if (this._currencyItemsRecieved.Count > 0)
         {
-            string key = null;
-            key = product_id.ToLower();
+            string key = product_id.ToLower();
             string currencyCode;
             if (this._currencyItemsRecieved.TryGetValue(key, out currencyCode))
             {

@@ -49,8 +49,7 @@ public class LocalWatchdog : Service
 
 	public WatchdogItem GetItem(string id)
 	{
-		WatchdogItem item = _watchdogItems.Find(delegate(WatchdogItem w) { return w.Id == id; } );
-		return item;
+		return _watchdogItems.Find(delegate(WatchdogItem w) { return w.Id == id; } );
 	}
 
 	public void Kill(string id)

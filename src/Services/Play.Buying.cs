@@ -75,8 +75,7 @@ namespace Services
 		public bool GetHcConfirm()
 		{
 			// With no stored value the player-side confirmation defaults to off.
-			int @int = PlayerPrefs.GetInt("hc_confirm_enabled", 0);
-			return @int != 0;
+			return PlayerPrefs.GetInt("hc_confirm_enabled", 0) != 0;
 		}
 		/// <summary>
 		/// The confirmation dialog appears only when all three hold: the currency is the premium

@@ -415,8 +415,7 @@ namespace Services
 				return notHiddenInStore ? storeItems.Where(i => !IsHiddenInStore(i)) : storeItems;
 			}
 
-			IEnumerable<StoreItemRef> ret = notHiddenInStore ? storeItems.Where(i => filter(i) && !IsHiddenInStore(i)) : storeItems.Where(i => filter(i));
-			return ret;
+			return notHiddenInStore ? storeItems.Where(i => filter(i) && !IsHiddenInStore(i)) : storeItems.Where(i => filter(i));
 		}
 
 		public IEnumerable<StoreItemRef> GetStoreItemsInStoreCraftCategory()

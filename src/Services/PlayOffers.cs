@@ -101,8 +101,7 @@ namespace Services
 
             if (sItem is ItemPackRef)
             {
-                bool result = IsItemPackAvailable(sItem as ItemPackRef);
-                if (!result)
+                if (!IsItemPackAvailable(sItem as ItemPackRef))
                 {
                     return true;
                 }

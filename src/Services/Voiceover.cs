@@ -71,8 +71,7 @@ namespace Services
 				// The int overload excludes its upper bound, so every index is valid; an empty
 				// list makes the indexer throw.
 				var soundIndex = Random.Range(0, ack.soundIds.Count);
-				var result = ack.soundIds[soundIndex];
-				return result;
+				return ack.soundIds[soundIndex];
 			}
 			return null;
 		}

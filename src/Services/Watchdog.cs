@@ -37,8 +37,7 @@ namespace Services
 
         public WatchdogItem GetItem(string id)
         {
-            WatchdogItem item = Env.play.rules.gameState.WatchdogItems.Find(w => w.Id == id);
-            return item;
+            return Env.play.rules.gameState.WatchdogItems.Find(w => w.Id == id);
         }
 
         public void UpdateWatchers(List<WatchdogItem> items, DateTime now)

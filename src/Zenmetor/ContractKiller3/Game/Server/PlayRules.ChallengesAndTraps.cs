@@ -305,8 +305,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 			{
 				// Exact float match on tier; with no matching tier the drop group is an empty
 				// string.
-				ChallengeRewardsRef challengeRewardsRef = all.Find((ChallengeRewardsRef d) => d.base_tier == tier);
-				return challengeRewardsRef;
+				return all.Find((ChallengeRewardsRef d) => d.base_tier == tier);
 			}
 			return null;
 		}

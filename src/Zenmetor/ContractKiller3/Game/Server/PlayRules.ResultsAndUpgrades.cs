@@ -562,8 +562,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 
         public string GetWatchdogItemIdForWeaponUpgrade(EntityRef upgradableItem, UpgradeRef upgrade)
         {
-            string result = upgradableItem.id + ";" + upgrade.id;
-            return result;
+            return upgradableItem.id + ";" + upgrade.id;
         }
 
         public string[] TryGetWatchdogItemAsWeaponUpgradeData(String wdItemId)
