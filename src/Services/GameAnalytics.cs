@@ -486,15 +486,12 @@ namespace Services
             string droneId = Env.play.rules.gameState.Inventory.GetSupportDrone().Id;
             StoreItemRef storeItemRef = Env.play.rules.GetStoreItemOf(droneId);
 
-            EconomyContext context;
-            context = default(EconomyContext);
-            EconomyContext _context = context;
-            _context.storeItemRef = storeItemRef;
-            _context.purchasedItemRef = storeItemRef.item;
-            _context.itemId = storeItemRef.item.id;
-            _context.itemCategoryId = storeItemRef.Get_category_id();
-            _context.itemAmount = storeItemRef.Get_amount();
-            context = _context;
+            EconomyContext context = default(EconomyContext);
+            context.storeItemRef = storeItemRef;
+            context.purchasedItemRef = storeItemRef.item;
+            context.itemId = storeItemRef.item.id;
+            context.itemCategoryId = storeItemRef.Get_category_id();
+            context.itemAmount = storeItemRef.Get_amount();
 
             Dictionary<string, string> data = get_ECO__ITEM_SOURCE_data_and_modify_context(context);
             data["item"] = "support_drone";
@@ -507,15 +504,12 @@ namespace Services
 
         public void ECO__CHALLENGES_ITEM_SOURCE(StoreItemRef storeItemRef, EventSource eventSource, string sourceOverride)
         {
-            EconomyContext context;
-            context = default(EconomyContext);
-            EconomyContext _context = context;
-            _context.storeItemRef = storeItemRef;
-            _context.purchasedItemRef = storeItemRef.item;
-            _context.itemId = Calculator.GetItemIdFromStoreItem(storeItemRef);
-            _context.itemCategoryId = "CHALLENGE";
-            _context.itemAmount = storeItemRef.Get_amount();
-            context = _context;
+            EconomyContext context = default(EconomyContext);
+            context.storeItemRef = storeItemRef;
+            context.purchasedItemRef = storeItemRef.item;
+            context.itemId = Calculator.GetItemIdFromStoreItem(storeItemRef);
+            context.itemCategoryId = "CHALLENGE";
+            context.itemAmount = storeItemRef.Get_amount();
             ECO__ITEM_SOURCE(context, eventSource, sourceOverride);
         }
 
@@ -525,17 +519,14 @@ namespace Services
             int weaponIndex = weapons[weapons.Count - 1].Inventory_index;
             string id = storeItemRef.item.id + "_" + weaponIndex;
 
-            EconomyContext context;
-            context = default(EconomyContext);
             Dictionary<string, string> data;
 
-            EconomyContext _context = context;
-            _context.storeItemRef = storeItemRef;
-            _context.purchasedItemRef = storeItemRef.item;
-            _context.itemId = id;
-            _context.itemCategoryId = storeItemRef.Get_category_id();
-            _context.itemAmount = storeItemRef.Get_amount();
-            context = _context;
+            EconomyContext context = default(EconomyContext);
+            context.storeItemRef = storeItemRef;
+            context.purchasedItemRef = storeItemRef.item;
+            context.itemId = id;
+            context.itemCategoryId = storeItemRef.Get_category_id();
+            context.itemAmount = storeItemRef.Get_amount();
 
             data = get_ECO__ITEM_SOURCE_data_and_modify_context(context);
             data["item_xp"] = "0";
@@ -627,26 +618,20 @@ namespace Services
             StoreItemRef storeItemRef, string sourceOverride = null)
         {
             CurrencyRef currency = Env.play.reference.Get<CurrencyRef>(currencyId);
-            EconomyContext economyContext;
-            economyContext = default(EconomyContext);
-            EconomyContext context = economyContext;
-            context.currencyAmount = amount;
-            context.currencyType = currency;
-            context.currencySource = source;
-            context.sourceName = source.ToString();
-            economyContext = context;
+            EconomyContext economyContext = default(EconomyContext);
+            economyContext.currencyAmount = amount;
+            economyContext.currencyType = currency;
+            economyContext.currencySource = source;
+            economyContext.sourceName = source.ToString();
             if (storeItemRef != null)
             {
                 economyContext.itemId = Calculator.GetItemIdFromStoreItem(storeItemRef);
                 economyContext.itemCategoryId = GetItemCategoryByStoreItemRef(storeItemRef);
             }
-            Calculator.ADContext adContext;
-            adContext = default(Calculator.ADContext);
-            Calculator.ADContext context2 = adContext;
+            Calculator.ADContext adContext = default(Calculator.ADContext);
             // The ad GUID is looked up by the CurrencyRef's ToString(), not its id. The GUID is
             // read once and then cleared.
-            context2.ad_guid = Calculator.GetCVAOfferGUID(currency.ToString());
-            adContext = context2;
+            adContext.ad_guid = Calculator.GetCVAOfferGUID(currency.ToString());
             Calculator.SetCVAOfferGUID(currency.ToString(), string.Empty);
             ECO__CURRENCY_ACQUIRED(currency.id, economyContext, adContext, sourceOverride);
         }
@@ -732,15 +717,11 @@ namespace Services
             if (itemRef == null)
                 return;
 
-            EconomyContext economyContext;
-            economyContext = default(EconomyContext);
-            EconomyContext context2 = economyContext;
-            context2.itemId = contribItem.id + "_" + contribItem.inventoryIndex;
-            context2.itemAmount = contribItem.count;
-            context2.itemCategoryId = "ALLIANCE";
-            context2.sourceName = "CONTR";
-            economyContext = context2;
-            EconomyContext context = economyContext;
+            EconomyContext context = default(EconomyContext);
+            context.itemId = contribItem.id + "_" + contribItem.inventoryIndex;
+            context.itemAmount = contribItem.count;
+            context.itemCategoryId = "ALLIANCE";
+            context.sourceName = "CONTR";
 
             LogEvent("ECO", "ITEM_SINK", string.Empty,
                 context.itemId,
@@ -753,15 +734,11 @@ namespace Services
         {
             CurrencyRef currencyRef = Env.play.reference.Get<CurrencyRef>(currencyId);
 
-            EconomyContext economyContext;
-            economyContext = default(EconomyContext);
-            EconomyContext context2 = economyContext;
-            context2.currencyAmount = amount;
-            context2.currencyType = currencyRef;
-            context2.itemId = "CONTR";
-            context2.itemCategoryId = "ALLIANCE";
-            economyContext = context2;
-            EconomyContext context = economyContext;
+            EconomyContext context = default(EconomyContext);
+            context.currencyAmount = amount;
+            context.currencyType = currencyRef;
+            context.itemId = "CONTR";
+            context.itemCategoryId = "ALLIANCE";
             ECO__CURRENCY_SINK_WITH_CONTEXT(currencyRef.id, context);
         }
 
@@ -769,15 +746,11 @@ namespace Services
         {
             CurrencyRef currencyRef = Env.play.reference.Get<CurrencyRef>(currencyId);
 
-            EconomyContext economyContext;
-            economyContext = default(EconomyContext);
-            EconomyContext context2 = economyContext;
-            context2.currencyAmount = amount;
-            context2.currencyType = currencyRef;
-            context2.itemId = "RESET_CONTR";
-            context2.itemCategoryId = "ALLIANCE";
-            economyContext = context2;
-            EconomyContext context = economyContext;
+            EconomyContext context = default(EconomyContext);
+            context.currencyAmount = amount;
+            context.currencyType = currencyRef;
+            context.itemId = "RESET_CONTR";
+            context.itemCategoryId = "ALLIANCE";
             ECO__CURRENCY_SINK_WITH_CONTEXT(currencyRef.id, context);
         }
 
@@ -785,15 +758,11 @@ namespace Services
         {
             CurrencyRef currencyRef = Env.play.reference.Get<CurrencyRef>(currencyId);
 
-            EconomyContext economyContext;
-            economyContext = default(EconomyContext);
-            EconomyContext context2 = economyContext;
-            context2.currencyAmount = amount;
-            context2.currencyType = currencyRef;
-            context2.itemId = "CREATE";
-            context2.itemCategoryId = "ALLIANCE";
-            economyContext = context2;
-            EconomyContext context = economyContext;
+            EconomyContext context = default(EconomyContext);
+            context.currencyAmount = amount;
+            context.currencyType = currencyRef;
+            context.itemId = "CREATE";
+            context.itemCategoryId = "ALLIANCE";
             ECO__CURRENCY_SINK_WITH_CONTEXT(currencyRef.id, context);
         }
 
@@ -801,15 +770,11 @@ namespace Services
         {
             CurrencyRef currencyRef = Env.play.reference.Get<CurrencyRef>(currencyId);
 
-            EconomyContext economyContext;
-            economyContext = default(EconomyContext);
-            EconomyContext context2 = economyContext;
-            context2.currencyAmount = amount;
-            context2.currencyType = currencyRef;
-            context2.itemId = "NICKNAME";
-            context2.itemCategoryId = "PLAYER";
-            economyContext = context2;
-            EconomyContext context = economyContext;
+            EconomyContext context = default(EconomyContext);
+            context.currencyAmount = amount;
+            context.currencyType = currencyRef;
+            context.itemId = "NICKNAME";
+            context.itemCategoryId = "PLAYER";
             ECO__CURRENCY_SINK_WITH_CONTEXT(currencyRef.id, context);
         }
 
@@ -817,15 +782,11 @@ namespace Services
         {
             CurrencyRef currencyRef = Env.play.reference.Get<CurrencyRef>(currencyId);
 
-            EconomyContext economyContext;
-            economyContext = default(EconomyContext);
-            EconomyContext context2 = economyContext;
-            context2.currencyAmount = amount;
-            context2.currencyType = currencyRef;
-            context2.itemId = "SEND_PUSH_NOTIFICATION";
-            context2.itemCategoryId = "ALLIANCE";
-            economyContext = context2;
-            EconomyContext context = economyContext;
+            EconomyContext context = default(EconomyContext);
+            context.currencyAmount = amount;
+            context.currencyType = currencyRef;
+            context.itemId = "SEND_PUSH_NOTIFICATION";
+            context.itemCategoryId = "ALLIANCE";
             ECO__CURRENCY_SINK_WITH_CONTEXT(currencyRef.id, context);
         }
 
@@ -838,14 +799,11 @@ namespace Services
                 InvasionBotRef botId = Env.play.rules.GetInvasionRules().GetActiveInvasionBotRef();
                 int amount = Env.play.invasion.GetInvasionMissionStartPrice(botId);
                 CurrencyRef currency = Env.play.reference.Get<CurrencyRef>(Env.play.invasion.GetInvasionMissionStartCurrency(botId));
-                EconomyContext economyContext;
-                economyContext = default(EconomyContext);
-                EconomyContext context = economyContext;
-                context.currencyAmount = amount;
-                context.currencyType = currency;
-                context.itemId = itemId;
-                context.itemCategoryId = categoryId;
-                economyContext = context;
+                EconomyContext economyContext = default(EconomyContext);
+                economyContext.currencyAmount = amount;
+                economyContext.currencyType = currency;
+                economyContext.itemId = itemId;
+                economyContext.itemCategoryId = categoryId;
                 ECO__CURRENCY_SINK_WITH_CONTEXT(currency.id, economyContext);
             }
             catch (Exception e)
@@ -858,15 +816,11 @@ namespace Services
         {
             CurrencyRef currencyRef = Env.play.reference.Get<CurrencyRef>(currencyId);
 
-            EconomyContext economyContext;
-            economyContext = default(EconomyContext);
-            EconomyContext context2 = economyContext;
-            context2.currencyAmount = amount;
-            context2.currencyType = currencyRef;
-            context2.itemId = "RESET_TIMERS";
-            context2.itemCategoryId = "ENDLESS";
-            economyContext = context2;
-            EconomyContext context = economyContext;
+            EconomyContext context = default(EconomyContext);
+            context.currencyAmount = amount;
+            context.currencyType = currencyRef;
+            context.itemId = "RESET_TIMERS";
+            context.itemCategoryId = "ENDLESS";
             ECO__CURRENCY_SINK_WITH_CONTEXT(currencyRef.id, context);
         }
 
@@ -874,15 +828,11 @@ namespace Services
         {
             CurrencyRef currencyRef = Env.play.reference.Get<CurrencyRef>(currencyId);
 
-            EconomyContext economyContext;
-            economyContext = default(EconomyContext);
-            EconomyContext context2 = economyContext;
-            context2.currencyAmount = amount;
-            context2.currencyType = currencyRef;
-            context2.itemId = ticket.id;
-            context2.itemCategoryId = "ENDLESS";
-            economyContext = context2;
-            EconomyContext context = economyContext;
+            EconomyContext context = default(EconomyContext);
+            context.currencyAmount = amount;
+            context.currencyType = currencyRef;
+            context.itemId = ticket.id;
+            context.itemCategoryId = "ENDLESS";
             ECO__CURRENCY_SINK_WITH_CONTEXT(currencyRef.id, context);
         }
 
@@ -895,8 +845,7 @@ namespace Services
 
             CurrencyRef currencyRef = Env.play.reference.Get<CurrencyRef>(currencyId);
 
-            EconomyContext economyContext;
-            economyContext = default(EconomyContext);
+            EconomyContext economyContext = default(EconomyContext);
             economyContext.currencyAmount = amount;
             economyContext.currencyType = currencyRef;
             economyContext.currencySource = eventSource;
@@ -960,8 +909,7 @@ namespace Services
 
             CurrencyRef currencyRef = Env.play.reference.Get<CurrencyRef>(currencyId);
 
-            EconomyContext economyContext; 
-            economyContext = default(EconomyContext);
+            EconomyContext economyContext = default(EconomyContext);
             economyContext.currencyAmount = amount;
             economyContext.currencyType = currencyRef;
 
@@ -1031,9 +979,7 @@ namespace Services
                 currencyRef.id);
             string guid = Calculator.CreateSINK_GUID(itemId);
 
-            EconomyContext economyContext;
-            economyContext = default(EconomyContext);
-            EconomyContext context = economyContext;
+            EconomyContext context = default(EconomyContext);
             context.currencyAmount = amount;
             context.currencyType = currencyRef;
             if (storeItemForFused != null)
@@ -1063,17 +1009,13 @@ namespace Services
                     StoreItemRef storeRef = Env.play.GetStoreItemFor(entityRef);
                     string name = entityRef.id + (entityRef is SupportDroneWeaponRef ? "_" + item.inventoryIndex : string.Empty);
 
-                    EconomyContext innerEconomyContext;
-                    innerEconomyContext = default(EconomyContext);
-                    EconomyContext contextInner = innerEconomyContext;
-                    contextInner.purchasedItemRef = storeRef.item;
-                    contextInner.storeItemRef = storeRef;
-                    contextInner.itemId = itemId;
-                    contextInner.itemAmount = item.count;
-                    contextInner.itemCategoryId = itemCategoryId;
-                    contextInner.sourceName = name;
-                    innerEconomyContext = contextInner;
-                    EconomyContext contextToFuse = innerEconomyContext;
+                    EconomyContext contextToFuse = default(EconomyContext);
+                    contextToFuse.purchasedItemRef = storeRef.item;
+                    contextToFuse.storeItemRef = storeRef;
+                    contextToFuse.itemId = itemId;
+                    contextToFuse.itemAmount = item.count;
+                    contextToFuse.itemCategoryId = itemCategoryId;
+                    contextToFuse.sourceName = name;
                     Calculator.SetSINK_GUID(contextToFuse.itemId, guid);
                     Dictionary<string, string> data =
                         MergeDataForEconomyEvents(null, contextToFuse, EconomyTransaction.SpendItem);
@@ -1102,17 +1044,13 @@ namespace Services
                 }
             }
 
-            EconomyContext economyContext2;
-            economyContext2 = default(EconomyContext);
-            EconomyContext context2 = economyContext2;
-            context2.purchasedItemRef = storeItemForFused.item;
-            context2.storeItemRef = storeItemForFused;
-            context2.itemId = itemId;
-            context2.itemAmount = 1;
-            context2.itemCategoryId = itemCategoryId;
-            context2.sourceName = "FUSION";
-            economyContext2 = context2;
-            EconomyContext contextSource = economyContext2;
+            EconomyContext contextSource = default(EconomyContext);
+            contextSource.purchasedItemRef = storeItemForFused.item;
+            contextSource.storeItemRef = storeItemForFused;
+            contextSource.itemId = itemId;
+            contextSource.itemAmount = 1;
+            contextSource.itemCategoryId = itemCategoryId;
+            contextSource.sourceName = "FUSION";
             Calculator.SetSINK_GUID(contextSource.itemId, guid);
 
             int levelMax = 1;
@@ -1179,12 +1117,9 @@ namespace Services
                 category = itemRef.typeName.TrimEnd("Ref".ToCharArray());
             }
 
-            EconomyContext economyContext;
-            economyContext = default(EconomyContext);
-            EconomyContext context = economyContext;
-            context.itemId = itemId;
-            context.itemCategoryId = category;
-            economyContext = context;
+            EconomyContext economyContext = default(EconomyContext);
+            economyContext.itemId = itemId;
+            economyContext.itemCategoryId = category;
             LogEvent("ECO", "ITEM_RECOMMENDED", string.Empty, offerName, null,
                 Calculator.GetLastPlayedMissionLevel(),
                 MergeDataForEconomyEvents(null, economyContext, EconomyTransaction.ReceiveItem));
@@ -1192,12 +1127,9 @@ namespace Services
 
         public void ECO__ITEM_RECOMMENDED_CLICKED(string offerName, StoreItemRef storeItemRef)
         {
-            EconomyContext economyContext;
-            economyContext = default(EconomyContext);
-            EconomyContext context = economyContext;
-            context.itemId = Calculator.GetItemIdFromStoreItem(storeItemRef);
-            context.itemCategoryId = GetItemCategoryByStoreItemRef(storeItemRef);
-            economyContext = context;
+            EconomyContext economyContext = default(EconomyContext);
+            economyContext.itemId = Calculator.GetItemIdFromStoreItem(storeItemRef);
+            economyContext.itemCategoryId = GetItemCategoryByStoreItemRef(storeItemRef);
             LogEvent("ECO", "ITEM_RECOMMENDED_CLICKED", string.Empty, offerName, null,
                 Calculator.GetLastPlayedMissionLevel(),
                 MergeDataForEconomyEvents(null, economyContext, EconomyTransaction.ReceiveItem));
@@ -1662,18 +1594,15 @@ namespace Services
                     conversionName = GetCVAType(offer);
                 }
 
-                Calculator.ADContext adContext;
-                adContext = default(Calculator.ADContext);
-                Calculator.ADContext adContext2 = adContext;
-                adContext2.ad_type = conversionName;
-                adContext2.campaign_id = campaignName;
-                adContext2.conversion_award = "ITEM";
-                adContext2.conversion_revenue = string.Empty;
-                adContext2.freq_cap = string.Empty;
+                Calculator.ADContext adContext = default(Calculator.ADContext);
+                adContext.ad_type = conversionName;
+                adContext.campaign_id = campaignName;
+                adContext.conversion_award = "ITEM";
+                adContext.conversion_revenue = string.Empty;
+                adContext.freq_cap = string.Empty;
                 // The GUID is read under the same offer-type key that RegisterStartWatchingVideo
                 // wrote.
-                adContext2.ad_guid = Calculator.GetCVAOfferGUID(conversionName);
-                adContext = adContext2;
+                adContext.ad_guid = Calculator.GetCVAOfferGUID(conversionName);
                 // Reward currencies and store items are tagged with the ad GUID so the source
                 // events that follow carry it. Free-item offers are excluded.
                 if (offer != null && !(offer is CVAFreeItemsRef) &&
@@ -2027,9 +1956,7 @@ namespace Services
             string itemId = Calculator.GetItemIdFromStoreItem(storeItemRef);
             string categoryId = GetItemCategoryByStoreItemRef(storeItemRef);
 
-            EconomyContext economyContext;
-            economyContext = default(EconomyContext);
-            EconomyContext context = economyContext;
+            EconomyContext context = default(EconomyContext);
             context.storeItemRef = storeItemRef;
             context.purchasedItemRef = storeItemRef.item;
             context.sourceName = robotId;
@@ -2038,9 +1965,8 @@ namespace Services
             context.itemAmount = evolve.itemsToEvolveCount - 1;
             context.itemCategoryId = categoryId;
             context.itemId = itemId;
-            economyContext = context;
 
-            Dictionary<string, string> data = MergeDataForEconomyEvents(null, economyContext, EconomyTransaction.SpendItem);
+            Dictionary<string, string> data = MergeDataForEconomyEvents(null, context, EconomyTransaction.SpendItem);
             data["source_type"] = categoryId;
             data["source"] = robotId;
             ECO__ITEM_SINK(context, data);
@@ -2062,9 +1988,7 @@ namespace Services
             // A single GUID links the currency sink, the item sink and the later fuse source.
             string guid = Calculator.CreateSINK_GUID(itemId);
 
-            EconomyContext economyContext;
-            economyContext = default(EconomyContext);
-            EconomyContext context = economyContext;
+            EconomyContext context = default(EconomyContext);
             context.currencyAmount = price;
             context.currencyType = currencyRef;
             if (trapStoreItem != null)
@@ -2086,17 +2010,13 @@ namespace Services
             ECO__CURRENCY_SINK_WITH_CONTEXT(currencyRef.id, context);
 
             {
-                EconomyContext economyContext2;
-                economyContext2 = default(EconomyContext);
-                EconomyContext context2 = economyContext2;
-                context2.storeItemRef = trapStoreItem;
-                context2.purchasedItemRef = trapStoreItem.item;
-                context2.itemId = itemId;
-                context2.itemAmount = evolution.itemsCount;
-                context2.itemCategoryId = itemCategoryId;
-                context2.sourceName = itemId;
-                economyContext2 = context2;
-                EconomyContext contextToFuse = economyContext2;
+                EconomyContext contextToFuse = default(EconomyContext);
+                contextToFuse.storeItemRef = trapStoreItem;
+                contextToFuse.purchasedItemRef = trapStoreItem.item;
+                contextToFuse.itemId = itemId;
+                contextToFuse.itemAmount = evolution.itemsCount;
+                contextToFuse.itemCategoryId = itemCategoryId;
+                contextToFuse.sourceName = itemId;
                 Dictionary<string, string> data = MergeDataForEconomyEvents(null, contextToFuse, EconomyTransaction.SpendItem);
                 data["source"] = itemId;
                 data["source_type"] = trapStoreItem == null ? trapStoreItem.typeName : trapStoreItem.category_id;
@@ -2114,17 +2034,13 @@ namespace Services
             string itemId = trapStoreItem.item.id + "_up";
             string itemCategoryId = "TRAP";
 
-            EconomyContext economyContext2;
-            economyContext2 = default(EconomyContext);
-            EconomyContext context2 = economyContext2;
-            context2.storeItemRef = trapStoreItem;
-            context2.purchasedItemRef = trapStoreItem.item;
-            context2.itemId = itemId;
-            context2.itemAmount = 1;
-            context2.itemCategoryId = itemCategoryId;
-            context2.sourceName = "FUSION";
-            economyContext2 = context2;
-            EconomyContext contextSource = economyContext2;
+            EconomyContext contextSource = default(EconomyContext);
+            contextSource.storeItemRef = trapStoreItem;
+            contextSource.purchasedItemRef = trapStoreItem.item;
+            contextSource.itemId = itemId;
+            contextSource.itemAmount = 1;
+            contextSource.itemCategoryId = itemCategoryId;
+            contextSource.sourceName = "FUSION";
             Dictionary<string, string> dataSource = get_ECO__ITEM_SOURCE_data_and_modify_context(contextSource);
             dataSource["item"] = itemId;
             dataSource["item_category"] = itemCategoryId;
