@@ -1156,7 +1156,7 @@ namespace Services
 		public override void SendCmd_checkPointEndlessMission(CheckPointEndlessMissionCmdParams args, Action<CheckPointEndlessMissionCmdResponse> onResponse)
 		{
 			var scoreFrom = Env.play.rules.gameState.endlessModeScoreFromLastCheckpoint;
-			var rewardIndex = UnityEngine.Random.Range(0, 1000);
+			var rewardIndex = UnityEngine.Random.Range(0, PlayRules.EndlessModeRewardIndexDivider);
 			LangUtils.InvokeEvent(onResponse, new CheckPointEndlessMissionCmdResponse
 			{
 				rewards = Env.play.rules.GetEndlessModeRules().GetEndlessModeRewardsForParticipating(scoreFrom, scoreFrom + args.additionalScore, rewardIndex),
@@ -1175,7 +1175,7 @@ namespace Services
 				ticket = Env.play.rules.reference.Get<TicketRef>(args.ticketID);
 				Env.play.rules.gameState.endlessModeHiScorePerFloor.TryGetValue(ticket.floor, out scoreFrom);
 			}
-			var rewardIndex = UnityEngine.Random.Range(0, 1000);
+			var rewardIndex = UnityEngine.Random.Range(0, PlayRules.EndlessModeRewardIndexDivider);
             LangUtils.InvokeEvent(onResponse, new StartEndlessMissionCmdResponse
             {
                 rewards = string.IsNullOrEmpty(args.ticketID) ? new List<string>() : Env.play.rules.GetEndlessModeRules().GetEndlessModeRewardsForParticipating(0, scoreFrom, rewardIndex),

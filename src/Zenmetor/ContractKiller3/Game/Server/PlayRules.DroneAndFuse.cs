@@ -57,7 +57,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 					// gives 10, so the walk below stops at the entry whose cumulative weight first
 					// reaches 10. Indexes of 1000 or more reach past the total, so no entry is
 					// picked.
-					value = (endlessRewardIndex / 1000.0f) * totalWeight;
+					value = (endlessRewardIndex / (float)EndlessModeRewardIndexDivider) * totalWeight;
 				}
 				else
 				{
