@@ -371,9 +371,9 @@ namespace Zenmetor.ContractKiller3.Game.Server
 			int result = 0;
 
 			if (item is SupportDroneRef)
-				result = 4;
+				result = Consts.FUSE_ITEMS_FOR_DRONE_COUNT_MAX;
 			if (item is SupportDroneWeaponRef)
-				result = 8;
+				result = Consts.FUSE_ITEMS_FOR_WEAPON_COUNT_MAX;
 
 	
 			return result;
