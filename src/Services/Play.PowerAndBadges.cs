@@ -605,9 +605,9 @@ namespace Services
 			}
 
 			// An elite chapter stays locked while the elite tutorial exists, isn't completed and
-			// its state is below 2. The value 2 is compared as an int cast of the enum.
+			// its state is before RequiredMissionsCompleted.
 			if(chapter.elite && Env.eliteModeTutorial != null && 
-				!IsEliteModeTutorialCompleted () && (int)Env.play.rules.gameState.EliteModeTutorialState < 2)
+				!IsEliteModeTutorialCompleted () && Env.play.rules.gameState.EliteModeTutorialState < EliteModeTutorialState.RequiredMissionsCompleted)
 			{
 				return true;
 			}
