@@ -290,7 +290,6 @@ namespace Zenmetor.ContractKiller3.Game.Server
 					// only when the tutorial is at RobotEquipped. From any other state it returns
 					// true and changes nothing.
 					bool result = true;
-					// Compatibility with DEF-55561
 					if (gameState.MDUTutorialState == MDUTutorialState.RobotEquipped)
 					{
 						// The && short-circuits, so Completed is attempted only if GaveRoboToken
