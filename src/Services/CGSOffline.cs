@@ -293,7 +293,7 @@ namespace Services
 
 			return UnityOperations.
 				FromRoutine(Delay(1.0f), new CoroutineStarter())
-				.ToFunc(op=>response as Cmd_joinSMMRoom.Response);
+				.ToFunc(op=>response);
         }
 
         private Cmd_joinSMMRoom.Response BuildJoinRoomResponse(Cmd_joinSMMRoom.Request.Parameters args)

@@ -132,7 +132,7 @@ namespace Services
         {
             // Elapsed time since Start; before Start it is measured from the default DateTime and
             // is not meaningful.
-            return (int)UnityEngine.Mathf.RoundToInt((float)(DateTime.UtcNow - timeStarted).TotalMilliseconds);
+            return UnityEngine.Mathf.RoundToInt((float)(DateTime.UtcNow - timeStarted).TotalMilliseconds);
         }
     }
 

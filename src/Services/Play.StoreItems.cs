@@ -421,7 +421,7 @@ namespace Services
 		// FB dialogs and logic
 		public void FBLogin(Action<Cmd_fbLogin.Response> onComplete)
 		{
-			Env.gameAnalytics.SOC_FB_LOGIN((string) Env.fb.credentials.id);
+			Env.gameAnalytics.SOC_FB_LOGIN(Env.fb.credentials.id);
 			Credentials credentials = Env.fb.credentials;
 			// The server call happens only when a reward is still due and the credentials carry
 			// full info. Otherwise the caller gets a synthetic "OK" response, so it cannot tell

@@ -312,7 +312,7 @@ namespace Services
 						economyContext.storeItemRef		= itemToSend;
 						economyContext.purchasedItemRef = itemToSend.item;
 						economyContext.itemId			= (string)itemToSend.item.id;
-						economyContext.itemCategoryId	= (string)itemToSend.Get_category_id();
+						economyContext.itemCategoryId	= itemToSend.Get_category_id();
 						economyContext.itemAmount		= 1;
 						economyContext.sourceName		= "IAP";
 					}

@@ -716,7 +716,7 @@ namespace Services
             var tier = 1.0f;
             if (item != null)
             {
-                var i = item as EntityRef;
+                var i = item;
 
                 if (item is StoreItemRef)
                 {
@@ -752,7 +752,7 @@ namespace Services
             var tier = 1.0f;
             if (item != null)
             {
-                var i = item as EntityRef;
+                var i = item;
 
                 if (item is StoreItemRef)
                 {

@@ -104,7 +104,7 @@ namespace Services
         private bool IsValidPush(ServerPushPacket pushPacket)
         {
             // A push from the local player is ignored unless its subject is in the important list.
-            if ((pushPacket as ServerPushPacket).fromPlayerInfo.playerId == Telbeto.Instance.playerInfo.playerId && !_importantPushes.Contains((pushPacket as ServerPushPacket).subject))
+            if (pushPacket.fromPlayerInfo.playerId == Telbeto.Instance.playerInfo.playerId && !_importantPushes.Contains(pushPacket.subject))
             {
                 return false;
             }

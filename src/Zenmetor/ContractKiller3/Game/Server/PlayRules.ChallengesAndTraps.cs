@@ -25,7 +25,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 
 		public CVAOfferRef GetDoubleMissionRewardCVAOffer(string missionId)
 		{
-			MissionRef missionRef = reference.Get<MissionRef>(missionId) as MissionRef;
+			MissionRef missionRef = reference.Get<MissionRef>(missionId);
 			if (missionRef != null && !(missionRef is PVPWalledGardenBotRef) && !missionRef.block_cva)
 			{
 				List<CVAMissionDoubleRewardRef> availableMissionDoubleRewardOffers = GetAvailableMissionDoubleRewardOffers(CVAMissionResultType.Success, 1, missionRef.mission_type.ToString());
@@ -436,7 +436,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 			if (IsPushMessageValid(message, time))
 			{
 				ClanPushNotificationSettings clanPushNotificationSettings = GetClanPushNotificationSettings();
-				ConsumeCurrency(GetCurrencyRules().GetClanPushCurrency(), (long)clanPushNotificationSettings.HCCost, false);
+				ConsumeCurrency(GetCurrencyRules().GetClanPushCurrency(), clanPushNotificationSettings.HCCost, false);
 				gameState.lastPushNotificationTime = time;
 			}
 		}

@@ -244,7 +244,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
             float modifier = gameState.IsDuelAllIn ? reference.GetFloat("all_in_pvp_reward_multiplier") : 1f;
             // The cast truncates. For example, vp_win 100 with multiplier 1.5 gives 150, and 7
             // with 1.25 gives 8.
-            int vp = (int)((float)reference.GetInt("vp_win") * modifier);
+            int vp = (int)(reference.GetInt("vp_win") * modifier);
             return vp;
         }
 
