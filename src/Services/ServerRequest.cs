@@ -68,14 +68,14 @@ namespace Services
 			status.Set(Status.EXECUTING);
 			
 			
-			var r1 = new ActionCall(() =>
+			var send = new ActionCall(() =>
 			{
 				var statusMessage = _cgsCmd.GetStatusMessage();
 				if(!string.IsNullOrEmpty(statusMessage))
 					EnterModalMode(statusMessage);
 				AttemptSend();
 			});
-			var r2 = new ActionCall(() =>
+			var onTimeout = new ActionCall(() =>
 			{
 				// Fires only if no other path has finished the request; the next Start then
 				// resends instead of sending fresh.
@@ -99,7 +99,7 @@ namespace Services
 			float r_timeout = _cgsCmd.TimeOut();
 			// The watchdog waits the longer of the operation timeout and the command's own
 			// timeout, e.g. 10 and 15.5 gives 15.5 seconds.
-			_timeoutSequence = new ActionSequence(r1, new ActionDelayRealtimeSec(Mathf.Max(o_timeout, r_timeout)), r2);
+			_timeoutSequence = new ActionSequence(send, new ActionDelayRealtimeSec(Mathf.Max(o_timeout, r_timeout)), onTimeout);
 			_timeoutSequence.Start();
 		}
 		

@@ -43,12 +43,12 @@ namespace Services
 			
 			status.Set(Status.EXECUTING);
 			
-			var r1 = new ActionCall(() =>
+			var attempt = new ActionCall(() =>
 			{
 				EnterModalMode(string.Empty);
 				AttemptOperation();
 			});
-			var r2 = new ActionCall(() =>
+			var onTimeout = new ActionCall(() =>
 			{
 				// Only a check still running is finished; a timeout counts as success so startup
 				// is not blocked.
@@ -63,7 +63,7 @@ namespace Services
 				}
 			});
 			// The one-frame wait delays the modal and the request to the next frame.
-			timeoutSequence = new ActionSequence(new ActionWait1Frame(), r1, new ActionDelayRealtimeSec(Env.netflow.GetOperationTimeout(OperationCode.StatusCheck)), r2);
+			timeoutSequence = new ActionSequence(new ActionWait1Frame(), attempt, new ActionDelayRealtimeSec(Env.netflow.GetOperationTimeout(OperationCode.StatusCheck)), onTimeout);
 			timeoutSequence.Start();
 		}
 		
@@ -81,7 +81,7 @@ namespace Services
 
 		void AttemptOperation()
 		{
-			var r1 = new DCPGetEnvironment(Env.props.GetStartupUrl(), false, (result) =>
+			var getEnvironment = new DCPGetEnvironment(Env.props.GetStartupUrl(), false, (result) =>
 			{
 				if(result.maintenanceState.status == DCPGetEnvironment.Result.MaintenanceState.Status.ON && !DCPGetEnvironment.CanAvoidMaintenance())
 				{
@@ -150,7 +150,7 @@ namespace Services
 				FinishWithSucceed();
 			}, this.operationStatus);
 			
-			operationSequence = new ActionSequence(r1);
+			operationSequence = new ActionSequence(getEnvironment);
 			operationSequence.Start();
 		}
 
