@@ -116,11 +116,11 @@ namespace Zenmetor.ContractKiller3
 			{
 				_updateInProcess = true;
 				DisableAllPages();
-				((Component)MotivationLabel).gameObject.SetActive(false);
+				MotivationLabel.gameObject.SetActive(false);
 				ClanLeaderTabButtons.SetActive(false);
 				ClanMembersTabButtons.SetActive(false);
 				UpdateStatusCircle.SetActive(true);
-				((Component)ErrorLabel).gameObject.SetActive(false);
+				ErrorLabel.gameObject.SetActive(false);
 				RetryButton.SetActive(false);
 				ResetSelection();
 				SetEnableTabButtons(enable: false);
@@ -130,11 +130,11 @@ namespace Zenmetor.ContractKiller3
 
 		public void UpdateStatus()
 		{
-			((Component)MotivationLabel).gameObject.SetActive(false);
+			MotivationLabel.gameObject.SetActive(false);
 			ClanLeaderTabButtons.SetActive(false);
 			ClanMembersTabButtons.SetActive(false);
 			UpdateStatusCircle.SetActive(true);
-			((Component)ErrorLabel).gameObject.SetActive(false);
+			ErrorLabel.gameObject.SetActive(false);
 			RetryButton.SetActive(false);
 			ResetSelection();
 			SetEnableTabButtons(enable: false);
@@ -174,11 +174,11 @@ namespace Zenmetor.ContractKiller3
 			bool flag = Env.clan.rules.IsInClan() && Env.clan.rules.IsClanLeader();
 			ClanLeaderTabButtons.SetActive(flag);
 			ClanMembersTabButtons.SetActive(Env.clan.rules.IsInClan() && !Env.clan.rules.IsClanLeader());
-			((Component)MotivationLabel).gameObject.SetActive(!Env.clan.rules.IsInClan());
+			MotivationLabel.gameObject.SetActive(!Env.clan.rules.IsInClan());
 			TabButton tabButton = _lastSelectedTabButton;
 			// Falls back to the default tab when out of a clan, when asked to, or when the
 			// remembered tab is missing or hidden, e.g. after a leader/member swap.
-			if (!Env.clan.rules.IsInClan() || selectDefault || tabButton == null || !((Component)tabButton).gameObject.activeInHierarchy)
+			if (!Env.clan.rules.IsInClan() || selectDefault || tabButton == null || !tabButton.gameObject.activeInHierarchy)
 			{
 				ResetSelection();
 				tabButton = (flag ? DefaultClanLeaderTabButtons : DefaultOtherMembersTabButtons);
@@ -207,7 +207,7 @@ namespace Zenmetor.ContractKiller3
 			if (isActivated)
 			{
 				UpdateStatusCircle.SetActive(false);
-				((Component)ErrorLabel).gameObject.SetActive(false);
+				ErrorLabel.gameObject.SetActive(false);
 				RetryButton.SetActive(false);
 				UpdateClanScreenWithCurrentStatus(selectDefault: false);
 			}
@@ -219,7 +219,7 @@ namespace Zenmetor.ContractKiller3
 			{
 				_updateInProcess = false;
 				UpdateStatusCircle.SetActive(false);
-				((Component)ErrorLabel).gameObject.SetActive(true);
+				ErrorLabel.gameObject.SetActive(true);
 				RetryButton.SetActive(true);
 			}
 			else

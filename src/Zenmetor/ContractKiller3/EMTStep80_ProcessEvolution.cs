@@ -55,7 +55,7 @@ namespace Zenmetor.ContractKiller3
 			hud.Message.ShowLocalized("LID_EVOLUTION_TUTORIAL_EVOLUTION_AVAILABLE");
 			hud.Arrow.PointAt(focus, UIWidget.Pivot.Top);
 
-			foreach (var c in ((Component) upgradePlate).GetComponentsInChildren<Collider>())
+			foreach (var c in upgradePlate.GetComponentsInChildren<Collider>())
 				c.enabled = true;
 		}
 
