@@ -171,8 +171,8 @@ namespace Zenmetor.ContractKiller3
 		private void UpdateClanScreenWithCurrentStatus(bool selectDefault)
 		{
 			SetEnableTabButtons(Env.clan.rules.IsInClan());
-			bool flag = Env.clan.rules.IsInClan() && Env.clan.rules.IsClanLeader();
-			ClanLeaderTabButtons.SetActive(flag);
+			bool isLeader = Env.clan.rules.IsInClan() && Env.clan.rules.IsClanLeader();
+			ClanLeaderTabButtons.SetActive(isLeader);
 			ClanMembersTabButtons.SetActive(Env.clan.rules.IsInClan() && !Env.clan.rules.IsClanLeader());
 			MotivationLabel.gameObject.SetActive(!Env.clan.rules.IsInClan());
 			TabButton tabButton = _lastSelectedTabButton;
@@ -181,7 +181,7 @@ namespace Zenmetor.ContractKiller3
 			if (!Env.clan.rules.IsInClan() || selectDefault || tabButton == null || !tabButton.gameObject.activeInHierarchy)
 			{
 				ResetSelection();
-				tabButton = (flag ? DefaultClanLeaderTabButtons : DefaultOtherMembersTabButtons);
+				tabButton = (isLeader ? DefaultClanLeaderTabButtons : DefaultOtherMembersTabButtons);
 			}
 			TabControl.SelectItem(tabButton, fireOnClick: true);
 			UpdateClanWarScreenStatus();
