@@ -86,27 +86,27 @@ namespace Zenmetor.ContractKiller3
 			_roomBehaviour.SetRoom((deadActor as IActorInRoom).roomBehaviour.CurrentRoom);
 			_guardTemplateRef = (deadActor as Unit).GetConfigTemplateRef() as GuardTemplateRef;
 			_ragdollObject.gameObject.SetActive(true);
-			Rigidbody[] componentsInChildren = _ragdollObject.GetComponentsInChildren<Rigidbody>();
+			Rigidbody[] pooledRigidbodies = _ragdollObject.GetComponentsInChildren<Rigidbody>();
 			// Pooled rigidbodies can keep velocity from an earlier use; zeroing it stops leftover
 			// motion from adding to the new impact.
-			foreach (Rigidbody rigidbody in componentsInChildren)
+			foreach (Rigidbody rigidbody in pooledRigidbodies)
 			{
 				rigidbody.velocity = Vector3.zero;
 			}
-			SkinnedMeshRenderer[] componentsInChildren2 = deadActor.GetComponentsInChildren<SkinnedMeshRenderer>(true);
-			Transform[] componentsInChildren3 = _ragdollObject.GetComponentsInChildren<Transform>();
+			SkinnedMeshRenderer[] actorMeshRenderers = deadActor.GetComponentsInChildren<SkinnedMeshRenderer>(true);
+			Transform[] ragdollBones = _ragdollObject.GetComponentsInChildren<Transform>();
 			// Index j assumes the dead actor has the same skinned meshes, in the same order, as
 			// the one PrepareRagdoll copied; more meshes than copies throws.
-			for (int j = 0; j < componentsInChildren2.Length; j++)
+			for (int j = 0; j < actorMeshRenderers.Length; j++)
 			{
 				Transform[] syncedBones;
 				// Copies the dead actor's bone pose onto same-named ragdoll bones, so the ragdoll
 				// starts from the death pose.
-				SyncBones(ref componentsInChildren3, componentsInChildren2[j].bones, out syncedBones);
+				SyncBones(ref ragdollBones, actorMeshRenderers[j].bones, out syncedBones);
 				SkinnedMeshRenderer skinnedMeshRenderer = _ragdollMeshRenderer[j];
 				skinnedMeshRenderer.gameObject.SetActive(true);
 				skinnedMeshRenderer.bones = syncedBones;
-                skinnedMeshRenderer.rootBone = componentsInChildren3.ToList().Find((Transform tr) => tr.name == componentsInChildren2[j].rootBone.name);
+                skinnedMeshRenderer.rootBone = ragdollBones.ToList().Find((Transform tr) => tr.name == actorMeshRenderers[j].rootBone.name);
 			}
 			// Hit surfaces on the ragdoll take the unit's surface type, so later hits on the
 			// corpse match the living unit.
@@ -128,33 +128,33 @@ namespace Zenmetor.ContractKiller3
 			_ragdollObject.transform.localPosition = Vector3.zero;
 			_ragdollObject.transform.localRotation = Quaternion.identity;
 			base.transform.localScale = deadActor.transform.localScale;
-			RagdollTweaker component = _ragdollObject.GetComponent<RagdollTweaker>();
+			RagdollTweaker ragdollTweaker = _ragdollObject.GetComponent<RagdollTweaker>();
 			if (damage is ProjectileDamageDescription)
 			{
-				Rigidbody[] source = _ragdollObject.GetComponentsInChildren<Rigidbody>();
+				Rigidbody[] ragdollRigidbodies = _ragdollObject.GetComponentsInChildren<Rigidbody>();
 				// The hit rigidbody is found by name; with no hit part, or no match, the
 				// projectile gives no push.
-				Rigidbody rigidbody = (!(hitPart == null)) ? source.FirstOrDefault((Rigidbody rigid) => rigid.name == hitPart.name) : null;
-				if (rigidbody != null)
+				Rigidbody hitRigidbody = (!(hitPart == null)) ? ragdollRigidbodies.FirstOrDefault((Rigidbody rigid) => rigid.name == hitPart.name) : null;
+				if (hitRigidbody != null)
 				{
 					ProjectileDamageDescription projectileDamageDescription = damage as ProjectileDamageDescription;
-					component.InitialImpact(projectileDamageDescription.ImpactDirection, projectileDamageDescription.ImpactPosition, component.GetBodyPart(rigidbody), projectileDamageDescription.PhysicalStrength);
+					ragdollTweaker.InitialImpact(projectileDamageDescription.ImpactDirection, projectileDamageDescription.ImpactPosition, ragdollTweaker.GetBodyPart(hitRigidbody), projectileDamageDescription.PhysicalStrength);
 				}
 			}
 			else if (damage is KnifeDamageDescription)
 			{
-				Rigidbody[] source2 = _ragdollObject.GetComponentsInChildren<Rigidbody>();
-				Rigidbody rigidbody2 = (!(hitPart == null)) ? source2.FirstOrDefault((Rigidbody rigid) => rigid.name == hitPart.name) : null;
+				Rigidbody[] ragdollRigidbodies = _ragdollObject.GetComponentsInChildren<Rigidbody>();
+				Rigidbody hitRigidbody = (!(hitPart == null)) ? ragdollRigidbodies.FirstOrDefault((Rigidbody rigid) => rigid.name == hitPart.name) : null;
 				// A knife with no matching rigidbody pushes at the actor's origin, and always on
 				// the chest.
-				Vector3 vector = (!(rigidbody2 != null)) ? deadActor.transform.position : rigidbody2.transform.position;
+				Vector3 impactPosition = (!(hitRigidbody != null)) ? deadActor.transform.position : hitRigidbody.transform.position;
 				KnifeDamageDescription knifeDamageDescription = damage as KnifeDamageDescription;
-				component.InitialImpact(knifeDamageDescription.direction, vector, RagdollTweaker.BodyPart.Chest, knifeDamageDescription.strength);
+				ragdollTweaker.InitialImpact(knifeDamageDescription.direction, impactPosition, RagdollTweaker.BodyPart.Chest, knifeDamageDescription.strength);
 			}
 			else if (damage is ExplosiveDamageDescription)
 			{
 				ExplosiveDamageDescription explosiveDamageDescription = damage as ExplosiveDamageDescription;
-				component.AffectByExplosion(explosiveDamageDescription.sourcePosition, 100f);
+				ragdollTweaker.AffectByExplosion(explosiveDamageDescription.sourcePosition, 100f);
 			}
 			else
 			{
@@ -208,52 +208,52 @@ namespace Zenmetor.ContractKiller3
 		/// </summary>
 		private void SyncBones(ref Transform[] ragdollBones, Transform[] actorBones, out Transform[] syncedBones)
 		{
-			List<Transform> list = new List<Transform>();
+			List<Transform> synced = new List<Transform>();
 			for (int i = 0; i != actorBones.Length; i++)
 			{
-				Transform transform = actorBones[i];
+				Transform actorBone = actorBones[i];
 				for (int j = 0; j != ragdollBones.Length; j++)
 				{
-					Transform transform2 = ragdollBones[j];
-					if (transform2.name == transform.name)
+					Transform ragdollBone = ragdollBones[j];
+					if (ragdollBone.name == actorBone.name)
 					{
-						list.Add(transform2);
-						transform2.localPosition = transform.localPosition;
-						transform2.localRotation = transform.localRotation;
+						synced.Add(ragdollBone);
+						ragdollBone.localPosition = actorBone.localPosition;
+						ragdollBone.localRotation = actorBone.localRotation;
 						// Stops at the first name match, so duplicate names resolve to the
 						// earliest ragdoll bone.
 						break;
 					}
 				}
 			}
-			syncedBones = list.ToArray();
+			syncedBones = synced.ToArray();
 		}
 
 		private CachedObject PrepareRagdoll(Actor.Actor actor, out List<SkinnedMeshRenderer> ragdollMeshRenderer)
 		{
 			CachedObject cachedObject = _ragdollCache.Activate();
-			Transform transform = cachedObject.transform;
-			Transform transform2 = actor.transform;
-			transform.localPosition = transform2.localPosition;
-			transform.localRotation = transform2.localRotation;
-			Transform[] componentsInChildren = cachedObject.GetComponentsInChildren<Transform>();
+			Transform ragdollTransform = cachedObject.transform;
+			Transform actorTransform = actor.transform;
+			ragdollTransform.localPosition = actorTransform.localPosition;
+			ragdollTransform.localRotation = actorTransform.localRotation;
+			Transform[] ragdollBones = cachedObject.GetComponentsInChildren<Transform>();
 			ragdollMeshRenderer = new List<SkinnedMeshRenderer>();
-			SkinnedMeshRenderer[] componentsInChildren2 = actor.GetComponentsInChildren<SkinnedMeshRenderer>(true);
-			for (int i = 0; i < componentsInChildren2.Length; i++)
+			SkinnedMeshRenderer[] actorMeshRenderers = actor.GetComponentsInChildren<SkinnedMeshRenderer>(true);
+			for (int i = 0; i < actorMeshRenderers.Length; i++)
 			{
 				Transform[] syncedBones;
-				SkinnedMeshRenderer actorMeshRenderer = componentsInChildren2[i];
-				SyncBones(ref componentsInChildren, actorMeshRenderer.bones, out syncedBones);
+				SkinnedMeshRenderer actorMeshRenderer = actorMeshRenderers[i];
+				SyncBones(ref ragdollBones, actorMeshRenderer.bones, out syncedBones);
 				// Copies each actor mesh object and binds it to the ragdoll skeleton; the copy
 				// shares mesh and materials.
-				GameObject gameObject = UnityEngine.Object.Instantiate(actorMeshRenderer.gameObject) as GameObject;
-				Utils.PlaceUnder(gameObject, cachedObject.transform);
-				SkinnedMeshRenderer component = gameObject.GetComponent<SkinnedMeshRenderer>();
-				component.bones = syncedBones;
-				component.sharedMesh = actorMeshRenderer.sharedMesh;
-				component.sharedMaterials = actorMeshRenderer.sharedMaterials;
-                component.rootBone = cachedObject.GetComponentsInChildren<Transform>().ToList().Find((Transform tr) => tr.name == actorMeshRenderer.rootBone.name);
-				ragdollMeshRenderer.Add(component);
+				GameObject meshObject = UnityEngine.Object.Instantiate(actorMeshRenderer.gameObject) as GameObject;
+				Utils.PlaceUnder(meshObject, cachedObject.transform);
+				SkinnedMeshRenderer meshRenderer = meshObject.GetComponent<SkinnedMeshRenderer>();
+				meshRenderer.bones = syncedBones;
+				meshRenderer.sharedMesh = actorMeshRenderer.sharedMesh;
+				meshRenderer.sharedMaterials = actorMeshRenderer.sharedMaterials;
+                meshRenderer.rootBone = cachedObject.GetComponentsInChildren<Transform>().ToList().Find((Transform tr) => tr.name == actorMeshRenderer.rootBone.name);
+				ragdollMeshRenderer.Add(meshRenderer);
 			}
 			return cachedObject;
 		}
@@ -261,26 +261,26 @@ namespace Zenmetor.ContractKiller3
 		private CachedObject UseRagdoll(Actor.Actor actor, out List<SkinnedMeshRenderer> ragdollMeshRenderer)
 		{
 			CachedObject cachedObject = _ragdollCache.Activate();
-			Transform transform = cachedObject.transform;
-			Transform transform2 = actor.transform;
-			transform.localPosition = transform2.localPosition;
-			transform.localRotation = transform2.localRotation;
-			Transform[] componentsInChildren = cachedObject.GetComponentsInChildren<Transform>();
+			Transform ragdollTransform = cachedObject.transform;
+			Transform actorTransform = actor.transform;
+			ragdollTransform.localPosition = actorTransform.localPosition;
+			ragdollTransform.localRotation = actorTransform.localRotation;
+			Transform[] ragdollBones = cachedObject.GetComponentsInChildren<Transform>();
 			ragdollMeshRenderer = new List<SkinnedMeshRenderer>();
-			SkinnedMeshRenderer[] componentsInChildren2 = actor.GetComponentsInChildren<SkinnedMeshRenderer>(true);
-			for (int i = 0; i < componentsInChildren2.Length; i++)
+			SkinnedMeshRenderer[] actorMeshRenderers = actor.GetComponentsInChildren<SkinnedMeshRenderer>(true);
+			for (int i = 0; i < actorMeshRenderers.Length; i++)
 			{
 				Transform[] syncedBones;
-				SkinnedMeshRenderer actorMeshRenderer = componentsInChildren2[i];
-				SyncBones(ref componentsInChildren, actorMeshRenderer.bones, out syncedBones);
-				GameObject gameObject = UnityEngine.Object.Instantiate(actorMeshRenderer.gameObject) as GameObject;
-				Utils.PlaceUnder(gameObject, cachedObject.transform);
-				SkinnedMeshRenderer component = gameObject.GetComponent<SkinnedMeshRenderer>();
-				component.bones = syncedBones;
-				component.sharedMesh = actorMeshRenderer.sharedMesh;
-				component.sharedMaterials = actorMeshRenderer.sharedMaterials;
-                    component.rootBone = cachedObject.GetComponentsInChildren<Transform>().ToList().Find((Transform tr) => tr.name == actorMeshRenderer.rootBone.name);
-				_ragdollMeshRenderer.Add(component);
+				SkinnedMeshRenderer actorMeshRenderer = actorMeshRenderers[i];
+				SyncBones(ref ragdollBones, actorMeshRenderer.bones, out syncedBones);
+				GameObject meshObject = UnityEngine.Object.Instantiate(actorMeshRenderer.gameObject) as GameObject;
+				Utils.PlaceUnder(meshObject, cachedObject.transform);
+				SkinnedMeshRenderer meshRenderer = meshObject.GetComponent<SkinnedMeshRenderer>();
+				meshRenderer.bones = syncedBones;
+				meshRenderer.sharedMesh = actorMeshRenderer.sharedMesh;
+				meshRenderer.sharedMaterials = actorMeshRenderer.sharedMaterials;
+                    meshRenderer.rootBone = cachedObject.GetComponentsInChildren<Transform>().ToList().Find((Transform tr) => tr.name == actorMeshRenderer.rootBone.name);
+				_ragdollMeshRenderer.Add(meshRenderer);
 			}
 			return cachedObject;
 		}
