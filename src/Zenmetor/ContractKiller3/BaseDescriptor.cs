@@ -421,7 +421,7 @@ namespace Zenmetor.ContractKiller3
 			{
 				if (addi.a_parameter_id != UpgradeType.base_parameter_steal_cap)
 				{
-					double num = addi.a_parameter_value;
+					double currentResult = addi.a_parameter_value;
 					double lastResult = 0.0;
 					if (parent != null && parent.upgradeParameters != null)
 					{
@@ -429,16 +429,16 @@ namespace Zenmetor.ContractKiller3
 						// parent, the previous value is 0.
 						lastResult += parent.upgradeParameters.Find((UpgradeRef.AdditionalUpgradeParameter p) => p.a_parameter_id == addi.a_parameter_id).a_parameter_value;
 					}
-					if (num != lastResult)
+					if (currentResult != lastResult)
 					{
 						double initialValue = GetInitialValue(addi.a_parameter_id);
-						UpgradeCompletedWideDialog.UpgradedParameter item = new UpgradeCompletedWideDialog.UpgradedParameter
+						UpgradeCompletedWideDialog.UpgradedParameter upgradedParameter = new UpgradeCompletedWideDialog.UpgradedParameter
 						{
 							p_name = GetLocalizedName(addi.a_parameter_id),
-							p_val_curr = (long)(initialValue + num),
+							p_val_curr = (long)(initialValue + currentResult),
 							p_val_last = (long)(initialValue + lastResult)
 						};
-						list.Add(item);
+						list.Add(upgradedParameter);
 					}
 				}
 			}
@@ -479,12 +479,12 @@ namespace Zenmetor.ContractKiller3
 		/// </summary>
 		private double GetValue(UpgradeType parameter_type, BaseUpgradeRef upgradeRef)
 		{
-			double num = GetInitialValue(parameter_type);
+			double value = GetInitialValue(parameter_type);
 			if (upgradeRef.parameter_id == parameter_type)
 			{
-				num += upgradeRef.parameter_value;
+				value += upgradeRef.parameter_value;
 			}
-			return num;
+			return value;
 		}
 
 		private double GetInitialValue(UpgradeType parameter_type)
@@ -495,20 +495,20 @@ namespace Zenmetor.ContractKiller3
 			{
 				return 1.0;
 			}
-			double num = 0.0;
-			BaseInitialParameterRef value;
-			if (_initialParameters.TryGetValue(parameter_type, out value))
+			double initialValue = 0.0;
+			BaseInitialParameterRef initialParameter;
+			if (_initialParameters.TryGetValue(parameter_type, out initialParameter))
 			{
-				num += (double)value.GetValueForTier(UpgradeTier);
+				initialValue += (double)initialParameter.GetValueForTier(UpgradeTier);
 			}
 			switch (parameter_type)
 			{
 			case UpgradeType.base_parameter_player_health:
 			// Player health also adds the level's health, from the stored level or, failing that,
 			// from the rules' current level.
-			return num + ((_playerLevelRef != null) ? _playerLevelRef.level_health : Env.play.rules.GetPlayerLevelRef().level_health);
+			return initialValue + ((_playerLevelRef != null) ? _playerLevelRef.level_health : Env.play.rules.GetPlayerLevelRef().level_health);
 			default:
-				return num;
+				return initialValue;
 			}
 		}
 
