@@ -295,15 +295,15 @@ namespace Zenmetor.ContractKiller3
 
             if (response != null && response.messages != null && gameObject.activeInHierarchy)
             {
-                List<MailMessage> array = new List<MailMessage>(response.messages);
+                List<MailMessage> sortedMessages = new List<MailMessage>(response.messages);
                 // Newest messages come first. Brag mails are collected here, but they are not
                 // shown as plates of their own.
-                array.Sort((MailMessage m1, MailMessage m2) => m2.createDate.CompareTo(m1.createDate));
+                sortedMessages.Sort((MailMessage m1, MailMessage m2) => m2.createDate.CompareTo(m1.createDate));
                 List<MailMessage> bragMessagesList = new List<MailMessage>();
                 _defensePlates = new List<ChallengeDefenseLogPlate>();
                 _allPlates = new List<BaseLogPlate>();
 
-                foreach (MailMessage m in array)
+                foreach (MailMessage m in sortedMessages)
                 {
                     switch(m.subject)
                     {
