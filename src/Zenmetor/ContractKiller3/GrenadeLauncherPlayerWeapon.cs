@@ -199,18 +199,17 @@ namespace Zenmetor.ContractKiller3
                 {
                     // Keeps only hit objects whose destructible carries an ExplosiveActor, so
                     // ordinary props in range take no damage here.
-                    ExplosiveActor[] array = (from actor in from obj in objectsInRadius
+                    ExplosiveActor[] explosiveActors = (from actor in from obj in objectsInRadius
                                                             select obj.transform.GetComponent<Hitable>()
                                                             where actor != null && actor.destructible != null
                                                             select actor into actor
                                                             select actor.destructible.transform.GetComponent<ExplosiveActor>() into actor
                                                             where actor != null
                                                             select actor).ToArray<ExplosiveActor>();
-                    ExplosiveActor[] array2 = array;
-                    for (int i = 0; i < array2.Length; i++)
+                    for (int i = 0; i < explosiveActors.Length; i++)
                     {
-                        ExplosiveActor actor2 = array2[i];
-                        actor2.destructible.ReceiveDamage(this, this._damage, actor2.destructible);
+                        ExplosiveActor explosiveActor = explosiveActors[i];
+                        explosiveActor.destructible.ReceiveDamage(this, this._damage, explosiveActor.destructible);
                     }
                 }
             }
