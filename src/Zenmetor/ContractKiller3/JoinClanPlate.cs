@@ -28,13 +28,13 @@ namespace Zenmetor.ContractKiller3
 			_onPlateTapAction = onTapAction;
 			UpdateStats(clanState.name, clanState.desc, clanState.members_count);
 			base.gameObject.GetComponentInChildren<UIDragScrollView>().scrollView = scrollView;
-			UIWidget componentInChildren = base.gameObject.GetComponentInChildren<UIWidget>();
-			Transform transform = scrollView.transform;
+			UIWidget widget = base.gameObject.GetComponentInChildren<UIWidget>();
+			Transform scrollViewTransform = scrollView.transform;
 			// Both sides are anchored to the scroll view so the plate's width follows it.
 			// ResetAnchors applies the new targets.
-			componentInChildren.leftAnchor.target = transform;
-			componentInChildren.rightAnchor.target = transform;
-			componentInChildren.ResetAnchors();
+			widget.leftAnchor.target = scrollViewTransform;
+			widget.rightAnchor.target = scrollViewTransform;
+			widget.ResetAnchors();
 			if (WithBGRotation && index % 2 != 0 && BG != null)
 			{
 				BG.SetActive(false);
