@@ -70,8 +70,8 @@ namespace Zenmetor.ContractKiller3
 			{
 				if (PlayerPrefs.HasKey(key))
 				{
-					string source = PlayerPrefs.GetString(key);
-					result = JSONCodec.Decode<AchievementsData>(source, "Zenmetor.ContractKiller3.");
+					string json = PlayerPrefs.GetString(key);
+					result = JSONCodec.Decode<AchievementsData>(json, "Zenmetor.ContractKiller3.");
 				}
 			}
 			catch (Exception exception)
@@ -89,8 +89,8 @@ namespace Zenmetor.ContractKiller3
 		{
 			try
 			{
-				string value = JSONCodec.Encode(data, true);
-				PlayerPrefs.SetString(key, value);
+				string json = JSONCodec.Encode(data, true);
+				PlayerPrefs.SetString(key, json);
 			}
 			catch (Exception exception)
 			{
