@@ -25,8 +25,7 @@ namespace Zenmetor.ContractKiller3
 
         public static BodySkinItemPlate Create()
         {
-            var plateObject = UIElement.Create<BodySkinItemPlate>("GUI/Menu/Prefabs/Store/BodySkinItemPlate");
-            return plateObject;
+            return UIElement.Create<BodySkinItemPlate>("GUI/Menu/Prefabs/Store/BodySkinItemPlate");
         }
 
         public override void Init(StoreItemRef itemRef, int level)

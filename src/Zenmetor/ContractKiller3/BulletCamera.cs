@@ -56,8 +56,7 @@ namespace Zenmetor.ContractKiller3
         {
             var controller = GameplayController.PlayerController.PlayerCameraController;
 
-            var component = controller.gameObject.AddComponent<BulletCamera>();
-            return component;
+            return controller.gameObject.AddComponent<BulletCamera>();
         }
 
         /// <summary>

@@ -82,14 +82,12 @@ namespace Zenmetor.ContractKiller3
 
 		protected override Vector3 GetLocalPosForPanel()
 		{
-			Vector3 localPos = new Vector3(0.0f, 0.0f, 0.0f);
-			return localPos;
+			return new Vector3(0.0f, 0.0f, 0.0f);
 		}
 
 		protected override Vector3 GetOffsetScreenPosForPanel(float initXPos)
 		{
-			Vector3 offsetScreenPos = new Vector3(initXPos + Utils.GetWidth(), 0.0f, 0.0f);
-			return offsetScreenPos;
+			return new Vector3(initXPos + Utils.GetWidth(), 0.0f, 0.0f);
 		}
 
 		protected override void Awake()

@@ -401,8 +401,7 @@ namespace Zenmetor.ContractKiller3
 			string str = JSONCodec.Encode(group, false);
 			// A JSON round trip makes a deep copy. The second argument is a type-name prefix
 			// passed on to Decode.
-			GroupSummary cloned = JSONCodec.Decode<GroupSummary>(str, "Zenmetor.ContractKiller3.Game.Server.");
-			return cloned;
+			return JSONCodec.Decode<GroupSummary>(str, "Zenmetor.ContractKiller3.Game.Server.");
 		}
 	}
 }

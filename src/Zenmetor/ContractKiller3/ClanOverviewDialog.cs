@@ -409,8 +409,7 @@ namespace Zenmetor.ContractKiller3
             TimeSpan rest = Env.clan.rules.GetRestLockTimeByClanLeavinig(Env.serverTime.UtcNow);
             // Hours are total hours, so a lock longer than a day shows, for example, 26 hours 5
             // minutes as "26:05", not "02:05".
-            string restLeaveClanTime = Strings.GetStringFormat("{0:00}:{1:00}", (int)rest.TotalHours, rest.Minutes);
-            return restLeaveClanTime;
+            return Strings.GetStringFormat("{0:00}:{1:00}", (int)rest.TotalHours, rest.Minutes);
         }
 
         /// <summary>

@@ -75,8 +75,7 @@ namespace Zenmetor.ContractKiller3
 		public string GetPlayerId()
 		{
 			// The nickname serves as the id; it is empty until SetData is called.
-			string id = _playerInfo == null ? string.Empty : _playerInfo.nickName;
-			return id;
+			return _playerInfo == null ? string.Empty : _playerInfo.nickName;
 		}
 		
 	}
