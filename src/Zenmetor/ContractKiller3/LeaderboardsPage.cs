@@ -161,7 +161,7 @@ namespace Zenmetor.ContractKiller3
         {
             // An uninitialised page or one still waiting for replies is not refreshed, which
             // avoids duplicate requests and plates.
-            if (string.IsNullOrEmpty(_id) || _actionsToDo > 0) // EGS-9264: avoid leaderboards update while we are waiting for server response about the leaderboards
+            if (string.IsNullOrEmpty(_id) || _actionsToDo > 0) // avoid leaderboards update while we are waiting for server response about the leaderboards
             {
                 return;
             }
@@ -241,7 +241,7 @@ namespace Zenmetor.ContractKiller3
 
             if (_actionsToDo > 0)
             {
-                return; // EGS-9264: we should wait for server response about leaderboards
+                return; // we should wait for server response about leaderboards
             }
 
             float currentTime = Env.realTime.SinceStartup;

@@ -505,7 +505,7 @@ namespace Zenmetor.ContractKiller3
 				return;
 			}
 
-			// #AN-54344 [CK3 3.42]: На боссовых комнатах не появляются юниты роботы
+			// The specialists' node set (robots by default) is named as the default set plus this postfix.
 			string postfix = RefUtils.GetStringOrDefault(Env.play.reference, "specialists_set_postfix", "_robot");
 
 			List<Room> rooms = new List<Room>(Level.Instance.Rooms);
