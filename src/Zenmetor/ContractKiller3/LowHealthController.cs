@@ -49,7 +49,7 @@ namespace Zenmetor.ContractKiller3
 			}
 			// Real time is used so the fade keeps moving when game time is scaled; fading in runs
 			// at 1.3 per second and fading out at 2 per second.
-			this._lowHealthFactor = Mathf.MoveTowards(this._lowHealthFactor, this._lowHealthProgress, RealTime.deltaTime * ((this._lowHealthProgress > 0f) ? 1.3f : 2f));
+			this._lowHealthFactor = Mathf.MoveTowards(this._lowHealthFactor, this._lowHealthProgress, RealTime.deltaTime * ((this._lowHealthProgress > 0f) ? LOW_HEALTH_ENABLE_SPEED : LOW_HEALTH_DISABLE_SPEED));
 			// The effect is switched off only once the factor has fully reached zero, so the
 			// fade-out is not cut short.
 			this._lowHealthSettings.enabled = (this._lowHealthFactor > 0f);
