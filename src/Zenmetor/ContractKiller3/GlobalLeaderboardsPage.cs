@@ -65,7 +65,7 @@ namespace Zenmetor.ContractKiller3
             // same not-found warning.
             if (message.complete && message.response.players.Count > 0)
             {
-                PlayerProfileDialog.Create((PlayerInfo)message.response.players[0]);
+                PlayerProfileDialog.Create(message.response.players[0]);
             }
             else
             {

@@ -114,7 +114,7 @@ namespace Zenmetor.ContractKiller3
             {
                 // Grenades get the currently drawn trajectory points so their flight matches the
                 // shown arc.
-                grenade.Throw(dir, (DestructibleActor)null, this.throw_strength, this.throwing_object_lifetime, this._trajectory.positions);
+                grenade.Throw(dir, null, this.throw_strength, this.throwing_object_lifetime, this._trajectory.positions);
             }
             else
             {
