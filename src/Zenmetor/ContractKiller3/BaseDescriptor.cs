@@ -62,11 +62,11 @@ namespace Zenmetor.ContractKiller3
 		{
 			// Keeps the highest level whose index is at or below the given level. If none
 			// qualifies, the field stays null and health falls back to the rules' player level.
-			foreach (PlayerLevelRef item in Env.play.reference.GetAll<PlayerLevelRef>().FindAll((PlayerLevelRef l) => l.level_index <= playerLever))
+			foreach (PlayerLevelRef levelRef in Env.play.reference.GetAll<PlayerLevelRef>().FindAll((PlayerLevelRef l) => l.level_index <= playerLever))
 			{
-				if (_playerLevelRef == null || item.level_index > _playerLevelRef.level_index)
+				if (_playerLevelRef == null || levelRef.level_index > _playerLevelRef.level_index)
 				{
-					_playerLevelRef = item;
+					_playerLevelRef = levelRef;
 				}
 			}
 		}
