@@ -746,7 +746,7 @@ public class BaseAIUnit : Unit, Message.ISubscriber, MessageAllertingShout.ISubs
 			if (lidName != null) {
 				_nameLid = lidName;
 			} else {
-				var classNamesList = ((IReference)Env.play.reference).GetAll<EnemyClassNameRef>();
+				var classNamesList = Env.play.reference.GetAll<EnemyClassNameRef>();
 				// There is no break, so if several class names match, the last one in the list
 				// wins. When nothing matches, the name stays as it was.
 				foreach (var className in classNamesList) {

@@ -192,7 +192,7 @@ namespace Zenmetor.ContractKiller3
 
             _tabControl = Grid.GetComponent<TabControl>();
             _tabControl.OnSelected += Select;
-            var chapters = ((IReference) Env.play.reference).GetAll<ChapterRef>().Where(delegate(ChapterRef c) { return !c.Get_hidden(); }).OrderBy(delegate(ChapterRef c) { return c.order; });
+            var chapters = Env.play.reference.GetAll<ChapterRef>().Where(delegate(ChapterRef c) { return !c.Get_hidden(); }).OrderBy(delegate(ChapterRef c) { return c.order; });
             Populate(chapters);
 
             _autoScroll = ScrollView.GetComponent<ScrollViewAutoScroll>();
@@ -223,7 +223,7 @@ namespace Zenmetor.ContractKiller3
         /// </summary>
         public void OnOverrideChanged()
         {
-            var chapters = ((IReference)Env.play.reference).GetAll<ChapterRef>().Where(delegate(ChapterRef c) { return !c.Get_hidden(); }).OrderBy(delegate(ChapterRef c) { return c.order; });
+            var chapters = Env.play.reference.GetAll<ChapterRef>().Where(delegate(ChapterRef c) { return !c.Get_hidden(); }).OrderBy(delegate(ChapterRef c) { return c.order; });
             Populate(chapters);
             Refresh();
             if (_selectedItem != null)

@@ -470,7 +470,7 @@ namespace Zenmetor.ContractKiller3
             _deactivatedTraps.Clear();
             _perCoordDeactivation.Clear();
 
-            var allTrapsDefs = ((IReference)Env.play.reference).GetAll<TrapRef>();
+            var allTrapsDefs = Env.play.reference.GetAll<TrapRef>();
             var slotIdToTrapId = new Dictionary<int, string>(4);
             foreach (var trap in allTrapsDefs)
             {

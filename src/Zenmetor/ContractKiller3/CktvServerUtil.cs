@@ -146,7 +146,7 @@ namespace Zenmetor.ContractKiller3
             int idx = -1;
             DateTime beginTime = logEntry.timeSlot.start;
 
-            var allSeasons = ((IReference)Env.play.reference).GetAll<ClanWarSeasonRef>();
+            var allSeasons = Env.play.reference.GetAll<ClanWarSeasonRef>();
             for (int i = 0; i < allSeasons.Count; i++)
             {
                 var season = allSeasons[i];

@@ -32,7 +32,7 @@ namespace Zenmetor.ContractKiller3
 			{
 				if (string.IsNullOrEmpty((string)_packs[i]))
 					continue;
-				var packRef = ((Model.IReference)Env.play.reference).Get<Model.PackRef>(_packs[i]);
+				var packRef = Env.play.reference.Get<Model.PackRef>(_packs[i]);
 				_packSizes[i] = packRef.size / (float)(1024 * 1024);	//MB
 			}
 		}

@@ -35,7 +35,7 @@ namespace Zenmetor.ContractKiller3 {
             }
             else
             {
-                ((IReference)Env.play.reference).GetAll<EnemyClassNameRef>().ForEach(nameRef => result += Strings.GetStringFormat("LID_UNIT_DESCRIPTION", Strings.GetString(nameRef.lid), 0));
+                Env.play.reference.GetAll<EnemyClassNameRef>().ForEach(nameRef => result += Strings.GetStringFormat("LID_UNIT_DESCRIPTION", Strings.GetString(nameRef.lid), 0));
             }
 
             AdditionalCacheText = result;
