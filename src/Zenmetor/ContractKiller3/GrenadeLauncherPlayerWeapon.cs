@@ -187,9 +187,9 @@ namespace Zenmetor.ContractKiller3
             // Units are damaged with a zero second argument; the unit query runs even when
             // explosion_radius is 0.
             List<Unit> unitsInRadius = (owner as Unit).roomBehaviour.CurrentRoom.UnitController.GetUnitsInRadius(throwable.transform.position, this.explosion_radius);
-            foreach (Unit current in unitsInRadius)
+            foreach (Unit unit in unitsInRadius)
             {
-                this.Damage(current.destructible, 0f, current.transform.position);
+                this.Damage(unit.destructible, 0f, unit.transform.position);
             }
             // Props are only searched for with a positive radius.
             if (this.explosion_radius > 0f)
