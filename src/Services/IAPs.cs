@@ -336,12 +336,13 @@ namespace Services {public class IAPs : Service
     {
         if (this._currencyRecievedItemsPriceValues.Count > 0)
         {
-            string key = product_id.ToLower();
-            decimal priceValue;
-            if (this._currencyRecievedItemsPriceValues.TryGetValue(key, out priceValue))
+            string key = null;
+            key = product_id.ToLower();
+            decimal num;
+            if (this._currencyRecievedItemsPriceValues.TryGetValue(key, out num))
             {
-                Debug.Log("DDD: item.price " + priceValue);
-                return (double)priceValue;
+                Debug.Log("DDD: item.price " + num);
+                return (double)num;
             }
         }
         Debug.Log("DDD: wrong product_id " + product_id);
@@ -356,12 +357,13 @@ namespace Services {public class IAPs : Service
     {
         if (this._currencyItemsRecieved.Count > 0)
         {
-            string key = product_id.ToLower();
-            string currencyCode;
-            if (this._currencyItemsRecieved.TryGetValue(key, out currencyCode))
+            string key = null;
+            key = product_id.ToLower();
+            string text;
+            if (this._currencyItemsRecieved.TryGetValue(key, out text))
             {
-                Debug.Log("DDD: item.currency code " + currencyCode);
-                return currencyCode;
+                Debug.Log("DDD: item.currency code " + text);
+                return text;
             }
         }
         Debug.Log("DDD: wrong product_id " + product_id);
