@@ -226,13 +226,13 @@ namespace Services
             }
         }
 
-        private void OnDCPCheckForUpdatesFinished(DCP.DynamicContent.ICheckReport report)
+        private void OnDCPCheckForUpdatesFinished(DCP.DynamicContent.ICheckReport obj)
         {
             DCP.DynamicContent.onCheckFinished -= OnDCPCheckForUpdatesFinished;
             // Already-downloaded local files are reused when the binary is current and no custom
             // content changed; an outdated binary still runs the update so the forced-update
             // handlers fire.
-            if (report.isBinaryObsolete || report.isBinaryDeprecated || (report.newCustomDynamicContent != null && report.newCustomDynamicContent.Length > 0))
+            if (obj.isBinaryObsolete || obj.isBinaryDeprecated || (obj.newCustomDynamicContent != null && obj.newCustomDynamicContent.Length > 0))
             {
                 DCP.DynamicContent.StartContentUpdate(DCP.DynamicContent.UpdateOptions.FromScratch);
             }
