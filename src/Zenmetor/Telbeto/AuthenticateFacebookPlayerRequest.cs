@@ -16,8 +16,6 @@ public class AuthenticateFacebookPlayerRequest : AbstractTelbetoMessage {
         this.gameId = gameId;
         this.platform = platform;
         this.store = store;
-        // Both constructors set the same protocolVersion and clientSdkVersion, so a change to
-        // either value has to be made in both.
         this.protocolVersion = Config.protocolVersion;
         this.clientSdkVersion = Config.clientSdkVersion;
         passthrough = null;
