@@ -90,11 +90,11 @@ namespace Zenmetor.ContractKiller3
 			// drawn behind the screen.
 			if (SystemInfo.deviceModel.Equals("Amazon KFTT") && GameObject.Find("StoreBackground2"))
 			{
-				GameObject gameObject = GameObject.Find("SupportDroneScreen(Clone)/Background/StoreBackground2");
-				if (null != gameObject)
+				GameObject background = GameObject.Find("SupportDroneScreen(Clone)/Background/StoreBackground2");
+				if (null != background)
 				{
 					Debug.Log("JXD: SupportDroneWeaponScreen StoreBackground2 found, changing z-position");
-					gameObject.transform.localPosition = new Vector3(gameObject.transform.localPosition.x, gameObject.transform.localPosition.y, 1f);
+					background.transform.localPosition = new Vector3(background.transform.localPosition.x, background.transform.localPosition.y, 1f);
 				}
 			}
 		}
@@ -308,8 +308,8 @@ namespace Zenmetor.ContractKiller3
 		}
 		private void InitDroneWeapons(GameObject modelGO)
 		{
-			StoreSupportDroneModel component = modelGO.GetComponent<StoreSupportDroneModel>();
-			if (component != null)
+			StoreSupportDroneModel droneModel = modelGO.GetComponent<StoreSupportDroneModel>();
+			if (droneModel != null)
 			{
 				List<SupportDroneWeaponRef> weapons = new List<SupportDroneWeaponRef>();
 				List<SupportDroneWeaponLevelRef> lvls = new List<SupportDroneWeaponLevelRef>();
@@ -321,13 +321,13 @@ namespace Zenmetor.ContractKiller3
 				});
 				foreach (SupportDroneWeaponRef current in weapons)
 				{
-					GameObject gameObject = Utils.LoadAndInstantiate(current.prefab_player);
+					GameObject weaponGO = Utils.LoadAndInstantiate(current.prefab_player);
 					// Each weapon is placed in the model slot whose type matches. If no type
 					// matches, the index is -1 and the slot lookup fails.
-					int num = component.WeaponTypes.FindIndex((DroneWeaponType wepType) => wepType == current.weapon_type);
-					gameObject.transform.localPosition = Vector3.zero;
-					gameObject.transform.localRotation = Quaternion.identity;
-					Utils.PlaceUnderAndApplyLayer(gameObject, component.WeaponSlots[num]);
+					int slotIndex = droneModel.WeaponTypes.FindIndex((DroneWeaponType wepType) => wepType == current.weapon_type);
+					weaponGO.transform.localPosition = Vector3.zero;
+					weaponGO.transform.localRotation = Quaternion.identity;
+					Utils.PlaceUnderAndApplyLayer(weaponGO, droneModel.WeaponSlots[slotIndex]);
 				}
 			}
 		}
@@ -352,8 +352,8 @@ namespace Zenmetor.ContractKiller3
 			// At max level (no next level) the old-XP marker shows a full bar while animating or
 			// when there is no gain, and is empty otherwise. Below max it shows XP within the
 			// level, clamped at 0.
-			long value1 = nextViewLevel == null ? (isAnimating || xpGain <= 0 ? viewLevelRange : 0) : Utils.LongMax(xpNowOrig - currentViewLevel.xp_req, 0);
-			long value2 = nextViewLevel == null ? viewLevelRange : clampedXpNow - currentViewLevel.xp_req;
+			long xpInLevelOrig = nextViewLevel == null ? (isAnimating || xpGain <= 0 ? viewLevelRange : 0) : Utils.LongMax(xpNowOrig - currentViewLevel.xp_req, 0);
+			long xpInLevel = nextViewLevel == null ? viewLevelRange : clampedXpNow - currentViewLevel.xp_req;
 			bool newLevelReached = currentViewLevel.level != currentViewLevelOrig.level;
 			// level
 			XpLevelLabel.nonLocalizedText = currentViewLevel.level.ToString();
@@ -363,9 +363,9 @@ namespace Zenmetor.ContractKiller3
 			// The arrow points up only when the previewed level is above the real level.
 			XpArrow.localEulerAngles = new Vector3(0f, 0f, currentViewLevel.level <= currentViewLevelOrig.level ? -90 : 90);
 			// xp
-			XpProgressBarLabel.nonLocalizedText = UIUtil.ToShortString(value2) + "/" + UIUtil.ToShortString(viewLevelRange);
-			float xpFillAmountOrig = (float)(value2) / (float)(viewLevelRange);
-			float longFilledAmountOrig = (float)(value1) / (float)(viewLevelRange);
+			XpProgressBarLabel.nonLocalizedText = UIUtil.ToShortString(xpInLevel) + "/" + UIUtil.ToShortString(viewLevelRange);
+			float xpFillAmountOrig = (float)(xpInLevel) / (float)(viewLevelRange);
+			float longFilledAmountOrig = (float)(xpInLevelOrig) / (float)(viewLevelRange);
 			XpProgressBar.value1 = xpFillAmountOrig;
 			// Both fills are shown only when static. While animating, value2 is tweened toward
 			// value1 instead.
@@ -410,10 +410,10 @@ namespace Zenmetor.ContractKiller3
 			SupportDroneLevelRef currentUpgradableLevel = Env.play.rules.GetCurrentUpgradableLevel<SupportDroneLevelRef>(this._supportDroneRef, -1);
 			SupportDroneLevelRef droneLevelMax = Env.play.GetDroneLevelMax();
 			// At max level no item slots or buy buttons are shown, and the fuse button is hidden.
-			bool flag = currentUpgradableLevel == droneLevelMax;
+			bool isMaxLevel = currentUpgradableLevel == droneLevelMax;
 			this.FuseItemsContainer.transform.DestroyChildren();
 			this._fuseButtons.Clear();
-			if (!flag)
+			if (!isMaxLevel)
 			{
 				// There are always four slots, and any beyond the chosen items are left empty.
 				for (int i = 0; i < 4; i++)
@@ -424,7 +424,7 @@ namespace Zenmetor.ContractKiller3
 				}
 				this.FuseItemsContainer.Reposition();
 			}
-			if (this._fuseItems.Count > 0 && !flag)
+			if (this._fuseItems.Count > 0 && !isMaxLevel)
 			{
 				string droneFuseCurrency = Env.play.rules.GetCurrencyRules().GetDroneFuseCurrency();
 				string defaultConversionCurrency = Env.play.rules.GetCurrencyRules().GetDefaultConversionCurrency();
@@ -440,15 +440,15 @@ namespace Zenmetor.ContractKiller3
 				return;
 			}
 			this.BuyBlock.SetActive(false);
-			this.SetupButton(this.FuseButton, !flag, true);
+			this.SetupButton(this.FuseButton, !isMaxLevel, true);
 		}
 		private void BuyHc()
 		{
 			// The restriction is checked before the price, so a restricted player sees the
 			// restriction popup and not a shortage message.
-			bool flag = Env.play.rules.CanFuseItemsByRestriction(this._supportDroneRef, -1, this._fuseItems);
+			bool canFuseByRestriction = Env.play.rules.CanFuseItemsByRestriction(this._supportDroneRef, -1, this._fuseItems);
 			string defaultConversionCurrency = Env.play.rules.GetCurrencyRules().GetDefaultConversionCurrency();
-			if (flag)
+			if (canFuseByRestriction)
 			{
 				bool flag2 = Env.play.rules.CanFuseItems(this._supportDroneRef, -1, this._fuseItems, defaultConversionCurrency);
 				if (flag2)
