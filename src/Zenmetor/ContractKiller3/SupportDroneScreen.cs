@@ -140,18 +140,16 @@ namespace Zenmetor.ContractKiller3
 			// The price needed to reach a level up decides both the shortage and the conversion
 			// amount.
 			long itemsFusePriceForLevelUp = Env.play.rules.GetItemsFusePriceForLevelUp(this._supportDroneRef, -1, this._fuseItems, droneFuseCurrency);
-			bool flag = Env.play.rules.HasEnoughCurrency(droneFuseCurrency, itemsFusePriceForLevelUp);
-			if (!flag)
+			if (!Env.play.rules.HasEnoughCurrency(droneFuseCurrency, itemsFusePriceForLevelUp))
 			{
-				string text = droneFuseCurrency;
-				long lackOfCurrency = Env.play.rules.GetLackOfCurrency(text, itemsFusePriceForLevelUp);
+				long lackOfCurrency = Env.play.rules.GetLackOfCurrency(droneFuseCurrency, itemsFusePriceForLevelUp);
 				// A conversion is offered only for the missing amount, priced with the drone's
 				// tier coefficient.
-				if (Env.play.rules.IsConvertionAvailable(text, defaultConversionCurrency, lackOfCurrency))
+				if (Env.play.rules.IsConvertionAvailable(droneFuseCurrency, defaultConversionCurrency, lackOfCurrency))
 				{
 					TierCoefficientsRef tierCoeffForItemFuse = Env.play.GetTierCoeffForItemFuse(this._supportDroneRef);
-					long convertedValue = Env.play.rules.GetConvertedValue(text, tierCoeffForItemFuse, defaultConversionCurrency, lackOfCurrency);
-					Env.play.ShowCurrencyConvertDialog(text, lackOfCurrency, convertedValue, true, delegate(bool ok)
+					long convertedValue = Env.play.rules.GetConvertedValue(droneFuseCurrency, tierCoeffForItemFuse, defaultConversionCurrency, lackOfCurrency);
+					Env.play.ShowCurrencyConvertDialog(droneFuseCurrency, lackOfCurrency, convertedValue, true, delegate(bool ok)
 					{
 						if (ok)
 						{
@@ -165,7 +163,7 @@ namespace Zenmetor.ContractKiller3
 					return;
 				}
 				GameMessenger.Get<MessageBuyOperationFailed>().Send();
-				Env.play.ShowInsufficiencyOf(text, true);
+				Env.play.ShowInsufficiencyOf(droneFuseCurrency, true);
 				return;
 			}
 			else
@@ -450,8 +448,7 @@ namespace Zenmetor.ContractKiller3
 			string defaultConversionCurrency = Env.play.rules.GetCurrencyRules().GetDefaultConversionCurrency();
 			if (canFuseByRestriction)
 			{
-				bool flag2 = Env.play.rules.CanFuseItems(this._supportDroneRef, -1, this._fuseItems, defaultConversionCurrency);
-				if (flag2)
+				if (Env.play.rules.CanFuseItems(this._supportDroneRef, -1, this._fuseItems, defaultConversionCurrency))
 				{
 					base.StartCoroutine(this.FuseAnimationCoroutine(defaultConversionCurrency, false));
 					return;
