@@ -83,8 +83,8 @@ namespace Zenmetor.ContractKiller3
 				else
 				{
 					// Idle spin keeps the direction of the last drag; it starts at -1 from Awake.
-					float d = this._lastTouchSign * this._lastRotateSpeed * Time.deltaTime;
-					this.RotationPivot.Rotate(Vector3.up, d);
+					float angle = this._lastTouchSign * this._lastRotateSpeed * Time.deltaTime;
+					this.RotationPivot.Rotate(Vector3.up, angle);
 				}
 				if (Utils.ContainsNaN(this.RotationPivot.rotation))
 				{
@@ -101,27 +101,27 @@ namespace Zenmetor.ContractKiller3
 		public void Init(string modelPath, Action<GameObject> modificateModel)
 		{
 			this.Clear();
-			GameObject gameObject = Utils.LoadAndInstantiate(modelPath);
-			LangUtils.InvokeEvent<GameObject>(modificateModel, gameObject);
-			if (gameObject == null)
+			GameObject model = Utils.LoadAndInstantiate(modelPath);
+			LangUtils.InvokeEvent<GameObject>(modificateModel, model);
+			if (model == null)
 			{
 				return;
 			}
 			// The turning part's children are moved out before the loaded object is destroyed at
 			// the end; anything left under it is destroyed with it.
-			foreach (Transform current in StoreScreenModelRotator.GetChildren(this.GetRotationPivot(gameObject)))
+			foreach (Transform child in StoreScreenModelRotator.GetChildren(this.GetRotationPivot(model)))
 			{
-				Utils.PlaceUnder(current.gameObject, this.RotationPivot);
+				Utils.PlaceUnder(child.gameObject, this.RotationPivot);
 			}
-			Transform transform = gameObject.transform.FindChild("StaticPivot");
-			if (transform != null)
+			Transform staticPivot = model.transform.FindChild("StaticPivot");
+			if (staticPivot != null)
 			{
-				foreach (Transform current2 in StoreScreenModelRotator.GetChildren(transform))
+				foreach (Transform child in StoreScreenModelRotator.GetChildren(staticPivot))
 				{
-					Utils.PlaceUnder(current2.gameObject, this.StaticPivot);
+					Utils.PlaceUnder(child.gameObject, this.StaticPivot);
 				}
 			}
-			UnityEngine.Object.Destroy(gameObject);
+			UnityEngine.Object.Destroy(model);
 			this.ShowAnimation.ForcePlay();
 			if (this.AutorotationEnabled)
 			{
@@ -159,32 +159,32 @@ namespace Zenmetor.ContractKiller3
 		{
 			this._autorotation = false;
 			this._lastTouchSign = -Mathf.Sign(delta.x);
-			float num = Mathf.Abs(delta.x * this.DragRotateSpeedX);
+			float dragAngle = Mathf.Abs(delta.x * this.DragRotateSpeedX);
 			// Caps the turn per drag event at MaxDragRotateSpeedX degrees per second, e.g. 12 *
 			// 0.016 s gives about 0.19 degrees per frame.
-			num = Mathf.Clamp(num, 0f, this.MaxDragRotateSpeedX * Time.deltaTime);
-			this.RotationPivot.Rotate(Vector3.up, this._lastTouchSign * num);
+			dragAngle = Mathf.Clamp(dragAngle, 0f, this.MaxDragRotateSpeedX * Time.deltaTime);
+			this.RotationPivot.Rotate(Vector3.up, this._lastTouchSign * dragAngle);
 			if (Utils.ContainsNaN(this.RotationPivot.rotation))
 			{
 				this.ResetRotation();
 			}
 			// Speed is degrees per second since the previous drag or press; clamped to 0..100
 			// because two events in the same frame divide by zero.
-			this._lastRotateSpeed = Mathf.Clamp(num / (Time.time - this._lastTouchTime), 0f, 100f);
+			this._lastRotateSpeed = Mathf.Clamp(dragAngle / (Time.time - this._lastTouchTime), 0f, 100f);
 			this._lastTouchTime = Time.time;
 		}
 
 		public Transform GetRotationPivot(GameObject modelGO)
 		{
-			StoreWeaponModel component = modelGO.GetComponent<StoreWeaponModel>();
-			if (component != null)
+			StoreWeaponModel weaponModel = modelGO.GetComponent<StoreWeaponModel>();
+			if (weaponModel != null)
 			{
-				return component.RotationPivot;
+				return weaponModel.RotationPivot;
 			}
-			StoreSupportDroneModel component2 = modelGO.GetComponent<StoreSupportDroneModel>();
-			if (component2 != null)
+			StoreSupportDroneModel droneModel = modelGO.GetComponent<StoreSupportDroneModel>();
+			if (droneModel != null)
 			{
-				return component2.RotationPivot;
+				return droneModel.RotationPivot;
 			}
 			return modelGO.transform;
 		}
