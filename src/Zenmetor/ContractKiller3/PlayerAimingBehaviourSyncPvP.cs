@@ -146,14 +146,14 @@ namespace Zenmetor.ContractKiller3
 		private void ShotOccured()
 		{
 
-			UnityEngine.Vector2 vector = new UnityEngine.Vector2(_accuracyData.recoil_horizontal, _accuracyData.recoil_vertical);
+			UnityEngine.Vector2 recoilStrength = new UnityEngine.Vector2(_accuracyData.recoil_horizontal, _accuracyData.recoil_vertical);
 			// Each shot records the offset already accumulated as its starting point. UpdateRecoil
 			// averages all live entries, so overlapping shots blend instead of adding up.
 			_recoils.Add(new Recoil(_recoilAccumX, _recoilAccumY, 0f));
-			_recoildDirection.x = vector.x * UnityEngine.Random.Range(-1f, 1f);
+			_recoildDirection.x = recoilStrength.x * UnityEngine.Random.Range(-1f, 1f);
 			// The vertical kick is negated and scaled by 0.5–1.5. The horizontal kick can land on
 			// either side, anywhere up to its full size.
-			_recoildDirection.y = (0f - vector.y) * UnityEngine.Random.Range(0.5f, 1.5f);
+			_recoildDirection.y = (0f - recoilStrength.y) * UnityEngine.Random.Range(0.5f, 1.5f);
 			ResetWanderSlowdown();
 		}
 
@@ -207,9 +207,9 @@ namespace Zenmetor.ContractKiller3
 			{
 				// This is the tween progress from 0 to 1. For example, a 1.5 s tween started 0.75
 				// s ago gives 0.5.
-				float num = UnityEngine.Mathf.Clamp01((UnityEngine.Time.time - _ampTweenStarted) / _ampTweenTime);
-				_currentAmp = UnityEngine.Mathf.Lerp(_sourceAmp, _targetAmp, num);
-				if (num == 1f)
+				float progress = UnityEngine.Mathf.Clamp01((UnityEngine.Time.time - _ampTweenStarted) / _ampTweenTime);
+				_currentAmp = UnityEngine.Mathf.Lerp(_sourceAmp, _targetAmp, progress);
+				if (progress == 1f)
 				{
 					_tweenAmp = false;
 				}
@@ -280,10 +280,10 @@ namespace Zenmetor.ContractKiller3
 			}
 			// Only the change since the last frame is rotated in, because _lookOrientationShift
 			// accumulates.
-			UnityEngine.Vector2 vector = new UnityEngine.Vector2(x - _recoilAccumX, y - _recoilAccumY);
-			if (vector.sqrMagnitude > 0f)
+			UnityEngine.Vector2 shiftDelta = new UnityEngine.Vector2(x - _recoilAccumX, y - _recoilAccumY);
+			if (shiftDelta.sqrMagnitude > 0f)
 			{
-				RotateLookDirectionShift(vector.x, vector.y);
+				RotateLookDirectionShift(shiftDelta.x, shiftDelta.y);
 			}
 			_recoilAccumX = x;
 			_recoilAccumY = y;
