@@ -177,17 +177,17 @@ namespace Zenmetor.ContractKiller3
 			{
 				// Holding the breath shrinks the sway to the hold amplitude over 1.5 s. Releasing
 				// grows it back to the maximum over 2 s.
-				TweenAmp(_wanderHoldBreathDelta, 1.5f);
+				TweenAmp(_wanderHoldBreathDelta, HOLD_BREATH_FOCUS_TIME);
 			}
 			else
 			{
-				TweenAmp(_wanderMaxDelta, 2f);
+				TweenAmp(_wanderMaxDelta, HOLD_BREATH_RELEASE_TIME);
 			}
 		}
 
 		private void ResetWanderSlowdown()
 		{
-			TweenAmp(_wanderMaxDelta, 1.5f);
+			TweenAmp(_wanderMaxDelta, WANDER_RESET_TIME);
 		}
 
 		private void TweenAmp(float target, float time)
@@ -227,7 +227,7 @@ namespace Zenmetor.ContractKiller3
 			}
 			if (_currentAmp == -1f)
 			{
-				TweenAmp(_wanderMaxDelta, 1.5f);
+				TweenAmp(_wanderMaxDelta, WANDER_RESET_TIME);
 			}
 			// Pitch runs at twice the frequency of yaw, and yaw has 1.7× the amplitude. The aim
 			// traces a wide figure-eight.
