@@ -44,7 +44,7 @@ namespace Zenmetor.ContractKiller3
 			// Bomb activation stays off while the throwable is being readied; onPrepareComplete
 			// turns it back on.
 			GameMessenger.Get<MessagePlayerCanActivateBomb>().Send(false, true);
-			((object)GetPlayerController().Protagonist.weaponBehaviour as PlayerWeaponBehaviour).ChangeToConsumable();
+			(GetPlayerController().Protagonist.weaponBehaviour as PlayerWeaponBehaviour).ChangeToConsumable();
 			GameMessenger.Get<MessageInput>().Subscribe(this);
 			GameMessenger.Get<MessagePlayerMoveToNode>().Subscribe(this);
 			GameMessenger.Get<MessageUsableWeaponPressed>().Subscribe(this);
@@ -290,7 +290,7 @@ namespace Zenmetor.ContractKiller3
 		{
 			// Fire throws only when the current consumable is a LAW rocket; for any other item it
 			// leaves for first-person firing.
-			if (!((object)GetPlayerController().ConsumableWeaponController.GetCurrentWeapon() is LawRocketWeapon))
+			if (!(GetPlayerController().ConsumableWeaponController.GetCurrentWeapon() is LawRocketWeapon))
 			{
 				SwitchToFiring();
 			}
@@ -310,7 +310,7 @@ namespace Zenmetor.ContractKiller3
 			if (Physics.Raycast(UnityEngine.Camera.main.transform.position, UnityEngine.Camera.main.transform.forward, out hitInfo, currentWeaponRange, KNIFE_AREA_MASK))
 			{
 				// The unit may sit higher in the hierarchy than the collider that was hit.
-				unit = NGUITools.FindInParents<Unit>(((Component)hitInfo.collider).transform);
+				unit = NGUITools.FindInParents<Unit>(hitInfo.collider.transform);
 			}
 			ThrowTo(unit);
 		}

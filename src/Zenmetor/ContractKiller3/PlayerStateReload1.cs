@@ -19,12 +19,12 @@ namespace Zenmetor.ContractKiller3
 			// Coming from the first-person transition, 1.7 s of the reload is treated as already
 			// done. Example: a 3.0 s reload then waits 1.3 s.
 			float num = 1.7f;
-			float num2 = ((!((object)prevState is PlayerStateTransitionTo1)) ? 0f : num);
+			float num2 = ((!(prevState is PlayerStateTransitionTo1)) ? 0f : num);
 			float reloadTime = GetPlayerController().WeaponController.CurrentWeapon.reloadTime - num2;
 			// The weapon is marked finished when the wait ends, and the timer gates
 			// leaving this state.
 			// The wait is tied to the protagonist object.
-			_operation = new Zenmetor.ContractKiller3.AOps.WaitForSecondsOperation(reloadTime, ((UnityEngine.Component)GetPlayerController().Protagonist).gameObject);
+			_operation = new Zenmetor.ContractKiller3.AOps.WaitForSecondsOperation(reloadTime, GetPlayerController().Protagonist.gameObject);
 			_operation.finished += OnReloadFinished;
 			GetPlayerController().WeaponController.CurrentWeapon.StartReloading();
 		}

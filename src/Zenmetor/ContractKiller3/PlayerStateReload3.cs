@@ -91,7 +91,7 @@ namespace Zenmetor.ContractKiller3
 				break;
 			case MessageInput.Type.UseLawRocket:
 				// The rocket scope is refused while standing to shoot.
-				if (!((object)GetPlayerController().Protagonist.crouchingBehaviour as PlayerCrouchingBehaviour).IsStandOnShooting)
+				if (!(GetPlayerController().Protagonist.crouchingBehaviour as PlayerCrouchingBehaviour).IsStandOnShooting)
 				{
 					if (GetPlayerController().CanThrow(Zenmetor.ContractKiller3.Model.CountableItemType.law_rocket))
 					{

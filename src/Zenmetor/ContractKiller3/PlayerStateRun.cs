@@ -43,11 +43,11 @@ namespace Zenmetor.ContractKiller3
 			{
 				GetPlayerController().MoveToNode(_targetNode);
 			}
-			TransparencyController component = ((Component)GetPlayerController().Protagonist).GetComponent<TransparencyController>();
+			TransparencyController component = GetPlayerController().Protagonist.GetComponent<TransparencyController>();
 			// Hides any transparency effect while running; the controller can be missing.
 			if (component != null)
 			{
-				((Behaviour)component).enabled = false;
+				component.enabled = false;
 				component.ClearEffect();
 			}
 		}

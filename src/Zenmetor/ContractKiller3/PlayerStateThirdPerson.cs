@@ -27,7 +27,7 @@ namespace Zenmetor.ContractKiller3
 		protected override void OnEnter(PlayerState prevState)
 		{
 			base.OnEnter(prevState);
-			((Component)((object)GetPlayerController().Protagonist.weaponBehaviour.weapon as PlayerWeapon)).gameObject.SetActive(true);
+			(GetPlayerController().Protagonist.weaponBehaviour.weapon as PlayerWeapon).gameObject.SetActive(true);
 			GameMessenger.Get<MessagePlayerMoving>().Send(false);
 			GameMessenger.Get<MessagePlayerControllCamera>().Send(true);
 			GameMessenger.Get<MessageInput>().Subscribe(this);
@@ -129,7 +129,7 @@ namespace Zenmetor.ContractKiller3
 				}
 				break;
 			case MessageInput.Type.UseLawRocket:
-				if (!((object)GetPlayerController().Protagonist.crouchingBehaviour as PlayerCrouchingBehaviour).IsStandOnShooting)
+				if (!(GetPlayerController().Protagonist.crouchingBehaviour as PlayerCrouchingBehaviour).IsStandOnShooting)
 				{
 					if (GetPlayerController().CanThrow(Zenmetor.ContractKiller3.Model.CountableItemType.law_rocket))
 					{
@@ -262,7 +262,7 @@ namespace Zenmetor.ContractKiller3
 		private void PlaceToCurrentNode()
 		{
 			PlayerNode playerNode = GetPlayerController().Protagonist.travelingBehaviour.CurrentNode as PlayerNode;
-			GetPlayerController().Protagonist.rootMotion.SetXZModeFixedPoint(((Component)playerNode).transform.position, playerNode.NodeForwardRotation);
+			GetPlayerController().Protagonist.rootMotion.SetXZModeFixedPoint(playerNode.transform.position, playerNode.NodeForwardRotation);
 			GetPlayerController().Protagonist.rootMotion.SetYModePhysics();
 		}
 

@@ -31,7 +31,7 @@ namespace Zenmetor.ContractKiller3
 			base.OnEnter(prevState);
 			GameMessenger.Get<MessagePlayerCanActivateBomb>().Send(false, true);
 			_throwComplete = false;
-			GetPlayerController().ConsumableWeaponController.Throw(((Component)GetPlayerController().Protagonist.travelingBehaviour.CurrentNode).transform.forward, _unit, OnThrowComplete);
+			GetPlayerController().ConsumableWeaponController.Throw(GetPlayerController().Protagonist.travelingBehaviour.CurrentNode.transform.forward, _unit, OnThrowComplete);
 		}
 
 		protected override void OnUpdate()
@@ -53,8 +53,8 @@ namespace Zenmetor.ContractKiller3
 			{
 				PlayerNode playerNode = GetPlayerController().Protagonist.travelingBehaviour.CurrentNode as PlayerNode;
 				// Fixes the player back at the node and restores the main weapon.
-				GetPlayerController().Protagonist.rootMotion.SetXZModeFixedPoint(((Component)playerNode).transform.position, playerNode.NodeForwardRotation);
-				((object)GetPlayerController().Protagonist.weaponBehaviour as PlayerWeaponBehaviour).ChangeToWeapon();
+				GetPlayerController().Protagonist.rootMotion.SetXZModeFixedPoint(playerNode.transform.position, playerNode.NodeForwardRotation);
+				(GetPlayerController().Protagonist.weaponBehaviour as PlayerWeaponBehaviour).ChangeToWeapon();
 			}
 			base.OnExit();
 		}
