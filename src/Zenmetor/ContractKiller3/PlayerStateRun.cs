@@ -43,12 +43,12 @@ namespace Zenmetor.ContractKiller3
 			{
 				GetPlayerController().MoveToNode(_targetNode);
 			}
-			TransparencyController component = GetPlayerController().Protagonist.GetComponent<TransparencyController>();
+			TransparencyController transparency = GetPlayerController().Protagonist.GetComponent<TransparencyController>();
 			// Hides any transparency effect while running; the controller can be missing.
-			if (component != null)
+			if (transparency != null)
 			{
-				component.enabled = false;
-				component.ClearEffect();
+				transparency.enabled = false;
+				transparency.ClearEffect();
 			}
 		}
 
@@ -78,12 +78,12 @@ namespace Zenmetor.ContractKiller3
 			// wait for a door.
 			if (_movementComplete)
 			{
-				bool flag = _targetNode.Type == PlayerNode.NodeType.Finish;
+				bool waitForDoor = _targetNode.Type == PlayerNode.NodeType.Finish;
 				if (_targetNode.Links.Count == 0)
 				{
-					flag = false;
+					waitForDoor = false;
 				}
-				if (flag)
+				if (waitForDoor)
 				{
 					StateNeedToBeChangedTo(new Type[1]
 					{
