@@ -130,7 +130,7 @@ namespace Zenmetor.ContractKiller3
 		private void RefreshIcon()
 		{
 			// Without asset bundles or a pack id the artwork is loaded directly.
-			bool flag = true;
+			bool loadIcon = true;
 			if (Env.props.UseAssetBundles && !string.IsNullOrEmpty(_packId))
 			{
 				switch (Env.dlc.dlc.GetPackStatus(_packId))
@@ -138,20 +138,20 @@ namespace Zenmetor.ContractKiller3
 				case AssetBundlePack.Status.UpToDate:
 					break;
 				case AssetBundlePack.Status.Loading:
-					flag = false;
+					loadIcon = false;
 					break;
 				// Any other status starts a download, and the loading indicator shows until Update
 				// sees the pack finish.
 				default:
 					Env.dlc.dlc.Load(_packId);
-					flag = false;
+					loadIcon = false;
 					break;
 				}
 			}
-			if (flag)
+			if (loadIcon)
 			{
 				_iconDownloaded = true;
-				GameObject gameObject = null;
+				GameObject banner = null;
 				if (_loadingIndicator != null)
 				{
 					_loadingIndicator.Remove();
@@ -159,29 +159,29 @@ namespace Zenmetor.ContractKiller3
 				}
 				try
 				{
-					gameObject = Utils.LoadAndInstantiate(_prefabPath);
-					if (gameObject == null)
+					banner = Utils.LoadAndInstantiate(_prefabPath);
+					if (banner == null)
 					{
 						throw new InvalidOperationException(string.Format("store item icon is null. store item {0}. icon path {1}", _skin.id, _prefabPath));
 					}
-					UITexture componentInChildren = gameObject.GetComponentInChildren<UITexture>();
+					UITexture componentInChildren = banner.GetComponentInChildren<UITexture>();
 					if (componentInChildren == null)
 					{
 						throw new InvalidOperationException(string.Format("store item icon texture not found. store item {0}.", _skin.id));
 					}
-					Vector2 a = new Vector2(skinTexture.width, skinTexture.height);
-					Vector2 a2 = new Vector2(componentInChildren.width, componentInChildren.height);
+					Vector2 slotSize = new Vector2(skinTexture.width, skinTexture.height);
+					Vector2 bannerSize = new Vector2(componentInChildren.width, componentInChildren.height);
 					skinTexture.mainTexture = componentInChildren.mainTexture;
 					// Fits the banner's size into the slot while keeping aspect; the slot's
 					// current size is the bound.
-					Vector2 vector = Utils.AdaptSizePreservingAspect(a2, a.x, a.y);
-					skinTexture.width = (int)vector.x;
-					skinTexture.height = (int)vector.y;
-					UnityEngine.Object.Destroy(gameObject);
+					Vector2 fittedSize = Utils.AdaptSizePreservingAspect(bannerSize, slotSize.x, slotSize.y);
+					skinTexture.width = (int)fittedSize.x;
+					skinTexture.height = (int)fittedSize.y;
+					UnityEngine.Object.Destroy(banner);
 				}
 				catch (Exception)
 				{
-					UnityEngine.Object.Destroy(gameObject);
+					UnityEngine.Object.Destroy(banner);
 				}
 			}
 			else
