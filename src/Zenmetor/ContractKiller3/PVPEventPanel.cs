@@ -128,14 +128,14 @@ namespace Zenmetor.ContractKiller3
 			PVPEventBracketRef currentEventBracketRef = Env.leaderboards.GetCurrentEventBracketRef();
 			if (currentEventBracketRef != null && !string.IsNullOrEmpty(currentEventBracketRef.leagueId))
 			{
-				PVPEventLeagueRef pVPEventLeagueRef = ((IReference)Env.play.reference).Find<PVPEventLeagueRef>(currentEventBracketRef.leagueId);
-				if (pVPEventLeagueRef != null && !string.IsNullOrEmpty(pVPEventLeagueRef.lid))
+				PVPEventLeagueRef leagueRef = ((IReference)Env.play.reference).Find<PVPEventLeagueRef>(currentEventBracketRef.leagueId);
+				if (leagueRef != null && !string.IsNullOrEmpty(leagueRef.lid))
 				{
-					Name.nonLocalizedText = Strings.GetString(pVPEventLeagueRef.lid);
-					if (TitleIconOffset != null && !string.IsNullOrEmpty(pVPEventLeagueRef.icon_path))
+					Name.nonLocalizedText = Strings.GetString(leagueRef.lid);
+					if (TitleIconOffset != null && !string.IsNullOrEmpty(leagueRef.icon_path))
 					{
-						GameObject gameObject = Utils.LoadAndInstantiate(pVPEventLeagueRef.icon_path);
-						Utils.PlaceUnderAndApplyLayer(gameObject, TitleIconOffset);
+						GameObject leagueIcon = Utils.LoadAndInstantiate(leagueRef.icon_path);
+						Utils.PlaceUnderAndApplyLayer(leagueIcon, TitleIconOffset);
 					}
 				}
 			}
@@ -304,10 +304,10 @@ namespace Zenmetor.ContractKiller3
 
 		private void Select(Component page)
 		{
-			GameObject gameObject = page.gameObject;
-			if (_activePage != gameObject)
+			GameObject pageObject = page.gameObject;
+			if (_activePage != pageObject)
 			{
-				_activePage = gameObject;
+				_activePage = pageObject;
 				Leaderboards.gameObject.SetActive(false);
 				Rewards.gameObject.SetActive(false);
 				if (Milestones != null)
@@ -319,12 +319,12 @@ namespace Zenmetor.ContractKiller3
 				// the check skips it if it is the first child.
 				while (ScrollView.transform.childCount > 1)
 				{
-					GameObject gameObject2 = ScrollView.transform.GetChild(0).gameObject;
-					if (gameObject2 == UIGrid.gameObject)
+					GameObject child = ScrollView.transform.GetChild(0).gameObject;
+					if (child == UIGrid.gameObject)
 					{
-						gameObject2 = ScrollView.transform.GetChild(1).gameObject;
+						child = ScrollView.transform.GetChild(1).gameObject;
 					}
-					UnityEngine.Object.DestroyImmediate(gameObject2);
+					UnityEngine.Object.DestroyImmediate(child);
 				}
 				ScrollView.ResetPosition();
 				_activePage.SetActive(true);
@@ -334,35 +334,35 @@ namespace Zenmetor.ContractKiller3
 
 		private void OnLeaderboardPlayerEntryReceived(GetLeaderboardEntriesMessage message)
 		{
-			string text = Strings.GetString("LID_N_A");
+			string rankText = Strings.GetString("LID_N_A");
 			if (message.succeeded)
 			{
-				int num = 0;
+				int rank = 0;
 				// An empty entry list keeps N/A on screen but still saves rank 0.
 				if (message.response.entries.Count > 0)
 				{
 					long entryValueRank = message.response.entries[0].entryValueRank;
-					num = (int)entryValueRank;
-					text = num.ToString();
+					rank = (int)entryValueRank;
+					rankText = rank.ToString();
 				}
 				switch (_eventType)
 				{
 				case EventType.PVPBracketEvent:
-					Calculator.SaveBracketEventRank(num);
+					Calculator.SaveBracketEventRank(rank);
 					break;
 				case EventType.PVPEvent:
 					if (ClanEvent)
 					{
-						Calculator.SaveClanEventRank(num);
+						Calculator.SaveClanEventRank(rank);
 					}
 					else
 					{
-						Calculator.SaveGlobalEventRank(num);
+						Calculator.SaveGlobalEventRank(rank);
 					}
 					break;
 				}
 			}
-			Rank.nonLocalizedText = Strings.GetStringFormat("LID_MY_RANK_NUMBER", text);
+			Rank.nonLocalizedText = Strings.GetStringFormat("LID_MY_RANK_NUMBER", rankText);
 		}
 
 		private void UpdateDebugInfoForEvent()
