@@ -139,7 +139,7 @@ namespace Zenmetor.ContractKiller3
             // than the tier, e.g. tier 3 needs episode 2.
             if (bDesc.Tier < tier)
             {
-                var chapter = ((IReference)Env.play.reference).GetAll<ChapterRef>().Find(c => c.episode_id == ((int)tier - 1).ToString() && !c.Get_hidden());
+                var chapter = Env.play.reference.GetAll<ChapterRef>().Find(c => c.episode_id == ((int)tier - 1).ToString() && !c.Get_hidden());
                 if (chapter == null)
                     return;
             }

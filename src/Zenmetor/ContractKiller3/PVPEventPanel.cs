@@ -128,7 +128,7 @@ namespace Zenmetor.ContractKiller3
 			PVPEventBracketRef currentEventBracketRef = Env.leaderboards.GetCurrentEventBracketRef();
 			if (currentEventBracketRef != null && !string.IsNullOrEmpty(currentEventBracketRef.leagueId))
 			{
-				PVPEventLeagueRef leagueRef = ((IReference)Env.play.reference).Find<PVPEventLeagueRef>(currentEventBracketRef.leagueId);
+				PVPEventLeagueRef leagueRef = Env.play.reference.Find<PVPEventLeagueRef>(currentEventBracketRef.leagueId);
 				if (leagueRef != null && !string.IsNullOrEmpty(leagueRef.lid))
 				{
 					Name.nonLocalizedText = Strings.GetString(leagueRef.lid);

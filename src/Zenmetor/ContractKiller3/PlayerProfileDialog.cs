@@ -772,7 +772,7 @@ namespace Zenmetor.ContractKiller3
             var assaultWeaponId = PlayRulesTutorial.GetAssaultWeaponId(Env.play.rules.reference);
             // A walled-garden bot is shown with the initial game state's weapons, plus the assault
             // weapon when that is missing.
-            var gameState = ((IReference)Env.play.reference).Get<GameStateRef>((StringInterning.InternedString)"initial");     
+            var gameState = Env.play.reference.Get<GameStateRef>((StringInterning.InternedString)"initial");     
             List<string> weaponsList = gameState.GetWeapons().ToList();
             if (!string.IsNullOrEmpty(assaultWeaponId) && !weaponsList.Contains(assaultWeaponId))
             {
@@ -826,7 +826,7 @@ namespace Zenmetor.ContractKiller3
 
         private void InitProfileIcon(string bodyId)
         {
-            PlayerBodySkinRef skinRef = ((IReference)Env.play.reference).Get<PlayerBodySkinRef>((StringInterning.InternedString)bodyId);
+            PlayerBodySkinRef skinRef = Env.play.reference.Get<PlayerBodySkinRef>((StringInterning.InternedString)bodyId);
             profileIcon.Init(skinRef.profileIconPrefab, skinRef.profile_pack_id, skinRef, (go =>
             {
                 // The loading indicator hides only once the icon prefab has finished loading.
@@ -920,7 +920,7 @@ namespace Zenmetor.ContractKiller3
             }
             else
             {
-                SupportDroneRef droneRef = ((IReference)Env.play.reference).Get<SupportDroneRef>((StringInterning.InternedString)droneData.Id);
+                SupportDroneRef droneRef = Env.play.reference.Get<SupportDroneRef>((StringInterning.InternedString)droneData.Id);
                 // Drone power is taken from the level that the drone's XP reaches in the reference
                 // data.
                 SupportDroneLevelRef droneLevel = Env.play.rules.GetUpgradableLevelForXP<SupportDroneLevelRef>(droneRef, droneData.Xp);

@@ -385,11 +385,11 @@ namespace Zenmetor.ContractKiller3
             // Bars are scaled against the highest cooldown and damage among available drone weapon
             // levels, e.g. cooldown 6 with max 12 fills half the bar. Max throws if no level is
             // available, and a zero maximum gives a non-finite value.
-            float maxCooldown = ((IReference)Env.play.reference).GetAll<SupportDroneWeaponLevelRef>().Where(wep => Env.store.IsItemAvailable(wep)).Max(w => w.cooldown);
+            float maxCooldown = Env.play.reference.GetAll<SupportDroneWeaponLevelRef>().Where(wep => Env.store.IsItemAvailable(wep)).Max(w => w.cooldown);
             CooldownProgressBar.value = level.cooldown / maxCooldown;
             CooldownLabel.nonLocalizedText = level.cooldown.ToString();
 
-            float maxDamage = ((IReference)Env.play.reference).GetAll<SupportDroneWeaponLevelRef>().Where(wep => Env.store.IsItemAvailable(wep)).Max(w => w.damage);
+            float maxDamage = Env.play.reference.GetAll<SupportDroneWeaponLevelRef>().Where(wep => Env.store.IsItemAvailable(wep)).Max(w => w.damage);
             DamageProgressBar.value = level.damage / maxDamage;
             DamageProgressBarLabel.nonLocalizedText = UIUtil.GetLocalizedDamageParamName(weapon.weapon_type);
             DamageLabel.nonLocalizedText = UIUtil.ToShortString(level.damage);

@@ -60,7 +60,7 @@ namespace Zenmetor.ContractKiller3
         {
             // Only watchdog items that resolve to a VIP event trigger a refresh; other items are
             // ignored.
-            if (base.gameObject.activeInHierarchy && ((IReference) Env.play.reference).Find<EntityRef>((InternedString) itemId) is VIPEventRef)
+            if (base.gameObject.activeInHierarchy && Env.play.reference.Find<EntityRef>((InternedString) itemId) is VIPEventRef)
             {
                 this.Reopen();
             }
@@ -68,7 +68,7 @@ namespace Zenmetor.ContractKiller3
 
         public void OnWatchdogItemExpired(string itemId)
         {
-            if (base.gameObject.activeInHierarchy && ((IReference) Env.play.reference).Find<EntityRef>((InternedString) itemId) is VIPEventRef)
+            if (base.gameObject.activeInHierarchy && Env.play.reference.Find<EntityRef>((InternedString) itemId) is VIPEventRef)
             {
                 this.Reopen();
             }
