@@ -67,26 +67,26 @@ namespace Zenmetor.ContractKiller3
             {
                 // Glow fades linearly over the rest of the clip, e.g. progress 0.6 at time 0.8
                 // gives (1-0.8)/(1-0.6)=0.5; plantingAnimationProgress must stay below 1.
-                float num = (1f - this._animationState.normalizedTime) / (1f - this.plantingAnimationProgress);
+                float glowVisibility = (1f - this._animationState.normalizedTime) / (1f - this.plantingAnimationProgress);
                 // Finishing also triggers if the animation stopped early, so the finished message
                 // is always sent once.
                 if (this._animationState.normalizedTime >= 1f || !this.plantingAnimation.isPlaying)
                 {
-                    num = 0f;
+                    glowVisibility = 0f;
                     GameMessenger.Get<MessageBombAnimationFinished>().Send();
                     this.bombSpirit.sharedMaterial.SetColor("_Color", new Color(this._spiritBombColor.r, this._spiritBombColor.g, this._spiritBombColor.b, 1f));
                     this._state = Zenmetor.ContractKiller3.PlantingBombProcessor.PlantingStates.Stop;
                     this.bombGlow.gameObject.SetActive(false);
                     this.bombSpirit.gameObject.SetActive(false);
                 }
-                this.SetFantomVisibility(num);
+                this.SetFantomVisibility(glowVisibility);
             }
             if (this.plantingAnimation.isPlaying)
             {
                 // Spirit alpha shrinks as the clip nears plantingAnimationProgress, e.g. 0.6-0.4
                 // gives 0.2.
-                float a = Mathf.Clamp01(this.plantingAnimationProgress - this._animationState.normalizedTime);
-                this.bombSpirit.sharedMaterial.SetColor("_Color", new Color(this._spiritBombColor.r, this._spiritBombColor.g, this._spiritBombColor.b, a));
+                float spiritAlpha = Mathf.Clamp01(this.plantingAnimationProgress - this._animationState.normalizedTime);
+                this.bombSpirit.sharedMaterial.SetColor("_Color", new Color(this._spiritBombColor.r, this._spiritBombColor.g, this._spiritBombColor.b, spiritAlpha));
             }
             if (this._state == Zenmetor.ContractKiller3.PlantingBombProcessor.PlantingStates.Forward)
             {
