@@ -774,10 +774,10 @@ public class PlayerController : MonoBehaviour, ICameraDataProvider, MessageCheck
 		Vector3 flatDirection = lookDirection;
 		flatDirection.y = 0;
 
-		Transform transform = Protagonist.travelingBehaviour.CurrentNode.transform;
+		Transform nodeTransform = Protagonist.travelingBehaviour.CurrentNode.transform;
 		float maxDotProduct;
 		// Which limit applies depends on the side of the node's forward the view faces.
-		bool right = Vector3.Dot(flatDirection, transform.right) > Vector3.Dot(flatDirection, -transform.right);
+		bool right = Vector3.Dot(flatDirection, nodeTransform.right) > Vector3.Dot(flatDirection, -nodeTransform.right);
 		if (right)
 		{
 			maxDotProduct = MaxCameraXZRightDotProduct;
@@ -787,7 +787,7 @@ public class PlayerController : MonoBehaviour, ICameraDataProvider, MessageCheck
 			maxDotProduct = MaxCameraXZLeftDotProduct;
 		}
 
-		if (Vector3.Dot(flatDirection.normalized, transform.forward) < maxDotProduct)
+		if (Vector3.Dot(flatDirection.normalized, nodeTransform.forward) < maxDotProduct)
 		{
 			Quaternion rotation = Quaternion.identity;
 			if (right)
@@ -802,7 +802,7 @@ public class PlayerController : MonoBehaviour, ICameraDataProvider, MessageCheck
 			// The horizontal part is rescaled to keep the vector near unit length with the
 			// existing y. The value 1.00001 keeps the square root argument from going negative
 			// when y is about ±1.
-			Vector3 corrected = rotation * transform.forward * Mathf.Sqrt(1.00001f - lookDirection.y * lookDirection.y);
+			Vector3 corrected = rotation * nodeTransform.forward * Mathf.Sqrt(1.00001f - lookDirection.y * lookDirection.y);
 			corrected.y = lookDirection.y;
 			return corrected;
 		}

@@ -46,12 +46,12 @@ namespace Zenmetor.ContractKiller3
 			// Post-processing counts as wanted for any quality other than None, unless an override
 			// forces it off.
 			GraphicsQuality.PostProcessQuality postFX = Env.qualitySettings.Quality.currentQuality.postFX;
-			bool flag = postFX != GraphicsQuality.PostProcessQuality.None;
+			bool postProcessWanted = postFX != GraphicsQuality.PostProcessQuality.None;
 			if (this._overrideFxSettings)
 			{
-				flag = false;
+				postProcessWanted = false;
 			}
-			// Whatever the flag says, both the manager and this controller end up disabled here.
+			// Whatever postProcessWanted says, both the manager and this controller end up disabled here.
 			this._manager.enabled = false;
 			base.enabled = false;
 		}
@@ -61,15 +61,15 @@ namespace Zenmetor.ContractKiller3
 		/// </summary>
 		private PostProcessConfiguration BuildConfigurationFromPreset(PostProcessConfiguration preset, GraphicsQuality.PostProcessQuality quality)
 		{
-			PostProcessConfiguration component = (UnityEngine.Object.Instantiate(preset.gameObject) as GameObject).GetComponent<PostProcessConfiguration>();
-			BloomPostEffectSettings component2 = component.GetComponent<BloomPostEffectSettings>();
-			if (component2 != null)
+			PostProcessConfiguration configuration = (UnityEngine.Object.Instantiate(preset.gameObject) as GameObject).GetComponent<PostProcessConfiguration>();
+			BloomPostEffectSettings bloom = configuration.GetComponent<BloomPostEffectSettings>();
+			if (bloom != null)
 			{
-				component2.enabled = (quality == GraphicsQuality.PostProcessQuality.Fantastic);
-				component2.blurQuality = ((quality != GraphicsQuality.PostProcessQuality.Fantastic) ? BloomPostEffectSettings.BlurQuality.Simple : BloomPostEffectSettings.BlurQuality.Simple);
-				component2.bloomSize = ((quality != GraphicsQuality.PostProcessQuality.Fantastic) ? BloomPostEffectSettings.BloomSize.Tiny : BloomPostEffectSettings.BloomSize.Tiny);
+				bloom.enabled = (quality == GraphicsQuality.PostProcessQuality.Fantastic);
+				bloom.blurQuality = ((quality != GraphicsQuality.PostProcessQuality.Fantastic) ? BloomPostEffectSettings.BlurQuality.Simple : BloomPostEffectSettings.BlurQuality.Simple);
+				bloom.bloomSize = ((quality != GraphicsQuality.PostProcessQuality.Fantastic) ? BloomPostEffectSettings.BloomSize.Tiny : BloomPostEffectSettings.BloomSize.Tiny);
 			}
-			return component;
+			return configuration;
 		}
 	}
 }

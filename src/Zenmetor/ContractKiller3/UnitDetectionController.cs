@@ -139,12 +139,12 @@ namespace Zenmetor.ContractKiller3
 			PlayerController playerController = GameplayController.PlayerController;
 			// Degrees turned since last frame; under 0.1 counts as holding still, which lets
 			// action level decay.
-			float num = Vector3.Angle(playerController.Protagonist.lookingBehaviour.lookDirection, _prevViewDirection);
+			float turnAngle = Vector3.Angle(playerController.Protagonist.lookingBehaviour.lookDirection, _prevViewDirection);
 			if (playerController.IsPlayerInFirstPersonView() || playerController.IsPlayerInScope())
 			{
 				_actionDetectLevel += Env.realTime.Delta * firstPersonDetectCoefficient;
 			}
-			else if (playerController.IsPlayerMoving() || num < 0.1f)
+			else if (playerController.IsPlayerMoving() || turnAngle < 0.1f)
 			{
 				if (!(_actionDetectLevel <= Single.Epsilon))
 				{
@@ -155,7 +155,7 @@ namespace Zenmetor.ContractKiller3
 			}
 			if (!playerController.IsPlayerMoving())
 			{
-				_actionDetectLevel += num * cameraDirectionDetectCoefficient;
+				_actionDetectLevel += turnAngle * cameraDirectionDetectCoefficient;
 			}
 			else if (playerController.Protagonist.travelingBehaviour.TargetNode != playerController.Protagonist.travelingBehaviour.CurrentNode)
 			{
