@@ -27,11 +27,11 @@ namespace Zenmetor.ContractKiller3
 		public static ModalDialogContent CreateFrom(string contentPath, BackgroundType bgType)
 		{
 			// Create dialog GO
-			GameObject gameObject = new GameObject("ModalDialog");
+			GameObject dialogGO = new GameObject("ModalDialog");
 			// The wrapper gets its own panel so the dialog can be shifted in depth and faded as
 			// one unit.
-			gameObject.AddComponent<UIPanel>();
-			ModalDialog dialog = gameObject.AddComponent<ModalDialog>();
+			dialogGO.AddComponent<UIPanel>();
+			ModalDialog dialog = dialogGO.AddComponent<ModalDialog>();
 			
 			// Instantiate dialog content
 			GameObject contentGO = Utils.LoadAndInstantiate(contentPath);

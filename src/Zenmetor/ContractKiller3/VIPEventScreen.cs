@@ -226,32 +226,32 @@ namespace Zenmetor.ContractKiller3
         private void CreateHcPlate(long amount, float progress, bool isFinal)
         {
             GameObject go = Utils.Instantiate(this.ScorePlatePrefab);
-            Transform transform = go.transform;
-            transform.parent = this.HCPlatesContainer;
-            Vector3 zero = Vector3.zero;
+            Transform plateTransform = go.transform;
+            plateTransform.parent = this.HCPlatesContainer;
+            Vector3 position = Vector3.zero;
             // Offsets the marker from the centre of the bar's foreground: a progress of 0 sits at
             // the left edge, 0.5 at the centre and 1 at the right edge.
-            zero.x = Mathf.RoundToInt((float) (this.Slider.foregroundWidget.width * (progress - 0.5f)));
-            transform.localPosition = zero;
-            transform.localScale = Vector3.one;
-            VIPEventScorePlate component = go.GetComponent<VIPEventScorePlate>();
-            component.Init(amount, isFinal);
+            position.x = Mathf.RoundToInt((float) (this.Slider.foregroundWidget.width * (progress - 0.5f)));
+            plateTransform.localPosition = position;
+            plateTransform.localScale = Vector3.one;
+            VIPEventScorePlate plate = go.GetComponent<VIPEventScorePlate>();
+            plate.Init(amount, isFinal);
         }
 
         private void CreateWeaponRewardPlate(PlayerWeaponRef weapon, StoreItemRef storeItem, bool exclusive, bool obtained, string badgeLid, long hc)
         {
             GameObject go = Utils.Instantiate(this.WeaponRewardPlatePrefab);
             Utils.PlaceUnderAndApplyLayer(go, this.Grid.transform);
-            VIPEventWeaponRewardPlate component = go.GetComponent<VIPEventWeaponRewardPlate>();
-            component.Init(weapon, storeItem, exclusive, obtained, badgeLid, hc, this.ScrollView);
+            VIPEventWeaponRewardPlate plate = go.GetComponent<VIPEventWeaponRewardPlate>();
+            plate.Init(weapon, storeItem, exclusive, obtained, badgeLid, hc, this.ScrollView);
         }
 
         private void CreateRewardsPlate(List<StoreItemRef> items, bool obtained, string badgeLid, long hc)
         {
             GameObject go = Utils.Instantiate(this.RewardsPlatePrefab);
             Utils.PlaceUnderAndApplyLayer(go, this.Grid.transform);
-            VIPEventRewardsPlate component = go.GetComponent<VIPEventRewardsPlate>();
-            component.Init(items, obtained, badgeLid, hc, this.ScrollView);
+            VIPEventRewardsPlate plate = go.GetComponent<VIPEventRewardsPlate>();
+            plate.Init(items, obtained, badgeLid, hc, this.ScrollView);
         }
     }
 }

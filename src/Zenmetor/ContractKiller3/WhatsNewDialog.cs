@@ -36,14 +36,14 @@ namespace Zenmetor.ContractKiller3
 
 		private void InitContent(string path)
 		{
-			GameObject gameObject = Utils.LoadAndInstantiate(path);
+			GameObject content = Utils.LoadAndInstantiate(path);
 			Transform parent = Utils.FindChildTransform(base.transform, "Content");
-			Utils.PlaceUnder(gameObject, parent);
+			Utils.PlaceUnder(content, parent);
 			// Resets the transform after reparenting so the loaded content sits exactly at the
 			// Content anchor with unit scale.
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.transform.localRotation = Quaternion.identity;
-			gameObject.transform.localScale = Vector3.one;
+			content.transform.localPosition = Vector3.zero;
+			content.transform.localRotation = Quaternion.identity;
+			content.transform.localScale = Vector3.one;
 		}
 
 		private void InitLabels()
