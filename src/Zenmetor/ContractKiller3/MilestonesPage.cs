@@ -165,14 +165,14 @@ namespace Zenmetor.ContractKiller3
 		private GameObject CreateScoreLineAt(float progress)
 		{
 			var line = Utils.LoadAndInstantiate(ScoreLinePrefab);
-			var transform = line.transform;
-			transform.parent = LinesParent;
+			var lineTransform = line.transform;
+			lineTransform.parent = LinesParent;
 			var position = Vector3.zero;
 			// Progress 0..1 is mapped to an x offset centred on the bar: for a width of 400,
 			// progress 0.25 gives x = -100. This assumes LinesParent is centred on the foreground.
 			position.x = Mathf.RoundToInt(Slider.foregroundWidget.width * (progress - 0.5f));
-			transform.localPosition = position;
-			transform.localScale = Vector3.one;
+			lineTransform.localPosition = position;
+			lineTransform.localScale = Vector3.one;
 			return line;
 		}
 

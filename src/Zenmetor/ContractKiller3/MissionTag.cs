@@ -64,11 +64,11 @@ namespace Zenmetor.ContractKiller3
         {
             GameObject go =  _prefetchedSourceGO != null ? Instantiate(_prefetchedSourceGO) as GameObject : Utils.LoadAndInstantiate("GUI/HUD/Prefabs/MissionObjectTag");
 
-        	MissionTag component = go.GetComponent<MissionTag>();
-        	component._pointPos = pointPos;
-            component.ChooseIcon(iconType);
+        	MissionTag missionTag = go.GetComponent<MissionTag>();
+        	missionTag._pointPos = pointPos;
+            missionTag.ChooseIcon(iconType);
 
-            return component;
+            return missionTag;
         }
 
         public static void Destroy(MissionTag tag)
@@ -256,8 +256,8 @@ namespace Zenmetor.ContractKiller3
                 AllPartsSetActive(true);
                 // Angle of the arrow from screen up, mirrored by the sign of x; y is flipped for
                 // the HUD axes.
-                Vector2 vector = new Vector2(_pos.x, -_pos.y);
-                angle = NormalizeAngle((Mathf.Acos(vector.normalized.y) * Mathf.Rad2Deg));
+                Vector2 arrowDirection = new Vector2(_pos.x, -_pos.y);
+                angle = NormalizeAngle((Mathf.Acos(arrowDirection.normalized.y) * Mathf.Rad2Deg));
                 if (_pos.x < 0)
                 {
                     angle = -angle;

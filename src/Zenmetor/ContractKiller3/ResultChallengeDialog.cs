@@ -151,8 +151,8 @@ namespace Zenmetor.ContractKiller3 {
 				// Queued defence notifications are dropped when revenge starts, so they won't open
 				// over the profile.
 				_challengeNotifications.Clear();
-				var tmp = new List<string> {_opponentName};
-				zenmetor.Telbeto.Telbeto.Instance.SearchForPlayers(zenmetor.Telbeto.PlayerCredentialType.NICKNAME, tmp, 1, OnSearchResponse, 60);
+				var nicknames = new List<string> {_opponentName};
+				zenmetor.Telbeto.Telbeto.Instance.SearchForPlayers(zenmetor.Telbeto.PlayerCredentialType.NICKNAME, nicknames, 1, OnSearchResponse, 60);
 			} else {
 				RevengeButton.SetActive(false);
 			}

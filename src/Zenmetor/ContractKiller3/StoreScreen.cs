@@ -229,9 +229,9 @@ namespace Zenmetor.ContractKiller3
 		void Awake()
 		{
 			UIPanel sv = ScrollView.GetComponent<UIPanel>();
-			Vector4 vector = sv.baseClipRegion;
-			vector.z = Utils.GetWidth();
-			sv.baseClipRegion = vector;
+			Vector4 clipRegion = sv.baseClipRegion;
+			clipRegion.z = Utils.GetWidth();
+			sv.baseClipRegion = clipRegion;
 
 			_tabControl = Grid.GetComponent<TabControl>();
 			_tabControl.OnSelected += Select;
