@@ -107,9 +107,7 @@ namespace Zenmetor.ContractKiller3
 
         public static GameObject LoadAndInstantiate(string resourcePath)
         {
-            Object obj = Load(resourcePath);
-
-            return Instantiate(obj);
+            return Instantiate(Load(resourcePath));
         }
         #endregion
 
