@@ -529,7 +529,7 @@ namespace Zenmetor.ContractKiller3
 
 			// The crit roll still runs past this distance, so it can use up the cooldown while
 			// damage stays zero.
-			if (distance > 1000)
+			if (distance > Config.WEAPON_MAX_RANGE)
 			{
 				//Это должно быть потолок дистанции для ваншотов
 				_damage.damage = 0;
