@@ -598,13 +598,13 @@ namespace Zenmetor.ContractKiller3
                 XpProgressBar.value2 = fracNext;
             }
 
-            float aa = ((SupportDroneWeaponLevelRef)cl).damage;
-            float bb = ((SupportDroneWeaponLevelRef)nl).damage;
+            float aa = cl.damage;
+            float bb = nl.damage;
             // A tolerance of 0.01 keeps float noise from showing an arrow when damage has not
             // really changed.
             bool showUpgradableArrow2 = Mathf.Abs(bb - aa) > 0.01f;
 
-            float ma = ((SupportDroneWeaponLevelRef)ml).damage;
+            float ma = ml.damage;
 
             DamageLabel.nonLocalizedText = UIUtil.ToShortString(bb);
             DamageLabel.label.color = showUpgradableArrow2 ? ParamYellowColor : DefaultWhiteColor;
@@ -615,8 +615,8 @@ namespace Zenmetor.ContractKiller3
 
             // Damage is scaled to the max level's damage. value1 is the new damage and value2 the
             // current damage.
-            float frac2 = (float)bb / (float)ma;
-            float frac2Next = (float)aa / (float)ma;
+            float frac2 = bb / ma;
+            float frac2Next = aa / ma;
 
             DamageProgressBar.value1 = frac2;
             DamageProgressBar.twoValuesEnabled = !animate;
@@ -629,21 +629,21 @@ namespace Zenmetor.ContractKiller3
                 DamageProgressBar.value2 = frac2Next;
             }
 
-            float aa1 = ((SupportDroneWeaponLevelRef)cl).cooldown;
-            float bb1 = ((SupportDroneWeaponLevelRef)nl).cooldown;
+            float aa1 = cl.cooldown;
+            float bb1 = nl.cooldown;
             bool showArrow = Mathf.Abs(bb1 - aa1) > 0.01f;
 
             // Cooldown is scaled to the min level's cooldown, not the max level's, which implies
             // cooldown falls as the level rises. Example: 4 against a base of 8 gives 0.5.
-            float ma1 = ((SupportDroneWeaponLevelRef)il).cooldown;
+            float ma1 = il.cooldown;
 
             CooldownLabel.nonLocalizedText = bb1.ToString();
             CooldownLabel.label.color = showArrow ? ParamYellowColor : DefaultWhiteColor;
 
             CooldownArrow.gameObject.SetActive(showArrow);
             CooldownArrow.localEulerAngles = new Vector3(0, 0, bb1 > aa1 ? 90 : -90);
-            float frac1 = (float)bb1 / (float)ma1;
-            float frac1Next = (float)aa1 / (float)ma1;
+            float frac1 = bb1 / ma1;
+            float frac1Next = aa1 / ma1;
 
             CooldownProgressBar.value1 = frac1;
             CooldownProgressBar.twoValuesEnabled = !animate;
