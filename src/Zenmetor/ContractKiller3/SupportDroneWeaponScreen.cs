@@ -598,25 +598,25 @@ namespace Zenmetor.ContractKiller3
                 XpProgressBar.value2 = fracNext;
             }
 
-            float aa = cl.damage;
-            float bb = nl.damage;
+            float currentDamage = cl.damage;
+            float newDamage = nl.damage;
             // A tolerance of 0.01 keeps float noise from showing an arrow when damage has not
             // really changed.
-            bool showUpgradableArrow2 = Mathf.Abs(bb - aa) > 0.01f;
+            bool showUpgradableArrow2 = Mathf.Abs(newDamage - currentDamage) > 0.01f;
 
-            float ma = ml.damage;
+            float maxDamage = ml.damage;
 
-            DamageLabel.nonLocalizedText = UIUtil.ToShortString(bb);
+            DamageLabel.nonLocalizedText = UIUtil.ToShortString(newDamage);
             DamageLabel.label.color = showUpgradableArrow2 ? ParamYellowColor : DefaultWhiteColor;
 
             DamageArrow.gameObject.SetActive(showUpgradableArrow2);
-            DamageArrow.localEulerAngles = new Vector3(0, 0, bb > aa ? 90 : -90);
+            DamageArrow.localEulerAngles = new Vector3(0, 0, newDamage > currentDamage ? 90 : -90);
             DamageProgressBarLabel.nonLocalizedText = UIUtil.GetLocalizedDamageParamName(_weapon.weapon_type);
 
             // Damage is scaled to the max level's damage. value1 is the new damage and value2 the
             // current damage.
-            float frac2 = bb / ma;
-            float frac2Next = aa / ma;
+            float frac2 = newDamage / maxDamage;
+            float frac2Next = currentDamage / maxDamage;
 
             DamageProgressBar.value1 = frac2;
             DamageProgressBar.twoValuesEnabled = !animate;
@@ -629,21 +629,21 @@ namespace Zenmetor.ContractKiller3
                 DamageProgressBar.value2 = frac2Next;
             }
 
-            float aa1 = cl.cooldown;
-            float bb1 = nl.cooldown;
-            bool showArrow = Mathf.Abs(bb1 - aa1) > 0.01f;
+            float currentCooldown = cl.cooldown;
+            float newCooldown = nl.cooldown;
+            bool showArrow = Mathf.Abs(newCooldown - currentCooldown) > 0.01f;
 
             // Cooldown is scaled to the min level's cooldown, not the max level's, which implies
             // cooldown falls as the level rises. Example: 4 against a base of 8 gives 0.5.
-            float ma1 = il.cooldown;
+            float minLevelCooldown = il.cooldown;
 
-            CooldownLabel.nonLocalizedText = bb1.ToString();
+            CooldownLabel.nonLocalizedText = newCooldown.ToString();
             CooldownLabel.label.color = showArrow ? ParamYellowColor : DefaultWhiteColor;
 
             CooldownArrow.gameObject.SetActive(showArrow);
-            CooldownArrow.localEulerAngles = new Vector3(0, 0, bb1 > aa1 ? 90 : -90);
-            float frac1 = bb1 / ma1;
-            float frac1Next = aa1 / ma1;
+            CooldownArrow.localEulerAngles = new Vector3(0, 0, newCooldown > currentCooldown ? 90 : -90);
+            float frac1 = newCooldown / minLevelCooldown;
+            float frac1Next = currentCooldown / minLevelCooldown;
 
             CooldownProgressBar.value1 = frac1;
             CooldownProgressBar.twoValuesEnabled = !animate;
