@@ -474,7 +474,7 @@ namespace Zenmetor.ContractKiller3
                 XpLevelLabel.nonLocalizedText = endUpgradableLevel.level.ToString();
                 // The old power is shown first. The arrow animation's callback then swaps in the
                 // new power.
-                PowerLabel.nonLocalizedText = ((SupportDroneWeaponLevelRef)startUpgradableLevel).power.ToString();
+                PowerLabel.nonLocalizedText = startUpgradableLevel.power.ToString();
                 yield return new WaitForSeconds(0.5f);
 
                 AnimateHighlightTransition(XpArrow, XpLevelLabel, UpgradableArrowTransitionOptions.From90, 0, null);
@@ -488,7 +488,7 @@ namespace Zenmetor.ContractKiller3
                 AnimateHighlightTransition(PowerArrow, PowerLabel, UpgradableArrowTransitionOptions.From90, 0,
                         delegate ()
                         {
-                            PowerLabel.nonLocalizedText = ((SupportDroneWeaponLevelRef)endUpgradableLevel).power.ToString();
+                            PowerLabel.nonLocalizedText = endUpgradableLevel.power.ToString();
                         });
                 yield return null;
             }
