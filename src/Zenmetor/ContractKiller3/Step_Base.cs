@@ -362,7 +362,7 @@ namespace Zenmetor.ContractKiller3
 		
 		private void OverwriteTCBuyHandler()
 		{
-			UpgradesScreen screen = Utils.FindObjectOfType<UpgradesScreen>() as UpgradesScreen;
+			UpgradesScreen screen = Utils.FindObjectOfType<UpgradesScreen>();
 			screen.BuyButtonOverrideHandler = OnTCBuy;
 		}
 	}

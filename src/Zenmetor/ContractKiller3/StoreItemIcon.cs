@@ -118,7 +118,7 @@ namespace Zenmetor.ContractKiller3
 			if (_checkCompleteDoRarely.DoEvery(0.5f))
 				if (_storeItem != null || !string.IsNullOrEmpty((string)_packId))
 				{
-					string packId = (string) (_storeItem == null ? _packId : (string) _storeItem.icon_pack_id);
+					string packId = (string) (_storeItem == null ? _packId : _storeItem.icon_pack_id);
 
 					if (Env.props.UseAssetBundles && !string.IsNullOrEmpty(packId))
 					{
@@ -190,7 +190,7 @@ namespace Zenmetor.ContractKiller3
 
 			bool finished = !emulateDownload;
 
-			string packId = (string) (_storeItem == null ? _packId : (string) _storeItem.icon_pack_id);
+			string packId = (string) (_storeItem == null ? _packId : _storeItem.icon_pack_id);
 
 			if (Env.props.UseAssetBundles && !string.IsNullOrEmpty(packId))
 			{

@@ -425,7 +425,7 @@ namespace Zenmetor.ContractKiller3
                 if (storeItem.item is SupportDroneWeaponRef)
                     power =  Env.play.GetShownPower(storeItem.item as SupportDroneWeaponRef, storeItem.inventoryIndex);
                 else
-                    power =  Env.play.GetShownPower((EntityRef)storeItem.item);
+                    power =  Env.play.GetShownPower(storeItem.item);
                 
 
                 // Power shows in the upgraded colour when this id and inventory index has been
@@ -433,7 +433,7 @@ namespace Zenmetor.ContractKiller3
                 PowerLabel.color = Env.play.IsWeaponUpgraded((string)storeItem.item.id, storeItem.inventoryIndex) ? UpgradedPowerColor : PowerColor;
                 PowerLabelLocalization.nonLocalizedText = UIUtil.ToShortString(power);
 
-                long maxPower = Env.play.GetMaxPower((EntityRef)storeItem.item);
+                long maxPower = Env.play.GetMaxPower(storeItem.item);
                 MaxPowerLabelLocalization.nonLocalizedText = UIUtil.ToShortString(maxPower);
 
                 bool isPlayerWeapon = false;
@@ -702,7 +702,7 @@ namespace Zenmetor.ContractKiller3
             if(storeItem.craftRecipe != null && Env.store.IsEnoughIngredients(storeItem.craftRecipe))
             {
                 StoreItemRef sItem = storeItem;
-                string categoryId = (string)sItem.Get_category_id();
+                string categoryId = sItem.Get_category_id();
 
                 // Player weapons return to the category for their weapon type rather than the
                 // entry's own category.

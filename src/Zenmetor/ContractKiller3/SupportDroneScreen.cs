@@ -385,8 +385,8 @@ namespace Zenmetor.ContractKiller3
 			HealthLabel.label.color = newHealthReached ? ParamYellowColor : DefaultNumberColor;
 			HealthArrow.gameObject.SetActive(newHealthReached);
 			HealthArrow.localEulerAngles = new Vector3(0f, 0f, health > health1Orig ? 90f : -90f);
-			float healthFillAmount = health / (float)maxLevel.health;
-			float lastHealthFilledAmount = health1Orig / (float)maxLevel.health;
+			float healthFillAmount = health / maxLevel.health;
+			float lastHealthFilledAmount = health1Orig / maxLevel.health;
 			HealthProgressBar.value1 = healthFillAmount;
 			HealthProgressBar.twoValuesEnabled = !isAnimating;
 			if (isAnimating)

@@ -54,7 +54,7 @@ namespace Zenmetor.ContractKiller3
 		{
             // The store opens on the trap's category, and the trap is selected once the list has
             // updated.
-            ScreensManager.Instance.SwitchTo<StoreScreen>(s => StoreScreen.SetupAsDefault((string) _trapStoreItemRef.category_id), s => s.SelectAfterUpdate(_trapRef.id));
+            ScreensManager.Instance.SwitchTo<StoreScreen>(s => StoreScreen.SetupAsDefault(_trapStoreItemRef.category_id), s => s.SelectAfterUpdate(_trapRef.id));
 		}
 	}
 }

@@ -83,7 +83,7 @@ namespace Zenmetor.ContractKiller3
         public void Hide()
         {
             _alphaAnimation.Setup((float) _panel.alpha, 0.0f, 0.0f, 0.3f, EasingType.Linear);
-            _alphaAnimation.onFinish = (Action) (() => this.gameObject.SetActive(false));
+            _alphaAnimation.onFinish = () => this.gameObject.SetActive(false);
             _alphaAnimation.Play();
         }
 

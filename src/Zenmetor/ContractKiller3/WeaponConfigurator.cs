@@ -105,7 +105,7 @@ namespace Zenmetor.ContractKiller3
 
             if (ammoWeapon != null)
             {
-                int layermask = (int)Zenmetor.Actor.TeamManager.Instance.GetTeamMask(Zenmetor.Actor.TeamManager.GetOppositeTeam(actor.team));
+                int layermask = Zenmetor.Actor.TeamManager.Instance.GetTeamMask(Zenmetor.Actor.TeamManager.GetOppositeTeam(actor.team));
                 ammoWeapon.collisionLayerMask |= layermask;
             }
         }

@@ -53,9 +53,9 @@ namespace Zenmetor.ContractKiller3
             var isCrafted = (Item.craftRecipe != null);
             // Crafted items, those with a craft recipe, get the orange glow set; all others get
             // the cyan set.
-            Glow1.color = isCrafted ? (Color)Glow1ColorCrafted : Glow1ColorRegular;
-            Glow2.color = isCrafted ? (Color)Glow2ColorCrafted : Glow2ColorRegular;
-            BorderButton.defaultColor = isCrafted ? (Color)BorderButtonColorCrafted : BorderButtonColorRegular;
+            Glow1.color = isCrafted ? Glow1ColorCrafted : Glow1ColorRegular;
+            Glow2.color = isCrafted ? Glow2ColorCrafted : Glow2ColorRegular;
+            BorderButton.defaultColor = isCrafted ? BorderButtonColorCrafted : BorderButtonColorRegular;
 
             // Support drone weapon icons are drawn at 1.8 times normal scale; every other icon is
             // reset to 1 because plates can be reused.
