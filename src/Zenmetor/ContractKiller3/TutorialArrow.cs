@@ -82,7 +82,7 @@ namespace Zenmetor.ContractKiller3
         /// </summary>
         public void Hide()
         {
-            _alphaAnimation.Setup((float) _panel.alpha, 0.0f, 0.0f, 0.3f, EasingType.Linear);
+            _alphaAnimation.Setup(_panel.alpha, 0.0f, 0.0f, 0.3f, EasingType.Linear);
             _alphaAnimation.onFinish = () => this.gameObject.SetActive(false);
             _alphaAnimation.Play();
         }
@@ -143,7 +143,7 @@ namespace Zenmetor.ContractKiller3
         private void Show()
         {
             gameObject.SetActive(true);
-            _alphaAnimation.Setup((float) _panel.alpha, 1f, 0.0f, 0.3f, EasingType.Linear);
+            _alphaAnimation.Setup(_panel.alpha, 1f, 0.0f, 0.3f, EasingType.Linear);
             // Clearing onFinish keeps an interrupted Hide from deactivating the arrow once this
             // fade-in starts.
             _alphaAnimation.onFinish = null;
