@@ -18,8 +18,8 @@ namespace Zenmetor.ContractKiller3
 			GameMessenger.Get<MessageInput>().Subscribe(this);
 			// Coming from the first-person transition, 1.7 s of the reload is treated as already
 			// done. Example: a 3.0 s reload then waits 1.3 s.
-			float transitionTime = 1.7f;
-			float reloadTimeDone = ((!(prevState is PlayerStateTransitionTo1)) ? 0f : transitionTime);
+			float toFirstPersonStateTime = 1.7f;
+			float reloadTimeDone = ((!(prevState is PlayerStateTransitionTo1)) ? 0f : toFirstPersonStateTime);
 			float reloadTime = GetPlayerController().WeaponController.CurrentWeapon.reloadTime - reloadTimeDone;
 			// The weapon is marked finished when the wait ends, and the timer gates
 			// leaving this state.
