@@ -772,9 +772,9 @@ namespace Zenmetor.ContractKiller3
             if (string.IsNullOrEmpty(strPeriod) == false)
                 timing.period = (Timing.Period) EnumParseCache.Parse(typeof (Timing.Period), strPeriod);
 
-            string current = reader.GetAttribute("every");
-            if (string.IsNullOrEmpty(current) == false)
-                timing.every = current;
+            string strEvery = reader.GetAttribute("every");
+            if (string.IsNullOrEmpty(strEvery) == false)
+                timing.every = strEvery;
 
             return timing;
         }
