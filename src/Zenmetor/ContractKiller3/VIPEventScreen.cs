@@ -231,7 +231,7 @@ namespace Zenmetor.ContractKiller3
             Vector3 position = Vector3.zero;
             // Offsets the marker from the centre of the bar's foreground: a progress of 0 sits at
             // the left edge, 0.5 at the centre and 1 at the right edge.
-            position.x = Mathf.RoundToInt((float) (this.Slider.foregroundWidget.width * (progress - 0.5f)));
+            position.x = Mathf.RoundToInt(this.Slider.foregroundWidget.width * (progress - 0.5f));
             plateTransform.localPosition = position;
             plateTransform.localScale = Vector3.one;
             VIPEventScorePlate plate = go.GetComponent<VIPEventScorePlate>();
