@@ -116,9 +116,9 @@ namespace Zenmetor.ContractKiller3
 		}
 		public void OnBuyForHC()
 		{
-			CurrencyRef hCCurrency = Env.play.rules.GetCurrencyRules().GetHCCurrency();
+			CurrencyRef hcCurrency = Env.play.rules.GetCurrencyRules().GetHCCurrency();
 			// Some currencies need a confirmation before being spent. Cancel does nothing.
-			if (Env.play.NeedHcConfirmDialog(hCCurrency.id))
+			if (Env.play.NeedHcConfirmDialog(hcCurrency.id))
 			{
 				StandardDialog.CreateOKCancel(Strings.GetString("LID_HC_CONFIRM_TITLE"), Strings.GetString("LID_HC_CONFIRM_TEXT"), new System.Action(this.BuyHc), null);
 				return;
