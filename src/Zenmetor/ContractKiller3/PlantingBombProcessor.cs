@@ -154,8 +154,7 @@ namespace Zenmetor.ContractKiller3
 
         public void OnFinalSequence(MessageFinalSequence.Type messageType)
         {
-            MessageFinalSequence.Type type = messageType;
-            if (type == MessageFinalSequence.Type.Started && this._state != Zenmetor.ContractKiller3.PlantingBombProcessor.PlantingStates.Stop)
+            if (messageType == MessageFinalSequence.Type.Started && this._state != Zenmetor.ContractKiller3.PlantingBombProcessor.PlantingStates.Stop)
             {
                 base.StopCoroutine("DecreasePlantingBombProgress");
                 this._state = Zenmetor.ContractKiller3.PlantingBombProcessor.PlantingStates.Stop;

@@ -184,8 +184,7 @@ namespace Zenmetor.ContractKiller3
 
 		private void UpdateHUD(Zenmetor.ContractKiller3.Model.CountableItemType throwableType)
 		{
-			Zenmetor.ContractKiller3.Model.CountableItemType countableItemType = throwableType;
-			switch (countableItemType)
+			switch (throwableType)
 			{
 			case Zenmetor.ContractKiller3.Model.CountableItemType.emp_grenade:
 				GameMessenger.Get<MessageHUDState>().Send(HUDState.EMPGrenadeThrowing);

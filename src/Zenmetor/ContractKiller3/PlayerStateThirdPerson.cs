@@ -164,8 +164,7 @@ namespace Zenmetor.ContractKiller3
 
 		private Zenmetor.ContractKiller3.Model.CountableItemType InputToCountable(MessageInput.Type input)
 		{
-			MessageInput.Type type = input;
-			switch (type)
+			switch (input)
 			{
 			case MessageInput.Type.UseEMPGrenade:
 				return Zenmetor.ContractKiller3.Model.CountableItemType.emp_grenade;
