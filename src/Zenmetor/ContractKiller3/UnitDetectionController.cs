@@ -84,8 +84,8 @@ namespace Zenmetor.ContractKiller3
                 var refName = GetRefIdByType(objectsType);
 				// The coefficient key is the short type name plus "_detectionCoeff", defaulting to
 				// 1.
-				float floatOrDefault = RefUtils.GetFloatOrDefault(Env.play.reference, refName, 1f);
-				_detectionParameters.Add(objectsType, floatOrDefault);
+				float detectionCoeff = RefUtils.GetFloatOrDefault(Env.play.reference, refName, 1f);
+				_detectionParameters.Add(objectsType, detectionCoeff);
 			}
 			_reactionLevel = RefUtils.GetFloatOrDefault(Env.play.reference, "delayBeforeUnitReact", 3f);
 			ClearDetectionLevel();
