@@ -125,8 +125,7 @@ namespace Zenmetor.ContractKiller3
 
 		public void ProcessPressed(MessageInput.Type inputType)
 		{
-			MessageInput.Type type = inputType;
-			switch (type)
+			switch (inputType)
 			{
 			case MessageInput.Type.UseFragGrenade:
 				CheckForPressedThrowableType(Zenmetor.ContractKiller3.Model.CountableItemType.frag_grenade);

@@ -116,8 +116,7 @@ namespace Zenmetor.ContractKiller3
 
 		public void ProcessPressed(MessageInput.Type inputType)
 		{
-			MessageInput.Type type = inputType;
-			switch (type)
+			switch (inputType)
 			{
 			case MessageInput.Type.UseFragGrenade:
 			case MessageInput.Type.UseEMPGrenade:
