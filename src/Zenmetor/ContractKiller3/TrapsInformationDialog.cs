@@ -23,12 +23,11 @@ namespace Zenmetor.ContractKiller3
 		{
 			var dialog = (TrapsInformationDialog) ModalDialog.CreateFrom(RESOURCE_PATH);
 			string defaultContentPath = RefUtils.GetString(Env.play.reference, DEFAULT_CONTENT_PATH_ID);
-			string sourceCode = defaultContentPath;
 
 			// With no content path configured the dialog opens with an empty scroll view.
-			if (!string.IsNullOrEmpty(sourceCode))
+			if (!string.IsNullOrEmpty(defaultContentPath))
 			{
-				var contentGO = Utils.LoadAndInstantiate(sourceCode);
+				var contentGO = Utils.LoadAndInstantiate(defaultContentPath);
 				contentGO.GetComponent<TrapsInformationDialogContent>().Init(dialog.ScrollView);
 			}
 
