@@ -1054,11 +1054,11 @@ namespace Zenmetor.ContractKiller3
 			return false;
 		}
 
-		private void SetBackground(int num)
+		private void SetBackground(int index)
 		{
 			for (int i = 0; i < Backgrounds.Length; i++)
 			{
-				Backgrounds[i].SetActive(i == num);
+				Backgrounds[i].SetActive(i == index);
 				if (SystemInfo.deviceModel.Equals("Amazon KFTT") && Backgrounds[i].name.Equals("StoreBackground2"))
 				{					
 					// On this device model the second background is pushed to z = 1.
