@@ -414,7 +414,7 @@ namespace Zenmetor.ContractKiller3
 			if (!isMaxLevel)
 			{
 				// There are always four slots, and any beyond the chosen items are left empty.
-				for (int i = 0; i < 4; i++)
+				for (int i = 0; i < Consts.FUSE_ITEMS_FOR_DRONE_COUNT_MAX; i++)
 				{
 					AddFuseItemButton btn = AddFuseItemButton.Create(FuseItemsContainer.transform);
 					btn.Init(i >= this._fuseItems.Count ? null : this._fuseItems[i], new Action(this.OnFuse));

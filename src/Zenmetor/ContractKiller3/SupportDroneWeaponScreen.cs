@@ -685,7 +685,7 @@ namespace Zenmetor.ContractKiller3
             {
                 // There are always eight slots. Slots past the chosen items get null and open the
                 // picker when clicked.
-                for (int i = 0; i < 8; i++)
+                for (int i = 0; i < Consts.FUSE_ITEMS_FOR_WEAPON_COUNT_MAX; i++)
                 {
                     AddFuseItemButton button = AddFuseItemButton.Create(FuseItemsContainer.transform);
                     button.Init((i >= _fuseItems.Count) ? null : _fuseItems[i], OnFuse);
