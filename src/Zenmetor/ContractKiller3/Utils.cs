@@ -385,7 +385,7 @@ namespace Zenmetor.ContractKiller3
         {
             // Names longer than 16 characters become 15 characters plus "...", which is 18
             // characters.
-            if (name.Length > 16)
+            if (name.Length > Config.UI_MAX_NAME_LENGTH)
             {
                 name = name.Remove(15) + "...";
             }
