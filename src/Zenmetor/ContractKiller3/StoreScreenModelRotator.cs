@@ -159,18 +159,18 @@ namespace Zenmetor.ContractKiller3
 		{
 			this._autorotation = false;
 			this._lastTouchSign = -Mathf.Sign(delta.x);
-			float dragAngle = Mathf.Abs(delta.x * this.DragRotateSpeedX);
+			float deltaX = Mathf.Abs(delta.x * this.DragRotateSpeedX);
 			// Caps the turn per drag event at MaxDragRotateSpeedX degrees per second, e.g. 12 *
 			// 0.016 s gives about 0.19 degrees per frame.
-			dragAngle = Mathf.Clamp(dragAngle, 0f, this.MaxDragRotateSpeedX * Time.deltaTime);
-			this.RotationPivot.Rotate(Vector3.up, this._lastTouchSign * dragAngle);
+			deltaX = Mathf.Clamp(deltaX, 0f, this.MaxDragRotateSpeedX * Time.deltaTime);
+			this.RotationPivot.Rotate(Vector3.up, this._lastTouchSign * deltaX);
 			if (Utils.ContainsNaN(this.RotationPivot.rotation))
 			{
 				this.ResetRotation();
 			}
 			// Speed is degrees per second since the previous drag or press; clamped to 0..100
 			// because two events in the same frame divide by zero.
-			this._lastRotateSpeed = Mathf.Clamp(dragAngle / (Time.time - this._lastTouchTime), 0f, 100f);
+			this._lastRotateSpeed = Mathf.Clamp(deltaX / (Time.time - this._lastTouchTime), 0f, 100f);
 			this._lastTouchTime = Time.time;
 		}
 
