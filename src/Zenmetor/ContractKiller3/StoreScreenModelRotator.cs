@@ -83,8 +83,8 @@ namespace Zenmetor.ContractKiller3
 				else
 				{
 					// Idle spin keeps the direction of the last drag; it starts at -1 from Awake.
-					float angle = this._lastTouchSign * this._lastRotateSpeed * Time.deltaTime;
-					this.RotationPivot.Rotate(Vector3.up, angle);
+					float rotateDelta = this._lastTouchSign * this._lastRotateSpeed * Time.deltaTime;
+					this.RotationPivot.Rotate(Vector3.up, rotateDelta);
 				}
 				if (Utils.ContainsNaN(this.RotationPivot.rotation))
 				{
