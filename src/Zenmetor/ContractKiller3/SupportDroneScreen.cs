@@ -408,10 +408,10 @@ namespace Zenmetor.ContractKiller3
 			SupportDroneLevelRef currentUpgradableLevel = Env.play.rules.GetCurrentUpgradableLevel<SupportDroneLevelRef>(this._supportDroneRef, -1);
 			SupportDroneLevelRef droneLevelMax = Env.play.GetDroneLevelMax();
 			// At max level no item slots or buy buttons are shown, and the fuse button is hidden.
-			bool isMaxLevel = currentUpgradableLevel == droneLevelMax;
+			bool maxLevel = currentUpgradableLevel == droneLevelMax;
 			this.FuseItemsContainer.transform.DestroyChildren();
 			this._fuseButtons.Clear();
-			if (!isMaxLevel)
+			if (!maxLevel)
 			{
 				// There are always four slots, and any beyond the chosen items are left empty.
 				for (int i = 0; i < Consts.FUSE_ITEMS_FOR_DRONE_COUNT_MAX; i++)
@@ -422,7 +422,7 @@ namespace Zenmetor.ContractKiller3
 				}
 				this.FuseItemsContainer.Reposition();
 			}
-			if (this._fuseItems.Count > 0 && !isMaxLevel)
+			if (this._fuseItems.Count > 0 && !maxLevel)
 			{
 				string droneFuseCurrency = Env.play.rules.GetCurrencyRules().GetDroneFuseCurrency();
 				string defaultConversionCurrency = Env.play.rules.GetCurrencyRules().GetDefaultConversionCurrency();
@@ -438,15 +438,15 @@ namespace Zenmetor.ContractKiller3
 				return;
 			}
 			this.BuyBlock.SetActive(false);
-			this.SetupButton(this.FuseButton, !isMaxLevel, true);
+			this.SetupButton(this.FuseButton, !maxLevel, true);
 		}
 		private void BuyHc()
 		{
 			// The restriction is checked before the price, so a restricted player sees the
 			// restriction popup and not a shortage message.
-			bool canFuseByRestriction = Env.play.rules.CanFuseItemsByRestriction(this._supportDroneRef, -1, this._fuseItems);
+			bool canFuse = Env.play.rules.CanFuseItemsByRestriction(this._supportDroneRef, -1, this._fuseItems);
 			string defaultConversionCurrency = Env.play.rules.GetCurrencyRules().GetDefaultConversionCurrency();
-			if (canFuseByRestriction)
+			if (canFuse)
 			{
 				if (Env.play.rules.CanFuseItems(this._supportDroneRef, -1, this._fuseItems, defaultConversionCurrency))
 				{
