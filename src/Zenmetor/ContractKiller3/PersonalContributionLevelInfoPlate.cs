@@ -28,8 +28,8 @@ namespace Zenmetor.ContractKiller3 {
 			}
 			if (_plates.Count > textLocalized.Length) {
 				for (int j = textLocalized.Length; j < _plates.Count; j++) {
-					var plate2 = GetPlate(j);
-					plate2.gameObject.SetActive(false);
+					var plate = GetPlate(j);
+					plate.gameObject.SetActive(false);
 				}
 			}
 			scrollView.ResetPosition();

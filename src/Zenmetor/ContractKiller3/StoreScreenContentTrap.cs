@@ -357,8 +357,8 @@ namespace Zenmetor.ContractKiller3
             int chanceOldByLevel = (int) (trapRef.chanceByLevel[oldLevel] * 100);
             ChanceValueEvolveOld.nonLocalizedText = chanceOldByLevel + "%";
 
-            int level1 = level >= chancesCount ? chancesCount - 1 : level;
-            int chanceNewByLevel = (int)(trapRef.chanceByLevel[level1] * 100);
+            int newLevel = level >= chancesCount ? chancesCount - 1 : level;
+            int chanceNewByLevel = (int)(trapRef.chanceByLevel[newLevel] * 100);
             ChanceValueEvolveNew.nonLocalizedText = chanceNewByLevel + "%";
 
             var gameplayRef = Env.play.reference.Get<Model.GameplayEffectRef>(trapRef.gameplayEffects[0]);

@@ -30,13 +30,13 @@ namespace Zenmetor.ContractKiller3
         {
             transform.localPosition = pos;
             transform.localRotation = Quaternion.Euler(0, 0, angle);
-            int width2 = Sprite.width;
+            int oldWidth = Sprite.width;
             Sprite.width = width;
             if (LockedSprite != null)
             {
                 // The locked sprite keeps its own size difference from the main sprite, so both
                 // stretch by the same amount.
-                int lockedDiff = LockedSprite.width - width2;
+                int lockedDiff = LockedSprite.width - oldWidth;
                 LockedSprite.width = width + lockedDiff;
             }
         }
