@@ -133,7 +133,7 @@ namespace Zenmetor.ContractKiller3.SentryGun
 				_animator.gameObject.SetActive(false);
 				// The corpse timing is read from the first guard in the level, so at least one
 				// GuardRef must exist.
-				GuardRef gref = ((IReference)Env.play.reference).GetAll<GuardRef>()[ 0 ];
+				GuardRef gref = Env.play.reference.GetAll<GuardRef>()[ 0 ];
 				GuardTemplateRef gTempRef = PrototypeGame.Mission.GetTemplateRef(gref) as GuardTemplateRef;
 				ExplosionController.Explode(gTempRef.corpse_disappearance_time, hideOnDieEvent);
 				GameMessenger.Get<GameplaySoundMessage>().Send(GameplaySoundManager.Sound.SGExplosion, this.transform.position);
