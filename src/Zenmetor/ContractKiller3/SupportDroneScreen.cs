@@ -116,9 +116,9 @@ namespace Zenmetor.ContractKiller3
 		}
 		public void OnBuyForHC()
 		{
-			CurrencyRef hcCurrency = Env.play.rules.GetCurrencyRules().GetHCCurrency();
+			CurrencyRef hCCurrency = Env.play.rules.GetCurrencyRules().GetHCCurrency();
 			// Some currencies need a confirmation before being spent. Cancel does nothing.
-			if (Env.play.NeedHcConfirmDialog(hcCurrency.id))
+			if (Env.play.NeedHcConfirmDialog(hCCurrency.id))
 			{
 				StandardDialog.CreateOKCancel(Strings.GetString("LID_HC_CONFIRM_TITLE"), Strings.GetString("LID_HC_CONFIRM_TEXT"), new System.Action(this.BuyHc), null);
 				return;
@@ -140,16 +140,18 @@ namespace Zenmetor.ContractKiller3
 			// The price needed to reach a level up decides both the shortage and the conversion
 			// amount.
 			long itemsFusePriceForLevelUp = Env.play.rules.GetItemsFusePriceForLevelUp(this._supportDroneRef, -1, this._fuseItems, droneFuseCurrency);
-			if (!Env.play.rules.HasEnoughCurrency(droneFuseCurrency, itemsFusePriceForLevelUp))
+			bool flag = Env.play.rules.HasEnoughCurrency(droneFuseCurrency, itemsFusePriceForLevelUp);
+			if (!flag)
 			{
-				long lackOfCurrency = Env.play.rules.GetLackOfCurrency(droneFuseCurrency, itemsFusePriceForLevelUp);
+				string text = droneFuseCurrency;
+				long lackOfCurrency = Env.play.rules.GetLackOfCurrency(text, itemsFusePriceForLevelUp);
 				// A conversion is offered only for the missing amount, priced with the drone's
 				// tier coefficient.
-				if (Env.play.rules.IsConvertionAvailable(droneFuseCurrency, defaultConversionCurrency, lackOfCurrency))
+				if (Env.play.rules.IsConvertionAvailable(text, defaultConversionCurrency, lackOfCurrency))
 				{
 					TierCoefficientsRef tierCoeffForItemFuse = Env.play.GetTierCoeffForItemFuse(this._supportDroneRef);
-					long convertedValue = Env.play.rules.GetConvertedValue(droneFuseCurrency, tierCoeffForItemFuse, defaultConversionCurrency, lackOfCurrency);
-					Env.play.ShowCurrencyConvertDialog(droneFuseCurrency, lackOfCurrency, convertedValue, true, delegate(bool ok)
+					long convertedValue = Env.play.rules.GetConvertedValue(text, tierCoeffForItemFuse, defaultConversionCurrency, lackOfCurrency);
+					Env.play.ShowCurrencyConvertDialog(text, lackOfCurrency, convertedValue, true, delegate(bool ok)
 					{
 						if (ok)
 						{
@@ -163,7 +165,7 @@ namespace Zenmetor.ContractKiller3
 					return;
 				}
 				GameMessenger.Get<MessageBuyOperationFailed>().Send();
-				Env.play.ShowInsufficiencyOf(droneFuseCurrency, true);
+				Env.play.ShowInsufficiencyOf(text, true);
 				return;
 			}
 			else
@@ -444,11 +446,12 @@ namespace Zenmetor.ContractKiller3
 		{
 			// The restriction is checked before the price, so a restricted player sees the
 			// restriction popup and not a shortage message.
-			bool canFuse = Env.play.rules.CanFuseItemsByRestriction(this._supportDroneRef, -1, this._fuseItems);
+			bool flag = Env.play.rules.CanFuseItemsByRestriction(this._supportDroneRef, -1, this._fuseItems);
 			string defaultConversionCurrency = Env.play.rules.GetCurrencyRules().GetDefaultConversionCurrency();
-			if (canFuse)
+			if (flag)
 			{
-				if (Env.play.rules.CanFuseItems(this._supportDroneRef, -1, this._fuseItems, defaultConversionCurrency))
+				bool flag2 = Env.play.rules.CanFuseItems(this._supportDroneRef, -1, this._fuseItems, defaultConversionCurrency);
+				if (flag2)
 				{
 					base.StartCoroutine(this.FuseAnimationCoroutine(defaultConversionCurrency, false));
 					return;
