@@ -63,9 +63,9 @@ namespace Zenmetor.Actor
 			_rootMotion.SetXZModeAnimation();
 			_rootMotion.SetYModeAnimation();
 			
-			// With no current node or a door node, no animation plays and the caller is told at
-			// once.
-			if (current == null || current.IsDoorNode)
+			// With no current node, a door node or no link to leave by, no animation plays and the
+			// caller is told at once.
+			if (current == null || current.IsDoorNode || transitionalLink == null)
 			{
 				SafeCallFinishedDelegate();
 			}
