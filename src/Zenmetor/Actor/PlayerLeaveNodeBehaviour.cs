@@ -145,9 +145,9 @@ namespace Zenmetor.Actor
 				
 				_animationBeh.BaseLayerAction = 0;
 				
-				SafeCallFinishedDelegate();
-				
 				_animationBeh.StopParameterWatch(START_FIND_TRAJECTORY_PARAM_ID);
+				
+				SafeCallFinishedDelegate();
 			}
 		}
 		
