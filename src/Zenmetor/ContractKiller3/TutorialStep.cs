@@ -140,18 +140,14 @@ namespace Zenmetor.ContractKiller3
 			hud.Elements.SetLocked(itemType, true);
 		}
 		
-		/// <summary>
-		/// The names are inverted relative to the argument: LockRotation passes false and
-		/// UnlockRotation passes true to SetLocked.
-		/// </summary>
 		protected void LockRotation()
 		{
-			hud.TouchInput.SetLocked(false);
+			hud.TouchInput.SetLocked(true);
 		}
 
 		protected void UnlockRotation()
 		{
-			hud.TouchInput.SetLocked(true);
+			hud.TouchInput.SetLocked(false);
 		}
 	}
 }
