@@ -43,6 +43,15 @@ namespace Tests.Core
             Assert.Same(failure, chain.exception);
         }
 
+        // The offline reference ships as text only: asked for in its binary form, the read ends failed.
+        [Fact]
+        public void AMissingBinaryReferenceEndsItsReadFailed()
+        {
+            var read = Zenmetor.ContractKiller3.ReferenceReader.ReadDefaultOfflineBinaryOp();
+            Assert.True(read.isFinished);
+            Assert.IsType<System.IO.IOException>(read.exception);
+        }
+
         [Fact]
         public void CatchHandlesTheExceptionsOfItsTypesAndPassesTheOthers()
         {

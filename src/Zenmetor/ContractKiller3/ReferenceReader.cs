@@ -58,6 +58,10 @@ namespace Zenmetor.ContractKiller3
         public static IFunc<Reference> ReadDefaultOfflineBinaryOp()
         {
             var binaryStream = ReadDefaultOfflineBinary();
+            if (binaryStream == null)
+            {
+                return Operation.ConstantFunc<Reference>(null, new IOException("The default offline binary config could not be opened"));
+            }
             var reference = new BinaryReference();
             return reference.ParseTables(binaryStream)
                 .Do(op => binaryStream.Dispose())
