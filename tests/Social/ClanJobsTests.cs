@@ -64,6 +64,43 @@ namespace Tests.Social
             Leave();
         }
 
+        class Told : MessageClanPlayerChanged.ISubscriber
+        {
+            public List<string> ids = new List<string>();
+
+            public void OnClanPlayerChanged(string playerId)
+            {
+                ids.Add(playerId);
+            }
+        }
+
+        // A member's state pushed to the clan, as the member-changed push hands it to the clan rules,
+        // is taken only when newer than the one held: a trap level that fell is not, one that rose is.
+        [Fact]
+        public void AClanMembersPushedStateIsTakenWhenATrapLevelRose()
+        {
+            Started.Program();
+            Cmd_createClan.Status? created = null;
+            Env.clan.CreateClan("Foxes", "the den", string.Empty, ClanState.JoinType.AnyoneCanJoin, 2, 0, s => created = s);
+            Frames.RunUntil(() => created != null);
+            ClanMemberState held = Env.clan.rules.GetCurrentMember();
+            held.trapLevels = new Dictionary<string, int> { { "trap_mine", 2 } };
+            var told = new Told();
+            GameMessenger.Get<MessageClanPlayerChanged>().Subscribe(told);
+            System.Action<int> push = level =>
+            {
+                var pushed = ClanMemberState.FromJSON(held.ToJSON());
+                pushed.trapLevels["trap_mine"] = level;
+                Env.clan.rules.ClanMemberChanged(pushed);
+            };
+            push(1);
+            int afterFall = told.ids.Count;
+            push(3);
+            GameMessenger.Get<MessageClanPlayerChanged>().Unsubscribe(told);
+            Assert.Equal(0, afterFall);
+            Assert.Equal(new[] { held.player_info.playerId }, told.ids);
+        }
+
         // A player in a clan opens its overview from the clans tab's info button: it shows the
         // clan's name, its level from the clan level rows, his own leave button and, once loaded,
         // its members (the offline server gives a new clan four beside him); its close button closes

@@ -137,12 +137,12 @@ namespace Zenmetor.ContractKiller3.Model
                 return true;
             }
             else {
-                // A key missing from other counts as newer, and so does a higher level in other,
-                // e.g. 2 here against 3 there.
+                // A key missing from other counts as newer, and so does a higher level here,
+                // e.g. 3 here against 2 there.
                 foreach(var value in trapLevels) {
                     int otherValue;
                     if (other.trapLevels.TryGetValue(value.Key, out otherValue)) {
-                        if (otherValue > value.Value) {
+                        if (value.Value > otherValue) {
                             return true;
                         }
                     }
