@@ -7,7 +7,7 @@ namespace Services
 {
     /// <summary>
     /// Caches, per weapon type, the shield parameters of the highest-tier evolved weapon the player
-    /// owns, so lower-tier weapons can show them.
+    /// owns, which weapons of its tier and above take; a lower-tier weapon takes its own evolved ones.
     /// </summary>
     public class EvolvedWeaponParametersCache : ISubscriber, MessageWeaponUpgradeBought.ISubscriber
     {
@@ -42,12 +42,13 @@ namespace Services
         }
 
         /// <summary>
-        /// Clears cached parameters but keeps the tier table, so a type with no recalculated entry
-        /// reuses its old tier.
+        /// Clears cached parameters and the tier table, so a type whose evolved weapons are gone
+        /// keeps no old tier.
         /// </summary>
         public void Invalidate()
         {
             _cache = new Dictionary<WeaponType, Dictionary<UpgradeType, double>>();
+            _maxTiers = new Dictionary<WeaponType, float>();
         }
 
         public void SetTypeDirty(WeaponType type)
@@ -68,6 +69,7 @@ namespace Services
                 typeRecord = new Dictionary<UpgradeType, double>();
                 _cache[type] = typeRecord;
                 Calculate(type, typeRecord);
+                _maxTiers.TryGetValue(type, out tier);
             }
 
             // When the best owned tier is above this weapon's stars, the weapon's own base value

@@ -133,6 +133,33 @@ namespace Tests.Menus
             Assert.False(log.Contains("Exception"), log);
         }
 
+        // A two-star rifle evolved by the buys of its upgrades screen: the starter assault, a tier
+        // below it, takes its own evolved robot shield damage (20), at its first ask after the
+        // evolution as at the next. In a new session whose state holds no evolved rifle (another
+        // account's; here the one saved before the evolution), it takes its basic one (8) again.
+        [Fact]
+        public void ALowerTierWeaponTakesItsOwnEvolvedShieldDamageBesideAnEvolvedOne()
+        {
+            StartedPastTheTutorial();
+            var rifle = Env.play.reference.Get<PlayerWeaponRef>("weapon_rifle");
+            rifle.stars = 2;
+            Env.play.BuyWeapon(Store("store_weapon_rifle"), "sc", 200, false);
+            ((Services.CGSOffline)Env.cgs).SaveOfflineGame();
+            byte[] unevolved = Services.StorageManager.Read("offline_progress.json");
+            foreach (string upgrade in new[] { "rifle_damage_1", "rifle_evolution_1" })
+            {
+                Env.play.BuyWeaponUpgrade(rifle, Env.play.reference.Get<WeaponUpgradeRef>(upgrade), Store("store_" + upgrade), "sc", Store("store_" + upgrade).mainPrice, false, null);
+                Frames.RunUntil(() => Env.play.rules.IsUpgradePurchaised("weapon_rifle", upgrade), 100);
+            }
+            System.Func<float> shield = () => Env.player.GetWeapon("weapon_assault_starter").robot_shield_damage;
+            Assert.Equal((20f, 20f), (shield(), shield()));
+            Services.StorageManager.Write("offline_progress.json", unevolved);
+            Env.SoftRestart();
+            Frames.RunUntil(() => Env.flags.Has(EnvFlags.GameStarted));
+            Assert.False(Env.play.rules.IsWeaponEvolved("weapon_rifle"));
+            Assert.Equal((8f, 8f), (shield(), shield()));
+        }
+
         // The evolved rifle's distortion (template_rifle's 15, -15% on its page) slows a robot
         // shield's recovery in the fight with the invasion's robot guard. Hit by the player's
         // evolved rifle, it recovers at 10 * (1 - 0.15 * robot_shield_distortion_coef_n 0.5); hit
