@@ -330,6 +330,8 @@ namespace Tests.Play
                 if (Env.store.CanItemBeEquipped(weapon.Id, weapon.Inventory_index))
                     Env.play.EquipItem(weapon.Id, weapon.Inventory_index);
             Assert.Equal(new[] { "drone_gun", "drone_rocket" }, Rules.GetEquippedSupportDroneWeaponsData().ConvertAll(w => w.Id));
+            int gun = Rules.GetEquippedSupportDroneWeaponDataByType(DroneWeaponType.minigun).Inventory_index; // holds no rocket
+            Assert.False(Inventory.HasItem("drone_rocket", gun) || Inventory.IsItemEquipped("drone_rocket", gun));
 
             Env.play.BuyWeapon(Store("store_drone_rocket"), "hc", 30, false);
             var rocket = Rules.GetEquippedSupportDroneWeaponDataByType(DroneWeaponType.rocket_launcher);

@@ -1026,7 +1026,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 				this.HasUnitSet(id) || 
 				this.HasEarlyUnlockItem(id) || 
 				this.HasSupportDrone(id) || 
-				(this.HasSupportDroneWeaponsWithId(id) && this.HasSupportDroneWeapon(inventoryIndex)) || 
+				(this.HasSupportDroneWeaponsWithId(id) && this.GetSupportDroneWeaponId(inventoryIndex) == id) || 
 				this.HasRobot(id);
 		}
 
@@ -1068,11 +1068,11 @@ namespace Zenmetor.ContractKiller3.Game.Server
 				return true;
 			}
 
-			// Once a drone weapon with this id exists, the answer depends only on whether the
-			// given index is equipped, and the robot check below is never reached.
+			// Once a drone weapon with this id exists, the answer is whether the given index holds
+			// it equipped, and the robot check below is never reached.
 			if (this.HasSupportDroneWeaponsWithId(id))
 			{
-				return this.IsSupportDroneWeaponEquipped(inventoryIndex);
+				return this.GetSupportDroneWeaponId(inventoryIndex) == id && this.IsSupportDroneWeaponEquipped(inventoryIndex);
 			}
 
 			if (this.HasRobot(id))
