@@ -164,7 +164,8 @@ namespace Tests.Play
         // spawns the duel's boss, of the opponent's two minds (sniper_boss_pvp, assault_boss_pvp), each
         // with its gun (a shot every 0.5 s by its template's fire_rate 120, clip 10, damage 10), and
         // with the opponent's support drone (Support_drone_1 at level 2, 150 hp) and its drone gun
-        // (SD_MG_Common_1) beside it. Seconds pass; the equipped weapon's shots kill the boss (its
+        // (SD_MG_Common_1) beside it. Seconds pass; out of cover (the HUD's zoom button) each round
+        // of the drone gun hits the player once. The equipped weapon's shots kill the boss (its
         // health the offline opponent's player_health, 0), the bullet camera and the duel's win
         // sequence play to their end, and the win pays its victory points.
         [Fact]
@@ -188,7 +189,17 @@ namespace Tests.Play
                 var drone = Object.FindObjectOfType<Zenmetor.ContractKiller3.SupportDrone.SupportDrone>();
                 Assert.Same(boss, drone.owner);
                 Assert.Equal(150f, drone.destructible.hp);
-                Assert.NotNull(drone.GetComponentInChildren<Zenmetor.ContractKiller3.SupportDrone.SupportDroneWeapon_Minigun_Enemy>());
+                var minigun = drone.GetComponentInChildren<Zenmetor.ContractKiller3.SupportDrone.SupportDroneWeapon_Minigun_Enemy>();
+                PlayerUnit player = GameplayController.PlayerController.Protagonist;
+                int hits = 0;
+                player.destructible.receiveDamageEvent += (d, w, dmg, h) => hits += w == minigun ? 1 : 0;
+                GameMessenger.Get<MessageInput>().Send(MessageInput.Type.ZoomingSwitch); // the HUD's zoom button
+                Frames.RunUntil(() => !player.IsCovering, 30);
+                long rounds = minigun.ammo;
+                hits = 0;
+                Frames.RunUntil(() => false, 30);
+                Assert.InRange(hits, 1, 10);
+                Assert.Equal(rounds - minigun.ammo, hits);
                 MissionEndTests.ShotDead(boss);
                 win = MissionEndTests.Plays(typeof(BulletCamera), typeof(PVPWinInRoomSequence));
                 MissionEndTests.Ended<ResultPVPDialog>();

@@ -27,10 +27,9 @@ namespace Zenmetor.ContractKiller3.SupportDrone
 
 		public override void MakeShotToTarget(Vector3 target, float damageMultiplier = 1f)
 		{
+			// The base call fires the shot; its bullets are only visual, and the damage comes from
+			// the direct ReceiveDamage call below, whether or not a bullet hits.
 			base.MakeShotToTarget(target, damageMultiplier);
-			// The bullets fired here are only visual; the damage comes from the direct
-			// ReceiveDamage call below, whether or not a bullet hits.
-			MakeShot(target - firingPosition, damageMultiplier);
 
 			// The protagonist is looked up once and cached for later shots.
 			if (_player == null)
