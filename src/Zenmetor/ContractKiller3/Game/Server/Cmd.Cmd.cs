@@ -224,6 +224,8 @@ namespace Zenmetor.ContractKiller3.Game.Server
                 if (cmdSync != null && cmdSync.state == CmdState.SentAndWaitingForResponse)
                 {
                     cmdSync.Update();
+                    // The load is not queued, so its response reaches OnResponse only from here.
+                    cmdSync.Succeed();
                 }
             }
 
@@ -236,8 +238,8 @@ namespace Zenmetor.ContractKiller3.Game.Server
 
                 if (telbetoCGSMessage.succeeded)
                 {
-                    // When the check runs, the state stays SentAndWaitingForResponse and
-                    // BuildResponse is not called, so response keeps the raw payload.
+                    // When the check runs, the state and the built response wait on the comparison
+                    // in CheckPlayStatesSync; until then response keeps the raw payload.
                     if (Env.props.SauronsEye && IsPlayStateSynchronizationRequired() && clientStateSnapshot != null)
                     {
                         CheckPlayStatesSync();
@@ -293,7 +295,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 
         /// <summary>
         /// Sends a load command and marks this command Failed with a conflict error when the loaded
-        /// state differs from the snapshot.
+        /// state differs from the snapshot; otherwise the command ends as the server answered it.
         /// </summary>
         private void CheckPlayStatesSync()
         {
@@ -301,14 +303,28 @@ namespace Zenmetor.ContractKiller3.Game.Server
             cmdSync.OnResponse = (Cmd_load.Response loadResponse) =>
             {
                 var loadState = loadResponse.data;
-                // When the states match, nothing here changes state, so the command stays in
-                // SentAndWaitingForResponse.
                 failedSauronsCheck = !StateComparator.CompareStates(clientStateSnapshot, loadState);
                 if (failedSauronsCheck)
                 {
                     this.state = CmdState.Failed;
                     telbetoCGSMessage.response.description = "CGS_FAILURE: PlayState unsynced";
                     telbetoCGSMessage.response.errorType = zenmetor.Telbeto.ErrorType.RESOLVE_CONFLICT_ERROR;
+                }
+                else if (telbetoCGSMessage.succeeded)
+                {
+                    this.state = CmdState.ReceivedResponse;
+                    succeededTime = Env.serverTime.UtcNow;
+                    response = BuildResponse(responseJSONed);
+
+                    if (Env.flags.Has(EnvFlags.PlayStateLoaded) && requestSendingTime != null)
+                    {
+                        Env.play.rules.SetLastRequestTime(requestSendingTime.GetValueOrDefault());
+                        requestSendingTime = null;
+                    }
+                }
+                else
+                {
+                    this.state = CmdState.Failed;
                 }
             };
             cmdSync.Send();
