@@ -282,16 +282,14 @@ namespace Zenmetor.ContractKiller3
 
         public void OnMailReceived(GetMailResponse response)
         {
-            // This cleanup runs before the destroyed-object check, because the reply can arrive
-            // after the page has gone.
-            _uiGrid.transform.DestroyChildren();
-            _uiGrid.gameObject.SetActive(true);
-
             // Make sure object and attached _scrollView wasn't destroyed
             if (this == null || gameObject == null)
             {
                 return;
             }
+
+            _uiGrid.transform.DestroyChildren();
+            _uiGrid.gameObject.SetActive(true);
 
             if (response != null && response.messages != null && gameObject.activeInHierarchy)
             {
