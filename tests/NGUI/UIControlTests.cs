@@ -1,6 +1,7 @@
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using Zenmetor.UIAnimation;
 
 namespace Tests.NGUI
 {
@@ -39,5 +40,18 @@ namespace Tests.NGUI
             go.SendMessage("OnClick");
             Assert.Equal(Color.red, widget.color);
         }
+
+        // A slider's value animation, set up and played in one chain, moves the slider's value to
+        // its target over its duration.
+        [Fact]
+        public void ASlidersValueAnimationSetUpAndPlayedInOneChainMovesItsValue()
+        {
+            var slider = new GameObject("slider").AddComponent<UISlider>();
+            var move = slider.gameObject.AddComponent<UIAnimationCustomFieldFloat>();
+            move.Setup(slider, "value", 0f, 1f, 0f, 0.5f, Interpolators.EasingType.Linear).ForcePlay();
+            Tests.Social.Frames.RunUntil(() => move.IsFinished(), 60);
+            Assert.Equal(1f, slider.value);
+        }
+
     }
 }

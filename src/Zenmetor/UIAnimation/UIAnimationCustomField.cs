@@ -37,7 +37,7 @@ namespace Zenmetor.UIAnimation
     /// <param name="delay">Delay before start</param>
     /// <param name="duration">Duration of animation</param>
     /// <param name="easingType">Interpolation type</param>
-    public UIAnimationAlpha Setup(Component component, string field, Type from, Type to, float delay, float duration,
+    public UIAnimationCustomField<Type> Setup(Component component, string field, Type from, Type to, float delay, float duration,
       Interpolators.EasingType easingType)
     {
       this.component = component;
@@ -45,9 +45,7 @@ namespace Zenmetor.UIAnimation
       this.from = from;
       this.to = to;
 
-      // Returns the result cast as UIAnimationAlpha; with this class not deriving from that type,
-      // the cast gives null.
-      return Setup(delay, duration, easingType) as UIAnimationAlpha;
+      return Setup(delay, duration, easingType) as UIAnimationCustomField<Type>;
     }
 
     protected override void OnPlay()
