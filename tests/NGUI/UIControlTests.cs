@@ -1,6 +1,8 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.ClanWars.Visual;
 using Zenmetor.UIAnimation;
 
 namespace Tests.NGUI
@@ -53,5 +55,18 @@ namespace Tests.NGUI
             Assert.Equal(1f, slider.value);
         }
 
+        // A clan war cell's bridges, hidden while its info popup holds the cell, come back as they
+        // were when it returns them: the active bridge shows again, the other stays hidden.
+        [Fact]
+        public void ACellsSuppressedBridgesAreRestored()
+        {
+            var bridges = new GameObject("Bridges").AddComponent<BridgesVisualController>();
+            bridges.bridges = new[] { new GameObject("0"), new GameObject("1") };
+            bridges.SetBridge(1);
+            bridges.SuppressBridges();
+            Assert.False(bridges.bridges[1].activeSelf);
+            bridges.RestoreBridges();
+            Assert.Equal(new[] { false, true }, bridges.bridges.Select(b => b.activeSelf));
+        }
     }
 }

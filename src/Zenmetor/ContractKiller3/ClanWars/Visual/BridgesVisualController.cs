@@ -85,11 +85,10 @@ namespace Zenmetor.ContractKiller3.ClanWars.Visual
                 return;
             }
 
-            // SetBridge runs while still suppressed, so it only stores the index; the bridges are
-            // actually reapplied by clearing the flag and calling SetBridge again.
-            SetBridge(_lastActiveBridge);
-
+            // The flag is cleared first, so SetBridge reapplies the remembered bridge.
             _areBridgesSuppressed = false;
+
+            SetBridge(_lastActiveBridge);
         }
     }
 }
