@@ -80,5 +80,24 @@ namespace Tests.Social
             Assert.Empty(blocked.UIGrid.GetComponentsInChildren<BlackListPlate>());
             Assert.Equal(ChatPlayerFilter.ViewType.OTHER, ChatPlayerFilter.Instance.GetViewType("id_Troll"));
         }
+
+        // A player muted under a name that holds a comma and an equals sign is muted under that
+        // name still when the game starts again (its player prefs read from their file, the
+        // filter loaded anew), and no other entry comes of it.
+        [Fact]
+        public void AMutedPlayersNameWithACommaAndAnEqualsSignIsKeptForTheNextStart()
+        {
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+            var filter = typeof(ChatPlayerFilter).GetField("_instance", flags);
+            StartedPastTheTutorial();
+            filter.SetValue(null, null); // as this new game's start reads it: empty
+            ChatPlayerFilter.Instance.SetViewType("id_Smith", "Smith, J=1", ChatPlayerFilter.ViewType.MUTED);
+            typeof(PlayerPrefs).GetField("_store", flags).SetValue(null, null);
+            filter.SetValue(null, null);
+            Assert.Equal(new[] { "id_Smith" }, ChatPlayerFilter.Instance.GetSortedKeyList());
+            Assert.Equal("Smith, J=1", ChatPlayerFilter.Instance.GetPlayerName("id_Smith"));
+            Assert.Equal(ChatPlayerFilter.ViewType.MUTED, ChatPlayerFilter.Instance.GetViewType("id_Smith"));
+            ChatPlayerFilter.Instance.SetViewType("id_Smith", "Smith, J=1", ChatPlayerFilter.ViewType.OTHER);
+        }
     }
 }

@@ -151,9 +151,9 @@ namespace Zenmetor.ContractKiller3 {
             foreach(string key in _filter.Keys) {
                 var type = _filter[key].mutedType;
                 string playerName = _filter[key].playerName;
-                // Each entry is saved as "id=name,". A name or id containing ',' or '=' splits
-                // wrongly on reload.
-                string playerData = key + "="+ playerName + ",";
+                // Each entry is saved as "id=name,", the id and name escaped, so that a ',' or '='
+                // in them does not split the entry on reload.
+                string playerData = Uri.EscapeDataString(key) + "="+ Uri.EscapeDataString(playerName ?? string.Empty) + ",";
                 switch (type) {
                     case ViewType.MUTED: {
                             mutedListBuilder.Append(playerData);
@@ -183,9 +183,9 @@ namespace Zenmetor.ContractKiller3 {
             // Empty pieces are dropped, so "=name" gives the name as the id and no name.
             string[] playerData = data.Split(delimiterChar , StringSplitOptions.RemoveEmptyEntries);
             if (playerData.Length > 1) {
-                item.playerName = playerData[1];
+                item.playerName = Uri.UnescapeDataString(playerData[1]);
             }
-            _filter[playerData[0]] = item;
+            _filter[Uri.UnescapeDataString(playerData[0])] = item;
         }
 
         /// <summary>
