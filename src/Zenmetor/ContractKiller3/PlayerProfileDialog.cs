@@ -351,11 +351,11 @@ namespace Zenmetor.ContractKiller3
                         DialogWait.HideModal();
                         return;
                     }
-                    // The auto resolver is turned back on only in the Success branch below.
                     Env.netflow.DisableAutoResolver();
                     Env.clan.KickFromClan(this._playerInfo.playerId, (status =>
                     {
                         DialogWait.HideModal();
+                        Env.netflow.EnableAutoResolver();
                         switch (status)
                         {
                             case RemoveFromClanCmdResponse.Status.InvalidAccessLevel:
@@ -374,7 +374,6 @@ namespace Zenmetor.ContractKiller3
                                 Env.gameAnalytics.clanAnalytics.MemberKickedOut();
 
                                 GameMessenger.Get<MessageClanChanged>().Send();
-                                Env.netflow.EnableAutoResolver();
                                 LangUtils.InvokeEvent(this._refreshOutMemberList);
                                 this.Destroy();
                                 break;
