@@ -192,7 +192,7 @@ namespace Tests.Play
                 var minigun = drone.GetComponentInChildren<Zenmetor.ContractKiller3.SupportDrone.SupportDroneWeapon_Minigun_Enemy>();
                 PlayerUnit player = GameplayController.PlayerController.Protagonist;
                 int hits = 0;
-                player.destructible.receiveDamageEvent += (d, w, dmg, h) => hits += w == minigun ? 1 : 0;
+                player.destructible.receiveDamageEvent += (d, w, dmg, h) => hits += ReferenceEquals(w, minigun) ? 1 : 0;
                 GameMessenger.Get<MessageInput>().Send(MessageInput.Type.ZoomingSwitch); // the HUD's zoom button
                 Frames.RunUntil(() => !player.IsCovering, 30);
                 long rounds = minigun.ammo;
